@@ -1,0 +1,80 @@
+using UnityEngine;
+
+public class ApparelTorso : MonoBehaviour {
+	[SerializeField]
+	private GameObject m_SccessA;
+	[SerializeField]
+	private GameObject m_SccessB;
+	[SerializeField]
+	private GameObject m_SccessC;
+	[SerializeField]
+	private GameObject m_FailedD;
+	[SerializeField]
+	private GameObject m_Measure;
+	[SerializeField]
+	private GameObject m_HalfWay;
+
+	/// <summary>
+	/// Every state below calls this first, so at most one of the six result objects is shown at a
+	/// time.
+	/// </summary>
+	public void Clear()
+	{
+		if(m_SccessA != null)
+			m_SccessA.SetActive(false);
+		if(m_SccessB != null)
+			m_SccessB.SetActive(false);
+		if(m_SccessC != null)
+			m_SccessC.SetActive(false);
+		if(m_FailedD != null)
+			m_FailedD.SetActive(false);
+		if(m_Measure != null)
+			m_Measure.SetActive(false);
+		if(m_HalfWay != null)
+			m_HalfWay.SetActive(false);
+
+	}
+	
+	public void Measure()
+	{
+		Clear();
+		if(m_Measure != null)
+			m_Measure.SetActive(true);
+	}
+	
+	public void HalfWay()
+	{
+		Clear();
+		if(m_HalfWay != null)
+			m_HalfWay.SetActive(true);
+	}
+
+	public bool Result()
+	{
+		Clear();
+		// Range with ints excludes the upper bound, so val is 0 to 3: three success panels and one
+		// failure, each with a one in four chance.
+		int val = Random.Range(0, 4);
+		if(val == 0)
+		{
+			if(m_SccessA != null)
+				m_SccessA.SetActive(true);
+		}
+		else if(val == 1)
+		{
+			if(m_SccessB != null)
+				m_SccessB.SetActive(true);
+		}
+		else if(val == 2)
+		{
+			if(m_SccessC != null)
+				m_SccessC.SetActive(true);
+		}
+		else if(m_FailedD != null)
+		{
+			m_FailedD.SetActive(true);
+			return false;
+		}
+		return true;
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Adds nothing to OrderLineDialogBase.
+/// </summary>
+public class OrderLineMenuMukku : OrderLineDialogBase
+{
+}

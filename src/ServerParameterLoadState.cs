@@ -1,0 +1,5 @@
+public static class ServerParameterLoadState
+{
+	public static bool m_HasServerParamLoaded = false;
+	public static bool m_IsServerRequestSuccess = false;
+}

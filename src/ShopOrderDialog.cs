@@ -1,0 +1,1249 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+public class ShopOrderDialog : DialogBase
+{
+	public static ShopOrderDialog sInstance;
+
+	public exSprite[] m_CatBodySprite;
+
+	public exSprite m_CatEye;
+	
+	public exSprite m_GachapinLeftEye;
+
+	public exSprite m_GachapinRightEye;
+
+	public exSprite m_MukkuLeftEye;
+
+	public exSprite m_MukkuRightEye;
+
+	public exSprite m_OrderItemSprite;
+
+	public Transform[] m_OrderSpriteBase;
+
+	public TextMeshHelper[] m_OrderCountFont;
+
+	public Transform[] m_OrderAddCounter;
+
+	public Transform m_VisitorCat;
+
+	public Transform m_ClerkCat;
+
+	public Transform m_VisitorFunassyi;
+
+	public Transform m_VisitorGachapin;
+
+	public Transform m_VisitorMukku;
+
+	public exSpriteBorder m_OrderMemoBorder;
+
+	public Transform m_UnderLine;
+
+	[SerializeField]
+	private MemoUI m_MemoUI;
+
+	public GameObject[] m_ItemCheckMark;
+
+	public TextMeshHelper m_ClearMoneyAnimationFont;
+
+	public TextMeshHelper m_ClearMoneyCampaignAnimationFont;
+
+	private readonly Color EXP_CAMPAIGN_COLOR = new Color(1f, 0.26666668f, 0.44705883f, 1f);
+
+    private readonly Color DEFAULT_SHOP_LABEL_COLOR_BLUE = new Color(0.3019608f, 0.76862746f, 1f, 1f);
+
+    private readonly Color DEFAULT_SHOP_LABEL_COLOR_RED = new Color(1f, 0.38431373f, 0.57254905f, 1f);
+
+    private readonly Color EVENT_SHOP_LABEL_COLOR = new Color(0.3019608f, 0.76862746f, 1f, 1f);
+
+	private readonly int MONEY_TEXT_SIZE = 12;
+
+	private readonly int BONUS_TEXT_SIZE = 11;
+
+	private float m_ClearDelayTime = 4f;
+
+	private bool m_CuteEyeFlag;
+
+	public string m_SelectCatName;
+
+	public TextMeshHelper m_MemoTitle;
+
+	public exSprite[] m_ShopItemSprite;
+
+	public exSprite[] m_SoldOutItemSprite;
+
+	public OrderUserItem[] m_ShopItemCount;
+
+	public List<GameObject> m_UseItemObjList;
+
+	public Transform m_KagoCollider;
+
+	public Animation m_KagoAnimation;
+
+	public bool m_StartDelayFlag;
+
+	public bool m_ClearDelayFlag;
+
+	public bool m_ByeByeDelayFlag;
+
+	private float m_DelayTimer;
+
+	public Transform m_BagPrefab;
+
+	public GameObject m_SpecialItemInfo;
+
+	public OrderAddMoney m_NormalOrderAddMoney;
+
+	public GameObject[] m_GetSpecialItemCounts;
+
+	public GameObject[] m_SpecialItemIcon;
+
+	public Transform m_OrderListButton;
+	
+	private OrderIsland1CharaManager m_LastSetOrderCat;
+
+	public int m_LastSetOrderId;
+
+	[SerializeField]
+	private GameObject m_eventHat;
+
+	private int[] m_ItemCount = new int[4];
+
+	private int[] m_NeedItemCount = new int[4];
+	
+	private List<OrderShopModel.SpecialPresent> m_SpecialItemList = new List<OrderShopModel.SpecialPresent>();
+
+	private List<exSprite> m_LoadSprite = new List<exSprite>();
+	
+	public List<GameObject> m_SpecialItems = new List<GameObject>();
+
+	private bool m_IsFirstSetBody = true;
+
+	public Transform m_VisitorCynolorEvent;
+	public exSprite m_CynolorEventCatEye;
+
+	public enum AnimationType
+	{
+		start,
+		clear,
+		tap,
+		usual,
+		clearCampaign,
+		stop
+	}
+	
+	private OrderList m_OrderList
+	{
+		get
+		{
+			return GameController.sInstance.m_OrderList;
+		}
+	}
+
+	protected override void StartOpen()
+	{
+		sInstance = this;
+		this.m_OrderListButton = UIController.sInstance.m_OrderLineButton.transform;
+		Transform orderListButton = this.m_OrderListButton;
+		// The order list button is placed 5 units in front of this dialog in z so it draws over
+		// it.
+		orderListButton.localPosition = new Vector3(orderListButton.localPosition.x, orderListButton.localPosition.y, base.transform.localPosition.z - 5f);
+		this.m_MemoTitle.SetTextByKeyString("NORMAL_MEMO_TITLE", true, string.Empty);
+		Transform transform = this.m_KagoCollider;
+		// Basket children left from an earlier order are destroyed before the dialog opens.
+		foreach (Transform child in transform)
+		{
+			UnityEngine.Object.Destroy(child.gameObject);
+		}
+		this.m_NormalOrderAddMoney.ResetAnimation();
+	}
+	
+	protected override void Open()
+	{
+	}
+	
+	protected override void FinishOpen()
+	{
+		TutorialController.OnOrderShopFinishOpen(this.m_LastSetOrderCat);
+		this.m_NormalOrderAddMoney.m_HasMoneyAlreadyAdded = false;
+		GameController.CameraFarOff();
+	}
+	
+	protected override void Opened()
+	{
+		base.CheckTouch();
+		if (this.m_StartDelayFlag)
+		{
+			this.m_DelayTimer += Time.deltaTime;
+			if (this.m_DelayTimer >= 1.5f)
+			{
+				this.m_DelayTimer = 0f;
+				this.m_StartDelayFlag = false;
+			}
+		}
+		// After a clear, the dialog waits m_ClearDelayTime seconds, then clears the order field
+		// and closes itself. The idle animation check is skipped until then.
+		if (this.m_ClearDelayFlag)
+		{
+			this.m_DelayTimer += Time.deltaTime;
+			if (this.m_DelayTimer >= this.m_ClearDelayTime)
+			{
+				this.m_SelectCatName = string.Empty;
+				ShopLineManager.sInstance.ClearOrderFieldAction();
+				UIController.CloseDialog(base.name, null);
+			}
+		}
+		else if (!this.m_NormalOrderAddMoney.m_HasMoneyAlreadyAdded)
+		{
+			this.UsualAnimationCheck();
+		}
+		this.OrderListIconCheck();
+	}
+
+	protected override void StartClose()
+	{
+		GameController.CameraFarOn();
+		this.m_LoadSprite.Clear();
+	}
+	
+	protected override void Close()
+	{
+	}
+	
+	protected override void FinishClose()
+	{
+		this.StopClearAnimation();
+		foreach (GameObject gameObject in this.m_UseItemObjList)
+		{
+			UnityEngine.Object.Destroy(gameObject);
+		}
+		Transform transform = this.m_KagoCollider;
+		foreach (Transform child in transform)
+		{
+			UnityEngine.Object.Destroy(child.gameObject);
+		}
+		for (int i = 0; i < this.m_ShopItemSprite.Length; i++)
+		{
+			this.m_ShopItemSprite[i].GetComponent<OrderUserItem>().ResetItemParam();
+		}
+		ShopLineManager.sInstance.ResetItemCount();
+		this.m_UseItemObjList.Clear();
+		this.m_DelayTimer = 0f;
+		this.m_StartDelayFlag = false;
+		this.m_ClearDelayFlag = false;
+		this.m_SelectCatName = string.Empty;
+		this.m_OrderListButton.position = this.m_OrderListButton.GetComponent<ScreenPlacement>().m_DefaultPosition;
+		// A special item that still holds money whose dummy add has not run gets it added once
+		// here, and its flag is set so the money is not added twice, before the object is
+		// destroyed.
+		foreach (GameObject gameObject in this.m_SpecialItems)
+		{
+			if(gameObject != null && gameObject.GetComponent<UISpecialItemManager>().m_MoneyCount > 0 && !gameObject.GetComponent<UISpecialItemManager>().m_AddDummyMoneyFlag) {
+				gameObject.GetComponent<UISpecialItemManager>().m_AddDummyMoneyFlag = true;
+				PlayerController.AddDummyMoney(gameObject.GetComponent<UISpecialItemManager>().m_MoneyCount, true);
+			}
+			UnityEngine.Object.Destroy(gameObject);
+		}
+		this.m_OrderListButton.GetComponent<exSprite>().color = Color.white;
+		this.m_OrderListButton.FindChild("Icon").GetComponent<exSprite>().color = Color.white;
+		this.m_OrderListButton.GetComponent<BoxCollider>().enabled = true;
+		this.SetCynolorCatFace();
+		// The dialog is deactivated before the bag children are destroyed; Destroy takes effect at
+		// the end of the frame either way.
+		base.gameObject.SetActive(false);
+		Transform bagPrefab = this.m_BagPrefab;
+		foreach (Transform child2 in bagPrefab)
+		{
+			UnityEngine.Object.Destroy(child2.gameObject);
+		}
+		this.m_NormalOrderAddMoney.ResetAnimation();
+		TutorialController.OnCloseShopOrderDialog();
+	}
+	
+	private void ResetDialog()
+	{
+	}
+	
+	public void ButtonPressed(ButtonManager iButton)
+	{
+		string name = iButton.name;
+		if (name != null && name == "SpecialItemCollider")
+		{
+			this.m_SpecialItemInfo.SetActive(true);
+			this.m_SpecialItemInfo.GetComponent<Animation>().Play("PopSpecialPresentInformation");
+		}
+	}
+	
+	/// <summary>
+	/// When a clear is pending, closing early adds the reward counter and clears the order field
+	/// now, because the timer in Opened would no longer get to run.
+	/// </summary>
+	public void CloseDialog(System.Action onFinish = null)
+	{
+		if (this.m_ClearDelayFlag)
+		{
+			this.m_NormalOrderAddMoney.AddMoneyCounter();
+			ShopLineManager.sInstance.ClearOrderFieldAction();
+			this.m_ClearDelayFlag = false;
+		}
+		this.m_SelectCatName = string.Empty;
+		UIController.CloseDialog(base.name, onFinish);
+		this.m_SpecialItemInfo.SetActive(false);
+	}
+	
+	public override void ButtonReleased(ButtonManager iButton)
+	{
+		this.CynolorButtonReleased(iButton);
+		string name = iButton.name;
+		if (name != null)
+		{
+			if (name == "SpecialItemCollider")
+			{
+				this.m_SpecialItemInfo.SetActive(false);
+				return;
+			}
+			if (name == "CloseButton")
+			{
+				// The close button does nothing while the order tutorial plays.
+				if (!TutorialController.PlayingOrderTutorial())
+				{
+					this.CloseDialog(null);
+				}
+				return;
+			}
+			if (name == "Casher")
+			{
+				iButton.GetComponent<Animation>().Play("Casher_tapAnimation");
+				SoundManager.SE sendId = SoundManager.SE.Casher;
+				EL_Singleton<SoundManager>.GetInstance().Play(sendId, -1);
+				return;
+			}
+			if (name == "KagoCollider")
+			{
+				this.m_KagoAnimation.Play("Kago_tapAnimation");
+				SoundManager.SE sendId2 = SoundManager.SE.BasketTap;
+				EL_Singleton<SoundManager>.GetInstance().Play(sendId2, -1);
+				return;
+			}
+			if (name == "ClerkCat")
+			{
+				this.UIAnimation(ShopOrderDialog.AnimationType.tap.ToString(), iButton.transform, true);
+				SoundManager.SE sendId3 = SoundManager.SE.CatVoice4;
+				EL_Singleton<SoundManager>.GetInstance().Play(sendId3, -1);
+				return;
+			}
+			if (name == "Cat")
+			{
+				this.UIAnimation(ShopOrderDialog.AnimationType.tap.ToString(), iButton.transform, true);
+				EL_Singleton<SoundManager>.GetInstance().Play(this.m_LastSetOrderCat.m_VoidId, -1);
+				return;
+			}
+			if (name == "Funassyi")
+			{
+				this.UIAnimation(ShopOrderDialog.AnimationType.tap.ToString(), iButton.transform, true);
+				int sendId4 = FunassyiSettings.I.GetSEOpenOrderDialog();
+				EL_Singleton<SoundManager>.GetInstance().Play(sendId4, -1);
+				return;
+			}
+			if (name == "Gachapin")
+			{
+				this.UIAnimation(ShopOrderDialog.AnimationType.tap.ToString(), iButton.transform, true);
+				int sendId5 = GachapinSettings.I.GetTapSEInOrderDialog();
+				EL_Singleton<SoundManager>.GetInstance().Play(sendId5, -1);
+				return;
+			}
+			if (name == "Mukku")
+			{
+				this.UIAnimation(ShopOrderDialog.AnimationType.tap.ToString(), iButton.transform, true);
+				int sendId6 = MukkuSettings.I.GetTapSEInOrderDialog();
+				EL_Singleton<SoundManager>.GetInstance().Play(sendId6, -1);
+				return;
+			}
+			if (name == "HurtButton")
+			{
+				UIController.OpenDialog("DialogShopLevel", null);
+				return;
+			}
+		}
+	}
+	
+	public OrderIsland1CharaManager GetOrderCat()
+	{
+		return this.m_LastSetOrderCat;
+	}
+	
+	public bool IsOrderCharaFunassyi()
+	{
+		return this.m_LastSetOrderCat.GetComponent<OrderShopFunassyiManager>() != null;
+	}
+
+	public bool IsOrderCharaGachapin()
+	{
+		return this.m_LastSetOrderCat.GetComponent<OrderShopGachapinManager>() != null;
+	}
+
+	public bool IsOrderCharaMukku()
+	{
+		return this.m_LastSetOrderCat.GetComponent<OrderShopMukkuManager>() != null;
+	}
+	
+	protected override void Update()
+	{
+		base.Update();
+		if (m_eventHat != null)
+		{
+			if (!FunctionController.I.IsFunctionUnlocked(FunctionType.SECOND_ANNIVERSARY) && m_eventHat.activeSelf == true)
+				m_eventHat.SetActive(false);
+			else if (FunctionController.I.IsFunctionUnlocked(FunctionType.SECOND_ANNIVERSARY) && m_eventHat.activeSelf == false)
+				m_eventHat.SetActive(true);
+		}
+	}
+
+	private void FixedUpdate()
+	{
+		// Runs every physics step and polls each pending dynamic sprite; an empty list costs
+		// nothing.
+		for (int i = 0; i < this.m_LoadSprite.Count; i++)
+		{
+			// A sprite stays hidden until its dynamic load completes; it is then shown, the atlas
+			// manager is told the blit finished, and it leaves the pending list so it is handled
+			// once.
+			if (this.m_LoadSprite[i].IsLoadComplete())
+			{
+				DynamicAtlas.DynamicSpriteManager.NotifyBlitComplete(this.m_LoadSprite[i]);
+				this.m_LoadSprite[i].GetComponent<Renderer>().enabled = true;
+				// Removing while scanning forward shifts later entries down one slot, so the index
+				// steps back to avoid skipping the entry that moved into slot i.
+				this.m_LoadSprite.Remove(this.m_LoadSprite[i]);
+				i--;
+			}
+		}
+	}
+
+	public void SetOrder(OrderIsland1CharaManager cat)
+	{
+		this.m_LastSetOrderCat = cat;
+		this.m_LastSetOrderId = cat.m_OrderId;
+		Tutorial_ExtendsOrder.SetOrder(cat);
+		this.m_SelectCatName = cat.transform.name;
+		for (int i = 0; i < this.m_ShopItemSprite.Length; i++)
+		{
+			this.m_ShopItemSprite[i].GetComponent<OrderUserItem>().ResetItemParam();
+		}
+		ShopLineManager.sInstance.ResetItemCount();
+		this.m_UseItemObjList.Clear();
+		foreach (exSprite exSprite in this.m_CatBodySprite)
+		{
+			exSprite.color = cat.m_CatLooks.m_Color;
+		}
+		// The visitor type is chosen by component. Funassyi is checked first, then Gachapin, then
+		// Mukku; every other visitor uses the cat looks, which may switch to the event customer.
+		if (cat.gameObject.GetComponent<OrderShopFunassyiManager>() != null)
+		{
+			this.SetFunassyiLooks(cat);
+		}
+		else if (cat.gameObject.GetComponent<OrderShopGachapinManager>() != null)
+		{
+			this.SetGachapinLooks(cat);
+		}
+		else if (cat.gameObject.GetComponent<OrderShopMukkuManager>() != null) 
+		{
+			this.SetMukkuLooks(cat);
+		}
+		else
+		{
+			this.SetCatLooks(cat);
+		}
+		this.m_SpecialItemList = cat.m_SpecialItemList;
+		int orderId = cat.m_OrderId;
+		int num = 0;
+		// Each SetOrderItemSprite adds 1 when its slot has an item, so num is the number of filled
+		// order rows, 0 to 3. Slot 3 is always given NONE, so it is always hidden here.
+		num += ((!this.SetOrderItemSprite(0, this.m_OrderList.Param[orderId].Order_0, this.m_OrderList.Param[orderId].OrderCount_0)) ? 0 : 1);
+		num += ((!this.SetOrderItemSprite(1, this.m_OrderList.Param[orderId].Order_1, this.m_OrderList.Param[orderId].OrderCount_1)) ? 0 : 1);
+		num += ((!this.SetOrderItemSprite(2, this.m_OrderList.Param[orderId].Order_2, this.m_OrderList.Param[orderId].OrderCount_2)) ? 0 : 1);
+		num += ((!this.SetOrderItemSprite(3, ItemList.NONE, 0)) ? 0 : 1);
+		int num2 = 0;
+		// Counts only entries whose ItemId is not -1; two or more real presents make the memo
+		// border 40 units taller.
+		foreach (OrderShopModel.SpecialPresent specialPresent in cat.m_SpecialItemList)
+		{
+			if (specialPresent.ItemId != -1)
+			{
+				num2++;
+			}
+		}
+		int num3 = num;
+		// Lays out the rows by how many are filled; fewer rows are spread farther apart. With 0
+		// rows no case matches and the previous positions remain.
+		switch (num3)
+		{
+		case 1:
+			this.m_OrderSpriteBase[0].localPosition = new Vector3(-100f, -180f, -2f);
+			this.m_UnderLine.localPosition = new Vector3(0f, -300f, -0.1f);
+			this.m_OrderMemoBorder.height = ((num2 < 2) ? 300f : 340f);
+			break;
+		case 2:
+			this.m_OrderSpriteBase[0].localPosition = new Vector3(-100f, -130f, -2f);
+			this.m_OrderSpriteBase[1].localPosition = new Vector3(-100f, -230f, -2f);
+			this.m_UnderLine.localPosition = new Vector3(0f, -300f, -0.1f);
+			this.m_OrderMemoBorder.height = ((num2 < 2) ? 300f : 340f);
+			break;
+		case 3:
+			this.m_OrderSpriteBase[0].localPosition = new Vector3(-100f, -130f, -2f);
+			this.m_OrderSpriteBase[1].localPosition = new Vector3(-100f, -210f, -2f);
+			this.m_OrderSpriteBase[2].localPosition = new Vector3(-100f, -290f, -2f);
+			this.m_UnderLine.localPosition = new Vector3(0f, -375f, -0.1f);
+			this.m_OrderMemoBorder.height = ((num2 < 2) ? 350f : 390f);
+			break;
+		case 4:
+			this.m_OrderSpriteBase[0].localPosition = new Vector3(-100f, -110f, -2f);
+			this.m_OrderSpriteBase[1].localPosition = new Vector3(-100f, -180f, -2f);
+			this.m_OrderSpriteBase[2].localPosition = new Vector3(-100f, -250f, -2f);
+			this.m_OrderSpriteBase[3].localPosition = new Vector3(-100f, -320f, -2f);
+			this.m_UnderLine.localPosition = new Vector3(0f, -375f, -0.1f);
+			this.m_OrderMemoBorder.height = ((num2 < 2) ? 350f : 390f);
+			break;
+		}
+		// The per-slot progress counts start at zero for each new order.
+		for (int j = 0; j < this.m_ItemCount.Length; j++)
+		{
+			this.m_ItemCount[j] = 0;
+		}
+		this.SetMemoIncentiveCount(orderId, cat);
+		// Pending loads from a previous order are dropped before new special item sprites queue
+		// their own.
+		this.m_LoadSprite.Clear();
+		this.SetOrderSpecialItemSprite(cat);
+		// The start animation plays, then Opened counts 1.5 seconds before clearing
+		// m_StartDelayFlag.
+		this.UIAnimation(ShopOrderDialog.AnimationType.start.ToString(), base.transform, false);
+		this.m_StartDelayFlag = true;
+	}
+	
+	private void SetOrderSpecialItemSprite(OrderIsland1CharaManager cat)
+	{
+		int num = 0;
+		int num2 = 0;
+		// num walks the special item list and num2 walks the icon slots. A hidden Xmas 2015 item
+		// while that event is off advances only num, so the next item moves up into the same slot
+		// without leaving a gap.
+		while (num2 < this.m_SpecialItemIcon.Length)
+		{
+			if (num < cat.m_SpecialItemList.Count && ItemGetCountEventUtil.IsXmas2015Item(cat.m_SpecialItemList[num].ItemId) && !ItemGetCountEventUtil.IsXmas2015EventEnable())
+			{
+				num++;
+			}
+			else
+			{
+				// Once the list runs out, or an entry has ItemId -1, or certain-get mode is on,
+				// the slot's icon is hidden; num and num2 still advance together in that branch.
+				if (num < cat.m_SpecialItemList.Count && !OrderIsland1CharaManager.m_CertainlyGetSpecialItem && cat.m_SpecialItemList[num].ItemId != -1)
+				{
+					OrderShopModel.SpecialPresent specialPresent = cat.m_SpecialItemList[num];
+					ItemList itemList = GameController.sInstance.m_ItemList.Param[specialPresent.ItemId].ObjectName;
+					this.m_SpecialItemIcon[num2].gameObject.SetActive(true);
+					Transform transform = this.m_SpecialItemIcon[num2].transform.FindChild("Item");
+					Transform transform2 = this.m_SpecialItemIcon[num2].transform.FindChild("Item_Coin");
+					transform2.gameObject.SetActive(false);
+					ItemIconSprite component = transform.GetComponent<ItemIconSprite>();
+					exSprite component2 = transform.GetComponent<exSprite>();
+					if (!specialPresent.HideIcon)
+					{
+						ItemListParam.InnerClass itemParam = GameController.GetItemParam(itemList);
+						if (itemParam != null && itemParam.ShopType == ShopType.PUZZLE_PIECE)
+						{
+							PuzzleParam puzzleParam = GameController.sInstance.GetPuzzleParam();
+							foreach (PuzzleParam.Param param in puzzleParam.Params)
+							{
+								// When the player already holds at least divCnt of this piece, the
+								// exchange piece icon is shown in its place. Only the first
+								// matching puzzle entry counts.
+								if (param.pieceID == itemList && PlayerController.GetItemCount(itemList) >= param.divCnt)
+								{
+									itemList = ItemList.PUZZLE_EXCHANGE_PIECE;
+									break;
+								}
+							}
+						}
+						component.SetSprite(itemList, null);
+						component2.CancelLoad();
+						if (component2 != null)
+						{
+							SpriteUtility.SetItemSprite3(component2, itemList, ItemMaterialType.Default);
+						}
+					}
+					else
+					{
+						component.SetImage("PresentBoxRed", null);
+						component2.CancelLoad();
+						if (component2 != null)
+						{
+							SpriteUtility.SetSpriteFromName(component2, "PresentBoxRed", ItemMaterialType.Default);
+						}
+					}
+					if (component2 != null)
+					{
+						component2.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.HIGH);
+						component2.GetComponent<Renderer>().enabled = false;
+						if (!this.m_LoadSprite.Contains(component2))
+						{
+							this.m_LoadSprite.Add(component2);
+						}
+					}
+					// The lookup uses itemList after any puzzle substitution, so EventId comes
+					// from the exchange piece when one was swapped in.
+					ItemListParam.InnerClass innerClass = GameController.sInstance.m_ItemList.Param[(int)itemList];
+					int eventId = innerClass.EventId;
+					// Event items always show their count and a fixed icon scale. Flower seeds
+					// always show their count. Other items show it only above 1, and their label
+					// colour is blue in slot 0 and red in later slots.
+					if (eventId > 0)
+					{
+						this.m_SpecialItemIcon[num2].GetComponent<exSprite>().color = EVENT_SHOP_LABEL_COLOR;
+						component.SetScale(new Vector2(57f, 57f));
+						this.m_GetSpecialItemCounts[num2].SetActive(true);
+						this.m_GetSpecialItemCounts[num2].transform.FindChild("Count").GetComponent<TextMeshHelper>().SetText(Util.Number2StringComma(specialPresent.ItemCount));
+					}
+					else if (FlowerBedSettingsUtil.I.FlowerSeedList.Contains(itemList))
+					{
+						this.m_GetSpecialItemCounts[num2].SetActive(true);
+						this.m_GetSpecialItemCounts[num2].transform.FindChild("Count").GetComponent<TextMeshHelper>().SetText(Util.Number2StringComma(specialPresent.ItemCount));
+					}
+					else
+					{
+						if (specialPresent.ItemCount > 1)
+						{
+							this.m_GetSpecialItemCounts[num2].SetActive(true);
+							this.m_GetSpecialItemCounts[num2].transform.FindChild("Count").GetComponent<TextMeshHelper>().SetText(Util.Number2StringComma(specialPresent.ItemCount));
+						}
+						else
+						{
+							this.m_GetSpecialItemCounts[num2].SetActive(false);
+						}
+						this.m_SpecialItemIcon[num2].GetComponent<exSprite>().color = ((num2 != 0) ? DEFAULT_SHOP_LABEL_COLOR_RED : DEFAULT_SHOP_LABEL_COLOR_BLUE);
+					}
+					transform.gameObject.SetActive(true);
+					// The info popup is refilled for every visible slot, so each pass overwrites
+					// Item_0 and Item_1 with the current present; the last visible slot's present
+					// is what remains.
+					foreach (object obj in this.m_SpecialItemInfo.transform)
+					{
+						Transform transform3 = (Transform)obj;
+						string name = transform3.name;
+						if (name != null)
+						{
+							if (name == "Hurt")
+							{
+								// Shows the shop level plus one; for example level 4 is shown as
+								// 5.
+								transform3.FindChild("Count").GetComponent<TextMeshHelper>().SetText(Util.Number2StringComma(ShopLevelController.GetShopLevel() + 1));
+								continue;
+							}
+							if (name == "Item_0")
+							{
+								// A single-present list puts Item_0 at x 60; otherwise it moves to
+								// x -30 so Item_1 fits at x 140.
+								transform3.localPosition = ((this.m_SpecialItemList.Count != 1) ? new Vector3(-30f, 0f, -1f) : new Vector3(60f, 0f, -1f));
+								transform3.gameObject.SetActive(true);
+								transform3.FindChild("ItemIcon").GetComponent<ItemIconSprite>().SetSprite(itemList, null);
+								transform3.FindChild("ItemCount").GetComponent<TextMeshHelper>().SetText(Util.Number2StringComma(specialPresent.ItemCount));
+								continue;
+							}
+							if (name == "Item_1")
+							{
+								if (this.m_SpecialItemList.Count >= 2)
+								{
+									transform3.localPosition = new Vector3(140f, 0f, -1f);
+									transform3.gameObject.SetActive(true);
+									transform3.FindChild("ItemIcon").GetComponent<ItemIconSprite>().SetSprite(itemList, null);
+									transform3.FindChild("ItemCount").GetComponent<TextMeshHelper>().SetText(Util.Number2StringComma(specialPresent.ItemCount));
+								}
+								else
+								{
+									transform3.gameObject.SetActive(false);
+								}
+								continue;
+							}
+							if (name == "Title")
+							{
+								transform3.GetComponent<TextMeshHelper>().SetTextByKeyString("SPECIAL_PRESENT_BONUS", true, string.Empty);
+								continue;
+							}
+						}
+					}
+				}
+				else
+				{
+					this.m_SpecialItemIcon[num2].gameObject.SetActive(false);
+				}
+				num++;
+				num2++;
+			}
+		}
+	}
+	
+	private void SetMemoIncentiveCount(int orderId, OrderIsland1CharaManager cat)
+	{
+		int orderMoney = ShopLineManager.sInstance.GetOrderMoney();
+		int enhanceBonusMoney = ShopLineManager.sInstance.GetEnhanceBonusMoney(orderId);
+		int experiencePoint = this.m_OrderList.Param[orderId].ExperiencePoint;
+		this.m_MemoUI.m_MoneyUpArrow.SetActive(enhanceBonusMoney != 0);
+		bool flag = EventController.IsCoinEventEnable(cat.m_OrderId);
+		// With no enhance bonus the money is shown as plain text. Otherwise the text blinks
+		// between the base money and "(+bonus)", with the bonus in a smaller size.
+		if (enhanceBonusMoney == 0)
+		{
+			this.m_MemoUI.m_MoneyCount.SetColor(flag ? ColorTable.ORDER.INCREASE_MONEY : Color.black);
+			this.m_MemoUI.m_MoneyCount.SetText(Util.Number2StringComma(orderMoney));
+			this.m_MemoUI.m_MoneyCount.SetCharacterSize(this.MONEY_TEXT_SIZE);
+		}
+		else
+		{
+			List<TextMeshHelper.BlinkParam> list = new List<TextMeshHelper.BlinkParam>();
+			list.Add(new TextMeshHelper.BlinkParam(Util.Number2StringComma(orderMoney), (!flag) ? ColorTable.ORDER.BONUS_MONEY : ColorTable.ORDER.INCREASE_MONEY, this.MONEY_TEXT_SIZE));
+			list.Add(new TextMeshHelper.BlinkParam("(＋" + Util.Number2StringComma(enhanceBonusMoney) + ")", ColorTable.ORDER.BONUS_MONEY, this.BONUS_TEXT_SIZE));
+			this.m_MemoUI.m_MoneyCount.StartBlink(list);
+		}
+		this.m_MemoUI.m_ExpCount.SetText(Util.Number2StringComma(experiencePoint));
+		this.m_MemoUI.m_ExpCount.Color = Color.black;
+		this.m_MemoUI.m_ExpCount.SetColor(Color.black);
+		// Experience is shown in the campaign colour only when the bonus event is on, the player
+		// level has reached the threshold, and the event covers every order or this one.
+		if (EventController.IS_ORDER_REWARD_EXP_BONUS_ENABLE && EventController.ORDER_REWARD_EXP_BONUS_ENABLE_LEVEL <= PlayerController.GetLevel() && (EventController.IS_ORDER_REWARD_EXP_BONUS_ALL_ITEM || EventController.IsOrderRewardExpBonusEvent(cat.m_OrderId)))
+		{
+			this.m_MemoUI.m_ExpCount.SetColor(this.EXP_CAMPAIGN_COLOR);
+		}
+		this.m_ClearMoneyAnimationFont.m_TextMesh.characterSize = 16f;
+		this.m_ClearMoneyAnimationFont.SetText(Util.Number2StringComma(orderMoney));
+		this.m_ClearMoneyCampaignAnimationFont.m_TextMesh.characterSize = 16f;
+		this.m_ClearMoneyCampaignAnimationFont.SetText(Util.Number2StringComma(orderMoney));
+	}
+	
+	private void SetCatLooks(OrderIsland1CharaManager cat)
+	{
+		if (this.SetCynolorCatLooks(cat)) return;
+		this.ResetVisitorLooks();
+		this.m_VisitorCat.gameObject.SetActive(true);
+		foreach (object obj in this.m_VisitorCat)
+		{
+			Transform transform = (Transform)obj;
+			if (transform.name == "Options")
+			{
+				foreach (object obj2 in transform)
+				{
+					Transform transform2 = (Transform)obj2;
+					if (cat.m_CatLooks.m_OptionList.Contains(transform2.name))
+					{
+						transform2.gameObject.SetActive(true);
+						if (transform2.name == "MABUTA")
+						{
+							transform2.GetComponent<exSprite>().color = cat.m_CatLooks.m_Color;
+						}
+						else if (transform2.name == "FLOWER_BASE")
+						{
+							transform2.GetComponent<exSprite>().color = cat.m_CatLooks.m_FlowerColor;
+						}
+					}
+					else
+					{
+						transform2.gameObject.SetActive(false);
+					}
+				}
+			}
+			else if (transform.name == "Head")
+			{
+				foreach (object obj3 in transform)
+				{
+					Transform transform3 = (Transform)obj3;
+					if (transform3.name == "Eye")
+					{
+						this.m_CuteEyeFlag = cat.m_CatLooks.m_OptionList.Contains("CUTEEYE");
+						exSprite component = transform3.GetComponent<exSprite>();
+						// The CUTEEYE option selects the CatE variant of the face sprites; this
+						// flag also decides the face chosen later in SetVisitorCatFace.
+						int indexByName = (!this.m_CuteEyeFlag) ? component.atlas.GetIndexByName("order_catFaceNormal") : component.atlas.GetIndexByName("order_catFaceNormalCatE");
+						component.SetSprite(component.atlas, indexByName, false);
+						break;
+					}
+				}
+			}
+		}
+	}
+	
+	public void SetFunassyiLooks(OrderIsland1CharaManager funassyi)
+	{
+		this.ResetVisitorLooks();
+		this.m_VisitorFunassyi.gameObject.SetActive(true);
+	}
+	
+	public void SetGachapinLooks(OrderIsland1CharaManager gachapin)
+	{
+		this.ResetVisitorLooks();
+		this.m_VisitorGachapin.gameObject.SetActive(true);
+	}
+	
+	public void SetMukkuLooks(OrderIsland1CharaManager mukku)
+	{
+		this.ResetVisitorLooks();
+		this.m_VisitorMukku.gameObject.SetActive(true);
+	}
+	
+	private void ResetVisitorLooks()
+	{
+		this.ResetEventVisitorLooks();
+	}
+
+	/// <summary>
+	/// Plays the animation named "&lt;object name&gt;_&lt;type&gt;Animation" on each active child
+	/// that has it, recursing through the whole hierarchy; the parent itself is included only when
+	/// parentanimation is true.
+	/// </summary>
+	private void UIAnimation(string type, Transform parent, bool parentanimation = false)
+	{
+		if (parentanimation && parent.GetComponent<Animation>() != null)
+		{
+			string text = parent.name + "_" + type + "Animation";
+			if (text != null && parent.GetComponent<Animation>()[text] != null && parent.gameObject.activeSelf)
+			{
+				parent.GetComponent<Animation>().Play(text);
+			}
+		}
+		foreach (object obj in parent)
+		{
+			Transform transform = (Transform)obj;
+			if (transform.GetComponent<Animation>() != null)
+			{
+				string text2 = transform.name + "_" + type + "Animation";
+				if (text2 != null && transform.GetComponent<Animation>()[text2] != null && transform.gameObject.activeSelf)
+				{
+					transform.GetComponent<Animation>().Play(text2);
+				}
+				else if (type == ShopOrderDialog.AnimationType.stop.ToString())
+				{
+					transform.GetComponent<Animation>().Stop();
+					if (transform.GetComponent<Animation>()[transform.name + "_clearAnimation"] != null)
+					{
+						transform.GetComponent<Animation>()[transform.name + "_clearAnimation"].time = 0f;
+					}
+					else if (transform.GetComponent<Animation>()[transform.name + "_clearCampaignAnimation"] != null)
+					{
+						transform.GetComponent<Animation>()[transform.name + "_clearCampaignAnimation"].time = 0f;
+					}
+				}
+			}
+			this.UIAnimation(type, transform, false);
+		}
+	}
+	
+	/// <summary>
+	/// Returns true when the slot has an item. A NONE item hides both the memo row and the shop
+	/// item slot, and a need count of 0 is still stored.
+	/// </summary>
+	private bool SetOrderItemSprite(int orderNum, ItemList item, int needCount)
+	{
+		this.m_NeedItemCount[orderNum] = needCount;
+		this.m_OrderAddCounter[orderNum].gameObject.SetActive(false);
+		this.m_ItemCheckMark[orderNum].gameObject.SetActive(false);
+		if (item != ItemList.NONE)
+		{
+			this.m_OrderSpriteBase[orderNum].gameObject.SetActive(true);
+			this.m_OrderSpriteBase[orderNum].GetComponent<ItemIconSprite>().SetSprite(item, null);
+			this.m_OrderCountFont[orderNum].SetText(needCount.ToString());
+			this.m_OrderAddCounter[orderNum].gameObject.SetActive(false);
+			this.m_ShopItemCount[orderNum].SetItemParam(item, needCount, orderNum);
+			this.m_ShopItemSprite[orderNum].GetComponent<ItemIconSprite>().SetSprite(item, null);
+			this.m_ShopItemSprite[orderNum].transform.parent.gameObject.SetActive(true);
+			this.m_SoldOutItemSprite[orderNum].GetComponent<ItemIconSprite>().SetSprite(item, null);
+			return true;
+		}
+		this.m_OrderSpriteBase[orderNum].gameObject.SetActive(false);
+		this.m_ShopItemSprite[orderNum].transform.parent.gameObject.SetActive(false);
+		return false;
+	}
+	
+	/// <summary>
+	/// Sets the happy face, then plays the campaign clear animation when the coin event covers this
+	/// order, and otherwise the animation for the active visitor. It then arms the close timer.
+	/// </summary>
+	public void SetClearAnimation(EventArgument.ECustomerType CustomerType, float delay = 4f, int orderId = 1)
+	{
+		this.SetJalrizoCatFace(CustomerType, delay, orderId);
+		if (EventController.IsCoinEventEnable(orderId))
+		{
+			this.ClearCampaignAnimation(delay, orderId);
+		}
+		else
+		{
+			this.SetJalrizoClearAnimat(CustomerType, delay, orderId);
+		}
+		this.m_ClearDelayFlag = true;
+	}
+
+	private void ClearAnimation(float delay, int orderId)
+	{
+		this.UIAnimation(ShopOrderDialog.AnimationType.clear.ToString(), base.transform, false);
+		this.m_ClearDelayTime = delay;
+	}
+
+	private void ClearCampaignAnimation(float delay, int orderId)
+	{
+		this.UIAnimation(ShopOrderDialog.AnimationType.clearCampaign.ToString(), base.transform, false);
+		// With at most one special present the wait grows by 1.5 seconds; for example the default
+		// 4 becomes 5.5.
+		if (this.m_LastSetOrderCat.m_SpecialItemList.Count > 1)
+		{
+			this.m_ClearDelayTime = delay;
+		}
+		else
+		{
+			this.m_ClearDelayTime = delay + 1.5f;
+		}
+	}
+	
+	public void StopClearAnimation()
+	{
+		this.UIAnimation(ShopOrderDialog.AnimationType.stop.ToString(), base.transform, false);
+	}
+	
+	public void SetVisitorCatFace(string type)
+	{
+		int num = 0;
+		string text = type;
+		if (text != null && text == "clear")
+		{
+			num = this.m_CatEye.atlas.GetIndexByName((!this.m_CuteEyeFlag) ? "order_catFaceHappy" : "order_catFaceHappyCatE");
+		}
+		else
+		{
+			num = this.m_CatEye.atlas.GetIndexByName((!this.m_CuteEyeFlag) ? "order_catFaceNormal" : "order_catFaceNormalCatE");
+		}
+		this.m_CatEye.SetSprite(this.m_CatEye.atlas, num, false);
+	}
+
+	public void SetGachapinFace(string type)
+	{
+		exAtlas atlas = this.m_GachapinLeftEye.atlas;
+		string text = type;
+		if (text != null)
+		{
+			if (text == "clear")
+			{
+				this.m_GachapinLeftEye.SetSprite(this.m_GachapinLeftEye.atlas, atlas.GetIndexByName("order_gachapin_eyeleft_smile"), false);
+				this.m_GachapinRightEye.SetSprite(this.m_GachapinLeftEye.atlas, atlas.GetIndexByName("order_gachapin_eyeright_smile"), false);
+				return;
+			}
+			if (text == "Normal")
+			{
+				this.m_GachapinLeftEye.SetSprite(this.m_GachapinLeftEye.atlas, atlas.GetIndexByName("order_gachapin_eyeleft"), false);
+				this.m_GachapinRightEye.SetSprite(this.m_GachapinLeftEye.atlas, atlas.GetIndexByName("order_gachapin_eyeright"), false);
+			}
+		}
+	}
+
+	public void SetMukkuFace(string type)
+	{
+		exAtlas atlas = this.m_MukkuLeftEye.atlas;
+		string text = type;
+		if (text != null)
+		{
+			if (text == "clear")
+			{
+				this.m_MukkuLeftEye.SetSprite(this.m_MukkuLeftEye.atlas, atlas.GetIndexByName("order_mukku_eyeleft_smile"), false);
+				this.m_MukkuRightEye.SetSprite(this.m_MukkuLeftEye.atlas, atlas.GetIndexByName("order_mukku_eyeright_smile"), false);
+				return;
+			}
+			if (text == "Normal")
+			{
+				this.m_MukkuLeftEye.SetSprite(this.m_MukkuLeftEye.atlas, atlas.GetIndexByName("order_mukku_eyeleft"), false);
+				this.m_MukkuRightEye.SetSprite(this.m_MukkuLeftEye.atlas, atlas.GetIndexByName("order_mukku_eyeright"), false);
+			}
+		}
+	}
+	
+	/// <summary>
+	/// Ignored once a clear is pending. A slot that still needs more items shows its running count;
+	/// once the count meets the need it shows the check mark, and a need of 0 shows neither.
+	/// </summary>
+	public void AddItemCount(int orderNum, int count)
+	{
+        if (!this.m_ClearDelayFlag)
+        {
+            if (this.m_NeedItemCount[orderNum] != 0)
+            {
+                if (this.m_NeedItemCount[orderNum] > count)
+                {
+                    this.m_ItemCheckMark[orderNum].gameObject.SetActive(false);
+                    this.m_OrderAddCounter[orderNum].gameObject.SetActive(true);
+                    this.m_OrderAddCounter[orderNum].FindChild("Count").GetComponent<TextMeshHelper>().SetText(Util.Number2StringComma(count));
+                }
+                else
+                {
+                    this.m_ItemCheckMark[orderNum].gameObject.SetActive(true);
+                    this.m_OrderAddCounter[orderNum].gameObject.SetActive(false);
+                }
+            }
+            else
+            {
+                this.m_ItemCheckMark[orderNum].gameObject.SetActive(false);
+                this.m_OrderAddCounter[orderNum].gameObject.SetActive(false);
+            }
+        }
+	}
+	
+	public void UsualAnimationCheck()
+	{
+		this.JalrizoUsualAnimationCheck();
+		if (!this.m_VisitorCat.GetComponent<Animation>().isPlaying)
+		{
+			this.UIAnimation(ShopOrderDialog.AnimationType.usual.ToString(), this.m_VisitorCat, true);
+		}
+		if (!this.m_VisitorFunassyi.GetComponent<Animation>().isPlaying)
+		{
+			this.UIAnimation(ShopOrderDialog.AnimationType.usual.ToString(), this.m_VisitorFunassyi, true);
+		}
+		if (!this.m_VisitorGachapin.GetComponent<Animation>().isPlaying)
+		{
+			this.UIAnimation(ShopOrderDialog.AnimationType.usual.ToString(), this.m_VisitorGachapin, true);
+		}
+		if (!this.m_VisitorMukku.GetComponent<Animation>().isPlaying)
+		{
+			this.UIAnimation(ShopOrderDialog.AnimationType.usual.ToString(), this.m_VisitorMukku, true);
+		}
+		if (!this.m_ClerkCat.GetComponent<Animation>().isPlaying)
+		{
+			this.UIAnimation(ShopOrderDialog.AnimationType.usual.ToString(), this.m_ClerkCat, true);
+		}
+	}
+	
+	public void OrderListIconCheck()
+	{
+		// While bag items exist, the order list button is dimmed to half alpha and its collider is
+		// disabled.
+		if (this.m_BagPrefab.childCount > 0)
+		{
+			this.m_OrderListButton.GetComponent<exSprite>().color = new Color(1f, 1f, 1f, 0.5f);
+			this.m_OrderListButton.FindChild("Icon").GetComponent<exSprite>().color = new Color(1f, 1f, 1f, 0.5f);
+			this.m_OrderListButton.GetComponent<BoxCollider>().enabled = false;
+		}
+		else
+		{
+			this.m_OrderListButton.GetComponent<exSprite>().color = Color.white;
+			this.m_OrderListButton.FindChild("Icon").GetComponent<exSprite>().color = Color.white;
+			this.m_OrderListButton.GetComponent<BoxCollider>().enabled = true;
+		}
+	}
+	
+	/// <summary>
+	/// Does the same immediate reward step as CloseDialog but leaves the dialog open.
+	/// </summary>
+	public void TouchShopOrderButton()
+	{
+		if (this.m_ClearDelayFlag)
+		{
+			this.m_NormalOrderAddMoney.AddMoneyCounter();
+			ShopLineManager.sInstance.ClearOrderFieldAction();
+			this.m_ClearDelayFlag = false;
+		}
+	}
+	
+	public override bool IsMoneyEnable()
+	{
+		return false;
+	}
+	
+	private void ResetEventVisitorLooks()
+	{
+		this.m_VisitorCat.gameObject.SetActive(false);
+		this.m_VisitorFunassyi.gameObject.SetActive(false);
+		this.m_VisitorGachapin.gameObject.SetActive(false);
+		this.m_VisitorMukku.gameObject.SetActive(false);
+		this.m_VisitorCynolorEvent.gameObject.SetActive(false);
+	}
+
+	private bool SetCynolorCatLooks(OrderIsland1CharaManager cat)
+	{
+		// Returns false to fall back to the normal cat when the visitor has no event type or event
+		// customers are hidden.
+		if (cat.m_OrderEventType == OrderIsland1CharaManager.OrderEventType.EOET_Nothing) return false;
+		if (EventFunction.m_ShowEventCustomer == false) return false;
+		
+		this.ResetVisitorLooks();
+		this.m_VisitorCynolorEvent.gameObject.SetActive(true);
+		
+		exSprite component = this.m_VisitorCynolorEvent.GetComponent<exSprite>();
+		if (component != null)
+		{
+			string name = EventArgument.CustomerPartString.GetName(cat.m_CustomerType, EventArgument.ECustomerPartType.ECPT_FullBody);
+			int indexByName = component.atlas.GetIndexByName(name);
+			if (this.m_IsFirstSetBody)
+			{
+				this.m_IsFirstSetBody = false;
+				
+				// On the first body assignment a different index is set beforehand, so the next
+				// SetSprite call is a real change from the previous index; with target 0 the
+				// placeholder is 1, otherwise 0.
+				int dummySpriteName = (indexByName != 0) ? (0) : (1);
+				component.SetSprite(component.atlas, dummySpriteName, false);
+			}
+			// Always runs, so the final sprite is the customer's full body whether or not the
+			// placeholder step happened.
+			component.SetSprite(component.atlas, indexByName, false);
+		}
+
+		foreach (object obj in this.m_VisitorCynolorEvent)
+		{
+			Transform transform = (Transform)obj;
+			if (transform.name == "Options")
+			{
+				foreach (object obj2 in transform)
+				{
+					Transform transform2 = (Transform)obj2;
+					transform2.gameObject.SetActive(false);
+				}
+			}
+			else if (transform.name == "Head")
+			{
+				foreach (object obj3 in transform)
+				{
+					Transform transform3 = (Transform)obj3;
+					if (transform3.name == "Eye")
+					{
+						exSprite component2 = transform3.GetComponent<exSprite>();
+						string name = EventArgument.CustomerPartString.GetName(cat.m_CustomerType, EventArgument.ECustomerPartType.ECPT_NormalEye);
+						int indexByName = component2.atlas.GetIndexByName(name);
+						
+						component2.SetSprite(component2.atlas, indexByName, false);
+						break;
+					}
+				}
+			}
+		}
+
+		return true;
+	}
+
+	public void SetCynolorVisitorCatFace(EventArgument.ECustomerType CustomerType, string type)
+	{
+		string name = "";
+		int spriteIndex = 0;
+		string text = type;
+		if (text != null && text == "Normal")
+		{
+			name = EventArgument.CustomerPartString.GetName(CustomerType, EventArgument.ECustomerPartType.ECPT_NormalEye);
+			spriteIndex = this.m_CynolorEventCatEye.atlas.GetIndexByName(name);
+		}
+		else if (text != null && text == "clear")
+		{
+			name = EventArgument.CustomerPartString.GetName(CustomerType, EventArgument.ECustomerPartType.ECPT_HappyEye);
+			spriteIndex = this.m_CynolorEventCatEye.atlas.GetIndexByName(name);
+		}
+		else
+		{
+			// An unknown type logs an error and still sets the sprite, using index 0.
+			Debug.LogError("undefined, type = " + type);
+		}
+		this.m_CynolorEventCatEye.SetSprite(this.m_CynolorEventCatEye.atlas, spriteIndex, false);
+	}
+
+	private void SetCynolorCatFace()
+	{
+		if (this.m_VisitorCat.gameObject.activeSelf)
+		{
+			this.SetVisitorCatFace("Normal");
+		}
+		else if (this.m_VisitorCynolorEvent.gameObject.activeSelf)
+		{
+			this.SetCynolorVisitorCatFace(this.m_LastSetOrderCat.m_CustomerType, "Normal");
+		}
+		else if (this.m_VisitorGachapin.gameObject.activeSelf)
+		{
+			this.SetGachapinFace("Normal");
+		}
+		else if (this.m_VisitorMukku.gameObject.activeSelf) 
+		{
+			this.SetMukkuFace ("Normal");
+		}
+	}
+
+	private void CynolorButtonReleased(ButtonManager iButton)
+	{
+		string name = iButton.name;
+		if (name != null)
+		{
+			if (name == "CynolorEventCat")
+			{
+				this.UIAnimation(ShopOrderDialog.AnimationType.tap.ToString(), iButton.transform, true);
+				int sendId = this.m_LastSetOrderCat.m_VoidId;
+				EL_Singleton<SoundManager>.GetInstance().Play(sendId, -1);
+				return;
+			}
+		}
+	}
+
+	public void SetJalrizoCatFace(EventArgument.ECustomerType CustomerType, float delay, int orderId)
+	{
+		if (this.m_VisitorCat.gameObject.activeSelf)
+		{
+			this.SetVisitorCatFace("clear");
+		}
+		else if (this.m_VisitorCynolorEvent.gameObject.activeSelf)
+		{
+			this.SetCynolorVisitorCatFace(CustomerType, "clear");
+		}
+		else if (this.m_VisitorGachapin.gameObject.activeSelf)
+		{
+			this.SetGachapinFace("clear");
+		}
+		else if (this.m_VisitorMukku.gameObject.activeSelf) 
+		{
+			this.SetMukkuFace ("clear");
+		}
+	}
+
+	public void SetJalrizoClearAnimat(EventArgument.ECustomerType CustomerType, float delay, int orderId)
+	{
+		if (this.m_VisitorCat.gameObject.activeSelf)
+		{
+			this.ClearAnimation(delay, orderId);
+		}
+		else if (this.m_VisitorCynolorEvent.gameObject.activeSelf)
+		{
+			this.ClearAnimation(delay, orderId);
+		}
+		else if (this.m_VisitorFunassyi.gameObject.activeSelf)
+		{
+			this.ClearCampaignAnimation(delay, orderId);
+		}
+		else if (this.m_VisitorGachapin.gameObject.activeSelf)
+		{
+			this.ClearCampaignAnimation(delay, orderId);
+		}
+		else if (this.m_VisitorMukku.gameObject.activeSelf) 
+		{
+			this.ClearCampaignAnimation(delay, orderId);
+		}
+		else
+		{
+			Debug.LogError("Invalid visitor.");
+		}
+	}
+
+	private void JalrizoUsualAnimationCheck()
+	{
+		if (!this.m_VisitorCynolorEvent.GetComponent<Animation>().isPlaying)
+		{
+			this.UIAnimation(ShopOrderDialog.AnimationType.usual.ToString(), this.m_VisitorCynolorEvent, true);
+		}
+	}
+
+	[System.Serializable]
+	public class MemoUI
+	{
+		public TextMeshHelper m_MoneyCount;
+
+		public TextMeshHelper m_ExpCount;
+
+		public GameObject m_MoneyUpArrow;
+	}
+}
