@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using Drarivan;
 
 /// <summary>
 /// Static cache of the four accessory shelf lists read from saved prefs; each list is rebuilt only

@@ -12,6 +12,7 @@ public class AliceBottle : DecopartsManager
 	{
 		ACTOR,
 		VISITOR,
+		NATIVE = ACTOR,
 	}
 	
 	public enum ActorStateType

@@ -65,6 +65,7 @@ public class ApparelDrarivanBook : DecopartsManager
 		CREATE,
 		COMPLETION,
 		NUM,
+		SEASON_0 = COVER,
 	};
 	
 	public class RoutineParam

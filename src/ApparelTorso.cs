@@ -1,6 +1,9 @@
 using UnityEngine;
 
 public class ApparelTorso : MonoBehaviour {
+	/// <summary>The book's chests (Chest/1..3), each with its drawers (Drawer1..4).</summary>
+	public enum ChestObj { SIZE = 3 }
+	public enum StrageObj { SIZE = 4 }
 	[SerializeField]
 	private GameObject m_SccessA;
 	[SerializeField]

@@ -31,7 +31,8 @@ public class AutamnBonfire : DecopartsManager
 
 	public enum DECO_TYPE
 	{
-		BONFIRE
+		BONFIRE,
+		BON_FIRE = BONFIRE,
 	}
 	
 	[SerializeField]

@@ -342,6 +342,7 @@ public class AutamnSaries
 
     public enum DECO_TYPE{
         SAURY,
+        LEAVES_SAURY = SAURY,
     }
 
     [SerializeField]

@@ -11,6 +11,7 @@ public class BallPool : DecopartsManager
 	{
 		Jump,
 		Dive,
+		Waves = Jump,
 	}
 
 	public class RoutineParam

@@ -32,7 +32,8 @@ public class BearBalloonStump : DecopartsManager
 
         BIT_ALL = BIT_CUSTOMER_00,
 
-        MAX
+        MAX,
+        DEFAULT_ACTION = CUSTOMER_00,
     }
 
     private enum State

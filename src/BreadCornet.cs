@@ -12,7 +12,8 @@ public class BreadCornet : DecopartsManager
 	public enum ActionType
 	{ 
 		BRIDGE1,
-		NUM
+		NUM,
+		UNDER = BRIDGE1,
 	}
 
     public class RoutineParam

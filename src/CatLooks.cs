@@ -318,7 +318,7 @@ public class CatLooks
     /// </summary>
     private bool SetCynolorCatLooks(OrderIsland1CharaManager manager)
     {
-        if (manager.m_OrderEventType == OrderIsland1CharaManager.OrderEventType.None) { return false; }
+        if (manager.m_OrderEventType == EventArgument.EEventType.EET_None) { return false; }
         if (!EventFunction.m_ShowEventCustomer)
         {
             return false;
@@ -349,7 +349,7 @@ public class CatLooks
     /// </summary>
     public bool HideLooksForJalrizo(OrderIsland1CharaManager char_manager)
     {
-        if (char_manager.m_OrderEventType == OrderIsland1CharaManager.OrderEventType.None) { return false; }
+        if (char_manager.m_OrderEventType == EventArgument.EEventType.EET_None) { return false; }
         if (!EventFunction.m_ShowEventCustomer)
         {
             return false;
@@ -368,7 +368,7 @@ public class CatLooks
     /// <returns></returns>
     private bool HideLooks(OrderIsland1CharaManager char_manager, Transform option)
     {
-        if (char_manager.m_OrderEventType == OrderIsland1CharaManager.OrderEventType.None) { return false; }
+        if (char_manager.m_OrderEventType == EventArgument.EEventType.EET_None) { return false; }
         if (!EventFunction.m_ShowEventCustomer)
         {
             return false;

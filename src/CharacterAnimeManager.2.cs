@@ -4,58 +4,6 @@ using UnityEngine;
 
 public partial class CharacterAnimeManager : MonoBehaviour
 {
-    /// <summary>
-    /// Body clip names per action, as passed to _RegisterAnime: one name, or a front and back pair.
-    /// Keyed through CharaAnimeComparer.Default, as every CharaAnime-keyed table here is, so all
-    /// three compare actions the same way.
-    /// </summary>
-    private static Dictionary<CharaAnime, string[]> anime2names;
-    /// <summary>
-    /// Outfit variants: option name, such as 'Apron', to a list of (action, clip names) pairs. It
-    /// uses the default string comparer, which is ordinal and case-sensitive, so 'Apron' and
-    /// 'apron' would be different options. Being a list, one option can cover any number of
-    /// actions.
-    /// </summary>
-    private static Dictionary<string, List<KeyValuePair<CharaAnime, string[]>>> option2anime;
-    /// <summary>
-    /// Part clips per action. The value is a list rather than a map, so one action can hold several
-    /// entries, including more than one for the same part. For example, Orihiko has two Head
-    /// entries ('orihikoKira' and 'orihikoStar'), and Facility_PANCAKESHOP has two PANCAKESHOP0
-    /// entries.
-    /// </summary>
-    private static Dictionary<CharaAnime, List<TOOL_ANIME_DEF>> anime2toolAnimeDef;
-    /// <summary>
-    /// Accessory placement, filled by _RegisterAccessorySpecificSprite at the end of the
-    /// constructor. Hashing and equality of keys go through the SyncSpecificPartKeyComparer passed
-    /// in here. Any key used for a lookup therefore only needs to agree with that comparer.
-    /// </summary>
-    private static Dictionary<SyncSpecificPartKey, string> m_SyncSpecificPartsTable;
-    /// <summary>
-    /// A single static key, so one instance is shared by every CharacterAnimeManager. It starts as
-    /// default(SyncSpecificPartKey).
-    /// </summary>
-    private static SyncSpecificPartKey s_SearchKey;
-    /// <summary>
-    /// Sound cues per action, from frame number to sound effect. The inner table is keyed by frame,
-    /// so one action can hold at most one sound on any given frame. To play the same effect several
-    /// times, an action uses several frames, as Chop does with 3, 9 and 15.
-    /// </summary>
-    private static Dictionary<CharaAnime, Dictionary<int, SoundManager.SE>> soundDefTable;
-    /// <summary>
-    /// Public and static, so one flag is shared by every CharacterAnimeManager and can be set by
-    /// any caller. It starts false.
-    /// </summary>
-    public static bool PlayRunningSE;
-    /// <summary>
-    /// Starts empty, and nothing in this constructor adds to it. Because it is static, anything
-    /// stored in it stays until removed, whichever component or scene put it there.
-    /// </summary>
-    private static Dictionary<string, ChildObjectCache> s_ChildObjectCache;
-    /// <summary>
-    /// Tint colours keyed by part name, plus the 'Apron' option. Filled in the constructor from a
-    /// local dictionary and assigned once complete.
-    /// </summary>
-    private static Dictionary<string, Color32> fixedColorObjects;
 
     /// <summary>
     /// Type initialiser. The runtime runs it once, before the first use of any static member of

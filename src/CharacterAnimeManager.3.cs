@@ -2,25 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using Random = UnityEngine.Random;
 
 public partial class CharacterAnimeManager : MonoBehaviour
 {
 
-#region	DEFINE
-
-//===================================================================
-// DEFINE
-//===================================================================
-enum ToolAnimeType
-{
-	/// <summary>
-	/// Both matches either facing in _GetToolAnimeDefs.
-	/// </summary>
-	Front = 0x00,
-	Back = 0x01,
-	Both = 0x02
-}
-#endregion
 
 #region	COMMON
 

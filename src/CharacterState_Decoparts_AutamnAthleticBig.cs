@@ -145,7 +145,7 @@ public class CharacterState_Decoparts_AutamnAthleticBig : CharacterState_Decopar
 		// finishing here.
 		if (!exit)
 		{
-			character.ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.Param(objManager, null), false);
+			character.ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.TargetParam(objManager, null), false);
 			yield return null;
 			Exit();
 			yield return null;

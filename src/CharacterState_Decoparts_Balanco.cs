@@ -398,7 +398,7 @@ public class CharacterState_Decoparts_Balanco : CharacterState_DecopartsBase {
 			yield return null;
 
 			if ( !RequestingAbort()) {
-				character.ChangeState( CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.ad( objManager));
+				character.ChangeState( CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.TargetParam( objManager));
 				yield return null;
 			}
 		}

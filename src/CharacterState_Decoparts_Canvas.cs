@@ -68,7 +68,7 @@ public class CharacterState_Decoparts_Canvas : CharacterState_DecopartsBase
 		playing = true;
 		while (!RequestingAbort())
 		{
-			SetDirection(right: true);
+			SetDirection(true);
 			character.SetBack();
 			PlayLoop(CharaAnime.Wait);
 			yield return null;
@@ -86,12 +86,12 @@ public class CharacterState_Decoparts_Canvas : CharacterState_DecopartsBase
 				{
 					break;
 				}
-				PlayAnimeAsync(CharaAnime.Paint, is_forced: false);
+				PlayAnimeAsync(CharaAnime.Paint);
 				yield return null;
 				m_Deco.Paint(pictureIndex, paintCount / m_Param.paintCount);
 				paintCount += 1f;
 			}
-			SetDirection(right: true);
+			SetDirection(true);
 			character.SetBack();
 			PlayLoop(CharaAnime.Wait);
 			yield return null;
@@ -102,22 +102,22 @@ public class CharacterState_Decoparts_Canvas : CharacterState_DecopartsBase
 				if (UnityEngine.Random.Range(0, 100) < 90)
 				{
 					character.SetFront();
-					SetDirection(right: false);
+					SetDirection(false);
 					// Strictly greater than 50 from 0..99 gives FarmCare 49% and Glad 51%.
 					if (50 < UnityEngine.Random.Range(0, 100))
 					{
-						PlayAnimeAsync(CharaAnime.FarmCare, is_forced: false);
+						PlayAnimeAsync(CharaAnime.FarmCare);
 					}
 					else
 					{
-						PlayAnimeAsync(CharaAnime.Glad, 2, is_forced: false);
+						PlayAnimeAsync(CharaAnime.Glad, 2);
 					}
 					yield return null;
 					break;
 				}
 				character.SetFront();
-				SetDirection(right: false);
-				PlayAnimeAsync(CharaAnime.Angry, is_forced: false);
+				SetDirection(false);
+				PlayAnimeAsync(CharaAnime.Angry);
 				// The angry branch erases the picture and the outer loop starts painting again.
 				m_Deco.ErasePicture();
 				yield return null;

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Decoration;
+using static Decoration;
 using GameInfo;
 using com.LanroVio;
 
@@ -222,7 +222,7 @@ public class CharacterState_Decoparts_Castle : CharacterState_DecopartsBase {
                         break;
                     }
 
-                    if( action.gimik != Castle.Gimik.None ) {
+                    if( action.gimik != Castle.GimikType.None ) {
                         castle.PlayGimik( action.gimik );
                         WaitAsync( 0.3f );
                         yield return null;

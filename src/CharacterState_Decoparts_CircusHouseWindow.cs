@@ -97,7 +97,7 @@ public class CharacterState_Decoparts_CircusHouseWindow : CharacterState_Decopar
 			decoparts.transform.localPosition + routineParam.sleepPoint;
 
 		// 入室直線
-		GotoRunningLiner( entryPosition, hasTurn: false );
+		GotoRunningLiner( entryPosition, false );
 		yield return null;
 
 		// 入り口に近づいたら待機
@@ -475,7 +475,7 @@ public class CharacterState_Decoparts_CircusHouseWindow : CharacterState_Decopar
 			// 終了位置まで移動する
 			GotoRunningLiner(
 					entryPosition,
-					hasTurn : false
+					false
 				);
 		}
 		else if( routineParam.actionType == CircusHouseWindow.ActionType.SLEEP )
@@ -528,7 +528,7 @@ public class CharacterState_Decoparts_CircusHouseWindow : CharacterState_Decopar
 			// 終了位置まで移動する
 			GotoRunningLiner(
 					entryPosition,
-					hasTurn : false
+					false
 				);
 			yield return null;
 		}

@@ -185,7 +185,7 @@ public class CharacterState_Decoparts_CircusTightRope : CharacterState_Decoparts
 				// called.
 				character.ChangeState(
 					CharacterState.GotoDecoparts,
-					new CharacterState_GotoDecoparts.Param( objManager ) );
+					new CharacterState_GotoDecoparts.TargetParam( objManager ) );
 
                 yield return null;
 

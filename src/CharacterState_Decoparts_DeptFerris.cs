@@ -294,7 +294,7 @@ public class CharacterState_Decoparts_DeptFerris : CharacterState_DecopartsBase
 
 					this.character.SetFrontOrBack (seat.front);
 
-					this.PlayAnimeAndMoveAsync (CharaAnime.Sitdown2, _GetGondolaPosition, deptFerris.sitdownOffset + seat.offset);
+					this.PlayAnimeAndMoveAsync (CharaAnime.Sitdown2, _GetGondolaPosition, deptFerris.sitdownOffset + seat.offset, -1f);
 					yield return null;
 					sitTime = UnityEngine.Random.Range (deptFerris.minSitTime, deptFerris.maxSitTime);
 					sit = true;
@@ -308,7 +308,7 @@ public class CharacterState_Decoparts_DeptFerris : CharacterState_DecopartsBase
 				// moving.
 				SetPosition (_GetGondolaPosition () + this.seat.offset + this.deptFerris.sitdownOffset);
 				if (sitTime <= 0 || this.RequestingAbort ()) {
-					this.PlayAnimeAndMoveAsync (CharaAnime.Situp2, _GetGondolaPosition, this.seat.offset);
+					this.PlayAnimeAndMoveAsync (CharaAnime.Situp2, _GetGondolaPosition, this.seat.offset, -1f);
 					yield return null;
 					sitTime = 0f;
 					sit = false;
@@ -331,7 +331,7 @@ public class CharacterState_Decoparts_DeptFerris : CharacterState_DecopartsBase
 		playAnime = false;
 
 		if (sit) {
-			this.PlayAnimeAndMoveAsync (CharaAnime.Situp2, _GetGondolaPosition, this.seat.offset);
+			this.PlayAnimeAndMoveAsync (CharaAnime.Situp2, _GetGondolaPosition, this.seat.offset, -1f);
 			yield return null;
 			sit = false;
 		}

@@ -160,7 +160,7 @@ public class CharacterState_Decoparts_Ferris : CharacterState_DecopartsBase {
 
 		if( Random.Range( 0, 100 ) < 20 )
 		{
-			PlayAnimeAndMoveAsync( CharaAnime.FarmCare, _GetGondolaPosition, seat.offset );
+			PlayAnimeAndMoveAsync( CharaAnime.FarmCare, _GetGondolaPosition, seat.offset, -1f);
 			yield return null;
 		}
 
@@ -319,7 +319,7 @@ public class CharacterState_Decoparts_Ferris : CharacterState_DecopartsBase {
 				case Ferris.ActionType.Sit:
 					character.SetLeftOrRight( seat.left );
 					character.SetFrontOrBack( seat.front );
-					PlayAnimeAndMoveAsync( CharaAnime.Sitdown2, _GetGondolaPosition, ferris.sitdownOffset + seat.offset );
+					PlayAnimeAndMoveAsync( CharaAnime.Sitdown2, _GetGondolaPosition, ferris.sitdownOffset + seat.offset, -1f);
 					yield return null;
 					sitTime = Random.Range( ferris.minSitTime, ferris.maxSitTime );
 					sit = true;
@@ -332,7 +332,7 @@ public class CharacterState_Decoparts_Ferris : CharacterState_DecopartsBase {
 				SetPosition( _GetGondolaPosition() + seat.offset + ferris.sitdownOffset );
 				if( sitTime <= 0 || RequestingAbort() )
 				{
-					PlayAnimeAndMoveAsync( CharaAnime.Situp2, _GetGondolaPosition, seat.offset );
+					PlayAnimeAndMoveAsync( CharaAnime.Situp2, _GetGondolaPosition, seat.offset, -1f);
 					yield return null;
 					sitTime = 0;
 					sit = false;
@@ -362,7 +362,7 @@ public class CharacterState_Decoparts_Ferris : CharacterState_DecopartsBase {
 		playAnime = false;
 		if( sit )
 		{
-			PlayAnimeAndMoveAsync( CharaAnime.Situp2, _GetGondolaPosition, seat.offset );
+			PlayAnimeAndMoveAsync( CharaAnime.Situp2, _GetGondolaPosition, seat.offset, -1f);
 			yield return null;
 			sit = false;
 		}

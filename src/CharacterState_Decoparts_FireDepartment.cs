@@ -93,9 +93,9 @@ public class CharacterState_Decoparts_FireDepartment : CharacterState_DecopartsB
 		{
 			base.character.Direction = Character.DIRECTION.Right;
 		}
-		this.PlayLoop(this.CharaAnime.RopeClimbing);
+		this.PlayLoop(CharaAnime.RopeClimbing);
 		yield return null;
-		this.PlayAnimeAndMoveAsync(this.CharaAnime.RopeClimbing, base.TransformPoint(param.param.path[4]), -1f);
+		this.PlayAnimeAndMoveAsync(CharaAnime.RopeClimbing, base.TransformPoint(param.param.path[4]), -1f);
 		yield return null;
 		if (!this.drarivanStatue.IsTurned())
 		{
@@ -130,13 +130,13 @@ public class CharacterState_Decoparts_FireDepartment : CharacterState_DecopartsB
 		while (loop > 0)
 		{
 			waitTime = 0.2f;
-			this.PlayLoop(this.CharaAnime.Wait);
+			this.PlayLoop(CharaAnime.Wait);
 			while (waitTime > 0f)
 			{
 				waitTime -= Time.deltaTime;
 				yield return null;
 			}
-			this.PlayAnimeAsync(this.CharaAnime.PaintNonBlush, false);
+			this.PlayAnimeAsync(CharaAnime.PaintNonBlush, false);
 			yield return null;
 			this.drarivanStatue.SetCatJingle(true);
 			loop--;
@@ -160,7 +160,7 @@ public class CharacterState_Decoparts_FireDepartment : CharacterState_DecopartsB
 		{
 			base.character.Direction = Character.DIRECTION.Right;
 		}
-		this.PlayLoop(this.CharaAnime.Wait);
+		this.PlayLoop(CharaAnime.Wait);
 		yield return null;
 		// The pole is used by one character at a time; waiting here has no timeout, unlike the
 		// pole routine.
@@ -169,9 +169,9 @@ public class CharacterState_Decoparts_FireDepartment : CharacterState_DecopartsB
 			yield return null;
 		}
 		this.drarivanStatue.SetPoolUse(true);
-		this.PlayLoop(this.CharaAnime.RopeClimbing);
+		this.PlayLoop(CharaAnime.RopeClimbing);
 		yield return null;
-		this.PlayAnimeAndMoveAsync(this.CharaAnime.RopeClimbing, base.TransformPoint(param.param.path[13]), -1f);
+		this.PlayAnimeAndMoveAsync(CharaAnime.RopeClimbing, base.TransformPoint(param.param.path[13]), -1f);
 		yield return null;
 		if (!this.drarivanStatue.IsTurned())
 		{
@@ -183,14 +183,14 @@ public class CharacterState_Decoparts_FireDepartment : CharacterState_DecopartsB
 		}
 		for (int i = 14; i < 17; i++)
 		{
-			this.PlayAnimeAndMoveAsync(this.CharaAnime.RopeClimbing, base.TransformPoint(param.param.path[i]), -1f);
+			this.PlayAnimeAndMoveAsync(CharaAnime.RopeClimbing, base.TransformPoint(param.param.path[i]), -1f);
 			yield return null;
 		}
 		// The pole is released only after the last pole segment, before walking away.
 		this.drarivanStatue.SetPoolUse(false);
 		this.GotoRunningLinerNoNormalize(base.TransformPoint(param.param.path[17]), true, 1f, false);
 		yield return null;
-		this.PlayLoop(this.CharaAnime.Wait);
+		this.PlayLoop(CharaAnime.Wait);
 		yield return null;
 		this.drarivanStatue.SetFinish(param.index);
 		waitTime = 0f;
@@ -201,7 +201,7 @@ public class CharacterState_Decoparts_FireDepartment : CharacterState_DecopartsB
 			waitTime += Time.deltaTime;
 			yield return null;
 		}
-		this.PlayAnimeAsync(this.CharaAnime.FishingSuccess, 3, false);
+		this.PlayAnimeAsync(CharaAnime.FishingSuccess, 3, false);
 		yield return null;
 		this.GotoWalkLinerNoNormalize(base.TransformPoint(param.param.path[18]), null, 1f);
 		yield return null;
@@ -225,7 +225,7 @@ public class CharacterState_Decoparts_FireDepartment : CharacterState_DecopartsB
 		{
 			base.character.Direction = Character.DIRECTION.Right;
 		}
-		this.PlayLoop(this.CharaAnime.Wait);
+		this.PlayLoop(CharaAnime.Wait);
 		yield return null;
 		float waitTime = 0f;
 		// Waits for a free pole and for the bell to have rung, but after 15 seconds takes the pole
@@ -240,9 +240,9 @@ public class CharacterState_Decoparts_FireDepartment : CharacterState_DecopartsB
 			yield return null;
 		}
 		this.drarivanStatue.SetPoolUse(true);
-		this.PlayLoop(this.CharaAnime.RopeClimbing);
+		this.PlayLoop(CharaAnime.RopeClimbing);
 		yield return null;
-		this.PlayAnimeAndMoveAsync(this.CharaAnime.RopeClimbing, base.TransformPoint(param.param.path[5]), -1f);
+		this.PlayAnimeAndMoveAsync(CharaAnime.RopeClimbing, base.TransformPoint(param.param.path[5]), -1f);
 		yield return null;
 		if (!this.drarivanStatue.IsTurned())
 		{
@@ -254,7 +254,7 @@ public class CharacterState_Decoparts_FireDepartment : CharacterState_DecopartsB
 		}
 		for (int i = 6; i < 8; i++)
 		{
-			this.PlayAnimeAndMoveAsync(this.CharaAnime.RopeClimbing, base.TransformPoint(param.param.path[i]), -1f);
+			this.PlayAnimeAndMoveAsync(CharaAnime.RopeClimbing, base.TransformPoint(param.param.path[i]), -1f);
 			yield return null;
 		}
 		this.drarivanStatue.SetPoolUse(false);
@@ -268,7 +268,7 @@ public class CharacterState_Decoparts_FireDepartment : CharacterState_DecopartsB
 		}
 		this.GotoRunningLinerNoNormalize(base.TransformPoint(param.param.path[8]), true, 1f, false);
 		yield return null;
-		this.PlayLoop(this.CharaAnime.Wait);
+		this.PlayLoop(CharaAnime.Wait);
 		yield return null;
 		this.drarivanStatue.SetFinish(param.index);
 		waitTime = 0f;
@@ -277,7 +277,7 @@ public class CharacterState_Decoparts_FireDepartment : CharacterState_DecopartsB
 			waitTime += Time.deltaTime;
 			yield return null;
 		}
-		this.PlayAnimeAsync(this.CharaAnime.FishingSuccess, 3, false);
+		this.PlayAnimeAsync(CharaAnime.FishingSuccess, 3, false);
 		yield return null;
 		this.GotoWalkLinerNoNormalize(base.TransformPoint(param.param.path[9]), null, 1f);
 		yield return null;
@@ -295,13 +295,13 @@ public class CharacterState_Decoparts_FireDepartment : CharacterState_DecopartsB
 		}
 		// Guests idle for a random 1 to 2 seconds before cheering.
 		float waitTime = UnityEngine.Random.Range(1f, 2f);
-		this.PlayLoop(this.CharaAnime.Wait);
+		this.PlayLoop(CharaAnime.Wait);
 		while (waitTime > 0f)
 		{
 			waitTime -= Time.deltaTime;
 			yield return null;
 		}
-		this.PlayAnimeAsync(this.CharaAnime.GladMute2, 2, false);
+		this.PlayAnimeAsync(CharaAnime.GladMute2, 2, false);
 		yield return null;
 		// Retraces path points 1 then 0 to leave the way it came.
 		for (int i = 1; i >= 0; i--)

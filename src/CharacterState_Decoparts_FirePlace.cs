@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using UnityEngine;
+using Random = UnityEngine.Random;
 
 /// <summary>
 /// State for a character warming up at a FirePlace by crouching or sleeping for a random time.
@@ -51,7 +52,7 @@ public class CharacterState_Decoparts_FirePlace : CharacterState_DecopartsBase
 				direction = Character.DIRECTION.Left;
 			}
 			character.Direction = direction;
-			this.animeManager.PlayLoop(this.CharaAnime.Crouch, false);
+			this.animeManager.PlayLoop(CharaAnime.Crouch, false);
 			// The int overload of Random.Range excludes the maximum, so maxActionTime itself is
 			// never chosen.
 			base.WaitForSecondWithRequestingAbort((float)UnityEngine.Random.Range(this.param.minActionTime, this.param.maxActionTime));
@@ -60,9 +61,9 @@ public class CharacterState_Decoparts_FirePlace : CharacterState_DecopartsBase
 		else
 		{
 			this.SetLookDirectionLR(base.decoparts.transform.localPosition, false);
-			this.PlayAnimeAsync(this.CharaAnime.SleepBegin, false);
+			this.PlayAnimeAsync(CharaAnime.SleepBegin, false);
 			yield return null;
-			this.animeManager.PlayLoop(this.CharaAnime.SleepingOpenEye, false);
+			this.animeManager.PlayLoop(CharaAnime.SleepingOpenEye, false);
 			base.WaitForSecondWithRequestingAbort((float)UnityEngine.Random.Range(this.param.minActionTime, this.param.maxActionTime));
 			yield return null;
 		}

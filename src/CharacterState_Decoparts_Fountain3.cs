@@ -61,7 +61,7 @@ public class CharacterState_Decoparts_Fountain3 : CharacterState_DecopartsBase
 			// least 0.3 above the seat; from (2,1) to (1,0) gives 1|2 = 3.
 			Character.DIRECTION sitDirection = (Character.DIRECTION)(((fromPosition.x < toPosition.x) ? 0 : 1) | ((fromPosition.y >= toPosition.y + 0.3f) ? 2 : 0));
 			base.character.Direction = sitDirection;
-			this.animeManager.Play(this.CharaAnime.Sitdown2, null, false);
+			this.animeManager.Play(CharaAnime.Sitdown2, null, false);
 			float time = 0f;
 			float actionTime = this.routineParam.actionTime;
 			while (time < actionTime)
@@ -72,12 +72,12 @@ public class CharacterState_Decoparts_Fountain3 : CharacterState_DecopartsBase
 				this.SetPosition(Vector3.Lerp(middlePosition, toPosition, time / actionTime));
 				yield return null;
 			}
-			this.animeManager.PlayLoop(this.CharaAnime.Sit2, false);
+			this.animeManager.PlayLoop(CharaAnime.Sit2, false);
 			this.SetPosition(toPosition);
 			base.WaitForSecondWithRequestingAbort(UnityEngine.Random.Range(this.routineParam.minSitTime, this.routineParam.maxSitTime));
 			yield return null;
 			this.SetLookDirection(fromPosition);
-			this.animeManager.Play(this.CharaAnime.Situp2, null, false);
+			this.animeManager.Play(CharaAnime.Situp2, null, false);
 			time = 0f;
 			// Standing up lasts actionStartTiming rather than actionTime.
 			actionTime = this.routineParam.actionStartTiming;
@@ -98,7 +98,7 @@ public class CharacterState_Decoparts_Fountain3 : CharacterState_DecopartsBase
 			yield return null;
 			Character.DIRECTION sitDirection = (Character.DIRECTION)(((fromPosition.x < toPosition.x) ? 0 : 1) | ((fromPosition.y >= toPosition.y + 0.3f) ? 2 : 0));
 			base.character.Direction = sitDirection;
-			this.animeManager.Play(this.CharaAnime.SleepBegin, null, false);
+			this.animeManager.Play(CharaAnime.SleepBegin, null, false);
 			float time = 0f;
 			float actionTime = this.routineParam.actionTime;
 			while (time < actionTime)
@@ -107,12 +107,12 @@ public class CharacterState_Decoparts_Fountain3 : CharacterState_DecopartsBase
 				this.SetPosition(Vector3.Lerp(middlePosition, toPosition, time / actionTime));
 				yield return null;
 			}
-			this.animeManager.PlayLoop(this.CharaAnime.Sleeping, false);
+			this.animeManager.PlayLoop(CharaAnime.Sleeping, false);
 			this.SetPosition(toPosition);
 			base.WaitForSecondWithRequestingAbort(UnityEngine.Random.Range(this.routineParam.minSitTime, this.routineParam.maxSitTime));
 			yield return null;
 			this.SetLookDirection(fromPosition);
-			this.animeManager.Play(this.CharaAnime.SleepEnd, null, false);
+			this.animeManager.Play(CharaAnime.SleepEnd, null, false);
 			time = 0f;
 			actionTime = this.routineParam.actionStartTiming;
 			while (time < actionTime)
@@ -133,7 +133,7 @@ public class CharacterState_Decoparts_Fountain3 : CharacterState_DecopartsBase
 			this.KeepGotoNoNormalize(toPosition);
 			yield return null;
 			this.SetLookDirection(this.routineParam.lookPosition);
-			this.animeManager.PlayLoop(this.CharaAnime.Wait, false);
+			this.animeManager.PlayLoop(CharaAnime.Wait, false);
 			// Refreshes the sprite at once so the idle pose shows before the wait begins.
 			this.animeManager.UpdateImage();
 			base.WaitForSecondWithRequestingAbort(UnityEngine.Random.Range(this.routineParam.minSitTime, this.routineParam.maxSitTime));
@@ -159,7 +159,7 @@ public class CharacterState_Decoparts_Fountain3 : CharacterState_DecopartsBase
 			int count = 0;
 			while (count < MaxJumpCount)
 			{
-				this.animeManager.Play(this.CharaAnime.GladMute, null, false);
+				this.animeManager.Play(CharaAnime.GladMute, null, false);
 				exSpriteAnimation anime = this.animeManager.exSpriteAnime;
 				while (this.animeManager.IsPlaying())
 				{

@@ -291,7 +291,7 @@ public class CharacterState_Decoparts_FrogSlide : CharacterState_DecopartsBase
 		if(!aborted){
 			//穴を出る
 			if(!exit){
-				character.ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.ad(objManager, null), false);
+				character.ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.TargetParam(objManager, null), false);
 				yield return null;
 				Exit();
 				yield return null;

@@ -53,7 +53,7 @@ public class CharacterState_Decoparts_FruitsDecoHouse15 : CharacterState_Decopar
 		Vector3 exitPoint = decoparts.transform.localPosition + routineParam.exitPoint;
 		Vector3 thresholdReversePosition = decoparts.transform.localPosition + routineParam.thresholdReversePoint;
 
-		GotoRunningLiner(entryPosition, immediateTurn_: true);
+		GotoRunningLiner(entryPosition, followLookDirection: true);
 		yield return null;
 
 		//扉の前で待機
@@ -229,7 +229,7 @@ public class CharacterState_Decoparts_FruitsDecoHouse15 : CharacterState_Decopar
 			yield return null;
 			break;
 		}
-		GotoRunningLiner(exitPoint, immediateTurn_: true);
+		GotoRunningLiner(exitPoint, followLookDirection: true);
 		yield return null;
 	}
 

@@ -122,7 +122,7 @@ public class CharacterState_Decoparts_FunassyiStagePerfomer : CharacterState_Dec
                 // このままだとデコレーションに居座る可能性がある.
                 // GotoDecoparts に遷移したらこのコルーチンは終わるためこのデコレーションへの関与がなくなると考えている.
                 ChangeState(CharacterState.GotoDecoparts,
-                            new CharacterState_GotoDecoparts.RoutineParam(objManager));
+                            new CharacterState_GotoDecoparts.TargetParam(objManager));
                 yield return null;
             }
             QuitCurrentState(); // その「次」のステートへ移行する.
@@ -176,7 +176,7 @@ public class CharacterState_Decoparts_FunassyiStagePerfomer : CharacterState_Dec
                 // このままだとデコレーションに居座る可能性がある.
                 // GotoDecoparts に遷移したらこのコルーチンは終わるためこのデコレーションへの関与がなくなると考えている.
                 ChangeState(CharacterState.GotoDecoparts,
-                    new CharacterState_GotoDecoparts.RoutineParam(objManager));
+                    new CharacterState_GotoDecoparts.TargetParam(objManager));
                 QuitCurrentState(); // その「次」のステートへ移行する.
             }
         }

@@ -46,7 +46,7 @@ public class CharacterState_Decoparts_Grave : CharacterState_DecopartsBase
 			yield return null;
 		}
 		// Only a closed grave makes the character shudder and run from the grave centre.
-		if (m_Deco.GetGraveState() == Grave.GraveState.STATE_CLOSED)
+		if (m_Deco.GetGraveState() == Grave.VisiableState.Invisiable)
 		{
 			Shudder(1.6f, 0.07f, 0.08f);
 			yield return null;

@@ -77,7 +77,7 @@ public class CharacterState_Decoparts_Halloween15House2 : CharacterState_Decopar
 			// そのままExitポイントがある場合は降りていく
 			if (!exit)
 			{
-				character.ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.ad(objManager), false);
+				character.ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.TargetParam(objManager), false);
 				yield return null;
 				Exit();
 				yield return null;

@@ -73,7 +73,7 @@ public class CharacterState_Decoparts_Halloween15House3 : CharacterState_Decopar
 			{
 				// Without an end point the state is handed over to GotoDecoparts; the following
 				// code is left to that change.
-				character.ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.ad(objManager), false);
+				character.ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.TargetParam(objManager), false);
 				yield return null;
 				Exit();
 				yield return null;

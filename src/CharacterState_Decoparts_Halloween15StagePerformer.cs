@@ -77,7 +77,7 @@ public class CharacterState_Decoparts_Halloween15StagePerformer : CharacterState
 		if(!stage.FullPerformer(performer))return;
 		if(!RequestingAbort())
 		{
-			ChangeState( CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.AdditionalData(this.objManager) );
+			ChangeState( CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.TargetParam(this.objManager) );
 			QuitCurrentState();
 		}
 	}
@@ -95,7 +95,7 @@ public class CharacterState_Decoparts_Halloween15StagePerformer : CharacterState
 		{
 			if(!RequestingAbort())
 			{
-				ChangeState( CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.AdditionalData(this.objManager) );
+				ChangeState( CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.TargetParam(this.objManager) );
 				yield return null;
 			}
 			QuitCurrentState();

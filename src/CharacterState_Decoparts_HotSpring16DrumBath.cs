@@ -156,7 +156,7 @@ public class CharacterState_Decoparts_HotSpring16DrumBath : CharacterState_Decop
         float time = UnityEngine.Random.Range(10.0f, 20.0f);
         // Unlike IN, this wait also ends early once the item stops reporting active, so the smoke
         // is never left on after that.
-        while (time > 0.0f && drarivanStatue.IsActive())
+        while (time > 0.0f && drarivanStatue.IsActive(routineParam.index))
         {
             time -= Time.deltaTime;
             yield return null;

@@ -83,7 +83,7 @@ public class CharacterState_Decoparts_IceStagePerfomer : CharacterState_Decopart
 		{
 			ChangeState(
 				CharacterState.GotoDecoparts,
-				new CharacterState_GotoDecoparts.ad(objManager, null)
+				new CharacterState_GotoDecoparts.TargetParam(objManager, null)
 			);
 			QuitCurrentState();
 		}
@@ -103,7 +103,7 @@ public class CharacterState_Decoparts_IceStagePerfomer : CharacterState_Decopart
 			{
 				ChangeState(
 				CharacterState.GotoDecoparts,
-				new CharacterState_GotoDecoparts.ad(objManager, null));
+				new CharacterState_GotoDecoparts.TargetParam(objManager, null));
 				yield return null;
 			}
 			QuitCurrentState();

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using UnityEngine;
+using Random = UnityEngine.Random;
 
 public class CharacterState_Decoparts_JungleExpedition : CharacterState_DecopartsBase
 {

@@ -61,7 +61,7 @@ public class CharacterState_Decoparts_JunglePondAndBridge : CharacterState_Decop
 
 		// Every action begins by running to the entry point; each route's path points are then
 		// read through TransformPoint.
-		GotoRunningLinerNoNormalize( routineParam.entryPoint,false, runSpeed: 1.0f );
+		GotoRunningLinerNoNormalize( routineParam.entryPoint,false, speed: 1.0f );
 		yield return null;
 		
 		switch ( routineParam.actionType )

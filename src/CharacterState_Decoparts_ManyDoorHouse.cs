@@ -103,7 +103,7 @@ public class CharacterState_Decoparts_ManyDoorHouse : CharacterState_DecopartsBa
                 // 指定のデコパートに行く
                 character.ChangeState(
                     CharacterState.GotoDecoparts,
-                    new CharacterState_GotoDecoparts.ad(objManager, null),
+                    new CharacterState_GotoDecoparts.TargetParam(objManager, null),
                     false);
 
                 yield return null;

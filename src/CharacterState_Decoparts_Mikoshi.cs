@@ -86,7 +86,7 @@ public class CharacterState_Decoparts_Mikoshi
 
 				character.ChangeState(
 					CharacterState.GotoDecoparts,
-					new CharacterState_GotoDecoparts.ad(objManager)
+					new CharacterState_GotoDecoparts.TargetParam(objManager)
 				);
 				yield return null;
 

@@ -106,7 +106,7 @@ public class CharacterState_Decoparts_MultipleSlide : CharacterState_DecopartsBa
 			// An unknown state only yields and loops again, so it never reaches the exit path by
 			// itself.
 			default:
-				global::Debug.Log("@@@ In default.");
+				UnityEngine.Debug.Log("@@@ In default.");
 				yield return null;
 				break;
 			}

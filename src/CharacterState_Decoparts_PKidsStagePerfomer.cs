@@ -96,7 +96,7 @@ public class CharacterState_Decoparts_PKidsStagePerfomer : CharacterState_Decopa
 
         if (!RequestingAbort())
         {
-            ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.AdtParam(objManager, null));
+            ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.TargetParam(objManager, null));
             QuitCurrentState();
         }
     }
@@ -112,7 +112,7 @@ public class CharacterState_Decoparts_PKidsStagePerfomer : CharacterState_Decopa
         {
             if (!RequestingAbort())
             {
-                ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.AdtParam(objManager, null));
+                ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.TargetParam(objManager, null));
                 yield return null;
             }
             QuitCurrentState();

@@ -70,7 +70,7 @@ public class CharacterState_Decoparts_PancakeCushion : CharacterState_DecopartsB
         KeepGotoNoNormalize(middlePosition);
         yield return null;
 
-        if (routineParam.actionType == PancakeCushion.ACTION_TYPE.SITDOWN)
+        if (routineParam.actionType == PancakeCushion.ActionType.Sit)
         {
             // The seated pose faces Left when the action point lies to the right of the entry
             // point, otherwise Back.
@@ -143,7 +143,7 @@ public class CharacterState_Decoparts_PancakeCushion : CharacterState_DecopartsB
         // The sit time is a random value between minSitTime and maxSitTime.
         yield return null;
 
-        if (routineParam.actionType == PancakeCushion.ACTION_TYPE.SITDOWN)
+        if (routineParam.actionType == PancakeCushion.ActionType.Sit)
         {
             // パンケーキの中央下へ姿勢制御
             animeManager.Play(CharaAnime.Situp, null);

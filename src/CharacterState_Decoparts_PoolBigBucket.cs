@@ -329,6 +329,11 @@ public class CharacterState_Decoparts_PoolBigBucket : CharacterState_DecopartsBa
 	/*
 	 * 猫の鳴き声を再生する.
 	 */
+	/// <summary>The splash of the cat in the water.</summary>
+	private void PlayRippleEffectParticle() {
+		SoundManager.GetInstance().Play(SoundManager.SE.Ripple);
+	}
+
 	private void PlayRandomCatVoice() {
 		// 0 to 39 is silent (40%); each voice then covers about 15%, with the last taking 86 to
 		// 99.

@@ -97,11 +97,11 @@ public class CharacterState_Decoparts_PoolStream : CharacterState_DecopartsBase
 			int rand = UnityEngine.Random.Range(0, 3);
 			if (rand == 0)
 			{
-				PlayAnimeAsync(CharaAnime.FarmCare, 2, randam: false);
+				PlayAnimeAsync(CharaAnime.FarmCare, 2);
 			}
 			else if (rand == 1)
 			{
-				PlayAnimeAsync(CharaAnime.Sing, 2, randam: false);
+				PlayAnimeAsync(CharaAnime.Sing, 2);
 			}
 			else
 			{
@@ -223,7 +223,7 @@ public class CharacterState_Decoparts_PoolStream : CharacterState_DecopartsBase
 		m_Decoparts.DequeuePool();
 		PlaySplashDelay(0, m_Decoparts.m_SwimSplashTimeFlont);
 		PlaySplashDelay(1, m_Decoparts.m_SwimSplashTimeBack);
-		PlayAnimeAsync(CharaAnime.SwimStart, randam: false);
+		PlayAnimeAsync(CharaAnime.SwimStart);
 		yield return null;
 		// The swim leg moves at a fixed speed through the front points, then the back leg below
 		// floats on a timed route.

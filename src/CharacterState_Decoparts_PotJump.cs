@@ -55,7 +55,7 @@ public class CharacterState_Decoparts_PotJump : CharacterState_DecopartsBase
 			character.Direction = Character.DIRECTION.BackRight;
 		}
 		yield return null;
-		PlayAnimeAsync(CharaAnime.Wait, randam: false);
+		PlayAnimeAsync(CharaAnime.Wait);
 		yield return null;
 		HideShadow();
 		// Jump to half a unit above the seat, then the sit animation lowers the cat onto the seat

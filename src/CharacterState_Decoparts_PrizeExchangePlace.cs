@@ -75,7 +75,7 @@ public class CharacterState_Decoparts_PrizeExchangePlace : CharacterState_Decopa
 		}
 		if (_GetPartner() == null)
 		{
-			PlayAnimeAsync(CharaAnime.Heartbroken, 3, randam: false);
+			PlayAnimeAsync(CharaAnime.Heartbroken, 3);
 			yield return null;
 		}
 	}
@@ -143,7 +143,7 @@ public class CharacterState_Decoparts_PrizeExchangePlace : CharacterState_Decopa
 			SetLookDirection(m_Decoparts.GetCenter());
 			m_Decoparts.PlayLotteryAnimation();
 			m_Decoparts.PlayBallAnimation();
-			PlayAnimeAsync(CharaAnime.Lottery, randam: false);
+			PlayAnimeAsync(CharaAnime.Lottery);
 			yield return null;
 			if (RequestingAbort())
 			{
@@ -183,7 +183,7 @@ public class CharacterState_Decoparts_PrizeExchangePlace : CharacterState_Decopa
 		}
 		else if (win || partner.win)
 		{
-			PlayAnimeAsync(CharaAnime.GladMute, 3, randam: false);
+			PlayAnimeAsync(CharaAnime.GladMute, 3);
 			yield return null;
 		}
 		else
@@ -194,7 +194,7 @@ public class CharacterState_Decoparts_PrizeExchangePlace : CharacterState_Decopa
 			}
 			else
 			{
-				PlayAnimeAsync(CharaAnime.Heartbroken, 5, randam: false);
+				PlayAnimeAsync(CharaAnime.Heartbroken, 5);
 			}
 			yield return null;
 		}

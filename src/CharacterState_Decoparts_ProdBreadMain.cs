@@ -77,7 +77,7 @@ public class CharacterState_Decoparts_ProdBreadMain : CharacterState_DecopartsBa
 		}
 		if (_GetPartner() == null)
 		{
-			PlayAnimeAsync(CharaAnime.Heartbroken, 3, randam: false);
+			PlayAnimeAsync(CharaAnime.Heartbroken, 3);
 			yield return null;
 		}
 	}
@@ -142,7 +142,7 @@ public class CharacterState_Decoparts_ProdBreadMain : CharacterState_DecopartsBa
 					}
 					if (gladFlag && gladTimer < 0f)
 					{
-						PlayAnimeAsync(CharaAnime.GladMute, 5, randam: false);
+						PlayAnimeAsync(CharaAnime.GladMute, 5);
 						gladFlag = false;
 						yield return null;
 						PlayLoop(CharaAnime.Wait);
@@ -166,7 +166,7 @@ public class CharacterState_Decoparts_ProdBreadMain : CharacterState_DecopartsBa
 		else
 		{
 			playing = false;
-			PlayAnimeAsync(CharaAnime.Heartbroken, 3, randam: false);
+			PlayAnimeAsync(CharaAnime.Heartbroken, 3);
 			yield return null;
 			GotoWalkLinerNoNormalize(param.entryPoint);
 			yield return null;

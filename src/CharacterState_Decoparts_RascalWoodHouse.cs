@@ -552,7 +552,7 @@ public class CharacterState_Decoparts_RascalWoodHouse : CharacterState_Decoparts
 		}
 		// The effect plays from the box's joy-start callback, not at the moment of opening, so it
 		// follows the box timing.
-		m_Decoparts.InaboxOpen(onJoyStart:() => { m_Decoparts.InaboxEffect(); });
+		m_Decoparts.InaboxOpen(pCallback:() => { m_Decoparts.InaboxEffect(); });
 		animeManager.PlayLoop(anime);
 		{
 			var _t = 0f;

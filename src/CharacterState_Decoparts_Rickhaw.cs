@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using ex2D;
 using UnityEngine;
+using Random = UnityEngine.Random;
 
 /// <summary>
 /// Rickshaw state: wait for partners, then board by characterIndex; index 0 pulls for a random

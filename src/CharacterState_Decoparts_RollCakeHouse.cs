@@ -117,7 +117,7 @@ public class CharacterState_Decoparts_RollCakeHouse : CharacterState_DecopartsBa
 		// The lock request only goes out after a half-second wait, and the door opens only once
 		// any house animation already playing has stopped.
 		yield return new WaitForSeconds(0.5f);
-		decoHouse.RequestLockAnimation(b: true);
+		decoHouse.RequestLockAnimation(true);
 		while (decoHouse.IsAnimating())
 		{
 			yield return null;
@@ -147,8 +147,8 @@ public class CharacterState_Decoparts_RollCakeHouse : CharacterState_DecopartsBa
 			yield return null;
 		}
 		yield return null;
-		decoHouse.CloseDoor();
-		decoHouse.RequestLockAnimation(b: false);
+		decoHouse.CloseDoor(true);
+		decoHouse.RequestLockAnimation(false);
 		playing = true;
 		animeManager.Play(CharaAnime.Sit);
 		Vector3 sitDownPosition = character.transform.localPosition;
@@ -169,7 +169,7 @@ public class CharacterState_Decoparts_RollCakeHouse : CharacterState_DecopartsBa
 			yield return null;
 			stayCount--;
 		}
-		decoHouse.RequestLockAnimation(b: true);
+		decoHouse.RequestLockAnimation(true);
 		// The character waits to exit until the house is idle and allows leaving.
 		while (decoHouse.IsAnimating() || !decoHouse.CanExitRoom())
 		{
@@ -204,30 +204,30 @@ public class CharacterState_Decoparts_RollCakeHouse : CharacterState_DecopartsBa
 		}
 		Vector3 effectPos = character.transform.localPosition + new Vector3(0f, 2f, -1f);
 		decoHouse.CreateHeartEffect(effectPos);
-		PlayAnimeAsync(CharaAnime.Glad, joy: false);
+		PlayAnimeAsync(CharaAnime.Glad);
 		yield return null;
-		PlayAnimeAsync(CharaAnime.Glad, joy: false);
+		PlayAnimeAsync(CharaAnime.Glad);
 		yield return null;
-		PlayAnimeAsync(CharaAnime.Glad, joy: false);
+		PlayAnimeAsync(CharaAnime.Glad);
 		yield return null;
-		decoHouse.CloseDoor(playSE: false);
-		decoHouse.RequestLockAnimation(b: false);
+		decoHouse.CloseDoor(false);
+		decoHouse.RequestLockAnimation(false);
 		// Random.Range(0, 4) gives 0 to 3; case 3 has no branch, so about one time in four no
 		// extra reaction plays.
 		switch (Random.Range(0, 4))
 		{
 		case 0:
-			PlayAnimeAsync(CharaAnime.Glad, joy: false);
+			PlayAnimeAsync(CharaAnime.Glad);
 			yield return null;
 			break;
 		case 1:
-			PlayAnimeAsync(CharaAnime.FarmCare, joy: false);
+			PlayAnimeAsync(CharaAnime.FarmCare);
 			yield return null;
 			break;
 		case 2:
-			PlayAnimeAsync(CharaAnime.Tumble, joy: false);
+			PlayAnimeAsync(CharaAnime.Tumble);
 			yield return null;
-			PlayAnimeAsync(CharaAnime.Surprise, joy: false);
+			PlayAnimeAsync(CharaAnime.Surprise);
 			yield return null;
 			break;
 		}
@@ -307,7 +307,7 @@ public class CharacterState_Decoparts_RollCakeHouse : CharacterState_DecopartsBa
 		// Bit 1 chooses right when the landing point is further right, and bit 2 chooses back, so
 		// the character faces away while jumping in.
 		character.Direction = (Character.DIRECTION)(((entryPosition.x < sitLandPosition.x) ? 1 : 0) | 2);
-		PlayAnimeAsync(CharaAnime.Jump1, joy: false);
+		PlayAnimeAsync(CharaAnime.Jump1);
 		yield return null;
 		character.Direction = (Character.DIRECTION)(((entryPosition.x < sitLandPosition.x) ? 1 : 0) | 2);
 		animeManager.Play(CharaAnime.Jump2);
@@ -346,7 +346,7 @@ public class CharacterState_Decoparts_RollCakeHouse : CharacterState_DecopartsBa
 		// For the jump out, bit 2 is clear so the character faces front, and right is chosen when
 		// the entry point is not to the left.
 		character.Direction = (Character.DIRECTION)((((entryPosition.x >= sitLandPosition.x) ? 1u : 0u) & 1u) | 0u);
-		PlayAnimeAsync(CharaAnime.Jump1, joy: false);
+		PlayAnimeAsync(CharaAnime.Jump1);
 		yield return null;
 		character.Direction = (Character.DIRECTION)((((entryPosition.x >= sitLandPosition.x) ? 1u : 0u) & 1u) | 0u);
 		character.SetFront();
@@ -360,7 +360,7 @@ public class CharacterState_Decoparts_RollCakeHouse : CharacterState_DecopartsBa
 			yield return null;
 		}
 		SetPosition(entryPosition);
-		PlayAnimeAsync(CharaAnime.Jump3, joy: false);
+		PlayAnimeAsync(CharaAnime.Jump3);
 		yield return null;
 	}
 }

@@ -98,7 +98,7 @@ public class CharacterState_Decoparts_RopeClimbing : CharacterState_DecopartsBas
 			GotoLinerAssignedCharaAnime(x, CharaAnime.FunassyiWaitBack);
 		};
 		// The first step runs to toActionPoints[0]; the climbing loop then starts at index 1.
-		GotoRunningLiner(m_ToActionPositions[index], passedFlg: false, boundsIgnore: true);
+		GotoRunningLiner(m_ToActionPositions[index], false, true);
 		yield return null;
 		index++;
 		System.Action<Vector3> action = climbSuccess;
@@ -143,7 +143,7 @@ public class CharacterState_Decoparts_RopeClimbing : CharacterState_DecopartsBas
 		GotoWalkLinerNoNormalize(m_ActionPosition, null, 1f);
 		yield return null;
 		SetPosition(m_ActionPosition);
-		PlayAnimeAndWaitTime(CharaAnime.SigPoseReserve, joy: false);
+		PlayAnimeAndWaitTime(CharaAnime.SigPoseReserve);
 		yield return null;
 		EL_Singleton<SoundManager>.GetInstance().Play(m_Decoparts.m_actionSE);
 		animeManager.PlayLoop(CharaAnime.GachaMukPose);
@@ -181,7 +181,7 @@ public class CharacterState_Decoparts_RopeClimbing : CharacterState_DecopartsBas
 		{
 			character.Direction = (Character.DIRECTION)((((!(m_EntryPosition.x < m_ActionPosition.x)) ? 1u : 0u) & 1u) | 0u);
 		}
-		PlayAnimeAsync(CharaAnime.Jump1, joy: false);
+		PlayAnimeAsync(CharaAnime.Jump1);
 		yield return null;
 		if (m_Decoparts.IsTurned())
 		{
@@ -202,7 +202,7 @@ public class CharacterState_Decoparts_RopeClimbing : CharacterState_DecopartsBas
 		}
 		SetPosition(m_EntryPosition);
 		RestoreShadow();
-		PlayAnimeAsync(CharaAnime.Jump3, joy: false);
+		PlayAnimeAsync(CharaAnime.Jump3);
 		yield return null;
 	}
 }

@@ -18,7 +18,7 @@ public class CharacterState_Decoparts_RunningWheel : CharacterState_DecopartsBas
 	public override void OnFinished()
 	{
 		base.OnFinished();
-		animeManager.SetActiveShadow(isActive: true);
+		animeManager.SetActiveShadow(true);
 		RestoreShadow();
 		if (decoparts != null && routineParam != null)
 		{
@@ -32,7 +32,7 @@ public class CharacterState_Decoparts_RunningWheel : CharacterState_DecopartsBas
 	/// </summary>
 	protected override IEnumerator OnDecopartsMoving()
 	{
-		animeManager.SetActiveShadow(isActive: true);
+		animeManager.SetActiveShadow(true);
 		RestoreShadow();
 		if (decoparts != null && routineParam != null)
 		{
@@ -65,7 +65,7 @@ public class CharacterState_Decoparts_RunningWheel : CharacterState_DecopartsBas
 		{
 			SetLookDirection(toPosition);
 			Bezier2 diveCurve = new Bezier2(middlePosition, (toPosition + middlePosition) * 0.5f + Character.JumpVector * routineParam.diveJumpHeight, toPosition);
-			PlayAnimeAsync(CharaAnime.Jump1, joy: false);
+			PlayAnimeAsync(CharaAnime.Jump1);
 			yield return null;
 			animeManager.Play(CharaAnime.Jump2);
 			float diveTime = 0f;

@@ -50,7 +50,7 @@ public class CharacterState_Decoparts_Ryotei : CharacterState_DecopartsBase
 		// sitting.
 		if (m_Ryotei.CloseRyouteiStand)
 		{
-			PlayAnimeAsync(CharaAnime.Angry, joy: false);
+			PlayAnimeAsync(CharaAnime.Angry);
 			yield return null;
 			m_Ryotei.ChangeRyouteiStandFlag();
 		}

@@ -1,6 +1,7 @@
 using System;
 using ScriptLifeDrarivanSaveData;
 using UnityEngine;
+using Random = UnityEngine.Random;
 using System.Collections;
 
 /// <summary>

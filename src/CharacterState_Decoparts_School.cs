@@ -94,7 +94,7 @@ public class CharacterState_Decoparts_School : CharacterState_DecopartsBase
 		GotoRunningLinerNoNormalize(actionPosition);
 		school.OpenWindow();
 		yield return null;
-		SetDirection(Flag: false);
+		SetDirection(false);
 		character.SetFront();
 		// Turn plays a random 4 to 7 loops between two 3-second waits; any other animation loops
 		// for a random time between the minimum and maximum.

@@ -348,7 +348,7 @@ public class CharacterState_Decoparts_Ski : CharacterState_DecopartsBase {
       Vector3 jumpPosition = ski.RevisionTurn(spurPoints[0].Point) + basePosition;
       jumpPosition.z -=  5.0f;
 
-      this.PlayJumpMotionAsync(jumpPosition, base.DEFAULT_JUMP_SPEED, base.DEFAULT_JUMP_HEIGHT);
+      this.PlayJumpMotionAsync(jumpPosition, DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT);
 
       if(ski.IsTurned()){
         character.SetFront();

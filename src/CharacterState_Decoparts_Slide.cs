@@ -240,7 +240,7 @@ public class CharacterState_Decoparts_Slide : CharacterState_DecopartsBase {
 
     // 退場
     if(exit == false) {
-      character.ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.ad(objManager));
+      character.ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.TargetParam(objManager));
       yield return null;
       Exit();
       yield return null;

@@ -274,7 +274,7 @@ public class CharacterState_Decoparts_SnowSlide2 : CharacterState_DecopartsBase
 			if( exit == false ) {
 				// Without a sampled end point the character goes to another decoration and the
 				// reaction below is not reached normally.
-				character.ChangeState( CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.ad( objManager ) );
+				character.ChangeState( CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.TargetParam( objManager ) );
 				yield return null;
 
 				Exit();

@@ -2,6 +2,7 @@ using ex2D;
 using System;
 using System.Collections;
 using UnityEngine;
+using Random = UnityEngine.Random;
 
 /// <summary>
 /// Character state for sitting on the sofa: walk partway in, slide onto the seat while sitting

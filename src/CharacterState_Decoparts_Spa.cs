@@ -2,6 +2,7 @@ using ex2D;
 using System;
 using System.Collections;
 using UnityEngine;
+using Random = UnityEngine.Random;
 
 /// <summary>
 /// Character state for the spa: it may trigger the dag or rice item animations, then sleeps, hops

@@ -87,7 +87,7 @@ public class CharacterState_Decoparts_SportsAuditorium : CharacterState_Decopart
             // target instead of walking back.
             if (!exit)
             {
-                character.ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.ad(objManager, null), false);
+                character.ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.TargetParam(objManager, null), false);
                 yield return null;
                 Exit();
                 yield return null;

@@ -1,6 +1,7 @@
 using System;
 using ex2D;
 using UnityEngine;
+using Random = UnityEngine.Random;
 
 /// <summary>
 /// Character state for the small sports decorations: picks a route coroutine by the decoration's

@@ -97,7 +97,7 @@ public class CharacterState_Decoparts_StagePerfomer : CharacterState_DecopartsBa
         if (!RequestingAbort())
         {
             //席数が全ていっぱいならべそかきで立ち去る
-            ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.Param(objManager, default(Vector3?)));
+            ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.TargetParam(objManager, default(Vector3?)));
             QuitCurrentState();
         }
     }
@@ -119,7 +119,7 @@ public class CharacterState_Decoparts_StagePerfomer : CharacterState_DecopartsBa
             if(!RequestingAbort())
             {
                 //演者席に席数が満席なので断念
-                ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.Param(objManager, default(Vector3?)));
+                ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.TargetParam(objManager, default(Vector3?)));
                 yield return null;
             }
 

@@ -49,7 +49,7 @@ public class CharacterState_Decoparts_StepLadder : CharacterState_DecopartsBase
 		m_EntryPos = m_BasePos + m_Param.entryPoint;
 		m_ActionPos = m_BasePos + m_Param.stepPoint;
 		m_SitPos = m_BasePos + m_Param.sitPoint;
-		SetDirection(lr: false);
+		SetDirection(false);
 		// Shadow stays hidden from the jump up until the cat is back on the ground; both
 		// OnFinished and OnDecopartsMoving restore it if the routine ends early.
 		animeManager.SetActiveShadow(flag: false);
@@ -72,13 +72,13 @@ public class CharacterState_Decoparts_StepLadder : CharacterState_DecopartsBase
 		yield return null;
 		WaitForSecondWithRequestingAbort(1f);
 		yield return null;
-		PlayAnimeAsync(CharaAnime.GladMute, 2, loop: false);
+		PlayAnimeAsync(CharaAnime.GladMute, 2);
 		yield return null;
 		// Sits when the roll is at or above sitParsent, so a higher sitParsent means looking
 		// around more often; 0 always sits.
 		if (UnityEngine.Random.value >= m_Param.sitParsent)
 		{
-			SetDirection(lr: true);
+			SetDirection(true);
 			// Faces away from the side the cat climbed from, e.g. entry x 1 and step x 3 gives
 			// FrontRight.
 			Character.DIRECTION direction2 = ((!(m_EntryPos.x < m_ActionPos.x)) ? Character.DIRECTION.FrontLeft : Character.DIRECTION.FrontRight);
@@ -93,13 +93,13 @@ public class CharacterState_Decoparts_StepLadder : CharacterState_DecopartsBase
 		else
 		{
 			float num = UnityEngine.Random.Range(m_Param.lookAroundMinTime, m_Param.lookAroundMaxTime);
-			LookAround(num, check_climb: true);
+			LookAround(num, true);
 			yield return null;
 			PlayLoop(CharaAnime.Wait);
 			yield return null;
 			WaitForSecond(0.5f);
 			yield return null;
-			PlayAnimeAsync(CharaAnime.FarmCare, 2, loop: false);
+			PlayAnimeAsync(CharaAnime.FarmCare, 2);
 			yield return null;
 		}
 	}
@@ -119,7 +119,7 @@ public class CharacterState_Decoparts_StepLadder : CharacterState_DecopartsBase
 		{
 			character.Direction = ((!(m_EntryPos.x < m_ActionPos.x)) ? Character.DIRECTION.FrontLeft : Character.DIRECTION.BackRight);
 		}
-		PlayAnimeAsync(CharaAnime.Jump1, loop: false);
+		PlayAnimeAsync(CharaAnime.Jump1);
 		yield return null;
 		if (m_Deco.IsTurned())
 		{
@@ -131,7 +131,7 @@ public class CharacterState_Decoparts_StepLadder : CharacterState_DecopartsBase
 		{
 			character.Direction = ((!(m_EntryPos.x < m_ActionPos.x)) ? Character.DIRECTION.FrontLeft : Character.DIRECTION.BackRight);
 		}
-		animeManager.Play(CharaAnime.Jump2, null, loop: false);
+		animeManager.Play(CharaAnime.Jump2, null);
 		float limit = animeManager.GetAnimeLength(CharaAnime.Jump2);
 		float now = 0f;
 		// Advances by frame time over the Jump2 clip length so the arc lasts exactly as long as
@@ -145,7 +145,7 @@ public class CharacterState_Decoparts_StepLadder : CharacterState_DecopartsBase
 		// The loop stops just short of t = 1, so the end point is set explicitly.
 		SetPosition(bezier.GetPointAtTime(1f));
 		yield return null;
-		animeManager.PlayLoop(CharaAnime.HalfSitting, loop: false);
+		animeManager.PlayLoop(CharaAnime.HalfSitting);
 		yield return null;
 		WaitForSecond(0.2f);
 		yield return null;
@@ -164,7 +164,7 @@ public class CharacterState_Decoparts_StepLadder : CharacterState_DecopartsBase
 			Character.DIRECTION direction = ((!(m_EntryPos.x < m_ActionPos.x)) ? Character.DIRECTION.BackRight : Character.DIRECTION.FrontLeft);
 			character.Direction = direction;
 		}
-		PlayAnimeAsync(CharaAnime.Jump1, loop: false);
+		PlayAnimeAsync(CharaAnime.Jump1);
 		yield return null;
 		if (m_Deco.IsTurned())
 		{
@@ -176,7 +176,7 @@ public class CharacterState_Decoparts_StepLadder : CharacterState_DecopartsBase
 			Character.DIRECTION direction = ((!(m_EntryPos.x < m_ActionPos.x)) ? Character.DIRECTION.BackRight : Character.DIRECTION.FrontLeft);
 			character.Direction = direction;
 		}
-		animeManager.Play(CharaAnime.Jump2, null, loop: false);
+		animeManager.Play(CharaAnime.Jump2, null);
 		float limit = animeManager.GetAnimeLength(CharaAnime.Jump2);
 		float now = 0f;
 		while (now < limit)
@@ -187,7 +187,7 @@ public class CharacterState_Decoparts_StepLadder : CharacterState_DecopartsBase
 		}
 		// Snaps to the exact entry point, since the walk-off afterwards starts from it.
 		SetPosition(m_EntryPos);
-		PlayAnimeAsync(CharaAnime.Jump3, loop: false);
+		PlayAnimeAsync(CharaAnime.Jump3);
 		yield return null;
 	}
 }

@@ -31,7 +31,7 @@ public class CharacterState_Decoparts_StreetStall : CharacterState_DecopartsBase
 		// fields.
 		if ((Object)(object)m_Decoparts != (Object)null && m_Params != null)
 		{
-			m_Decoparts.SetActiveFood(flag: false);
+			m_Decoparts.SetActiveFood(false);
 			m_Decoparts.Release(this, m_Params);
 			m_Decoparts.Finish(m_Params);
 		}
@@ -79,7 +79,7 @@ public class CharacterState_Decoparts_StreetStall : CharacterState_DecopartsBase
 		}
 		if (_GetPartner() == null)
 		{
-			PlayAnimeAsync(CharaAnime.Heartbroken, 3, loop: false);
+			PlayAnimeAsync(CharaAnime.Heartbroken, 3);
 			yield return null;
 		}
 	}
@@ -134,39 +134,39 @@ public class CharacterState_Decoparts_StreetStall : CharacterState_DecopartsBase
 			partner = _GetPartner();
 			m_Food = m_Params.food;
 			m_ObjManager = m_Params.objManager;
-			SetDirection(lr: true);
+			SetDirection(true);
 			animeManager.PlayLoop(CharaAnime.Wait);
 			yield return null;
 			m_Food.animation.Stop();
 			WaitForSecond(2f);
 			yield return null;
-			m_Decoparts.SetActiveFood(flag: true);
+			m_Decoparts.SetActiveFood(true);
 			// The "___turn" suffix picks the eat clip for the unturned layout.
 			m_Food.animation.Play(m_ObjManager.HasTurned ? m_Food.EatAnimNames[0] : (m_Food.EatAnimNames[0] + "___turn"));
-			PlayAnimeAsync(CharaAnime.EatFood, loop: false);
+			PlayAnimeAsync(CharaAnime.EatFood);
 			yield return null;
 			PlayLoop(CharaAnime.EatFoodWait);
 			WaitForSecondWithRequestingAbort(Random.Range(m_Params.minEatInterval, m_Params.maxEatInterval));
 			yield return null;
 			m_Food.animation.Play(m_ObjManager.HasTurned ? m_Food.EatAnimNames[0] : (m_Food.EatAnimNames[0] + "___turn"));
-			PlayAnimeAsync(CharaAnime.EatFood, loop: false);
+			PlayAnimeAsync(CharaAnime.EatFood);
 			yield return null;
 			PlayLoop(CharaAnime.EatFoodWait);
 			WaitForSecondWithRequestingAbort(Random.Range(m_Params.minEatInterval, m_Params.maxEatInterval));
 			yield return null;
 			m_Food.animation.Play(m_ObjManager.HasTurned ? m_Food.EatAnimNames[0] : (m_Food.EatAnimNames[0] + "___turn"));
-			PlayAnimeAsync(CharaAnime.EatFood, loop: false);
+			PlayAnimeAsync(CharaAnime.EatFood);
 			yield return null;
 			PlayLoop(CharaAnime.EatFoodWait);
 			WaitForSecondWithRequestingAbort(Random.Range(m_Params.minEatInterval, m_Params.maxEatInterval));
 			yield return null;
 			m_Food.animation.Play(m_ObjManager.HasTurned ? m_Food.EatAnimNames[0] : (m_Food.EatAnimNames[0] + "___turn"));
-			PlayAnimeAsync(CharaAnime.EatFood, loop: false);
+			PlayAnimeAsync(CharaAnime.EatFood);
 			yield return null;
 			PlayLoop(CharaAnime.EatFoodWait);
 			WaitForSecondWithRequestingAbort(Random.Range(m_Params.minEatInterval, m_Params.maxEatInterval));
 			yield return null;
-			m_Decoparts.SetActiveFood(flag: false);
+			m_Decoparts.SetActiveFood(false);
 			PlayLoop(CharaAnime.Wait);
 			WaitForSecondWithRequestingAbort(Random.Range(m_Params.minEatInterval, m_Params.maxEatInterval));
 			yield return null;
@@ -193,7 +193,7 @@ public class CharacterState_Decoparts_StreetStall : CharacterState_DecopartsBase
 				actionTimer -= deltaTime;
 				if (actionTimer < 0f)
 				{
-					animeManager.Play(CharaAnime.GladMute2, 3, null, loop: false);
+					animeManager.Play(CharaAnime.GladMute2, 3, null);
 					yield return null;
 					actionTimer = m_Decoparts.waitActionInterval;
 				}
@@ -210,12 +210,12 @@ public class CharacterState_Decoparts_StreetStall : CharacterState_DecopartsBase
 		}
 		else if (Random.Range(0, 100) < 60)
 		{
-			PlayAnimeAsync(CharaAnime.GladMute, 3, loop: false);
+			PlayAnimeAsync(CharaAnime.GladMute, 3);
 			yield return null;
 		}
 		else
 		{
-			PlayAnimeAsync(CharaAnime.FarmCare, loop: false);
+			PlayAnimeAsync(CharaAnime.FarmCare);
 			yield return null;
 		}
 	}

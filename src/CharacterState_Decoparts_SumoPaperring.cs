@@ -151,12 +151,12 @@ public class CharacterState_Decoparts_SumoPaperring : CharacterState_DecopartsBa
             {
                 if (!loseFlag)
                 {
-                    PlayAnimeAsync(CharaAnime.GladMute2, 2, loop: false);
+                    PlayAnimeAsync(CharaAnime.GladMute2, 2);
                     yield return null;
                 }
                 else
                 {
-                    PlayAnimeAsync(CharaAnime.Angry, loop: false);
+                    PlayAnimeAsync(CharaAnime.Angry);
                     yield return null;
                 }
                 break;
@@ -221,12 +221,12 @@ public class CharacterState_Decoparts_SumoPaperring : CharacterState_DecopartsBa
             {
                 if (!loseFlag)
                 {
-                    PlayAnimeAsync(CharaAnime.Glad, 2, loop: false);
+                    PlayAnimeAsync(CharaAnime.Glad, 2);
                     yield return null;
                 }
                 else
                 {
-                    PlayAnimeAsync(CharaAnime.Angry, loop: false);
+                    PlayAnimeAsync(CharaAnime.Angry);
                     yield return null;
                 }
                 break;

@@ -606,4 +606,22 @@ public class CharacterState_Decoparts_SumoRing : CharacterState_DecopartsBase
 
 		return p;
 	}
+
+	/// <summary>
+	/// A cat's voice, or nothing (40%).
+	/// </summary>
+	void PlayRandomCatVoice()
+	{
+		int nRand = UnityEngine.Random.Range(0, 100);
+		if (nRand < 40) {
+		} else if (nRand <= 55) {
+			EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.CatVoice1);
+		} else if (nRand <= 70) {
+			EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.CatVoice2);
+		} else if (nRand <= 85) {
+			EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.CatVoice3);
+		} else {
+			EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.CatVoice4);
+		}
+	}
 }

@@ -100,7 +100,7 @@ public class CharacterState_Decoparts_SwingTire : CharacterState_DecopartsBase
 		yield return null;
 
 		//寝っ転がる
-		if(routineParam.actionType == SwingTire.ACTION_TYPE.LAY)
+		if(routineParam.actionType == SwingTire.ActionType.Sit)
 		{
 			//進入点と着地点で左右判定(進入点のXが小さいなら右、それ以外は左)
 			Character.DIRECTION sitDirection = (fromPosition.x < toPosition.x) ? Character.DIRECTION.RIGHT : Character.DIRECTION.LEFT;

@@ -152,7 +152,7 @@ public class CharacterState_Decoparts_TallHouse : CharacterState_DecopartsBase
         yield return new WaitForSeconds(0.5f);
 
         // ドアを自動で開く
-        m_Decoparts.RequestLockAnimation();
+        m_Decoparts.RequestLockAnimation(true);
         while( m_Decoparts.IsAnimating() ){
             yield return null;
         }
@@ -199,7 +199,7 @@ public class CharacterState_Decoparts_TallHouse : CharacterState_DecopartsBase
             yield return null;
         }
 
-        m_Decoparts.RequestLockAnimation();
+        m_Decoparts.RequestLockAnimation(true);
         // Waits until the house allows leaving, then the lock is released once the door has closed
         // behind the character.
         while( m_Decoparts.IsAnimating() || !m_Decoparts.CanExitRoom() ){

@@ -115,7 +115,7 @@ public class CharacterState_Decoparts_ThemeParkParadeStagePerfomer : CharacterSt
 
         if (!RequestingAbort())
         {
-            ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.ad(objManager));
+            ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.TargetParam(objManager));
             QuitCurrentState();
         }
     }
@@ -134,7 +134,7 @@ public class CharacterState_Decoparts_ThemeParkParadeStagePerfomer : CharacterSt
         {
             if (!RequestingAbort())
             {
-                ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.ad(objManager));
+                ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.TargetParam(objManager));
                 yield return null;
             }
             QuitCurrentState();

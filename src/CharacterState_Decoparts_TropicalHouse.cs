@@ -72,7 +72,7 @@ public class CharacterState_Decoparts_TropicalHouse : CharacterState_DecopartsBa
 			// than playing the leave reaction.
 			if (!this.exit)
 			{
-				character.ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.ad(objManager, null), false);
+				character.ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.TargetParam(objManager, null), false);
 
 				yield return null;
 				Exit();

@@ -85,7 +85,7 @@ public class CharacterState_Decoparts_Turret3 : CharacterState_DecopartsBase
 			// hands over to GotoDecoparts.
 			if (!exit)
 			{
-				character.ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.ad(objManager));
+				character.ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.TargetParam(objManager));
 				yield return null;
 				Exit();
 				yield return null;

@@ -74,7 +74,7 @@ public class CharacterState_Decoparts_TurretVisitor3 : CharacterStateBase
 			PlayAnimeAsync(CharaAnime.GladMute, 2);
 			yield return null;
 			character.Direction = ((!(entryPosition.x > actionPosition.x)) ? Character.DIRECTION.Back : Character.DIRECTION.BackRight) | Character.DIRECTION.Back;
-			GotoRunningLiner(exitPosition, forward: false, followLookDirection: true);
+			GotoRunningLiner(exitPosition, false, followLookDirection: true);
 			yield return null;
 		}
 		else if (isAbort || m_Decoparts == null)
@@ -92,7 +92,7 @@ public class CharacterState_Decoparts_TurretVisitor3 : CharacterStateBase
 		PlayAnimeAsync(CharaAnime.Angry);
 		yield return null;
 		character.Direction = ((!(entryPosition.x > actionPosition.x)) ? Character.DIRECTION.Back : Character.DIRECTION.BackRight) | Character.DIRECTION.Back;
-		GotoRunningLiner(exitPosition, forward: false, followLookDirection: true);
+		GotoRunningLiner(exitPosition, false, followLookDirection: true);
 		yield return null;
 	}
 }

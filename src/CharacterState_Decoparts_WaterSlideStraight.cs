@@ -139,7 +139,7 @@ public class CharacterState_Decoparts_WaterSlideStraight : CharacterState_Decopa
                 character.ChangeState
                     (
                      CharacterState.GotoDecoparts,
-                     new CharacterState_GotoDecoparts.ad(objManager, null),
+                     new CharacterState_GotoDecoparts.TargetParam(objManager, null),
                      false
                     );
                 yield return null;

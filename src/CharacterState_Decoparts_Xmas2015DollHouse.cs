@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using UnityEngine;
+using Random = UnityEngine.Random;
 
 /// <summary>
 /// Character state for one visit to an Xmas2015DollHouse. The visit enters through the door, runs
@@ -201,10 +202,10 @@ public class CharacterState_Decoparts_Xmas2015DollHouse : CharacterState_Decopar
                 case 1:
                 case 2:
                 case 3:
-                    PlayAnimeAsync(CharaAnime.Kone, syncTime: 2);
+                    PlayAnimeAsync(CharaAnime.Kone, 2);
                     break;
                 default:
-                    PlayAnimeAsync(CharaAnime.Wait, syncTime: 3);
+                    PlayAnimeAsync(CharaAnime.Wait, 3);
                     break;
             }
 
@@ -298,10 +299,10 @@ public class CharacterState_Decoparts_Xmas2015DollHouse : CharacterState_Decopar
                 case 0:
                 case 1:
                 case 2:
-                    PlayAnimeAsync(CharaAnime.Sing, syncTime: 4);
+                    PlayAnimeAsync(CharaAnime.Sing, 4);
                     break;
                 default:
-                    PlayAnimeAsync(CharaAnime.Wait, syncTime: 3);
+                    PlayAnimeAsync(CharaAnime.Wait, 3);
                     break;
             }
 
@@ -429,7 +430,7 @@ public class CharacterState_Decoparts_Xmas2015DollHouse : CharacterState_Decopar
                         yield return null;
                         break;
                     default:
-                        PlayAnimeAsync(CharaAnime.SitShake, syncTime: 4);
+                        PlayAnimeAsync(CharaAnime.SitShake, 4);
                         yield return null;
                         break;
                 }
@@ -626,15 +627,15 @@ public class CharacterState_Decoparts_Xmas2015DollHouse : CharacterState_Decopar
                 case 3:
                 case 4:
                 case 5:
-                    PlayAnimeAsync(CharaAnime.Sing, syncTime: 4);
+                    PlayAnimeAsync(CharaAnime.Sing, 4);
                     break;
                 case 1:
                 case 6:
-                    PlayAnimeAsync(CharaAnime.Dance, syncTime: 2);
+                    PlayAnimeAsync(CharaAnime.Dance, 2);
                     break;
                 case 2:
                 case 7:
-                    PlayAnimeAsync(CharaAnime.Turn, syncTime: 3);
+                    PlayAnimeAsync(CharaAnime.Turn, 3);
                     break;
                 default:
                     animeManager.Play(CharaAnime.Wait);

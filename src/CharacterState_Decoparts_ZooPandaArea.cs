@@ -90,9 +90,9 @@ public class CharacterState_Decoparts_ZooPandaArea : CharacterState_DecopartsBas
 
 	private IEnumerator _GuestLeftAction()
 	{
-		GotoRunningLiner(m_Param.entryPoint, ignoreRestricedArea: false, isOnCenter: true);
+		GotoRunningLiner(m_Param.entryPoint, false, true);
 		yield return null;
-		GotoRunningLiner(m_Param.exitPoint, ignoreRestricedArea: false, isOnCenter: true);
+		GotoRunningLiner(m_Param.exitPoint, false, true);
 		yield return null;
 		if (m_Decoparts.IsTurned())
 		{
@@ -124,15 +124,15 @@ public class CharacterState_Decoparts_ZooPandaArea : CharacterState_DecopartsBas
 		CatVoice();
 		PlayAnimeAsync(CharaAnime.GladMute2, 2);
 		yield return null;
-		GotoRunningLiner(m_Param.entryPoint, ignoreRestricedArea: false, isOnCenter: true);
+		GotoRunningLiner(m_Param.entryPoint, false, true);
 		yield return null;
 	}
 
 	private IEnumerator _GuestRightAction()
 	{
-		GotoRunningLiner(m_Param.entryPoint, ignoreRestricedArea: false, isOnCenter: true);
+		GotoRunningLiner(m_Param.entryPoint, false, true);
 		yield return null;
-		GotoRunningLiner(m_Param.exitPoint, ignoreRestricedArea: false, isOnCenter: true);
+		GotoRunningLiner(m_Param.exitPoint, false, true);
 		yield return null;
 		if (m_Decoparts.IsTurned())
 		{
@@ -162,13 +162,13 @@ public class CharacterState_Decoparts_ZooPandaArea : CharacterState_DecopartsBas
 		CatVoice();
 		PlayAnimeAsync(CharaAnime.GladMute2, 2);
 		yield return null;
-		GotoRunningLiner(m_Param.entryPoint, ignoreRestricedArea: false, isOnCenter: true);
+		GotoRunningLiner(m_Param.entryPoint, false, true);
 		yield return null;
 	}
 
 	private IEnumerator _PandaLeftAction()
 	{
-		GotoRunningLiner(m_Param.entryPoint, ignoreRestricedArea: false, isOnCenter: true);
+		GotoRunningLiner(m_Param.entryPoint, false, true);
 		yield return null;
 		// The last step to the feeding spot is not normalized, so the cat stands exactly on
 		// exitPoint beside the panda.
@@ -223,13 +223,13 @@ public class CharacterState_Decoparts_ZooPandaArea : CharacterState_DecopartsBas
 		CatVoice();
 		PlayAnimeAsync(CharaAnime.GladMute2, 2);
 		yield return null;
-		GotoRunningLiner(m_Param.entryPoint, ignoreRestricedArea: false, isOnCenter: true);
+		GotoRunningLiner(m_Param.entryPoint, false, true);
 		yield return null;
 	}
 
 	private IEnumerator _PandaRightAction()
 	{
-		GotoRunningLiner(m_Param.entryPoint, ignoreRestricedArea: false, isOnCenter: true);
+		GotoRunningLiner(m_Param.entryPoint, false, true);
 		yield return null;
 		GotoRunningLinerNoNormalize(m_Param.exitPoint);
 		yield return null;
@@ -263,7 +263,7 @@ public class CharacterState_Decoparts_ZooPandaArea : CharacterState_DecopartsBas
 		m_Decoparts.PandaBigRightClear();
 		PlayAnimeAsync(CharaAnime.GladMute2, 2);
 		yield return null;
-		GotoRunningLiner(m_Param.entryPoint, ignoreRestricedArea: false, isOnCenter: true);
+		GotoRunningLiner(m_Param.entryPoint, false, true);
 		yield return null;
 	}
 
@@ -272,7 +272,7 @@ public class CharacterState_Decoparts_ZooPandaArea : CharacterState_DecopartsBas
 		// The cat lands 0.4 above the seat, then settles down onto it over 0.2 seconds, and rises
 		// the same 0.4 before jumping back off.
 		Vector3 sit = new Vector3(0f, 0.4f, 0f);
-		GotoRunningLiner(m_Param.entryPoint, ignoreRestricedArea: false, isOnCenter: true);
+		GotoRunningLiner(m_Param.entryPoint, false, true);
 		yield return null;
 		if (m_Decoparts.IsTurned())
 		{
@@ -332,7 +332,7 @@ public class CharacterState_Decoparts_ZooPandaArea : CharacterState_DecopartsBas
 	private IEnumerator _SitDownRightAction()
 	{
 		Vector3 sit = new Vector3(0f, 0.4f, 0f);
-		GotoRunningLiner(m_Param.entryPoint, ignoreRestricedArea: false, isOnCenter: true);
+		GotoRunningLiner(m_Param.entryPoint, false, true);
 		yield return null;
 		if (m_Decoparts.IsTurned())
 		{

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 
 using UnityEngine;
+using Random = UnityEngine.Random;
 
 /// <summary>
 /// Free-roaming hot spring visit: walk to the spring, jump in, sit and splash for 10 to 15 seconds,

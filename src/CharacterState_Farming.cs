@@ -68,7 +68,7 @@ public class CharacterState_Farming : CharacterStateBase
             for (int i = 0; i < nonWateredField.Count; i++)
             {
                 var field = nonWateredField[i];
-                if (field.m_State != FieldManager.eState.Grow)
+                if (field.m_State != FieldManager.FieldState.Grow)
                 {
                     // Fields that stopped growing are dropped; i-- keeps the loop from skipping
                     // the next entry.
@@ -118,7 +118,7 @@ public class CharacterState_Farming : CharacterStateBase
             }
             yield return null;
 
-            if (currentTargetField.m_State == FieldManager.eState.Grow)
+            if (currentTargetField.m_State == FieldManager.FieldState.Grow)
             {
                 RunAsyncAndBlockedResume(Watering(currentTargetField));
                 yield return null;
@@ -126,7 +126,7 @@ public class CharacterState_Farming : CharacterStateBase
             UnregisterMoveTarget();
             // With a single field still growing, the cat waters it again from the other side,
             // passing 2 units above it.
-            if (currentTargetField.m_State == FieldManager.eState.Grow && fieldSet.Count == 1)
+            if (currentTargetField.m_State == FieldManager.FieldState.Grow && fieldSet.Count == 1)
             {
                 var basePosition = currentTargetField.transform.localPosition;
                 var up = basePosition + new Vector3(0, 2);

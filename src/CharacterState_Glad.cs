@@ -1,4 +1,5 @@
 using System.Collections;
+using UnityEngine;
 
 public class CharacterState_Glad : CharacterStateBase
 {

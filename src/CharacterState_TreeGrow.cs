@@ -28,8 +28,8 @@ public class CharacterState_TreeGrow : CharacterStateBase
     private static bool _IsGrowingState(TreeManager tree)
     {
         TreeManager.TreeState treeState = tree.m_State;
-        // Relies on the enum order: every state from 非発芽状態 to 成長準備完了 counts as growing.
-        return TreeManager.TreeState.非発芽状態 <= treeState && treeState <= TreeManager.TreeState.成長準備完了;
+        // Relies on the enum order: every state from Step1 to Step3 counts as growing.
+        return TreeManager.TreeState.Step1 <= treeState && treeState <= TreeManager.TreeState.Step3;
     }
 
     public override IEnumerator Routine(object param, bool resumed)

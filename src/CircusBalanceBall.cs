@@ -27,6 +27,7 @@ public class CircusBalanceBall : DecopartsManager
 	{
 		BALL,
 		COMA,
+		PANDA = BALL,
 	}
 	#endregion
 

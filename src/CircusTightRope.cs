@@ -13,6 +13,7 @@ public class CircusTightRope : DecopartsManager {
 		ACTOR,
 		WAITVISITOR,
 		END,
+		NORMAL = ACTOR,
 	}
 
 	public enum ActionType {

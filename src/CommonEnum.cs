@@ -233,6 +233,8 @@ public enum ShopType
 	PUZZLE_PIECE = 34,
 	CDP_MAIN = 35,
 	CDP_SUB = 36,
+	CONSUME = 37,
+	AD_BONUS = 38,
 	//常に最後
 	MAX
 }

@@ -11,7 +11,8 @@ public class DeckHouse : DecopartsManager
 	public enum DecoType
 	{
 		NORMAL_DECK,
-		FESLOGHOUSE
+		FESLOGHOUSE,
+		DECKHOUSE = NORMAL_DECK,
 	}
 
 	[Serializable]

@@ -10,7 +10,8 @@ public class DecoFloat : DecopartsManager
 	{
 		Pull,
 		Cheer,
-		Jump
+		Jump,
+		Ride = Pull,
 	}
 
 	public class RoutineParam

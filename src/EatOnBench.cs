@@ -13,7 +13,8 @@ public class EatOnBench : DecopartsManager {
         DANGO,
         SUIKA,
         BBQ,
-        NONE
+        NONE,
+        CAKE = DANGO,
     };
     [SerializeField]
     private EatType m_eatType;

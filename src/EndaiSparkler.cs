@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using Random = UnityEngine.Random;
 
 
 
@@ -161,6 +162,7 @@ public class EndaiSparkler : DecopartsManager {
     public enum ActionType {
         Sit,
         Dive,
+        Sitdown = Sit,
     }
 
     protected override void Awake() {

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Drarivan;
 using Drarivan.Models;
+using UnityEngine;
 
 // -------------------------------------------
 // # イベント(暫定版)

@@ -32,12 +32,12 @@ public class EventOrderTimer : GrowMeterObjBase
 
 	public override long GetRestTime()
 	{
-		return m_parent.GetWaitTime();
+		return (long)m_parent.GetWaitTime();
 	}
 
 	public override long GetGrowTime()
 	{
-		return m_parent.GetWaitMaxTime();
+		return (long)m_parent.GetWaitMaxTime();
 	}
 
 	public override void OnUseRuby()

@@ -202,7 +202,7 @@ public class ExtendBuildingObject : MonoBehaviour {
                 yield return new WaitForSeconds(1.0f);
             }
 
-            CharacterState_GateNyan.Param param = new CharacterState_GateNyan.Param();
+            CharacterState_GateNyan.WorkParam param = new CharacterState_GateNyan.WorkParam();
             param.extendCharacterId = charaId;
             param.extendBuildingObject = this;
             param.toCheckPoints = toCheckPoints;

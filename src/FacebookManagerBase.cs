@@ -6,11 +6,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-public enum FriendGroup
-{
-    可邀請的朋友,
-    遊戲中好友
-}
 public class FacebookManagerBase : MonoBehaviour, IFacebookManager
 {
     #region Variables
@@ -988,6 +983,14 @@ public class FacebookManagerBase : MonoBehaviour, IFacebookManager
         FriendInfo friendInfo;
         FriendGroupDict[group].TryGetValue(facebook_id, out friendInfo);
         return friendInfo;
+    }
+
+    /// <summary>
+    /// A friend's picture has loaded. Each friend's picture reaches its FriendInfo through the info's
+    /// own callback (LoadTextureFromList), so nothing more is done with it here.
+    /// </summary>
+    public virtual void FriendPictureCallback(Texture obj)
+    {
     }
 
     void OnResponse_GetAccountFriend(object obj)

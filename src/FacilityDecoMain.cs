@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using DynamicAtlas;
 using UnityEngine;
+using Drarivan;
 
 /// <summary>
 /// 施設装飾

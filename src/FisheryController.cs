@@ -81,6 +81,10 @@ public class FisheryController : MonoBehaviour
     void Awake()
     {
         sInstance = this;
+        // Tables the scene does not hand in are the shipped ones (Resources/<table>.param).
+        if (m_FisheryBoatParam == null) m_FisheryBoatParam = Resources.Load<FisheryBoatParam>("FisheryBoatParam.param");
+        if (m_FisheryRouteParam == null) m_FisheryRouteParam = Resources.Load<FisheryRouteParam>("FisheryRouteParam.param");
+        if (m_FisheryResultParam == null) m_FisheryResultParam = Resources.Load<FisheryResultParam>("FisheryResultParam.param");
     }
 	
     /// <summary>

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using Random = UnityEngine.Random;
 
 public class FishingController : MonoBehaviour {
 
@@ -267,6 +268,13 @@ public class FishingController : MonoBehaviour {
 	void Awake()
 	{
 		sInstance = this;
+		// Tables the scene does not hand in are the shipped ones (Resources/<table>.param).
+		if (fishMoveParam == null) fishMoveParam = Resources.Load<FishMoveParam>("FishMoveParam.param");
+		if (fishFightParam == null) fishFightParam = Resources.Load<FishFightParam>("FishFightParam.param");
+		if (fishBaitParam == null) fishBaitParam = Resources.Load<FishingBaitParam>("FishingBaitParam.param");
+		if (fishParams == null) fishParams = Resources.Load<FishListParam>("FishListParam.param");
+		if (fishRodParam == null) fishRodParam = Resources.Load<FishingRodParam>("FishingRodParam.param");
+		if (fishingLevelParam == null) fishingLevelParam = Resources.Load<FishingLevelParam>("FishingLevelParam.param");
 
 		_SetUpGameObjects();
 	}

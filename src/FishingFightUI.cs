@@ -110,6 +110,10 @@ public class FishingFightUI : MonoBehaviour
         }
         this.transform.FindChild("FishGauge").gameObject.SetActive(false);
     }
+    public void SetFishGauge(float rate)
+    {
+        m_FishGauge.scale = new Vector2(rate, 1.0f);
+    }
 
     float m_AllAttackPointBefore = 1.0f;
     float m_AllAttackPointAfter = 1.0f;

@@ -11,7 +11,8 @@ public class Fountain3 : DecopartsManager
 		SitAround = 0,
 		PlayInPool = 1,
 		Sleep = 2,
-		Stand = 3
+		Stand = 3,
+		Sit = SitAround,
 	}
 
 	public class RoutineParam

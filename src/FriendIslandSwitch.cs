@@ -33,6 +33,9 @@ public class FriendIslandSwitch : MonoBehaviour
 	bool m_isLoadSecondMap = false;
 	float m_loadProgress = 0;
 	GameObject m_openingSecond = null;
+	// The friend's island's marks, shown once the island's UI is up.
+	bool m_alreadyLike = false;
+	bool m_alreadyFriend = false;
 
 	void Awake()
 	{
@@ -280,8 +283,8 @@ public class FriendIslandSwitch : MonoBehaviour
 					FriendIslandController.IsFunassyi = result.isFunassyi;
 					FriendIslandController.s_subData = result.subData;
 
-					UIController.sInstance.SetAlreadyLike(result.alreadyLike);
-					UIController.sInstance.SetAlreadyFriend(result.alreadyFriend);
+					m_alreadyLike = result.alreadyLike;
+					m_alreadyFriend = result.alreadyFriend;
 				}
 			} else {
 				isNoData = true;
@@ -316,8 +319,8 @@ public class FriendIslandSwitch : MonoBehaviour
 					FriendIslandController.IsFunassyi = result.isFunassyi;
 					FriendIslandController.s_subData = result.subData;
 
-					UIController.sInstance.SetAlreadyLike(result.alreadyLike);
-					UIController.sInstance.SetAlreadyFriend(result.alreadyFriend);
+					m_alreadyLike = result.alreadyLike;
+					m_alreadyFriend = result.alreadyFriend;
 				} else {
 					UIController.OpenNetworkErrorDialog(result.error, null);
 					errorCode = ISLAND_LOAD_ERROR.LOAD_ERROR;
@@ -414,6 +417,11 @@ public class FriendIslandSwitch : MonoBehaviour
 			loadingMeter.SetMeter(per);
 			yield return null;
 		} while (!loadOperation.isDone);
+
+		if (FriendIslandController.In()) {
+			UIController.sInstance.SetAlreadyLike(m_alreadyLike);
+			UIController.sInstance.SetAlreadyFriend(m_alreadyFriend);
+		}
 
 		yield return null;
 

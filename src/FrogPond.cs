@@ -14,6 +14,7 @@ public class FrogPond : DecopartsManager
 	{
 		Sit,
 		Stand,
+		SIT_AND_WATCH = Sit,
 	};
 
 	public class RoutineParam

@@ -9,6 +9,7 @@ public class Fujisan2 : DecopartsManager
 {
 	public enum MoveType{
 		Slide,
+		AUTO,
 	}
 	[Serializable]
 	public class Route : ICloneable{

@@ -12,6 +12,7 @@ public class FunassyiFountain : DecopartsManager
 		SitAround,		// 噴水に座る
 		PlayInPool,     // プールに入る
 		JumpAndPose,	// 噴水から飛び出す
+		Sit = SitAround,
 	}
 
 	public class RoutineParam

@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using UnityEngine;
+using Random = UnityEngine.Random;
 
 
 /// <summary>

@@ -503,7 +503,7 @@ public partial class GameController : MonoBehaviour
 		} else if (item == ItemList.FLOWERBED) {
 			gObil.transform.parent = m_FlowerBedBox.transform;
 		} else if (item == ItemList.FACILITYENHANCER) {
-			gObil.transform.parent = m_FacilityEnhancerBox.transform;
+			gObil.transform.parent = FacilityEnhancerBox.transform;
 		}else if (TouchController.IsFacility(item.ToString())) {
             gObil.transform.parent = FacilityBox.gameObject.transform;
 		} else if (TouchController.IsFacilityDeco(item.ToString())) {
@@ -581,7 +581,7 @@ public partial class GameController : MonoBehaviour
             MapController.sInstance.GetMapGrid(objManager.m_Coord).m_MapPoint.y - 10.0f);
 	}
 
-	public ObjectManager GenerateCDP(ItemList item, List<ItemList> subObjects, List<ItemList> notEnough, bool hasTurned)
+	public ObjectManager GenerateCDP(ItemList item, List<ItemList> subObjects, List<ItemList> notEnough, bool hasTurned = false)
 	{
 		Vector2Int coord = Vector2Int.minValue;
 		m_TouchController.CheckNearPoint(m_MainCamera.transform.position, out coord);
@@ -650,7 +650,7 @@ public partial class GameController : MonoBehaviour
 		}
 	}
 
-	public void RegenerateCDPSub(CustomDecoPartsObject cdp, ItemList item, List<ItemList> subObjects, bool hasTurned)
+	public void RegenerateCDPSub(CustomDecoPartsObject cdp, ItemList item, List<ItemList> subObjects, bool hasTurned = false)
 	{
 		// Parts already attached are returned to the inventory before rebuilding, then the new
 		// parts are deducted, so the net count changes only by the difference.

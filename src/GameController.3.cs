@@ -450,6 +450,7 @@ public partial class GameController : MonoBehaviour
 
     private void CreateSceneObjects()
     {
+        MapSet();
     }
 
     public void MapSet()
@@ -517,10 +518,7 @@ public partial class GameController : MonoBehaviour
                                 mapGrid.m_TileType = (int)TILE.VIRTUAL;
                             }
 
-                            // This break leaves the whole grid loop, not just this block. Every
-                            // coordinate after the first staircase cell goes unprocessed while the
-                            // staircase is closed.
-                            break;
+                            continue;
                         }
                     }
                 }
@@ -644,7 +642,7 @@ public partial class GameController : MonoBehaviour
                     else if (m_ItemList.Param[itemIndex].ShopType == ShopType.CDP_MAIN)
                     {
                         ObjectManager obj = CreateItemObject(itemObj, itemIndex, coord, itemName);
-                        List<Decoration> subs = CDPBox.GetSubObjects(coord);
+                        List<ItemList> subs = CDPBox.GetSubObjects(coord);
                         // A main custom deco part with no saved sub objects is removed from the
                         // map, and its save data and object are destroyed. Only parts that have
                         // data join ObjectList.

@@ -6,7 +6,8 @@ public class HotSpring16MassageChair : DecopartsManager
 	{
 		IN = 0,
 		
-		NUM
+		NUM,
+		IN1 = IN,
 	}
 	
 	[System.Serializable]

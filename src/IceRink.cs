@@ -43,6 +43,7 @@ public class IceRink : DecopartsManager
     {
         SKATE,
         PANIC,
+        SKIP = SKATE,
     }
 
     public class RoutineParam

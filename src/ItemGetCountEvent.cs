@@ -14,6 +14,7 @@ public static class ItemGetCountEventUtil
         /// </summary>
         HALLOWEEN_2015,		// ハロウィンイベント報告		固定ID
         XMAS_2015,			// XMASイベント報告				固定ID
+        ORNAMENT,
     }
 
 

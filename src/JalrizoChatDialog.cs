@@ -426,7 +426,7 @@ public class JalrizoChatDialog : MonoBehaviour
         Ray ray = m_UICamera.ScreenPointToRay(Input.mousePosition);
 
         // handle obj events
-        if (JalrizoScrollView.DetectTouch(m_UICamera, out hitInfo, out currentTouchPhase, out currentInputPosition, ref m_PrevInputPosition))
+        if (JalrizoScrollView.DetectTouch(m_UICamera, ref hitInfo, ref currentTouchPhase, ref currentInputPosition, ref m_PrevInputPosition))
         {
             if (currentTouchPhase == TouchPhase.Began)
             {
@@ -900,7 +900,7 @@ public class JalrizoChatDialog : MonoBehaviour
         msg.Content = text;
 
         DateTime nowDate = DateTime.Now.AddSeconds(UnityEngine.Random.Range(1, 3600));
-        ulong iNowDateTime = YoumeIMController.ToYoumeTimeStamp(nowDate);
+        int iNowDateTime = YoumeIMController.ToYoumeTimeStamp(nowDate);
         msg.CreateTime = iNowDateTime;
 
         YoumeIMController.I.AddMessageData(msg);
@@ -918,7 +918,7 @@ public class JalrizoChatDialog : MonoBehaviour
         msg.Duration = 10;
 
         DateTime nowDate = DateTime.Now.AddSeconds(UnityEngine.Random.Range(1, 3600));
-        ulong iNowDateTime = YoumeIMController.ToYoumeTimeStamp(nowDate);
+        int iNowDateTime = YoumeIMController.ToYoumeTimeStamp(nowDate);
         msg.CreateTime = iNowDateTime;
 
         YoumeIMController.I.AddMessageData(msg);

@@ -16,6 +16,11 @@ public enum ESlotPrefabType
   // FightingRoom
   FightingRoom = 3,
 
+  // The chat dialog's slot kinds: 1 + i my i-th text slot, 7 + i the others' i-th, then the voices.
+  ESPT_Undefine = 0,
+  ESPT_MyVoice = 13,
+  ESPT_OtherVoice = 14,
+
 }
 
 // 群組聊天室內的單一訊息slot結構

@@ -1,8 +1,5 @@
 using UnityEngine;
 
-//-----------------------define delegate-----------------------
-public delegate void OnScrollDownOverCB();
-public delegate void OnScrollUpOverCB();
 
 /// <summary>
 /// Drags m_ScrollObj along the axis set by m_ScrollState and keeps momentum after release. It eases

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using Random = UnityEngine.Random;
 
 /// <summary>
 /// マーモット避難マーモットベンチクラス
@@ -353,6 +354,33 @@ public partial class MarmotEventBench : DecopartsManager
     public void MarmotBenchSit()
     {
         StartCoroutine(_MarmotBenchSit());
+    }
+    IEnumerator _MarmotBenchGlad()
+    {
+        return _MarmotWork("_WORK_BENCH_GLAD_");
+    }
+    IEnumerator _MarmotBenchSit()
+    {
+        return _MarmotWork("_WORK_BENCH_SIT_");
+    }
+    // Plays the work's clip, from its start, on each marmot that has one, one marmot a frame.
+    IEnumerator _MarmotWork(string work)
+    {
+        foreach (Animation animation in m_MarmotAnimeList)
+        {
+            string anime = MARMOT_ANIME + work + animation.name;
+            if (objManager.HasTurned)
+            {
+                anime += "___turn";
+            }
+            if (animation.GetClip(anime) != null)
+            {
+                animation[anime].time = 0f;
+                animation[anime].speed = 1f;
+                animation.Play(anime);
+                yield return null;
+            }
+        }
     }
     /**
      * 前に撫で撫で

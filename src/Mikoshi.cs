@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using ResourceBundleInternal;
-using Decoparts;
+using static Decoparts;
 
 /// <summary>
 /// Shrine decoration that pets carry together; m_EnteringCount counts pets that entered and caps at

@@ -10,6 +10,7 @@ public class MiniStage : DecopartsManager
 	{
 		Funny,
 		Straight,
+		Turn = Funny,
 	}
 
 	public class RoutineParam

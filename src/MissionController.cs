@@ -462,7 +462,7 @@ public class MissionController
             }
 
             // タイプが不明なものは除く(パース出来なかったものが入っている)
-            if (model.missionType != MissionType._)
+            if (model.missionType != MissionType.NONE)
             { 
                 newMissionList.Add(model);
             }

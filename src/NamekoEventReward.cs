@@ -1,4 +1,5 @@
 using UnityEngine;
+using Random = UnityEngine.Random;
 using System.Collections.Generic;
 using System;
 
@@ -185,6 +186,9 @@ public class NamekoEventReward : DecopartsManager {
 	[SerializeField]
 	public List<ActionParam> m_ActionParamList;
 	private Dictionary<int, ACTION_TYPE> m_CachedActionPer;
+	/// <summary>Sounds a tap plays, one picked at random.</summary>
+	[SerializeField]
+	private List<SoundManager.SE> m_tapSEList;
 	
 	public override Vector3[] GetEntryPoints ()
 	{

@@ -143,7 +143,7 @@ public class NekocanItemDialog : DialogBase
                             case ItemList.RUBY:
                                 // A ruby reward reloads user data so the ruby balance refreshes.
                                 // Coins and other items trigger no reload.
-                                WebRequest.sInstance.GetUserData();
+                                WebRequest.sInstance.GetUserData(null, null);
                                 break;
                             default:
                                 break;

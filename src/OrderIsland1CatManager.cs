@@ -1,4 +1,5 @@
 using UnityEngine;
+using Random = UnityEngine.Random;
 using System.Collections.Generic;
 using System;
 using System.Linq;
@@ -634,7 +635,7 @@ public class OrderIsland1CatManager : OrderIsland1CharaManager
         UnVisitiCustomers.Clear();
 
         // 来店していない(1, 2)のCustomerIDを求める 
-        for (int i = (int)EventArgument.ECustomerType.ECT_Snoopy; i <= (int)EventArgument.ECustomerType.ECT_Barista; i++)
+        for (int i = (int)EventArgument.ECustomerType.ECT_Customer1; i <= (int)EventArgument.ECustomerType.ECT_Customer2; i++)
         {
             EventArgument.ECustomerType customer = (EventArgument.ECustomerType)i;
             if (VisitingCustomers.Contains(customer) == false)

@@ -341,7 +341,7 @@ public class OrderIsland1Character : MonoBehaviour
 
     private bool HideOption()
     {
-        if (m_CatManager.m_OrderEventType == ORDER_EVENT_TYPE.NONE)
+        if (m_CatManager.m_OrderEventType == EventArgument.EEventType.EET_None)
         {
             return false;
         }
@@ -407,7 +407,7 @@ public class OrderIsland1Character : MonoBehaviour
 
         State2 state = StateToState2(m_CharaState);
 
-        if (m_CatManager.m_OrderEventType == ORDER_EVENT_TYPE.NONE)
+        if (m_CatManager.m_OrderEventType == EventArgument.EEventType.EET_None)
         {
             result = m_AnimationTypes[(int)state][0];
         }

@@ -98,7 +98,7 @@ public class OrderLineDialog : DialogBase
 
 	public void TextureRelease()
 	{
-		_UnloadTexture();
+		CustomerManager.ReleaseCustomerPartsTexture();
 	}
 
 	public override void ButtonReleased(ButtonManager iButton)
@@ -407,7 +407,7 @@ public class OrderLineDialog : DialogBase
 			{
 				Debug.LogWarning("Invalid Order. Cat information is null.");
 			}
-			else if (item.GetCustomerId() == CustomerManager.Id.NONE)
+			else if (item.GetCustomerId() == Customer.CUSTOMER_ID.NONE)
 			{
 				Debug.LogWarning("Order dialog hasn't set cat information.");
 			}

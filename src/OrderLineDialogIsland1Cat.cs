@@ -638,7 +638,7 @@ public class OrderLineDialogIsland1Cat : OrderLineDialogBase
 		// Stops the cat animation before every return, so Update restarts it with the WAIT clip on
 		// the next frame.
 		this.m_CatAnimation.Stop();
-		if (cat_manager.m_OrderEventType == OrderIsland1CatManager.OrderEventType.NONE)
+		if (cat_manager.m_OrderEventType == EventArgument.EEventType.EET_None)
 		{
 			return false;
 		}
@@ -666,7 +666,7 @@ public class OrderLineDialogIsland1Cat : OrderLineDialogBase
 		string result = string.Empty;
 		// Maps other than the first and second give an empty name, which Update reports as an
 		// error.
-		if (PlayerController.sInstance.GetMapType() == MAP_TYPE.FISRT_MAP)
+		if (PlayerController.sInstance.GetMapType() == MAP_TYPE.FIRST_MAP)
 		{
 			result = this.m_Island1CharaManager.m_Character.GetAnimationName(animat_type, true);
 		}

@@ -765,7 +765,7 @@ public class PlayerController : MonoBehaviour
 	}
 
 	//所持アイテムの増減
-	public static bool AddItemCount(ItemList addItemKind, int addItemCount)
+	public static bool AddItemCount(ItemList addItemKind, int addItemCount = 1)
 	{
 	    if (addItemKind == ItemList.NONE)
         {

@@ -667,13 +667,13 @@ public class ProcessingFacilityUI : MonoBehaviour
 			// The button reads "cook" while nothing is waiting and "reserve" once anything is
 			// queued.
 			m_Infos[(int)CREATE_BUTTON_ID.FLORIST].m_CookButtonText.SetTextByKeyString (reservedItems.Count <= 0 ? "FACILITY_BUTTON_COOK" : "FACILITY_BUTTON_RESERVE", true);
-		} else if (m_FacilityManager.m_ProcessingFacilityId == (int)FACILITY_ID.JEWELRYFACTORY) {
+		} else if (m_FacilityManager.m_ProcessingFacilityId == (int)FACILITY_ID.JEWELRYSTUDIO) {
 			m_Infos[(int)CREATE_BUTTON_ID.JEWELRY].m_CookButtonText.SetTextByKeyString (reservedItems.Count <= 0 ? "FACILITY_BUTTON_COOK" : "FACILITY_BUTTON_RESERVE", true);
 		} else if (m_FacilityManager.m_ProcessingFacilityId == (int)FACILITY_ID.FISHBAITFACTORY) {
 			m_Infos [(int)CREATE_BUTTON_ID.SCOOP].m_CookButtonText.SetTextByKeyString (reservedItems.Count <= 0 ? "FACILITY_BUTTON_COOK" : "FACILITY_BUTTON_RESERVE", true);
 		} else {
 			m_Infos[(int)CREATE_BUTTON_ID.FACILITY].m_CookButtonText.SetTextByKeyString (reservedItems.Count <= 0 ? "FACILITY_BUTTON_COOK" : "FACILITY_BUTTON_RESERVE", true);
-			if (m_FacilityManager.m_ProcessingFacilityId == (int)FACILITY_ID.FISHINGFACILITY) {
+			if (m_FacilityManager.m_ProcessingFacilityId == (int)FACILITY_ID.SCOOPFACTORY) {
 				m_Infos[(int)CREATE_BUTTON_ID.FACILITY].m_CookButtonSprite.SetSprite (m_Infos[(int)CREATE_BUTTON_ID.FACILITY].m_CookButtonSprite.atlas, m_Infos[(int)CREATE_BUTTON_ID.FACILITY].m_CookButtonSprite.atlas.GetIndexByName ("kakou_btnIcon_scoop"));
 			} else {
 				m_Infos[(int)CREATE_BUTTON_ID.FACILITY].m_CookButtonSprite.SetSprite (m_Infos[(int)CREATE_BUTTON_ID.FACILITY].m_CookButtonSprite.atlas, m_Infos[(int)CREATE_BUTTON_ID.FACILITY].m_CookButtonSprite.atlas.GetIndexByName ("kakou_btnIcon"));
@@ -841,7 +841,7 @@ public class ProcessingFacilityUI : MonoBehaviour
 			m_MenuItemButton[num].GetComponent<FacilityButton>().ButtonUnSelect();
 			if (m_FacilityManager.m_ProcessingFacilityId == (int)FACILITY_ID.FLORIST) {
 				m_Infos [(int)CREATE_BUTTON_ID.FLORIST].m_GoodsInfromation.GetComponent<Animation> ().Play ("CloseDialog");
-			}else if(m_FacilityManager.m_ProcessingFacilityId == (int)FACILITY_ID.JEWELRYFACTORY){
+			}else if(m_FacilityManager.m_ProcessingFacilityId == (int)FACILITY_ID.JEWELRYSTUDIO){
 				m_Infos [(int)CREATE_BUTTON_ID.JEWELRY].m_GoodsInfromation.GetComponent<Animation> ().Play ("CloseDialog");
 			}else if(m_FacilityManager.m_ProcessingFacilityId == (int)FACILITY_ID.FISHBAITFACTORY){
 				m_Infos [(int)CREATE_BUTTON_ID.SCOOP].m_GoodsInfromation.GetComponent<Animation> ().Play ("CloseDialog");
@@ -867,9 +867,9 @@ public class ProcessingFacilityUI : MonoBehaviour
 			// The item uses NewWaitTime when this facility matches its NewFacilityId, and WaitTime
 			// otherwise.
 			if (ipl.Param[(int)m_TargetItem].NewFacilityId == facilityId) {
-				m_Infos[i].m_TargetTime.SetText( UIUtility.ConvertTime((int)ipl.Param[(int)m_TargetItem].NewWaitTime, languageFlag: true) );
+				m_Infos[i].m_TargetTime.SetText( UIUtility.ConvertTime((int)ipl.Param[(int)m_TargetItem].NewWaitTime, japaneseFlag: true) );
 			} else {
-				m_Infos [i].m_TargetTime.SetText (UIUtility.ConvertTime ((int)ipl.Param [(int)m_TargetItem].WaitTime, languageFlag: true));
+				m_Infos [i].m_TargetTime.SetText (UIUtility.ConvertTime ((int)ipl.Param [(int)m_TargetItem].WaitTime, japaneseFlag: true));
 			}
 		}
 
@@ -1045,7 +1045,7 @@ public class ProcessingFacilityUI : MonoBehaviour
 			if (Vector3.Distance (m_Infos [(int)CREATE_BUTTON_ID.FLORIST].m_GoodsInfromation.transform.localScale, Vector3.one) > 0) {
 				m_Infos [(int)CREATE_BUTTON_ID.FLORIST].m_GoodsInfromation.GetComponent<Animation> ().Play ("OpenDialog");
 			}
-		}else if(m_FacilityManager.m_ProcessingFacilityId == (int)FACILITY_ID.JEWELRYFACTORY){
+		}else if(m_FacilityManager.m_ProcessingFacilityId == (int)FACILITY_ID.JEWELRYSTUDIO){
 			if (Vector3.Distance (m_Infos [(int)CREATE_BUTTON_ID.JEWELRY].m_GoodsInfromation.transform.localScale, Vector3.one) > 0) {
 				m_Infos [(int)CREATE_BUTTON_ID.JEWELRY].m_GoodsInfromation.GetComponent<Animation> ().Play ("OpenDialog");
 			}

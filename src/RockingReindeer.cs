@@ -5,6 +5,7 @@ public class RockingReindeer : DecopartsManager
 	public enum ActionType
 	{
 		Sit,
+		IN = Sit,
 	}
 
 	/// <summary>

@@ -22,6 +22,7 @@ public class RopeClimbing : DecopartsManager {
 	{
 		LEFT = 0,
 		RIGHT,
+		Left = LEFT,
 	}
 
 	[System.Serializable]

@@ -12,6 +12,7 @@ public class RunningWheel : DecopartsManager
 	{
 		Run = 0,
 		Tumble = 1,
+		Sit = Run,
 	}
 
 	[System.Serializable]

@@ -162,6 +162,7 @@ public class RyuguBook : DecopartsManager
 		RYUGU,     // 竜宮の部屋
 		BEACH2,    // 浜辺2
 		NUM,
+		NONE = COVER,
 	}
 
 	/// <summary>

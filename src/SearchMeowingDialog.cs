@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using UnityEngine;
+using Random = UnityEngine.Random;
 
 /// <summary>
 /// Dialog that searches for nearby players by device location, lists them, and moves to a chosen

@@ -25,7 +25,7 @@ public class ServerParameterController : EL_Singleton<ServerParameterController>
 
 	void Start()
 	{
-		if(Application.loadedLevelName.Equals("Boot"))
+		if(Application.loadedLevelName.Equals("boot"))
 		{
 			StartCoroutine(this.StartLoadServerParameter());
 		}

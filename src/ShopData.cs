@@ -629,7 +629,7 @@ public class ShopData {
 
 			case ItemList.CRUISESHIP_EXTEND: {
 				// The cruise ship extend is sold out once the ship level reaches 2.
-				if(MapController.GetCruiseShipLevel(0) >= 2)
+				if((int)MapController.GetCruiseShipLevel(0) >= 2)
 				{
 					return true;
 				}

@@ -17,6 +17,7 @@ public class ShopItem : MonoBehaviour
 		SHOP_UNLOCKED,
 		SOLD_OUT,
 		SHOP_IN_BOX,
+		SHOP_UNLOCKED_IMPERMANENCE,
 	}
 
 	/// <summary>
@@ -874,9 +875,8 @@ public class ShopItem : MonoBehaviour
 		m_CachedExtendCruiseShipIcon.UISet();
 		
 		CruiseShipInfo.KIND level = MapController.GetCruiseShipLevel(0);
-		// At cruise ship level MIDDLE or above, the ship item is shown as sold out and cannot be
-		// tapped.
-		if ( level >= CruiseShipInfo.KIND.MIDDLE ) {
+		// At the ship's last level (MAX) the ship item is shown as sold out and cannot be tapped.
+		if ( level >= CruiseShipInfo.KIND.MAX ) {
 			m_InformationIcon.gameObject.SetActive(false);
 			m_InformationText.gameObject.SetActive(false);
 			m_subPriceIcon.gameObject.SetActive(false);

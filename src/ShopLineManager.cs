@@ -258,7 +258,7 @@ public class ShopLineManager : MonoBehaviour
 			// On the first map, only idle pooled characters are reused. Anywhere else a new
 			// visitor is always instantiated.
 			foreach (OrderIsland1CatManager cat in this.m_WaitCats) {
-				if (cat.m_Character.CharaState == OrderIsland1Character.State.DEFAULT) {
+				if (cat.m_Character.CharaState == OrderIsland1Character.State.WAITDEFAULT) {
 					returnCat = cat;
 					break;
 				}
@@ -836,7 +836,7 @@ public class ShopLineManager : MonoBehaviour
 			// Idle pooled first-map cats carry stale gift lists and are skipped. Each cat counts
 			// at most once, however many event items it holds.
 			if (PlayerController.sInstance.GetMapType() ==  MAP_TYPE.FIRST_MAP
-			    && cat.m_Character.m_CharaState == OrderIsland1Character.State.DEFAULT) {
+			    && cat.m_Character.m_CharaState == OrderIsland1Character.State.WAITDEFAULT) {
 				continue;
 			}
 

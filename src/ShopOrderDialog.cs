@@ -341,21 +341,21 @@ public class ShopOrderDialog : DialogBase
 			if (name == "Funassyi")
 			{
 				this.UIAnimation(ShopOrderDialog.AnimationType.tap.ToString(), iButton.transform, true);
-				int sendId4 = FunassyiSettings.I.GetSEOpenOrderDialog();
+				SoundManager.SE sendId4 = FunassyiSettings.I.GetSEOpenOrderDialog();
 				EL_Singleton<SoundManager>.GetInstance().Play(sendId4, -1);
 				return;
 			}
 			if (name == "Gachapin")
 			{
 				this.UIAnimation(ShopOrderDialog.AnimationType.tap.ToString(), iButton.transform, true);
-				int sendId5 = GachapinSettings.I.GetTapSEInOrderDialog();
+				SoundManager.SE sendId5 = GachapinSettings.I.GetTapSEInOrderDialog();
 				EL_Singleton<SoundManager>.GetInstance().Play(sendId5, -1);
 				return;
 			}
 			if (name == "Mukku")
 			{
 				this.UIAnimation(ShopOrderDialog.AnimationType.tap.ToString(), iButton.transform, true);
-				int sendId6 = MukkuSettings.I.GetTapSEInOrderDialog();
+				SoundManager.SE sendId6 = MukkuSettings.I.GetTapSEInOrderDialog();
 				EL_Singleton<SoundManager>.GetInstance().Play(sendId6, -1);
 				return;
 			}
@@ -1065,7 +1065,7 @@ public class ShopOrderDialog : DialogBase
 	{
 		// Returns false to fall back to the normal cat when the visitor has no event type or event
 		// customers are hidden.
-		if (cat.m_OrderEventType == OrderIsland1CharaManager.OrderEventType.EOET_Nothing) return false;
+		if (cat.m_OrderEventType == EventArgument.EEventType.EET_None) return false;
 		if (EventFunction.m_ShowEventCustomer == false) return false;
 		
 		this.ResetVisitorLooks();
@@ -1174,7 +1174,7 @@ public class ShopOrderDialog : DialogBase
 			if (name == "CynolorEventCat")
 			{
 				this.UIAnimation(ShopOrderDialog.AnimationType.tap.ToString(), iButton.transform, true);
-				int sendId = this.m_LastSetOrderCat.m_VoidId;
+				SoundManager.SE sendId = this.m_LastSetOrderCat.m_VoidId;
 				EL_Singleton<SoundManager>.GetInstance().Play(sendId, -1);
 				return;
 			}

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using com.adjust.sdk;
+using Drarivan;
 
 public class ShopReceiver : Singleton<ShopReceiver>
 {

@@ -8,6 +8,7 @@ public class SnoopyCampfire : DecopartsManager {
 		Cooking,
 		Waiting,
 		MAX,
+		Sitting = SitAround,
 	};
 
 	public class RoutineParam {

@@ -7,7 +7,8 @@ public class SnowBrickHouse : DecopartsManager {
 
 	public enum AnimeState {
 		EnteringHouse,
-		Sliding
+		Sliding,
+		GotoInHouse = EnteringHouse,
 	}
 
 	public class RoutineParam {

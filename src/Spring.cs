@@ -23,6 +23,7 @@ public class Spring : DecopartsManager {
 
 	public enum ActionType {
 		Sit,
+		Swing = Sit,
 	}
 
 	[SerializeField]

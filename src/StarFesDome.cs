@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 public class StarFesDome : DecopartsManager {
+	/// <summary>RoutineParam.type: 0 sits straight down, 1 walks the waypoints first.</summary>
+	public enum ActionType { SIT_ON }
 	public class RoutineParam {
 		public Vector3		entryPoint;	//!< 開始地点。
 		public Vector3		sitPoint;	//!< 座る地点。

@@ -9,7 +9,8 @@ public class StatueLook : DecopartsManager
     public enum ActionType
     {
         IN = 0,
-        NUM
+        NUM,
+        NORMAL = IN,
     }
 
     public class RoutineParam

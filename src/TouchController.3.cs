@@ -818,12 +818,6 @@ public partial class TouchController : MonoBehaviour {
         public ItemList Item { get; set; }
     }
 
-    public enum TouchState
-    {
-        Ready,
-        Pinch,
-        Slide,
-    };
 
     /// <summary>
     /// m_RubyPurchaseOKFlag is true only while MovingModeEnd runs, and the ruby flags are cleared

@@ -593,7 +593,7 @@ public class ToyFactory : DecopartsManager
     /// prm. With segments 5 and 6 and per 0.5 the value 5.5 lands 0.5 into the second segment, per2
     /// = 1/12.
     /// </summary>
-    public Vector3 GetBeltLinePos( float per, ref BeltLineParam prm )
+    public Vector3 GetBeltLinePos( float per, out BeltLineParam prm )
     {
         // ポイント間の距離
         float sum = 0f;

@@ -252,7 +252,7 @@ public class ToyTrampolinBig : DecopartsManager
 
             //---
             // 距離チェック
-            if (sq > this.ENTRY_DISTANCE_LIMIT_SQR)
+            if (sq > ENTRY_DISTANCE_LIMIT_SQR)
             {
                 continue;
             }

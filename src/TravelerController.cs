@@ -92,9 +92,9 @@ public class TravelerController : EL_Singleton<TravelerController>
             if(m_treasureParams == null)
             {
                 // Cached on first use, so treasures whose function note is unlocked later only
-                // show up after m_treasureParams is reset to null. Entries with an INVALID note
+                // show up after m_treasureParams is reset to null. Entries with no note (NONE)
                 // are always included.
-                m_treasureParams = m_masterData.Params.Where((data) => { return data.functionNote == EX2DNote.CommonNoteID.INVALID || FunctionController.I.IsFunctionUnlocked(data.functionNote); }).ToArray();
+                m_treasureParams = m_masterData.Params.Where((data) => { return data.functionNote == FunctionType.NONE || FunctionController.I.IsFunctionUnlocked(data.functionNote); }).ToArray();
             }
 
             return m_treasureParams;

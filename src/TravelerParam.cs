@@ -124,7 +124,7 @@ public class TravelerParam : OtherParamBase
 			if (m_chara.IsWorking() == false && m_chara.IsNextStateWorking() == false)
 			{
 				CharacterState_TravelerReturnIsland.au param = new CharacterState_TravelerReturnIsland.au();
-				if (PlayerController.I.GetMapType() == PlayerController.MapType.FIRST)
+				if (PlayerController.I.GetMapType() == MAP_TYPE.FIRST_MAP)
 				{
 					param.nearGrid = new Vector2Int(0, 18);
 					param.returnPos = TravelerController.FIRST_MAP_BASE_POS;

@@ -21,6 +21,7 @@ public class TropicalSpa : DecopartsManager
 		FOOT_BATH = 4,
 		NORMAL_SIT = 5,
 		NORMAL_SLEEP = 6,
+		GOTO = MOVE,
 	};
 	
 	[System.SerializableAttribute()]

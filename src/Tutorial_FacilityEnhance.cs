@@ -1,4 +1,5 @@
 using UnityEngine;
+using static Tutorial;
 
 /// <summary>
 /// Tutorial state machine for facility enhancement; Progress holds a StateList index, so the enum

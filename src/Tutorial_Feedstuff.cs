@@ -1,4 +1,5 @@
 using UnityEngine;
+using static Tutorial;
 
 /// <summary>
 /// Guides feeding every chicken in the coop, then explains eggs; progress indexes follow StateList

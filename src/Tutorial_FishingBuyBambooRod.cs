@@ -1,4 +1,5 @@
 using UnityEngine;
+using static Tutorial;
 
 /// <summary>
 /// Waits for LetsFishing to end and for the new-rod level, then for a fishing session to end,

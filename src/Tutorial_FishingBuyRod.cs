@@ -1,4 +1,5 @@
 using UnityEngine;
+using static Tutorial;
 
 /// <summary>
 /// Guides the purchase of a rod when the player loses or runs out of usable rods, after the new-rod

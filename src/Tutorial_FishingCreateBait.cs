@@ -1,4 +1,5 @@
 using UnityEngine;
+using static Tutorial;
 
 /// <summary>
 /// Guides making bait at the bait factory once the configured fishing level is reached.

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Collections;
+using static Tutorial;
 
 /// <summary>
 /// Runs when the player loses bait: waits for the caution to close, then guides making new bait.

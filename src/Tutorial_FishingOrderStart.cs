@@ -96,7 +96,7 @@ public class Tutorial_FishingOrderStart : TutorialBase2<Tutorial_FishingOrderSta
         // チュートリアル専用のお客を召喚
         TouchController.m_TouchableFlag = false;
         m_VisitorCatManager = ShopLineManager.sInstance.SetVisitor(
-            ShopLineManager.sInstance.TutorialSpawnPos, m_OrderId, true);
+            ShopLineManager.sInstance.TutorialSpawnPos, m_OrderId, true, null, null);
         // With no customer spawned the later steps have nothing to track, so the tutorial ends
         // here.
         if (m_VisitorCatManager == null)
@@ -105,7 +105,7 @@ public class Tutorial_FishingOrderStart : TutorialBase2<Tutorial_FishingOrderSta
             QuitTutorial();
             return;
         }
-        GameCamera.StartTrackingToDefaultSizeHighSpeed(m_VisitorCatManager.GetCharaTrans());
+        GameCamera.StartTrackingToDefaultSizeHighSpeed(m_VisitorCatManager.GetCharaTrans(), Vector2.zero);
         // null設定前に呼ぶと、レジ中で上書きされるため
         NextTutorial(0.0f);
     }

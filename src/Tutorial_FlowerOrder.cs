@@ -45,7 +45,7 @@ public class Tutorial_FlowerOrder : TutorialBase2<Tutorial_FlowerOrder>
         SaveProgress();
         if (m_Cat != null)
         {
-            GameCamera.StartTrackingToDefaultSizeHighSpeed(m_Cat.GetCharaTrans());
+            GameCamera.StartTrackingToDefaultSizeHighSpeed(m_Cat.GetCharaTrans(), Vector2.zero);
         }
         NextTutorial(0.0f);
     }
@@ -82,7 +82,7 @@ public class Tutorial_FlowerOrder : TutorialBase2<Tutorial_FlowerOrder>
                 {
                     // チュートリアル専用のお客を召喚
                     m_Cat = ShopLineManager.sInstance.SetVisitor(
-                        ShopLineManager.sInstance.TutorialSpawnPos, ORDER_ID, true);
+                        ShopLineManager.sInstance.TutorialSpawnPos, ORDER_ID, true, null, null);
                     if (m_Cat != null)
                     {
                         NextTutorial(0.0f);

@@ -97,7 +97,7 @@ public class Tutorial_HowToGoddess : TutorialBase2<Tutorial_HowToGoddess>
             case 0:
                 // Requires being on the first map as well, since the staircase manager belongs to
                 // that map.
-                if (PlayerController.sInstance.GetMapType() == PlayerController.MapType.FIRST
+                if (PlayerController.sInstance.GetMapType() == MAP_TYPE.FIRST_MAP
                     && MapController.sInstance.GetFirstMapManager().GetBrokenStaircase().HasOpenedStaircase())
                 {
                     NextTutorial(0.0f);

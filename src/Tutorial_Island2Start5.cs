@@ -111,13 +111,13 @@ public class Tutorial_Island2Start5 : TutorialBase2<Tutorial_Island2Start5>
 
 	public void CELEBSPEECH1() {
 		SaveProgress();
-		Speech( Tutorial.SpeechCatType.CUSTOMER_CELEB001, 1, speechEndDurationTime:1.0f );
+		Speech( Tutorial.SpeechCatType.CUSTOMER_CELEB001, 1, 1.0f );
 	}
 
 	public void AKINDOSPEECH51()
 	{
 		SaveProgress();
-		Speech( Tutorial.SpeechCatType.AKINDO, 51, toNextOnEnd:true );
+		Speech( Tutorial.SpeechCatType.AKINDO, 51 );
 	}
 
 	public void WAIT_TAP_EXTENDAREA()

@@ -35,13 +35,13 @@ public class Tutorial_Island2_CruiseShip : TutorialBase2<Tutorial_Island2_Cruise
 	public void AKINDOSPEECH52()
 	{
 		SaveProgress();
-		Speech( Tutorial.SpeechCatType.AKINDO, 52, toNextOnEnd:true );
+		Speech( Tutorial.SpeechCatType.AKINDO, 52 );
 	}
 //----------
 	public void AKINDOSPEECH53()
 	{
 		SaveProgress();
-		Speech( Tutorial.SpeechCatType.AKINDO, 53, toNextOnEnd:true );
+		Speech( Tutorial.SpeechCatType.AKINDO, 53 );
 	}
 //----------
 	public void WAIT_TAP_SHOP_BUTTON()

@@ -37,7 +37,7 @@ public class Tutorial_Island2_DressMaker : TutorialBase2<Tutorial_Island2_DressM
 	public void AKINDOSPEECH60()
 	{
 		SaveProgress();
-		Speech( Tutorial.SpeechCatType.AKINDO, 60, toNextOnEnd:true );
+		Speech( Tutorial.SpeechCatType.AKINDO, 60 );
 	}
 //----------
 	public void PRESENT_COTTON()

@@ -28,7 +28,7 @@ public class Tutorial_Island2_MakeoverShop : TutorialBase2<Tutorial_Island2_Make
 	public void AKINDOSPEECH54()
 	{
 		SaveProgress();
-		Speech( Tutorial.SpeechCatType.AKINDO, 54, toNextOnEnd:true );
+		Speech( Tutorial.SpeechCatType.AKINDO, 54 );
 	}
 
 	protected override void Update()

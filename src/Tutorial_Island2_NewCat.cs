@@ -21,7 +21,7 @@ public class Tutorial_Island2_NewCat : TutorialBase2<Tutorial_Island2_NewCat>
 	public void SPEECH68()
 	{
 		SaveProgress();
-		Speech( Tutorial.SpeechCatType.CAT, 68, toNextOnEnd:true );
+		Speech( Tutorial.SpeechCatType.CAT, 68 );
 	}
 //----------
 	public void WAIT_TAP_SHOP_BUTTON()

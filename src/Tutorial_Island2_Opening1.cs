@@ -46,7 +46,7 @@ public class Tutorial_Island2_Opening1 : TutorialBase2<Tutorial_Island2_Opening1
 	public void SPEECH60()
 	{
 		SaveProgress();
-		Speech( Tutorial.SpeechCatType.RED_EPRON_CAT, 60, toNextOnEnd:true );	
+		Speech( Tutorial.SpeechCatType.RED_EPRON_CAT, 60 );	
 	}
 //----------
 	// 船へ遷移
@@ -177,7 +177,7 @@ public class Tutorial_Island2_Opening1 : TutorialBase2<Tutorial_Island2_Opening1
 	// 相手のスピーチ
 	public void CUSTOMERSPEECH1()
 	{
-		Speech( Tutorial.SpeechCatType.CUSTOMER_PATTERN006_NO_IMG, 1, speechEndDurationTime:1.0f );	
+		Speech( Tutorial.SpeechCatType.CUSTOMER_PATTERN006_NO_IMG, 1, 1.0f );	
 	}
 
 	public void WAIT_CLEAR_ORDER()

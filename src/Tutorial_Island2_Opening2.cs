@@ -47,13 +47,13 @@ public class Tutorial_Island2_Opening2 : TutorialBase2<Tutorial_Island2_Opening2
 		SaveProgress();
 		TouchController.m_TouchableFlag = true;
 		GameCamera.StopTracking();
-		Speech( Tutorial.SpeechCatType.CUSTOMER_PATTERN006, 2, toNextOnEnd:true );	
+		Speech( Tutorial.SpeechCatType.CUSTOMER_PATTERN006, 2 );	
 	}
 
 	public void SPEECH61()
 	{
 		SaveProgress();
-		Speech( Tutorial.SpeechCatType.RED_EPRON_CAT, 61, toNextOnEnd:true );
+		Speech( Tutorial.SpeechCatType.RED_EPRON_CAT, 61 );
 
 	}
 

@@ -1,6 +1,7 @@
 using ex2D;
 using System;
 using UnityEngine;
+using static Tutorial;
 
 /// <summary>
 /// Tutorial steps around the customer book and the second order line. Each public method is named

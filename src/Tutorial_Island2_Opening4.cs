@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using static Tutorial;
 
 /// <summary>
 /// Steps that wait for orders, run the merchant's speeches and hand out a cat coin reward.

@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using static Tutorial;
 
 /// <summary>
 /// Steps that guide buying the donut shop, waiting for it to finish building and cooking in it.

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using static Tutorial;
 
 /// <summary>
 /// Waits for any donut order on the order line, then plays a closing speech; OnCompleteOrder drives

@@ -1,4 +1,5 @@
 using UnityEngine;
+using static Tutorial;
 
 /// <summary>
 /// Merchant speeches on extending the cruise ship, then guiding the player to that shop item.

@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using static Tutorial;
 
 /// <summary>
 /// Waits for six orders, plays a speech, points the camera at the tram and ends when the tram is

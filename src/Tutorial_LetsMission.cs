@@ -1,4 +1,5 @@
 using UnityEngine;
+using static Tutorial;
 
 /// <summary>
 /// Mission board tutorial: waits for the MISSION unlock, walks the player through buying and

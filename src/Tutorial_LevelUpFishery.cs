@@ -2,6 +2,7 @@ using UnityEngine;
 
 using KPI;
 using System;
+using static Tutorial;
 
 
 /// <summary>

@@ -1,4 +1,5 @@
 using UnityEngine;
+using static Tutorial;
 
 /// <summary>
 /// Event tutorial: two cat speeches once the exchange button shows event id 2.

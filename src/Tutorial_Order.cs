@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using static Tutorial;
 
 /// <summary>
 /// First order tutorial: spawns a visitor cat, tracks it with the camera until it reaches the shop,

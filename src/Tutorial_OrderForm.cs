@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using static Tutorial;
 
 /// <summary>
 /// Order form tutorial: once the shop opens, two visitors queue and the player is shown the order

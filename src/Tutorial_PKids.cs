@@ -1,4 +1,5 @@
 using UnityEngine;
+using static Tutorial;
 
 /// <summary>P-KID's用チュートリアル.</summary>
 public class Tutorial_PKids : TutorialBase2<Tutorial_PKids>

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using static Tutorial;
 
 /// <summary>
 /// Butterfly tutorial: after speech and a help dialog, a butterfly is spawned on the first

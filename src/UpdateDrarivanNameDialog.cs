@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using Random = UnityEngine.Random;
 
 public class UpdateDrarivanNameDialog : DialogBase
 {

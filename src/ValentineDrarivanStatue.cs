@@ -43,7 +43,8 @@ public class ValentineDrarivanStatue : DecopartsManager
     public enum ActionType
     {
         SitAround,
-        Running
+        Running,
+        Sit = SitAround,
     }
 
     public class RoutineParam

@@ -36,6 +36,7 @@ public class WaterMelonBust : DecopartsManager{
 	{
 		Bust,
 		Cheer,
+		Take = Bust,
 	}
 
 	//================================================================

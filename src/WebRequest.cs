@@ -24,6 +24,14 @@ public class WebRequest : MonoBehaviour
 	private readonly string ISLAND2_OPENING_DATA_LIST = "islandOpeningData";
 	private readonly string ISLAND2_DYNAMIC_DATA_LIST = "islandDynamicData";
 
+	/// <summary>
+	/// The result code of a successful reply, by the name the location search compares with.
+	/// </summary>
+	public static class ESuccessKind
+	{
+		public const ErrorCode SUCCEED_API = ErrorCode.NON_ERROR;
+	}
+
 	private void Awake()
 	{
 		// Removing the handler before adding it keeps exactly one SendLog subscription, even if

@@ -1,4 +1,5 @@
 using UnityEngine;
+using MapGrid = MapGridController;
 
 public class Woodgate : DecopartsManager
 {

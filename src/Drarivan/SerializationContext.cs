@@ -59,4 +59,27 @@ namespace Drarivan
 		
 		List<object> m_capture = null;
 	}
+	
+	/// <summary>
+	/// Where a (de)serialization was when it failed: the JSON path and the type being read.
+	/// Capture copies the entries for CapturedSerializationContext.
+	/// </summary>
+	public class SerializationContext
+	{
+		public SerializationContext(Type type, string path)
+		{
+			m_entries.Add(type.FullName);
+			if (!string.IsNullOrEmpty(path))
+			{
+				m_entries.Add(path);
+			}
+		}
+		
+		public List<object> Capture()
+		{
+			return new List<object>(m_entries);
+		}
+		
+		List<object> m_entries = new List<object>();
+	}
 }

@@ -64,7 +64,7 @@ namespace EventArgument
             string return_value = string.Empty;
             int customer_type_int=0;
             // With no event, the default row 0 is used whatever customer type is passed.
-            if(OrderEventType == EEventType.NONE)
+            if(OrderEventType == EEventType.EET_None)
             {
                   customer_type_int = 0;
 

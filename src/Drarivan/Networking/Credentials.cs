@@ -26,6 +26,7 @@ namespace Drarivan.Networking
                 new Credential("203.0.113.17:443", "203.0.113.17:443", "203.0.113.17:443", "203.0.113.17:443"),
                 new Credential("staging2.example:80" ,"staging2.example:80" ,"staging2.example:80" ,"staging2.example:80" ),
                 new Credential("staging2-alt.example:443" ,"staging2-alt.example:443" ,"staging2-alt.example:443" ,"staging2-alt.example:443" ),
+                new Credential("localhost:18080", "localhost:18080", "localhost:18080", "localhost:18080"),
             };
 
         public static Credentials defaultCredentials { get; set; }

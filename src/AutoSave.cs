@@ -1,0 +1,35 @@
+using System.Collections;
+
+/// <summary>
+/// Saves the game one frame after a change, so that everything changed in the same frame goes
+/// into one save. With backup, the save is also sent to the server (purchases with gold).
+/// </summary>
+public static class AutoSave
+{
+	static bool s_Pending = false;
+	static bool s_Backup = false;
+
+	public static void SaveWhenNextFrame(bool backup = false)
+	{
+		s_Backup |= backup;
+		if (s_Pending || GameController.sInstance == null)
+		{
+			return;
+		}
+		s_Pending = true;
+		GameController.sInstance.StartCoroutine(SaveRoutine());
+	}
+
+	static IEnumerator SaveRoutine()
+	{
+		yield return null;
+		bool backup = s_Backup;
+		s_Pending = false;
+		s_Backup = false;
+		GameController.SaveAll();
+		if (backup && !FriendIslandController.In())
+		{
+			SaveDataManager.Backup(SaveDataManager.GetAllSaveData());
+		}
+	}
+}

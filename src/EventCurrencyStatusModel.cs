@@ -1,0 +1,6 @@
+/// <summary>
+/// Reply of /event/eventcurrencystatus; the client ignores it.
+/// </summary>
+public class EventCurrencyStatusModel : BaseModel<EventCurrencyStatusModel>
+{
+}

@@ -1,0 +1,14 @@
+using System;
+
+/// <summary>
+/// The explorer point event as the server sends it (ServerParameterModel.EXPLORER_POINT_EVENT): its
+/// key (empty for none), the seconds left of the event and of its board (counted down by
+/// EventController).
+/// </summary>
+[Serializable]
+public class ExplorerPointEventModel
+{
+	public string key = string.Empty;
+	public float e_remaining;
+	public float b_remaining;
+}

@@ -1,0 +1,68 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>A page of the flower book: the flower, its seed and season, how many were grown, and its two goals.</summary>
+public class FlowerDictionaryDetailDialog : DialogBase
+{
+	public class Data
+	{
+		public int number;
+		public ItemList item;
+		public ItemList seed;
+		public int season;
+		public int count;
+		public List<FlowerParam.FlowerAchivementType> achieveTypes;
+		public List<string> achieveValues;
+		public List<int> achieveStates;
+
+		public Data(int number, ItemList item, ItemList seed, int season, int count, List<FlowerParam.FlowerAchivementType> achieveTypes, List<string> achieveValues, List<int> achieveStates)
+		{
+			this.number = number;
+			this.item = item;
+			this.seed = seed;
+			this.season = season;
+			this.count = count;
+			this.achieveTypes = achieveTypes;
+			this.achieveValues = achieveValues;
+			this.achieveStates = achieveStates;
+		}
+	}
+
+	public TextMeshHelper m_NumberText;
+	public TextMeshHelper m_NameText;
+	public TextMeshHelper m_CountText;
+	public ItemIconSprite m_FlowerIcon;
+	public ItemIconSprite m_SeedIcon;
+	public List<TextMeshHelper> m_AchieveTexts = new List<TextMeshHelper>();
+
+	private Data m_Data;
+
+	public void SetUp(Data data)
+	{
+		m_Data = data;
+		m_NumberText.SetText(string.Format("{0:D3}", data.number));
+		m_NameText.SetTextByKeyString(data.item.ToString());
+		m_CountText.SetText(Util.Number2StringComma(data.count));
+		m_FlowerIcon.SetSprite(data.item);
+		m_SeedIcon.SetSprite(data.seed);
+		for (int i = 0; i < m_AchieveTexts.Count && i < data.achieveValues.Count; i++)
+		{
+			m_AchieveTexts[i].SetText(data.achieveValues[i]);
+		}
+	}
+
+	protected override void Opened()
+	{
+		CheckTouch();
+	}
+
+	public override void ButtonReleased(ButtonManager iButton)
+	{
+		switch (iButton.name)
+		{
+		case "CloseButton":
+			UIController.CloseDialog(name);
+			break;
+		}
+	}
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Reply of /friendisland/changename (no data of its own).
+/// </summary>
+public class FriendChangeNameModel : BaseModel<FriendChangeNameModel>
+{
+}

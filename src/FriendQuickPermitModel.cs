@@ -1,0 +1,6 @@
+/// <summary>
+/// Reply of /friend/quickpermit (no data of its own).
+/// </summary>
+public class FriendQuickPermitModel : BaseModel<FriendQuickPermitModel>
+{
+}

@@ -1,0 +1,68 @@
+using UnityEngine;
+
+/// <summary>
+/// Which game functions (FunctionType) the player has unlocked. Unlocks are kept in the save's
+/// function note (SaveDataModel_2.CommonSaveData.functionNote), by the function's name; items
+/// that belong to no function (NONE) are always open. Functions that an older version of the game
+/// switched on in the device's prefs are read with HasPrefsAccessorFunction. When a save has
+/// loaded, GameController.Start calls OnSaveDataLoaded (OnFriendSaveDataLoaded on a friend's
+/// island), which tells the fishery.
+/// </summary>
+public class FunctionController : EL_Singleton<FunctionController>
+{
+	private const string PREFS_KEY = "Function_";
+
+	/// <summary>The note of the loaded save (on a friend's island, the friend's).</summary>
+	private FunctionNoteSaveModel GetNote()
+	{
+		SaveDataModel_2 save = SaveDataManager.GetSaveData();
+		return save != null ? save.m_commonData.functionNote : null;
+	}
+
+	public bool IsFunctionUnlocked(FunctionType type)
+	{
+		return IsFunctionUnlocked(GetNote(), type);
+	}
+
+	public bool IsFunctionUnlocked(FunctionNoteSaveModel note, FunctionType type)
+	{
+		if (type == FunctionType.NONE)
+		{
+			return true;
+		}
+		bool unlocked;
+		return note != null && note.data.TryGetValue(type.ToString(), out unlocked) && unlocked;
+	}
+
+	public void AddUnlockedFunction(FunctionType type)
+	{
+		FunctionNoteSaveModel note = GetNote();
+		if (note == null || type == FunctionType.NONE || SaveDataManager.IsFriendSaveData())
+		{
+			return;
+		}
+		note.data[type.ToString()] = true;
+	}
+
+	/// <summary>True when the device's prefs switch the function on.</summary>
+	public bool HasPrefsAccessorFunction(FunctionType type)
+	{
+		return PlayerPrefs.GetInt(PREFS_KEY + type.ToString(), 0) != 0;
+	}
+
+	public void OnSaveDataLoaded()
+	{
+		if (FisheryController.sInstance != null)
+		{
+			FisheryController.sInstance.OnFunctionInfoLoaded();
+		}
+	}
+
+	public void OnFriendSaveDataLoaded()
+	{
+		if (FisheryController.sInstance != null)
+		{
+			FisheryController.sInstance.OnFriendFunctionInfoLoaded();
+		}
+	}
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Reply of /event/jalrizocoincampaignstatus; the client ignores it.
+/// </summary>
+public class JalrizoCoinCampaignStatusModel : BaseModel<JalrizoCoinCampaignStatusModel>
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// A batch of downloads started together; WWWAllRequestCompleted names the batch that finished.
+/// </summary>
+public class LoadCommand
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Reply of /rascalevent/hasevolved; no field of it is read.
+/// </summary>
+public class RascalHasEvolvedRecvModel : BaseModel<RascalHasEvolvedRecvModel>
+{
+}

@@ -1,0 +1,122 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The player's save (format version 2): the data shared by both islands, and one part per
+/// island (the second island's is null until that island exists). Each part is stored as its own
+/// JSON text (SaveDataManager) and backed up to the server as common / island1 / island2. The game
+/// changes these objects in place; SaveDataManager.Save writes them out.
+/// </summary>
+[Serializable]
+public class SaveDataModel_2
+{
+	public CommonSaveData m_commonData = new CommonSaveData();
+	public FirstIslandData m_firstIslandData = new FirstIslandData();
+	public SecondIslandData m_secondIslandData = null;
+
+	[Serializable]
+	public class UserData
+	{
+		public MAP_TYPE curMap = MAP_TYPE.FIRST_MAP;
+	}
+
+	[Serializable]
+	public class CommonSaveData
+	{
+		public int version = Property.SAVE_DATA_VERSION;
+		public UserData user = new UserData();
+		public SystemSaveModel systemData = new SystemSaveModel();
+		public FunctionNoteSaveModel functionNote = new FunctionNoteSaveModel();
+		public PuzzleDataModel puzzleData = new PuzzleDataModel();
+		public FacilityCommonModel facilityCommonData = new FacilityCommonModel();
+		public MoneyLog useMoneyLog = new MoneyLog();
+		/// <summary>
+		/// The easel placed last (SaveDataManager.UpdateEaselID).
+		/// </summary>
+		public ItemList easelId = ItemList.NONE;
+	}
+
+	/// <summary>
+	/// Where the placed objects stand: cell to item (the ItemList value).
+	/// </summary>
+	[Serializable]
+	public class ObjectData
+	{
+		public int x;
+		public int y;
+		public int item;
+	}
+
+	[Serializable]
+	public class FieldData
+	{
+		public List<Vector2Int> coords = new List<Vector2Int>();
+	}
+
+	[Serializable]
+	public class MapData
+	{
+		/// <summary>
+		/// When the player last left this island (GameController.GetNowTime).
+		/// </summary>
+		public long leaveTime;
+		public List<int> extend_area = new List<int>();
+		public List<string> extend_time = new List<string>();
+		/// <summary>
+		/// When running works on this island finish (GameController.GetNowTime units).
+		/// </summary>
+		public List<long> timers = new List<long>();
+	}
+
+	/// <summary>
+	/// The running works of an island (SaveDataManager.GetTimerList).
+	/// </summary>
+	public class TimerList
+	{
+		public List<long> finishTimes = new List<long>();
+
+		public bool isNothing
+		{
+			get { return finishTimes.Count == 0; }
+		}
+	}
+
+	[Serializable]
+	public class IslandData
+	{
+		public List<ObjectData> objects = new List<ObjectData>();
+		public FieldData field = new FieldData();
+		public MapData map = new MapData();
+		public DrarivanModel drarivan = new DrarivanModel();
+		/// <summary>
+		/// The tutorials finished on this island.
+		/// </summary>
+		public List<string> tutorialEnd = new List<string>();
+	}
+
+	[Serializable]
+	public class FirstIslandData : IslandData
+	{
+	}
+
+	[Serializable]
+	public class SecondIslandData : IslandData
+	{
+		public CruiseShipInfo cruiseShipInfo = new CruiseShipInfo { cruiseShipLevel = CruiseShipInfo.KIND.NONE };
+		public CatShopInfo catShopInfo = new CatShopInfo();
+	}
+
+	public IslandData GetIslandData(MAP_TYPE map)
+	{
+		if (map == MAP_TYPE.FIRST_MAP)
+		{
+			return m_firstIslandData;
+		}
+		if (map == MAP_TYPE.SECOND_MAP)
+		{
+			return m_secondIslandData;
+		}
+		return null;
+	}
+}

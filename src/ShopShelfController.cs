@@ -1,0 +1,112 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The shelves of the shop (ShopShelf, made from m_ShelfPrefab under this object, one row each):
+/// built from ShopData when the shop opens, every category deployed or shown by its button; a
+/// category's button shows that category alone. A tapped item is bought: an object to place goes to
+/// the island in placing mode (paid for when placed, TouchController), an event item through its
+/// event's currency, and a tool, bait, rod or animal is paid for and given at once (for rubies
+/// through the server: WebRequest.CheckRuby). The belongings screen's shelves are the same
+/// controller named "DetailShelfController".
+/// </summary>
+public class ShopShelfController : MonoBehaviour
+{
+	private const string SHOP_DIALOG_NAME = "DialogSHOP";
+
+	[SerializeField]
+	private ShopShelf m_ShelfPrefab;
+	[SerializeField]
+	private float m_ShelfHeight = 240f;
+
+	private List<ShopShelf> m_Shelves = new List<ShopShelf>();
+
+	private void OnEnable()
+	{
+		Build(null);
+	}
+
+	/// <summary>Fills the shelves: every category (category null) or the one category.</summary>
+	public void Build(string category)
+	{
+		foreach (ShopShelf shelf in m_Shelves)
+		{
+			if (shelf != null)
+			{
+				shelf.Destroy();
+			}
+		}
+		m_Shelves.Clear();
+		if (m_ShelfPrefab == null || GameController.sInstance == null)
+		{
+			return;
+		}
+		ShopData shopData = new ShopData();
+		List<ShopShelf.Data> shelves = (category == null) ? shopData.GetShopItemData() : shopData.GetShopCategoryData(category);
+		HashSet<ItemList> newItems = PlayerController.GetNewShopItemList();
+		foreach (ShopShelf.Data data in shelves)
+		{
+			ShopShelf shelf = Instantiate(m_ShelfPrefab);
+			shelf.transform.parent = transform;
+			shelf.transform.localPosition = new Vector3(0f, -m_ShelfHeight * m_Shelves.Count, 0f);
+			shelf.transform.localScale = Vector3.one;
+			shelf.CreateShelf(this, data, newItems, OnTapItem, OnTapCategory);
+			m_Shelves.Add(shelf);
+		}
+	}
+
+	public void OnTapCategory(string category)
+	{
+		Build(category);
+	}
+
+	/// <summary>Buys the tapped item (its number).</summary>
+	public void OnTapItem(int itemId)
+	{
+		ItemList item = (ItemList)itemId;
+		ItemListParam.InnerClass param = GameController.GetItemParam(item);
+		if (param == null)
+		{
+			return;
+		}
+		if (GameController.GetEventCurrencyPrice(item) > 0)
+		{
+			EventFunction.OnTappedShopDlgPurchaseButton(SHOP_DIALOG_NAME, item);
+			return;
+		}
+		int rubyPrice = GameController.GetRubyPrice(item);
+		switch (param.ShopType)
+		{
+		case ShopType.TOOL:
+		case ShopType.FISHINGBAIT:
+		case ShopType.FISHINGROD:
+		case ShopType.ANIMAL:
+			if (rubyPrice > 0)
+			{
+				UseRubyType type = (param.ShopType == ShopType.FISHINGROD) ? UseRubyType.buy_fishingrod : UseRubyType.buy_animal;
+				WebRequest.sInstance.CheckRuby(type.ToString(), rubyPrice.ToString(), item);
+				return;
+			}
+			_BuyForCoins(item);
+			return;
+		}
+		UIController.CloseDialog(SHOP_DIALOG_NAME);
+		GameController.sInstance.ItemPurchase(item, rubyPrice > 0, false, Vector2Int.minValue);
+	}
+
+	/// <summary>Pays the coin price and gives the item; without the coins, says how many are missing.</summary>
+	private void _BuyForCoins(ItemList item)
+	{
+		int coin = GameController.GetCoinPrice(item);
+		if (!PlayerController.HasMoney(-coin))
+		{
+			Dictionary<string, int> lost = new Dictionary<string, int>();
+			lost.Add("LostMoney", Mathf.Abs((int)PlayerController.GetMoney() - coin));
+			UIController.OpenCautionDialog(CautionDialog.CautionType.SHORTAGE_MONEY, lost);
+			return;
+		}
+		PlayerController.AddMoney(-coin, true, "Purchase");
+		ItemUtility.AddItem(item, 1);
+		EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Casher);
+	}
+}

@@ -1,0 +1,57 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The parade stage of the theme park: only performers (CharacterState_Decoparts_ThemeParkParadeStagePerfomer)
+/// come to it; it has no visitor seats (see StageBase).
+/// </summary>
+public class ThemeParkParadeStage : StageBase
+{
+	[SerializeField] public Vector3[] perfomerInRoute = new Vector3[0];
+	[SerializeField] public Vector3[] perfomerOutRoute = new Vector3[0];
+	[SerializeField] public List<Performance> performances = new List<Performance>();
+
+	protected override CharacterState PerformerCharacterState { get { return CharacterState.Decoparts_ThemeParkParadeStagePerfomer; } }
+	protected override CharacterState VisitorCharacterState { get { return CharacterState.Decoparts_ThemeParkParadeStagePerfomer; } }
+
+	protected override int GetPerformanceCount()
+	{
+		return performances.Count;
+	}
+
+	protected override int GetPerformerCount(int performance)
+	{
+		return performances[performance].startPoint.Length;
+	}
+
+	protected override void StartPerformance(Performer performer, int performance)
+	{
+		((CharacterState_Decoparts_ThemeParkParadeStagePerfomer)performer.state).StartPerformance(performances[performance]);
+	}
+
+	protected override int PerformerStateOf(Performer performer)
+	{
+		return (int)((CharacterState_Decoparts_ThemeParkParadeStagePerfomer)performer.state).PerformerState;
+	}
+
+	protected override bool IsPerformerAborted(Performer performer)
+	{
+		return ((CharacterState_Decoparts_ThemeParkParadeStagePerfomer)performer.state).AbortPerformance;
+	}
+
+	protected override void NotifyLeave(Performer performer, CharacterState_DecopartsBase leaver)
+	{
+		((CharacterState_Decoparts_ThemeParkParadeStagePerfomer)performer.state).NotifyLeave((CharacterState_Decoparts_ThemeParkParadeStagePerfomer)leaver);
+	}
+
+	protected override void Encore(Performer performer)
+	{
+		((CharacterState_Decoparts_ThemeParkParadeStagePerfomer)performer.state).Encore();
+	}
+
+	protected override void VisitorActionTo(Visitor visitor, VisitorAction action, long period)
+	{
+		// Nobody watches from seats here.
+	}
+}

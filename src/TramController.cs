@@ -1,0 +1,37 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The tram to the second island. It is repaired like an extension building (the
+/// ExtendBuildingObject beside it); the apron cats that work on the second island ride it and show
+/// on it when the tram is summoned. Route and seat points are in map space.
+/// </summary>
+public class TramController : MonoBehaviour
+{
+	/// <summary>The car itself; riders are put under it.</summary>
+	public GameObject m_tram;
+	/// <summary>The way from the beach to the tram.</summary>
+	public List<Vector3> m_FromBeachRoute = new List<Vector3>();
+	/// <summary>Where each rider lines up before getting on.</summary>
+	public List<Vector3> m_TramMatrixPositions = new List<Vector3>();
+	/// <summary>Each rider's seat.</summary>
+	public List<Vector3> m_TramRidePositions = new List<Vector3>();
+	/// <summary>The apron cats shown riding the tram.</summary>
+	[SerializeField]
+	private GameObject m_ApronCats;
+
+	public bool HasExtended()
+	{
+		ExtendBuildingObject extend = GetComponent<ExtendBuildingObject>();
+		return extend != null && extend.HasExtended();
+	}
+
+	/// <summary>Calls the apron cats onto the tram (once it runs).</summary>
+	public void SummonApronTram()
+	{
+		if (m_ApronCats != null && HasExtended())
+		{
+			m_ApronCats.SetActive(true);
+		}
+	}
+}

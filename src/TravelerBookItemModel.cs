@@ -1,0 +1,6 @@
+/// <summary>
+/// One treasure of the traveler book (/data/travel-nya-book).
+/// </summary>
+public class TravelerBookItemModel
+{
+}

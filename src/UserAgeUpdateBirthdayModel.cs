@@ -1,0 +1,6 @@
+/// <summary>
+/// Reply of /userage/updatebirthday; only its error code is read.
+/// </summary>
+public class UserAgeUpdateBirthdayModel : BaseModel<UserAgeUpdateBirthdayModel>
+{
+}

@@ -1,0 +1,34 @@
+// Part of the game-server stand-in (stubs/GameServer): the master parameters, answered as they stand in the data
+// files of data/ (shaped as the client's models read them).
+using System;
+using System.Collections.Generic;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+	public static class MasterHandlers
+	{
+		/// <summary>
+		/// Path -> data file (data/<name>.json).
+		/// </summary>
+		static readonly Dictionary<string, string> FILES = new Dictionary<string, string>
+		{
+			{ "/parameter/get", "parameter" },
+			{ "/rockstar/getparameter", "rockstar" },
+			{ "/asset/init-island", "asset-init-island" },
+			{ "/asset/island", "asset-island" },
+			{ "/function/getfunctionnote", "functionnote" },
+			{ "/tutorialskip/getskipnote", "tutorialskipnote" },
+			{ "/gold/purchaseitemlist", "purchaseitemlist" },
+		};
+
+		public static void Register(Dictionary<string, Handler> h)
+		{
+			foreach (KeyValuePair<string, string> file in FILES)
+			{
+				string name = file.Value;
+				h[file.Key] = delegate (Request req) { return req.server.Master(name); };
+			}
+		}
+	}
+}

@@ -1,0 +1,155 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using Drarivan.Models;
+using Drarivan.Networking;
+using GameServer;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Part P12: the player's traveler cat, as the game joins it on the island (loaded through the island
+/// switch, IslandSwitchScene, with the travel base where the first island has it): once the base is
+/// repaired the traveler waits by it; its menu (MyTravelerDialog) sends it on a trip (/user-travel-nya/go on
+/// the game-server stand-in); when the trip is over it is back with a present, which a tap takes
+/// (/user-travel-nya/return) along with the letters it brings, and the mail box (TravelerMailBoxDialog)
+/// shows them.
+/// </summary>
+public class TravelerTests : IDisposable
+{
+	private const int TRIP_SECONDS = 1;
+
+	private readonly string m_Folder;
+	private readonly Server m_Server;
+
+	public TravelerTests()
+	{
+		m_Folder = Path.Combine(Path.GetTempPath(), "TravelerTests-" + Guid.NewGuid().ToString("N"));
+		m_Server = new Server(Server.DEFAULT_PORT, m_Folder);
+		m_Server.Start();
+		IslandSwitchScene.Register();
+	}
+
+	public void Dispose()
+	{
+		EngineHost.Reset();
+		m_Server.Stop();
+		Directory.Delete(m_Folder, true);
+	}
+
+	private static void StepUntil(Func<bool> done)
+	{
+		Stopwatch watch = Stopwatch.StartNew();
+		while (!done() && watch.ElapsedMilliseconds < 20000)
+		{
+			EngineHost.Step();
+			Thread.Sleep(5);
+		}
+		Assert.True(done());
+	}
+
+	private static void SetField(object target, string name, object value)
+	{
+		target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+	}
+
+	/// <summary>A new device with its account, on its own island (loaded through the island switch).</summary>
+	private static void StartOnOwnIsland()
+	{
+		EngineHost.Reset();
+		SaveDataManager.SetFriendSaveData(false);
+		PlayerController.m_UserId = 0;
+		GameObject ui = new GameObject("UIRoot");
+		ui.AddComponent<DialogManager>();
+		ui.AddComponent<BackGroundAnimation>();
+		ui.AddComponent<UIController>();
+		GameObject network = new GameObject("Network");
+		network.SetActive(false);
+		network.AddComponent<Credentials>().m_hostType = Credentials.HostType.LOCAL;
+		network.AddComponent<HTTPRequest2>();
+		network.AddComponent<WebRequest>();
+		network.AddComponent<ApiRequester>();
+		network.AddComponent<Drarivan.Networking.HTTP>();
+		network.SetActive(true);
+		EngineHost.Step();
+		WebRequest.sInstance.CreateUserData();
+		StepUntil(() => WebRequest.sInstance.m_CreateFlag);
+		FriendIslandController.HasRegisterFinished = true;
+
+		EngineHost.LoadScene(IslandSwitchScene.SWITCH);
+		StepUntil(IslandSwitchScene.IslandLoaded);
+	}
+
+	private static Character MyTraveler()
+	{
+		return Character.GetCharaList().Find(c => c != null && c.IsMyTraveler());
+	}
+
+	/// <summary>Taps the cat on the screen (the island's camera first brought over it).</summary>
+	private static void Tap(Character chara)
+	{
+		GameCamera.InstantMove(chara.transform.localPosition);
+		EngineHost.Step();
+		Vector3 screen = GameController.sInstance.m_MainCamera.WorldToScreenPoint(chara.transform.position);
+		EngineHost.Tap(new Vector2(screen.x, screen.y));
+		EngineHost.Step(3);
+	}
+
+	[Fact]
+	public void SendTheTraveler_ItComesBackWithAPresent_AndItsLetterIsRead()
+	{
+		StartOnOwnIsland();
+
+		// The travel base, where the first island has it; its repair (an extension building) finishes.
+		GameObject baseObject = new GameObject("TravelerBasePoint");
+		baseObject.transform.parent = GameController.sInstance.m_Game.transform;
+		baseObject.transform.localPosition = TravelerController.FIRST_MAP_BASE_POS;
+		ExtendBuildingObject repair = baseObject.AddComponent<ExtendBuildingObject>();
+		SetField(repair, "m_extendType", ExtendBuildingObject.ExtendType.NONE);
+		SetField(repair, "m_BuildingType", ExtendBuildingObject.ExtendBuildingType.TRAVELER);
+		TravelerBasePoint basePoint = baseObject.AddComponent<TravelerBasePoint>();
+		EngineHost.Step();
+		TravelerController travelers = EL_Singleton<TravelerController>.GetInstance();
+		Assert.Same(basePoint, travelers.GetBasePoint());
+		Assert.Null(MyTraveler());
+		repair.SkipTime();
+		Assert.True(travelers.IsRepair());
+		EngineHost.Step(2);
+		Character traveler = MyTraveler();
+		Assert.Equal(CharacterState.MyTraveler, traveler.State);
+
+		// Its menu sends it away: it leaves through the base.
+		UIController.OpenMyTravelerDialog(traveler, null);
+		MyTravelerDialog menu = UIController.GetDialog<MyTravelerDialog>("DialogMyTraveler");
+		menu.Departure(TRIP_SECONDS);
+		Stopwatch trip = Stopwatch.StartNew();
+		StepUntil(() => traveler == null);
+
+		// The trip is over: it is back, with a present.
+		StepUntil(() => MyTraveler() != null && trip.ElapsedMilliseconds > TRIP_SECONDS * 1000 + 200);
+		traveler = MyTraveler();
+		EngineHost.Step();
+		Assert.Equal(CharacterState.MyTravelerPresent, traveler.State);
+		Assert.True(travelers.HasPresent());
+
+		// A tap takes the present and the letters it brought.
+		Tap(traveler);
+		StepUntil(() => !travelers.HasPresent());
+		List<TravelerMailModel> mails = travelers.GetServerData().mailList;
+		Assert.NotEmpty(mails);
+
+		// The mail box (a tap on the base) lists it unread; opening it shows it and marks it read.
+		basePoint.OnTap();
+		TravelerMailBoxDialog mailBox = UIController.GetDialog<TravelerMailBoxDialog>("DialogTravelerMailBox");
+		EngineHost.Step();
+		Assert.Same(mails, mailBox.GetMailData());
+		Assert.False(travelers.IsReadMail(0));
+		mailBox.OpenMailView(mails[0].id);
+		Assert.True(travelers.IsReadMail(0));
+		TextMeshHelper title = mailBox.GetComponentInChildren<TravelerDialogMailView>().GetComponentInChildren<TextMeshHelper>();
+		Assert.Equal(mails[0].title, title.text);
+	}
+}
