@@ -3,10 +3,12 @@
 // scene file would (after it returns, the engine wakes them). Art is not here: sprites, texts and colliders are
 // blank, and a prefab is a template under an inactive "Prefabs" object.
 // - boot: the services the client talks to the server with (Credentials set to LOCAL, the game-server stand-in on
-//   this machine), the title camera, logo, opening story and terms dialog, and BootController.
+//   this machine), the title camera, logo, opening story and terms dialog (with the title's UI for the dialogs it
+//   opens), and BootController.
 // - game_newIsland: the island, always loaded under a loader scene (boot or SwitchFriendIsland) that holds the
 //   services: the main camera, the UI with its camera, GameController and the managers its start reaches.
-// - SwitchFriendIsland: the services and FriendIslandSwitch with its loading meter.
+// - SwitchFriendIsland: the services (apart from the loader, which goes once the island is up) and
+//   FriendIslandSwitch with its loading meter.
 // Each screen stands apart in the world (the island near the origin, the UI and the title far above it), so a
 // point is seen by one camera (Cameras lists them).
 using System;
@@ -169,6 +171,12 @@ namespace Host
 			agreement.m_AdvancedButton = AddButton(dialog, "AdvancedButton", new Vector3(0f, -4f, 0f));
 			agreement.m_AdvancedText = AddText(agreement.m_AdvancedButton, "Text", Vector3.zero);
 			agreement.m_AdvancedButton.SetActive(false);
+			// The dialogs the terms open (taking over an account, the web view) open in the title's own UI, which
+			// goes with the terms.
+			GameObject titleUI = Child(dialog, "TitleUI", Vector3.zero);
+			titleUI.AddComponent<DialogManager>();
+			titleUI.AddComponent<BackGroundAnimation>();
+			titleUI.AddComponent<UIController>().m_UICamera = camera;
 
 			BootController controller = boot.AddComponent<BootController>();
 			controller.m_Camera = camera;

@@ -12,7 +12,6 @@ public class AliceBottle : DecopartsManager
 	{
 		ACTOR,
 		VISITOR,
-		NATIVE = ACTOR,
 	}
 	
 	public enum ActorStateType

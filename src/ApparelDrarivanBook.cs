@@ -65,7 +65,6 @@ public class ApparelDrarivanBook : DecopartsManager
 		CREATE,
 		COMPLETION,
 		NUM,
-		SEASON_0 = COVER,
 	};
 	
 	public class RoutineParam

@@ -31,8 +31,7 @@ public class AutamnBonfire : DecopartsManager
 
 	public enum DECO_TYPE
 	{
-		BONFIRE,
-		BON_FIRE = BONFIRE,
+		BONFIRE
 	}
 	
 	[SerializeField]

@@ -342,7 +342,6 @@ public class AutamnSaries
 
     public enum DECO_TYPE{
         SAURY,
-        LEAVES_SAURY = SAURY,
     }
 
     [SerializeField]

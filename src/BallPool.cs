@@ -11,7 +11,6 @@ public class BallPool : DecopartsManager
 	{
 		Jump,
 		Dive,
-		Waves = Jump,
 	}
 
 	public class RoutineParam

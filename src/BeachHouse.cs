@@ -37,7 +37,6 @@ public class BeachHouse : DecopartsManager {
 		SIT_AROUND,
 		RANDOM_POSE,
 		JUMP_SLEEP,
-		SITTING = SIT_AROUND,
 	}
 	[SerializeField]
 	private bool simultaneousUse = false;

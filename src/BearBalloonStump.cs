@@ -32,8 +32,7 @@ public class BearBalloonStump : DecopartsManager
 
         BIT_ALL = BIT_CUSTOMER_00,
 
-        MAX,
-        DEFAULT_ACTION = CUSTOMER_00,
+        MAX
     }
 
     private enum State

@@ -12,8 +12,8 @@ public class BreadCornet : DecopartsManager
 	public enum ActionType
 	{ 
 		BRIDGE1,
-		NUM,
-		UNDER = BRIDGE1,
+		UNDER,
+		NUM
 	}
 
     public class RoutineParam

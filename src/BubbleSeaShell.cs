@@ -37,7 +37,6 @@ public class BubbleSeaShell : DecopartsManager
 		/// </summary>
 		BIT_ALL = BIT_CUSTOMER_00,
 		MAX = 2,
-		KILL = CUSTOMER_00,
 	}
 	/// <summary>
 	/// 魚アニメタイプ.

@@ -85,7 +85,7 @@ public class CharacterState_Decoparts_AliceBottle : CharacterState_DecopartsBase
 		Vector3 middlePoint = this.m_Decoparts.transform.localPosition + this.m_Param.middlePoint;
 		Vector3 actionPoint = this.m_Decoparts.transform.localPosition + this.m_Param.actionPoint;
 		this.playing = true;
-		if ( this.m_Param.State == AliceBottle.ActionState.NATIVE)
+		if ( this.m_Param.State == AliceBottle.ActionState.ACTOR)
 		{
 			this.m_Decoparts.Actor = this.character;
 			this.m_Decoparts.ToggleLid( true, false);
@@ -227,7 +227,7 @@ public class CharacterState_Decoparts_AliceBottle : CharacterState_DecopartsBase
 		Vector3 middlePoint = this.m_Decoparts.transform.localPosition + this.m_Param.middlePoint;
 		Vector3 actionPoint = this.m_Decoparts.transform.localPosition + this.m_Param.actionPoint;
 		this.playing = true;
-		if ( this.m_Param.State == AliceBottle.ActionState.NATIVE)
+		if ( this.m_Param.State == AliceBottle.ActionState.ACTOR)
 		{
 			this.m_Decoparts.Actor = this.character;
 			this.SetLookDirection( middlePoint);

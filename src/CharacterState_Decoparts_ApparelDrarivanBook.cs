@@ -96,7 +96,7 @@ public class CharacterState_Decoparts_ApparelDrarivanBook : CharacterState_Decop
 				action = ApparelDrarivanBook.ActionType.WAIT;
 			}
 
-			if (season == ApparelDrarivanBook.SEASON.SEASON_0)
+			if (season == ApparelDrarivanBook.SEASON.COVER)
 			{
 				if (index == 0)
 				{

@@ -76,7 +76,7 @@ public class CharacterState_Decoparts_AutamnBonFire : CharacterState_DecopartsBa
 			// Only BON_FIRE has a route. Any other deco type leaves the character with nothing to
 			// do here.
 			switch(m_Decoparts_.m_DecoType) {
-			case AutamnBonfire.DECO_TYPE.BON_FIRE:
+			case AutamnBonfire.DECO_TYPE.BONFIRE:
 				RunAsyncAndBlockedResume(_RouteBonFire(m_Decoparts_, param));
 				break;
 			default:

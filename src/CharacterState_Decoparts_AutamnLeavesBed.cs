@@ -101,7 +101,7 @@ public class CharacterState_Decoparts_AutamnLeavesBed : CharacterState_Decoparts
 			AutamnSaries.RoutineParam     param = (AutamnSaries.RoutineParam)param_;
 			AutamnSaries m_Decoparts = (AutamnSaries)decoparts;
 			switch(m_Decoparts.m_DecoType) {
-			case AutamnSaries.DECO_TYPE.LEAVES_SAURY:
+			case AutamnSaries.DECO_TYPE.SAURY:
 				RunAsyncAndBlockedResume(_RouteSaury(m_Decoparts, param));
 				break;
 			default:

@@ -58,7 +58,7 @@ public class CharacterState_Decoparts_BallPool : CharacterState_DecopartsBase
 		playing = true;
 		UpdateCharacterDivision(true);
 
-		if (routineParam.actionType == BallPool.ActionType.Waves) {
+		if (routineParam.actionType == BallPool.ActionType.Jump) {
 			int jumpCountMax = routineParam.jumpCountMax;
 			int jumpCountMin = routineParam.jumpCountMin;
 			int termCountMax = routineParam.termCountMax;

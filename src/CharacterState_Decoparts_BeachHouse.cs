@@ -55,7 +55,7 @@ public class CharacterState_Decoparts_BeachHouse : CharacterState_DecopartsBase
 		yield return null;
 		playing = true;
 
-		if (routineParam.actionType == BeachHouse.ActionType.SITTING)
+		if (routineParam.actionType == BeachHouse.ActionType.SIT_AROUND)
 		{
 			KeepGotoNoNormalize(middlePosition);
 			yield return null;

@@ -79,7 +79,7 @@ public class CharacterState_Decoparts_BearBalloonStump : CharacterState_Decopart
 
 		switch (m_param.type)
 		{
-		case BearBalloonStump.ActionType.DEFAULT_ACTION:
+		case BearBalloonStump.ActionType.CUSTOMER_00:
 			RunAsyncAndBlockedResume(DefaultAction());
 			break;
 

@@ -94,7 +94,7 @@ public class CharacterState_Decoparts_BubbleSeaShell : CharacterState_DecopartsB
 		m_activeTime = m_param.activeTime;
 		switch (m_param.type)
 		{
-		case BubbleSeaShell.ActionType.KILL:
+		case BubbleSeaShell.ActionType.CUSTOMER_00:
 			RunAsyncAndBlockedResume(EntryAction());
 			break;
 		default:

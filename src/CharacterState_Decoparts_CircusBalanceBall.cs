@@ -105,7 +105,7 @@ public class CharacterState_Decoparts_CircusBalanceBall : CharacterState_Decopar
         playing = true;
         m_Decoparts.Playing = true;
 
-        if(m_Decoparts.TargetType == CircusBalanceBall.DECOTYPE.PANDA)
+        if(m_Decoparts.TargetType == CircusBalanceBall.DECOTYPE.BALL)
         {
             m_Decoparts.BallAnime(true);
         }
@@ -133,7 +133,7 @@ public class CharacterState_Decoparts_CircusBalanceBall : CharacterState_Decopar
 
         playing = false;
 
-        if(m_Decoparts.TargetType == CircusBalanceBall.DECOTYPE.PANDA)
+        if(m_Decoparts.TargetType == CircusBalanceBall.DECOTYPE.BALL)
         {
             m_Decoparts.BallAnime(false);
         }

@@ -110,7 +110,7 @@ public class CharacterState_Decoparts_CircusHouseWindow : CharacterState_Decopar
 		while ( decoHouse.IsAnimating() ) { yield return null;}
 		
 		// ここから移動系１
-		if( routineParam.actionType == CircusHouseWindow.ActionType.IDLING ||
+		if( routineParam.actionType == CircusHouseWindow.ActionType.SIT ||
 			routineParam.actionType == CircusHouseWindow.ActionType.WINDOWJUMP )
 		{
 			// 入り口に体を向ける
@@ -216,7 +216,7 @@ public class CharacterState_Decoparts_CircusHouseWindow : CharacterState_Decopar
 
 		playing = true;
 		// ここから移動系２
-		if( routineParam.actionType == CircusHouseWindow.ActionType.IDLING )
+		if( routineParam.actionType == CircusHouseWindow.ActionType.SIT )
 		{
 			// 座る
 			animeManager.PlayLoop( CharaAnime.Sit, false );
@@ -393,7 +393,7 @@ public class CharacterState_Decoparts_CircusHouseWindow : CharacterState_Decopar
 				);
 			yield return null;
 		}
-		else if( routineParam.actionType == CircusHouseWindow.ActionType.IDLING )
+		else if( routineParam.actionType == CircusHouseWindow.ActionType.SIT )
 		{
 			//　一度途中まで行って、その後走り出す。
 			animeManager.PlayLoop( CharaAnime.Run, false ); // 移動開始

@@ -110,7 +110,7 @@ public class CharacterState_Decoparts_CircusTightRope : CharacterState_Decoparts
                 yield return null;
 
                 // サイクル一度目だけサイクルを見せる
-                if ( m_Param.Ctype == CircusTightRope.CharacterType.NORMAL ) {
+                if ( m_Param.Ctype == CircusTightRope.CharacterType.ACTOR ) {
 
 					tumblePer = m_Decoparts.CanTumble();
 
@@ -195,7 +195,7 @@ public class CharacterState_Decoparts_CircusTightRope : CharacterState_Decoparts
 			}
 
             // CIRCUST TIGHTROPE JUMP
-            if (m_Param.Ctype == CircusTightRope.CharacterType.NORMAL) {
+            if (m_Param.Ctype == CircusTightRope.CharacterType.ACTOR) {
 
             animeManager.PlayLoop(CharaAnime.DrumNoTool, false);
 			// The cycle fades out alongside the drum loop, and this blocks until the fade ends,
@@ -384,7 +384,7 @@ public class CharacterState_Decoparts_CircusTightRope : CharacterState_Decoparts
                         break;
 
 		        case CircusTightRope.ActionType.ACTION:
-                    if (m_Param.Ctype == CircusTightRope.CharacterType.NORMAL) {
+                    if (m_Param.Ctype == CircusTightRope.CharacterType.ACTOR) {
                         character.Direction = !m_Decoparts.IsTurned() ? Character.DIRECTION.LEFT : Character.DIRECTION.RIGHT;
                     } else {
                         character.Direction = !m_Decoparts.IsTurned() ? Character.DIRECTION.RIGHT : Character.DIRECTION.LEFT;                  
@@ -402,9 +402,9 @@ public class CharacterState_Decoparts_CircusTightRope : CharacterState_Decoparts
 
                     // Only NORMAL characters ride the cycle; the others use the RockMan pose and
                     // follow along.
-                    animeType = (m_Param.Ctype == CircusTightRope.CharacterType.NORMAL) ? CharaAnime.CycleStand : CharaAnime.RockMan;
+                    animeType = (m_Param.Ctype == CircusTightRope.CharacterType.ACTOR) ? CharaAnime.CycleStand : CharaAnime.RockMan;
 
-                    if (m_Param.Ctype == CircusTightRope.CharacterType.NORMAL)
+                    if (m_Param.Ctype == CircusTightRope.CharacterType.ACTOR)
                     {
                         character.Direction = !m_Decoparts.IsTurned() ? Character.DIRECTION.LEFT : Character.DIRECTION.RIGHT;
                     }
@@ -416,7 +416,7 @@ public class CharacterState_Decoparts_CircusTightRope : CharacterState_Decoparts
 
 					// SPをサイクル一回目に前に持ってくる
 					if (beforeActionType != CircusTightRope.ActionType.CYCLE) {                        
-                        if (m_Param.Ctype == CircusTightRope.CharacterType.NORMAL) {
+                        if (m_Param.Ctype == CircusTightRope.CharacterType.ACTOR) {
                             Vector3 pos = m_Decoparts.CycleTransform.localPosition;
 						    // This undoes the earlier z -1, putting the cycle behind again before
 						    // the ride.
@@ -438,7 +438,7 @@ public class CharacterState_Decoparts_CircusTightRope : CharacterState_Decoparts
 					}
 
                     float t = 0;
-                    if (m_Param.Ctype == CircusTightRope.CharacterType.NORMAL)
+                    if (m_Param.Ctype == CircusTightRope.CharacterType.ACTOR)
                     {
                         animeManager.PlayLoop(CharaAnime.CycleMove, false);
                         m_Decoparts.CycleAnime(true);

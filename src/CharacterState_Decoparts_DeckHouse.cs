@@ -80,7 +80,7 @@ public class CharacterState_Decoparts_DeckHouse : CharacterState_DecopartsBase
 
 		// In a deck house, slot 0 stays inside, 1 goes to the deck and 2 goes inside and then out
 		// to the deck; any other index ends at once.
-		if (sakuraPond.currentDecoType == DeckHouse.DecoType.DECKHOUSE)
+		if (sakuraPond.currentDecoType == DeckHouse.DecoType.NORMAL_DECK)
 		{
 	        switch(routineParam.entryIndex)
 	        {

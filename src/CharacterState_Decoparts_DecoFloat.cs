@@ -57,7 +57,7 @@ public class CharacterState_Decoparts_DecoFloat : CharacterState_DecopartsBase
 		var deco = decoparts.GetComponent<DecoFloat>();
 		var fromPosition = basePosition + routineParam.entryPoint;
 		var toPosition = basePosition + routineParam.actionPoint;
-		if (routineParam.actionType == DecoFloat.ActionType.Ride)
+		if (routineParam.actionType == DecoFloat.ActionType.Pull)
 		{
 			SetLookDirection(toPosition);
 			animeManager.SetActiveShadow(false);
@@ -139,7 +139,7 @@ public class CharacterState_Decoparts_DecoFloat : CharacterState_DecopartsBase
 
 		// 後始末戻る
 		SetLookDirectionLR(fromPosition);
-		if (routineParam.actionType == DecoFloat.ActionType.Ride)
+		if (routineParam.actionType == DecoFloat.ActionType.Pull)
 		{
 			animeManager.SetActiveShadow(false);
 			PlayJumpMotionAsync(fromPosition, DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT);

@@ -141,7 +141,7 @@ public class CharacterState_Decoparts_EatOnBench : CharacterState_DecopartsBase
         while (!RequestingAbort())
         {
             // もしゃもしゃモードの場合
-            if (m_Param.isEatMode && m_Param.eatType == EatOnBench.EatType.CAKE)
+            if (m_Param.isEatMode && m_Param.eatType == EatOnBench.EatType.DANGO)
             {
                 // Cake step 0 first shows the idle pose; the middle argument selects which bite
                 // stage the prop shows.

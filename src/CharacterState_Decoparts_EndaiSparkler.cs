@@ -41,7 +41,7 @@ public class CharacterState_Decoparts_EndaiSparkler : CharacterState_DecopartsBa
         yield return null;
 
         switch ( routineParam.actionType ) {
-        case EndaiSparkler.ActionType.Sitdown:
+        case EndaiSparkler.ActionType.Sit:
             {
                 // Faces away from the side it came from and turns its back, so it sits facing
                 // outward from the bench.

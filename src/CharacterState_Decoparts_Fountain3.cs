@@ -53,7 +53,7 @@ public class CharacterState_Decoparts_Fountain3 : CharacterState_DecopartsBase
 		yield return null;
 		// playing stays true from arrival until the character starts walking back.
 		this.playing = true;
-		if (this.routineParam.actionType == global::Fountain3.ActionType.Sit)
+		if (this.routineParam.actionType == global::Fountain3.ActionType.SitAround)
 		{
 			this.KeepGotoNoNormalize(middlePosition);
 			yield return null;

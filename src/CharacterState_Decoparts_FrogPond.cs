@@ -90,7 +90,7 @@ public class CharacterState_Decoparts_FrogPond : CharacterState_DecopartsBase
         switch(actionType)
         {
             // 地べたに座って物を見るモード
-            case FrogPond.ActionType.SIT_AND_WATCH:
+            case FrogPond.ActionType.Sit:
                 {
                     // 直前で移動しているので少しポーズが必要
                     WaitForSecond( 0.5f);

@@ -59,7 +59,7 @@ public class CharacterState_Decoparts_FunassyiFountain : CharacterState_Decopart
         // Set only after arrival, so a cat still walking over does not count as playing.
         playing = true;
 
-        if( routineParam.actionType == FunassyiFountain.ActionType.Sit )
+        if( routineParam.actionType == FunassyiFountain.ActionType.SitAround )
         {
             KeepGotoNoNormalize( middlePosition );
             yield return null;

@@ -57,7 +57,7 @@ public class CharacterState_Decoparts_HotSpring16MassageChair : CharacterState_D
         switch (routineParam.actionType)
         {
             // IN1 is the only action; every other value ends at once.
-            case HotSpring16MassageChair.ActionType.IN1:
+            case HotSpring16MassageChair.ActionType.IN:
                 RunAsyncAndBlockedResume(In1Routine(routineParam, resumed));
                 yield return null;
 

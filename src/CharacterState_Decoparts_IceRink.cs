@@ -36,7 +36,7 @@ public class CharacterState_Decoparts_IceRink : CharacterState_DecopartsBase
     {
         this.m_Decoparts = (IceRink)this.decoparts;
         this.m_Param = (IceRink.RoutineParam)param_;
-        if (this.m_Param.action == IceRink.Action.SKIP)
+        if (this.m_Param.action == IceRink.Action.SKATE)
         {
             this.RunAsyncAndBlockedResume(this._RoutineSkate(), null);
             // Asks the character to try using a decoration again a few frames after skating.
@@ -403,7 +403,7 @@ public class CharacterState_Decoparts_IceRink : CharacterState_DecopartsBase
             return 0;
         }
 
-        if (this.m_Param.action == IceRink.Action.SKIP)
+        if (this.m_Param.action == IceRink.Action.SKATE)
         {
             return 0;
         }

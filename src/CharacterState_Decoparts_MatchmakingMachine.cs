@@ -133,7 +133,7 @@ public class CharacterState_Decoparts_MatchmakingMachine : CharacterState_Decopa
         while (true)
         {
             // 待機中の行動
-            if (m_Decoparts.GetState() == MatchmakingMachine.STATE.IDLE)
+            if (m_Decoparts.GetState() == MatchmakingMachine.STATE.READY)
             {
                 waitTime += Time.deltaTime;
                 // Leaving after 10 s of IDLE frames frees the seat; the count is not reset when

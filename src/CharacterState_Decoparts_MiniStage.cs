@@ -156,7 +156,7 @@ public class CharacterState_Decoparts_MiniStage
 			}
 		}
 
-		if (type == MiniStage.ActionType.Turn) {
+		if (type == MiniStage.ActionType.Funny) {
 			_KickPartnerAnime();
 		}
 
@@ -177,7 +177,7 @@ public class CharacterState_Decoparts_MiniStage
 				break;
 			}
 			
-			if (type == MiniStage.ActionType.Turn) {
+			if (type == MiniStage.ActionType.Funny) {
 
 				// chatIndex starts at 1, so 0 to 5 extra Sing plays run.
 				for (int chatCount = Random.Range(1, 7), chatIndex = 1; chatIndex < chatCount; ++chatIndex) {

@@ -76,7 +76,7 @@ public class CharacterState_Decoparts_RockingReindeer : CharacterState_Decoparts
         yield return null;
         // Only the IN action type rides; for any other type the character jumps from the action
         // point to the exit point without getting on.
-        if (this.routineParam.actionType == RockingReindeer.ActionType.IN)
+        if (this.routineParam.actionType == RockingReindeer.ActionType.Sit)
         {
             Character.DIRECTION sitDirection = (fromPosition.x < toPosition.x) ? Character.DIRECTION.FrontLeft : Character.DIRECTION.FrontRight;
             this.character.Direction = sitDirection;

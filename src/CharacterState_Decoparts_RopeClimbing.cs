@@ -70,7 +70,7 @@ public class CharacterState_Decoparts_RopeClimbing : CharacterState_DecopartsBas
 		int index = 0;
 		// The facing depends on both the climb direction and whether the part is turned; turning
 		// swaps Back and BackRight.
-		if (m_direction == RopeClimbing.CLIMBING_DIRECTION.Left)
+		if (m_direction == RopeClimbing.CLIMBING_DIRECTION.LEFT)
 		{
 			if (!m_Decoparts.IsTurned())
 			{

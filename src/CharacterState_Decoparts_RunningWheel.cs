@@ -54,7 +54,7 @@ public class CharacterState_Decoparts_RunningWheel : CharacterState_DecopartsBas
 		Vector3 middlePosition = GetPosition();
 		// Sitting faces toward the action point and faces back unless useFlag is 1, matching the
 		// exit jump facing further down.
-		if (routineParam.actionType == RunningWheel.ActionType.Sit)
+		if (routineParam.actionType == RunningWheel.ActionType.Run)
 		{
 			Character.DIRECTION sitDirection = (Character.DIRECTION)(((fromPosition.x < toPosition.x) ? 1 : 0) | ((routineParam.useFlag != 1) ? 2 : 0));
 			character.Direction = sitDirection;

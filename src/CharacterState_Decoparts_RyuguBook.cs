@@ -91,7 +91,7 @@ public class CharacterState_Decoparts_RyuguBook : CharacterState_DecopartsBase
             {
                 result = RyuguBook.ActionType.COVER_WAIT_4;
             }
-            if (season == RyuguBook.SEASON.NONE)
+            if (season == RyuguBook.SEASON.COVER)
             {
                 if (index == 0)
                 {

@@ -69,7 +69,7 @@ public class CharacterState_Decoparts_SnoopyCampfire : CharacterState_DecopartsB
         }
         
 
-		if (routineParam.actionType == SnoopyCampfire.ActionType.Sitting)
+		if (routineParam.actionType == SnoopyCampfire.ActionType.SitAround)
 		{
 			// Random.Range(0, 99) with ints returns 0 to 98, so "< 50" is a little over half.
 			if (Random.Range(0, 99) < 50)

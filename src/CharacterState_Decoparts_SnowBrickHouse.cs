@@ -74,7 +74,7 @@ public class CharacterState_Decoparts_SnowBrickHouse : CharacterState_DecopartsB
 
         decoHouse = (SnowBrickHouse)decoparts;
 
-        if (routineParam.state == SnowBrickHouse.AnimeState.GotoInHouse)
+        if (routineParam.state == SnowBrickHouse.AnimeState.EnteringHouse)
         {
             RunAsyncAndBlockedResume(DrarivanEnteringHouse(resumed));
         }

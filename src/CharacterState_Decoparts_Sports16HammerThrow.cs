@@ -82,7 +82,7 @@ public class CharacterState_Decoparts_Sports16HammerThrow : CharacterState_Decop
 
 		// Only the PLAYER type walks the full throw sequence; all other types, including the
 		// AUDIENCE_BACK ones, take the audience branch.
-		if( m_Param.actionType == Sports16HammerThrow.Type.PLAYER ) {
+		if( m_Param.actionType == Sports16HammerThrow.Type.TARGET1 ) {
 			// プレイヤー.
 
 			// 募集中.

@@ -66,7 +66,7 @@ public class CharacterState_Decoparts_Spring : CharacterState_DecopartsBase
 		PlayJumpMotionAsync(basePosition + routineParam.jumpPoint, DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT, null);
 		yield return null;
 
-		if (routineParam.actionType == Spring.ActionType.Swing)
+		if (routineParam.actionType == Spring.ActionType.Sit)
 		{
 			playing = true;
 			

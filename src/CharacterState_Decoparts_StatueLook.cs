@@ -44,7 +44,7 @@ public class CharacterState_Decoparts_StatueLook : CharacterState_DecopartsBase
 		switch (routineParam.actionType)
 		{
 		// Other action types end the routine straight away without moving.
-		case StatueLook.ActionType.NORMAL:
+		case StatueLook.ActionType.IN:
 			RunAsyncAndBlockedResume(InRoutine(routineParam, resumed));
 			yield return null;
 			break;

@@ -42,7 +42,7 @@ public class CharacterState_Decoparts_StatueRide : CharacterState_DecopartsBase
 
 		switch (routineParam.actionType)
 		{
-		case StatueRide.ActionType.NORMAL:
+		case StatueRide.ActionType.IN:
 			RunAsyncAndBlockedResume(InRoutine(routineParam, resumed));
 			yield return null;
 			break;

@@ -52,7 +52,7 @@ public class CharacterState_Decoparts_TropicalSpa : CharacterState_DecopartsBase
 				while (i < action.actionParams.Length) {
 						TropicalSpa.ACTION_TYPE actionType = action.actionParams [i].actionType;
 						TropicalSpa.ActionParam param = action.actionParams [i];
-						if (actionType == TropicalSpa.ACTION_TYPE.GOTO) {
+						if (actionType == TropicalSpa.ACTION_TYPE.MOVE) {
 								// Action points are offsets from the spa, so the spa's local
 								// position is added; for example offset (1, 0, 0) on a spa at (3,
 								// 2, 0) gives (4, 2, 0).

@@ -53,7 +53,7 @@ public class CharacterState_Decoparts_ValentineDrarivanStatue : CharacterState_D
 		KeepGotoNoNormalize(fromPosition);
 		yield return null;
 		playing = true;
-		if (routineParam.actionType == ValentineDrarivanStatue.ActionType.Sit)
+		if (routineParam.actionType == ValentineDrarivanStatue.ActionType.SitAround)
 		{
 			KeepGotoNoNormalize(middlePosition);
 			yield return null;

@@ -31,7 +31,7 @@ public class CharacterState_Decoparts_WaterMelonBust : CharacterState_DecopartsB
 		{
 			// When the stick holder is cut off partway, the stick is shown again and the spot's
 			// params are reset so a later pair can start from scratch.
-			if (m_Params.type == WaterMelonBust.ActionType.Take)
+			if (m_Params.type == WaterMelonBust.ActionType.Bust)
 			{
 				m_Decoparts.SetStickActive(true);
 				m_Decoparts.ResetParam();
@@ -145,7 +145,7 @@ public class CharacterState_Decoparts_WaterMelonBust : CharacterState_DecopartsB
 	private IEnumerator _MainRoutine(WaterMelonBust.ActionType type)
 	{
 		CharacterState_Decoparts_WaterMelonBust partner = null;
-		if (type == WaterMelonBust.ActionType.Take)
+		if (type == WaterMelonBust.ActionType.Bust)
 		{
 			partner = _GetPartner();
 			m_Decoparts.SetStickActive(false);

@@ -27,7 +27,6 @@ public class CircusBalanceBall : DecopartsManager
 	{
 		BALL,
 		COMA,
-		PANDA = BALL,
 	}
 	#endregion
 

@@ -89,7 +89,6 @@ public class CircusHouseWindow : DecopartsManager
         SLEEP = 1,
         WINDOWJUMP = 2,
         TOWERJUMP = 3,
-        IDLING = SIT,
     }
 
     public float StayAnimTime = 0.8f;

@@ -13,7 +13,6 @@ public class CircusTightRope : DecopartsManager {
 		ACTOR,
 		WAITVISITOR,
 		END,
-		NORMAL = ACTOR,
 	}
 
 	public enum ActionType {

@@ -11,8 +11,7 @@ public class DeckHouse : DecopartsManager
 	public enum DecoType
 	{
 		NORMAL_DECK,
-		FESLOGHOUSE,
-		DECKHOUSE = NORMAL_DECK,
+		FESLOGHOUSE
 	}
 
 	[Serializable]

@@ -10,8 +10,7 @@ public class DecoFloat : DecopartsManager
 	{
 		Pull,
 		Cheer,
-		Jump,
-		Ride = Pull,
+		Jump
 	}
 
 	public class RoutineParam

@@ -13,8 +13,7 @@ public class EatOnBench : DecopartsManager {
         DANGO,
         SUIKA,
         BBQ,
-        NONE,
-        CAKE = DANGO,
+        NONE
     };
     [SerializeField]
     private EatType m_eatType;

@@ -162,7 +162,6 @@ public class EndaiSparkler : DecopartsManager {
     public enum ActionType {
         Sit,
         Dive,
-        Sitdown = Sit,
     }
 
     protected override void Awake() {

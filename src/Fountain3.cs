@@ -11,8 +11,7 @@ public class Fountain3 : DecopartsManager
 		SitAround = 0,
 		PlayInPool = 1,
 		Sleep = 2,
-		Stand = 3,
-		Sit = SitAround,
+		Stand = 3
 	}
 
 	public class RoutineParam

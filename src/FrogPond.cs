@@ -14,7 +14,6 @@ public class FrogPond : DecopartsManager
 	{
 		Sit,
 		Stand,
-		SIT_AND_WATCH = Sit,
 	};
 
 	public class RoutineParam

@@ -12,7 +12,6 @@ public class FunassyiFountain : DecopartsManager
 		SitAround,		// 噴水に座る
 		PlayInPool,     // プールに入る
 		JumpAndPose,	// 噴水から飛び出す
-		Sit = SitAround,
 	}
 
 	public class RoutineParam

@@ -6,8 +6,7 @@ public class HotSpring16MassageChair : DecopartsManager
 	{
 		IN = 0,
 		
-		NUM,
-		IN1 = IN,
+		NUM
 	}
 	
 	[System.Serializable]

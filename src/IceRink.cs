@@ -43,7 +43,6 @@ public class IceRink : DecopartsManager
     {
         SKATE,
         PANIC,
-        SKIP = SKATE,
     }
 
     public class RoutineParam

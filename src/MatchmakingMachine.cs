@@ -75,7 +75,6 @@ public class MatchmakingMachine : DecopartsManager {
 		RESULT,	///< 抽選結果.
 		FINISH, ///< 終了.
 		NUM,
-		IDLE = READY,
 	};
 
 

@@ -10,7 +10,6 @@ public class MiniStage : DecopartsManager
 	{
 		Funny,
 		Straight,
-		Turn = Funny,
 	}
 
 	public class RoutineParam

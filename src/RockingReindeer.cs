@@ -5,7 +5,6 @@ public class RockingReindeer : DecopartsManager
 	public enum ActionType
 	{
 		Sit,
-		IN = Sit,
 	}
 
 	/// <summary>

@@ -22,7 +22,6 @@ public class RopeClimbing : DecopartsManager {
 	{
 		LEFT = 0,
 		RIGHT,
-		Left = LEFT,
 	}
 
 	[System.Serializable]

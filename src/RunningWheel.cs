@@ -12,7 +12,6 @@ public class RunningWheel : DecopartsManager
 	{
 		Run = 0,
 		Tumble = 1,
-		Sit = Run,
 	}
 
 	[System.Serializable]

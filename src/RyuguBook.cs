@@ -162,7 +162,6 @@ public class RyuguBook : DecopartsManager
 		RYUGU,     // 竜宮の部屋
 		BEACH2,    // 浜辺2
 		NUM,
-		NONE = COVER,
 	}
 
 	/// <summary>

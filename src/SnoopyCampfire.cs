@@ -8,7 +8,6 @@ public class SnoopyCampfire : DecopartsManager {
 		Cooking,
 		Waiting,
 		MAX,
-		Sitting = SitAround,
 	};
 
 	public class RoutineParam {

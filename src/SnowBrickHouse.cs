@@ -7,8 +7,7 @@ public class SnowBrickHouse : DecopartsManager {
 
 	public enum AnimeState {
 		EnteringHouse,
-		Sliding,
-		GotoInHouse = EnteringHouse,
+		Sliding
 	}
 
 	public class RoutineParam {

@@ -12,7 +12,6 @@ public class Sports16HammerThrow : DecopartsManager {
 		AUDIENCE_BACK1,
 		AUDIENCE_BACK2,
 		AUDIENCE_BACK3,
-		PLAYER = TARGET1,
 	};
 
 	[SerializeField]public List<Vector3> m_EntryPointList = new List<Vector3>();

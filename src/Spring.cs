@@ -23,7 +23,6 @@ public class Spring : DecopartsManager {
 
 	public enum ActionType {
 		Sit,
-		Swing = Sit,
 	}
 
 	[SerializeField]

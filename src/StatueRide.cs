@@ -9,8 +9,7 @@ public class StatueRide : DecopartsManager
     public enum ActionType
     {
         IN = 0,
-        NUM,
-        NORMAL = IN,
+        NUM
     }
 
     public class RoutineParam

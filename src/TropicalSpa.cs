@@ -21,7 +21,6 @@ public class TropicalSpa : DecopartsManager
 		FOOT_BATH = 4,
 		NORMAL_SIT = 5,
 		NORMAL_SLEEP = 6,
-		GOTO = MOVE,
 	};
 	
 	[System.SerializableAttribute()]

@@ -43,8 +43,7 @@ public class ValentineDrarivanStatue : DecopartsManager
     public enum ActionType
     {
         SitAround,
-        Running,
-        Sit = SitAround,
+        Running
     }
 
     public class RoutineParam

@@ -36,7 +36,6 @@ public class WaterMelonBust : DecopartsManager{
 	{
 		Bust,
 		Cheer,
-		Take = Bust,
 	}
 
 	//================================================================

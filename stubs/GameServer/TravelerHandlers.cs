@@ -1,6 +1,6 @@
-// Part of the game-server stand-in (stubs/GameServer): the traveler cat and the hide-and-seek event (stack B:
-// /user-travel-nya/*, /user-hide-seek/seek). The gifts a traveler brings home and the hide-and-seek events come
-// from data/traveler.json and data/hideseek.json.
+// Part of the game-server stand-in (stubs/GameServer): the traveler cat, its letters and the hide-and-seek event
+// (stack B: /user-travel-nya/*, /user-travel-nya-message/*, /user-hide-seek/seek). The gifts and letters a traveler
+// brings home and the hide-and-seek events come from data/traveler.json and data/hideseek.json.
 using System;
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
@@ -9,24 +9,31 @@ namespace GameServer
 {
 	public static class TravelerHandlers
 	{
+		/// <summary>
+		/// How many letters the client keeps (TravelerController.LETTER_MAX).
+		/// </summary>
+		const int LETTER_MAX = 30;
+
 		public static void Register(Dictionary<string, Handler> h)
 		{
 			h["/user-travel-nya/go"] = Go;
 			h["/user-travel-nya/return"] = Return;
 			h["/user-travel-nya/nice"] = Nice;
+			h["/user-travel-nya-message/lock"] = Lock;
+			h["/user-travel-nya-message/unlock"] = Unlock;
 			h["/user-hide-seek/seek"] = Seek;
 		}
 
 		/// <summary>
 		/// The traveler state of login and refresh (TravelerModel): the player's own traveler while it is away
-		/// ("self"), and no visitors or letters.
+		/// ("self"), the letters it brought (newest first), and no visitors.
 		/// </summary>
 		public static JsonObject Traveler(UserState u)
 		{
 			JsonObject model = new JsonObject();
 			model["self"] = u.traveler != null ? u.traveler.DeepClone() : null;
 			model["comeList"] = new JsonArray();
-			model["mailList"] = new JsonArray();
+			model["mailList"] = u.travelMails.DeepClone();
 			model["leaveCount"] = 0;
 			return model;
 		}
@@ -52,8 +59,8 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// The traveler comes home once its time is over, with the next gift of data/traveler.json
-		/// (UserTravelerModel: self.presents).
+		/// The traveler comes home once its time is over, with the next gift and the next letter of
+		/// data/traveler.json (UserTravelerModel: self.presents, and mails: every letter kept, newest first).
 		/// </summary>
 		static JsonNode Return(Request req)
 		{
@@ -70,11 +77,57 @@ namespace GameServer
 				presents.Add(gifts[u.travelCount % gifts.Count].DeepClone());
 			}
 			self["presents"] = presents;
+			JsonArray letters = req.server.Master("traveler")["letters"].AsArray();
+			if (letters.Count > 0)
+			{
+				JsonObject mail = letters[u.travelCount % letters.Count].DeepClone().AsObject();
+				mail["id"] = u.travelCount + 1;
+				mail["isFavorite"] = false;
+				u.travelMails.Insert(0, mail);
+				// The client keeps read flags for LETTER_MAX letters: the oldest beyond go.
+				while (u.travelMails.Count > LETTER_MAX)
+				{
+					u.travelMails.RemoveAt(u.travelMails.Count - 1);
+				}
+			}
 			u.travelCount++;
 			u.traveler = null;
 			JsonObject model = new JsonObject();
 			model["self"] = self;
+			model["mails"] = u.travelMails.DeepClone();
 			return model;
+		}
+
+		/// <summary>
+		/// Keeps one letter (userTravelNyaMessageId): it is marked favourite.
+		/// </summary>
+		static JsonNode Lock(Request req)
+		{
+			Mail(req)["isFavorite"] = true;
+			return new JsonObject();
+		}
+
+		/// <summary>
+		/// Lets a kept letter go again.
+		/// </summary>
+		static JsonNode Unlock(Request req)
+		{
+			Mail(req)["isFavorite"] = false;
+			return new JsonObject();
+		}
+
+		static JsonObject Mail(Request req)
+		{
+			UserState u = req.RequireUser();
+			int id = req.GetInt("userTravelNyaMessageId");
+			foreach (JsonNode mail in u.travelMails)
+			{
+				if ((int)mail["id"] == id)
+				{
+					return mail.AsObject();
+				}
+			}
+			throw new ApiError(ApiError.UNKNOWN, "no letter " + id);
 		}
 
 		/// <summary>

@@ -53,6 +53,10 @@ namespace GameServer
 		public JsonObject traveler;
 		public int travelCount;
 		/// <summary>
+		/// The letters the traveler brought home (TravelerMailModel: id, title, body, type, isFavorite), newest first.
+		/// </summary>
+		public JsonArray travelMails = new JsonArray();
+		/// <summary>
 		/// Hide-and-seek objects found, by "<event id>_<island id>".
 		/// </summary>
 		public Dictionary<string, int> hideSeekFound = new Dictionary<string, int>();

@@ -54,10 +54,19 @@ public class FishingTests : IDisposable
 		return Child(name, parent).AddComponent<T>();
 	}
 
-	/// <summary>The fishing screen's UI (UI/UIFishingFight), with the texts and gauges its prefab holds.</summary>
-	private static void BuildFightUI()
+	/// <summary>The UI as the island's scene holds it: its managers, the displays DialogManager finds by name, and
+	/// the fishing screen (UI/UIFishingFight) with the texts and gauges its prefab holds.</summary>
+	private static void BuildUI(Camera uiCamera)
 	{
 		GameObject ui = new GameObject("UI");
+		ui.AddComponent<DialogManager>();
+		ui.AddComponent<BackGroundAnimation>();
+		UIController controller = ui.AddComponent<UIController>();
+		controller.m_UICamera = uiCamera;
+		foreach (string display in new string[] { "Ruby", "Money", "CatCoin", "EventCurrency", "UIUpgradeEvent" })
+		{
+			Child(display, controller.m_DefaultUI.transform);
+		}
 		GameObject fight = Child("UIFishingFight", ui.transform);
 		GameObject exp = Child("FishingExp", fight.transform);
 		Child("FishIcon", exp.transform);
@@ -156,7 +165,8 @@ public class FishingTests : IDisposable
 		Camera uiCamera = new GameObject("UICamera").AddComponent<Camera>();
 		Camera mainCamera = new GameObject("MainCamera").AddComponent<Camera>();
 
-		// The game's controllers (the game controller without its start-up: no login here).
+		// The game's controllers (the game controller without its start-up: no login here, so the server's
+		// clock, which the login brings, is set as it would be).
 		GameObject gameControllerObject = new GameObject("GameController");
 		gameControllerObject.SetActive(false);
 		GameController game = gameControllerObject.AddComponent<GameController>();
@@ -165,11 +175,8 @@ public class FishingTests : IDisposable
 		game.m_CharaAnimeOptionParamOld = game.m_CharaAnimeOptionParam;
 		game.m_MainCamera = mainCamera;
 		GameController.sInstance = game;
-		GameObject uiRoot = new GameObject("UIRoot");
-		uiRoot.AddComponent<DialogManager>();
-		uiRoot.AddComponent<BackGroundAnimation>();
-		uiRoot.AddComponent<UIController>().m_UICamera = uiCamera;
-		BuildFightUI();
+		ServerStatusController.SetServerTime(1700000000);
+		BuildUI(uiCamera);
 		new GameObject("SoundManager").AddComponent<SoundManager>();
 		new GameObject("AchievementController").AddComponent<AchievementController>();
 		GameObject playerObject = new GameObject("PlayerController");
@@ -177,7 +184,10 @@ public class FishingTests : IDisposable
 		playerObject.AddComponent<PlayerController>().m_ItemList = game.m_ItemList;
 		playerObject.SetActive(true);
 
-		// The island with one free cat, and the fishing place with its rod, line, float, fight and fish.
+		// The island's map and its cats' controller; the island with one free cat, and the fishing place with its
+		// rod, line, float, fight and fish.
+		new GameObject("MapController").AddComponent<MapController>();
+		new GameObject("CatController").AddComponent<CatController>().characterPrefab = Child("CatPrefab", m_Prefabs);
 		GameObject island = new GameObject("Game");
 		Character cat = CreateCat(island.transform, new Vector3(4f, 1f, 0f));
 		GameObject locater = Child("FishingPointLocater", island.transform);
@@ -238,15 +248,16 @@ public class FishingTests : IDisposable
 		Assert.Contains(ItemList.FISHBAIT1, fish.m_FishInfo.Bait);
 		Assert.False(FishingPoint.IsEnabledQuitButton());
 
-		// The player strikes whenever the fish's head is in the circle, as one watching the water would.
+		// The player strikes whenever the fish's head is in the circle, as one watching the water would (a tap
+		// is taken within a frame, as the touch controller takes it, after what the last one made has started).
 		for (int frame = 0; frame < 30 * 30 && point.state == FishingPoint.State.Fighting; frame++)
 		{
+			EngineHost.Step();
 			FishingCircleController circle = fight.GetComponentInChildren<FishingCircleController>();
 			if (circle != null && circle.GetStarCount(fish.transform) > 0)
 			{
 				point.OnTapWater();
 			}
-			EngineHost.Step();
 		}
 		Assert.Equal(FishingPoint.State.Catch, point.state);
 
