@@ -1,7 +1,8 @@
 // The engine's host part for the game's scenes. No scene files exist, so each scene the code loads is a builder
 // that makes the scene's root objects with the game's own components and sets their serialized fields, as the
 // scene file would (after it returns, the engine wakes them). Art is not here: sprites, texts and colliders are
-// blank, and a prefab is a template under an inactive "Prefabs" object.
+// blank, and a prefab is a template under an inactive "Prefabs" object (an item's prefab that needs parts is
+// registered as Resources/<ObjectName> with EngineHost.RegisterPrefab).
 // - boot: the services the client talks to the server with (Credentials set to LOCAL, the game-server stand-in on
 //   this machine), the title camera, logo, opening story and terms dialog (with the title's UI for the dialogs it
 //   opens), and BootController.
@@ -207,6 +208,12 @@ namespace Host
 			{
 				Child(controller.m_DefaultUI, display, Vector3.zero);
 			}
+			// The island screen's buttons call back the UI (UIController.ButtonReleased); the like button shows on a
+			// friend's island.
+			controller.m_ShopIcon = AddUIButton(controller, "ShopIcon", new Vector3(480f, -240f, 0f));
+			controller.m_OrderLineButton = AddUIButton(controller, "OrderLineButton", new Vector3(-480f, -240f, 0f));
+			controller.m_PresentIcon = AddUIButton(controller, "PresentBox", new Vector3(480f, -110f, 0f));
+			controller.m_LikeButton = AddUIButton(controller, "LikeButton", new Vector3(480f, 20f, 0f));
 			JalrizoChatDialog chat = Child(ui, "JalrizoChatDialog", Vector3.zero).AddComponent<JalrizoChatDialog>();
 			chat.m_SlotPrefab_MyTexts = new List<GameObject> { Child(prefabs, "ChatMyText", Vector3.zero) };
 			chat.m_SlotPrefab_OtherTexts = new List<GameObject> { Child(prefabs, "ChatOtherText", Vector3.zero) };
@@ -214,6 +221,8 @@ namespace Host
 			GameObject rodDialog = Child(ui, FishingRodDialog.DIALOG_NAME, Vector3.zero);
 			rodDialog.SetActive(false);
 			rodDialog.AddComponent<FishingRodDialog>();
+			AddFishingFightUI(ui);
+			FishingPopup baitPopup = AddBaitPopup(ui, prefabs);
 			List<Component> parts = new List<Component>(ui.GetComponents<MonoBehaviour>());
 			parts.Add(chat);
 			parts.Add(Child(controller.m_DefaultUI, "UIUpgradeEvent", Vector3.zero).AddComponent<UpgradeEventUIManager>());
@@ -258,12 +267,11 @@ namespace Host
 					field.SetValue(game, Child(game.m_Game, field.Name, Vector3.zero));
 				}
 			}
-			GameObject fishing = Child(game.m_Game, "FishingPointLocater", Vector3.zero);
 			FishingController fishingController = GetComponent<FishingController>(scene);
-			fishingController.m_FishingPoint = Child(fishing, "FishingPoint", Vector3.zero).AddComponent<FishingPoint>();
-			fishingController.m_BrokenFishingPoint = Child(fishing, "BrokenFishingPoint", Vector3.zero).AddComponent<ExtendBuildingObject>();
+			AddFishingPlace(game.m_Game, prefabs, fishingController, baitPopup);
 			parts.Add(fishingController.m_FishingPoint);
 			parts.Add(fishingController.m_BrokenFishingPoint);
+			parts.Add(fishingController.m_BrokenFishingPoint.GetComponent<BrokenFishingObject>());
 			// The travel base, repaired as a building of its own kind.
 			GameObject travelerBase = Child(game.m_Game, "TravelerBasePoint", TravelerController.FIRST_MAP_BASE_POS);
 			travelerBase.AddComponent<BoxCollider>();
@@ -271,15 +279,49 @@ namespace Host
 			parts.Add(travelerBase.AddComponent<TravelerBasePoint>());
 			parts.Add(travelerBase.GetComponent<ExtendBuildingObject>());
 			parts.AddRange(cat.GetComponents<MonoBehaviour>());
+			List<ObstacleTreeManager> trees = new List<ObstacleTreeManager>();
+			HashSet<string> itemPrefabs = new HashSet<string>();
+			game.m_ItemList = Resources.Load<ItemListParam>("ItemListParam.param");
+			foreach (ItemListParam.InnerClass item in game.m_ItemList.Param)
+			{
+				Component part = AddItemPrefab(prefabs, item);
+				if (part != null && itemPrefabs.Add(item.ObjectName.ToString()))
+				{
+					parts.Add(part);
+					if (part is ObstacleTreeManager)
+					{
+						trees.Add((ObstacleTreeManager)part);
+					}
+				}
+			}
+			// A new cat comes hanging from its balloon (GameController.DrarivanPurchase): under the balloon, one of the
+			// cat prefab's (made once that is whole), hidden until it lets go.
+			game.m_BalloonCat = Child(prefabs, "BalloonCat", Vector3.zero);
+			game.m_BalloonCat.AddComponent<CatBalloonAnimationManager>();
+			GameObject balloon = Child(game.m_BalloonCat, "Balloon", new Vector3(0f, 1.5f, 0f));
+			balloon.AddComponent<BoxCollider>();
+			balloon.AddComponent<BalloonAnimationManager>();
 			foreach (Type type in ISLAND_MANAGERS)
 			{
 				parts.Add(scene[type]);
 			}
 			Link(parts, scene, uiCamera);
+			GameObject balloonCat = UnityEngine.Object.Instantiate(cat, game.m_BalloonCat.transform);
+			balloonCat.name = cat.name;
+			balloonCat.SetActive(false);
+			// An obstacle tree is no fruit tree: it has no TreeManager.
+			foreach (ObstacleTreeManager tree in trees)
+			{
+				UnityEngine.Object.DestroyImmediate(tree.m_TreeManager.gameObject);
+			}
 
-			// An item's prefab (Resources/<ObjectName>, blank with no art) holds what every placed item has.
+			// Any other item's prefab (Resources/<ObjectName>, blank with no art) holds what every placed item has.
 			foreach (ItemListParam.InnerClass item in game.m_ItemList.Param)
 			{
+				if (itemPrefabs.Contains(item.ObjectName.ToString()))
+				{
+					continue;
+				}
 				GameObject prefab = Resources.Load(item.ObjectName.ToString()) as GameObject;
 				if (prefab != null && prefab.GetComponent<ObjectManager>() == null)
 				{
@@ -307,6 +349,236 @@ namespace Host
 			}
 			// The time line above a page is no message: it shows no voice state.
 			chat.m_TimeSlot.m_IsSystemMsgSlot = true;
+		}
+
+		/// <summary>
+		/// The fishing screen (UI/UIFishingFight, which FishingFightUI is found by): the level, experience and rank
+		/// readout, the fight gauge with its fish and cat icons, and the quit button; hidden until fishing starts.
+		/// </summary>
+		private static void AddFishingFightUI(GameObject ui)
+		{
+			GameObject fight = Child(ui, "UIFishingFight", Vector3.zero);
+			GameObject exp = Child(fight, "FishingExp", new Vector3(-400f, 250f, 0f));
+			Child(exp, "FishIcon", Vector3.zero);
+			GameObject gauge = Child(fight, "FishGauge", new Vector3(0f, 250f, 0f));
+			Child(gauge, "MeterInner", Vector3.zero).AddComponent<exSpriteBorder>();
+			Child(gauge, "FishIcon", new Vector3(150f, 0f, 0f));
+			Child(gauge, "CatIcon", new Vector3(-150f, 0f, 0f));
+			FishingFightUI fightUI = fight.AddComponent<FishingFightUI>();
+			fightUI.m_usedMaterial = new Material[0];
+			GameObject close = Child(fight, "CloseButton", new Vector3(500f, 250f, 0f));
+			close.AddComponent<BoxCollider>().size = new Vector3(80f, 80f, 1f);
+			close.AddComponent<ButtonManager>().CallBackClass = fight;
+			Set(fightUI, "closeButton", close);
+			Set(fightUI, "levelText", AddText(exp, "Level", new Vector3(-60f, 0f, 0f)));
+			Set(fightUI, "expText", AddText(exp, "Exp", new Vector3(60f, 0f, 0f)));
+			Set(fightUI, "rankText", AddText(exp, "Rank", new Vector3(0f, -40f, 0f)));
+			Set(fightUI, "meterSprite", Child(exp, "Meter", new Vector3(0f, -20f, 0f)).AddComponent<exSpriteBorder>());
+			fight.SetActive(false);
+		}
+
+		/// <summary>
+		/// The fishing place (Game/FishingPointLocater) on the front edge of the first land: its cat stands on cell
+		/// (12, 0) and casts onto the sea before it, where the fish swim along their path. Tapping it starts fishing,
+		/// its rod box opens the rod dialog. Until it is mended, the broken one stands there instead.
+		/// </summary>
+		private static void AddFishingPlace(GameObject island, GameObject prefabs, FishingController controller, FishingPopup baitPopup)
+		{
+			Vector2 cell = MapControllerConstant.FIRST_ORIGIN + MapControllerConstant.STEP_X * 12f;
+			Vector3 catPlace = new Vector3(cell.x, cell.y, 0f);
+			GameObject locater = Child(island, "FishingPointLocater", catPlace - new Vector3(1f, 0f, 0f));
+			GameObject pointObject = Child(locater, "FishingPoint", Vector3.zero);
+			pointObject.AddComponent<BoxCollider>();
+			FishingPoint point = pointObject.AddComponent<FishingPoint>();
+			point.Routes = new Vector3[] { catPlace };
+			point.fishingPoint = new Vector3(0f, -4f, 0f);
+			point.rod = Child(pointObject, "Rod", Vector3.zero).AddComponent<FishingRod>();
+			GameObject line = Child(pointObject, "Line", Vector3.zero);
+			line.AddComponent<LineRenderer>();
+			point.line = line.AddComponent<FishingLine>();
+			point.fishingFloat = Child(pointObject, "Float", Vector3.zero).AddComponent<Float>();
+			Set(point.fishingFloat, "m_Buoy", AddBuoy(point.fishingFloat.gameObject));
+			Set(point, "m_BaitPopup", baitPopup);
+			FightController fight = Child(pointObject, "Fight", Vector3.zero).AddComponent<FightController>();
+			Set(fight, "m_CirclePrefab", AddCirclePrefab(prefabs));
+			Set(point, "m_FightController", fight);
+			Set(point, "m_FishPrefab", AddFishPrefab(prefabs));
+			FishPath path = Child(pointObject, "FishPath", Vector3.zero).AddComponent<FishPath>();
+			path.Points = new Vector3[] { new Vector3(-2f, -5f, 0f), new Vector3(2f, -5f, 0f) };
+			Set(point, "m_FishPaths", new FishPath[] { path });
+			Child(pointObject, "RodBox", new Vector3(-1.5f, 0.5f, 0f)).AddComponent<BoxCollider>();
+			controller.m_FishingPoint = point;
+			// A new island's fishing place is broken until it is mended (FishingController.UnlockFishing).
+			pointObject.SetActive(false);
+
+			GameObject broken = Child(locater, "BrokenFishingPoint", Vector3.zero);
+			broken.AddComponent<BoxCollider>();
+			controller.m_BrokenFishingPoint = broken.AddComponent<ExtendBuildingObject>();
+			broken.AddComponent<BrokenFishingObject>();
+		}
+
+		/// <summary>The float's buoy: it drops in (WaveObject) with its shadow, and bobs; it makes no ripples.</summary>
+		private static Buoy AddBuoy(GameObject fishingFloat)
+		{
+			GameObject root = Child(fishingFloat, "Buoy", Vector3.zero);
+			Buoy buoy = root.AddComponent<Buoy>();
+			Set(buoy, "WaveObject", Child(root, "WaveObject", Vector3.zero));
+			GameObject shadow = Child(root, "Shadow", Vector3.zero);
+			shadow.AddComponent<exSprite>();
+			Set(buoy, "Shadow", shadow);
+			Set(buoy, "Mask", Child(root, "Mask", Vector3.zero));
+			Set(buoy, "Ripple", Child(root, "Ripple", Vector3.zero));
+			Set(buoy, "SubRipple", Child(root, "SubRipple", Vector3.zero));
+			Set(buoy, "RipplePosition", new Vector3[0]);
+			Set(buoy, "SubRipplePosition", new Vector3[0]);
+			return buoy;
+		}
+
+		/// <summary>
+		/// The bait popup (a UI popup that follows the fishing spot): a page of bait buttons, each the item's icon
+		/// and count (a tap on one casts with it: TapStart/TapEnd), on its background.
+		/// </summary>
+		private static FishingPopup AddBaitPopup(GameObject ui, GameObject prefabs)
+		{
+			GameObject item = Child(prefabs, "BeanPopupItem", Vector3.zero);
+			item.AddComponent<BoxCollider>().size = new Vector3(100f, 100f, 1f);
+			ButtonManager button = item.AddComponent<ButtonManager>();
+			Set(button, "m_PressedMethod", "TapStart");
+			Set(button, "m_ReleasedMethod", "TapEnd");
+			BeanPopupItem popupItem = item.AddComponent<BeanPopupItem>();
+			GameObject icon = Child(item, "Icon", Vector3.zero);
+			icon.AddComponent<MeshRenderer>();
+			Set(popupItem, "m_Icon", icon.AddComponent<exSprite>());
+			Set(popupItem, "m_Count", AddText(item, "Count", new Vector3(30f, -30f, -1f)));
+			Set(popupItem, "m_CountBackground", Child(item, "CountBackground", new Vector3(30f, -30f, 0f)).AddComponent<exSpriteBorder>());
+			Set(popupItem, "m_ButtonManager", button);
+
+			GameObject popupObject = Child(ui, "FishingPopup", new Vector3(0f, 0f, -10f));
+			popupObject.AddComponent<Animation>();
+			FishingPopup popup = popupObject.AddComponent<FishingPopup>();
+			SetBase(popup, "m_BeanPopupItemPrefab", popupItem);
+			SetBase(popup, "m_BeanPopupItemBox", Child(popupObject, "ItemBox", Vector3.zero).transform);
+			SetBase(popup, "m_Background", Child(popupObject, "Background", new Vector3(0f, 0f, 1f)).AddComponent<exSprite>());
+			SetBase(popup, "m_ArrowBack", Child(popupObject, "ArrowBack", new Vector3(-200f, 0f, 0f)).AddComponent<exSprite>());
+			SetBase(popup, "m_ArrowNext", Child(popupObject, "ArrowNext", new Vector3(200f, 0f, 0f)).AddComponent<exSprite>());
+			return popup;
+		}
+
+		/// <summary>A fish as its prefab holds it: its movers, its shadow (a skinned picture with bones), body, name plate and ripple.</summary>
+		private static Fish AddFishPrefab(GameObject prefabs)
+		{
+			GameObject root = Child(prefabs, "Fish", Vector3.zero);
+			GameObject shadow = Child(root, "Shadow", Vector3.zero);
+			shadow.AddComponent<MeshFilter>();
+			FishShadowAnimeSprite shadowSprite = shadow.AddComponent<FishShadowAnimeSprite>();
+			exAtlas atlas = ScriptableObject.CreateInstance<exAtlas>();
+			atlas.elements = new exAtlas.Element[] { new exAtlas.Element() { name = "fish_shadow", coords = new Rect(0f, 0f, 1f, 1f), width = 1f, height = 1f } };
+			Set(shadowSprite, "atlas", atlas);
+			Set(shadowSprite, "textureName", "fish_shadow");
+			Set(shadowSprite, "widthPartition", 2);
+			Set(shadowSprite, "heightPartition", 4);
+			FishShadow fishShadow = shadow.AddComponent<FishShadow>();
+			AddText(root, "NamePlate", Vector3.zero);
+			GameObject ripple = Child(root, "Ripple", Vector3.zero);
+
+			root.AddComponent<LookToFront>();
+			root.AddComponent<FishMover2>();
+			root.AddComponent<FishMover5>().enabled = false;
+			FishMover7 fightMover = root.AddComponent<FishMover7>();
+			Set(fightMover, "rippleParticle", ripple.AddComponent<ParticleEmitter>());
+			fightMover.enabled = false;
+			FishShake shake = root.AddComponent<FishShake>();
+			shake.enabled = false;
+			Fish fish = root.AddComponent<Fish>();
+			Set(fish, "body", Child(root, "Body", Vector3.zero).AddComponent<exSprite>());
+			fish.shadow = fishShadow;
+			Set(fish, "jump", root.AddComponent<FishJump>());
+			Set(fish, "shake", shake);
+			Set(fish, "ripple", ripple);
+			Set(fish, "anchorDefines", new Fish.AnchorDef[0]);
+			return fish;
+		}
+
+		/// <summary>The fight circle's prefab: its rings, the points that fly to the gauge, its particles.</summary>
+		private static FishingCircleController AddCirclePrefab(GameObject prefabs)
+		{
+			GameObject root = Child(prefabs, "FishingCircle", Vector3.zero);
+			GameObject list = Child(root, "CircleList", Vector3.zero);
+			list.AddComponent<Animation>();
+			Child(list, "Ring", Vector3.zero);
+			GameObject points = Child(root, "Points", Vector3.zero);
+			Child(points, "Point", Vector3.zero);
+			Child(root, "Circle", Vector3.zero);
+			Child(root, "HitParticle", Vector3.zero).AddComponent<ParticleEmitter>();
+			FishingCircleController circle = root.AddComponent<FishingCircleController>();
+			Set(circle, "Points", points.transform);
+			Set(circle, "PointObject", Child(prefabs, "PointObject", Vector3.zero).AddComponent<PointAnimation>());
+			Type difficultType = typeof(FishingCircleController).GetNestedType("FishDifficult", BindingFlags.NonPublic);
+			Array difficults = Array.CreateInstance(difficultType, 1);
+			difficults.SetValue(Activator.CreateInstance(difficultType, true), 0);
+			Set(circle, "difficults", difficults);
+			circle.extendPointArea = new Vector3[0];
+			return circle;
+		}
+
+		/// <summary>
+		/// The prefab (Resources/&lt;ObjectName&gt;) of an item whose own component needs parts of its prefab: a field
+		/// (FieldManager), an obstacle tree (ObstacleTreeManager), a rock (RockManager) and a decoration the shop sells
+		/// whose class is named after it (its DecopartsManager). Its template holds the item's picture, collider and
+		/// ObjectManager, with that component, whose parts Link makes; null for any other item.
+		/// </summary>
+		private static Component AddItemPrefab(GameObject prefabs, ItemListParam.InnerClass item)
+		{
+			Type type = null;
+			switch (item.ItemList)
+			{
+				case ItemList.FIELD:
+					type = typeof(FieldManager);
+					break;
+				case ItemList.TREE1:
+				case ItemList.TREE2:
+				case ItemList.TREE3:
+				case ItemList.TREEBIG5:
+					type = typeof(ObstacleTreeManager);
+					break;
+				case ItemList.ROCK:
+				case ItemList.ROCKBIG5:
+				case ItemList.ROCKSTAR:
+					type = typeof(RockManager);
+					break;
+				default:
+					if (item.ShopType == ShopType.DECORATION)
+					{
+						type = typeof(DecopartsManager).Assembly.GetTypes().FirstOrDefault(t => typeof(DecopartsManager).IsAssignableFrom(t) && !t.IsAbstract
+							&& string.Equals(t.Name, item.ObjectName.ToString(), StringComparison.OrdinalIgnoreCase));
+					}
+					break;
+			}
+			if (type == null)
+			{
+				return null;
+			}
+			string name = item.ObjectName.ToString();
+			GameObject template = Child(prefabs, name, Vector3.zero);
+			exSprite sprite = template.AddComponent<exSprite>();
+			template.AddComponent<MeshCollider>();
+			ObjectManager objManager = template.AddComponent<ObjectManager>();
+			Component part = template.AddComponent(type);
+			RockManager rock = part as RockManager;
+			if (rock != null)
+			{
+				rock.m_ObjectManager = objManager;
+				rock.m_ThisSprite = sprite;
+				rock.m_RockType = item.ItemList == ItemList.ROCKSTAR ? RockManager.RockType.STAR
+					: (item.ItemList == ItemList.ROCKBIG5 ? RockManager.RockType.OBSTRACLE_BIG : RockManager.RockType.OBSTRACLE);
+			}
+			ObstacleTreeManager tree = part as ObstacleTreeManager;
+			if (tree != null)
+			{
+				tree.m_ThisSprite = sprite;
+			}
+			EngineHost.RegisterPrefab(name, template);
+			return part;
 		}
 
 		public static void SwitchFriendIsland()
@@ -400,6 +672,15 @@ namespace Host
 			GameObject button = Child(dialog, name, localPosition);
 			button.AddComponent<BoxCollider>().size = new Vector3(3f, 0.8f, 1f);
 			button.AddComponent<ButtonManager>().CallBackClass = dialog;
+			return button;
+		}
+
+		/// <summary>A button of the island screen (its size in the UI's pixels), which calls back the UI.</summary>
+		private static GameObject AddUIButton(UIController controller, string name, Vector3 localPosition)
+		{
+			GameObject button = Child(controller.m_DefaultUI, name, localPosition);
+			button.AddComponent<BoxCollider>().size = new Vector3(100f, 100f, 1f);
+			button.AddComponent<ButtonManager>().CallBackClass = controller.gameObject;
 			return button;
 		}
 
@@ -505,6 +786,12 @@ namespace Host
 		private static void Set(object target, string name, object value)
 		{
 			target.GetType().GetField(name, FIELDS).SetValue(target, value);
+		}
+
+		/// <summary>Sets a serialized field of the target's base class.</summary>
+		private static void SetBase(object target, string name, object value)
+		{
+			target.GetType().BaseType.GetField(name, FIELDS).SetValue(target, value);
 		}
 	}
 }

@@ -99,6 +99,7 @@ public class BootController : MonoBehaviour
 		Destroy(m_logo.gameObject);
 		Destroy(m_AgreementDialog.gameObject);
 		QuitBootScene = true;
+		TouchController.m_TouchableFlag = true;
 	}
 
 	/// <summary>

@@ -18,7 +18,8 @@ public partial class CatController : MonoBehaviour
 	{
 		GameObject obj = Instantiate(sInstance.characterPrefab);
 		obj.transform.parent = GameController.sInstance.m_Game.transform;
-		obj.transform.localPosition = position + TRAVELER_ARRIVAL_STEP * index;
+		// At a cat's depth (as every cat on the island stands), in front of the base.
+		obj.transform.localPosition = CharacterStateBase.NormalizePosition(position + TRAVELER_ARRIVAL_STEP * index);
 		Character chara = obj.GetComponent<Character>();
 
 		TravelerParam subParam = new TravelerParam();

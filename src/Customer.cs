@@ -322,6 +322,7 @@ public class Customer : Character
 		if (data != null)
 		{
 			UIController.OpenShopOrderDialog(data);
+			TutorialController.OnTapOrderChara();
 		}
 	}
 

@@ -153,6 +153,7 @@ public class DialogBase : MonoBehaviour
 
 		case PanelState.FINISH_OPEN:
 			FinishOpen();
+			TutorialController.OnFinishOpenDialog(name);
 			if (m_State == PanelState.FINISH_OPEN)
 			{
 				m_State = PanelState.OPENED;

@@ -185,12 +185,12 @@ public class EventBoardOrder : MonoBehaviour
 			return false;
 		}
 		BoardOrderEventSaveData.BoardInfo boardInfo = this.m_saveData.boardList[no];
-		// Only the item count is checked here; the held items are not removed.
 		if (PlayerController.GetItemCount((ItemList)boardInfo.itemID) < boardInfo.itemCount)
 		{
 			Debug.LogError("Shortage Item... " + ItemNameCache.ToStringCache((ItemList)boardInfo.itemID));
 			return false;
 		}
+		PlayerController.AddItemCount((ItemList)boardInfo.itemID, -boardInfo.itemCount);
 		PlayerController.AddExperience(boardInfo.exp);
 		PlayerController.AddDummyExperience(boardInfo.exp);
 		PlayerController.AddMoney(boardInfo.coin, false, "GivePresent");

@@ -57,9 +57,7 @@ public class EventOrderDialog : DialogBase
 
 	public BoardOrderEventSaveData GetSaveData()
 	{
-		// This calls itself with no exit, so any call recurses until the stack overflows.
-		BoardOrderEventSaveData data = GetSaveData();
-		return data;
+		return m_orderManager.GetSaveData();
 	}
 
 	public bool IsWaitTime()

@@ -3,7 +3,8 @@ using UnityEngine;
 /// <summary>
 /// The explorer's place on the first island (sInstance): the broken cave stands there until its repair
 /// (ExtendBuildingObject "BrokenCave") finishes and UnlockExploring puts up the explorer's house in its
-/// place. GetScoopFactory finds the scoop factory among the island's facilities.
+/// place, and opens the explorer's function (felled trees give timber, orders bring scoops).
+/// GetScoopFactory finds the scoop factory among the island's facilities.
 /// </summary>
 public class ExplorerController : MonoBehaviour
 {
@@ -31,6 +32,7 @@ public class ExplorerController : MonoBehaviour
 	{
 		m_BrokenCave.SetActive(false);
 		m_ExplorerHouse.SetActive(true);
+		FunctionController.I.AddUnlockedFunction(FunctionType.EXPLORER);
 	}
 
 	/// <summary>The scoop factory placed on this island; null when there is none.</summary>

@@ -103,8 +103,8 @@ public class FieldManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Reaps a ripe crop: the player gets one of it and its experience, and the field is empty
-	/// again. NONE when nothing was reaped.
+	/// Reaps a ripe crop: the player gets one of it and its experience, the harvest missions count
+	/// it, and the field is empty again. NONE when nothing was reaped.
 	/// </summary>
 	public ItemList Harvest()
 	{
@@ -114,6 +114,7 @@ public class FieldManager : MonoBehaviour
 		}
 		ItemList item = m_GrowItem;
 		PlayerController.AddExperience(GameController.sInstance.m_ItemList.Param[(int)item].ExperiencePoint);
+		MissionController.I.AddCount(MissionType.HARVEST, 1, item);
 		m_State = FieldState.NONE;
 		m_GrowItem = ItemList.NONE;
 		m_PlantTime = 0;

@@ -351,6 +351,7 @@ public class FishingPoint : MonoBehaviour
 	{
 		FishListParam.InnerClass info = m_Fish.m_FishInfo;
 		FishingController.sInstance.SetFishRecord(info, m_Fish.m_Size, m_Fish.m_MissCount);
+		EventFishDictionaryController.I.SetFishRecord(info, m_Fish.m_Size, m_Fish.m_MissCount);
 		PlayerController.AddItemCount(m_Fish.GetItemList(), 1);
 		FishingController.sInstance.AddExpWithUpdateUI(info.Exp);
 		if (info.Rare == FishRare.SS)

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -6,7 +7,8 @@ using UnityEngine;
 /// that belong to no function (NONE) are always open. Functions that an older version of the game
 /// switched on in the device's prefs are read with HasPrefsAccessorFunction. When a save has
 /// loaded, GameController.Start calls OnSaveDataLoaded (OnFriendSaveDataLoaded on a friend's
-/// island), which tells the fishery.
+/// island), which asks the server's function note (/function/getfunctionnote) for the functions
+/// it has released and tells the fishery.
 /// </summary>
 public class FunctionController : EL_Singleton<FunctionController>
 {
@@ -50,8 +52,28 @@ public class FunctionController : EL_Singleton<FunctionController>
 		return PlayerPrefs.GetInt(PREFS_KEY + type.ToString(), 0) != 0;
 	}
 
+	/// <summary>
+	/// The player's own save has loaded: the functions the server's function note releases are added
+	/// to the save's note when it answers; the fishery is told at once.
+	/// </summary>
 	public void OnSaveDataLoaded()
 	{
+		if (WebRequest.sInstance != null)
+		{
+			WebRequest.sInstance.GetFunctionNote(delegate(FunctionNoteRecvModel result)
+			{
+				foreach (KeyValuePair<string, bool> function in result.data)
+				{
+					FunctionType type;
+					if (function.Value && System.Enum.TryParse<FunctionType>(function.Key, out type))
+					{
+						AddUnlockedFunction(type);
+					}
+				}
+			}, delegate
+			{
+			});
+		}
 		if (FisheryController.sInstance != null)
 		{
 			FisheryController.sInstance.OnFunctionInfoLoaded();

@@ -84,6 +84,7 @@ public partial class GameController : MonoBehaviour
         {
             balloonAnim.Initialize(new Vector2Int(13, 5));
         }
+        TutorialController.OnPurchaseNewCat(obj.GetComponentInChildren<Character>(true));
     }
 
     public void ShopExtendPurchase()

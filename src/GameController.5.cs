@@ -595,7 +595,8 @@ public partial class GameController : MonoBehaviour
 
 	/// <summary>
 	/// Writes the island into the save: the items on its cells (each object once, on its front
-	/// corner, and the floor tiles) and the fields its extension opened; then stores the save.
+	/// corner, and the floor tiles), the fields its extension opened, its farm fields and cat count,
+	/// the fishing place's repair and the event currencies; then stores the save.
 	/// </summary>
 	public static void SaveAll()
 	{
@@ -618,15 +619,44 @@ public partial class GameController : MonoBehaviour
 				}
 				if (grid.m_ObjectType >= 0)
 				{
-					island.objects.Add(new SaveDataModel_2.ObjectData { x = grid.m_Coord.x, y = grid.m_Coord.y, item = grid.m_ObjectType });
+					island.objects.Add(new SaveDataModel_2.ObjectData { x = grid.m_Coord.x, y = grid.m_Coord.y, item = grid.m_ObjectType, turn = PlayerController.GetTurnObjectMapId().Contains(grid.m_Coord) });
 				}
 			}
 			if (map == MAP_TYPE.FIRST_MAP)
 			{
 				island.map.extend_area = new List<int>(ExtendFieldManager.m_ExtendedFieldIds);
 			}
+			island.field.coords = island.objects.Where(c => c.item == (int)ItemList.FIELD).Select(c => new Vector2Int(c.x, c.y)).ToList();
+			island.drarivan.total = PlayerController.GetAllCatCount();
+		}
+		if (FishingController.sInstance != null && FishingController.sInstance.m_BrokenFishingPoint != null)
+		{
+			save.m_commonData.fishing.brokenInfo = FishingController.sInstance.GetBrokenInfo();
+		}
+		if (EventController.sInstance != null)
+		{
+			save.m_commonData.eventCurrency = EventController.GetNewEventCurrencyModel();
 		}
 		SaveDataManager.Save();
+	}
+
+	/// <summary>
+	/// Hands the loaded save to the game (what SaveAll writes besides the cells): the fishing
+	/// place's repair, the player's event currencies and the island's cat count.
+	/// </summary>
+	private void ApplySaveData()
+	{
+		SaveDataModel_2 save = SaveDataManager.GetSaveData();
+		if (FishingController.sInstance != null && FishingController.sInstance.m_BrokenFishingPoint != null)
+		{
+			FishingModel.BrokenInfo broken = save.m_commonData.fishing.brokenInfo;
+			FishingController.sInstance.SetSaveDataToBroken(long.Parse(broken.extendStartTime), broken.hasExtended, PlayerController.sInstance.IsFirstMap());
+		}
+		if (EventController.sInstance != null && !FriendIslandController.In())
+		{
+			EventController.SetNewEventCurrencyModel(save.m_commonData.eventCurrency);
+		}
+		PlayerController.SetAllCatCount(save.GetIslandData(PlayerController.sInstance.GetMapType()).drarivan.total);
 	}
 
 	/// <summary>

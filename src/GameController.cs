@@ -258,6 +258,14 @@ public partial class GameController : MonoBehaviour
             // after it still run.
             try
             {
+                ApplySaveData();
+            }
+            catch (System.Exception e)
+            {
+                Debug.LogError(e);
+            }
+            try
+            {
                 if (FriendIslandController.In())
                 {
                     CreateFriendObj();
@@ -467,6 +475,12 @@ public partial class GameController : MonoBehaviour
         if (!FriendIslandController.In())
         {
             ScoreEventUtil.SendItemGetCountDate(true);
+            // The orders counted for the order count events go too.
+            OrderCountEventModel orderCounts = OrderCountEventController.I.getSendCountData();
+            if (orderCounts.OrderCountEventList.Count > 0)
+            {
+                WebRequest.sInstance.setOrderCountEventParameters(Drarivan.JSONSerializer.Serialize(orderCounts), OrderCountEventController.I.ResetCount, delegate { });
+            }
         }
         // The out value is not used. Only the return value decides whether the download starts.
         var b1 = false;

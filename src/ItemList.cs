@@ -3,7 +3,8 @@
 /// The value is the item's row in ItemListParam.Param (ItemListCount.N rows; ids below 6280). Fixed by the code:
 /// NONE = -1 (an empty map grid), WHEAT/CORN/CARROT = 0..2 (ItemType), FIELD 13 (sold as a four-piece set),
 /// CHICKEN 16 / CHICKENCOOP 17 / AX 31 / PICKAX 32 (level-locked sold-out entries), EXTENDSHOP 39, FLOWERBED 135,
-/// AX10 231 / PICKAX10 232 (ten-piece sets) and CRUISESHIP_EXTEND 2371 (ShopItem views). Event coin items
+/// AX10 231 / PICKAX10 232 (ten-piece sets), CRUISESHIP_EXTEND 2371 (ShopItem views) and MISSIONBOARD 2747
+/// (MissionController looks for it in the other island's save). Event coin items
 /// start at 6112 (CynolorEventCurrency) and have no names; 2381 (island-2 tutorial cat coins) has none either.
 /// The processing facilities follow the named items. Saves and tables keep these numbers: never renumber.
 /// </summary>
@@ -367,7 +368,7 @@ public enum ItemList
 	MERRYGOROUNDCHRISTMAS = 354,
 	MIKOSHI = 355,
 	MILK = 356,
-	MISSIONBOARD = 357,
+	MISSIONBOARD = 2747,
 	MOON16RABBITEVENTITEM0 = 358,
 	MOON16RABBITEVENTITEM1 = 359,
 	MOON16RABBITEVENTITEM2 = 360,

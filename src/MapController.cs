@@ -144,6 +144,11 @@ public class MapController : MonoBehaviour
 				else
 				{
 					grid.m_ObjectType = obj.item;
+					// A turned object is turned again when it is built (GameController.SetObjectManager).
+					if (obj.turn && PlayerController.sInstance != null)
+					{
+						PlayerController.GetTurnObjectMapId().Add(grid.m_Coord);
+					}
 				}
 			}
 		}

@@ -35,6 +35,10 @@ public class SaveDataModel_2
 		/// The easel placed last (SaveDataManager.UpdateEaselID).
 		/// </summary>
 		public ItemList easelId = ItemList.NONE;
+		/// <summary>Fishing's save record (FishingController.GetBrokenInfo / SetSaveDataToBroken).</summary>
+		public FishingModel fishing = new FishingModel();
+		/// <summary>The event currencies (EventController.GetNewEventCurrencyModel / SetNewEventCurrencyModel).</summary>
+		public NewEventCurrencyModel eventCurrency = new NewEventCurrencyModel();
 	}
 
 	/// <summary>
@@ -46,6 +50,8 @@ public class SaveDataModel_2
 		public int x;
 		public int y;
 		public int item;
+		/// <summary>The object stands turned (PlayerController.GetTurnObjectMapId).</summary>
+		public bool turn;
 	}
 
 	[Serializable]

@@ -99,6 +99,7 @@ public class ShopDialog : DialogBase
 			}
 			m_SelectValue = string.Empty;
 		}
+		TutorialController.OnOpenShopDialog();
 	}
 
 	protected override void Opened()
@@ -106,6 +107,12 @@ public class ShopDialog : DialogBase
 		CheckTouch();
 		UpdateReverb();
 		OverLimitCheck();
+	}
+
+	protected override void FinishClose()
+	{
+		base.FinishClose();
+		TutorialController.OnCloseShopDialog();
 	}
 
 	public override void ButtonReleased(ButtonManager iButton)

@@ -7,8 +7,9 @@ using UnityEngine;
 /// category's button shows that category alone. A tapped item is bought: an object to place goes to
 /// the island in placing mode (paid for when placed, TouchController), an event item through its
 /// event's currency, and a tool, bait, rod or animal is paid for and given at once (for rubies
-/// through the server: WebRequest.CheckRuby). The belongings screen's shelves are the same
-/// controller named "DetailShelfController".
+/// through the server: WebRequest.CheckRuby); a new cat, an extension or the cat shop's colour is
+/// paid for and bought through GameController's purchase of its own. The belongings screen's
+/// shelves are the same controller named "DetailShelfController".
 /// </summary>
 public class ShopShelfController : MonoBehaviour
 {
@@ -87,26 +88,70 @@ public class ShopShelfController : MonoBehaviour
 				WebRequest.sInstance.CheckRuby(type.ToString(), rubyPrice.ToString(), item);
 				return;
 			}
-			_BuyForCoins(item);
+			if (_PayCoins(item))
+			{
+				ItemUtility.AddItem(item, 1);
+			}
+			return;
+		}
+		System.Action purchase = _GetOwnPurchase(item);
+		if (purchase != null)
+		{
+			if (_PayCoins(item))
+			{
+				UIController.CloseDialog(SHOP_DIALOG_NAME);
+				purchase();
+			}
 			return;
 		}
 		UIController.CloseDialog(SHOP_DIALOG_NAME);
 		GameController.sInstance.ItemPurchase(item, rubyPrice > 0, false, Vector2Int.minValue);
 	}
 
-	/// <summary>Pays the coin price and gives the item; without the coins, says how many are missing.</summary>
-	private void _BuyForCoins(ItemList item)
+	/// <summary>
+	/// What is bought through a purchase of its own: a new cat (one more of the player's), the shop's
+	/// or the cruise ship's extension, the cat shop's colour.
+	/// </summary>
+	private static System.Action _GetOwnPurchase(ItemList item)
+	{
+		GameController game = GameController.sInstance;
+		switch (item)
+		{
+		case ItemList.DRARIVAN:
+			return () =>
+			{
+				PlayerController.AddAllCatCount(1);
+				game.DrarivanPurchase();
+			};
+		case ItemList.EXTENDSHOP:
+			return game.ShopExtendPurchase;
+		case ItemList.CRUISESHIP_EXTEND:
+			return game.CruiseShipExtendPurchase;
+		}
+		return ItemUtility.IsSecondIslandCatShop(item) ? () => game.Island2CatShopColorChangePurchase(item) : (System.Action)null;
+	}
+
+	/// <summary>
+	/// Pays the coin price (what has none, its cat coin price); without the coins, says how many are
+	/// missing, and tells whether it was paid.
+	/// </summary>
+	private bool _PayCoins(ItemList item)
 	{
 		int coin = GameController.GetCoinPrice(item);
+		int catCoin = GameController.GetCatCoinPrice(item);
+		if (coin == 0 && catCoin > 0)
+		{
+			return PlayerController.SubCatCoin(catCoin, "Purchase") >= 0;
+		}
 		if (!PlayerController.HasMoney(-coin))
 		{
 			Dictionary<string, int> lost = new Dictionary<string, int>();
 			lost.Add("LostMoney", Mathf.Abs((int)PlayerController.GetMoney() - coin));
 			UIController.OpenCautionDialog(CautionDialog.CautionType.SHORTAGE_MONEY, lost);
-			return;
+			return false;
 		}
 		PlayerController.AddMoney(-coin, true, "Purchase");
-		ItemUtility.AddItem(item, 1);
 		EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Casher);
+		return true;
 	}
 }

@@ -3,10 +3,11 @@ using UnityEngine;
 
 /// <summary>
 /// The rest of TouchController: touches on the island's objects, and the moving mode.
-/// A touch that begins on the UI (m_UICamera) is the UI's. A tap on the island goes to what it
+/// A touch that begins on the UI (m_UICamera) is the UI's (a button there gets its press and release).
+/// A tap on the island goes to what it
 /// hits: a cat reacts (a traveler talks), a building or an animal answers its OnTap / OnTouch, a
-/// decoration its TapAction, a tree or a rock is cleared with the axe or the pickaxe, a ready field
-/// or flower bed gives its harvest; a drag that starts on a ready one reaps every ready one it
+/// decoration its TapAction, a tree or a rock is cleared with the axe or the pickaxe, a ready field,
+/// flower bed or fruit gives its harvest; a drag that starts on a ready one reaps every ready one it
 /// passes over (CheckTouchObj). A long press on a placed object of the player's own island lifts it
 /// off its cells into the moving mode: it follows the finger cell by cell, and the assist buttons
 /// (ObjectMoveAssistButtons) decide (OnPushDecideButton -> MovingModeEnd), cancel (back to its
@@ -184,6 +185,7 @@ public partial class TouchController : MonoBehaviour
 		{
 			ObjectMoveAssistButtons.sInstance.TargetObject = objManager;
 		}
+		TutorialController.OnOpenObjectMoveAssist(objManager.gameObject);
 	}
 
 	/// <summary>Stands the moved object on a cell (not yet on the map) and tells whether it may be put there.</summary>
@@ -283,7 +285,7 @@ public partial class TouchController : MonoBehaviour
 		}
 
 		ItemList item = objManager.m_Item;
-		bool bought = m_PurchaseFlag;
+		bool bought = m_PurchaseFlag || m_RubyPurchaseOKFlag;
 		if (m_PurchaseFlag)
 		{
 			int eventId = GameController.GetEventId(item);
@@ -365,6 +367,11 @@ public partial class TouchController : MonoBehaviour
 		GameController.sInstance.m_ConnectTileDecoPart.AllDecoPartCheck();
 		GameController.sInstance.m_UnderConnectDecoPart.AllDecoPartCheck();
 		AutoSave.SaveWhenNextFrame(bought);
+		TutorialController.OnAssistButtonDecide(objManager);
+		if (bought)
+		{
+			TutorialController.OnPurchaseObject(objManager);
+		}
 
 		// 連続配置
 		if (ShopDialog.sInstance != null && ShopDialog.sInstance.SuccessionInfo.Count > 0)
@@ -443,11 +450,13 @@ public partial class TouchController : MonoBehaviour
 	{
 		ObstacleTreeManager tree = hitObj.GetComponent<ObstacleTreeManager>();
 		RockManager rock = hitObj.GetComponent<RockManager>();
-		if (rock != null && rock.m_RockType == RockManager.RockType.STAR)
+		// A broken star rock's collider is off: its present (a part of it) is what is tapped.
+		RockManager star = hitObj.GetComponentInParent<RockManager>();
+		if (star != null && star.m_RockType == RockManager.RockType.STAR)
 		{
-			if (rock.m_IsBroken)
+			if (star.m_IsBroken)
 			{
-				rock.GetRockStarItem();
+				star.GetRockStarItem();
 				return true;
 			}
 		}
@@ -515,7 +524,11 @@ public partial class TouchController : MonoBehaviour
 		return null;
 	}
 
-	/// <summary>A touch that begins on the UI belongs to the UI: the island lets it be.</summary>
+	/// <summary>
+	/// A touch that begins on the UI belongs to the UI: the island lets it be. A button of the island's
+	/// screen gets the touch's press, moves and release (where it was pressed), as a dialog's buttons get
+	/// theirs from the dialog (DialogBase.CheckTouch).
+	/// </summary>
 	private void CheckMoveUIObj()
 	{
 		TouchPhase phase;
@@ -534,15 +547,40 @@ public partial class TouchController : MonoBehaviour
 			{
 				m_TouchOnUI = true;
 				m_HitUI = hit.transform.gameObject;
+				ButtonManager pressed = _GetIslandUIButton();
+				if (pressed != null)
+				{
+					pressed.OnTouchBeginCallBack();
+				}
 			}
 		}
 		m_UITouchFlag = m_TouchOnUI;
+		ButtonManager button = _GetIslandUIButton();
+		if (phase == TouchPhase.Moved && button != null)
+		{
+			button.OnTouchMoveCallBack();
+		}
 		if (phase == TouchPhase.Ended || phase == TouchPhase.Canceled)
 		{
+			RaycastHit hit;
+			if (phase == TouchPhase.Ended && button != null && Physics.Raycast(m_UICamera.ScreenPointToRay(position), out hit) && hit.transform.gameObject == m_HitUI)
+			{
+				button.OnTouchEndCallBack();
+			}
 			m_TouchOnUI = false;
 			m_HitUI = null;
 			m_MoveUIFlag = false;
 		}
+	}
+
+	/// <summary>The button the UI touch began on, if it is the island screen's (a dialog and the chat take their own touches).</summary>
+	private ButtonManager _GetIslandUIButton()
+	{
+		if (m_HitUI == null || m_HitUI.GetComponentInParent<DialogBase>() != null || m_HitUI.GetComponentInParent<JalrizoChatDialog>() != null)
+		{
+			return null;
+		}
+		return m_HitUI.GetComponent<ButtonManager>();
 	}
 
 	private void CheckMoveGameObj()
@@ -658,13 +696,18 @@ public partial class TouchController : MonoBehaviour
 		return objManager.GetComponent<RockManager>() == null && objManager.GetComponent<ObstacleTreeManager>() == null;
 	}
 
-	/// <summary>A field, flower bed or animal whose harvest is ready.</summary>
+	/// <summary>A field, flower bed, animal or fruit (of a grown tree) whose harvest is ready.</summary>
 	private static bool _IsReady(GameObject obj)
 	{
 		FieldManager field = obj.GetComponent<FieldManager>();
 		if (field != null)
 		{
 			return field.m_State == FieldManager.FieldState.Finish;
+		}
+		FruitManager fruit = obj.GetComponent<FruitManager>();
+		if (fruit != null)
+		{
+			return fruit.gameObject.activeSelf && fruit.transform.parent.GetComponent<TreeManager>().m_State == TreeManager.TreeState.FINISH;
 		}
 		FlowerBedManager bed = obj.GetComponent<FlowerBedManager>();
 		return bed != null && bed.m_GrowState == FlowerBedManager.GrowState.Bloom;
@@ -689,6 +732,13 @@ public partial class TouchController : MonoBehaviour
 
 	private void _Harvest(GameObject obj)
 	{
+		FruitManager fruit = obj.GetComponent<FruitManager>();
+		if (fruit != null)
+		{
+			fruit.FruitCut();
+			fruit.transform.parent.GetComponent<TreeManager>().CheckFruit();
+			return;
+		}
 		FieldManager field = obj.GetComponent<FieldManager>();
 		if (field != null && field.m_State == FieldManager.FieldState.Finish)
 		{
@@ -747,6 +797,11 @@ public partial class TouchController : MonoBehaviour
 			amuse.OnTap();
 			return;
 		}
+		if (hitObj.GetComponent<MissionBoard>() != null)
+		{
+			UIController.OpenDialog("DialogMission");
+			return;
+		}
 		FacilityEnhancer enhancer = hitObj.GetComponent<FacilityEnhancer>();
 		if (enhancer != null)
 		{
@@ -769,6 +824,7 @@ public partial class TouchController : MonoBehaviour
 		if (extend != null)
 		{
 			extend.SetExtendParam();
+			TutorialController.OnTapExtendField(extend);
 			return;
 		}
 		BrokenExplorerCave cave = hitObj.GetComponent<BrokenExplorerCave>();
@@ -783,10 +839,21 @@ public partial class TouchController : MonoBehaviour
 			fishing.OnTap();
 			return;
 		}
+		if (hitObj.name == "RodBox" && hitObj.transform.parent != null && hitObj.transform.parent.GetComponent<FishingPoint>() != null)
+		{
+			UIController.OpenDialog(FishingRodDialog.DIALOG_NAME);
+			return;
+		}
 		FishingPoint fishingPoint = hitObj.GetComponent<FishingPoint>();
 		if (fishingPoint != null)
 		{
 			fishingPoint.OnTap();
+			return;
+		}
+		RockStarGenerator goddess = hitObj.GetComponent<RockStarGenerator>();
+		if (goddess != null)
+		{
+			goddess.OnTap();
 			return;
 		}
 		TravelerBasePoint travelerBase = hitObj.GetComponent<TravelerBasePoint>();

@@ -328,11 +328,6 @@ public class TutorialController : MonoBehaviour
 		_Notify(t => t.OnCloseShopDialog());
 	}
 
-	public static void OnShopTabButtonReleased(string name)
-	{
-		_Notify(t => t.OnShopTabButtonReleased(name));
-	}
-
 	public static void OnFinishOpenDialog(string name)
 	{
 		_Notify(t => t.OnFinishOpenDialog(name));

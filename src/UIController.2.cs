@@ -277,9 +277,15 @@ public partial class UIController
 		_OpenDialog("DialogExtendBuilding", false);
 	}
 
-	/// <summary>Asks whether to extend the field for its price; yes starts the extension.</summary>
+	/// <summary>Asks whether to extend the field for its price; yes starts the extension. Not before its level.</summary>
 	public static void OpenExtendFieldDialog(ExtendFieldManager field)
 	{
+		// Below the level the field opens at (999: never), it is only told.
+		if (PlayerController.GetLevel() < field.GetUnlockLevel())
+		{
+			OpenOkDialogStartCoroutine(string.Empty, string.Format(GameString.GetString("EXTEND_FIELD_LEVEL", false, true), field.GetUnlockLevel()), null);
+			return;
+		}
 		int price = field.GetPrice();
 		string message = string.Format(GameString.GetString("EXTEND_FIELD", false, true), Util.Number2StringComma(price));
 		OpenYesNoDialog2(message, null, null, () =>
@@ -491,10 +497,37 @@ public partial class UIController
 		}
 	}
 
-	/// <summary>On a friend's island: whether the player has liked it already (the like button shows it).</summary>
+	/// <summary>On a friend's island: the like button shows, with whether the player has liked it already.</summary>
 	public void SetAlreadyLike(bool isAlreadyLike)
 	{
+		m_LikeButton.SetActive(true);
 		m_AlreadyLikeMark.SetActive(isAlreadyLike);
+	}
+
+	/// <summary>
+	/// The island screen's buttons (their ButtonManager calls back this object): the shop, the line of
+	/// waiting cats (unless a tutorial locks it), the present box (its list fetched first) and, on a
+	/// friend's island, the like.
+	/// </summary>
+	public void ButtonReleased(ButtonManager iButton)
+	{
+		GameObject button = iButton.gameObject;
+		if (button == m_ShopIcon)
+		{
+			OpenDialog("DialogSHOP");
+		}
+		else if (button == m_OrderLineButton && !TutorialController.IsOrderLineButtonLock)
+		{
+			OpenDialog("DialogOrderLine");
+		}
+		else if (button == m_PresentIcon)
+		{
+			WebRequest.sInstance.GetPresentList(result => OpenDialog("DialogPresentBox"), () => OpenNetworkErrorDialog());
+		}
+		else if (button == m_LikeButton)
+		{
+			WebRequest.sInstance.AddLikeCount(FriendIslandController.GetFriendUserId(), () => SetAlreadyLike(true));
+		}
 	}
 
 	/// <summary>On a friend's island: whether its owner is a friend already (the friend button shows it).</summary>

@@ -91,7 +91,7 @@ public partial class UIController : MonoBehaviour
 		sInstance = this;
 		MakePlaceholder(this);
 		// What shows only now and then starts hidden.
-		foreach (GameObject obj in new GameObject[] { m_NetworkConnectPanel, m_ColorfulStarParticle, m_ClackerParticle, m_OrderLineEventIcon, m_ShopBadge, m_PKidsBadge, NamePlate, m_GrowMeter, m_ObjectMoveAssistButtons, m_FishingUI, m_AlreadyLikeMark, m_AlreadyFriendMark })
+		foreach (GameObject obj in new GameObject[] { m_NetworkConnectPanel, m_ColorfulStarParticle, m_ClackerParticle, m_OrderLineEventIcon, m_ShopBadge, m_PKidsBadge, NamePlate, m_GrowMeter, m_ObjectMoveAssistButtons, m_FishingUI, m_LikeButton, m_AlreadyLikeMark, m_AlreadyFriendMark })
 		{
 			obj.SetActive(false);
 		}

@@ -73,6 +73,7 @@ public class WelComeManager : Singleton<WelComeManager>
 	private IEnumerator _Welcome(Customer.CUSTOMER_ID customerId)
 	{
 		m_EffectStart = true;
+		TutorialController.OnStartEffect();
 		OrderShopModel.CustomerData data = CustomerManager.sInstance.GetCustomerData(customerId);
 		Customer customer = (data != null) ? CustomerManager.sInstance.CreateNewCustomer(customerId, data.OrderId, 0, 1) : null;
 
@@ -122,6 +123,7 @@ public class WelComeManager : Singleton<WelComeManager>
 			CruiseShipManager.sInstance.CreateNewCustomerEffect();
 		}
 		m_EffectStart = false;
+		TutorialController.OnStopEffect();
 	}
 
 	/// <summary>Sends free island cats (not customers) to places along the port, facing the ship.</summary>

@@ -1,5 +1,5 @@
 // Part of the game-server stand-in (stubs/GameServer): the master parameters, answered as they stand in the data
-// files of data/ (shaped as the client's models read them).
+// files of data/ (shaped as the client's models read them), and the function note, from the levels in its file.
 using System;
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
@@ -17,7 +17,6 @@ namespace GameServer
 			{ "/rockstar/getparameter", "rockstar" },
 			{ "/asset/init-island", "asset-init-island" },
 			{ "/asset/island", "asset-island" },
-			{ "/function/getfunctionnote", "functionnote" },
 			{ "/tutorialskip/getskipnote", "tutorialskipnote" },
 			{ "/gold/purchaseitemlist", "purchaseitemlist" },
 		};
@@ -29,6 +28,24 @@ namespace GameServer
 				string name = file.Value;
 				h[file.Key] = delegate (Request req) { return req.server.Master(name); };
 			}
+			h["/function/getfunctionnote"] = FunctionNote;
+		}
+
+		/// <summary>
+		/// FunctionNoteRecvModel: data/functionnote.json gives each function (FunctionType name) the level from
+		/// which it is released; the note tells the user which of them it has reached.
+		/// </summary>
+		static JsonNode FunctionNote(Request req)
+		{
+			UserState u = req.RequireUser();
+			JsonObject data = new JsonObject();
+			foreach (KeyValuePair<string, JsonNode> function in req.server.Master("functionnote").AsObject())
+			{
+				data[function.Key] = u.level >= (int)function.Value;
+			}
+			JsonObject model = new JsonObject();
+			model["data"] = data;
+			return model;
 		}
 	}
 }

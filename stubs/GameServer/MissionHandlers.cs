@@ -1,6 +1,6 @@
 // Part of the game-server stand-in (stubs/GameServer): missions (/mission/*, /user-*-mission/complete). The
 // missions and titles come from data/missions.json; each user's counts and taken rewards are kept in its state.
-// Daily missions start again each day (UTC). A reward goes into the present box.
+// Daily missions start again each day (UTC) and say how long they have left. A reward goes into the present box.
 using System;
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
@@ -56,13 +56,18 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// A mission of the master as MissionReceiveModel.ReceiveModel, with the user's count.
+		/// A mission of the master as MissionReceiveModel.ReceiveModel, with the user's count; a daily mission with
+		/// the seconds left until the day ends (the client drops it when they have run out).
 		/// </summary>
 		static JsonObject MissionObject(UserState u, JsonObject mission, int category)
 		{
 			JsonObject o = mission.DeepClone().AsObject();
 			o.Remove("level");
 			o["count"] = Count(u, Key(category, (int)mission["id"]));
+			if (CATEGORIES[category] == "DAILY")
+			{
+				o["remainingTime"] = (int)(DateTime.UtcNow.Date.AddDays(1) - DateTime.UtcNow).TotalSeconds;
+			}
 			return o;
 		}
 

@@ -40,6 +40,7 @@ namespace GameServer
 		Thread m_thread;
 		readonly object m_lock = new object();
 		Dictionary<string, Handler> m_handlers = new Dictionary<string, Handler>();
+		Dictionary<string, JsonNode> m_masters = new Dictionary<string, JsonNode>();
 		UserStore m_store;
 
 		public Server(int port, string stateFolder)
@@ -54,6 +55,9 @@ namespace GameServer
 			FriendHandlers.Register(m_handlers);
 			TravelerHandlers.Register(m_handlers);
 			MasterHandlers.Register(m_handlers);
+			TradeHandlers.Register(m_handlers);
+			EventFishBookHandlers.Register(m_handlers);
+			EventHandlers.Register(m_handlers);
 		}
 
 		public int port { get { return m_port; } }
@@ -101,10 +105,27 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// A master data file (data/<name>.json), read fresh on each call.
+		/// Puts a master in place of its data file (data/<name>.json), e.g. to run an event. For a test's own setup
+		/// only: no request can do this.
+		/// </summary>
+		public void SetMaster(string name, JsonNode master)
+		{
+			lock (m_lock)
+			{
+				m_masters[name] = master;
+			}
+		}
+
+		/// <summary>
+		/// A master data file (data/<name>.json), read fresh on each call (or the master SetMaster put in its place).
 		/// </summary>
 		public JsonNode Master(string name)
 		{
+			JsonNode master;
+			if (m_masters.TryGetValue(name, out master))
+			{
+				return master.DeepClone();
+			}
 			return JsonNode.Parse(File.ReadAllText(Path.Combine(m_dataFolder, name + ".json")));
 		}
 

@@ -185,7 +185,7 @@ namespace GameServer
 
 		/// <summary>
 		/// Finds a hidden object on an island while the event runs and the island has finds left: its reward
-		/// (HideSeekEventSeekModel: reward, seeks).
+		/// (HideSeekEventSeekModel: reward, seeks), which goes into the present box.
 		/// </summary>
 		static JsonNode Seek(Request req)
 		{
@@ -206,6 +206,7 @@ namespace GameServer
 						throw new ApiError(ApiError.UNKNOWN, "nothing left to find");
 					}
 					u.hideSeekFound[eventId + "_" + islandId] = Found(u, eventId, islandId) + 1;
+					u.AddPresent((int)e["reward"]["item"], (int)e["reward"]["itemCount"], "hide and seek");
 					JsonObject model = new JsonObject();
 					model["reward"] = e["reward"].DeepClone();
 					model["seeks"] = Seeks(u, e.AsObject());

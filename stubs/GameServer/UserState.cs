@@ -60,6 +60,25 @@ namespace GameServer
 		/// Hide-and-seek objects found, by "<event id>_<island id>".
 		/// </summary>
 		public Dictionary<string, int> hideSeekFound = new Dictionary<string, int>();
+		/// <summary>
+		/// Score event points by score event id, the items counted in the count events (by "item_<event id>" and
+		/// "order_<event id>"), the campaign coins by campaign id, and the running building upgrades of the upgrade
+		/// events (by eventUpgradeItemId: when they started).
+		/// </summary>
+		public Dictionary<string, int> scorePoints = new Dictionary<string, int>();
+		public Dictionary<string, int> eventCounts = new Dictionary<string, int>();
+		public Dictionary<string, int> campaignCoins = new Dictionary<string, int>();
+		public Dictionary<string, long> eventUpgrades = new Dictionary<string, long>();
+		/// <summary>
+		/// How many times the player has made each trade, by trade id (data/trade.json).
+		/// </summary>
+		public Dictionary<string, int> tradeCounts = new Dictionary<string, int>();
+		/// <summary>
+		/// The event fish books by event name (the fishes' records as JSON text), and the goals of each fish the
+		/// server has stamped, by "<event name>_<fish id>".
+		/// </summary>
+		public Dictionary<string, string> eventFishBooks = new Dictionary<string, string>();
+		public Dictionary<string, int[]> eventFishGoals = new Dictionary<string, int[]>();
 		public Island island;
 		public List<int> follows = new List<int>();
 		public Account account;

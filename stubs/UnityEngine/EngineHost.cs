@@ -14,6 +14,9 @@
 // - Step(frames): runs frames; see Engine.cs for the order within one frame.
 // - QueueTouch(pos, phase): one queued touch per frame, in order (Input.touchCount/GetTouch/touches, and mouse
 //   button 0 with Input.mousePosition). Tap(pos): Began on the next frame, Ended on the one after.
+// - RegisterPrefab(path, template): Resources.Load(path) (untyped, as a GameObject or one of its components) gives
+//   this object, a template the builder made under an inactive object of its scene, while it lives (a prefab that
+//   holds parts the scene can't give a blank asset). Reset forgets it.
 // - PrefsFolder: where PlayerPrefs.Save writes PlayerPrefs.json and where the first use after Reset (or start)
 //   reads it from (null: memory only). Set it before the game first touches PlayerPrefs.
 using System;
@@ -52,6 +55,11 @@ namespace UnityEngine
 		public static void LoadScene(string name)
 		{
 			Engine.LoadLevel(name);
+		}
+
+		public static void RegisterPrefab(string path, GameObject template)
+		{
+			Resources.RegisterPrefab(path, template);
 		}
 
 		public static void Step(int frames = 1)

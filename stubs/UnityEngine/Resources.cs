@@ -19,6 +19,8 @@
 //      the component for a component type, a 1x1 Texture2D for textures, a blank instance for other types. A data
 //      type (ScriptableObject) without its file also gets a blank instance, with a warning in the log.
 //      A TextAsset without its file is null.
+//   A prefab the host registered (EngineHost.RegisterPrefab) comes before all of these, asked untyped, as a
+//   GameObject or as one of its components.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -39,6 +41,7 @@ namespace UnityEngine
 	public sealed class Resources
 	{
 		private static readonly Dictionary<string, Object> s_Cache = new Dictionary<string, Object>();
+		private static readonly Dictionary<string, GameObject> s_Prefabs = new Dictionary<string, GameObject>();
 		private static readonly Dictionary<string, Object> s_Scripted = new Dictionary<string, Object>();
 		private static readonly string[] s_TextExtensions = { ".txt", ".csv", ".json", ".bytes", ".xml", ".html", ".htm", ".yaml", ".fnt" };
 
@@ -51,6 +54,13 @@ namespace UnityEngine
 		{
 			s_Cache.Clear();
 			s_Scripted.Clear();
+			s_Prefabs.Clear();
+		}
+
+		// EngineHost.RegisterPrefab: the prefab at this path is the host's template (until it is destroyed).
+		internal static void RegisterPrefab(string path, GameObject template)
+		{
+			s_Prefabs[path.ToLowerInvariant()] = template;
 		}
 
 		public static Object Load(string path)
@@ -68,6 +78,18 @@ namespace UnityEngine
 			if (path == null)
 			{
 				return null;
+			}
+			GameObject template;
+			if (s_Prefabs.TryGetValue(path.ToLowerInvariant(), out template) && !Object.IsDead(template))
+			{
+				if (systemTypeInstance == typeof(Object) || systemTypeInstance == typeof(GameObject))
+				{
+					return template;
+				}
+				if (typeof(Component).IsAssignableFrom(systemTypeInstance))
+				{
+					return template.GetComponent(systemTypeInstance);
+				}
 			}
 			string key = systemTypeInstance.FullName + "|" + path.ToLowerInvariant();
 			Object cached;

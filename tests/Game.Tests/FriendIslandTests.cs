@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using System.Reflection;
 using System.Threading;
 using Drarivan.Models;
 using Drarivan.Networking;
@@ -46,17 +45,6 @@ public class FriendIslandTests : IDisposable
 			Thread.Sleep(5);
 		}
 		Assert.True(done());
-	}
-
-	/// <summary>An item's prefab: the blank asset the engine gives for it, with the components the game's prefab has.</summary>
-	private static void Prefab(ItemList item)
-	{
-		GameObject prefab = (GameObject)Resources.Load(item.ToString());
-		if (prefab.GetComponent<ObjectManager>() == null)
-		{
-			prefab.AddComponent<ObjectManager>().m_SideDiamond = 1;
-			prefab.AddComponent<MeshCollider>();
-		}
 	}
 
 	/// <summary>
@@ -111,8 +99,6 @@ public class FriendIslandTests : IDisposable
 		Vector2Int myCell = new Vector2Int(14, 4);
 		int friendId = NewPlayer(ItemList.TULIP, friendCell);
 		int myId = NewPlayer(ItemList.WHITEBENCH, myCell);
-		Prefab(ItemList.TULIP);
-		Prefab(ItemList.WHITEBENCH);
 
 		// The player's own island, loaded the way the island switch loads it.
 		EngineHost.LoadScene(IslandSwitchScene.SWITCH);
@@ -151,148 +137,22 @@ public class FriendIslandTests : IDisposable
 }
 
 /// <summary>
-/// The scenes of the island switch as the tests lay them out (no scene files exist): SwitchFriendIsland
-/// holds the services the client talks to the server with (Credentials set to LOCAL, on a root of their
-/// own, since the loader goes when the island is up) and FriendIslandSwitch with its loading meter;
-/// game_newIsland, loaded under it, holds the island: its camera, UI, the game's controllers and the
-/// island's boxes, laid out as the island scene has them.
+/// The scenes of the island switch, as the host program lays them out (Host.Scenes): SwitchFriendIsland holds the
+/// services and FriendIslandSwitch with its loading meter; game_newIsland, loaded under it, holds the island.
 /// </summary>
 internal static class IslandSwitchScene
 {
-	public const string SWITCH = "SwitchFriendIsland";
-	public const string ISLAND = "game_newIsland";
-
-	private const BindingFlags FIELDS = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+	public const string SWITCH = Host.Scenes.SWITCH_ISLAND;
+	public const string ISLAND = Host.Scenes.ISLAND;
 
 	public static void Register()
 	{
-		EngineHost.RegisterScene(SWITCH, Switch);
-		EngineHost.RegisterScene(ISLAND, Island);
+		Host.Scenes.Register();
 	}
 
 	/// <summary>The switch scene has gone and the island it loaded has started.</summary>
 	public static bool IslandLoaded()
 	{
 		return UnityEngine.Object.FindObjectOfType<FriendIslandSwitch>() == null && GameController.sInstance != null && SaveDataManager.LoadFinishFlag;
-	}
-
-	private static void Set(object target, string name, object value)
-	{
-		target.GetType().GetField(name, FIELDS).SetValue(target, value);
-	}
-
-	private static T Child<T>(GameObject parent, string name) where T : Component
-	{
-		GameObject child = new GameObject(name);
-		child.transform.parent = parent.transform;
-		return child.AddComponent<T>();
-	}
-
-	private static void Switch()
-	{
-		GameObject services = new GameObject("Services");
-		services.SetActive(false);
-		services.AddComponent<Credentials>().m_hostType = Credentials.HostType.LOCAL;
-		services.AddComponent<Drarivan.Networking.HTTP>();
-		services.AddComponent<ApiRequester>();
-		services.AddComponent<CookieManager>();
-		services.AddComponent<HTTPRequest2>();
-		services.AddComponent<WebRequest>();
-		services.AddComponent<ServerStatusController>();
-		services.SetActive(true);
-
-		// The meter stands apart and is made first, so that it wakes (its blank parts made) before the
-		// loader that sets it.
-		LoadingMeter meter = new GameObject("LoadingMeter").AddComponent<LoadingMeter>();
-		GameObject root = new GameObject("SwitchFriendIsland");
-		root.AddComponent<BackGroundAnimation>();
-		Camera camera = Child<Camera>(root, "LoadCamera");
-		ShootingStarManager stars = Child<ShootingStarManager>(root, "ShootingStars");
-		stars.gameObject.AddComponent<ScreenPlacement>().m_Camera = camera;
-		stars.emit = false;
-		FriendIslandSwitch loader = root.AddComponent<FriendIslandSwitch>();
-		Set(loader, "useMaterials", new Material[0]);
-		Set(loader, "loadingMeter", meter);
-		Set(loader, "shootingStar", stars);
-		Set(loader, "m_loadCamera", camera);
-	}
-
-	private static void Island()
-	{
-		Camera camera = new GameObject("Main Camera").AddComponent<Camera>();
-		camera.gameObject.AddComponent<GameCamera>();
-		camera.transform.position = GameCamera.POSITION_DEFAULT;
-
-		Camera uiCamera = new GameObject("UICamera").AddComponent<Camera>();
-		GameObject ui = new GameObject("UI");
-		ui.SetActive(false);
-		ui.AddComponent<DialogManager>();
-		ui.AddComponent<BackGroundAnimation>();
-		UIController controller = ui.AddComponent<UIController>();
-		controller.m_UICamera = uiCamera;
-		controller.m_DefaultUI = Child<Transform>(ui, "DefaultUI").gameObject;
-		foreach (string display in new string[] { "Ruby", "Money", "CatCoin", "EventCurrency", "UIUpgradeEvent" })
-		{
-			Child<Transform>(controller.m_DefaultUI, display);
-		}
-		ui.SetActive(true);
-
-		GameObject controllers = new GameObject("GameController");
-		controllers.SetActive(false);
-		GameController game = controllers.AddComponent<GameController>();
-		PlayerController player = controllers.AddComponent<PlayerController>();
-		player.m_ItemList = Resources.Load<ItemListParam>("ItemListParam.param");
-		player.m_LvController = Resources.Load<LevelController>("LevelController.param");
-		controllers.AddComponent<FunctionController>();
-		controllers.AddComponent<SoundManager>();
-		controllers.AddComponent<GameService>();
-		controllers.AddComponent<AchievementController>();
-		controllers.AddComponent<EventController>();
-		controllers.AddComponent<ResourceManager>();
-		controllers.AddComponent<ServerParamManager>();
-		Set(controllers.AddComponent<TravelerController>(), "m_masterData", Resources.Load<TravelerTreasureParam>("TravelerTreasureParam.param"));
-		CatController cats = controllers.AddComponent<CatController>();
-		GameObject prefabs = new GameObject("Prefabs");
-		prefabs.SetActive(false);
-		GameObject cat = Child<Transform>(prefabs, "Drarivan").gameObject;
-		cat.AddComponent<exSprite>();
-		cat.AddComponent<exSpriteAnimation>();
-		cat.AddComponent<MeshRenderer>();
-		cat.AddComponent<BoxCollider>();
-		cat.AddComponent<CharacterAccessoryManager>();
-		cat.AddComponent<CharacterAnimeManager>();
-		cat.AddComponent<Character>();
-		cats.characterPrefab = cat;
-		MapController map = controllers.AddComponent<MapController>();
-		TouchController touch = controllers.AddComponent<TouchController>();
-		touch.m_GameController = game;
-		touch.m_MapController = map;
-		touch.m_GameCamera = camera;
-		touch.m_UICamera = uiCamera;
-		touch.m_TouchAssistCamera = new GameObject("TouchAssistCamera").AddComponent<Camera>();
-
-		GameObject firstMap = new GameObject("FirstMap");
-		FirstMapManager firstMapManager = firstMap.AddComponent<FirstMapManager>();
-		Set(firstMapManager, "m_BrokenBridge", Child<ExtendFieldManager>(firstMap, "BrokenBridge"));
-		Set(firstMapManager, "m_BrokenStaircase", Child<ExtendFieldManager>(firstMap, "BrokenStaircase"));
-		Set(firstMapManager, "m_BrokenSandyBeach", Child<ExtendFieldManager>(firstMap, "BrokenSandyBeach"));
-		Set(map, "m_FirstMapManager", firstMapManager);
-
-		game.m_MainCamera = camera;
-		game.m_TouchController = touch;
-		game.m_Game = new GameObject("Game");
-		foreach (FieldInfo field in typeof(GameController).GetFields(BindingFlags.Instance | BindingFlags.Public))
-		{
-			if (field.FieldType == typeof(GameObject) && field.Name.EndsWith("Box"))
-			{
-				field.SetValue(game, Child<Transform>(game.m_Game, field.Name).gameObject);
-			}
-		}
-		game.CDPBox = new GameObject("CDPBox").AddComponent<CustomDecoPartsController>();
-		game.m_ConnectDecoPart = new GameObject("ConnectDecoPart").AddComponent<DecoPartConnectManager>();
-		game.m_UnderConnectDecoPart = new GameObject("UnderConnectDecoPart").AddComponent<DecoPartConnectManager>();
-		game.m_ConnectTileDecoPart = new GameObject("ConnectTileDecoPart").AddComponent<DecoPartConnectManager>();
-		game.m_easelTrans = new GameObject("Easel").transform;
-		controllers.SetActive(true);
 	}
 }

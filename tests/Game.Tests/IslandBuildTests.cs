@@ -1,7 +1,13 @@
+using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
 using System.Reflection;
+using System.Threading;
 using Drarivan.Models;
 using Drarivan.Networking;
+using GameServer;
+using Host;
 using UnityEngine;
 using Xunit;
 
@@ -140,5 +146,74 @@ public class IslandBuildTests
 		Assert.Equal(2, saved.Count);
 		Assert.Equal((int)ItemList.WHITEBENCH, saved[new Vector2Int(15, 5)]);
 		EngineHost.Reset();
+	}
+
+	private static void StepUntil(Func<bool> done)
+	{
+		Stopwatch watch = Stopwatch.StartNew();
+		while (!done())
+		{
+			Assert.True(watch.ElapsedMilliseconds < 30000, "stalled");
+			EngineHost.Step();
+			Thread.Sleep(1);
+		}
+	}
+
+	/// <summary>The island as the host builds it, loaded under the island switch (as the game moves between islands).</summary>
+	private static void LoadIsland()
+	{
+		EngineHost.LoadScene(Scenes.SWITCH_ISLAND);
+		StepUntil(() => UnityEngine.Object.FindObjectOfType<FriendIslandSwitch>() == null && GameController.sInstance != null && SaveDataManager.LoadFinishFlag);
+		EngineHost.Step(5);
+	}
+
+	[Fact]
+	public void CatsAndTheRepairedFishingPlace_OutliveASaveAndANewLoadOfTheIsland()
+	{
+		string folder = Path.Combine(Path.GetTempPath(), "IslandBuildTests-" + Guid.NewGuid().ToString("N"));
+		Server server = new Server(Server.DEFAULT_PORT, folder);
+		server.Start();
+		try
+		{
+			EngineHost.Reset();
+			SaveDataManager.SetFriendSaveData(false);
+			PlayerController.m_UserId = 0;
+			Scenes.Register();
+			GameObject ui = new GameObject("UIRoot");
+			ui.AddComponent<DialogManager>();
+			ui.AddComponent<BackGroundAnimation>();
+			ui.AddComponent<UIController>();
+			GameObject network = new GameObject("Network");
+			network.SetActive(false);
+			network.AddComponent<Credentials>().m_hostType = Credentials.HostType.LOCAL;
+			network.AddComponent<HTTPRequest2>();
+			network.AddComponent<WebRequest>();
+			network.AddComponent<ApiRequester>();
+			network.AddComponent<Drarivan.Networking.HTTP>();
+			network.SetActive(true);
+			EngineHost.Step();
+			WebRequest.sInstance.CreateUserData();
+			StepUntil(() => WebRequest.sInstance.m_CreateFlag);
+			LoadIsland();
+
+			// Two cats join the island and the fishing place is mended (its repair's time skipped).
+			int cats = PlayerController.GetAllCatCount();
+			PlayerController.AddAllCatCount(2);
+			Assert.False(FishingController.sInstance.HasExtended());
+			FishingController.sInstance.m_BrokenFishingPoint.SkipTime();
+
+			GameController.SaveAll();
+			LoadIsland();
+			Assert.Equal(cats + 2, PlayerController.GetAllCatCount());
+			Assert.True(FishingController.sInstance.HasExtended());
+			Assert.True(FishingController.sInstance.m_FishingPoint.gameObject.activeSelf);
+			Assert.False(FishingController.sInstance.m_BrokenFishingPoint.gameObject.activeSelf);
+		}
+		finally
+		{
+			EngineHost.Reset();
+			server.Stop();
+			Directory.Delete(folder, true);
+		}
 	}
 }

@@ -12,7 +12,7 @@ using Xunit;
 
 /// <summary>
 /// Part P12: the player's traveler cat, as the game joins it on the island (loaded through the island
-/// switch, IslandSwitchScene, with the travel base where the first island has it): once the base is
+/// switch, IslandSwitchScene, whose island has the travel base where the first island has it): once the base is
 /// repaired the traveler waits by it; its menu (MyTravelerDialog) sends it on a trip (/user-travel-nya/go on
 /// the game-server stand-in); when the trip is over it is back with a present, which a tap takes
 /// (/user-travel-nya/return) along with the letters it brings, and the mail box (TravelerMailBoxDialog)
@@ -104,16 +104,12 @@ public class TravelerTests : IDisposable
 		StartOnOwnIsland();
 
 		// The travel base, where the first island has it; its repair (an extension building) finishes.
-		GameObject baseObject = new GameObject("TravelerBasePoint");
-		baseObject.transform.parent = GameController.sInstance.m_Game.transform;
-		baseObject.transform.localPosition = TravelerController.FIRST_MAP_BASE_POS;
-		ExtendBuildingObject repair = baseObject.AddComponent<ExtendBuildingObject>();
-		SetField(repair, "m_extendType", ExtendBuildingObject.ExtendType.NONE);
-		SetField(repair, "m_BuildingType", ExtendBuildingObject.ExtendBuildingType.TRAVELER);
-		TravelerBasePoint basePoint = baseObject.AddComponent<TravelerBasePoint>();
-		EngineHost.Step();
 		TravelerController travelers = EL_Singleton<TravelerController>.GetInstance();
-		Assert.Same(basePoint, travelers.GetBasePoint());
+		TravelerBasePoint basePoint = travelers.GetBasePoint();
+		Assert.Equal(TravelerController.FIRST_MAP_BASE_POS, basePoint.transform.localPosition);
+		ExtendBuildingObject repair = basePoint.GetComponent<ExtendBuildingObject>();
+		// The repair unlocks nothing else (the scene's own setting, which the host's scene leaves out).
+		SetField(repair, "m_extendType", ExtendBuildingObject.ExtendType.NONE);
 		Assert.Null(MyTraveler());
 		repair.SkipTime();
 		Assert.True(travelers.IsRepair());

@@ -97,4 +97,26 @@ public class TutorialTests : IDisposable
 		SaveDataManager.Load(0);
 		Assert.True(SaveDataManager.IsTutorialEnd("Ax"));
 	}
+
+	[Fact]
+	public void BananaTutorial_ShopStep_MovesOnWhenTheShopOpens_AndBackWhenItClosesWithoutTheTree()
+	{
+		BuildIsland(4, "Banana");
+		// The save holds the step the tutorial had reached: the arrow on the shop button (SHOP0).
+		TutorialSaveManager.SetCurrentTutorialSubState("Banana", 2);
+		new GameObject("Tutorial").AddComponent<TutorialController>();
+		EngineHost.Step(2);
+		Tutorial_Banana banana = TutorialController.GetTutorial<Tutorial_Banana>();
+		Assert.Equal(2, banana.Progress);
+
+		// The shop opens: the next step (SHOP1) points at the banana tree on its shelves.
+		UIController.OpenDialog("DialogSHOP");
+		EngineHost.Step(2);
+		Assert.Equal(3, banana.Progress);
+
+		// Closed without the tree bought, the tutorial goes back to the shop button.
+		UIController.CloseDialog("DialogSHOP");
+		EngineHost.Step(5);
+		Assert.Equal(2, banana.Progress);
+	}
 }

@@ -1,0 +1,72 @@
+// Part of the game-server stand-in (stubs/GameServer): the seasonal event fish book (stack A: /fishing/setsavedata,
+// /fishing/geteventachieve). The server keeps each player's book of each event (the fishes' records as the client
+// sends them) and the goals the player has had accepted. A goal the client reports reached (state 1 or 2) is
+// accepted once: its state becomes 3 (stamped). No reward items come with it here.
+using System;
+using System.Collections.Generic;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+	public static class EventFishBookHandlers
+	{
+		/// <summary>
+		/// A goal stamped by the server (the client's states: 0 not reached, 1 and 2 reached and not yet accepted).
+		/// </summary>
+		const int ACCEPTED = 3;
+
+		public static void Register(Dictionary<string, Handler> h)
+		{
+			h["/fishing/setsavedata"] = SetSaveData;
+			h["/fishing/geteventachieve"] = GetEventAchieve;
+		}
+
+		/// <summary>
+		/// Keeps the player's book of the event (saveData: the fishes' records, EventFishDictionaryFishModel).
+		/// </summary>
+		static JsonNode SetSaveData(Request req)
+		{
+			UserState u = req.RequireUser();
+			string eventName = req.Get("eventName");
+			JsonNode book = JsonNode.Parse(req.Get("saveData") ?? "[]");
+			if (string.IsNullOrEmpty(eventName) || !(book is JsonArray))
+			{
+				throw new ApiError(ApiError.UNKNOWN, "no event fish book");
+			}
+			u.eventFishBooks[eventName] = book.ToJsonString();
+			JsonObject model = new JsonObject();
+			model["success"] = true;
+			return model;
+		}
+
+		/// <summary>
+		/// Accepts the reached goals of a fish of the event's book (FishingAchievementModel: the goals' states as the
+		/// server keeps them, and how many were accepted now).
+		/// </summary>
+		static JsonNode GetEventAchieve(Request req)
+		{
+			UserState u = req.RequireUser();
+			string key = req.Get("eventName") + "_" + req.GetInt("fishId");
+			int[] states;
+			if (!u.eventFishGoals.TryGetValue(key, out states))
+			{
+				states = new int[3];
+			}
+			JsonObject model = new JsonObject();
+			int accepted = 0;
+			for (int i = 0; i < states.Length; i++)
+			{
+				int sent = req.GetInt("achieve" + (i + 1));
+				if (states[i] != ACCEPTED && (sent == 1 || sent == 2))
+				{
+					states[i] = ACCEPTED;
+					accepted++;
+				}
+				model["achieve" + (i + 1)] = states[i];
+			}
+			u.eventFishGoals[key] = states;
+			model["acceptCount"] = accepted;
+			return model;
+		}
+	}
+}

@@ -1,0 +1,377 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using Drarivan.Models;
+using Drarivan.Networking;
+using GameServer;
+using Host;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Building the island, on the island as the host program builds it (its scene builders, loaded under the island
+/// switch, from the player's save backed up on the game-server stand-in): the edit mode (a long press lifts a
+/// placed decoration, it follows the finger cell by cell, the assist buttons turn it and put it down or send it
+/// back) and the extension of the island's land from its signboards.
+/// </summary>
+public class IslandEditTests : IDisposable
+{
+	private const BindingFlags FIELDS = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+	private readonly string m_Folder;
+	private readonly Server m_Server;
+
+	public IslandEditTests()
+	{
+		m_Folder = Path.Combine(Path.GetTempPath(), "IslandEditTests-" + Guid.NewGuid().ToString("N"));
+		m_Server = new Server(Server.DEFAULT_PORT, Path.Combine(m_Folder, "GameServerState"));
+		m_Server.Start();
+		Scenes.Register();
+	}
+
+	public void Dispose()
+	{
+		EngineHost.Reset();
+		m_Server.Stop();
+		Directory.Delete(m_Folder, true);
+	}
+
+	private static void StepUntil(Func<bool> done)
+	{
+		Stopwatch watch = Stopwatch.StartNew();
+		while (!done())
+		{
+			Assert.True(watch.ElapsedMilliseconds < 30000, "stalled");
+			EngineHost.Step();
+			Thread.Sleep(1);
+		}
+	}
+
+	private static void Set(object target, string name, object value)
+	{
+		target.GetType().GetField(name, FIELDS).SetValue(target, value);
+	}
+
+	/// <summary>A prefab (an asset, not in the scene) with the components.</summary>
+	private static GameObject Prefab(string name, params Type[] components)
+	{
+		GameObject prefab = Resources.Load<GameObject>("IslandEditTests/" + name);
+		foreach (Type component in components)
+		{
+			prefab.AddComponent(component);
+		}
+		return prefab;
+	}
+
+	private static bool IslandLoaded()
+	{
+		return UnityEngine.Object.FindObjectOfType<FriendIslandSwitch>() == null && GameController.sInstance != null && SaveDataManager.LoadFinishFlag;
+	}
+
+	/// <summary>
+	/// A device with its account and its save (the first island with the objects, every tutorial done) starts on
+	/// the island the way the island switch starts it.
+	/// </summary>
+	private static void StartIsland(params SaveDataModel_2.ObjectData[] objects)
+	{
+		EngineHost.Reset();
+		SaveDataManager.SetFriendSaveData(false);
+		PlayerController.m_UserId = 0;
+		// As a new process: the server's clock is asked again.
+		foreach (string name in new string[] { "server_time", "request_count" })
+		{
+			typeof(ServerStatusController).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
+		}
+		GameObject ui = new GameObject("UIRoot");
+		ui.AddComponent<DialogManager>();
+		ui.AddComponent<BackGroundAnimation>();
+		ui.AddComponent<UIController>();
+		GameObject network = new GameObject("Network");
+		network.SetActive(false);
+		network.AddComponent<Credentials>().m_hostType = Credentials.HostType.LOCAL;
+		network.AddComponent<HTTPRequest2>();
+		network.AddComponent<WebRequest>();
+		network.AddComponent<ApiRequester>();
+		network.AddComponent<Drarivan.Networking.HTTP>();
+		network.SetActive(true);
+		EngineHost.Step();
+		WebRequest.sInstance.CreateUserData();
+		StepUntil(() => WebRequest.sInstance.m_CreateFlag);
+
+		SaveDataModel_2 save = new SaveDataModel_2();
+		save.m_firstIslandData.objects.AddRange(objects);
+		// A player past the tutorials.
+		foreach (Type type in typeof(TutorialBase).Assembly.GetTypes())
+		{
+			if (type.IsSubclassOf(typeof(TutorialBase)) && type.Name.StartsWith("Tutorial_"))
+			{
+				save.m_firstIslandData.tutorialEnd.Add(type.Name.Replace("Tutorial_", string.Empty));
+			}
+		}
+		SaveDataManager.WriteStringData(Drarivan.JSONSerializer.Serialize(save.m_commonData), new List<UserBackupIslandModel>
+		{
+			new UserBackupIslandModel { islandId = 1, data = Drarivan.JSONSerializer.Serialize(save.m_firstIslandData) },
+		});
+		PrefsAccessor.SetFirstActive(true);
+
+		EngineHost.LoadScene(Scenes.SWITCH_ISLAND);
+		StepUntil(IslandLoaded);
+		EngineHost.Step(5);
+		// The caution that rises from a spot of the island, as the scene's prefab holds it.
+		TouchController.sInstance.m_FieldCautionText = Prefab("FieldCautionText", typeof(FieldText));
+	}
+
+	private static Vector2 Screen(Camera camera, Vector3 world)
+	{
+		Vector3 screen = camera.WorldToScreenPoint(world);
+		return new Vector2(screen.x, screen.y);
+	}
+
+	/// <summary>The island's camera is brought over the point (its depth kept).</summary>
+	private static Camera LookAt(Vector3 world)
+	{
+		Camera camera = GameController.sInstance.m_MainCamera;
+		GameCamera.InstantMove(new Vector3(world.x, world.y, camera.transform.position.z));
+		EngineHost.Step();
+		return camera;
+	}
+
+	/// <summary>A cell's point on the island (world).</summary>
+	private static Vector3 CellPoint(Vector2Int coord)
+	{
+		return GameController.sInstance.m_Game.transform.TransformPoint(MapController.sInstance.GetMapGrid(coord).m_MapPoint);
+	}
+
+	//===================================================================
+	// J37 EDIT MODE
+	//===================================================================
+	/// <summary>
+	/// The buttons beside a moved object (UI's ObjectMoveAssistButtons), as their prefab holds them: decide, cancel,
+	/// in box, custom and turn, each a button of the screen.
+	/// </summary>
+	private static Dictionary<string, GameObject> AssistButtons()
+	{
+		GameObject root = UIController.sInstance.m_ObjectMoveAssistButtons;
+		Dictionary<string, GameObject> buttons = new Dictionary<string, GameObject>();
+		foreach (string name in new string[] { "DecideButton", "CancelButton", "InBoxButton", "CustomDecoButton", "TurnButton" })
+		{
+			GameObject button = new GameObject(name);
+			button.transform.parent = root.transform;
+			button.AddComponent<BoxCollider>().size = new Vector3(80f, 80f, 1f);
+			button.AddComponent<ButtonManager>().CallBackClass = root;
+			buttons[name] = button;
+		}
+		ObjectMoveAssistButtons assist = root.AddComponent<ObjectMoveAssistButtons>();
+		Set(assist, "m_DecideButton", buttons["DecideButton"]);
+		Set(assist, "m_CancelButton", buttons["CancelButton"]);
+		Set(assist, "m_InBoxButton", buttons["InBoxButton"]);
+		Set(assist, "m_CustomButton", buttons["CustomDecoButton"]);
+		Set(assist, "m_TurnButton", buttons["TurnButton"]);
+		return buttons;
+	}
+
+	/// <summary>A placed object of the island, tappable on its picture (as its art makes it).</summary>
+	private static ObjectManager Placed(ItemList item, Vector2Int coord)
+	{
+		ObjectManager obj = GameController.sInstance.ObjectList.Find(c => c != null && c.m_Item == item && c.m_Coord == coord);
+		obj.GetComponent<MeshCollider>().sharedMesh = new Mesh { bounds = new Bounds(new Vector3(0f, 1f, 0f), new Vector3(1.5f, 2f, 1f)) };
+		return obj;
+	}
+
+	/// <summary>A long press on the object, then the finger drags it to the cell and lets go.</summary>
+	private static void LiftAndDrag(ObjectManager obj, Vector2Int to)
+	{
+		Camera camera = LookAt(obj.transform.position);
+		Vector2 from = Screen(camera, obj.transform.position + new Vector3(0f, 1f, 0f));
+		EngineHost.QueueTouch(from, TouchPhase.Began);
+		for (int i = 0; i < 15; i++)
+		{
+			EngineHost.QueueTouch(from, TouchPhase.Stationary);
+		}
+		Vector2 target = Screen(camera, CellPoint(to));
+		EngineHost.QueueTouch(target, TouchPhase.Moved);
+		EngineHost.QueueTouch(target, TouchPhase.Moved);
+		EngineHost.QueueTouch(target, TouchPhase.Ended);
+		EngineHost.Step(20);
+	}
+
+	/// <summary>A tap on a button of the screen (through the UI's camera).</summary>
+	private static void Press(GameObject button)
+	{
+		EngineHost.Tap(Screen(UIController.sInstance.m_UICamera, button.transform.position));
+		EngineHost.Step(3);
+	}
+
+	[Fact]
+	public void Decoration_LongPressLiftsIt_TheFingerMovesIt_TurnAndDecidePutItOnItsNewCell()
+	{
+		Vector2Int from = new Vector2Int(15, 5);
+		Vector2Int to = new Vector2Int(17, 6);
+		StartIsland(new SaveDataModel_2.ObjectData { x = from.x, y = from.y, item = (int)ItemList.WHITEBENCH });
+		Dictionary<string, GameObject> buttons = AssistButtons();
+		MapController map = MapController.sInstance;
+		ObjectManager bench = Placed(ItemList.WHITEBENCH, from);
+		Assert.Equal((int)ItemList.WHITEBENCH, map.GetMapGrid(from).m_ObjectType);
+
+		// Lifted off its cell, it follows the finger; the buttons beside it wait.
+		LiftAndDrag(bench, to);
+		Assert.True(TouchController.IsMovingMode());
+		Assert.Equal(to, bench.m_Coord);
+		Assert.Equal(-1, map.GetMapGrid(from).m_ObjectType);
+		Assert.Same(bench, ObjectMoveAssistButtons.sInstance.TargetObject);
+		Assert.True(buttons["TurnButton"].activeSelf);
+
+		// Turned, and put down where it is.
+		Press(buttons["TurnButton"]);
+		Assert.True(bench.HasTurned);
+		Press(buttons["DecideButton"]);
+		Assert.False(TouchController.IsMovingMode());
+		Assert.Equal((int)ItemList.WHITEBENCH, map.GetMapGrid(to).m_ObjectType);
+		Assert.Equal(-1, map.GetMapGrid(from).m_ObjectType);
+		Assert.Contains(to, PlayerController.GetTurnObjectMapId());
+
+		// The save has it on its new cell, turned; the island built from it again has it so.
+		GameController.SaveAll();
+		SaveDataModel_2.ObjectData saved = SaveDataManager.GetSaveData().m_firstIslandData.objects.Find(o => o.item == (int)ItemList.WHITEBENCH);
+		Assert.Equal(to, new Vector2Int(saved.x, saved.y));
+		Assert.True(saved.turn);
+		EngineHost.LoadScene(Scenes.SWITCH_ISLAND);
+		StepUntil(IslandLoaded);
+		EngineHost.Step(5);
+		ObjectManager rebuilt = GameController.sInstance.ObjectList.Find(c => c != null && c.m_Item == ItemList.WHITEBENCH);
+		Assert.Equal(to, rebuilt.m_Coord);
+		Assert.True(rebuilt.HasTurned);
+	}
+
+	[Fact]
+	public void MovedDecoration_IsNotPutOnATakenCell_AndCancelSendsItBackAsItWas()
+	{
+		Vector2Int from = new Vector2Int(15, 5);
+		Vector2Int taken = new Vector2Int(17, 6);
+		StartIsland(
+			new SaveDataModel_2.ObjectData { x = from.x, y = from.y, item = (int)ItemList.WHITEBENCH },
+			new SaveDataModel_2.ObjectData { x = taken.x, y = taken.y, item = (int)ItemList.STREETLIGHT });
+		Dictionary<string, GameObject> buttons = AssistButtons();
+		MapController map = MapController.sInstance;
+		ObjectManager bench = Placed(ItemList.WHITEBENCH, from);
+
+		// Over the street light's cell it can't be put down: it stays in the finger's hold.
+		LiftAndDrag(bench, taken);
+		Press(buttons["TurnButton"]);
+		Press(buttons["DecideButton"]);
+		Assert.True(TouchController.IsMovingMode());
+		Assert.Equal((int)ItemList.STREETLIGHT, map.GetMapGrid(taken).m_ObjectType);
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<FieldText>());
+
+		// Cancelled, it is back on its own cell, unturned.
+		Press(buttons["CancelButton"]);
+		Assert.False(TouchController.IsMovingMode());
+		Assert.Equal(from, bench.m_Coord);
+		Assert.False(bench.HasTurned);
+		Assert.Equal((int)ItemList.WHITEBENCH, map.GetMapGrid(from).m_ObjectType);
+		Assert.Equal((int)ItemList.STREETLIGHT, map.GetMapGrid(taken).m_ObjectType);
+	}
+
+	//===================================================================
+	// J15 EXTENSION
+	//===================================================================
+	/// <summary>
+	/// The island's clock (the server's time) moves on by the seconds.
+	/// </summary>
+	private static void Later(int seconds)
+	{
+		long now = new DateTimeOffset(ServerStatusController.GetCurrentServerTime()).ToUnixTimeSeconds();
+		ServerStatusController.SetServerTime((int)now + seconds);
+	}
+
+	/// <summary>
+	/// The signboard of the first land's back side (signboard 0), as the island scene holds it: a tappable board
+	/// over its manager, whose gate cats are the island's cats.
+	/// </summary>
+	private static ExtendFieldManager Signboard(Vector2Int coord)
+	{
+		GameObject board = new GameObject("Kanban0");
+		board.transform.parent = GameController.sInstance.m_Game.transform;
+		Vector3 point = MapController.sInstance.GetMapGrid(coord).m_MapPoint;
+		board.transform.localPosition = new Vector3(point.x, point.y, point.y - 5f);
+		board.AddComponent<BoxCollider>().size = new Vector3(2f, 2f, 1f);
+		GameObject managerObject = new GameObject("Signboard");
+		managerObject.SetActive(false);
+		managerObject.transform.parent = board.transform;
+		managerObject.transform.localPosition = Vector3.zero;
+		ExtendFieldManager manager = managerObject.AddComponent<ExtendFieldManager>();
+		manager.m_SignboardId = 0;
+		manager.m_ExtendCharacter = CatController.sInstance.characterPrefab;
+		manager.m_ExtendParticle = Prefab("ExtendParticle");
+		manager.m_TurnPoint = board.transform;
+		managerObject.SetActive(true);
+		return manager;
+	}
+
+	[Fact]
+	public void Signboard_BelowItsLevelOrWithoutTheCoins_StartsNoExtension()
+	{
+		StartIsland();
+		ExtendFieldManager signboard = Signboard(new Vector2Int(10, 6));
+		EngineHost.Step();
+
+		// Below level 10 the board only tells the level.
+		PlayerController.SetLevel(9);
+		PlayerController.SetMoney(5000);
+		signboard.SetExtendParam();
+		EngineHost.Step(3);
+		Assert.False(UIController.GetDialog<YesNoDialog>("DialogYesNo").gameObject.activeSelf);
+		Assert.True(UIController.GetDialog<OkDialog>("DialogOk").gameObject.activeSelf);
+
+		// At its level but short of its price, agreeing says how many coins are missing.
+		PlayerController.SetLevel(10);
+		PlayerController.SetMoney(500);
+		signboard.SetExtendParam();
+		EngineHost.Step(3);
+		UIController.GetDialog<YesNoDialog>("DialogYesNo").ButtonReleased(new GameObject("ButtonOK").AddComponent<ButtonManager>());
+		EngineHost.Step(8);
+		Assert.True(UIController.GetDialog<CautionDialog>("DialogCaution").gameObject.activeSelf);
+		Assert.Equal(500, PlayerController.GetMoney());
+		Assert.False(signboard.m_IsExtending);
+	}
+
+	[Fact]
+	public void Signboard_TappedAndAgreed_PaysForTheExtension_WhichOpensItsLandInItsTime()
+	{
+		StartIsland();
+		PlayerController.SetLevel(10);
+		PlayerController.SetMoney(5000);
+		ExtendFieldManager signboard = Signboard(new Vector2Int(10, 6));
+		EngineHost.Step();
+		MapController map = MapController.sInstance;
+		Vector2Int land = new Vector2Int(8, 5);
+		Assert.False(map.GetMapGrid(land).m_IsExtended);
+
+		// A tap on the board asks for the price; agreed, it is paid and the gate cats come out to work.
+		Camera camera = LookAt(signboard.transform.position);
+		EngineHost.Tap(Screen(camera, signboard.transform.position));
+		EngineHost.Step(3);
+		YesNoDialog dialog = UIController.GetDialog<YesNoDialog>("DialogYesNo");
+		Assert.True(dialog.gameObject.activeSelf);
+		dialog.ButtonReleased(new GameObject("ButtonOK").AddComponent<ButtonManager>());
+		EngineHost.Step(8);
+		Assert.Equal(4000, PlayerController.GetMoney());
+		Assert.True(signboard.m_IsExtending);
+		Assert.Equal(60, signboard.GetDiffTime());
+		EngineHost.Step(45);
+		Assert.Contains(Character.GetCharaList(), c => c.CurrentState is CharacterState_ExtendCat);
+
+		// A minute on, the land is open and the board no longer takes taps.
+		Later(61);
+		EngineHost.Step(2);
+		Assert.False(signboard.m_IsExtending);
+		Assert.True(signboard.HasExtended(0));
+		Assert.True(map.GetMapGrid(land).m_IsExtended);
+		Assert.False(signboard.transform.parent.GetComponent<BoxCollider>().enabled);
+		GameController.SaveAll();
+		Assert.Contains(0, SaveDataManager.GetSaveData().m_firstIslandData.map.extend_area);
+	}
+}

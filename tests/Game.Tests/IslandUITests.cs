@@ -1,0 +1,107 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using Drarivan.Networking;
+using GameServer;
+using Host;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The island screen's own buttons, on the island as the host program builds it (its scene builders, loaded under
+/// the island switch) against the game-server stand-in on this machine: a tap on one goes through the island's
+/// touch path to its button, and the UI does what the button is for.
+/// </summary>
+public class IslandUITests : IDisposable
+{
+	private readonly string m_Folder;
+	private readonly Server m_Server;
+
+	public IslandUITests()
+	{
+		m_Folder = Path.Combine(Path.GetTempPath(), "IslandUITests-" + Guid.NewGuid().ToString("N"));
+		m_Server = new Server(Server.DEFAULT_PORT, Path.Combine(m_Folder, "GameServerState"));
+		m_Server.Start();
+		Scenes.Register();
+	}
+
+	public void Dispose()
+	{
+		EngineHost.Reset();
+		m_Server.Stop();
+		Directory.Delete(m_Folder, true);
+	}
+
+	private static void StepUntil(Func<bool> done)
+	{
+		Stopwatch watch = Stopwatch.StartNew();
+		while (!done())
+		{
+			Assert.True(watch.ElapsedMilliseconds < 30000, "stalled");
+			EngineHost.Step();
+			Thread.Sleep(1);
+		}
+	}
+
+	/// <summary>A new device makes its account and starts on its first island, the way the island switch starts it.</summary>
+	private static void StartIsland()
+	{
+		EngineHost.Reset();
+		SaveDataManager.SetFriendSaveData(false);
+		PlayerController.m_UserId = 0;
+		foreach (string name in new string[] { "server_time", "request_count" })
+		{
+			typeof(ServerStatusController).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
+		}
+		GameObject ui = new GameObject("UIRoot");
+		ui.AddComponent<DialogManager>();
+		ui.AddComponent<BackGroundAnimation>();
+		ui.AddComponent<UIController>();
+		GameObject network = new GameObject("Network");
+		network.SetActive(false);
+		network.AddComponent<Credentials>().m_hostType = Credentials.HostType.LOCAL;
+		network.AddComponent<HTTPRequest2>();
+		network.AddComponent<WebRequest>();
+		network.AddComponent<ApiRequester>();
+		network.AddComponent<Drarivan.Networking.HTTP>();
+		network.SetActive(true);
+		EngineHost.Step();
+		WebRequest.sInstance.CreateUserData();
+		StepUntil(() => WebRequest.sInstance.m_CreateFlag);
+
+		EngineHost.LoadScene(Scenes.SWITCH_ISLAND);
+		StepUntil(() => UnityEngine.Object.FindObjectOfType<FriendIslandSwitch>() == null && GameController.sInstance != null && SaveDataManager.LoadFinishFlag);
+		EngineHost.Step(5);
+	}
+
+	private static int IslandCats()
+	{
+		return Array.FindAll(GameController.sInstance.m_Game.GetComponentsInChildren<Character>(), c => c.SubParam == null).Length;
+	}
+
+	[Fact]
+	public void ShopIconOpensTheShop_WhereANewCatIsBoughtAndComesByBalloon()
+	{
+		StartIsland();
+		Vector3 icon = UIController.sInstance.m_UICamera.WorldToScreenPoint(UIController.sInstance.m_ShopIcon.transform.position);
+		EngineHost.Tap(new Vector2(icon.x, icon.y));
+		EngineHost.Step(3);
+		Assert.True(UIController.IsDialogOpened("DialogSHOP"));
+
+		// The cat on the shop's shelves (whose prefab the host has no art for: its shelf controller alone).
+		PlayerController.SetMoney(500);
+		int cats = PlayerController.GetAllCatCount();
+		int onIsland = IslandCats();
+		ShopShelfController shelves = ShopDialog.sInstance.m_ScrollObj.AddComponent<ShopShelfController>();
+		shelves.OnTapItem((int)ItemList.DRARIVAN);
+		Assert.Equal(500 - GameController.GetCoinPrice(ItemList.DRARIVAN), PlayerController.GetMoney());
+		Assert.Equal(cats + 1, PlayerController.GetAllCatCount());
+
+		// It comes down hanging from its balloon, lets go and joins the island's cats; the shop has closed.
+		EngineHost.Step(150);
+		Assert.Equal(onIsland + 1, IslandCats());
+		Assert.False(UIController.IsDialogOpened("DialogSHOP"));
+	}
+}

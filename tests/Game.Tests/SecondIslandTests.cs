@@ -1,0 +1,129 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using Drarivan.Models;
+using Drarivan.Networking;
+using GameServer;
+using Host;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The ship at the island's pier, on the island as the host program builds it (its scene builders, loaded
+/// under the island switch) against the game-server stand-in on this machine: tapped, it sails out, and on its
+/// way the map of the islands to go to opens.
+/// </summary>
+public class SecondIslandTests : IDisposable
+{
+	private const BindingFlags FIELDS = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+	private readonly string m_Folder;
+	private readonly Server m_Server;
+
+	public SecondIslandTests()
+	{
+		m_Folder = Path.Combine(Path.GetTempPath(), "SecondIslandTests-" + Guid.NewGuid().ToString("N"));
+		m_Server = new Server(Server.DEFAULT_PORT, Path.Combine(m_Folder, "GameServerState"));
+		m_Server.Start();
+		Scenes.Register();
+	}
+
+	public void Dispose()
+	{
+		EngineHost.Reset();
+		m_Server.Stop();
+		Directory.Delete(m_Folder, true);
+	}
+
+	private static void StepUntil(Func<bool> done)
+	{
+		Stopwatch watch = Stopwatch.StartNew();
+		while (!done())
+		{
+			Assert.True(watch.ElapsedMilliseconds < 20000, "no answer");
+			EngineHost.Step();
+			Thread.Sleep(5);
+		}
+	}
+
+	/// <summary>
+	/// A new device makes its account, its save is backed up, and the island starts on it the way the island
+	/// switch starts it.
+	/// </summary>
+	private static void StartIsland()
+	{
+		EngineHost.Reset();
+		SaveDataManager.SetFriendSaveData(false);
+		PlayerController.m_UserId = 0;
+		GameObject ui = new GameObject("UIRoot");
+		ui.AddComponent<DialogManager>();
+		ui.AddComponent<BackGroundAnimation>();
+		ui.AddComponent<UIController>();
+		GameObject network = new GameObject("Network");
+		network.SetActive(false);
+		network.AddComponent<Credentials>().m_hostType = Credentials.HostType.LOCAL;
+		network.AddComponent<HTTPRequest2>();
+		network.AddComponent<WebRequest>();
+		network.AddComponent<ApiRequester>();
+		network.AddComponent<Drarivan.Networking.HTTP>();
+		network.SetActive(true);
+		EngineHost.Step();
+		WebRequest.sInstance.CreateUserData();
+		StepUntil(() => WebRequest.sInstance.m_CreateFlag);
+
+		SaveDataModel_2 save = new SaveDataModel_2();
+		SaveDataManager.WriteStringData(Drarivan.JSONSerializer.Serialize(save.m_commonData), new List<UserBackupIslandModel>
+		{
+			new UserBackupIslandModel { islandId = 1, data = Drarivan.JSONSerializer.Serialize(save.m_firstIslandData) },
+		});
+		PrefsAccessor.SetFirstActive(true);
+		SaveDataManager.Backup(SaveDataManager.GetAllSaveData());
+		StepUntil(() => !UIController.sInstance.m_NetworkConnectPanel.activeSelf);
+
+		EngineHost.LoadScene(Scenes.SWITCH_ISLAND);
+		StepUntil(() => UnityEngine.Object.FindObjectOfType<FriendIslandSwitch>() == null && GameController.sInstance != null && SaveDataManager.LoadFinishFlag);
+		EngineHost.Step(5);
+	}
+
+	private static string ShipState(ShipController ship)
+	{
+		return typeof(ShipController).GetField("m_CurrentState", FIELDS).GetValue(ship).ToString();
+	}
+
+	[Fact]
+	public void Ship_TappedAtHome_SailsOut_AndOpensTheMapOfIslandsOnItsWay()
+	{
+		StartIsland();
+		// The island's name has been registered.
+		FriendIslandController.HasRegisterFinished = true;
+		ShipController ship = ShipController.I;
+		// At home the ship is away until the island-name tutorial brings it in to the anchorage.
+		Assert.Equal("HIDE", ShipState(ship));
+		ship.OnPushShip();
+		Assert.Equal("HIDE", ShipState(ship));
+		ship.SetEnableShip(true);
+		Assert.Equal("ANCHORAGE", ShipState(ship));
+		bool pushed = false;
+		ShipController.RegisterOnPushShip("test", () => pushed = true);
+
+		// Tapped, it sets sail: the island does not take touches meanwhile, and those waiting for the ship hear it.
+		ship.OnPushShip();
+		Assert.Equal("START_VOYAGE", ShipState(ship));
+		Assert.False(TouchController.m_TouchableFlag);
+		Assert.True(pushed);
+
+		// At the island's edge (its animation's event) the map of islands opens and touches come back.
+		ship.OnReachRelayPointVoyage();
+		EngineHost.Step(3);
+		Assert.True(UIController.IsDialogOpened("DialogMoveFriendIsland"));
+		Assert.True(TouchController.m_TouchableFlag);
+
+		// At the end of the voyage the camera looks at the seaside of the first island.
+		ship.OnFinishStartVoyage();
+		Assert.Equal(GameCamera.POSITION_SEASIDE.x, GameCamera.Get().transform.position.x);
+		Assert.Equal(GameCamera.POSITION_SEASIDE.y, GameCamera.Get().transform.position.y);
+	}
+}
