@@ -637,12 +637,17 @@ public partial class GameController : MonoBehaviour
 		{
 			save.m_commonData.eventCurrency = EventController.GetNewEventCurrencyModel();
 		}
+		SaveDataModel_2.UserData user = save.m_commonData.user;
+		user.level = PlayerController.GetLevel();
+		user.exp = PlayerController.sInstance.m_Experience;
+		user.money = PlayerController.sInstance.m_Money;
+		user.items = (int[])PlayerController.sInstance.m_ItemCount.Clone();
 		SaveDataManager.Save();
 	}
 
 	/// <summary>
 	/// Hands the loaded save to the game (what SaveAll writes besides the cells): the fishing
-	/// place's repair, the player's event currencies and the island's cat count.
+	/// place's repair, the player's event currencies, level, coins and items, and the island's cat count.
 	/// </summary>
 	private void ApplySaveData()
 	{
@@ -655,6 +660,16 @@ public partial class GameController : MonoBehaviour
 		if (EventController.sInstance != null && !FriendIslandController.In())
 		{
 			EventController.SetNewEventCurrencyModel(save.m_commonData.eventCurrency);
+		}
+		SaveDataModel_2.UserData user = save.m_commonData.user;
+		if (user.items != null && !FriendIslandController.In())
+		{
+			PlayerController.SetLevel(user.level);
+			PlayerController.SetExperience(user.exp);
+			PlayerController.SetDummyExperience(user.exp);
+			PlayerController.SetMoney(user.money);
+			PlayerController.SetDummyMoney(user.money, false);
+			PlayerController.SetItemCount(user.items);
 		}
 		PlayerController.SetAllCatCount(save.GetIslandData(PlayerController.sInstance.GetMapType()).drarivan.total);
 	}

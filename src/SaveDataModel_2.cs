@@ -19,6 +19,11 @@ public class SaveDataModel_2
 	public class UserData
 	{
 		public MAP_TYPE curMap = MAP_TYPE.FIRST_MAP;
+		/// <summary>The player's level, experience, coins and item counts (PlayerController); items is null until the first save.</summary>
+		public int level;
+		public int exp;
+		public long money;
+		public int[] items;
 	}
 
 	[Serializable]

@@ -168,7 +168,7 @@ public class IslandBuildTests
 	}
 
 	[Fact]
-	public void CatsAndTheRepairedFishingPlace_OutliveASaveAndANewLoadOfTheIsland()
+	public void PlayerProgressCatsAndTheRepairedFishingPlace_OutliveASaveAndANewLoadOfTheIsland()
 	{
 		string folder = Path.Combine(Path.GetTempPath(), "IslandBuildTests-" + Guid.NewGuid().ToString("N"));
 		Server server = new Server(Server.DEFAULT_PORT, folder);
@@ -201,10 +201,17 @@ public class IslandBuildTests
 			PlayerController.AddAllCatCount(2);
 			Assert.False(FishingController.sInstance.HasExtended());
 			FishingController.sInstance.m_BrokenFishingPoint.SkipTime();
+			// The player earns coins and a banana and reaches level 3.
+			PlayerController.SetLevel(3);
+			PlayerController.SetMoney(1234);
+			PlayerController.AddItemCount(ItemList.BANANA);
 
 			GameController.SaveAll();
 			LoadIsland();
 			Assert.Equal(cats + 2, PlayerController.GetAllCatCount());
+			Assert.Equal(3, PlayerController.GetLevel());
+			Assert.Equal(1234L, (long)PlayerController.sInstance.m_Money);
+			Assert.Equal(1, PlayerController.GetItemCount(ItemList.BANANA));
 			Assert.True(FishingController.sInstance.HasExtended());
 			Assert.True(FishingController.sInstance.m_FishingPoint.gameObject.activeSelf);
 			Assert.False(FishingController.sInstance.m_BrokenFishingPoint.gameObject.activeSelf);
