@@ -397,6 +397,7 @@ namespace Host
 			line.AddComponent<LineRenderer>();
 			point.line = line.AddComponent<FishingLine>();
 			point.fishingFloat = Child(pointObject, "Float", Vector3.zero).AddComponent<Float>();
+			Child(pointObject, "Book", Vector3.zero).AddComponent<FishDictionaryObject>();
 			Set(point.fishingFloat, "m_Buoy", AddBuoy(point.fishingFloat.gameObject));
 			Set(point, "m_BaitPopup", baitPopup);
 			FightController fight = Child(pointObject, "Fight", Vector3.zero).AddComponent<FightController>();

@@ -596,7 +596,8 @@ public partial class GameController : MonoBehaviour
 	/// <summary>
 	/// Writes the island into the save: the items on its cells (each object once, on its front
 	/// corner, and the floor tiles), the fields its extension opened, its farm fields and cat count,
-	/// the fishing place's repair and the event currencies; then stores the save.
+	/// the fishing place's repair and fishing progress, the fishery harbour's repair, achievements,
+	/// running facilities and the event currencies; then stores the save.
 	/// </summary>
 	public static void SaveAll()
 	{
@@ -633,6 +634,23 @@ public partial class GameController : MonoBehaviour
 		{
 			save.m_commonData.fishing.brokenInfo = FishingController.sInstance.GetBrokenInfo();
 		}
+		if (FishingController.sInstance != null)
+		{
+			FishingModel fishing = save.m_commonData.fishing;
+			fishing.level = FishingController.GetLevel();
+			fishing.exp = FishingController.GetExp();
+			fishing.useRod = FishingController.GetEquipRod().ToString();
+			fishing.rod = new Dictionary<string, FishingModel.RodInfo>(FishingController.sInstance.m_RodList);
+			fishing.record = new Dictionary<string, FishingModel.FishRecord>(FishingController.sInstance.m_FishRecordList);
+			fishing.fishevent = FishingController.GetFishingEventModel();
+			fishing.isUnlockOrder = FishingController.sInstance.IsUnlockFishOrder();
+		}
+		if (FisheryController.sInstance != null)
+		{
+			save.m_commonData.fishery.brokenInfo = FisheryController.sInstance.GetBrokenInfo();
+		}
+		save.m_commonData.achievement = AchievementController.GetSaveData();
+		save.m_commonData.facilityBuild = FacilityBuildController.sInstance.CreateSaveData();
 		if (EventController.sInstance != null)
 		{
 			save.m_commonData.eventCurrency = EventController.GetNewEventCurrencyModel();
@@ -647,7 +665,8 @@ public partial class GameController : MonoBehaviour
 
 	/// <summary>
 	/// Hands the loaded save to the game (what SaveAll writes besides the cells): the fishing
-	/// place's repair, the player's event currencies, level, coins and items, and the island's cat count.
+	/// place's repair and fishing progress, the fishery harbour's repair, achievements, running
+	/// facilities, the player's event currencies, level, coins and items, and the island's cat count.
 	/// </summary>
 	private void ApplySaveData()
 	{
@@ -656,6 +675,30 @@ public partial class GameController : MonoBehaviour
 		{
 			FishingModel.BrokenInfo broken = save.m_commonData.fishing.brokenInfo;
 			FishingController.sInstance.SetSaveDataToBroken(long.Parse(broken.extendStartTime), broken.hasExtended, PlayerController.sInstance.IsFirstMap());
+		}
+		if (FishingController.sInstance != null && !FriendIslandController.In())
+		{
+			FishingModel fishing = save.m_commonData.fishing;
+			FishingController.sInstance.m_FishingLevel = fishing.level;
+			FishingController.sInstance.m_FishingExp = fishing.exp;
+			FishingController.sInstance.m_RodList = new SortedDictionary<string, FishingModel.RodInfo>(fishing.rod);
+			FishingController.sInstance.m_FishRecordList = new Dictionary<string, FishingModel.FishRecord>(fishing.record);
+			FishingController.SetFishingEventModel(fishing.fishevent);
+			FishingController.sInstance.SetUnlockFishOrder(fishing.isUnlockOrder);
+			if (fishing.rod.ContainsKey(fishing.useRod))
+			{
+				FishingController.EquipRod(GetItemNameByName(fishing.useRod));
+			}
+		}
+		if (FisheryController.sInstance != null)
+		{
+			FisheryModel.BrokenInfo harbour = save.m_commonData.fishery.brokenInfo;
+			FisheryController.sInstance.SetSaveDataToBrokenInfo(long.Parse(harbour.extendStartTime), harbour.hasExtended);
+		}
+		if (!FriendIslandController.In())
+		{
+			AchievementController.SetSaveData(save.m_commonData.achievement);
+			FacilityBuildController.sInstance.Load(save.m_commonData.facilityBuild);
 		}
 		if (EventController.sInstance != null && !FriendIslandController.In())
 		{

@@ -40,8 +40,14 @@ public class SaveDataModel_2
 		/// The easel placed last (SaveDataManager.UpdateEaselID).
 		/// </summary>
 		public ItemList easelId = ItemList.NONE;
-		/// <summary>Fishing's save record (FishingController.GetBrokenInfo / SetSaveDataToBroken).</summary>
+		/// <summary>Fishing's save record (FishingController: the fishing place's repair, level, experience, rods, catches, event and order unlock).</summary>
 		public FishingModel fishing = new FishingModel();
+		/// <summary>The fishery's save record (FisheryController.GetBrokenInfo / SetSaveDataToBrokenInfo: the harbour's repair).</summary>
+		public FisheryModel fishery = new FisheryModel();
+		/// <summary>Achievement progress (AchievementController.GetSaveData / SetSaveData).</summary>
+		public AchievementSaveData achievement = new AchievementSaveData();
+		/// <summary>The facilities running (FacilityBuildController.CreateSaveData / Load).</summary>
+		public FacilityBuildModel facilityBuild = new FacilityBuildModel();
 		/// <summary>The event currencies (EventController.GetNewEventCurrencyModel / SetNewEventCurrencyModel).</summary>
 		public NewEventCurrencyModel eventCurrency = new NewEventCurrencyModel();
 	}

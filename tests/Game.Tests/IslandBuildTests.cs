@@ -205,9 +205,17 @@ public class IslandBuildTests
 			PlayerController.SetLevel(3);
 			PlayerController.SetMoney(1234);
 			PlayerController.AddItemCount(ItemList.BANANA);
+			// Fishing experience past level 1's cost brings fishing level 2; three farm crops count toward FARM.
+			FishingController.sInstance.AddExp(FishingController.GetFishingLevelParam(1).Exp + 5);
+			AchievementController.sInstance.CountUp("FARM", 3);
 
 			GameController.SaveAll();
+			// A restart starts achievements afresh (they are held across islands, not by the island's controller).
+			AchievementController.SetSaveData(new AchievementSaveData());
 			LoadIsland();
+			Assert.Equal(2, FishingController.GetLevel());
+			Assert.Equal(5, FishingController.GetExp());
+			Assert.Equal(3L, AchievementController.GetSaveData().records["FARM"].c);
 			Assert.Equal(cats + 2, PlayerController.GetAllCatCount());
 			Assert.Equal(3, PlayerController.GetLevel());
 			Assert.Equal(1234L, (long)PlayerController.sInstance.m_Money);
