@@ -51,6 +51,11 @@ public class FieldManager : MonoBehaviour
 
 	void Start()
 	{
+		// A crop sown before a load (GameController.ApplyGrowData) grows on.
+		if (m_State == FieldState.Grow)
+		{
+			GetGrowingField(m_GrowItem).Add(this);
+		}
 		UpdateLooks();
 	}
 

@@ -960,6 +960,7 @@ public partial class GameController : MonoBehaviour
         }
 
         SetObjectManager(obj, itemId, coord);
+        ApplyGrowData(obj.GetComponent<ObjectManager>());
         return obj.GetComponent<ObjectManager>();
     }
 

@@ -595,7 +595,7 @@ public partial class GameController : MonoBehaviour
 
 	/// <summary>
 	/// Writes the island into the save: the items on its cells (each object once, on its front
-	/// corner, and the floor tiles), the fields its extension opened, its farm fields and cat count,
+	/// corner, and the floor tiles; its fruit trees', fields' and flower beds' growth), the fields its extension opened, its farm fields and cat count,
 	/// the fishing place's repair and fishing progress, the fishery harbour's repair, achievements,
 	/// running facilities and the event currencies; then stores the save.
 	/// </summary>
@@ -621,6 +621,37 @@ public partial class GameController : MonoBehaviour
 				if (grid.m_ObjectType >= 0)
 				{
 					island.objects.Add(new SaveDataModel_2.ObjectData { x = grid.m_Coord.x, y = grid.m_Coord.y, item = grid.m_ObjectType, turn = PlayerController.GetTurnObjectMapId().Contains(grid.m_Coord) });
+				}
+			}
+			foreach (TreeManager tree in FindObjectsOfType<TreeManager>())
+			{
+				SaveDataModel_2.ObjectData data = FindObjectData(island, tree.GetComponent<ObjectManager>());
+				if (data != null)
+				{
+					data.plantTime = tree.m_PlantTime;
+					data.harvestCount = tree.m_HarvestCount;
+					data.fruits = tree.m_RemainingFruits;
+					data.regrow = tree.m_isRegrow;
+					data.sign = tree.m_isSign;
+				}
+			}
+			foreach (FieldManager field in FindObjectsOfType<FieldManager>())
+			{
+				SaveDataModel_2.ObjectData data = FindObjectData(island, field.GetComponent<ObjectManager>());
+				if (data != null)
+				{
+					data.plantTime = field.m_PlantTime;
+					data.growItem = (int)field.m_GrowItem;
+				}
+			}
+			foreach (FlowerBedManager bed in FindObjectsOfType<FlowerBedManager>())
+			{
+				SaveDataModel_2.ObjectData data = FindObjectData(island, bed.GetComponent<ObjectManager>());
+				if (data != null)
+				{
+					data.plantTime = bed.m_PlantTime;
+					data.growItem = (int)bed.m_GrowItem;
+					data.flower = (int)bed.m_Flower;
 				}
 			}
 			if (map == MAP_TYPE.FIRST_MAP)
@@ -661,6 +692,66 @@ public partial class GameController : MonoBehaviour
 		user.money = PlayerController.sInstance.m_Money;
 		user.items = (int[])PlayerController.sInstance.m_ItemCount.Clone();
 		SaveDataManager.Save();
+	}
+
+	/// <summary>The save's entry of a built object (its front cell and item), or null.</summary>
+	private static SaveDataModel_2.ObjectData FindObjectData(SaveDataModel_2.IslandData island, ObjectManager objManager)
+	{
+		if (island == null || objManager == null)
+		{
+			return null;
+		}
+		return island.objects.Find(c => c.x == objManager.m_Coord.x && c.y == objManager.m_Coord.y && c.item == (int)objManager.m_Item);
+	}
+
+	/// <summary>
+	/// A fruit tree, a field or a flower bed built from the save gets back its growth (what SaveAll wrote),
+	/// before it starts (TreeManager.Start goes on growing from its plant time).
+	/// </summary>
+	private void ApplyGrowData(ObjectManager objManager)
+	{
+		SaveDataModel_2 save = SaveDataManager.GetSaveData();
+		if (save == null || objManager == null)
+		{
+			return;
+		}
+		MAP_TYPE map = save.m_commonData.user.curMap != MAP_TYPE.MAX ? save.m_commonData.user.curMap : PlayerController.sInstance.GetMapType();
+		SaveDataModel_2.ObjectData data = FindObjectData(save.GetIslandData(map), objManager);
+		if (data == null)
+		{
+			return;
+		}
+		TreeManager tree = objManager.GetComponent<TreeManager>();
+		if (tree != null)
+		{
+			tree.m_PlantTime = data.plantTime;
+			tree.m_HarvestCount = data.harvestCount;
+			if (data.fruits != null)
+			{
+				tree.m_RemainingFruits = data.fruits;
+			}
+			tree.m_isRegrow = data.regrow;
+			tree.m_isSign = data.sign;
+		}
+		FieldManager field = objManager.GetComponent<FieldManager>();
+		if (field != null && data.plantTime != 0)
+		{
+			field.m_GrowItem = (ItemList)data.growItem;
+			field.m_PlantTime = data.plantTime;
+			field.m_State = FieldManager.FieldState.Grow;
+		}
+		FlowerBedManager bed = objManager.GetComponent<FlowerBedManager>();
+		if (bed != null && data.plantTime != 0)
+		{
+			bed.m_GrowItem = (ItemList)data.growItem;
+			bed.m_PlantTime = data.plantTime;
+			bed.m_Flower = (ItemList)data.flower;
+			bed.m_GrowState = bed.m_Flower != ItemList.NONE ? FlowerBedManager.GrowState.Bloom : FlowerBedManager.GrowState.Empty;
+			if (bed.m_GrowState == FlowerBedManager.GrowState.Empty)
+			{
+				FlowerBedManager.GetGrowingField(bed.m_GrowItem).Add(bed);
+			}
+		}
 	}
 
 	/// <summary>
@@ -715,6 +806,8 @@ public partial class GameController : MonoBehaviour
 			PlayerController.SetItemCount(user.items);
 		}
 		PlayerController.SetAllCatCount(save.GetIslandData(PlayerController.sInstance.GetMapType()).drarivan.total);
+		// The trees built growing from the save join the growing trees, and a cat goes on watering them.
+		TreeManager.ReloadTreeList();
 	}
 
 	/// <summary>

@@ -63,6 +63,16 @@ public class SaveDataModel_2
 		public int item;
 		/// <summary>The object stands turned (PlayerController.GetTurnObjectMapId).</summary>
 		public bool turn;
+		/// <summary>A fruit tree's, a field's or a flower bed's growth (TreeManager / FieldManager / FlowerBedManager.m_PlantTime, GameController.GetNowTime): 0 none, -1 a tree's fruits ripe.</summary>
+		public long plantTime;
+		/// <summary>A field's crop or a flower bed's seed (m_GrowItem, an ItemList value) while plantTime is set, and a bed's flower in bloom (m_Flower; NONE before).</summary>
+		public int growItem;
+		public int flower;
+		/// <summary>A fruit tree's harvests (TreeManager.m_HarvestCount), its fruits still hanging (m_RemainingFruits, 1 each; null if none grew), its regrowth and regrow sign (m_isRegrow / m_isSign).</summary>
+		public int harvestCount;
+		public int[] fruits;
+		public bool regrow;
+		public bool sign;
 	}
 
 	[Serializable]

@@ -766,6 +766,13 @@ public partial class TouchController : MonoBehaviour
 			}
 			return;
 		}
+		OrderIsland1Character orderCat = hitObj.GetComponent<OrderIsland1Character>();
+		if (orderCat != null && orderCat.m_CharaState == OrderIsland1Character.State.WAITSHOP)
+		{
+			UIController.OpenShopOrderDialog(orderCat.m_CatManager);
+			TutorialController.OnTapOrderChara();
+			return;
+		}
 		if (!canTapObject)
 		{
 			if (FishingPoint.IsActive)

@@ -158,38 +158,41 @@ public class FarmTests : IDisposable
 	private static TreeManager BananaTree(Vector2Int coord)
 	{
 		TreeManager tree = null;
-		PlaceObject(ItemList.BANANATREE, GameController.sInstance.m_ValuableTreeBox, coord, 4, obj =>
+		PlaceObject(ItemList.BANANATREE, GameController.sInstance.m_ValuableTreeBox, coord, 4, obj => tree = BananaTreeParts(obj));
+		return tree;
+	}
+
+	private static TreeManager BananaTreeParts(GameObject obj)
+	{
+		TreeManager tree = obj.AddComponent<TreeManager>();
+		tree.m_TreeId = (int)TreeManager.ID.BANANA;
+		tree.m_GrowItem = ItemList.BANANA;
+		tree.m_Texture1Name = "banana_tree01";
+		tree.m_Texture2Name = "banana_tree02";
+		tree.m_Texture3Name = "banana_tree03";
+		tree.m_RootDieTextureName = "banana_root_die";
+		tree.m_FlowerTextureName = "banana_flower";
+		tree.m_FruitTextureName = "banana_fruit";
+		tree.m_ThisSprite = Sprite(obj);
+		tree.m_Root = Sprite(Part<Transform>(obj, "Root").gameObject);
+		tree.m_Shadow = Sprite(Part<Transform>(obj, "Shadow").gameObject);
+		tree.m_StarEmitter = Part<ParticleEmitter>(obj, "Star");
+		// The harvested fruit's icon flying to the shutter, with its parts.
+		GameObject getItem = Prefab("GetItem", typeof(exSprite), typeof(ItemIconSprite));
+		Part<exSprite>(getItem, "UIGetItemOption");
+		Part<exSprite>(getItem, "BackLight");
+		Part<Transform>(getItem, "Particle");
+		getItem.AddComponent<UIGetItemAnimation>();
+		for (int i = 0; i < tree.m_Fruits.Length; i++)
 		{
-			tree = obj.AddComponent<TreeManager>();
-			tree.m_TreeId = (int)TreeManager.ID.BANANA;
-			tree.m_GrowItem = ItemList.BANANA;
-			tree.m_Texture1Name = "banana_tree01";
-			tree.m_Texture2Name = "banana_tree02";
-			tree.m_Texture3Name = "banana_tree03";
-			tree.m_RootDieTextureName = "banana_root_die";
-			tree.m_FlowerTextureName = "banana_flower";
-			tree.m_FruitTextureName = "banana_fruit";
-			tree.m_ThisSprite = Sprite(obj);
-			tree.m_Root = Sprite(Part<Transform>(obj, "Root").gameObject);
-			tree.m_Shadow = Sprite(Part<Transform>(obj, "Shadow").gameObject);
-			tree.m_StarEmitter = Part<ParticleEmitter>(obj, "Star");
-			// The harvested fruit's icon flying to the shutter, with its parts.
-			GameObject getItem = Prefab("GetItem", typeof(exSprite), typeof(ItemIconSprite));
-			Part<exSprite>(getItem, "UIGetItemOption");
-			Part<exSprite>(getItem, "BackLight");
-			Part<Transform>(getItem, "Particle");
-			getItem.AddComponent<UIGetItemAnimation>();
-			for (int i = 0; i < tree.m_Fruits.Length; i++)
-			{
-				GameObject fruit = Part<Transform>(obj, "Fruit" + i).gameObject;
-				fruit.transform.localPosition = new Vector3(i - 3.5f, 2f, -1f);
-				tree.m_Fruits[i] = Sprite(fruit);
-				fruit.AddComponent<BoxCollider>().size = new Vector3(0.8f, 0.8f, 1f);
-				FruitManager fruitManager = fruit.AddComponent<FruitManager>();
-				fruitManager.m_GrowItem = ItemList.BANANA;
-				fruitManager.m_GetItem = getItem;
-			}
-		});
+			GameObject fruit = Part<Transform>(obj, "Fruit" + i).gameObject;
+			fruit.transform.localPosition = new Vector3(i - 3.5f, 2f, -1f);
+			tree.m_Fruits[i] = Sprite(fruit);
+			fruit.AddComponent<BoxCollider>().size = new Vector3(0.8f, 0.8f, 1f);
+			FruitManager fruitManager = fruit.AddComponent<FruitManager>();
+			fruitManager.m_GrowItem = ItemList.BANANA;
+			fruitManager.m_GetItem = getItem;
+		}
 		return tree;
 	}
 
@@ -225,6 +228,50 @@ public class FarmTests : IDisposable
 		Assert.Equal(1, tree.m_HarvestCount);
 		Assert.Equal(TreeManager.TreeState.WAIT, tree.m_State);
 		Assert.Equal(0L, tree.m_PlantTime);
+	}
+
+	[Fact]
+	public void FruitTreeAndField_PartGrown_GoOnGrowingAfterASaveAndANewLoadOfTheIsland()
+	{
+		StartIsland();
+		new GameObject("EventController").AddComponent<EventController>();
+		// The tree's and the field's prefabs, as the island builds them from the save.
+		GameObject treePrefab = (GameObject)Resources.Load(ItemList.BANANATREE.ToString());
+		treePrefab.AddComponent<ObjectManager>().m_SideDiamond = 4;
+		BananaTreeParts(treePrefab);
+		GameObject fieldPrefab = (GameObject)Resources.Load(ItemList.FIELD.ToString());
+		fieldPrefab.AddComponent<ObjectManager>().m_SideDiamond = 4;
+		fieldPrefab.AddComponent<MeshCollider>();
+		fieldPrefab.AddComponent<FieldManager>();
+		TreeManager tree = BananaTree(new Vector2Int(15, 5));
+		FieldManager field = PlaceObject(ItemList.FIELD, GameController.sInstance.m_FieldBox, new Vector2Int(12, 3), 4, obj => obj.AddComponent<FieldManager>()).GetComponent<FieldManager>();
+		EngineHost.Step();
+
+		// The tree (600 s) and the carrots (300 s) grow for a while, then the game is saved and the island loaded anew.
+		tree.SetGrowStart();
+		Assert.True(field.SetGrowStart(ItemList.CARROT));
+		Later(250);
+		EngineHost.Step(5);
+		Assert.Equal(TreeManager.TreeState.Step2, tree.m_State);
+		GameController.SaveAll();
+		EngineHost.LoadScene(Scenes.SWITCH_ISLAND);
+		StepUntil(() => UnityEngine.Object.FindObjectOfType<FriendIslandSwitch>() == null && GameController.sInstance != null && SaveDataManager.LoadFinishFlag);
+		EngineHost.Step(5);
+
+		// They go on from where they were.
+		tree = GameController.sInstance.m_ValuableTreeBox.GetComponentInChildren<TreeManager>();
+		field = GameController.sInstance.m_FieldBox.GetComponentInChildren<FieldManager>();
+		Assert.Equal(TreeManager.TreeState.Step2, tree.m_State);
+		Assert.InRange(tree.GetRemainingTime(), 1, 350);
+		Assert.Contains(tree, TreeManager.GetGrowingTree(ItemList.BANANA));
+		Assert.Equal(FieldManager.FieldState.Grow, field.m_State);
+		Assert.InRange(field.GetRemainingTime(), 1, 50);
+		Assert.Contains(field, FieldManager.GetGrowingField(ItemList.CARROT));
+		Later(360);
+		EngineHost.Step(5);
+		Assert.Equal(TreeManager.TreeState.FINISH, tree.m_State);
+		Assert.True(tree.m_Fruits[0].gameObject.activeSelf);
+		Assert.Equal(ItemList.CARROT, field.Harvest());
 	}
 
 	/// <summary>An obstacle tree as the island strews them: trunk, root, shadow, dust and the spot its stars rise from.</summary>

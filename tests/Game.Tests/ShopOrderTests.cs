@@ -266,4 +266,55 @@ public class ShopOrderTests : IDisposable
 		Assert.Equal(10, PlayerController.GetMoney());
 		Assert.Equal(1, PlayerController.GetItemCount(ItemList.AX));
 	}
+
+	[Fact]
+	public void FirstIslandOrderCat_TappedAtTheShop_OpensItsOrder()
+	{
+		SaveDataManager.Load((int)MAP_TYPE.FIRST_MAP, true);
+		ShopLevelController shopLevel = new GameObject("ShopLevelController").AddComponent<ShopLevelController>();
+		SetField(shopLevel, "param", Resources.Load<ShopLevelParam>("ShopLevelParam.param"));
+		// The island's camera and touch, and the order line with the prefabs of its cats.
+		Camera camera = new GameObject("GameCamera").AddComponent<Camera>();
+		camera.transform.position = new Vector3(0f, 0f, -10f);
+		GameController.sInstance.m_MainCamera = camera;
+		TouchController touch = new GameObject("TouchController").AddComponent<TouchController>();
+		touch.m_GameController = GameController.sInstance;
+		touch.m_GameCamera = camera;
+		GameObject catPrefab = Resources.Load<GameObject>("ShopOrderTests/OrderCat");
+		catPrefab.AddComponent<OrderIsland1CatManager>();
+		GameObject charaPrefab = Resources.Load<GameObject>("ShopOrderTests/OrderCharacter");
+		charaPrefab.AddComponent<exSprite>();
+		charaPrefab.AddComponent<exSpriteAnimation>();
+		charaPrefab.AddComponent<BoxCollider>().size = new Vector3(1f, 1f, 1f);
+		charaPrefab.AddComponent<OrderIsland1Character>();
+		GameObject optionPrefab = Resources.Load<GameObject>("ShopOrderTests/OrderCharacterOption");
+		GameObject eyelid = new GameObject("MABUTA");
+		eyelid.transform.parent = optionPrefab.transform;
+		eyelid.AddComponent<exSprite>();
+		GameObject lineObject = new GameObject("ShopLineManager");
+		lineObject.SetActive(false);
+		ShopLineManager line = lineObject.AddComponent<ShopLineManager>();
+		SetField(line, "m_OrderCatPrefab", catPrefab.GetComponent<OrderIsland1CatManager>());
+		SetField(line, "m_OrderCharacterPrefab", charaPrefab.GetComponent<OrderIsland1Character>());
+		SetField(line, "m_OrderCharacterOptionPrefab", optionPrefab);
+		SetField(line, "m_ForTurnPos", new Vector3(3f, 0f, 0f));
+		line.GetType().GetField("m_VisitorPrePosition", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(line, new System.Collections.Generic.List<Vector3> { new Vector3(2f, 0f, 0f) });
+		line.GetType().GetField("m_VisitorPosition", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(line, new System.Collections.Generic.List<Vector3> { new Vector3(1f, 0f, 0f) });
+		line.m_AllCats = new System.Collections.Generic.List<OrderIsland1CatManager>();
+		line.m_WaitCats = new System.Collections.Generic.List<OrderIsland1CatManager>();
+		line.m_VisitCats = new System.Collections.Generic.List<OrderIsland1CatManager>();
+		lineObject.SetActive(true);
+		EngineHost.Step();
+
+		// The first order's cat (as Tutorial_Order sends it) walks up to the shop and waits there.
+		OrderIsland1CharaManager cat = line.SetVisitor(line.TutorialSpawnPos, 0, true, null, null, false);
+		EngineHost.Step(90);
+		Assert.Equal(OrderIsland1Character.State.WAITSHOP, cat.m_Character.CharaState);
+
+		// A tap on it opens its order.
+		Vector3 screen = camera.WorldToScreenPoint(cat.m_Character.transform.position);
+		EngineHost.Tap(new Vector2(screen.x, screen.y));
+		EngineHost.Step(3);
+		Assert.Same(cat, UIController.sInstance.GetShopOrderDialog().GetOrderCat());
+	}
 }
