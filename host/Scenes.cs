@@ -212,6 +212,9 @@ namespace Host
 			// friend's island.
 			controller.m_ShopIcon = AddUIButton(controller, "ShopIcon", new Vector3(480f, -240f, 0f));
 			controller.m_OrderLineButton = AddUIButton(controller, "OrderLineButton", new Vector3(-480f, -240f, 0f));
+			// The order dialog dims the button and its icon while the bag holds items.
+			AddIcon(controller.m_OrderLineButton);
+			AddIcon(Child(controller.m_OrderLineButton, "Icon", Vector3.zero));
 			controller.m_PresentIcon = AddUIButton(controller, "PresentBox", new Vector3(480f, -110f, 0f));
 			controller.m_LikeButton = AddUIButton(controller, "LikeButton", new Vector3(480f, 20f, 0f));
 			JalrizoChatDialog chat = Child(ui, "JalrizoChatDialog", Vector3.zero).AddComponent<JalrizoChatDialog>();
@@ -223,6 +226,7 @@ namespace Host
 			rodDialog.AddComponent<FishingRodDialog>();
 			AddFishingFightUI(ui);
 			FishingPopup baitPopup = AddBaitPopup(ui, prefabs);
+			AddShopOrderDialog(prefabs);
 			List<Component> parts = new List<Component>(ui.GetComponents<MonoBehaviour>());
 			parts.Add(chat);
 			parts.Add(Child(controller.m_DefaultUI, "UIUpgradeEvent", Vector3.zero).AddComponent<UpgradeEventUIManager>());
@@ -655,6 +659,59 @@ namespace Host
 			Cameras.RemoveAll(c => c == null);
 			Cameras.Add(camera);
 			return camera;
+		}
+
+		/// <summary>
+		/// The order dialog's prefab (Resources/Dialog/DialogShopOrder): each of its lists (the four orders and their
+		/// shop slots) holds four blank parts, each an icon in a slot of its own with the icons and count it finds by
+		/// name; its other fields are filled as UIController fills a placeholder.
+		/// </summary>
+		private static void AddShopOrderDialog(GameObject prefabs)
+		{
+			GameObject template = Child(prefabs, "DialogShopOrder", Vector3.zero);
+			ShopOrderDialog dialog = template.AddComponent<ShopOrderDialog>();
+			foreach (FieldInfo field in typeof(ShopOrderDialog).GetFields(BindingFlags.Instance | BindingFlags.Public))
+			{
+				Type type = field.FieldType.GetElementType();
+				if (type == null || (type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type)))
+				{
+					continue;
+				}
+				Array parts = Array.CreateInstance(type, 4);
+				for (int i = 0; i < parts.Length; i++)
+				{
+					GameObject part = AddIcon(Child(Child(template, field.Name + i, Vector3.zero), "Part", Vector3.zero));
+					AddIcon(Child(part, "Item", Vector3.zero));
+					AddIcon(Child(part, "Item_Coin", Vector3.zero));
+					part.AddComponent<OrderUserItem>().m_CountText = AddText(part, "Count", Vector3.zero);
+					parts.SetValue(type == typeof(GameObject) ? part : (part.GetComponent(type) ?? part.AddComponent(type)), i);
+				}
+				field.SetValue(dialog, parts);
+			}
+			UIController.MakePlaceholder(dialog);
+			// The reward effect's parts, with the billing spin, renderer and spark it stops.
+			UIController.MakePlaceholder(dialog.m_NormalOrderAddMoney);
+			dialog.m_NormalOrderAddMoney.m_Billing.AddComponent<Animation>();
+			dialog.m_NormalOrderAddMoney.gameObject.AddComponent<MeshRenderer>();
+			dialog.m_NormalOrderAddMoney.m_Spark.AddComponent<ParticleEmitter>();
+			// The visitors' usual animations are checked every frame.
+			foreach (Transform visitor in new Transform[] { dialog.m_VisitorCat, dialog.m_VisitorFunassyi, dialog.m_VisitorGachapin, dialog.m_VisitorMukku, dialog.m_VisitorCynolorEvent, dialog.m_ClerkCat })
+			{
+				visitor.gameObject.AddComponent<Animation>();
+			}
+			foreach (TextMeshHelper text in template.GetComponentsInChildren<TextMeshHelper>(true))
+			{
+				text.m_TextMesh = text.gameObject.AddComponent<TextMesh>();
+			}
+			EngineHost.RegisterPrefab("Dialog/DialogShopOrder", template);
+		}
+
+		private static GameObject AddIcon(GameObject icon)
+		{
+			icon.AddComponent<exSprite>();
+			icon.AddComponent<MeshRenderer>();
+			icon.AddComponent<ItemIconSprite>();
+			return icon;
 		}
 
 		private static GameObject Child(GameObject parent, string name, Vector3 localPosition)
