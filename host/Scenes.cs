@@ -256,6 +256,7 @@ namespace Host
 				scene[type] = new GameObject(type.Name).AddComponent(type);
 			}
 			GetComponent<CatController>(scene).characterPrefab = cat;
+			AddOrderLine(GetComponent<OrderShopPositionManager>(scene), GetComponent<ShopLineManager>(scene), prefabs);
 			// The ship comes in and sails with its own animation.
 			GetComponent<ShipController>(scene).gameObject.AddComponent<Animation>();
 			AccessoryManager accessories = GetComponent<AccessoryManager>(scene);
@@ -659,6 +660,71 @@ namespace Host
 			Cameras.RemoveAll(c => c == null);
 			Cameras.Add(camera);
 			return camera;
+		}
+
+		/// <summary>
+		/// The first island's order shop, standing on cell (12, 5) with its mat where the shop's first level puts it,
+		/// and its order line (ShopLineManager, at the shop, so that its cats stand at the shop's local positions as
+		/// OrderIsland1CatManager.GetByCoord reads them): the prefabs of an order cat, its character (picture,
+		/// collider, blank animations) and its option parts (the MABUTA eyelid). A cat comes from the back of the
+		/// land (m_ForSpawnPos), turns (m_ForTurnPos, where a tutorial's cat starts), steps to the cell behind its
+		/// waiting spot and then onto it; the first spot is on the mat, the next ones in a row to its front right.
+		/// It leaves by the back turn to the back spawn.
+		/// </summary>
+		private static void AddOrderLine(OrderShopPositionManager shop, ShopLineManager line, GameObject prefabs)
+		{
+			Vector2 shopCell = MapControllerConstant.FIRST_ORIGIN + MapControllerConstant.STEP_X * 12f + MapControllerConstant.STEP_Y * 5f;
+			shop.transform.localPosition = new Vector3(shopCell.x, shopCell.y - 1f, 0f);
+			line.transform.localPosition = shop.transform.localPosition;
+			Vector3 mat = ((Vector3[])typeof(OrderShopPositionManager).GetField("m_ShopMatPosition", FIELDS).GetValue(shop))[0];
+			shop.m_Mat = Child(shop.gameObject, "Mat", mat).AddComponent<exSprite>();
+			GameObject cat = Child(prefabs, "OrderCat", Vector3.zero);
+			cat.AddComponent<OrderIsland1CatManager>();
+			GameObject chara = Child(prefabs, "OrderCharacter", Vector3.zero);
+			chara.AddComponent<exSprite>();
+			exSpriteAnimation anime = chara.AddComponent<exSpriteAnimation>();
+			// Its animations (a customer's wait, walk, run and glad, to the front and back) are blank.
+			foreach (OrderIsland1Character.AnimationType type in new OrderIsland1Character.AnimationType[] { OrderIsland1Character.AnimationType.WAIT,
+				OrderIsland1Character.AnimationType.WALK, OrderIsland1Character.AnimationType.RUN, OrderIsland1Character.AnimationType.GLAD })
+			{
+				foreach (bool isFront in new bool[] { true, false })
+				{
+					exSpriteAnimClip clip = ScriptableObject.CreateInstance<exSpriteAnimClip>();
+					clip.name = EventArgument.CustomerAnimationName.GetName(EventArgument.EEventType.EET_None, EventArgument.ECustomerType.ECT_None, type, isFront);
+					clip.frameInfos.Add(new exSpriteAnimClip.FrameInfo { length = 0.5f });
+					anime.animations.Add(clip);
+				}
+			}
+			chara.AddComponent<BoxCollider>();
+			chara.AddComponent<OrderIsland1Character>();
+			GameObject option = Child(prefabs, "Option", Vector3.zero);
+			GameObject eyelid = Child(option, "MABUTA", Vector3.zero);
+			eyelid.AddComponent<exSprite>();
+			CatOptionManager eyelidOption = eyelid.AddComponent<CatOptionManager>();
+			eyelidOption.m_OptionType = CatOptionManager.PartType.SPECIAL;
+			eyelidOption.m_OptionParam = CatOptionManager.OptionParam.BOTH;
+			eyelidOption.m_OptionName = eyelid.name;
+			Set(line, "m_OrderCatPrefab", cat.GetComponent<OrderIsland1CatManager>());
+			Set(line, "m_OrderCharacterPrefab", chara.GetComponent<OrderIsland1Character>());
+			Set(line, "m_OrderCharacterOptionPrefab", option);
+			Vector3 stepX = MapControllerConstant.STEP_X;
+			Vector3 stepY = MapControllerConstant.STEP_Y;
+			List<Vector3> spots = new List<Vector3>();
+			List<Vector3> preSpots = new List<Vector3>();
+			for (int i = 0; i < 5; i++)
+			{
+				spots.Add(CharacterStateBase.NormalizePosition(new Vector3(mat.x, mat.y, 0f) + stepX * i));
+				preSpots.Add(CharacterStateBase.NormalizePosition(spots[i] + stepY));
+			}
+			Set(line, "m_ForTurnPos", CharacterStateBase.NormalizePosition(spots[4] + stepY * 3f));
+			Set(line, "m_ForSpawnPos", CharacterStateBase.NormalizePosition(spots[4] + stepY * 7f));
+			Set(line, "m_BackTurnPos", CharacterStateBase.NormalizePosition(spots[4] + stepX + stepY * 2f));
+			Set(line, "m_BackSpawnPos", CharacterStateBase.NormalizePosition(spots[4] + stepX + stepY * 7f));
+			Set(line, "m_VisitorPosition", spots);
+			Set(line, "m_VisitorPrePosition", preSpots);
+			line.m_AllCats = new List<OrderIsland1CatManager>();
+			line.m_WaitCats = new List<OrderIsland1CatManager>();
+			line.m_VisitCats = new List<OrderIsland1CatManager>();
 		}
 
 		/// <summary>

@@ -70,7 +70,7 @@ public class FarmTests : IDisposable
 	}
 
 	/// <summary>A new device makes its account and starts on its first island, the way the island switch starts it.</summary>
-	private static void StartIsland()
+	private static void StartIsland(bool pastTutorials = false)
 	{
 		EngineHost.Reset();
 		SaveDataManager.SetFriendSaveData(false);
@@ -95,6 +95,23 @@ public class FarmTests : IDisposable
 		EngineHost.Step();
 		WebRequest.sInstance.CreateUserData();
 		StepUntil(() => WebRequest.sInstance.m_CreateFlag);
+		if (pastTutorials)
+		{
+			// A player past the first tutorials (the order tutorial holds the island's touches).
+			SaveDataModel_2 save = new SaveDataModel_2();
+			foreach (Type type in typeof(TutorialBase).Assembly.GetTypes())
+			{
+				if (type.IsSubclassOf(typeof(TutorialBase)) && type.Name.StartsWith("Tutorial_"))
+				{
+					save.m_firstIslandData.tutorialEnd.Add(type.Name.Replace("Tutorial_", string.Empty));
+				}
+			}
+			SaveDataManager.WriteStringData(Drarivan.JSONSerializer.Serialize(save.m_commonData), new List<UserBackupIslandModel>
+			{
+				new UserBackupIslandModel { islandId = 1, data = Drarivan.JSONSerializer.Serialize(save.m_firstIslandData) },
+			});
+			PrefsAccessor.SetFirstActive(true);
+		}
 
 		EngineHost.LoadScene(Scenes.SWITCH_ISLAND);
 		StepUntil(() => UnityEngine.Object.FindObjectOfType<FriendIslandSwitch>() == null && GameController.sInstance != null && SaveDataManager.LoadFinishFlag);
@@ -401,7 +418,7 @@ public class FarmTests : IDisposable
 	[Fact]
 	public void GoddessStatue_SlowTapsStartOver_AndNoSecondStarRockFallsBesideAnUnbrokenOne()
 	{
-		StartIsland();
+		StartIsland(true);
 		StarRockPrefab();
 		RockStarGenerator statue = GoddessStatue(new Vector2Int(14, 8));
 		EngineHost.Step(2);
