@@ -493,7 +493,7 @@ public partial class GameController : MonoBehaviour
         if (!FriendIslandController.In() && PlayerController.sInstance.IsSecondMap() && EL_Singleton<FunctionController>.GetInstance().IsFunctionUnlocked(FunctionType.DRESSMAKER) && !FacilityUtil.HasFacility(ItemList.DRESSMAKER))
         {
             PlayerController.AddBoxItemList(ItemList.DRESSMAKER);
-            PlayerController.AddItemCount(ItemList.DRESSMAKER, 1);
+            PlayerController.AddItemCount(ItemList.DRESSMAKER);
         }
         
         try

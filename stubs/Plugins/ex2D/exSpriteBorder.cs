@@ -7,11 +7,6 @@ public class exSpriteBorder : exSpriteBase
 	[SerializeField] protected exGUIBorder m_guiBorder;
 	[SerializeField] protected int m_index = -1;
 
-	public exGUIBorder guiBorder
-	{
-		get { return m_guiBorder; }
-	}
-
 	protected override Rect planeUV
 	{
 		get
