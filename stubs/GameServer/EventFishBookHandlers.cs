@@ -1,5 +1,6 @@
 // Part of the game-server stand-in (stubs/GameServer): the seasonal event fish book (stack A: /fishing/setsavedata,
-// /fishing/geteventachieve). The server keeps each player's book of each event (the fishes' records as the client
+// /fishing/geteventachieve) and the goals of the fish book itself (/fishing/getachieve: kept as a book with no
+// event name). The server keeps each player's book of each event (the fishes' records as the client
 // sends them) and the goals the player has had accepted. A goal the client reports reached (state 1 or 2) is
 // accepted once: its state becomes 3 (stamped). No reward items come with it here.
 using System;
@@ -19,6 +20,7 @@ namespace GameServer
 		{
 			h["/fishing/setsavedata"] = SetSaveData;
 			h["/fishing/geteventachieve"] = GetEventAchieve;
+			h["/fishing/getachieve"] = GetEventAchieve;
 		}
 
 		/// <summary>

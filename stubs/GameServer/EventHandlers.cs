@@ -1,8 +1,10 @@
 // Part of the game-server stand-in (stubs/GameServer): the events (stack A: /scoreevent/addpoint,
 // /itemgetcountevent/seteventparam, /ordercountevent/seteventparam, /event/jalrizocoincampaignstatus,
-// /user-event-upgrade/start, /user-event-upgrade/complete). Which events run and what they ask for come from the
-// master parameters (data/parameter.json, as /parameter/get sends them to the client: SCORE_EVENT_INFO_LIST,
-// SCORE_EVENT_INFO_POINT_LIST, ITEM_GET_COUNT_EVENT_LIST, ORDER_COUNT_EVENT_LIST, upgradeEvent).
+// /user-event-upgrade/start, /user-event-upgrade/complete, /evolveevent/hasevolved). Which events run and what they
+// ask for come from the master parameters (data/parameter.json, as /parameter/get sends them to the client:
+// SCORE_EVENT_INFO_LIST, SCORE_EVENT_INFO_POINT_LIST, ITEM_GET_COUNT_EVENT_LIST, ORDER_COUNT_EVENT_LIST, upgradeEvent);
+// the presents of each event's goals and the points at which a score event's reward evolves come from the server's
+// own table (data/eventpresents.json: goals by "<item|order|score>_<event id>", each {count, item, itemCount}).
 using System;
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
@@ -19,6 +21,51 @@ namespace GameServer
 			h["/event/jalrizocoincampaignstatus"] = CampaignStatus;
 			h["/user-event-upgrade/start"] = StartUpgrade;
 			h["/user-event-upgrade/complete"] = CompleteUpgrade;
+			h["/evolveevent/hasevolved"] = HasEvolved;
+		}
+
+		/// <summary>
+		/// Puts the presents of the goals of an event (key "<kind>_<event id>") the player's total has newly reached
+		/// into the present box: how many goals were newly reached.
+		/// </summary>
+		static int GiveGoalPresents(Request req, UserState u, string key, int total)
+		{
+			JsonNode goals = req.server.Master("eventpresents")["goals"][key];
+			int got;
+			u.eventGoalsGot.TryGetValue(key, out got);
+			int reached = 0;
+			foreach (JsonNode goal in goals != null ? goals.AsArray() : new JsonArray())
+			{
+				if ((int)goal["count"] <= total)
+				{
+					if (reached >= got)
+					{
+						u.AddPresent((int)goal["item"], (int)goal["itemCount"], "event goal " + goal["count"]);
+					}
+					reached++;
+				}
+			}
+			u.eventGoalsGot[key] = Math.Max(got, reached);
+			return Math.Max(0, reached - got);
+		}
+
+		/// <summary>
+		/// Whether a score event's reward has evolved: the player's points have reached the table's evolvePoints
+		/// (DecoHasEvolvedRecvModel: hasEvolved, and the points; a request without a session has none).
+		/// </summary>
+		static JsonNode HasEvolved(Request req)
+		{
+			string id = req.GetInt("scoreEventId").ToString();
+			int points = 0;
+			if (req.user != null)
+			{
+				req.user.scorePoints.TryGetValue(id, out points);
+			}
+			JsonNode evolve = req.server.Master("eventpresents")["evolvePoints"][id];
+			JsonObject model = new JsonObject();
+			model["hasEvolved"] = evolve != null && points >= (int)evolve;
+			model["point"] = points;
+			return model;
 		}
 
 		static JsonArray List(JsonNode parameter, string key)
@@ -65,7 +112,7 @@ namespace GameServer
 			u.scorePoints[key] = total;
 			JsonObject model = new JsonObject();
 			model["scoreEventId"] = key;
-			model["hasNewAchieve"] = false;
+			model["hasNewAchieve"] = GiveGoalPresents(req, u, "score_" + key, total) > 0;
 			model["itemIdList"] = itemIds;
 			model["totalPoint"] = total;
 			return model;
@@ -98,17 +145,19 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// The items got in the item count events: ItemGetCountEventRecvModel (no goal gives presents here).
+		/// The items got in the item count events: ItemGetCountEventRecvModel, with the presents of the goals the
+		/// counts newly reached (newPresentCount; hasAchieved when there are any).
 		/// </summary>
 		static JsonNode ItemGetCounts(Request req)
 		{
 			JsonArray list = new JsonArray();
 			foreach (int eventId in TakeCounts(req, "ITEM_GET_COUNT_EVENT_LIST", "eventId", "item_", "ItemGetCountEventList"))
 			{
+				int count = GiveGoalPresents(req, req.user, "item_" + eventId, req.user.eventCounts["item_" + eventId]);
 				JsonObject o = new JsonObject();
 				o["eventId"] = eventId.ToString();
-				o["newPresentCount"] = 0;
-				o["hasAchieved"] = false;
+				o["newPresentCount"] = count;
+				o["hasAchieved"] = count > 0;
 				list.Add(o);
 			}
 			JsonObject model = new JsonObject();
@@ -117,16 +166,18 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// The items delivered in the order count events: OrderCountEventRecvModel (no goal gives presents here).
+		/// The items delivered in the order count events: OrderCountEventRecvModel, with how many goal presents
+		/// the player has got in each (those newly reached go into the present box now).
 		/// </summary>
 		static JsonNode OrderCounts(Request req)
 		{
 			JsonArray list = new JsonArray();
 			foreach (int eventId in TakeCounts(req, "ORDER_COUNT_EVENT_LIST", "id", "order_", "OrderCountEventList"))
 			{
+				GiveGoalPresents(req, req.user, "order_" + eventId, req.user.eventCounts["order_" + eventId]);
 				JsonObject o = new JsonObject();
 				o["eid"] = eventId.ToString();
-				o["alreadyGotPresentNum"] = 0;
+				o["alreadyGotPresentNum"] = req.user.eventGoalsGot["order_" + eventId];
 				list.Add(o);
 			}
 			JsonObject model = new JsonObject();

@@ -1,5 +1,5 @@
 // Part of the game-server stand-in (stubs/GameServer): friend islands (/friendisland/*, /friend/*,
-// /recommenduser/list). Each user's island (name, likes, decoration) and favourites are kept in its state; a
+// /recommenduser/list, and /geo/*: players who shook their devices near each other within a few minutes meet). Each user's island (name, likes, decoration) and favourites are kept in its state; a
 // friend's island is shown from that user's last save backup. Decoration prices are in data/islanddeco.json.
 using System;
 using System.Collections.Generic;
@@ -18,6 +18,10 @@ namespace GameServer
 			h["/friendisland/addlike"] = AddLike;
 			h["/friendisland/getfriendislandinformation"] = Information;
 			h["/friendisland/getfriendislanddivided"] = GetIslandDivided;
+			h["/friendisland/getfriendisland"] = GetIsland;
+			h["/friendisland/invitedata"] = InviteData;
+			h["/geo/createfriend"] = GeoCreate;
+			h["/geo/searchfriend"] = GeoSearch;
 			h["/friend/follow"] = Follow;
 			h["/friend/unfollow"] = Unfollow;
 			h["/friend/followlist"] = FollowList;
@@ -32,6 +36,24 @@ namespace GameServer
 		static JsonObject Info(Request req, UserState u)
 		{
 			UserState.Island island = u.island != null ? u.island : new UserState.Island();
+			long remaining = Math.Max(0, island.decoEndAt - Clock.Now());
+			JsonObject fireworks = new JsonObject();
+			fireworks["on"] = remaining > 0;
+			fireworks["typeId"] = remaining > 0 ? island.decoType : -1;
+			fireworks["limit"] = remaining;
+
+			JsonObject info = new JsonObject();
+			info["friendDetail"] = Detail(req, u);
+			info["fireworks"] = fireworks;
+			return info;
+		}
+
+		/// <summary>
+		/// A user's island as FriendListDetailModel.
+		/// </summary>
+		public static JsonObject Detail(Request req, UserState u)
+		{
+			UserState.Island island = u.island != null ? u.island : new UserState.Island();
 			JsonObject detail = new JsonObject();
 			detail["userId"] = u.id;
 			detail["name"] = island.name != null ? island.name : string.Empty;
@@ -41,17 +63,7 @@ namespace GameServer
 			detail["likeCount"] = island.likeCount;
 			detail["titleLevel"] = MissionHandlers.TitleId(req, u);
 			detail["address"] = string.Empty;
-
-			long remaining = Math.Max(0, island.decoEndAt - Clock.Now());
-			JsonObject fireworks = new JsonObject();
-			fireworks["on"] = remaining > 0;
-			fireworks["typeId"] = remaining > 0 ? island.decoType : -1;
-			fireworks["limit"] = remaining;
-
-			JsonObject info = new JsonObject();
-			info["friendDetail"] = detail;
-			info["fireworks"] = fireworks;
-			return info;
+			return detail;
 		}
 
 		static UserState Target(Request req, string key)
@@ -185,6 +197,103 @@ namespace GameServer
 			model["alreadyLike"] = target.island != null && target.island.likeDay == Clock.Today() && target.island.likedBy.Contains(u.id);
 			model["alreadyFriend"] = u.follows.Contains(target.id);
 			return model;
+		}
+
+		/// <summary>
+		/// A friend's island saved before the save was divided (FriendIslandGetIslandModel: saveData, the version-1
+		/// backup's text, empty when the friend has none; whether the player liked it today and has it among its
+		/// favourites).
+		/// </summary>
+		static JsonNode GetIsland(Request req)
+		{
+			UserState u = req.RequireUser();
+			UserState target = Target(req, "id");
+			JsonObject model = new JsonObject();
+			model["saveData"] = target.backup != null && target.backup.version == 1 ? target.backup.common : string.Empty;
+			model["alreadyLike"] = target.island != null && target.island.likeDay == Clock.Today() && target.island.likedBy.Contains(u.id);
+			model["alreadyFriend"] = u.follows.Contains(target.id);
+			return model;
+		}
+
+		/// <summary>
+		/// An invitation taken up (friendId: the inviting user): the two players have each other's islands among
+		/// their favourites.
+		/// </summary>
+		static JsonNode InviteData(Request req)
+		{
+			UserState u = req.RequireUser();
+			UserState friend = Target(req, "friendId");
+			if (friend.id == u.id)
+			{
+				throw new ApiError(ApiError.UNKNOWN, "an invitation of one's own");
+			}
+			if (!u.follows.Contains(friend.id))
+			{
+				u.follows.Add(friend.id);
+			}
+			if (!friend.follows.Contains(u.id))
+			{
+				friend.follows.Add(u.id);
+				req.server.store.Save(friend);
+			}
+			return new JsonObject();
+		}
+
+		/// <summary>
+		/// How near (km) and how recently (seconds) two players must have shaken to meet.
+		/// </summary>
+		const double GEO_DISTANCE_KM = 1.0;
+		const long GEO_SECONDS = 600;
+
+		/// <summary>
+		/// Keeps where and when the player shook (lat, lon).
+		/// </summary>
+		static JsonNode GeoCreate(Request req)
+		{
+			UserState u = req.RequireUser();
+			double lat;
+			double lon;
+			if (!double.TryParse(req.Get("lat"), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out lat)
+				|| !double.TryParse(req.Get("lon"), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out lon))
+			{
+				throw new ApiError(ApiError.UNKNOWN, "invalid location");
+			}
+			u.geo = new UserState.Geo();
+			u.geo.lat = lat;
+			u.geo.lon = lon;
+			u.geo.at = Clock.Now();
+			JsonObject model = new JsonObject();
+			model["success"] = true;
+			return model;
+		}
+
+		/// <summary>
+		/// The other players who shook near the player's last place within the last minutes (GeoSearchFriendModel).
+		/// </summary>
+		static JsonNode GeoSearch(Request req)
+		{
+			UserState u = req.RequireUser();
+			JsonArray list = new JsonArray();
+			foreach (UserState other in req.server.store.all)
+			{
+				if (u.geo != null && other.id != u.id && other.geo != null && Clock.Now() - other.geo.at <= GEO_SECONDS
+					&& Distance(u.geo, other.geo) <= GEO_DISTANCE_KM)
+				{
+					list.Add(Info(req, other));
+				}
+			}
+			JsonObject model = new JsonObject();
+			model["userList"] = list;
+			return model;
+		}
+
+		static double Distance(UserState.Geo a, UserState.Geo b)
+		{
+			double rad = Math.PI / 180;
+			double dLat = (b.lat - a.lat) * rad;
+			double dLon = (b.lon - a.lon) * rad;
+			double h = Math.Sin(dLat / 2) * Math.Sin(dLat / 2) + Math.Cos(a.lat * rad) * Math.Cos(b.lat * rad) * Math.Sin(dLon / 2) * Math.Sin(dLon / 2);
+			return 6371 * 2 * Math.Asin(Math.Min(1, Math.Sqrt(h)));
 		}
 
 		static JsonNode Follow(Request req)

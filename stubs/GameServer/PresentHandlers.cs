@@ -1,5 +1,6 @@
-// Part of the game-server stand-in (stubs/GameServer): the present box, the daily login bonus and serial codes
-// (/present/*, /loginBonus/list, /serial/input). The bonus of each day comes from data/loginbonus.json and goes into
+// Part of the game-server stand-in (stubs/GameServer): the present box, the daily login bonus, serial codes and the
+// achievement rewards (/present/*, /loginBonus/list, /serial/input, /achievement/deposit). The bonus of each day comes
+// from data/loginbonus.json, the serial campaigns (their codes and gifts) from data/serials.json; the gifts go into
 // the present box.
 using System;
 using System.Collections.Generic;
@@ -15,6 +16,7 @@ namespace GameServer
 			h["/present/accept"] = Accept;
 			h["/loginBonus/list"] = LoginBonus;
 			h["/serial/input"] = SerialInput;
+			h["/achievement/deposit"] = DepositAchievement;
 		}
 
 		static List<long> Ids(string text)
@@ -94,12 +96,61 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// No serial-code campaign runs here, so no code is valid.
+		/// A code of the campaign (id) in data/serials.json gives its gifts once: the first user to send it gets them
+		/// in the present box (PresentListModel: the box, and the campaign's message); after that the code is used.
 		/// </summary>
 		static JsonNode SerialInput(Request req)
 		{
-			req.RequireUser();
+			UserState u = req.RequireUser();
+			string code = (req.Get("code") ?? string.Empty).Trim().ToUpperInvariant();
+			foreach (JsonNode campaign in req.server.Master("serials")["campaigns"].AsArray())
+			{
+				bool known = false;
+				foreach (JsonNode c in campaign["codes"].AsArray())
+				{
+					known |= (string)c == code;
+				}
+				if ((int)campaign["id"] != req.GetInt("id") || !known)
+				{
+					continue;
+				}
+				string key = campaign["id"] + ":" + code;
+				foreach (UserState other in req.server.store.all)
+				{
+					if (other.usedSerials.Contains(key))
+					{
+						throw new ApiError(ApiError.UNKNOWN, "This serial code has already been used.");
+					}
+				}
+				u.usedSerials.Add(key);
+				foreach (JsonNode gift in campaign["presents"].AsArray())
+				{
+					u.AddPresent((int)gift["item"], (int)gift["itemCount"], "serial " + code);
+				}
+				JsonObject model = ListModel(u);
+				model["message"] = (string)campaign["message"];
+				return model;
+			}
 			throw new ApiError(ApiError.UNKNOWN, "invalid serial code");
+		}
+
+		/// <summary>
+		/// An achievement's reward (id) is claimed once (DepositAchievementModel: isDeposit the first time,
+		/// alreadyDeposit after). The reward was premium currency, which nothing grants here: addRubyNum stays 0.
+		/// </summary>
+		static JsonNode DepositAchievement(Request req)
+		{
+			UserState u = req.RequireUser();
+			int id = req.GetInt("id", -1);
+			JsonObject model = new JsonObject();
+			model["addRubyNum"] = 0;
+			model["isDeposit"] = id >= 0 && !u.depositedAchievements.Contains(id);
+			model["alreadyDeposit"] = u.depositedAchievements.Contains(id);
+			if (id >= 0 && !u.depositedAchievements.Contains(id))
+			{
+				u.depositedAchievements.Add(id);
+			}
+			return model;
 		}
 
 		/// <summary>

@@ -115,12 +115,16 @@ namespace GameServer
 			newSession = server.store.NewSession(u.id);
 		}
 
-		public string Describe()
+		/// <summary>
+		/// The fields as key=value, each value cut to limit characters.
+		/// </summary>
+		public string Describe(int limit = int.MaxValue)
 		{
 			StringBuilder sb = new StringBuilder();
 			foreach (string key in form.AllKeys)
 			{
-				sb.Append(key).Append('=').Append(form[key]).Append(' ');
+				string value = form[key] ?? string.Empty;
+				sb.Append(key).Append('=').Append(value.Length > limit ? value.Substring(0, limit) + "..." : value).Append(' ');
 			}
 			return sb.ToString().TrimEnd();
 		}

@@ -6,8 +6,9 @@
 //   The client runs Regex.Unescape over these bodies before parsing them, so every backslash of the JSON text is
 //   sent doubled: after the client's unescape the text is plain JSON again, quotes inside strings included.
 // Stack B (Drarivan.Networking, header X-Api: 2): one form field data=<JSON> in; {"response", "error", "p", "m", "g"} out.
-// Every answer is HTTP 200. Unknown paths and the logging paths (/actionlog/*, /log/save, /report/*) are logged and
-// answered "[]" (stack A) or {"response": null} (stack B).
+// Every answer is HTTP 200. Each request is logged on one line (its path, user, fields and the start of the answer).
+// Unknown paths and the logging paths (/actionlog/*, /log/save, /report/*) without a handler are answered "[]"
+// (stack A) or {"response": null} (stack B).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -117,7 +118,8 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// A master data file (data/<name>.json), read fresh on each call (or the master SetMaster put in its place).
+		/// A master data file, read fresh on each call: the master SetMaster put in its place, else the state
+		/// folder's data/<name>.json (a run's own masters, e.g. an event it runs), else the shipped data/<name>.json.
 		/// </summary>
 		public JsonNode Master(string name)
 		{
@@ -126,7 +128,8 @@ namespace GameServer
 			{
 				return master.DeepClone();
 			}
-			return JsonNode.Parse(File.ReadAllText(Path.Combine(m_dataFolder, name + ".json")));
+			string own = Path.Combine(m_stateFolder, "data", name + ".json");
+			return JsonNode.Parse(File.ReadAllText(File.Exists(own) ? own : Path.Combine(m_dataFolder, name + ".json")));
 		}
 
 		public void Log(string text)
@@ -200,19 +203,22 @@ namespace GameServer
 
 			JsonNode response;
 			int goldBefore = req.user != null ? req.user.gold : -1;
+			string line = req.method + " " + req.api + " (user " + (req.user != null ? req.user.id : 0) + ") " + req.Describe(40);
 			try
 			{
 				response = handler(req);
 			}
 			catch (ApiError e)
 			{
-				Log(req.api + ": error " + e.code + " " + e.Message);
+				Log(line + " -> error " + e.code + " " + e.Message);
 				return WriteError(req, e);
 			}
 			if (req.user != null)
 			{
 				m_store.Save(req.user);
 			}
+			string answer = response != null ? response.ToJsonString(JSON_OPTIONS) : "null";
+			Log(line + " -> " + (answer.Length > 160 ? answer.Substring(0, 160) + "..." : answer));
 			return req.isApi2 ? WriteEnvelope(req, response, null, req.user != null && req.user.gold != goldBefore) : WriteModel(req, response);
 		}
 

@@ -1,6 +1,7 @@
-// Part of the game-server stand-in (stubs/GameServer): the traveler cat, its letters and the hide-and-seek event
-// (stack B: /user-travel-nya/*, /user-travel-nya-message/*, /user-hide-seek/seek). The gifts and letters a traveler
-// brings home and the hide-and-seek events come from data/traveler.json and data/hideseek.json.
+// Part of the game-server stand-in (stubs/GameServer): the traveler cat, its letters, the other players' travelers
+// that visit while they are out, the port, and the hide-and-seek event (stack B: /user-travel-nya/*,
+// /user-travel-nya-message/*, /user-travel-nya-port/*, /user-hide-seek/seek). The gifts, letters and visitors' words
+// and the hide-and-seek events come from data/traveler.json and data/hideseek.json.
 using System;
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
@@ -13,6 +14,10 @@ namespace GameServer
 		/// How many letters the client keeps (TravelerController.LETTER_MAX).
 		/// </summary>
 		const int LETTER_MAX = 30;
+		/// <summary>
+		/// How many other players' travelers visit an island at once.
+		/// </summary>
+		const int VISITOR_MAX = 3;
 
 		public static void Register(Dictionary<string, Handler> h)
 		{
@@ -21,21 +26,170 @@ namespace GameServer
 			h["/user-travel-nya/nice"] = Nice;
 			h["/user-travel-nya-message/lock"] = Lock;
 			h["/user-travel-nya-message/unlock"] = Unlock;
+			h["/user-travel-nya-port/assign"] = AssignSign;
+			h["/user-travel-nya-port/receive"] = ReceiveVisitor;
 			h["/user-hide-seek/seek"] = Seek;
 		}
 
 		/// <summary>
 		/// The traveler state of login and refresh (TravelerModel): the player's own traveler while it is away
-		/// ("self"), the letters it brought (newest first), and no visitors.
+		/// ("self"), the other players' travelers visiting (comeList), and the letters it brought (newest first).
 		/// </summary>
-		public static JsonObject Traveler(UserState u)
+		public static JsonObject Traveler(Request req)
 		{
+			UserState u = req.user;
 			JsonObject model = new JsonObject();
 			model["self"] = u.traveler != null ? u.traveler.DeepClone() : null;
-			model["comeList"] = new JsonArray();
+			JsonArray come = new JsonArray();
+			foreach (UserState other in Visitors(req))
+			{
+				JsonObject t = other.traveler;
+				JsonObject chara = new JsonObject();
+				chara["id"] = TripId(other);
+				chara["islandID"] = other.id;
+				chara["islandName"] = other.island != null && other.island.name != null ? other.island.name : string.Empty;
+				chara["likeCount"] = t["goodCount"] != null ? (int)t["goodCount"] : 0;
+				chara["talkText"] = Comment(req, other);
+				chara["headID"] = (int)t["headId"];
+				chara["bodyID"] = (int)t["bodyId"];
+				chara["bodyColor"] = BodyColor((string)t["travelNyaColorCode"]);
+				chara["leaveTime"] = Remaining(other);
+				chara["canLike"] = !u.likedTravelers.Contains(TripId(other));
+				come.Add(chara);
+			}
+			model["comeList"] = come;
 			model["mailList"] = u.travelMails.DeepClone();
 			model["leaveCount"] = 0;
 			return model;
+		}
+
+		/// <summary>
+		/// The other players whose travelers are out now (up to VISITOR_MAX, the latest to leave first): they visit.
+		/// </summary>
+		static List<UserState> Visitors(Request req)
+		{
+			List<UserState> list = new List<UserState>();
+			foreach (UserState other in req.server.store.all)
+			{
+				if (other.id != req.user.id && other.traveler != null && Remaining(other) > 0)
+				{
+					list.Add(other);
+				}
+			}
+			list.Sort(delegate (UserState a, UserState b) { return ((long)b.traveler["departedAt"]).CompareTo((long)a.traveler["departedAt"]); });
+			if (list.Count > VISITOR_MAX)
+			{
+				list.RemoveRange(VISITOR_MAX, list.Count - VISITOR_MAX);
+			}
+			return list;
+		}
+
+		/// <summary>
+		/// The id of a user's present trip (unique over users and trips).
+		/// </summary>
+		static int TripId(UserState owner)
+		{
+			return owner.id * 10000 + owner.travelCount + 1;
+		}
+
+		static long Remaining(UserState owner)
+		{
+			return Math.Max(0, (long)owner.traveler["departedAt"] + (int)owner.traveler["time"] - Clock.Now());
+		}
+
+		static string Comment(Request req, UserState owner)
+		{
+			JsonArray comments = req.server.Master("traveler")["comments"].AsArray();
+			return comments.Count > 0 ? (string)comments[owner.travelCount % comments.Count] : string.Empty;
+		}
+
+		/// <summary>
+		/// The colour its owner chose (hex RRGGBB) as the client's Color (r, g, b, a from 0 to 1).
+		/// </summary>
+		static JsonObject BodyColor(string hex)
+		{
+			int rgb;
+			hex = (hex ?? string.Empty).TrimStart('#');
+			if (hex.Length < 6 || !int.TryParse(hex.Substring(0, 6), System.Globalization.NumberStyles.HexNumber, null, out rgb))
+			{
+				rgb = 0xFFFFFF;
+			}
+			JsonObject color = new JsonObject();
+			color["r"] = ((rgb >> 16) & 0xFF) / 255f;
+			color["g"] = ((rgb >> 8) & 0xFF) / 255f;
+			color["b"] = (rgb & 0xFF) / 255f;
+			color["a"] = 1f;
+			return color;
+		}
+
+		/// <summary>
+		/// The visitors as the traveler's return lists the ones it met (UserTravelerCharacterModel).
+		/// </summary>
+		static JsonArray Others(Request req)
+		{
+			JsonArray others = new JsonArray();
+			foreach (JsonNode come in Traveler(req)["comeList"].AsArray())
+			{
+				UserState owner = req.server.store.Get((int)come["islandID"]);
+				JsonObject o = new JsonObject();
+				o["id"] = (int)come["id"];
+				o["island"] = FriendHandlers.Detail(req, owner);
+				o["comment"] = (string)come["talkText"];
+				o["head"] = (int)come["headID"];
+				o["body"] = (int)come["bodyID"];
+				o["bodyColor"] = come["bodyColor"].DeepClone();
+				o["leaveTime"] = (long)come["leaveTime"];
+				o["canNice"] = (bool)come["canLike"];
+				others.Add(o);
+			}
+			return others;
+		}
+
+		/// <summary>
+		/// The visiting traveler with that trip id (userTravelNyaId); its owner.
+		/// </summary>
+		static UserState Visitor(Request req)
+		{
+			int id = req.GetInt("userTravelNyaId");
+			foreach (UserState other in Visitors(req))
+			{
+				if (TripId(other) == id)
+				{
+					return other;
+				}
+			}
+			throw new ApiError(ApiError.UNKNOWN, "no visiting traveler " + id);
+		}
+
+		/// <summary>
+		/// The sign the player puts up at its port (actionType) for visiting travelers.
+		/// </summary>
+		static JsonNode AssignSign(Request req)
+		{
+			req.RequireUser().portSign = req.Get("actionType");
+			return null;
+		}
+
+		/// <summary>
+		/// The player does something for a visiting traveler (userTravelNyaId, actionType): its owner's traveler
+		/// keeps what was done and by whom.
+		/// </summary>
+		static JsonNode ReceiveVisitor(Request req)
+		{
+			UserState u = req.RequireUser();
+			UserState owner = Visitor(req);
+			JsonArray actions = owner.traveler["actions"] as JsonArray;
+			if (actions == null)
+			{
+				actions = new JsonArray();
+				owner.traveler["actions"] = actions;
+			}
+			JsonObject action = new JsonObject();
+			action["userId"] = u.id;
+			action["actionType"] = req.Get("actionType");
+			actions.Add(action);
+			req.server.store.Save(owner);
+			return null;
 		}
 
 		/// <summary>
@@ -77,6 +231,7 @@ namespace GameServer
 				presents.Add(gifts[u.travelCount % gifts.Count].DeepClone());
 			}
 			self["presents"] = presents;
+			self["goodCount"] = self["goodCount"] != null ? (int)self["goodCount"] : 0;
 			JsonArray letters = req.server.Master("traveler")["letters"].AsArray();
 			if (letters.Count > 0)
 			{
@@ -95,6 +250,7 @@ namespace GameServer
 			JsonObject model = new JsonObject();
 			model["self"] = self;
 			model["mails"] = u.travelMails.DeepClone();
+			model["others"] = Others(req);
 			return model;
 		}
 
@@ -131,12 +287,20 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// A like for another player's traveler: the liker gets data/traveler.json's like reward
-		/// (List&lt;ItemRewardModel&gt;).
+		/// A like for a visiting traveler (userTravelNyaId), once a trip: its owner's traveler counts it (goodCount)
+		/// and the liker gets data/traveler.json's like reward (List&lt;ItemRewardModel&gt;).
 		/// </summary>
 		static JsonNode Nice(Request req)
 		{
-			req.RequireUser();
+			UserState u = req.RequireUser();
+			UserState owner = Visitor(req);
+			if (u.likedTravelers.Contains(TripId(owner)))
+			{
+				throw new ApiError(ApiError.UNKNOWN, "already liked");
+			}
+			u.likedTravelers.Add(TripId(owner));
+			owner.traveler["goodCount"] = (owner.traveler["goodCount"] != null ? (int)owner.traveler["goodCount"] : 0) + 1;
+			req.server.store.Save(owner);
 			return req.server.Master("traveler")["niceRewards"].DeepClone();
 		}
 

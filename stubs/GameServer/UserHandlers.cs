@@ -1,6 +1,6 @@
 // Part of the game-server stand-in (stubs/GameServer): the account, save, settings and premium-currency endpoints
-// (/user/*, /advanced/*, /register/*, /save/*, /usersetting/*, /userage/*, /gold/*, and the premium shop's
-// /user-store-building-category-item/buy). The currency endpoints only check and spend a balance: no request adds
+// (/user/*, /advanced/*, /register/*, /save/*, /user-maintenance/*, /usersetting/*, /userage/*, /gold/*, the
+// premium shop's /user-store-building-category-item/buy, and the action logs that report level and coins). The currency endpoints only check and spend a balance: no request adds
 // premium currency (the store is a billing service that never pays here).
 using System;
 using System.Collections.Generic;
@@ -14,6 +14,10 @@ namespace GameServer
 		/// guestUser.userType of an account with a registered e-mail login (AdvancedDialog.SetAdvansdState).
 		/// </summary>
 		const int USER_TYPE_REGISTERED = 3;
+		/// <summary>
+		/// guestUser.userType of an account with a JalriZo login (user name and password).
+		/// </summary>
+		const int USER_TYPE_JALRIZO = 16;
 
 		public static void Register(Dictionary<string, Handler> h)
 		{
@@ -25,6 +29,15 @@ namespace GameServer
 			h["/user/refresh"] = Refresh;
 			h["/register/createnyankoaccount"] = CreateAccount;
 			h["/register/authnyanko"] = AuthAccount;
+			h["/register/createjalrizoaccount"] = CreateJalriZoAccount;
+			h["/register/bindjalrizoaccount"] = BindJalriZoAccount;
+			h["/register/authjalrizo"] = AuthJalriZoAccount;
+			h["/advanced/changejalrizopassword"] = ChangeJalriZoPassword;
+			h["/user-maintenance/execute"] = MaintenanceExecute;
+			h["/user-maintenance/complete"] = MaintenanceComplete;
+			h["/actionlog/userlevelup"] = LevelUpLog;
+			h["/actionlog/getmoney"] = GetMoneyLog;
+			h["/actionlog/usemoney"] = UseMoneyLog;
 			h["/save/param"] = SaveParam;
 			h["/save/backup"] = SaveBackup;
 			h["/save/backupdivided"] = SaveBackupDivided;
@@ -80,7 +93,21 @@ namespace GameServer
 			model["isNotOpen"] = false;
 			model["result"] = "OK";
 			UserState u = req.user;
-			if (u != null && u.account != null)
+			if (u != null && u.jalrizo != null)
+			{
+				JsonObject guest = new JsonObject();
+				guest["id"] = u.id;
+				guest["userId"] = u.id;
+				guest["userType"] = USER_TYPE_JALRIZO;
+				model["guestUser"] = guest;
+				JsonObject account = new JsonObject();
+				account["id"] = u.id;
+				account["userId"] = u.id;
+				account["userName"] = u.jalrizo.userName;
+				account["email"] = u.jalrizo.email;
+				model["account"] = account;
+			}
+			else if (u != null && u.account != null)
 			{
 				JsonObject guest = new JsonObject();
 				guest["id"] = u.id;
@@ -127,7 +154,7 @@ namespace GameServer
 			req.newSession = req.session;
 
 			JsonObject user = MyObject(u);
-			user["traveNya"] = TravelerHandlers.Traveler(u);
+			user["traveNya"] = TravelerHandlers.Traveler(req);
 			user["hideSeeks"] = TravelerHandlers.HideSeeks(req);
 			if (u.backup != null)
 			{
@@ -160,7 +187,7 @@ namespace GameServer
 		{
 			UserState u = req.RequireUser();
 			JsonObject model = new JsonObject();
-			model["traveler"] = TravelerHandlers.Traveler(u);
+			model["traveler"] = TravelerHandlers.Traveler(req);
 			model["hideSeeks"] = TravelerHandlers.HideSeeks(req);
 			return model;
 		}
@@ -214,6 +241,95 @@ namespace GameServer
 			throw new ApiError(ApiError.UNKNOWN, "wrong e-mail or password");
 		}
 
+		/// <summary>
+		/// The user holding the JalriZo login with that user name, or null.
+		/// </summary>
+		static UserState JalriZoHolder(Request req, string userName)
+		{
+			foreach (UserState other in req.server.store.all)
+			{
+				if (other.jalrizo != null && other.jalrizo.userName == userName)
+				{
+					return other;
+				}
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// Gives the session's user a JalriZo login (user name, password) unless another user holds that name.
+		/// </summary>
+		static JsonNode SetJalriZo(Request req, string email, string telephone)
+		{
+			UserState u = req.RequireUser();
+			string userName = req.Get("username");
+			string password = req.Get("password");
+			if (string.IsNullOrEmpty(userName) || string.IsNullOrEmpty(password))
+			{
+				throw new ApiError(ApiError.UNKNOWN, "invalid user name or password");
+			}
+			UserState holder = JalriZoHolder(req, userName);
+			if (holder != null && holder.id != u.id)
+			{
+				throw new ApiError(ApiError.USER_ALREADY_REGISTRY, "user name already registered");
+			}
+			u.jalrizo = new UserState.Account();
+			u.jalrizo.userName = userName;
+			u.jalrizo.password = password;
+			u.jalrizo.email = email;
+			u.jalrizo.telephone = telephone;
+			JsonObject model = new JsonObject();
+			model["userId"] = u.id;
+			return model;
+		}
+
+		static JsonNode CreateJalriZoAccount(Request req)
+		{
+			if (req.Get("password") != req.Get("confirmPassword"))
+			{
+				throw new ApiError(ApiError.UNKNOWN, "passwords differ");
+			}
+			return SetJalriZo(req, req.Get("email"), req.Get("telephone"));
+		}
+
+		static JsonNode BindJalriZoAccount(Request req)
+		{
+			return SetJalriZo(req, null, null);
+		}
+
+		/// <summary>
+		/// Logs this device in as the user holding the JalriZo login with that user name and password: the session
+		/// now names that user, whose id the answer carries.
+		/// </summary>
+		static JsonNode AuthJalriZoAccount(Request req)
+		{
+			UserState u = JalriZoHolder(req, req.Get("username"));
+			if (u == null || u.jalrizo.password != req.Get("password"))
+			{
+				throw new ApiError(ApiError.UNKNOWN, "wrong user name or password");
+			}
+			req.OpenSession(u);
+			JsonObject model = new JsonObject();
+			model["userId"] = u.id;
+			return model;
+		}
+
+		static JsonNode ChangeJalriZoPassword(Request req)
+		{
+			UserState u = req.RequireUser();
+			if (u.jalrizo == null || u.jalrizo.userName != req.Get("username") || u.jalrizo.password != req.Get("currentPassword"))
+			{
+				throw new ApiError(ApiError.UNKNOWN, "wrong user name or password");
+			}
+			string password = req.Get("newPassword");
+			if (string.IsNullOrEmpty(password) || password != req.Get("newPasswordConfirm"))
+			{
+				throw new ApiError(ApiError.UNKNOWN, "passwords differ");
+			}
+			u.jalrizo.password = password;
+			return new JsonObject();
+		}
+
 		static JsonNode SaveParam(Request req)
 		{
 			UserState u = req.RequireUser();
@@ -253,6 +369,105 @@ namespace GameServer
 				}
 			}
 			u.backup = backup;
+			KeepParams(u, backup.common);
+			return new JsonObject();
+		}
+
+		/// <summary>
+		/// The player's level, experience and coins as the save's common part holds them (user.level, .exp, .money).
+		/// </summary>
+		static void KeepParams(UserState u, string common)
+		{
+			JsonNode player = null;
+			try
+			{
+				player = JsonNode.Parse(common ?? "null")?["user"];
+			}
+			catch (System.Text.Json.JsonException)
+			{
+			}
+			if (player == null)
+			{
+				return;
+			}
+			u.level = player["level"] != null ? Math.Max(1, (int)player["level"]) : u.level;
+			u.exp = player["exp"] != null ? (long)player["exp"] : u.exp;
+			u.money = player["money"] != null ? (long)player["money"] : u.money;
+		}
+
+		/// <summary>
+		/// /actionlog/userlevelup: the level the player has reached (a log without a session changes nothing).
+		/// </summary>
+		static JsonNode LevelUpLog(Request req)
+		{
+			UserState u = req.user;
+			if (u == null)
+			{
+				return new JsonObject();
+			}
+			u.level = Math.Max(u.level, req.GetInt("level", u.level));
+			return new JsonObject();
+		}
+
+		/// <summary>
+		/// /actionlog/getmoney and /actionlog/usemoney: coins earned or spent (the next backup sends the total).
+		/// </summary>
+		static JsonNode GetMoneyLog(Request req)
+		{
+			UserState u = req.user;
+			if (u == null)
+			{
+				return new JsonObject();
+			}
+			u.money += Math.Max(0, req.GetLong("money"));
+			return new JsonObject();
+		}
+
+		static JsonNode UseMoneyLog(Request req)
+		{
+			UserState u = req.user;
+			if (u == null)
+			{
+				return new JsonObject();
+			}
+			u.money = Math.Max(0, u.money - Math.Max(0, req.GetLong("money")));
+			return new JsonObject();
+		}
+
+		/// <summary>
+		/// The save sent while the server asks for maintenance (common, islands: [{islandId, data}]) is kept as the
+		/// backup; nothing needs repair here, so the answer's common is empty (the client keeps its own save).
+		/// </summary>
+		static JsonNode MaintenanceExecute(Request req)
+		{
+			UserState u = req.RequireUser();
+			UserState.Backup backup = new UserState.Backup();
+			backup.version = 2;
+			backup.common = req.Get("common");
+			backup.savedAt = Clock.Now();
+			JsonArray islands = JsonNode.Parse(req.Get("islands") ?? "[]") as JsonArray;
+			foreach (JsonNode i in islands != null ? islands : new JsonArray())
+			{
+				UserState.BackupIsland island = new UserState.BackupIsland();
+				island.islandId = (int)i["islandId"];
+				island.data = (string)i["data"];
+				backup.islands.Add(island);
+			}
+			u.backup = backup;
+			KeepParams(u, backup.common);
+			JsonObject model = new JsonObject();
+			model["common"] = string.Empty;
+			model["islands"] = new JsonArray();
+			return model;
+		}
+
+		static JsonNode MaintenanceComplete(Request req)
+		{
+			UserState u = req.RequireUser();
+			if (u.backup == null)
+			{
+				throw new ApiError(ApiError.UNKNOWN, "no save received");
+			}
 			return new JsonObject();
 		}
 

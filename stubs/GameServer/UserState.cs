@@ -79,9 +79,29 @@ namespace GameServer
 		/// </summary>
 		public Dictionary<string, string> eventFishBooks = new Dictionary<string, string>();
 		public Dictionary<string, int[]> eventFishGoals = new Dictionary<string, int[]>();
+		/// <summary>
+		/// The serial codes this user redeemed ("<campaign id>:<code>"), the achievements whose reward it claimed,
+		/// and the event goals whose presents it got (how many, by "<kind>_<event id>").
+		/// </summary>
+		public List<string> usedSerials = new List<string>();
+		public List<int> depositedAchievements = new List<int>();
+		public Dictionary<string, int> eventGoalsGot = new Dictionary<string, int>();
+		/// <summary>
+		/// Where and when the player last shook to meet nearby players (/geo/createfriend), or null.
+		/// </summary>
+		public Geo geo;
+		/// <summary>
+		/// The visiting travelers this user has liked (by traveler id) and the sign put up at its port.
+		/// </summary>
+		public List<int> likedTravelers = new List<int>();
+		public string portSign;
 		public Island island;
 		public List<int> follows = new List<int>();
 		public Account account;
+		/// <summary>
+		/// The JalriZo login (userName, password, email, telephone), or null.
+		/// </summary>
+		public Account jalrizo;
 
 		public class Setting
 		{
@@ -132,12 +152,21 @@ namespace GameServer
 			public string likeDay;
 		}
 
+		public class Geo
+		{
+			public double lat;
+			public double lon;
+			public long at;
+		}
+
 		public class Account
 		{
 			public string email;
 			public string password;
 			public int secretQuestionType;
 			public string secretQuestionAnswer;
+			public string userName;
+			public string telephone;
 		}
 
 		public Present AddPresent(int itemId, int count, string message)

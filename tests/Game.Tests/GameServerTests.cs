@@ -169,4 +169,112 @@ public class GameServerTests : IDisposable
 		Assert.False(spent.IsError());
 		Assert.Equal(7, spent.useRuby.my.gold);
 	}
+
+	[Fact]
+	public void JalriZoHandOver_OnlyTheRightPassword_BringsTheAccountAndItsLevelAndCoins()
+	{
+		int userId = CreateUser();
+		SaveDataModel_2 save = new SaveDataModel_2();
+		save.m_commonData.user.level = 7;
+		save.m_commonData.user.money = 500;
+		string common = JSONSerializer.Serialize(save.m_commonData);
+		BackupIslandList islands = new BackupIslandList();
+		islands.island_1 = JSONSerializer.Serialize(save.m_firstIslandData);
+		islands.island_2 = string.Empty;
+		WebRequest.sInstance.SaveBackupPartial(common, islands, 0);
+		StepUntilNoRequest();
+		bool registered = false;
+		GameController.CreateJalriZoAccount("AAAIAA", "tamacat", "cat@example.com", "secret1", "secret1", string.Empty, "127.0.0.1", () => registered = true);
+		StepUntil(() => registered);
+
+		// Another device (ModelChangeDialog.LoginCheck): a wrong password leaves it without the account.
+		StartDevice();
+		bool loggedIn = false;
+		bool failed = false;
+		GameController.AuthJalriZoAccount("YOUR_APP_ID", "tamacat", "secret2", "127.0.0.1", () => loggedIn = true, () => failed = true);
+		StepUntilNoRequest();
+		StepFor(500);
+		Assert.False(loggedIn || failed);
+		Assert.Equal(0, PlayerController.GetUserId());
+
+		GameController.AuthJalriZoAccount("YOUR_APP_ID", "tamacat", "secret1", "127.0.0.1", () => loggedIn = true, () => failed = true);
+		StepUntil(() => loggedIn || failed);
+		Assert.True(loggedIn);
+		Assert.Equal(userId, PlayerController.GetUserId());
+		Assert.Equal(new[] { common, islands.island_1 }, SaveDataManager.GetAllSaveData().Values);
+
+		// The server kept the level and coins the backup reported.
+		Assert.Equal(7, m_Server.store.Get(userId).level);
+		Assert.Equal(500, m_Server.store.Get(userId).money);
+	}
+
+	[Fact]
+	public void SerialCode_GivesItsPresentsOnce()
+	{
+		CreateUser();
+		bool redeemed = false;
+		WebRequest.sInstance.InputSerialCode(1, "neko-shima-0001", () => redeemed = true, () => { });
+		StepUntil(() => redeemed);
+		PresentListModel box = null;
+		WebRequest.sInstance.GetPresentList(result => box = result);
+		StepUntil(() => box != null);
+		Assert.Contains(box.list, p => p.item == ItemList.FISHBAIT1 && p.itemCount == 5);
+
+		// The same code on another account: used.
+		StartDevice();
+		CreateUser();
+		redeemed = false;
+		WebRequest.sInstance.InputSerialCode(1, "NEKO-SHIMA-0001", () => redeemed = true, () => { });
+		StepUntilNoRequest();
+		StepFor(300);
+		Assert.False(redeemed);
+	}
+
+	[Fact]
+	public void OrderCountEvent_GoalsReached_PutTheirPresentsInTheBox()
+	{
+		m_Server.SetMaster("parameter", System.Text.Json.Nodes.JsonNode.Parse("{\"ORDER_COUNT_EVENT_LIST\":[{\"id\":1,\"orderItemIdList\":[0],\"remaining\":3600}]}"));
+		CreateUser();
+		OrderCountEventRecvModel counted = null;
+		WebRequest.sInstance.setOrderCountEventParameters("{\"OrderCountEventList\":[{\"eid\":1,\"c\":4}]}", result => counted = result, () => { });
+		StepUntil(() => counted != null);
+		Assert.Equal(1, counted.countedEventList[0].alreadyGotPresentNum);
+		PresentListModel box = null;
+		WebRequest.sInstance.GetPresentList(result => box = result);
+		StepUntil(() => box != null);
+		Assert.Contains(box.list, p => p.item == ItemList.PICKAX);
+	}
+
+	[Fact]
+	public void AnotherPlayersTravelerOut_VisitsTheIsland_AndIsLikedOnce()
+	{
+		int ownerId = CreateUser();
+		bool departed = false;
+		Drarivan.Models.Apis.DepartTraveler depart = new Drarivan.Models.Apis.DepartTraveler(3600);
+		depart.SetWaitSignal(false);
+		depart.Request((error, n) => departed = !error.hasError);
+		StepUntil(() => departed);
+
+		StartDevice();
+		CreateUser();
+		Drarivan.Models.Apis.Responses.Login login = null;
+		Drarivan.Models.Apis.Login request = new Drarivan.Models.Apis.Login(false);
+		request.SetWaitSignal(false);
+		request.Request((error, data) => login = data);
+		StepUntil(() => login != null);
+		TravelerCharaModel visitor = Assert.Single(login.user.traveNya.comeList);
+		Assert.Equal(ownerId, visitor.islandID);
+		Assert.True(visitor.canLike && visitor.leaveTime > 0);
+
+		int likes = 0;
+		int refused = 0;
+		for (int i = 0; i < 2; i++)
+		{
+			Drarivan.Models.Apis.GoodTraveler like = new Drarivan.Models.Apis.GoodTraveler(visitor.id);
+			like.SetWaitSignal(false);
+			like.Request((error, rewards) => { if (error.hasError) refused++; else likes++; });
+			StepUntil(() => likes + refused == i + 1);
+		}
+		Assert.Equal(1, likes);
+	}
 }
