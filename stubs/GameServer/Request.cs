@@ -116,7 +116,7 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// The fields as key=value, each value cut to limit characters.
+		/// The fields as key=value, each value cut to limit characters (passwords as stars).
 		/// </summary>
 		public string Describe(int limit = int.MaxValue)
 		{
@@ -124,6 +124,10 @@ namespace GameServer
 			foreach (string key in form.AllKeys)
 			{
 				string value = form[key] ?? string.Empty;
+				if (key != null && key.ToLowerInvariant().Contains("password"))
+				{
+					value = new string('*', value.Length);
+				}
 				sb.Append(key).Append('=').Append(value.Length > limit ? value.Substring(0, limit) + "..." : value).Append(' ');
 			}
 			return sb.ToString().TrimEnd();
