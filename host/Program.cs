@@ -4,6 +4,7 @@
 //   frames N   run N frames (1/30 s each)
 //   tap X Y    touch the screen at pixel (X, Y) (from the bottom left of 1136 x 640) and run the two frames
 //              of the press and the release
+//   type TEXT  give the open touch keyboard TEXT (may be empty) and close it, then run two frames
 //   dump       print the active objects, with their texts and, for what can be touched, where to tap
 //   quit       save the preferences (as the engine does on quit) and stop; so does the end of the input
 // The game's log (Debug.Log) goes to standard output.
@@ -47,13 +48,23 @@ namespace Host
 					EngineHost.Tap(new Vector2(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture)));
 					EngineHost.Step(2);
 				}
+				else if (words[0] == "type")
+				{
+					// The rest of the line, as typed, goes to the open touch keyboard.
+					string text = line.Trim().Length > 4 ? line.Trim().Substring(5) : string.Empty;
+					if (!EngineHost.Type(text))
+					{
+						Console.WriteLine("no keyboard is open");
+					}
+					EngineHost.Step(2);
+				}
 				else if (words[0] == "dump")
 				{
 					Dump();
 				}
 				else
 				{
-					Console.WriteLine("commands: frames N | tap X Y | dump | quit");
+					Console.WriteLine("commands: frames N | tap X Y | type TEXT | dump | quit");
 				}
 			}
 			PlayerPrefs.Save();

@@ -227,6 +227,7 @@ namespace Host
 			AddFishingFightUI(ui);
 			FishingPopup baitPopup = AddBaitPopup(ui, prefabs);
 			AddShopOrderDialog(prefabs);
+			AddTutorialAnimes(prefabs);
 			List<Component> parts = new List<Component>(ui.GetComponents<MonoBehaviour>());
 			parts.Add(chat);
 			parts.Add(Child(controller.m_DefaultUI, "UIUpgradeEvent", Vector3.zero).AddComponent<UpgradeEventUIManager>());
@@ -743,13 +744,23 @@ namespace Host
 				{
 					continue;
 				}
+				if (field.Name == "m_ShopItemCount")
+				{
+					// An order's item is one part: its icon carries the count and takes the tap (the dialog resets
+					// the icon's OrderUserItem).
+					field.SetValue(dialog, Array.ConvertAll(dialog.m_ShopItemSprite, sprite => sprite.GetComponent<OrderUserItem>()));
+					continue;
+				}
 				Array parts = Array.CreateInstance(type, 4);
 				for (int i = 0; i < parts.Length; i++)
 				{
 					GameObject part = AddIcon(Child(Child(template, field.Name + i, Vector3.zero), "Part", Vector3.zero));
 					AddIcon(Child(part, "Item", Vector3.zero));
 					AddIcon(Child(part, "Item_Coin", Vector3.zero));
-					part.AddComponent<OrderUserItem>().m_CountText = AddText(part, "Count", Vector3.zero);
+					if (field.Name == "m_ShopItemSprite")
+					{
+						part.AddComponent<OrderUserItem>().m_CountText = AddText(part, "Count", Vector3.zero);
+					}
 					parts.SetValue(type == typeof(GameObject) ? part : (part.GetComponent(type) ?? part.AddComponent(type)), i);
 				}
 				field.SetValue(dialog, parts);
@@ -770,6 +781,24 @@ namespace Host
 				text.m_TextMesh = text.gameObject.AddComponent<TextMesh>();
 			}
 			EngineHost.RegisterPrefab("Dialog/DialogShopOrder", template);
+		}
+
+		/// <summary>The moving pictures the tutorials' dialogs load by name (TutorialBase2.OpenDialog).</summary>
+		private static readonly string[] TUTORIAL_ANIMES = { "TutorialAnime_AddDecoParts", "TutorialAnime_Banana", "TutorialAnime_EquipRod", "TutorialAnime_Feedstuff", "TutorialAnime_HowToButterfly", "TutorialAnime_HowToGoddess", "TutorialAnime_MoveIslandDrarivan", "TutorialAnime_Order", "TutorialAnime_Seed", "TutorialAnime_Seed2" };
+
+		/// <summary>
+		/// The tutorials' moving pictures (Resources/TutorialAnime_*): each carries the class of its name, or the
+		/// plain TutorialAnimeBase where none is written, with the parts its fields name.
+		/// </summary>
+		private static void AddTutorialAnimes(GameObject prefabs)
+		{
+			foreach (string name in TUTORIAL_ANIMES)
+			{
+				GameObject template = Child(prefabs, name, Vector3.zero);
+				Type type = typeof(TutorialAnimeBase).Assembly.GetType(name) ?? typeof(TutorialAnimeBase);
+				UIController.MakePlaceholder(template.AddComponent(type));
+				EngineHost.RegisterPrefab(name, template);
+			}
 		}
 
 		private static GameObject AddIcon(GameObject icon)

@@ -11,7 +11,7 @@ using UnityEngine;
 /// is instantiated under this object; its component is the class the name stands for (XxxDialog,
 /// or the class named as the dialog). With no prefab art the prefab is a blank placeholder, so the
 /// dialog's component is added to it and the objects its serialized fields refer to are made as
-/// blank children (MakePlaceholder).
+/// blank children (MakePlaceholder); the buttons its code reads are then made (_MakeButtons).
 /// The scene holds DialogManager beside this object (the dialog stack) and BackGroundAnimation.
 /// UIController.2.cs holds the rest: each dialog of its own, and the island screen's displays.
 /// </summary>
@@ -134,6 +134,7 @@ public partial class UIController : MonoBehaviour
 			obj.SetActive(false);
 			MakePlaceholder(obj.AddComponent(GetDialogType(name)));
 		}
+		_MakeButtons(obj.GetComponent<DialogBase>());
 		obj.SetActive(false);
 		return obj;
 	}
@@ -373,6 +374,10 @@ public partial class UIController : MonoBehaviour
 					continue;
 				}
 				object value = field.GetValue(target);
+				if (value is Array)
+				{
+					_FillElements((Array)value, field, parent, depth);
+				}
 				if (value != null && !(value is UnityEngine.Object && (UnityEngine.Object)value == null))
 				{
 					continue;
@@ -386,10 +391,32 @@ public partial class UIController : MonoBehaviour
 		}
 	}
 
+	/// <summary>An array the code made at its size (its prefab's entries): each empty entry a blank child.</summary>
+	private static void _FillElements(Array array, FieldInfo field, Transform parent, int depth)
+	{
+		Type type = array.GetType().GetElementType();
+		if (type != typeof(GameObject) && type != typeof(Transform) && !(typeof(Component).IsAssignableFrom(type) && !type.IsAbstract))
+		{
+			return;
+		}
+		for (int i = 0; i < array.Length; i++)
+		{
+			UnityEngine.Object element = array.GetValue(i) as UnityEngine.Object;
+			if (element == null)
+			{
+				array.SetValue(_MakeFieldPlaceholder(field, parent, depth, type, i.ToString()), i);
+			}
+		}
+	}
+
 	private static object _MakeFieldPlaceholder(FieldInfo field, Transform parent, int depth)
 	{
-		Type type = field.FieldType;
-		string name = field.Name.StartsWith("m_") ? field.Name.Substring(2) : field.Name;
+		return _MakeFieldPlaceholder(field, parent, depth, field.FieldType, string.Empty);
+	}
+
+	private static object _MakeFieldPlaceholder(FieldInfo field, Transform parent, int depth, Type type, string suffix)
+	{
+		string name = (field.Name.StartsWith("m_") ? field.Name.Substring(2) : field.Name) + suffix;
 		if (type == typeof(GameObject) || type == typeof(Transform) || (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract))
 		{
 			GameObject child = new GameObject(name);
@@ -403,7 +430,19 @@ public partial class UIController : MonoBehaviour
 			{
 				return child.transform;
 			}
-			return child.AddComponent(type);
+			Component made = child.AddComponent(type);
+			if (type == typeof(ButtonManager))
+			{
+				_AddCollider(child);
+			}
+			else if (type == typeof(Keyboard))
+			{
+				// A text field: its settings, and the text it shows.
+				((Keyboard)made).info = new Keyboard.OpenInfo();
+				((Keyboard)made).info.text_length_max = TEXT_FIELD_MAX_LENGTH;
+				new GameObject("Text").AddComponent<TextMesh>().transform.parent = child.transform;
+			}
+			return made;
 		}
 		if (type.IsArray)
 		{
@@ -427,6 +466,226 @@ public partial class UIController : MonoBehaviour
 			return value;
 		}
 		return null;
+	}
+
+	#endregion
+
+	#region Placeholder buttons
+
+	/// <summary>The longest text a placeholder text field keeps (its prefab would say).</summary>
+	private const int TEXT_FIELD_MAX_LENGTH = 256;
+	/// <summary>A placeholder button's size and the spacing of the spots they are laid out on, in screen pixels.</summary>
+	private const float BUTTON_WIDTH = 140f;
+	private const float BUTTON_HEIGHT = 44f;
+	private const float SPOT_STEP_X = 150f;
+	private const float SPOT_STEP_Y = 50f;
+	private const int SPOT_COLUMNS = 8;
+	private const int SPOT_ROWS = 12;
+
+	/// <summary>
+	/// A dialog's buttons, as its prefab would hold them: every name the dialog's button handlers (its methods
+	/// taking the ButtonManager) compare the button's name with, and every field named as a button, is an object
+	/// with a collider and a ButtonManager calling back the dialog; so is each part under the dialog that takes
+	/// the touch of its own button (a handler without names, e.g. an order's item). A part with named buttons (a
+	/// list row) gets them beside it. What sits on the dialog's centre goes to a spot of its own, row by row from
+	/// the top left of the screen (sides only below the middle, where lists run).
+	/// </summary>
+	private static void _MakeButtons(Component dialog)
+	{
+		float unit = 1f;
+		if (sInstance != null && sInstance.m_UICamera != null)
+		{
+			unit = sInstance.m_UICamera.orthographicSize * 2f / Screen.height;
+		}
+		int spot = 0;
+		List<GameObject> buttons = new List<GameObject>();
+		foreach (string name in _GetButtonNames(dialog.GetType()))
+		{
+			buttons.Add(_FindOrMakeChild(dialog.transform, name));
+		}
+		foreach (FieldInfo field in dialog.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+		{
+			if ((field.Name.EndsWith("Button") || field.Name.EndsWith("Btn")) && (field.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(field.FieldType)))
+			{
+				object value = field.GetValue(dialog);
+				GameObject obj = value is GameObject ? (GameObject)value : (value is Component ? ((Component)value).gameObject : null);
+				if (obj != null && !buttons.Contains(obj))
+				{
+					buttons.Add(obj);
+				}
+			}
+		}
+		foreach (MonoBehaviour part in dialog.GetComponentsInChildren<MonoBehaviour>(true))
+		{
+			if (part == dialog || part is DialogBase || _GetHandlers(part.GetType()).Count == 0)
+			{
+				continue;
+			}
+			List<string> names = _GetButtonNames(part.GetType());
+			if (names.Count == 0)
+			{
+				_AddButton(part.gameObject, part.gameObject, unit);
+				buttons.Add(part.gameObject);
+				continue;
+			}
+			for (int i = 0; i < names.Count; i++)
+			{
+				GameObject row = _FindOrMakeChild(part.transform, names[i]);
+				if (row.transform.localPosition == Vector3.zero && row.GetComponent<Collider>() == null)
+				{
+					row.transform.localPosition = new Vector3(SPOT_STEP_X * unit * (i + 1), 0f, 0f);
+				}
+				_AddButton(row, part.gameObject, unit);
+			}
+		}
+		foreach (GameObject button in buttons)
+		{
+			if (button.GetComponent<Collider>() == null || button.GetComponent<ButtonManager>() == null)
+			{
+				_AddButton(button, dialog.gameObject, unit);
+			}
+			if (button.transform.position != dialog.transform.position)
+			{
+				continue;
+			}
+			// The next free spot: the top half whole, the lower half only at the sides.
+			int column;
+			int row;
+			do
+			{
+				column = spot % SPOT_COLUMNS;
+				row = spot / SPOT_COLUMNS;
+				spot++;
+			}
+			while (row >= SPOT_ROWS / 2 && column >= 2 && column < SPOT_COLUMNS - 2);
+			float x = (column - (SPOT_COLUMNS - 1) * 0.5f) * SPOT_STEP_X;
+			float y = Screen.height * 0.5f - SPOT_STEP_Y * (row + 0.5f);
+			button.transform.position = dialog.transform.position + new Vector3(x * unit, y * unit, -unit);
+		}
+	}
+
+	private static void _AddButton(GameObject obj, GameObject callBack, float unit)
+	{
+		if (obj.GetComponent<Collider>() == null)
+		{
+			_AddCollider(obj).size = new Vector3(BUTTON_WIDTH * unit, BUTTON_HEIGHT * unit, unit);
+		}
+		if (obj.GetComponent<ButtonManager>() == null)
+		{
+			obj.AddComponent<ButtonManager>().CallBackClass = callBack;
+		}
+	}
+
+	private static BoxCollider _AddCollider(GameObject obj)
+	{
+		float unit = 1f;
+		if (sInstance != null && sInstance.m_UICamera != null)
+		{
+			unit = sInstance.m_UICamera.orthographicSize * 2f / Screen.height;
+		}
+		BoxCollider collider = obj.AddComponent<BoxCollider>();
+		collider.size = new Vector3(BUTTON_WIDTH * unit, BUTTON_HEIGHT * unit, unit);
+		return collider;
+	}
+
+	private static GameObject _FindOrMakeChild(Transform parent, string name)
+	{
+		foreach (Transform t in parent.GetComponentsInChildren<Transform>(true))
+		{
+			if (t.name == name && t != parent)
+			{
+				return t.gameObject;
+			}
+		}
+		GameObject child = new GameObject(name);
+		child.transform.parent = parent;
+		child.transform.localPosition = Vector3.zero;
+		return child;
+	}
+
+	/// <summary>The methods of type that take the touched button (ButtonManager) from its touch.</summary>
+	private static List<MethodInfo> _GetHandlers(Type type)
+	{
+		List<MethodInfo> handlers = new List<MethodInfo>();
+		for (; type != null && type != typeof(DialogBase) && type != typeof(MonoBehaviour); type = type.BaseType)
+		{
+			foreach (MethodInfo method in type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				ParameterInfo[] parameters = method.GetParameters();
+				if (parameters.Length == 1 && parameters[0].ParameterType == typeof(ButtonManager))
+				{
+					handlers.Add(method);
+				}
+			}
+		}
+		return handlers;
+	}
+
+	private static Dictionary<short, System.Reflection.Emit.OpCode> s_OpCodes;
+
+	/// <summary>The strings the button handlers of type compare with (a string loaded right before a string equality).</summary>
+	private static List<string> _GetButtonNames(Type type)
+	{
+		if (s_OpCodes == null)
+		{
+			s_OpCodes = new Dictionary<short, System.Reflection.Emit.OpCode>();
+			foreach (FieldInfo field in typeof(System.Reflection.Emit.OpCodes).GetFields(BindingFlags.Public | BindingFlags.Static))
+			{
+				System.Reflection.Emit.OpCode code = (System.Reflection.Emit.OpCode)field.GetValue(null);
+				s_OpCodes[code.Value] = code;
+			}
+		}
+		List<string> names = new List<string>();
+		foreach (MethodInfo method in _GetHandlers(type))
+		{
+			MethodBody body = method.GetMethodBody();
+			byte[] il = body == null ? null : body.GetILAsByteArray();
+			string loaded = null;
+			for (int i = 0; il != null && i < il.Length;)
+			{
+				short value = il[i] == 0xFE ? (short)(0xFE00 | il[i + 1]) : il[i];
+				System.Reflection.Emit.OpCode code = s_OpCodes[value];
+				int at = i + code.Size;
+				string next = null;
+				if (code == System.Reflection.Emit.OpCodes.Ldstr)
+				{
+					next = method.Module.ResolveString(BitConverter.ToInt32(il, at));
+				}
+				else if (loaded != null && (code == System.Reflection.Emit.OpCodes.Call || code == System.Reflection.Emit.OpCodes.Callvirt))
+				{
+					MethodBase called = method.Module.ResolveMethod(BitConverter.ToInt32(il, at));
+					if (called.DeclaringType == typeof(string) && (called.Name == "op_Equality" || called.Name == "Equals") && !names.Contains(loaded))
+					{
+						names.Add(loaded);
+					}
+				}
+				loaded = next;
+				i = at + _OperandSize(code, il, at);
+			}
+		}
+		return names;
+	}
+
+	private static int _OperandSize(System.Reflection.Emit.OpCode code, byte[] il, int at)
+	{
+		switch (code.OperandType)
+		{
+		case System.Reflection.Emit.OperandType.InlineNone:
+			return 0;
+		case System.Reflection.Emit.OperandType.ShortInlineBrTarget:
+		case System.Reflection.Emit.OperandType.ShortInlineI:
+		case System.Reflection.Emit.OperandType.ShortInlineVar:
+			return 1;
+		case System.Reflection.Emit.OperandType.InlineVar:
+			return 2;
+		case System.Reflection.Emit.OperandType.InlineI8:
+		case System.Reflection.Emit.OperandType.InlineR:
+			return 8;
+		case System.Reflection.Emit.OperandType.InlineSwitch:
+			return 4 + 4 * BitConverter.ToInt32(il, at);
+		default:
+			return 4;
+		}
 	}
 
 	#endregion

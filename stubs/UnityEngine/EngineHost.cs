@@ -75,6 +75,12 @@ namespace UnityEngine
 			Input.Queue(screenPos, phase);
 		}
 
+		/// <summary>Gives the open touch keyboard its text and closes it; false when none is open.</summary>
+		public static bool Type(string text)
+		{
+			return TouchScreenKeyboard.Type(text);
+		}
+
 		public static void Tap(Vector2 screenPos)
 		{
 			Input.Queue(screenPos, TouchPhase.Began);

@@ -139,9 +139,11 @@ namespace UnityEngine
 		Default = 0
 	}
 
-	// No on-screen keyboard here: it opens with its text and is done at once.
+	// The on-screen keyboard: it opens with its text and stays open until the host types into it (EngineHost.Type).
 	public class TouchScreenKeyboard
 	{
+		internal static TouchScreenKeyboard s_Open;
+
 		public string text { get; set; }
 		public bool done { get; private set; }
 
@@ -149,8 +151,21 @@ namespace UnityEngine
 		{
 			TouchScreenKeyboard k = new TouchScreenKeyboard();
 			k.text = text;
-			k.done = true;
+			s_Open = k;
 			return k;
+		}
+
+		internal static bool Type(string text)
+		{
+			TouchScreenKeyboard k = s_Open;
+			if (k == null)
+			{
+				return false;
+			}
+			s_Open = null;
+			k.text = text;
+			k.done = true;
+			return true;
 		}
 	}
 }
