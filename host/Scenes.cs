@@ -217,6 +217,17 @@ namespace Host
 			AddIcon(Child(controller.m_OrderLineButton, "Icon", Vector3.zero));
 			controller.m_PresentIcon = AddUIButton(controller, "PresentBox", new Vector3(480f, -110f, 0f));
 			controller.m_LikeButton = AddUIButton(controller, "LikeButton", new Vector3(480f, 20f, 0f));
+			// --- Island screen buttons of the ways in (issue 23): settings, the ruby icon (the premium store), the
+			// share icon (screenshot) and the exchange button (its tap goes to ExchangeButtonManager.OnTap).
+			controller.m_ConfigButton = AddUIButton(controller, "ConfigButton", new Vector3(-480f, 240f, 0f));
+			controller.m_RubyIcon = AddUIButton(controller, "RubyIcon", new Vector3(-200f, 260f, 0f)).AddComponent<Animation>();
+			controller.m_ShareIcon = AddUIButton(controller, "ShareIcon", new Vector3(340f, -240f, 0f));
+			GameObject exchangeButton = AddUIButton(controller, "ExchangeButton", new Vector3(-480f, -110f, 0f));
+			ExchangeButtonManager exchange = exchangeButton.AddComponent<ExchangeButtonManager>();
+			Set(exchange, "m_BoxCollider", exchangeButton.GetComponent<BoxCollider>());
+			exchangeButton.GetComponent<ButtonManager>().CallBackClass = exchangeButton;
+			Set(exchangeButton.GetComponent<ButtonManager>(), "m_ReleasedMethod", "OnTap");
+			// --- end of the issue 23 block
 			JalrizoChatDialog chat = Child(ui, "JalrizoChatDialog", Vector3.zero).AddComponent<JalrizoChatDialog>();
 			chat.m_SlotPrefab_MyTexts = new List<GameObject> { Child(prefabs, "ChatMyText", Vector3.zero) };
 			chat.m_SlotPrefab_OtherTexts = new List<GameObject> { Child(prefabs, "ChatOtherText", Vector3.zero) };

@@ -342,6 +342,14 @@ public partial class GameController : MonoBehaviour
                 {
                     Debug.LogError(e);
                 }
+                try
+                {
+                    OpenLogInBonus();
+                }
+                catch (System.Exception e)
+                {
+                    Debug.LogError(e);
+                }
 
 
 

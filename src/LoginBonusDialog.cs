@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// The daily login bonus (opened by name "DialogLoginBonus" once the server's list has come,
-/// m_LoginBonusModel): today's present is shown; it is in the present box.
+/// m_LoginBonusModel): today's present is shown (DialogAddLoginBonus); it is in the present box.
 /// </summary>
 public class LoginBonusDialog : DialogBase
 {
@@ -23,9 +23,25 @@ public class LoginBonusDialog : DialogBase
 		m_MessageText.SetTextByKeyString("LOGINBONUS_TEXT", true);
 	}
 
+	/// <summary>Today's present pops up over the bonus (the bonus comes back when it closes).</summary>
+	protected override void FinishOpen()
+	{
+		AddLoginBonusDialog present = UIController.GetDialog<AddLoginBonusDialog>("DialogAddLoginBonus");
+		present.m_LoginBonusModel = m_LoginBonusModel;
+		present.m_IconSpriteIndex = (int)ItemType.ITEM;
+		UIController.OpenDialog("DialogAddLoginBonus");
+	}
+
 	protected override void Opened()
 	{
 		CheckTouch();
+	}
+
+	/// <summary>Then the news (which lets the tutorials go on).</summary>
+	protected override void FinishClose()
+	{
+		base.FinishClose();
+		WebRequest.sInstance.OpenNewsDialogCoroutine(m_LoginBonusModel.latestNewsId);
 	}
 
 	public override void ButtonReleased(ButtonManager iButton)

@@ -792,6 +792,12 @@ public partial class TouchController : MonoBehaviour
 			return;
 		}
 		Vector3 uiPos = m_UICamera != null ? m_UICamera.ScreenToWorldPoint(new Vector3(screenPos.x, screenPos.y, 0f)) : Vector3.zero;
+		// A facility deco's finished items are taken by a tap.
+		FacilityDecoMain facilityDeco = hitObj.GetComponent<FacilityDecoMain>();
+		if (facilityDeco != null && facilityDeco.OnTap())
+		{
+			return;
+		}
 		ProcessingFacilityManager facility = hitObj.GetComponent<ProcessingFacilityManager>();
 		if (facility != null)
 		{

@@ -528,6 +528,10 @@ public partial class UIController
 		{
 			WebRequest.sInstance.AddLikeCount(FriendIslandController.GetFriendUserId(), () => SetAlreadyLike(true));
 		}
+		else
+		{
+			_IslandButtonReleased(button);
+		}
 	}
 
 	/// <summary>On a friend's island: whether its owner is a friend already (the friend button shows it).</summary>

@@ -359,6 +359,9 @@ namespace GameServer
 			model["birthday"] = u.birthday;
 			model["age"] = Age(u);
 			model["isUnlocked"] = u.chargeLimitUnlocked;
+			// The monthly purchase limit of a minor's age (UserAgeMyModel.chargeLimit), none for a grown-up.
+			int age = Age(u);
+			model["chargeLimit"] = age < 0 || age >= 20 ? 0 : (age < 16 ? 5000 : 10000);
 			return model;
 		}
 

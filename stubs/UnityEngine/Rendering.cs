@@ -270,6 +270,11 @@ namespace UnityEngine
 		{
 		}
 
+		// Reads the screen into the texture: nothing is drawn here, so the texture stays blank.
+		public void ReadPixels(Rect source, int destX, int destY)
+		{
+		}
+
 		public void Apply(bool updateMipmaps)
 		{
 		}

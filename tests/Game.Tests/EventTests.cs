@@ -226,6 +226,7 @@ public class EventTests : IDisposable
 		StepUntil(IslandSwitchScene.IslandLoaded);
 		// The island's start has applied the server's parameters (EventController.SetServerEventParameters).
 		StepUntil(() => EventController.m_is_received_jalrizo_coin_api);
+		LoginBonusTests.CloseStartDialogs();
 		PlayerController.SetLevel(level);
 		return PlayerController.GetUserId();
 	}
@@ -482,8 +483,7 @@ public class EventTests : IDisposable
 		Vector3 screen = GameController.sInstance.m_MainCamera.WorldToScreenPoint(hidden.transform.position);
 		EngineHost.Tap(new Vector2(screen.x, screen.y));
 		StepUntil(() => controller.GetModel()[0].seeks[0].remainingCount == 0);
-		Assert.Single(m_Server.store.Get(userId).presents);
-		Assert.Equal((int)ItemList.CORN, m_Server.store.Get(userId).presents[0].itemId);
+		Assert.Single(m_Server.store.Get(userId).presents, p => p.message == "hide and seek" && p.itemId == (int)ItemList.CORN);
 		Assert.True(UIController.sInstance.m_PresentIcon.activeSelf);
 
 		// No other cat comes out on this island.

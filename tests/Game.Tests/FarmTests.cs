@@ -115,7 +115,7 @@ public class FarmTests : IDisposable
 
 		EngineHost.LoadScene(Scenes.SWITCH_ISLAND);
 		StepUntil(() => UnityEngine.Object.FindObjectOfType<FriendIslandSwitch>() == null && GameController.sInstance != null && SaveDataManager.LoadFinishFlag);
-		EngineHost.Step(5);
+		LoginBonusTests.CloseStartDialogs();
 		// The caution that rises from a spot of the island, as the scene's prefab holds it.
 		TouchController.sInstance.m_FieldCautionText = Prefab("FieldCautionText", typeof(FieldText));
 	}
@@ -273,7 +273,7 @@ public class FarmTests : IDisposable
 		GameController.SaveAll();
 		EngineHost.LoadScene(Scenes.SWITCH_ISLAND);
 		StepUntil(() => UnityEngine.Object.FindObjectOfType<FriendIslandSwitch>() == null && GameController.sInstance != null && SaveDataManager.LoadFinishFlag);
-		EngineHost.Step(5);
+		LoginBonusTests.CloseStartDialogs();
 
 		// They go on from where they were.
 		tree = GameController.sInstance.m_ValuableTreeBox.GetComponentInChildren<TreeManager>();

@@ -119,7 +119,7 @@ public class IslandEditTests : IDisposable
 
 		EngineHost.LoadScene(Scenes.SWITCH_ISLAND);
 		StepUntil(IslandLoaded);
-		EngineHost.Step(5);
+		LoginBonusTests.CloseStartDialogs();
 		// The caution that rises from a spot of the island, as the scene's prefab holds it.
 		TouchController.sInstance.m_FieldCautionText = Prefab("FieldCautionText", typeof(FieldText));
 	}
@@ -240,7 +240,7 @@ public class IslandEditTests : IDisposable
 		Assert.True(saved.turn);
 		EngineHost.LoadScene(Scenes.SWITCH_ISLAND);
 		StepUntil(IslandLoaded);
-		EngineHost.Step(5);
+		LoginBonusTests.CloseStartDialogs();
 		ObjectManager rebuilt = GameController.sInstance.ObjectList.Find(c => c != null && c.m_Item == ItemList.WHITEBENCH);
 		Assert.Equal(to, rebuilt.m_Coord);
 		Assert.True(rebuilt.HasTurned);

@@ -46,7 +46,7 @@ public class IslandUITests : IDisposable
 	}
 
 	/// <summary>A new device makes its account and starts on its first island, the way the island switch starts it.</summary>
-	private static void StartIsland()
+	internal static void StartIsland()
 	{
 		EngineHost.Reset();
 		SaveDataManager.SetFriendSaveData(false);
@@ -85,6 +85,7 @@ public class IslandUITests : IDisposable
 	public void ShopIconOpensTheShop_WhereANewCatIsBoughtAndComesByBalloon()
 	{
 		StartIsland();
+		LoginBonusTests.CloseStartDialogs();
 		Vector3 icon = UIController.sInstance.m_UICamera.WorldToScreenPoint(UIController.sInstance.m_ShopIcon.transform.position);
 		EngineHost.Tap(new Vector2(icon.x, icon.y));
 		EngineHost.Step(3);

@@ -90,6 +90,7 @@ public class MissionTests : IDisposable
 
 		EngineHost.LoadScene(Scenes.SWITCH_ISLAND);
 		StepUntil(() => UnityEngine.Object.FindObjectOfType<FriendIslandSwitch>() == null && GameController.sInstance != null && SaveDataManager.LoadFinishFlag);
+		LoginBonusTests.CloseStartDialogs();
 		if (serverLevel >= 10)
 		{
 			StepUntil(() => FunctionController.I.IsFunctionUnlocked(FunctionType.MISSION));

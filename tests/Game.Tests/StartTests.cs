@@ -113,6 +113,7 @@ public class StartTests : IDisposable
 
 		// The story goes on tap by tap; then the island wakes under the fall and the title goes.
 		StepUntil(IslandStarted, new Vector2(10f, 10f));
+		LoginBonusTests.CloseStartDialogs();
 		Assert.Null(GameObject.Find("AgreementDialog"));
 		Assert.Null(GameObject.Find("Opening"));
 		Assert.Same(GameController.sInstance, UnityEngine.Object.FindObjectOfType<GameController>());

@@ -81,6 +81,7 @@ public class TravelerTests : IDisposable
 
 		EngineHost.LoadScene(IslandSwitchScene.SWITCH);
 		StepUntil(IslandSwitchScene.IslandLoaded);
+		LoginBonusTests.CloseStartDialogs();
 	}
 
 	private static Character MyTraveler()
