@@ -63,7 +63,8 @@ namespace Host
 		{
 			GameObject boot = new GameObject("Boot");
 			AddServices(boot);
-			Camera camera = AddCamera("TitleCamera", TITLE_ORIGIN + new Vector3(0f, 0f, -10f), 5f);
+			// Far back: the dialogs the terms open stand at the depths DialogManager gives them (hundreds of units).
+			Camera camera = AddCamera("TitleCamera", TITLE_ORIGIN + new Vector3(0f, 0f, -1000f), 5f);
 			GameObject prefabs = Child(null, "Prefabs", TITLE_ORIGIN);
 			prefabs.SetActive(false);
 

@@ -11,7 +11,7 @@ using UnityEngine;
 /// </summary>
 public class PresentBoxDialog : DialogBase
 {
-	private const float ROW_HEIGHT = 1.2f;
+	private const float ROW_HEIGHT = 60f;
 
 	/// <summary>The row each present is shown in (kept hidden; a copy is made for each present).</summary>
 	public PresentBoxItem m_ItemPrefab;

@@ -11,7 +11,7 @@ using Xunit;
 /// The settings and the gates before spending, against the game-server stand-in on this machine (Credentials'
 /// LOCAL entry): the settings dialog's spending stopper and password lock, kept by the server, and the lock's
 /// password check; the times-table gate before the premium-currency store (whose billing never pays here), and
-/// the birthday the age gate keeps. The player types into a keyboard by the text it holds when it opens.
+/// the birthday the age gate keeps. The player taps the dialogs' buttons and types on the touch keyboard.
 /// </summary>
 public class SettingsTests : IDisposable
 {
@@ -30,6 +30,7 @@ public class SettingsTests : IDisposable
 		GameObject cameraObject = new GameObject("UICamera");
 		Camera camera = cameraObject.AddComponent<Camera>();
 		camera.orthographicSize = 320f;
+		cameraObject.transform.position = new Vector3(0f, 0f, -1000f);
 		GameObject ui = new GameObject("UIRoot");
 		ui.AddComponent<DialogManager>();
 		ui.AddComponent<BackGroundAnimation>();
@@ -85,24 +86,44 @@ public class SettingsTests : IDisposable
 		return dialog;
 	}
 
-	/// <summary>A tap on the dialog's button of that name.</summary>
+	/// <summary>A tap on the screen where the dialog's button of that name shows.</summary>
 	private static void Press(DialogBase dialog, string button)
 	{
-		dialog.ButtonReleased(new GameObject(button).AddComponent<ButtonManager>());
-		EngineHost.Step(2);
+		foreach (ButtonManager part in dialog.GetComponentsInChildren<ButtonManager>())
+		{
+			if (part.name == button)
+			{
+				Vector3 screen = UIController.sInstance.m_UICamera.WorldToScreenPoint(part.transform.position);
+				EngineHost.Tap(new Vector2(screen.x, screen.y));
+				EngineHost.Step(2);
+				return;
+			}
+		}
+		Assert.Fail("no button " + button);
 	}
 
-	/// <summary>Types text into the keyboard that the button opens.</summary>
+	/// <summary>Types text on the touch keyboard that the button opens.</summary>
 	private static void Type(DialogBase dialog, string button, Keyboard keyboard, string text)
 	{
-		keyboard.InputText = text;
 		Press(dialog, button);
+		Assert.True(EngineHost.Type(text));
+		EngineHost.Step(2);
+		Assert.Equal(text, keyboard.GetText());
 	}
 
 	private static string OkMessage()
 	{
 		OkDialog ok = UIController.GetDialog<OkDialog>("DialogOk");
 		return ok.gameObject.activeSelf ? ok.Text.text : null;
+	}
+
+	/// <summary>Closes the message by its button.</summary>
+	private static void CloseOk()
+	{
+		OkDialog ok = UIController.GetDialog<OkDialog>("DialogOk");
+		StepUntil(() => ok.GetState() == PanelState.OPENED);
+		Press(ok, "CloseButton");
+		StepUntil(() => !ok.gameObject.activeSelf);
 	}
 
 	/// <summary>The settings dialog, its switches marked with what they switch as its prefab has them.</summary>
@@ -153,6 +174,7 @@ public class SettingsTests : IDisposable
 		StepUntil(() => OkMessage() != null);
 		Assert.Equal(GameString.GetString("SAFETY_ERROR_PASSWORD_COMPARE"), OkMessage());
 		Assert.False(unlocked);
+		CloseOk();
 		Type(password, "InputPassword", password.m_Password, "4321");
 		Press(password, "OKButton");
 		StepUntil(() => unlocked);
@@ -171,6 +193,7 @@ public class SettingsTests : IDisposable
 		StepUntil(() => OkMessage() != null);
 		Assert.Equal(GameString.GetString("OPTION_SAFETY_PASSERROR", false, true), OkMessage());
 		Assert.False(config.m_SecurityOnMessage.activeSelf);
+		CloseOk();
 		Press(config, "BackButton");
 		Assert.False(config.m_SecurityButton.m_IsOn);
 		Assert.False(PrefsAccessor.GetUseSecurity());
@@ -201,8 +224,9 @@ public class SettingsTests : IDisposable
 		Assert.False(gate.gameObject.activeSelf);
 		Assert.NotEmpty(store.ItemList.goldItems);
 
-		// Buying a pack: no store takes the payment, so the player is told and gets no currency.
-		Press(store, "Button_ruby01");
+		// Buying a pack (its button is named by the pack): no store takes the payment, so the player is told and
+		// gets no currency.
+		store.ButtonReleased(new GameObject("Button_ruby01").AddComponent<ButtonManager>());
 		StepUntil(() => OkMessage() != null);
 		Assert.Equal(GameString.GetString("PURCHASE_FAILURE", false, true), OkMessage());
 		StepUntilNoRequest();
@@ -231,6 +255,7 @@ public class SettingsTests : IDisposable
 		Assert.Equal(GameString.GetString("TUTORIAL_AGE_ERROR", false, true), OkMessage());
 		Assert.Null(m_Server.store.Get(m_UserId).birthday);
 		Assert.True(birth.gameObject.activeSelf);
+		CloseOk();
 
 		// A real birthday is kept, and the dialog closes.
 		Type(birth, "InputYear", birth.m_BirthYear, "2000");
