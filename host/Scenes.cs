@@ -229,6 +229,7 @@ namespace Host
 			FishingPopup baitPopup = AddBaitPopup(ui, prefabs);
 			AddShopOrderDialog(prefabs);
 			AddTutorialAnimes(prefabs);
+			AddLevelUpDialog(prefabs);
 			List<Component> parts = new List<Component>(ui.GetComponents<MonoBehaviour>());
 			parts.Add(chat);
 			parts.Add(Child(controller.m_DefaultUI, "UIUpgradeEvent", Vector3.zero).AddComponent<UpgradeEventUIManager>());
@@ -800,6 +801,42 @@ namespace Host
 				UIController.MakePlaceholder(template.AddComponent(type));
 				EngineHost.RegisterPrefab(name, template);
 			}
+		}
+
+		/// <summary>
+		/// The level-up dialog's prefab (Resources/Dialog/DialogLevelUp): the animal box and the six unlock slots (in
+		/// one row the dialog moves) with the parts it sets by name; its other fields are filled as UIController fills
+		/// a placeholder.
+		/// </summary>
+		private static void AddLevelUpDialog(GameObject prefabs)
+		{
+			GameObject template = Child(prefabs, "DialogLevelUp", Vector3.zero);
+			LvUpDialog dialog = template.AddComponent<LvUpDialog>();
+			dialog.m_AnimalBox = AddLevelUpSlot(template, "AnimalBox", "MainItem", "SubItem_0", "SubItem_1").transform;
+			GameObject row = Child(template, "UnlockItems", Vector3.zero);
+			dialog.m_UnlockItemList = new Transform[6];
+			for (int i = 0; i < dialog.m_UnlockItemList.Length; i++)
+			{
+				dialog.m_UnlockItemList[i] = AddLevelUpSlot(row, "UnlockItem" + i, "Item").transform;
+			}
+			UIController.MakePlaceholder(dialog);
+			EngineHost.RegisterPrefab("Dialog/DialogLevelUp", template);
+		}
+
+		private static GameObject AddLevelUpSlot(GameObject parent, string name, params string[] icons)
+		{
+			GameObject slot = Child(parent, name, Vector3.zero);
+			foreach (string icon in icons)
+			{
+				AddIcon(Child(slot, icon, Vector3.zero));
+			}
+			foreach (string text in new string[] { "Name", "Name_r" })
+			{
+				AddText(slot, text, Vector3.zero).m_TextMesh = slot.transform.Find(text).gameObject.AddComponent<TextMesh>();
+			}
+			Child(slot, "New", Vector3.zero);
+			Child(slot, "BackLight", Vector3.zero);
+			return slot;
 		}
 
 		private static GameObject AddIcon(GameObject icon)

@@ -391,6 +391,19 @@ public partial class UIController : MonoBehaviour
 		}
 	}
 
+	private static Transform _GetPrefabBox(Transform parent)
+	{
+		Transform box = parent.Find(PREFAB_BOX);
+		if (box == null)
+		{
+			box = new GameObject(PREFAB_BOX).transform;
+			box.parent = parent;
+			box.localPosition = Vector3.zero;
+			box.gameObject.SetActive(false);
+		}
+		return box;
+	}
+
 	/// <summary>An array the code made at its size (its prefab's entries): each empty entry a blank child.</summary>
 	private static void _FillElements(Array array, FieldInfo field, Transform parent, int depth)
 	{
@@ -420,6 +433,11 @@ public partial class UIController : MonoBehaviour
 		if (type == typeof(GameObject) || type == typeof(Transform) || (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract))
 		{
 			GameObject child = new GameObject(name);
+			if (field.Name.IndexOf("Prefab", StringComparison.OrdinalIgnoreCase) >= 0)
+			{
+				// A prefab is no part of the screen: it waits in a hidden box, active itself, as its copies start.
+				parent = _GetPrefabBox(parent);
+			}
 			child.transform.parent = parent;
 			child.transform.localPosition = Vector3.zero;
 			if (type == typeof(GameObject))
@@ -441,6 +459,12 @@ public partial class UIController : MonoBehaviour
 				((Keyboard)made).info = new Keyboard.OpenInfo();
 				((Keyboard)made).info.text_length_max = TEXT_FIELD_MAX_LENGTH;
 				new GameObject("Text").AddComponent<TextMesh>().transform.parent = child.transform;
+			}
+			else if (made is MonoBehaviour && depth < 2 && field.Name.IndexOf("Prefab", StringComparison.OrdinalIgnoreCase) >= 0)
+			{
+				// A list row's prefab: its own parts and buttons, as the prefab holds them.
+				_FillFields(made, child.transform, depth + 1);
+				_MakeRowButtons((MonoBehaviour)made);
 			}
 			return made;
 		}
@@ -472,6 +496,7 @@ public partial class UIController : MonoBehaviour
 
 	#region Placeholder buttons
 
+	private const string PREFAB_BOX = "Prefabs";
 	/// <summary>The longest text a placeholder text field keeps (its prefab would say).</summary>
 	private const int TEXT_FIELD_MAX_LENGTH = 256;
 	/// <summary>A placeholder button's size and the spacing of the spots they are laid out on, in screen pixels.</summary>
@@ -492,11 +517,7 @@ public partial class UIController : MonoBehaviour
 	/// </summary>
 	private static void _MakeButtons(Component dialog)
 	{
-		float unit = 1f;
-		if (sInstance != null && sInstance.m_UICamera != null)
-		{
-			unit = sInstance.m_UICamera.orthographicSize * 2f / Screen.height;
-		}
+		float unit = _GetUnit();
 		int spot = 0;
 		List<GameObject> buttons = new List<GameObject>();
 		foreach (string name in _GetButtonNames(dialog.GetType()))
@@ -513,6 +534,11 @@ public partial class UIController : MonoBehaviour
 				{
 					buttons.Add(obj);
 				}
+				if (obj != null && field.FieldType == typeof(Transform) && obj.GetComponent<Animation>() == null)
+				{
+					// A button kept as a transform is one the dialog moves and animates (its clips are art).
+					obj.AddComponent<Animation>();
+				}
 			}
 		}
 		foreach (MonoBehaviour part in dialog.GetComponentsInChildren<MonoBehaviour>(true))
@@ -528,15 +554,7 @@ public partial class UIController : MonoBehaviour
 				buttons.Add(part.gameObject);
 				continue;
 			}
-			for (int i = 0; i < names.Count; i++)
-			{
-				GameObject row = _FindOrMakeChild(part.transform, names[i]);
-				if (row.transform.localPosition == Vector3.zero && row.GetComponent<Collider>() == null)
-				{
-					row.transform.localPosition = new Vector3(SPOT_STEP_X * unit * (i + 1), 0f, 0f);
-				}
-				_AddButton(row, part.gameObject, unit);
-			}
+			_MakeRowButtons(part);
 		}
 		foreach (GameObject button in buttons)
 		{
@@ -564,6 +582,32 @@ public partial class UIController : MonoBehaviour
 		}
 	}
 
+	/// <summary>The buttons a list row's handlers compare names with, one under another below the row.</summary>
+	private static void _MakeRowButtons(MonoBehaviour row)
+	{
+		float unit = _GetUnit();
+		List<string> names = _GetButtonNames(row.GetType());
+		for (int i = 0; i < names.Count; i++)
+		{
+			GameObject button = _FindOrMakeChild(row.transform, names[i]);
+			if (button.GetComponent<Collider>() == null && button.transform.localPosition == Vector3.zero)
+			{
+				button.transform.localPosition = new Vector3(0f, -SPOT_STEP_Y * unit * (i + 1), -unit);
+			}
+			_AddButton(button, row.gameObject, unit);
+		}
+	}
+
+	/// <summary>World units of a screen pixel on the UI's camera.</summary>
+	private static float _GetUnit()
+	{
+		if (sInstance != null && sInstance.m_UICamera != null)
+		{
+			return sInstance.m_UICamera.orthographicSize * 2f / Screen.height;
+		}
+		return 1f;
+	}
+
 	private static void _AddButton(GameObject obj, GameObject callBack, float unit)
 	{
 		if (obj.GetComponent<Collider>() == null)
@@ -578,11 +622,7 @@ public partial class UIController : MonoBehaviour
 
 	private static BoxCollider _AddCollider(GameObject obj)
 	{
-		float unit = 1f;
-		if (sInstance != null && sInstance.m_UICamera != null)
-		{
-			unit = sInstance.m_UICamera.orthographicSize * 2f / Screen.height;
-		}
+		float unit = _GetUnit();
 		BoxCollider collider = obj.AddComponent<BoxCollider>();
 		collider.size = new Vector3(BUTTON_WIDTH * unit, BUTTON_HEIGHT * unit, unit);
 		return collider;
