@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -12,8 +13,11 @@ public class AmuseBuildingManager : MonoBehaviour
 {
 	[SerializeField]
 	private AmuseAdBalloonManager m_AdBalloon;
+	/// <summary>The accessory shop's screen: the accessories on sale offered one by one.</summary>
+	public const string SHOP_DIALOG_NAME = "DialogAccessorySpeech";
+
 	[SerializeField]
-	private string m_DialogName = "DialogAccessoryShop";
+	private string m_DialogName = SHOP_DIALOG_NAME;
 
 	private ObjectManager m_ObjectManager;
 	private bool m_Placing = false;
@@ -53,6 +57,34 @@ public class AmuseBuildingManager : MonoBehaviour
 
 	public void OnTap()
 	{
-		UIController.OpenDialog(m_DialogName);
+		OpenShop(m_DialogName);
+	}
+
+	/// <summary>
+	/// Opens the accessory shop's screen with the accessories on sale (AccessoryManager's sales lists), one by one;
+	/// nothing opens while none is on sale.
+	/// </summary>
+	public static void OpenShop(string dialogName)
+	{
+		AccessoryManager manager = EL_Singleton<AccessoryManager>.GetInstance();
+		AccessoryManager.SalesList sales = manager.m_SalesList;
+		List<WearAccessoryInfo> list = new List<WearAccessoryInfo>();
+		foreach (List<string> names in new List<string>[] { sales.Head, sales.Eye, sales.Mouth, sales.BodyUp, sales.BodyDown })
+		{
+			foreach (string name in names)
+			{
+				ResourceRequest request = manager.GetWearAccessoryInfo(GameController.GetItemNameByName(name));
+				if (request != null && request.asset is WearAccessoryInfo)
+				{
+					list.Add((WearAccessoryInfo)request.asset);
+				}
+			}
+		}
+		if (list.Count == 0)
+		{
+			return;
+		}
+		UIController.GetDialog<AccessorySpeechDialog>(dialogName).SetUp(list, delegate { }, delegate { }, delegate { });
+		UIController.OpenDialog(dialogName);
 	}
 }

@@ -393,7 +393,7 @@ public partial class UIController
 
 	public void OpenAccessoryShopDialogAfterClose(string dialogName)
 	{
-		_CloseDialog(dialogName, () => _OpenDialog("DialogAccessoryShop", false), false);
+		_CloseDialog(dialogName, () => AmuseBuildingManager.OpenShop(AmuseBuildingManager.SHOP_DIALOG_NAME), false);
 	}
 
 	public static void OpenShopAkindoCDPDialog(ItemList item, CustomDecoPartsObject cdp)
