@@ -56,6 +56,7 @@ namespace Host
 					Console.WriteLine("commands: frames N | tap X Y | dump | quit");
 				}
 			}
+			EngineHost.Quit();
 			PlayerPrefs.Save();
 			server.Stop();
 			return 0;

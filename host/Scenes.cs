@@ -256,6 +256,8 @@ namespace Host
 				scene[type] = new GameObject(type.Name).AddComponent(type);
 			}
 			GetComponent<CatController>(scene).characterPrefab = cat;
+			// The shop's clerk, who waits by the boxed shop until it opens, is one of the island's cats.
+			GetComponent<OrderShopPositionManager>(scene).m_waitCharaPrefab = cat;
 			AddOrderLine(GetComponent<OrderShopPositionManager>(scene), GetComponent<ShopLineManager>(scene), prefabs);
 			// The ship comes in and sails with its own animation.
 			GetComponent<ShipController>(scene).gameObject.AddComponent<Animation>();
@@ -725,6 +727,26 @@ namespace Host
 			line.m_AllCats = new List<OrderIsland1CatManager>();
 			line.m_WaitCats = new List<OrderIsland1CatManager>();
 			line.m_VisitCats = new List<OrderIsland1CatManager>();
+			// The open shop's looks, one a shop level: a blank decoration each, and the counter's sprite by name.
+			for (int i = 0; i < shop.m_OptionParts.Length; i++)
+			{
+				shop.m_OptionParts[i] = Child(shop.gameObject, "Option" + i, Vector3.zero);
+			}
+			string[] textures = new string[shop.m_OptionParts.Length];
+			List<exAtlas.Element> elements = new List<exAtlas.Element>();
+			for (int i = 0; i < textures.Length; i++)
+			{
+				textures[i] = "shop_" + i;
+				elements.Add(new exAtlas.Element() { name = textures[i], coords = new Rect(0f, 0f, 1f, 1f), width = 1f, height = 1f });
+			}
+			Set(shop, "m_TextureName", textures);
+			exAtlas atlas = ScriptableObject.CreateInstance<exAtlas>();
+			atlas.elements = elements.ToArray();
+			if (shop.m_ThisSprite == null)
+			{
+				shop.m_ThisSprite = Child(shop.gameObject, "ThisSprite", Vector3.zero).AddComponent<exSprite>();
+			}
+			shop.m_ThisSprite.SetSprite(atlas, 0);
 		}
 
 		/// <summary>

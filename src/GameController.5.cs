@@ -686,12 +686,27 @@ public partial class GameController : MonoBehaviour
 		{
 			save.m_commonData.eventCurrency = EventController.GetNewEventCurrencyModel();
 		}
+		SaveDataModel_2.ShopLevelData shop = new SaveDataModel_2.ShopLevelData();
+		shop.maxLevel = ShopLevelController.GetMaxShopLevel();
+		shop.opened = ShopLevelController.IsOpened();
+		shop.totalExp = ShopLevelController.GetTotalExpByOrder();
+		foreach (KeyValuePair<ItemList, int> pair in ShopLevelController.GetYetCountItems())
+		{
+			shop.yetCount[pair.Key.ToString()] = pair.Value;
+		}
+		save.m_commonData.shopLevel = shop;
 		SaveDataModel_2.UserData user = save.m_commonData.user;
 		user.level = PlayerController.GetLevel();
 		user.exp = PlayerController.sInstance.m_Experience;
 		user.money = PlayerController.sInstance.m_Money;
 		user.items = (int[])PlayerController.sInstance.m_ItemCount.Clone();
 		SaveDataManager.Save();
+	}
+
+	/// <summary>Quitting keeps what the player has got: the island and the player's state are saved.</summary>
+	private void OnApplicationQuit()
+	{
+		SaveAll();
 	}
 
 	/// <summary>The save's entry of a built object (its front cell and item), or null.</summary>
@@ -796,14 +811,30 @@ public partial class GameController : MonoBehaviour
 			EventController.SetNewEventCurrencyModel(save.m_commonData.eventCurrency);
 		}
 		SaveDataModel_2.UserData user = save.m_commonData.user;
-		if (user.items != null && !FriendIslandController.In())
+		if (!FriendIslandController.In())
 		{
 			PlayerController.SetLevel(user.level);
 			PlayerController.SetExperience(user.exp);
 			PlayerController.SetDummyExperience(user.exp);
 			PlayerController.SetMoney(user.money);
 			PlayerController.SetDummyMoney(user.money, false);
-			PlayerController.SetItemCount(user.items);
+			if (user.items != null)
+			{
+				PlayerController.SetItemCount(user.items);
+			}
+			SaveDataModel_2.ShopLevelData shop = save.m_commonData.shopLevel;
+			if (shop == null)
+			{
+				ShopLevelController.Initialize();
+			}
+			else
+			{
+				ShopLevelController.Initialize(shop.maxLevel, shop.opened, shop.totalExp, null, shop.yetCount);
+				if (PlayerController.sInstance.IsFirstMap())
+				{
+					OrderShopPositionManager.sInstance.SetShop(true);
+				}
+			}
 		}
 		PlayerController.SetAllCatCount(save.GetIslandData(PlayerController.sInstance.GetMapType()).drarivan.total);
 		// The trees built growing from the save join the growing trees, and a cat goes on watering them.

@@ -19,8 +19,8 @@ public class SaveDataModel_2
 	public class UserData
 	{
 		public MAP_TYPE curMap = MAP_TYPE.FIRST_MAP;
-		/// <summary>The player's level, experience, coins and item counts (PlayerController); items is null until the first save.</summary>
-		public int level;
+		/// <summary>The player's level, experience, coins and item counts (PlayerController); a new player starts at level 1; items is null until the first save.</summary>
+		public int level = 1;
 		public int exp;
 		public long money;
 		public int[] items;
@@ -50,6 +50,18 @@ public class SaveDataModel_2
 		public FacilityBuildModel facilityBuild = new FacilityBuildModel();
 		/// <summary>The event currencies (EventController.GetNewEventCurrencyModel / SetNewEventCurrencyModel).</summary>
 		public NewEventCurrencyModel eventCurrency = new NewEventCurrencyModel();
+		/// <summary>The order shop's level state (ShopLevelController.Initialize); null until the first save.</summary>
+		public ShopLevelData shopLevel;
+	}
+
+	/// <summary>What ShopLevelController.Initialize takes back: the highest level, whether the shop is open, the experience from orders and the items still owed by name.</summary>
+	[Serializable]
+	public class ShopLevelData
+	{
+		public int maxLevel;
+		public bool opened;
+		public int totalExp;
+		public Dictionary<string, int> yetCount = new Dictionary<string, int>();
 	}
 
 	/// <summary>

@@ -787,6 +787,10 @@ public partial class TouchController : MonoBehaviour
 			_Harvest(hitObj);
 			return;
 		}
+		if (_TapToSow(hitObj))
+		{
+			return;
+		}
 		if (_TapObstacle(hitObj))
 		{
 			return;

@@ -185,6 +185,20 @@ public class Tutorial_Order : TutorialBase2<Tutorial_Order>
     }
 
     /// <summary>
+    /// The first order ends the shop's present box: the shop opens (visitors can queue at it from
+    /// now on) and shows its counter.
+    /// </summary>
+    public override void OnTutorialQuit()
+    {
+        base.OnTutorialQuit();
+        if (!ShopLevelController.IsOpened())
+        {
+            ShopLevelController.Open();
+            OrderShopPositionManager.sInstance.SetShop(false);
+        }
+    }
+
+    /// <summary>
     /// Order matters: resume compares progress against WAIT1 and the offsets use indexes.
     /// </summary>
     public enum StateList

@@ -785,6 +785,18 @@ namespace UnityEngine
 			}
 		}
 
+		// OnApplicationQuit, as on quit, to started or not, enabled behaviours of active objects.
+		internal static void SendQuit()
+		{
+			foreach (MonoBehaviour b in s_Behaviours.ToArray())
+			{
+				if (!b.m_Destroyed && b.m_OnEnableCalled)
+				{
+					Send(b, Messages.Find(b.GetType(), "OnApplicationQuit", 0));
+				}
+			}
+		}
+
 		internal static void Reset()
 		{
 			s_InFrame = false;

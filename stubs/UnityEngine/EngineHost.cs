@@ -14,6 +14,8 @@
 // - Step(frames): runs frames; see Engine.cs for the order within one frame.
 // - QueueTouch(pos, phase): one queued touch per frame, in order (Input.touchCount/GetTouch/touches, and mouse
 //   button 0 with Input.mousePosition). Tap(pos): Began on the next frame, Ended on the one after.
+// - Quit(): what the engine does when the application quits: OnApplicationQuit to every enabled behaviour of an
+//   active object.
 // - RegisterPrefab(path, template): Resources.Load(path) (untyped, as a GameObject or one of its components) gives
 //   this object, a template the builder made under an inactive object of its scene, while it lives (a prefab that
 //   holds parts the scene can't give a blank asset). Reset forgets it.
@@ -73,6 +75,11 @@ namespace UnityEngine
 		public static void QueueTouch(Vector2 screenPos, TouchPhase phase)
 		{
 			Input.Queue(screenPos, phase);
+		}
+
+		public static void Quit()
+		{
+			Engine.SendQuit();
 		}
 
 		public static void Tap(Vector2 screenPos)
