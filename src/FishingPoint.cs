@@ -341,6 +341,7 @@ public class FishingPoint : MonoBehaviour
 			return;
 		}
 		state = State.Cancel;
+		m_Fish.StopMove();
 		m_Fish.Escape(transform.TransformPoint(fishingPoint), true);
 		m_Fish = null;
 		FishingController.m_TargetFish = null;

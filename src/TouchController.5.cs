@@ -13,7 +13,8 @@ public partial class TouchController : MonoBehaviour
 	/// <summary>Sows what was tapped; false when it is nothing to sow.</summary>
 	private bool _TapToSow(GameObject hitObj)
 	{
-		if (FriendIslandController.In())
+		// A touch that began on a ripe harvest (m_MoveUIFlag) reaps; it sows nothing where it reaped.
+		if (FriendIslandController.In() || m_MoveUIFlag)
 		{
 			return false;
 		}
