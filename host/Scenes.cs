@@ -256,6 +256,9 @@ namespace Host
 				scene[type] = new GameObject(type.Name).AddComponent(type);
 			}
 			GetComponent<CatController>(scene).characterPrefab = cat;
+			// The welcome of the second island's new customers (Singleton<WelComeManager>, found in the scene).
+			scene[typeof(WelComeManager)] = new GameObject("WelComeManager").AddComponent<WelComeManager>();
+			AddCruiseShip(GetComponent<CruiseShipManager>(scene), prefabs);
 			// The shop's clerk, who waits by the boxed shop until it opens, is one of the island's cats.
 			GetComponent<OrderShopPositionManager>(scene).m_waitCharaPrefab = cat;
 			AddOrderLine(GetComponent<OrderShopPositionManager>(scene), GetComponent<ShopLineManager>(scene), prefabs);
@@ -747,6 +750,27 @@ namespace Host
 				shop.m_ThisSprite = Child(shop.gameObject, "ThisSprite", Vector3.zero).AddComponent<exSprite>();
 			}
 			shop.m_ThisSprite.SetSprite(atlas, 0);
+		}
+
+		/// <summary>
+		/// The second island's cruise ship (Resources/CruiseShip, one prefab for every level): its doors, the point
+		/// customers come out at, its wave, flags and particle, and a collider to tap it by.
+		/// </summary>
+		private static void AddCruiseShip(CruiseShipManager manager, GameObject prefabs)
+		{
+			GameObject template = Child(prefabs, "CruiseShip", Vector3.zero);
+			template.AddComponent<exSprite>();
+			template.AddComponent<BoxCollider>();
+			CruiseShip ship = template.AddComponent<CruiseShip>();
+			ship.DoorOpenObj = Child(template, "DoorOpen", Vector3.zero);
+			ship.DoorCloseObj = Child(template, "DoorClose", Vector3.zero);
+			ship.DoorPoint = Child(template, "DoorPoint", new Vector3(-1f, -1f, 0f)).transform;
+			ship.WaveObj = Child(template, "Wave", Vector3.zero);
+			ship.FlagObj = Child(template, "Flag", Vector3.zero);
+			ship.FlagNewCustomerObj = Child(template, "FlagNewCustomer", Vector3.zero);
+			ship.ParticleObj = Child(template, "Particle", Vector3.zero);
+			EngineHost.RegisterPrefab("CruiseShip", template);
+			manager.cruiseShipPrefab = new string[] { "CruiseShip", "CruiseShip", "CruiseShip", "CruiseShip", "CruiseShip" };
 		}
 
 		/// <summary>

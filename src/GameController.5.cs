@@ -900,11 +900,12 @@ public partial class GameController : MonoBehaviour
 		}
 	}
 
-	/// <summary>The second island's customers come back from the save.</summary>
+	/// <summary>The second island's cruise ship is built at its level, and its customers come back from the save.</summary>
 	private void CreateCustomer()
 	{
 		if (PlayerController.sInstance.GetMapType() == MAP_TYPE.SECOND_MAP && CustomerManager.sInstance != null)
 		{
+			CruiseShipManager.sInstance.CreateCruiseShip();
 			CustomerManager.sInstance.SaveDataLoad();
 		}
 	}

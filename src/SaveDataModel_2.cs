@@ -142,7 +142,7 @@ public class SaveDataModel_2
 	[Serializable]
 	public class SecondIslandData : IslandData
 	{
-		public CruiseShipInfo cruiseShipInfo = new CruiseShipInfo { cruiseShipLevel = CruiseShipInfo.KIND.NONE };
+		public CruiseShipInfo cruiseShipInfo = new CruiseShipInfo { cruiseShipLevel = CruiseShipInfo.KIND.LEVEL_01 };
 		public CatShopInfo catShopInfo = new CatShopInfo();
 	}
 
