@@ -67,6 +67,7 @@ namespace Host
 					Console.WriteLine("commands: frames N | tap X Y | type TEXT | dump | quit");
 				}
 			}
+			EngineHost.Quit();
 			PlayerPrefs.Save();
 			server.Stop();
 			return 0;
