@@ -227,6 +227,10 @@ namespace Host
 			AddFishingFightUI(ui);
 			FishingPopup baitPopup = AddBaitPopup(ui, prefabs);
 			AddShopOrderDialog(prefabs);
+			AddShopDialog(prefabs);
+			// The UI's atlas (blank, no art), which the shop's price tags take their currency icons from.
+			controller.m_UIAtlas = ScriptableObject.CreateInstance<exAtlas>();
+			controller.m_ObjectMoveAssistButtons = AddObjectMoveAssistButtons(ui);
 			List<Component> parts = new List<Component>(ui.GetComponents<MonoBehaviour>());
 			parts.Add(chat);
 			parts.Add(Child(controller.m_DefaultUI, "UIUpgradeEvent", Vector3.zero).AddComponent<UpgradeEventUIManager>());
@@ -770,6 +774,122 @@ namespace Host
 				text.m_TextMesh = text.gameObject.AddComponent<TextMesh>();
 			}
 			EngineHost.RegisterPrefab("Dialog/DialogShopOrder", template);
+		}
+
+		/// <summary>
+		/// The shop's prefab (Resources/Dialog/DialogSHOP): its scroll object holds the shelf controller, whose shelf
+		/// prefab holds the category button and the item prefab. An item's icon is its button (calling back the item);
+		/// the category button calls back its shelf; a drag on the back scrolls the shelves. Their other parts are
+		/// filled as UIController fills a placeholder, with the texts shown.
+		/// </summary>
+		private static void AddShopDialog(GameObject prefabs)
+		{
+			GameObject template = Child(prefabs, "DialogSHOP", Vector3.zero);
+			ShopDialog dialog = template.AddComponent<ShopDialog>();
+			GameObject back = Child(template, "Back", new Vector3(0f, 0f, 10f));
+			back.tag = "Scroller";
+			back.AddComponent<BoxCollider>().size = new Vector3(1136f, 640f, 1f);
+			dialog.m_ScrollObj = Child(template, "ScrollObj", Vector3.zero);
+			dialog.m_ScrollState = DialogBase.ScrollState.HEIGHT;
+			ShopShelfController controller = Child(dialog.m_ScrollObj, "ShelfController", new Vector3(0f, 160f, 0f)).AddComponent<ShopShelfController>();
+
+			GameObject item = Child(prefabs, "ShopItem", Vector3.zero);
+			ShopItem shopItem = item.AddComponent<ShopItem>();
+			GameObject unlocked = Child(item, "unlockedObject", Vector3.zero);
+			Set(shopItem, "m_unlockedObject", unlocked);
+			GameObject icon = AddSprite(Child(unlocked, "unlockedItemIcon", Vector3.zero));
+			icon.AddComponent<BoxCollider>().size = new Vector3(160f, 160f, 1f);
+			icon.AddComponent<ButtonManager>().CallBackClass = item;
+			Set(shopItem, "m_unlockedItemIcon", icon.GetComponent<exSprite>());
+			GameObject locked = Child(item, "lockedObject", Vector3.zero);
+			Set(shopItem, "m_lockedObject", locked);
+			Set(shopItem, "m_lockedItemIcon", AddSprite(Child(locked, "lockedItemIcon", Vector3.zero)).GetComponent<exSprite>());
+			foreach (string level in new string[] { "m_NextUnlockLevelIcon", "m_NextUnlockFishingLevelIcon" })
+			{
+				GameObject levelIcon = AddSprite(Child(locked, level.Substring(2), Vector3.zero));
+				AddText(levelIcon, "NextUnlockLevelText", Vector3.zero);
+				Set(shopItem, level, levelIcon.GetComponent<exSprite>());
+			}
+			Set(shopItem, "m_InformationText", AddText(unlocked, "InformationText", new Vector3(0f, -70f, -2f)));
+			// The shop's and the cruise ship's extension show an icon of their own, which is their button.
+			GameObject shopIcon = AddExtendIcon(prefabs, "ExtendShopIcon");
+			ExtendShopIconManager shopIconManager = shopIcon.AddComponent<ExtendShopIconManager>();
+			shopIconManager.m_ExtendShopIcon = shopIcon.GetComponent<exSprite>();
+			for (int i = 0; i < shopIconManager.m_OptionItem.Length; i++)
+			{
+				shopIconManager.m_OptionItem[i] = Child(shopIcon, "Option" + i, Vector3.zero);
+			}
+			UIController.MakePlaceholder(shopIconManager);
+			Set(shopItem, "m_ExtendShopIconPrefab", shopIconManager);
+			GameObject shipIcon = AddExtendIcon(prefabs, "ExtendCruiseShipIcon");
+			ExtendCruiseShipIconManager shipIconManager = shipIcon.AddComponent<ExtendCruiseShipIconManager>();
+			shipIconManager.m_ExtendCruiseShipIcon = shipIcon.GetComponent<exSprite>();
+			Set(shopItem, "m_ExtendCruiseShipIconPrefab", shipIconManager);
+			Set(shopItem, "m_OptionIcon", new ShopItem.OptionIcon { premium = Child(item, "PremiumOptionIcon", Vector3.zero),
+				facilityMain = Child(item, "FacilityMainOptionIcon", Vector3.zero), facilitySub = Child(item, "FacilitySubOptionIcon", Vector3.zero),
+				cdp = Child(item, "CDPIcon", Vector3.zero) });
+			UIController.MakePlaceholder(shopItem);
+
+			GameObject shelf = Child(prefabs, "ShopShelf", Vector3.zero);
+			ShopShelf shopShelf = shelf.AddComponent<ShopShelf>();
+			Set(shopShelf, "m_shopItemPrefab", item);
+			GameObject category = Child(shelf, "CategoryButton", new Vector3(-500f, 0f, -1f));
+			category.AddComponent<BoxCollider>().size = new Vector3(100f, 100f, 1f);
+			ButtonManager categoryButton = category.AddComponent<ButtonManager>();
+			categoryButton.CallBackClass = shelf;
+			Set(categoryButton, "m_ReleasedMethod", "CategoryButtonReleased");
+			ShopShelfCategoryButton categoryIcons = category.AddComponent<ShopShelfCategoryButton>();
+			Set(categoryIcons, "m_CategoryIcon", AddSprite(Child(category, "CategoryIcon", Vector3.zero)).GetComponent<exSprite>());
+			UIController.MakePlaceholder(categoryIcons);
+			Set(shopShelf, "m_categoryButton", categoryIcons);
+			UIController.MakePlaceholder(shopShelf);
+			Set(controller, "m_ShelfPrefab", shopShelf);
+			UIController.MakePlaceholder(dialog);
+			foreach (TextMeshHelper text in prefabs.GetComponentsInChildren<TextMeshHelper>(true))
+			{
+				if (text.m_TextMesh == null && (text.transform.IsChildOf(item.transform) || text.transform.IsChildOf(shelf.transform)))
+				{
+					text.m_TextMesh = text.gameObject.AddComponent<TextMesh>();
+				}
+			}
+			EngineHost.RegisterPrefab("Dialog/DialogSHOP", template);
+		}
+
+		/// <summary>A picture of the shop (a sprite with its renderer).</summary>
+		private static GameObject AddSprite(GameObject sprite)
+		{
+			sprite.AddComponent<exSprite>();
+			sprite.AddComponent<MeshRenderer>();
+			return sprite;
+		}
+
+		private static GameObject AddExtendIcon(GameObject prefabs, string name)
+		{
+			GameObject icon = AddSprite(Child(prefabs, name, Vector3.zero));
+			icon.GetComponent<exSprite>().SetSprite(ScriptableObject.CreateInstance<exAtlas>(), -1, false);
+			icon.AddComponent<BoxCollider>().size = new Vector3(160f, 160f, 1f);
+			icon.AddComponent<ButtonManager>();
+			return icon;
+		}
+
+		/// <summary>
+		/// The buttons beside a moved object (UIController's ObjectMoveAssistButtons): decide, cancel, in box, custom
+		/// and turn, each a button of the screen that calls back ObjectMoveAssistButtons.
+		/// </summary>
+		private static GameObject AddObjectMoveAssistButtons(GameObject ui)
+		{
+			GameObject root = Child(ui, "ObjectMoveAssistButtons", new Vector3(0f, 0f, -5f));
+			ObjectMoveAssistButtons assist = root.AddComponent<ObjectMoveAssistButtons>();
+			string[] fields = { "m_DecideButton", "m_CancelButton", "m_InBoxButton", "m_CustomButton", "m_TurnButton" };
+			string[] names = { "DecideButton", "CancelButton", "InBoxButton", "CustomDecoButton", "TurnButton" };
+			for (int i = 0; i < fields.Length; i++)
+			{
+				GameObject button = Child(root, names[i], Vector3.zero);
+				button.AddComponent<BoxCollider>().size = new Vector3(80f, 80f, 1f);
+				button.AddComponent<ButtonManager>().CallBackClass = root;
+				Set(assist, fields[i], button);
+			}
+			return root;
 		}
 
 		private static GameObject AddIcon(GameObject icon)

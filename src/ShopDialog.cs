@@ -62,6 +62,12 @@ public class ShopDialog : DialogBase
 		}
 	}
 
+	/// <summary>The shelves scroll down to the last of count shelves, height apart.</summary>
+	public void SetShelfCount(int count, float height)
+	{
+		SetLimit(height * Mathf.Max(0, count - 1));
+	}
+
 	private static Transform _FindItem(Transform parent, string name)
 	{
 		foreach (Transform child in parent)

@@ -54,6 +54,11 @@ public class ShopShelfController : MonoBehaviour
 			shelf.CreateShelf(this, data, newItems, OnTapItem, OnTapCategory);
 			m_Shelves.Add(shelf);
 		}
+		ShopDialog dialog = GetComponentInParent<ShopDialog>();
+		if (dialog != null)
+		{
+			dialog.SetShelfCount(m_Shelves.Count, m_ShelfHeight);
+		}
 	}
 
 	public void OnTapCategory(string category)

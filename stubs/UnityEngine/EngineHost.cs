@@ -13,7 +13,8 @@
 //   the end of that frame.
 // - Step(frames): runs frames; see Engine.cs for the order within one frame.
 // - QueueTouch(pos, phase): one queued touch per frame, in order (Input.touchCount/GetTouch/touches, and mouse
-//   button 0 with Input.mousePosition). Tap(pos): Began on the next frame, Ended on the one after.
+//   button 0 with Input.mousePosition). Tap(pos): Began on the next frame, Ended on the one after. Hold(pos, n):
+//   Began, n frames Stationary, Ended. Drag(from, to, n): Began at from, n frames Moved on the way to to, Ended.
 // - RegisterPrefab(path, template): Resources.Load(path) (untyped, as a GameObject or one of its components) gives
 //   this object, a template the builder made under an inactive object of its scene, while it lives (a prefab that
 //   holds parts the scene can't give a blank asset). Reset forgets it.
@@ -79,6 +80,28 @@ namespace UnityEngine
 		{
 			Input.Queue(screenPos, TouchPhase.Began);
 			Input.Queue(screenPos, TouchPhase.Ended);
+		}
+
+		/// <summary>A long press: Began, then the finger stays for frames frames, then Ended.</summary>
+		public static void Hold(Vector2 screenPos, int frames)
+		{
+			Input.Queue(screenPos, TouchPhase.Began);
+			for (int i = 0; i < frames; i++)
+			{
+				Input.Queue(screenPos, TouchPhase.Stationary);
+			}
+			Input.Queue(screenPos, TouchPhase.Ended);
+		}
+
+		/// <summary>A drag: Began at from, moved to to in frames even steps, then Ended there.</summary>
+		public static void Drag(Vector2 from, Vector2 to, int frames)
+		{
+			Input.Queue(from, TouchPhase.Began);
+			for (int i = 1; i <= frames; i++)
+			{
+				Input.Queue(Vector2.Lerp(from, to, (float)i / frames), TouchPhase.Moved);
+			}
+			Input.Queue(to, TouchPhase.Ended);
 		}
 	}
 }

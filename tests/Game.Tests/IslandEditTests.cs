@@ -19,8 +19,6 @@ using Xunit;
 /// </summary>
 public class IslandEditTests : IDisposable
 {
-	private const BindingFlags FIELDS = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-
 	private readonly string m_Folder;
 	private readonly Server m_Server;
 
@@ -48,11 +46,6 @@ public class IslandEditTests : IDisposable
 			EngineHost.Step();
 			Thread.Sleep(1);
 		}
-	}
-
-	private static void Set(object target, string name, object value)
-	{
-		target.GetType().GetField(name, FIELDS).SetValue(target, value);
 	}
 
 	/// <summary>A prefab (an asset, not in the scene) with the components.</summary>
@@ -149,27 +142,16 @@ public class IslandEditTests : IDisposable
 	// J37 EDIT MODE
 	//===================================================================
 	/// <summary>
-	/// The buttons beside a moved object (UI's ObjectMoveAssistButtons), as their prefab holds them: decide, cancel,
-	/// in box, custom and turn, each a button of the screen.
+	/// The buttons beside a moved object (UI's ObjectMoveAssistButtons, as the host builds them): decide, cancel,
+	/// in box, custom and turn, each a button of the screen, by name.
 	/// </summary>
 	private static Dictionary<string, GameObject> AssistButtons()
 	{
-		GameObject root = UIController.sInstance.m_ObjectMoveAssistButtons;
 		Dictionary<string, GameObject> buttons = new Dictionary<string, GameObject>();
-		foreach (string name in new string[] { "DecideButton", "CancelButton", "InBoxButton", "CustomDecoButton", "TurnButton" })
+		foreach (Transform button in UIController.sInstance.m_ObjectMoveAssistButtons.transform)
 		{
-			GameObject button = new GameObject(name);
-			button.transform.parent = root.transform;
-			button.AddComponent<BoxCollider>().size = new Vector3(80f, 80f, 1f);
-			button.AddComponent<ButtonManager>().CallBackClass = root;
-			buttons[name] = button;
+			buttons[button.name] = button.gameObject;
 		}
-		ObjectMoveAssistButtons assist = root.AddComponent<ObjectMoveAssistButtons>();
-		Set(assist, "m_DecideButton", buttons["DecideButton"]);
-		Set(assist, "m_CancelButton", buttons["CancelButton"]);
-		Set(assist, "m_InBoxButton", buttons["InBoxButton"]);
-		Set(assist, "m_CustomButton", buttons["CustomDecoButton"]);
-		Set(assist, "m_TurnButton", buttons["TurnButton"]);
 		return buttons;
 	}
 
@@ -244,6 +226,43 @@ public class IslandEditTests : IDisposable
 		ObjectManager rebuilt = GameController.sInstance.ObjectList.Find(c => c != null && c.m_Item == ItemList.WHITEBENCH);
 		Assert.Equal(to, rebuilt.m_Coord);
 		Assert.True(rebuilt.HasTurned);
+	}
+
+	[Fact]
+	public void DecorationTappedOnTheShopsShelf_IsPlacedWithDecide_PaidFor_AndSaved()
+	{
+		StartIsland();
+		PlayerController.SetLevel(10);
+		PlayerController.SetMoney(500);
+		// The shop's shelves are laid out as the server's parameters say.
+		StepUntil(() => ShopLayoutSettings.I.ShopLayoutData.ShopLayoutList != null);
+		Press(UIController.sInstance.m_ShopIcon);
+		EngineHost.Step(5);
+		Dictionary<string, GameObject> buttons = AssistButtons();
+
+		// The bench's shelf is below the screen: a drag on the shelves' back brings it up.
+		Transform bench = Array.Find(ShopDialog.sInstance.GetComponentsInChildren<ShopItem>(), i => i.ItemId == (int)ItemList.WHITEBENCH)
+			.transform.Find("unlockedObject/unlockedItemIcon");
+		Camera ui = UIController.sInstance.m_UICamera;
+		Assert.True(Screen(ui, bench.position).y < 0f);
+		EngineHost.Drag(new Vector2(568f, 40f), new Vector2(568f, 600f), 20);
+		EngineHost.Step(60);
+		Vector2 at = Screen(ui, bench.position);
+		Assert.InRange(at.y, 0f, 640f);
+		EngineHost.Tap(at);
+		EngineHost.Step(3);
+		Assert.True(TouchController.IsMovingMode());
+		EngineHost.Step(3);
+		Assert.False(UIController.IsDialogOpened("DialogSHOP"));
+
+		// Decided where it stands: paid for, on the map, and in the save.
+		Press(buttons["DecideButton"]);
+		Assert.False(TouchController.IsMovingMode());
+		Assert.Equal(500 - GameController.GetCoinPrice(ItemList.WHITEBENCH), PlayerController.GetMoney());
+		ObjectManager placed = GameController.sInstance.ObjectList.Find(c => c != null && c.m_Item == ItemList.WHITEBENCH);
+		Assert.Equal((int)ItemList.WHITEBENCH, MapController.sInstance.GetMapGrid(placed.m_Coord).m_ObjectType);
+		EngineHost.Step(3);
+		Assert.Contains("\"item\":" + (int)ItemList.WHITEBENCH + ",", PlayerPrefs.GetString("savedata_island1"));
 	}
 
 	[Fact]

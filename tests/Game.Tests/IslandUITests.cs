@@ -85,17 +85,23 @@ public class IslandUITests : IDisposable
 	public void ShopIconOpensTheShop_WhereANewCatIsBoughtAndComesByBalloon()
 	{
 		StartIsland();
+		PlayerController.SetLevel(1);
+		// The shop's shelves are laid out as the server's parameters say.
+		StepUntil(() => ShopLayoutSettings.I.ShopLayoutData.ShopLayoutList != null);
 		Vector3 icon = UIController.sInstance.m_UICamera.WorldToScreenPoint(UIController.sInstance.m_ShopIcon.transform.position);
 		EngineHost.Tap(new Vector2(icon.x, icon.y));
 		EngineHost.Step(3);
 		Assert.True(UIController.IsDialogOpened("DialogSHOP"));
 
-		// The cat on the shop's shelves (whose prefab the host has no art for: its shelf controller alone).
+		// The cat on the shop's first shelf, tapped once the shop has opened.
+		EngineHost.Step(5);
 		PlayerController.SetMoney(500);
 		int cats = PlayerController.GetAllCatCount();
 		int onIsland = IslandCats();
-		ShopShelfController shelves = ShopDialog.sInstance.m_ScrollObj.AddComponent<ShopShelfController>();
-		shelves.OnTapItem((int)ItemList.DRARIVAN);
+		ShopItem cat = Array.Find(ShopDialog.sInstance.GetComponentsInChildren<ShopItem>(), i => i.ItemId == (int)ItemList.DRARIVAN);
+		Vector3 at = UIController.sInstance.m_UICamera.WorldToScreenPoint(cat.transform.Find("unlockedObject/unlockedItemIcon").position);
+		EngineHost.Tap(new Vector2(at.x, at.y));
+		EngineHost.Step(3);
 		Assert.Equal(500 - GameController.GetCoinPrice(ItemList.DRARIVAN), PlayerController.GetMoney());
 		Assert.Equal(cats + 1, PlayerController.GetAllCatCount());
 
