@@ -4,10 +4,10 @@
 //   frames N   run N frames (1/30 s each)
 //   tap X Y    touch the screen at pixel (X, Y) (from the bottom left of 1136 x 640) and run the two frames
 //              of the press and the release
-//   hold X Y FRAMES           a long press at (X, Y): the finger stays FRAMES frames, then lets go
-//   drag X1 Y1 X2 Y2 FRAMES   a drag from (X1, Y1) to (X2, Y2) over FRAMES frames, then the finger lets go
 //   dump       print the active objects, with their texts and, for what can be touched, where to tap
 //   quit       save the preferences (as the engine does on quit) and stop; so does the end of the input
+//   hold X Y FRAMES           a long press at (X, Y): the finger stays FRAMES frames, then lets go
+//   drag X1 Y1 X2 Y2 FRAMES   a drag from (X1, Y1) to (X2, Y2) over FRAMES frames, then the finger lets go
 // The game's log (Debug.Log) goes to standard output.
 using System;
 using System.Globalization;
@@ -44,11 +44,6 @@ namespace Host
 				{
 					EngineHost.Step(int.Parse(words[1], CultureInfo.InvariantCulture));
 				}
-				else if (words[0] == "tap" && words.Length == 3)
-				{
-					EngineHost.Tap(new Vector2(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture)));
-					EngineHost.Step(2);
-				}
 				else if (words[0] == "hold" && words.Length == 4)
 				{
 					int frames = int.Parse(words[3], CultureInfo.InvariantCulture);
@@ -61,6 +56,11 @@ namespace Host
 					EngineHost.Drag(new Vector2(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture)),
 						new Vector2(float.Parse(words[3], CultureInfo.InvariantCulture), float.Parse(words[4], CultureInfo.InvariantCulture)), frames);
 					EngineHost.Step(frames + 2);
+				}
+				else if (words[0] == "tap" && words.Length == 3)
+				{
+					EngineHost.Tap(new Vector2(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture)));
+					EngineHost.Step(2);
 				}
 				else if (words[0] == "dump")
 				{

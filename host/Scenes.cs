@@ -225,12 +225,12 @@ namespace Host
 			rodDialog.SetActive(false);
 			rodDialog.AddComponent<FishingRodDialog>();
 			AddFishingFightUI(ui);
-			FishingPopup baitPopup = AddBaitPopup(ui, prefabs);
-			AddShopOrderDialog(prefabs);
 			AddShopDialog(prefabs);
 			// The UI's atlas (blank, no art), which the shop's price tags take their currency icons from.
 			controller.m_UIAtlas = ScriptableObject.CreateInstance<exAtlas>();
 			controller.m_ObjectMoveAssistButtons = AddObjectMoveAssistButtons(ui);
+			FishingPopup baitPopup = AddBaitPopup(ui, prefabs);
+			AddShopOrderDialog(prefabs);
 			List<Component> parts = new List<Component>(ui.GetComponents<MonoBehaviour>());
 			parts.Add(chat);
 			parts.Add(Child(controller.m_DefaultUI, "UIUpgradeEvent", Vector3.zero).AddComponent<UpgradeEventUIManager>());
@@ -776,6 +776,14 @@ namespace Host
 			EngineHost.RegisterPrefab("Dialog/DialogShopOrder", template);
 		}
 
+		private static GameObject AddIcon(GameObject icon)
+		{
+			icon.AddComponent<exSprite>();
+			icon.AddComponent<MeshRenderer>();
+			icon.AddComponent<ItemIconSprite>();
+			return icon;
+		}
+
 		/// <summary>
 		/// The shop's prefab (Resources/Dialog/DialogSHOP): its scroll object holds the shelf controller, whose shelf
 		/// prefab holds the category button and the item prefab. An item's icon is its button (calling back the item);
@@ -890,14 +898,6 @@ namespace Host
 				Set(assist, fields[i], button);
 			}
 			return root;
-		}
-
-		private static GameObject AddIcon(GameObject icon)
-		{
-			icon.AddComponent<exSprite>();
-			icon.AddComponent<MeshRenderer>();
-			icon.AddComponent<ItemIconSprite>();
-			return icon;
 		}
 
 		private static GameObject Child(GameObject parent, string name, Vector3 localPosition)

@@ -6,17 +6,18 @@ using System.Collections;
 /// </summary>
 public static class AutoSave
 {
-	static bool s_Pending = false;
+	/// <summary>The controller whose routine will save (none once it is gone with its scene).</summary>
+	static GameController s_Pending = null;
 	static bool s_Backup = false;
 
 	public static void SaveWhenNextFrame(bool backup = false)
 	{
 		s_Backup |= backup;
-		if (s_Pending || GameController.sInstance == null)
+		if (s_Pending != null || GameController.sInstance == null)
 		{
 			return;
 		}
-		s_Pending = true;
+		s_Pending = GameController.sInstance;
 		GameController.sInstance.StartCoroutine(SaveRoutine());
 	}
 
@@ -24,7 +25,7 @@ public static class AutoSave
 	{
 		yield return null;
 		bool backup = s_Backup;
-		s_Pending = false;
+		s_Pending = null;
 		s_Backup = false;
 		GameController.SaveAll();
 		if (backup && !FriendIslandController.In())
