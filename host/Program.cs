@@ -7,6 +7,8 @@
 //   type TEXT  give the open touch keyboard TEXT (may be empty) and close it, then run two frames
 //   dump       print the active objects, with their texts and, for what can be touched, where to tap
 //   quit       save the preferences (as the engine does on quit) and stop; so does the end of the input
+//   hold X Y FRAMES           a long press at (X, Y): the finger stays FRAMES frames, then lets go
+//   drag X1 Y1 X2 Y2 FRAMES   a drag from (X1, Y1) to (X2, Y2) over FRAMES frames, then the finger lets go
 // The game's log (Debug.Log) goes to standard output.
 using System;
 using System.Globalization;
@@ -43,6 +45,19 @@ namespace Host
 				{
 					EngineHost.Step(int.Parse(words[1], CultureInfo.InvariantCulture));
 				}
+				else if (words[0] == "hold" && words.Length == 4)
+				{
+					int frames = int.Parse(words[3], CultureInfo.InvariantCulture);
+					EngineHost.Hold(new Vector2(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture)), frames);
+					EngineHost.Step(frames + 2);
+				}
+				else if (words[0] == "drag" && words.Length == 6)
+				{
+					int frames = int.Parse(words[5], CultureInfo.InvariantCulture);
+					EngineHost.Drag(new Vector2(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture)),
+						new Vector2(float.Parse(words[3], CultureInfo.InvariantCulture), float.Parse(words[4], CultureInfo.InvariantCulture)), frames);
+					EngineHost.Step(frames + 2);
+				}
 				else if (words[0] == "tap" && words.Length == 3)
 				{
 					EngineHost.Tap(new Vector2(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture)));
@@ -64,7 +79,7 @@ namespace Host
 				}
 				else
 				{
-					Console.WriteLine("commands: frames N | tap X Y | type TEXT | dump | quit");
+					Console.WriteLine("commands: frames N | tap X Y | hold X Y FRAMES | drag X1 Y1 X2 Y2 FRAMES | type TEXT | dump | quit");
 				}
 			}
 			EngineHost.Quit();
