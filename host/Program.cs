@@ -51,6 +51,10 @@ namespace Host
 				{
 					Dump();
 				}
+				else if (words[0] == "drag" && words.Length == 5)
+				{
+					Drag(words);
+				}
 				else
 				{
 					Console.WriteLine("commands: frames N | tap X Y | dump | quit");
@@ -59,6 +63,25 @@ namespace Host
 			PlayerPrefs.Save();
 			server.Stop();
 			return 0;
+		}
+
+		/// <summary>
+		/// drag X1 Y1 X2 Y2: a finger put down at the first pixel slides to the second over ten frames and is lifted
+		/// (on the island it scrolls the view the other way).
+		/// </summary>
+		private static void Drag(string[] words)
+		{
+			Vector2 from = new Vector2(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture));
+			Vector2 to = new Vector2(float.Parse(words[3], CultureInfo.InvariantCulture), float.Parse(words[4], CultureInfo.InvariantCulture));
+			EngineHost.QueueTouch(from, TouchPhase.Began);
+			EngineHost.Step();
+			for (int i = 1; i <= 10; i++)
+			{
+				EngineHost.QueueTouch(Vector2.Lerp(from, to, i / 10f), TouchPhase.Moved);
+				EngineHost.Step();
+			}
+			EngineHost.QueueTouch(to, TouchPhase.Ended);
+			EngineHost.Step(2);
 		}
 
 		/// <summary>The active objects as the screen shows them: each with its text, and where to tap it.</summary>

@@ -336,6 +336,8 @@ namespace Host
 				}
 			}
 
+			AddIslandParts(scene, controller, prefabs);
+
 			// The chat's layout, as its prefab sets it: the size of a message slot, where a player's name is
 			// tapped, the direction it scrolls.
 			foreach (JalrizoSlot slot in ui.GetComponentsInChildren<JalrizoSlot>(true))
@@ -355,6 +357,166 @@ namespace Host
 			// The time line above a page is no message: it shows no voice state.
 			chat.m_TimeSlot.m_IsSystemMsgSlot = true;
 		}
+
+		// ---- The island's own parts that answer a tap (ship, signboards, expansion spots, explorer cave, fish book,
+		// wildlife, hide-and-seek), the cautions rising on the island and the event currency counter. ----
+
+		/// <summary>
+		/// The parts of the island scene that a tap reaches or the code finds, as the scene holds them (placed where the
+		/// island's first view shows them): the ship at its dock (a parent, as the second island's seesaw is), the
+		/// fishing campaign's signboard, the broken explorer cave (a building repaired for its price and time), the
+		/// expansion signboards and the bridge, staircase and beach spots, the fish book; the wildlife's templates are
+		/// prefabs (apart from the scene), each with its collider; the cautions' field texts; the hide-and-seek
+		/// characters' prefabs; and the UI's event currency counter.
+		/// </summary>
+		private static void AddIslandParts(Dictionary<Type, Component> scene, UIController controller, GameObject prefabs)
+		{
+			ShipController ship = GetComponent<ShipController>(scene);
+			GameObject dock = Child(null, "ShipDock", new Vector3(27f, 14f, 0f));
+			ship.transform.parent = dock.transform;
+			BoxCollider shipCollider = ((GameObject)typeof(ShipController).GetField("m_ShipObject", FIELDS).GetValue(ship)).AddComponent<BoxCollider>();
+			shipCollider.center = new Vector3(0f, 1f, 0f);
+			shipCollider.size = new Vector3(6f, 4f, 1f);
+			AddShipAnimations(ship.GetComponent<Animation>());
+
+			// The fishing campaign's signboard stands at the fishing place (FishingController.GetSignBoard finds it there).
+			SignboardController signboard = GetComponent<SignboardController>(scene);
+			signboard.name = "Signboard";
+			signboard.transform.parent = GetComponent<FishingController>(scene).m_FishingPoint.transform;
+			signboard.transform.localPosition = new Vector3(3f, 2f, 0f);
+			signboard.gameObject.AddComponent<Animation>();
+			signboard.m_Collider.AddComponent<BoxCollider>().size = new Vector3(2f, 3f, 1f);
+
+			ExplorerController explorer = GetComponent<ExplorerController>(scene);
+			GameObject cave = (GameObject)typeof(ExplorerController).GetField("m_BrokenCave", FIELDS).GetValue(explorer);
+			explorer.transform.localPosition = new Vector3(-16f, 0f, 0f);
+			cave.AddComponent<BoxCollider>().size = new Vector3(4f, 3f, 1f);
+			ExtendBuildingObject caveRepair = cave.AddComponent<ExtendBuildingObject>();
+			Set(caveRepair, "m_Price", 3000);
+			Set(caveRepair, "m_BuildTime", 600);
+			Set(caveRepair, "m_GateNyanCount", 0);
+			UIController.MakePlaceholder(caveRepair);
+			cave.AddComponent<BrokenExplorerCave>();
+			((GameObject)typeof(ExplorerController).GetField("m_ExplorerHouse", FIELDS).GetValue(explorer)).SetActive(false);
+
+			// The expansion signboards (one a bush area, SIGNBOARD_ID), on the land's left edge, and the spots of the
+			// bridge, staircase and beach.
+			FirstMapManager firstMap = GetComponent<MapController>(scene).GetFirstMapManager();
+			ExtendFieldManager[] kanbans = new ExtendFieldManager[2];
+			for (int i = 0; i < kanbans.Length; i++)
+			{
+				Vector2 cell = MapControllerConstant.FIRST_ORIGIN + MapControllerConstant.STEP_X * (9f + i * 11f) + MapControllerConstant.STEP_Y * 3f;
+				GameObject kanban = Child(firstMap.gameObject, "Kanban" + i, new Vector3(cell.x, cell.y, cell.y));
+				kanban.AddComponent<BoxCollider>().size = new Vector3(2f, 2f, 1f);
+				kanbans[i] = kanban.AddComponent<ExtendFieldManager>();
+				kanbans[i].m_SignboardId = i;
+				kanbans[i].m_TurnPoint = kanban.transform;
+				UIController.MakePlaceholder(kanbans[i]);
+			}
+			Set(firstMap, "m_KanbanList", kanbans);
+			foreach (ExtendFieldManager spot in new ExtendFieldManager[] { firstMap.GetBrokenBridge(), firstMap.GetBrokenStaircase(), firstMap.GetBrokenSandyBeach() })
+			{
+				spot.gameObject.AddComponent<BoxCollider>().size = new Vector3(4f, 3f, 1f);
+			}
+			// Their gate cats, who work the land until it is extended, are the island's cats.
+			foreach (ExtendFieldManager spot in firstMap.GetComponentsInChildren<ExtendFieldManager>(true))
+			{
+				spot.m_ExtendCharacter = GetComponent<CatController>(scene).characterPrefab;
+			}
+
+			// The fish book at the fishing place.
+			FishDictionaryObject book = GetComponent<FishingController>(scene).m_FishingPoint.GetComponentInChildren<FishDictionaryObject>(true);
+			book.transform.localPosition = new Vector3(1.5f, 0.5f, 0f);
+			book.gameObject.AddComponent<BoxCollider>();
+
+			// The wildlife's templates (copied one by one as they come out) are prefabs apart from the scene.
+			AnimalController animals = GetComponent<AnimalController>(scene);
+			foreach (MonoBehaviour template in new MonoBehaviour[] { animals.m_Mole, animals.m_BigMole, animals.m_Crab, animals.m_BigCrab, animals.m_Butterfly, animals.m_FunassyiMole, animals.m_BigFunassyiMole })
+			{
+				template.transform.parent = prefabs.transform;
+				template.gameObject.AddComponent<BoxCollider>().size = new Vector3(1.5f, 1.5f, 1f);
+			}
+
+			// The cautions rise as field texts.
+			TouchController touch = GetComponent<TouchController>(scene);
+			// A slide is measured on a camera of its own that stays put while the main camera follows the finger.
+			touch.m_TouchAssistCamera = Child(null, "TouchAssistCamera", GameCamera.POSITION_DEFAULT).AddComponent<Camera>();
+			touch.m_TouchAssistCamera.orthographicSize = GameCamera.DEFAULT_SIZE;
+			foreach (GameObject caution in new GameObject[] { touch.m_FieldCautionText, touch.m_UICautionText })
+			{
+				caution.transform.parent = prefabs.transform;
+				UIController.MakePlaceholder(caution.AddComponent<FieldText>());
+			}
+
+			// The event currency's count on the island screen.
+			GameObject currency = controller.m_DefaultUI.transform.Find("EventCurrency").gameObject;
+			currency.AddComponent<TextMesh>();
+			currency.AddComponent<TextMeshHelper>().m_TextMesh = currency.GetComponent<TextMesh>();
+			currency.AddComponent<EventCurrencyCounterManager>();
+
+			AddHideSeekPrefabs();
+		}
+
+		/// <summary>
+		/// The ship's animations (entering the port, setting out on a voyage) with their events, which call the ship back
+		/// as the animation asset's events do.
+		/// </summary>
+		private static void AddShipAnimations(Animation animation)
+		{
+			AnimationClip enter = new AnimationClip { length = 3f };
+			enter.AddEvent(new AnimationEvent { time = 3f, functionName = "OnFinishEnterPort" });
+			animation.AddClip(enter, "ShipEnterPort");
+			AnimationClip voyage = new AnimationClip { length = 4f };
+			voyage.AddEvent(new AnimationEvent { time = 2f, functionName = "OnReachRelayPointVoyage" });
+			voyage.AddEvent(new AnimationEvent { time = 4f, functionName = "OnFinishStartVoyage" });
+			animation.AddClip(voyage, "ShipStartVoyage");
+		}
+
+		/// <summary>
+		/// The hide-and-seek characters' prefabs (Resources/HideSeekEvent/&lt;name&gt;, one a target of the server's
+		/// events): the character's collider, its sprite (animated) and shadow, the particles it comes and goes
+		/// with, and the icon and count of what it gives.
+		/// </summary>
+		private static void AddHideSeekPrefabs()
+		{
+			GameObject getItem = (GameObject)Resources.Load("HideSeekEvent/GetItem");
+			GetItemAnimation getItemAnimation = getItem.AddComponent<GetItemAnimation>();
+			Child(getItem, "Icon", Vector3.zero).AddComponent<exSprite>();
+			getItemAnimation.m_Icon = getItem.transform.Find("Icon").gameObject.AddComponent<ItemIconSprite>();
+			getItemAnimation.m_Icon.changeFlag = true;
+			GameObject count = Child(getItem, "Count", Vector3.zero);
+			count.AddComponent<TextMesh>();
+			getItemAnimation.m_CountText = count.AddComponent<TextMeshHelper>();
+			getItemAnimation.m_CountText.m_TextMesh = count.GetComponent<TextMesh>();
+			ParticleSystem arrive = ((GameObject)Resources.Load("HideSeekEvent/ArriveParticle")).AddComponent<ParticleSystem>();
+			ParticleSystem leave = ((GameObject)Resources.Load("HideSeekEvent/LeaveParticle")).AddComponent<ParticleSystem>();
+			foreach (string name in HIDE_SEEK_TARGETS)
+			{
+				GameObject prefab = (GameObject)Resources.Load("HideSeekEvent/" + name);
+				prefab.AddComponent<BoxCollider>().size = new Vector3(1.5f, 1.5f, 1f);
+				GameObject sprite = Child(prefab, "Sprite", Vector3.zero);
+				sprite.AddComponent<Animation>();
+				sprite.AddComponent<exSprite>();
+				sprite.AddComponent<exSpriteAnimation>();
+				sprite.AddComponent<MeshRenderer>();
+				Child(prefab, "Shadow", Vector3.zero).AddComponent<MeshRenderer>();
+				HideSeekEventObjectManager hidden = prefab.AddComponent<HideSeekEventObjectManager>();
+				HideSeekEventObjectManager.SpriteAnimationNames names = new HideSeekEventObjectManager.SpriteAnimationNames();
+				names.arrives = names.waits = names.taps = names.leaves = new List<HideSeekEventObjectManager.SpriteAnimationNames.Percent>
+				{
+					new HideSeekEventObjectManager.SpriteAnimationNames.Percent { percent = 100f, animation = "Wait" },
+				};
+				Set(hidden, "m_SpriteAnimationNames", names);
+				Set(hidden, "m_ArriveParticlePrefab", arrive);
+				Set(hidden, "m_LeaveParticlePrefab", leave);
+				Set(hidden, "m_GetItemAnimationPrefab", getItemAnimation);
+			}
+		}
+
+		/// <summary>The characters the hide-and-seek events hide (their targets' names in the server's events).</summary>
+		private static readonly string[] HIDE_SEEK_TARGETS = new string[] { "HideSeekCat" };
+
+		// ---- end of the island's own parts ----
 
 		/// <summary>
 		/// The fishing screen (UI/UIFishingFight, which FishingFightUI is found by): the level, experience and rank

@@ -80,7 +80,7 @@ public class ShipController : Singleton<ShipController> {
 		if (m_CachedTrans.parent != null) m_parentPos = m_CachedTrans.parent.localPosition;
 
 		StartBobbing();
-		SetEnableShip( FriendIslandController.In() );
+		SetEnableShip( FriendIslandController.In() || FriendIslandController.HasRegisterFinished );
 	}
 
 
@@ -114,7 +114,7 @@ public class ShipController : Singleton<ShipController> {
 				
 			}
 			break;
-		// HIDE is never left from Update; only SetEnableShip(true) brings the ship back.
+		// HIDE is never left from Update; SetEnableShip(true) or entering the port (StartEnterPort) brings the ship back.
 		case ShipState.HIDE:
 			break;
 		}
@@ -190,7 +190,7 @@ public class ShipController : Singleton<ShipController> {
 	}
 
 	public void StartEnterPort( System.Action onFinish ) {
-		if( m_CurrentState == ShipState.ANCHORAGE ) {
+		if( m_CurrentState == ShipState.ANCHORAGE || m_CurrentState == ShipState.HIDE ) {
 			m_CurrentState = ShipState.ENTER_PORT;
 			m_OnFinishEnterPort = onFinish;
 			GetComponent<Animation>().Play( AnimationName[ (int)ShipState.ENTER_PORT ] );

@@ -893,10 +893,39 @@ public partial class TouchController : MonoBehaviour
 			hidden.OnTouch();
 			return;
 		}
+		if (_TapIslandPart(hitObj))
+		{
+			return;
+		}
 		DecopartsManager deco = hitObj.GetComponent<DecopartsManager>();
 		if (deco != null)
 		{
 			deco.TapAction();
 		}
+	}
+
+	/// <summary>
+	/// The island's own parts that answer a tap: the ship (to friends' islands), the fishing campaign's signboard
+	/// (its news), the fish book at the fishing place (the event's book while its event runs) and the tram.
+	/// </summary>
+	private bool _TapIslandPart(GameObject hitObj)
+	{
+		ShipController ship = hitObj.GetComponentInParent<ShipController>();
+		if (ship != null)
+		{
+			ship.OnPushShip();
+			return true;
+		}
+		if (SignboardController.sInstance != null && hitObj == SignboardController.sInstance.m_Collider)
+		{
+			SignboardController.sInstance.TapAction();
+			return true;
+		}
+		if (hitObj.GetComponent<FishDictionaryObject>() != null)
+		{
+			UIController.OpenDialog(EventFishDictionarySettings.I.IsEventEnable() ? "DialogEventFishDictionary" : "DialogFishDictionary");
+			return true;
+		}
+		return false;
 	}
 }

@@ -117,7 +117,8 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// A master data file (data/<name>.json), read fresh on each call (or the master SetMaster put in its place).
+		/// A master data file (data/<name>.json, or the state folder's masters/<name>.json), read fresh on each call (or
+		/// the master SetMaster put in its place).
 		/// </summary>
 		public JsonNode Master(string name)
 		{
@@ -126,7 +127,9 @@ namespace GameServer
 			{
 				return master.DeepClone();
 			}
-			return JsonNode.Parse(File.ReadAllText(Path.Combine(m_dataFolder, name + ".json")));
+			// A run's own masters (its state folder's masters/<name>.json, e.g. an event it runs) come before data/.
+			string own = Path.Combine(m_stateFolder, "masters", name + ".json");
+			return JsonNode.Parse(File.ReadAllText(File.Exists(own) ? own : Path.Combine(m_dataFolder, name + ".json")));
 		}
 
 		public void Log(string text)

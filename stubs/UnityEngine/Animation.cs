@@ -20,6 +20,20 @@ namespace UnityEngine
 		public float length;
 		public WrapMode wrapMode;
 		public bool legacy = true;
+		internal readonly List<AnimationEvent> m_Events = new List<AnimationEvent>();
+
+		// An event calls the method of that name on the animated object's behaviours when the clip's time reaches it.
+		public void AddEvent(AnimationEvent evt)
+		{
+			m_Events.Add(evt);
+			m_Events.Sort((a, b) => a.time.CompareTo(b.time));
+		}
+	}
+
+	public sealed class AnimationEvent
+	{
+		public float time;
+		public string functionName;
 	}
 
 	public sealed class AnimationState
@@ -118,12 +132,30 @@ namespace UnityEngine
 			m_Playing = true;
 			m_BaseTime = m_Speed >= 0f ? 0f : length;
 			m_Since = Time.time;
+			m_EventsSince = Time.time;
+			m_EventsFired = 0;
 		}
 
 		internal void Stop()
 		{
 			m_Playing = false;
 			m_BaseTime = 0f;
+			m_EventsFired = m_Clip.m_Events.Count;
+		}
+
+		// The events of a play: those its time (from Play, until stopped) has reached and that have not fired yet.
+		private float m_EventsSince;
+		internal int m_EventsFired = int.MaxValue;
+
+		internal List<AnimationEvent> DueEvents()
+		{
+			List<AnimationEvent> due = new List<AnimationEvent>();
+			float t = (Time.time - m_EventsSince) * m_Speed;
+			while (m_EventsFired < m_Clip.m_Events.Count && m_Clip.m_Events[m_EventsFired].time <= t + 1E-04f)
+			{
+				due.Add(m_Clip.m_Events[m_EventsFired++]);
+			}
+			return due;
 		}
 	}
 
@@ -241,7 +273,44 @@ namespace UnityEngine
 				}
 			}
 			s.Start();
+			if (s.clip.m_Events.Count > 0 && !s_WithEvents.Contains(this))
+			{
+				s_WithEvents.Add(this);
+			}
 			return true;
+		}
+
+		// The animations playing a clip with events; the frame loop fires them after Update (Engine.Step).
+		private static readonly List<Animation> s_WithEvents = new List<Animation>();
+
+		internal static void FireEvents()
+		{
+			foreach (Animation animation in s_WithEvents.ToArray())
+			{
+				bool pending = false;
+				if (animation != null && animation.gameObject.activeInHierarchy)
+				{
+					foreach (AnimationState state in animation.m_States.ToArray())
+					{
+						foreach (AnimationEvent evt in state.DueEvents())
+						{
+							foreach (MonoBehaviour behaviour in animation.GetComponents<MonoBehaviour>())
+							{
+								System.Reflection.MethodInfo method = Messages.FindByName(behaviour.GetType(), evt.functionName, false);
+								if (method != null)
+								{
+									Engine.Send(behaviour, method);
+								}
+							}
+						}
+						pending |= state.m_EventsFired < state.clip.m_Events.Count;
+					}
+				}
+				if (!pending)
+				{
+					s_WithEvents.Remove(animation);
+				}
+			}
 		}
 
 		public void Blend(string animation)

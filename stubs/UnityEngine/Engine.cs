@@ -751,6 +751,7 @@ namespace UnityEngine
 					}
 				}
 				RunMessage(0);
+				Animation.FireEvents();
 				RunCoroutines(false);
 				RunInvokes();
 				RunMessage(1);

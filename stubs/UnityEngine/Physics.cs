@@ -178,7 +178,16 @@ namespace UnityEngine
 
 		internal override Bounds LocalBox
 		{
-			get { return sharedMesh == null ? new Bounds(Vector3.zero, Vector3.zero) : sharedMesh.bounds; }
+			get
+			{
+				if (sharedMesh != null)
+				{
+					return sharedMesh.bounds;
+				}
+				// No mesh given: the object's own mesh (a sprite's quad), else the blank placeholder art's, a 2 x 2 quad.
+				MeshFilter filter = GetComponent<MeshFilter>();
+				return filter != null && filter.sharedMesh != null && filter.sharedMesh.vertexCount > 0 ? filter.sharedMesh.bounds : new Bounds(Vector3.zero, new Vector3(2f, 2f, 1f));
+			}
 		}
 	}
 }

@@ -96,22 +96,16 @@ public class ExplorerTests : IDisposable
 	}
 
 	/// <summary>
-	/// The broken cave at the explorer's place, as the island scene holds it: tappable, repaired as a building
-	/// of its own (named "BrokenCave") for its price and time.
+	/// The broken cave at the explorer's place, as the island scene holds it (tappable, repaired as a building of
+	/// its own named "BrokenCave"), for this price and time.
 	/// </summary>
 	private static BrokenExplorerCave BrokenCave(int price, int buildTime)
 	{
 		GameObject cave = (GameObject)typeof(ExplorerController).GetField("m_BrokenCave", FIELDS).GetValue(ExplorerController.sInstance);
-		cave.SetActive(false);
-		cave.AddComponent<BoxCollider>();
-		ExtendBuildingObject extend = cave.AddComponent<ExtendBuildingObject>();
+		ExtendBuildingObject extend = cave.GetComponent<ExtendBuildingObject>();
 		Set(extend, "m_Price", price);
 		Set(extend, "m_BuildTime", buildTime);
-		Set(extend, "m_GateNyanCount", 0);
-		UIController.MakePlaceholder(extend);
-		BrokenExplorerCave broken = cave.AddComponent<BrokenExplorerCave>();
-		cave.SetActive(true);
-		return broken;
+		return cave.GetComponent<BrokenExplorerCave>();
 	}
 
 	/// <summary>The cautions risen on the island so far (the field texts of TouchController).</summary>
@@ -170,8 +164,6 @@ public class ExplorerTests : IDisposable
 	{
 		// The bridge is not open yet.
 		StartIsland();
-		// The caution rising on the island, as the scene's prefab holds it.
-		UIController.MakePlaceholder(TouchController.sInstance.m_FieldCautionText.AddComponent<FieldText>());
 		PlayerController.SetMoney(5000);
 		BrokenExplorerCave cave = BrokenCave(3000, 600);
 		ExtendBuildingDialog dialog = UIController.GetDialog<ExtendBuildingDialog>("DialogExtendBuilding");
