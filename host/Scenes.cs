@@ -179,6 +179,9 @@ namespace Host
 			titleUI.AddComponent<BackGroundAnimation>();
 			titleUI.AddComponent<UIController>().m_UICamera = camera;
 
+			// The social SDK's manager starts the SDK (FB.Init) and stays across scenes.
+			new GameObject("FacebookManager").AddComponent<FacebookManager>();
+
 			BootController controller = boot.AddComponent<BootController>();
 			controller.m_Camera = camera;
 			controller.m_logo = logo;
@@ -437,6 +440,16 @@ namespace Host
 				template.gameObject.AddComponent<BoxCollider>().size = new Vector3(1.5f, 1.5f, 1f);
 			}
 
+			// A tapped animal (as a harvest) gives an experience star, which fades and flies to the UI's experience gauge.
+			GameController game = GetComponent<GameController>(scene);
+			GameObject uiStar = Child(prefabs, "UIExpStar", Vector3.zero);
+			uiStar.AddComponent<exSprite>();
+			UIController.MakePlaceholder(uiStar.AddComponent<UIExpStarAnimation>());
+			game.m_ExpStarPrefab.AddComponent<exSprite>();
+			game.m_ExpStarPrefab.AddComponent<EX2D_AlphaAnimation>();
+			game.m_ExpStarPrefab.AddComponent<ExperienceStar>().m_UIStarObj = uiStar;
+			Child(controller.m_ExperienceGauge, "Experience", Vector3.zero).AddComponent<Animation>();
+
 			// The cautions rise as field texts.
 			TouchController touch = GetComponent<TouchController>(scene);
 			// A slide is measured on a camera of its own that stays put while the main camera follows the finger.
@@ -499,6 +512,11 @@ namespace Host
 				sprite.AddComponent<exSprite>();
 				sprite.AddComponent<exSpriteAnimation>();
 				sprite.AddComponent<MeshRenderer>();
+				exSpriteAnimClip wait = ScriptableObject.CreateInstance<exSpriteAnimClip>();
+				wait.name = "Wait";
+				wait.wrapMode = WrapMode.Loop;
+				wait.frameInfos.Add(new exSpriteAnimClip.FrameInfo { length = 0.5f });
+				sprite.GetComponent<exSpriteAnimation>().animations.Add(wait);
 				Child(prefab, "Shadow", Vector3.zero).AddComponent<MeshRenderer>();
 				HideSeekEventObjectManager hidden = prefab.AddComponent<HideSeekEventObjectManager>();
 				HideSeekEventObjectManager.SpriteAnimationNames names = new HideSeekEventObjectManager.SpriteAnimationNames();
