@@ -468,6 +468,66 @@ namespace Host
 			currency.AddComponent<EventCurrencyCounterManager>();
 
 			AddHideSeekPrefabs();
+			AddMoveFriendIslandDialog(prefabs);
+		}
+
+		/// <summary>
+		/// The islands' map the ship opens (Resources/Dialog/DialogMoveFriendIsland): a title and a button for each of
+		/// its modes (recommended, fans, favourites), the side buttons that page, and the box of islands with a point
+		/// for each island of a page and the island icon (its graphics animate, its name plate is a text on a border).
+		/// </summary>
+		private static void AddMoveFriendIslandDialog(GameObject prefabs)
+		{
+			GameObject template = Child(prefabs, "DialogMoveFriendIsland", Vector3.zero);
+			MoveFriendIslandDialog dialog = template.AddComponent<MoveFriendIslandDialog>();
+			foreach (string array in new string[] { "modeTitles", "modeSelectButtons", "sideButtons" })
+			{
+				GameObject[] parts = new GameObject[array == "sideButtons" ? 2 : 3];
+				for (int i = 0; i < parts.Length; i++)
+				{
+					parts[i] = array == "modeTitles" ? Child(template, "Title" + i, Vector3.zero)
+						: AddDialogButton(template, array == "sideButtons" ? SIDE_BUTTONS[i] : MODE_BUTTONS[i], new Vector3(array == "sideButtons" ? i * 900f - 450f : i * 120f - 120f, array == "sideButtons" ? 0f : -250f, 0f));
+				}
+				Set(dialog, array, parts);
+			}
+			GameObject box = Child(template, "islandBox", Vector3.zero);
+			IslandBox islandBox = box.AddComponent<IslandBox>();
+			Transform[] points = new Transform[6];
+			for (int i = 0; i < points.Length; i++)
+			{
+				points[i] = Child(box, "Point" + i, new Vector3((i % 3) * 300f - 300f, (i / 3) * -200f + 100f, 0f)).transform;
+			}
+			Set(islandBox, "m_IslandPoints", points);
+			Set(dialog, "islandBox", islandBox);
+			AddDialogButton(template, "CloseButton", new Vector3(480f, 250f, 0f));
+			GameObject icon = Child(prefabs, "FriendIslandIcon", Vector3.zero);
+			FriendIslandIcon islandIcon = icon.AddComponent<FriendIslandIcon>();
+			UIController.MakePlaceholder(islandIcon);
+			((Transform)typeof(FriendIslandIcon).GetField("graphics", FIELDS).GetValue(islandIcon)).gameObject.AddComponent<Animation>();
+			GameObject name = ((TextMesh)typeof(FriendIslandIcon).GetField("nameText", FIELDS).GetValue(islandIcon)).gameObject;
+			name.AddComponent<MeshRenderer>();
+			GameObject iconButton = (GameObject)typeof(FriendIslandIcon).GetField("button", FIELDS).GetValue(islandIcon);
+			iconButton.AddComponent<BoxCollider>().size = new Vector3(200f, 150f, 1f);
+			ButtonManager iconButtonManager = iconButton.AddComponent<ButtonManager>();
+			iconButtonManager.CallBackClass = icon;
+			Set(iconButtonManager, "m_ReleasedMethod", "PushIsland");
+			// The island's shop, with an option part for each shop level.
+			GameObject shopIcon = Child(prefabs, "ExtendShopIcon", Vector3.zero);
+			ExtendShopIconManager shop = shopIcon.AddComponent<ExtendShopIconManager>();
+			for (int i = 0; i < shop.m_OptionItem.Length; i++)
+			{
+				shop.m_OptionItem[i] = Child(shopIcon, "Option" + i, Vector3.zero);
+			}
+			UIController.MakePlaceholder(shop);
+			// Its picture is one of the shops' pictures (blank) on an atlas.
+			exAtlas shops = ScriptableObject.CreateInstance<exAtlas>();
+			shops.elements = new exAtlas.Element[] { new exAtlas.Element { name = "OrderShop0" }, new exAtlas.Element { name = "OrderShop1" }, new exAtlas.Element { name = "OrderShop2" } };
+			shop.m_ExtendShopIcon.SetSprite(shops, 0);
+			UnityEngine.Object.DestroyImmediate((GameObject)typeof(FriendIslandIcon).GetField("shopIconPrefab", FIELDS).GetValue(islandIcon));
+			Set(islandIcon, "shopIconPrefab", shopIcon);
+			Set(islandBox, "m_IconPrefab", islandIcon);
+			UIController.MakePlaceholder(dialog);
+			EngineHost.RegisterPrefab("Dialog/DialogMoveFriendIsland", template);
 		}
 
 		/// <summary>
@@ -529,6 +589,18 @@ namespace Host
 				Set(hidden, "m_LeaveParticlePrefab", leave);
 				Set(hidden, "m_GetItemAnimationPrefab", getItemAnimation);
 			}
+		}
+
+		private static readonly string[] MODE_BUTTONS = new string[] { "RecommendButton", "FanButton", "FavoriteButton" };
+		private static readonly string[] SIDE_BUTTONS = new string[] { "LeftArrow", "RightArrow" };
+
+		/// <summary>A button of a dialog (its size in the UI's pixels), which calls back the dialog.</summary>
+		private static GameObject AddDialogButton(GameObject dialog, string name, Vector3 localPosition)
+		{
+			GameObject button = Child(dialog, name, localPosition);
+			button.AddComponent<BoxCollider>().size = new Vector3(100f, 80f, 1f);
+			button.AddComponent<ButtonManager>().CallBackClass = dialog;
+			return button;
 		}
 
 		/// <summary>The characters the hide-and-seek events hide (their targets' names in the server's events).</summary>

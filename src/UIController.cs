@@ -199,6 +199,12 @@ public partial class UIController : MonoBehaviour
 		}
 		DialogBase dialog = _GetDialog(name).GetComponent<DialogBase>();
 		dialog.StartOpenDialog(nonAnimation);
+		// The islands' map asks the server for the islands it shows as it opens (its routine runs on the UI).
+		MoveFriendIslandDialog islands = dialog as MoveFriendIslandDialog;
+		if (islands != null)
+		{
+			islands.OpenDialog(sInstance, nonAnimation);
+		}
 		return dialog;
 	}
 
