@@ -420,51 +420,13 @@ public class EventTests : IDisposable
 		Assert.Equal(3, counted["order_2"]);
 	}
 
-	/// <summary>
-	/// The hidden object's prefab (Resources/HideSeekEvent/&lt;name&gt;): its sprite and shadow, its sprite
-	/// animations, the particles it comes and goes with and the icon of what it gives.
-	/// </summary>
-	private static void HiddenObjectPrefab(string name)
-	{
-		GameObject prefab = (GameObject)Resources.Load("HideSeekEvent/" + name);
-		prefab.AddComponent<BoxCollider>().size = new Vector3(1f, 1f, 1f);
-		GameObject sprite = Part<Animation>(prefab, "Sprite").gameObject;
-		sprite.AddComponent<exSprite>();
-		sprite.AddComponent<exSpriteAnimation>();
-		sprite.AddComponent<MeshRenderer>();
-		Part<MeshRenderer>(prefab, "Shadow");
-		HideSeekEventObjectManager hidden = prefab.AddComponent<HideSeekEventObjectManager>();
-		HideSeekEventObjectManager.SpriteAnimationNames names = new HideSeekEventObjectManager.SpriteAnimationNames();
-		List<HideSeekEventObjectManager.SpriteAnimationNames.Percent> wait = new List<HideSeekEventObjectManager.SpriteAnimationNames.Percent>
-		{
-			new HideSeekEventObjectManager.SpriteAnimationNames.Percent { percent = 100f, animation = "Wait" },
-		};
-		names.arrives = names.waits = names.taps = names.leaves = wait;
-		SetField(hidden, "m_SpriteAnimationNames", names);
-		SetField(hidden, "m_ArriveParticlePrefab", ((GameObject)Resources.Load("HideSeekEvent/ArriveParticle")).AddComponent<ParticleSystem>());
-		SetField(hidden, "m_LeaveParticlePrefab", ((GameObject)Resources.Load("HideSeekEvent/LeaveParticle")).AddComponent<ParticleSystem>());
-		GameObject getItem = (GameObject)Resources.Load("HideSeekEvent/GetItem");
-		GetItemAnimation animation = getItem.AddComponent<GetItemAnimation>();
-		Part<exSprite>(getItem, "Icon");
-		animation.m_Icon = animation.transform.Find("Icon").gameObject.AddComponent<ItemIconSprite>();
-		animation.m_Icon.changeFlag = true;
-		animation.m_CountText = Part<TextMesh>(getItem, "Count").gameObject.AddComponent<TextMeshHelper>();
-		SetField(hidden, "m_GetItemAnimationPrefab", animation);
-	}
-
-	private static void SetField(object target, string name, object value)
-	{
-		target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
-	}
-
 	[Fact]
 	public void HideAndSeek_ACatHidesOnTheIsland_AndFoundItGivesItsPresent_UntilNoneIsLeft()
 	{
 		// One hide-and-seek event runs: one cat to find on each island, two corns for it.
-		m_Server.SetMaster("hideseek", JsonNode.Parse("{\"events\":[{\"eventId\":1,\"targets\":[{\"id\":11,\"name\":\"Hisoka\",\"weight\":1,\"lifeTime\":600}],"
+		m_Server.SetMaster("hideseek", JsonNode.Parse("{\"events\":[{\"eventId\":1,\"targets\":[{\"id\":11,\"name\":\"HideSeekCat\",\"weight\":1,\"lifeTime\":600}],"
 			+ "\"triggerItem\":\"NONE\",\"enableCount\":1,\"hasOriginal\":false,\"seekCount\":1,\"endAt\":" + (Clock.Now() + 3600)
 			+ ",\"reward\":{\"item\":" + (int)ItemList.CORN + ",\"itemCount\":2}}]}"));
-		HiddenObjectPrefab("Hisoka");
 		int userId = StartOnOwnIsland(10);
 		// The login brought the event.
 		HideSeekEventController controller = EL_Singleton<HideSeekEventController>.GetInstance();
