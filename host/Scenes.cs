@@ -427,6 +427,9 @@ namespace Host
 				spot.m_ExtendCharacter = GetComponent<CatController>(scene).characterPrefab;
 			}
 
+			// No rod is in hand until one is equipped (the scene's value).
+			GetComponent<FishingController>(scene).m_UsingRod = ItemList.NONE;
+
 			// The fish book at the fishing place.
 			FishDictionaryObject book = GetComponent<FishingController>(scene).m_FishingPoint.GetComponentInChildren<FishDictionaryObject>(true);
 			book.transform.localPosition = new Vector3(1.5f, 0.5f, 0f);

@@ -150,11 +150,27 @@ public class FishingPoint : MonoBehaviour
 		return transform.TransformPoint(fishingPoint);
 	}
 
-	/// <summary>A tap on the fishing place: starts fishing when a rod that is not broken is equipped and a cat is free.</summary>
+	/// <summary>
+	/// A tap on the fishing place: starts fishing when a rod that is not broken is equipped and a cat is free. With
+	/// no rod in hand a hint tells where one is (the rod box when the player has rods, else the shop); a broken rod
+	/// shows that it is broken.
+	/// </summary>
 	public void OnTap()
 	{
-		if (state != State.None || FishingController.GetEquipRod() == ItemList.NONE || FishingController.IsCurrentRodBroken())
+		if (state != State.None)
 		{
+			return;
+		}
+		if (FishingController.GetEquipRod() == ItemList.NONE)
+		{
+			UIController.GetDialog<RodHintDialog>("DialogRodHint").Setup(FishingController.sInstance.m_RodList.Count > 0 ? RodHintType.RODBOX : RodHintType.SHOP);
+			UIController.OpenDialog("DialogRodHint");
+			return;
+		}
+		if (FishingController.IsCurrentRodBroken())
+		{
+			UIController.GetDialog<FishingBrokenDialog>("DialogFishingBroken").SetUp(FishingController.GetEquipRod(), null);
+			UIController.OpenDialog("DialogFishingBroken");
 			return;
 		}
 		Vector3 place = Routes[Routes.Length - 1];
@@ -367,6 +383,12 @@ public class FishingPoint : MonoBehaviour
 		m_Fish = null;
 		FishingController.m_TargetFish = null;
 		FishingFightUI.sInstance.CloseFightGauge();
+		// The catch raised the fishing level: its dialog tells the new rank.
+		if (FishingController.GetLvUpFlag())
+		{
+			UIController.GetDialog<LvUpFishingDialog>("DialogLvUpFishing").SetUp(null);
+			UIController.OpenDialog("DialogLvUpFishing");
+		}
 		StartCoroutine(_BackToReady());
 	}
 

@@ -168,6 +168,22 @@ public class IslandPartsTests : IDisposable
 	}
 
 	[Fact]
+	public void FishingPlace_WithoutARod_HintsWhereOneIs_AndWithAWornRod_ShowsItBroken()
+	{
+		StartIsland(20, false);
+		Transform place = FishingController.sInstance.m_FishingPoint.transform;
+		TapOn(place);
+		StepUntil(() => DialogShows("DialogRodHint"));
+		UIController.CloseDialogNonAnimation("DialogRodHint", null);
+		StepUntil(() => !DialogShows("DialogRodHint"));
+
+		FishingController.sInstance.m_RodList["FISHROD1"] = new FishingModel.RodInfo { isBuy = true, count = 0 };
+		FishingController.EquipRod(ItemList.FISHROD1);
+		TapOn(place);
+		StepUntil(() => DialogShows("DialogFishingBroken"));
+	}
+
+	[Fact]
 	public void Moles_ComeOutAgainAndAgain_AndATapGivesAnExperienceStar()
 	{
 		StartIsland(20, false);
