@@ -180,6 +180,9 @@ namespace Host
 			titleUI.AddComponent<BackGroundAnimation>();
 			titleUI.AddComponent<UIController>().m_UICamera = camera;
 
+			// The social SDK's manager starts the SDK (FB.Init) and stays across scenes.
+			new GameObject("FacebookManager").AddComponent<FacebookManager>();
+
 			BootController controller = boot.AddComponent<BootController>();
 			controller.m_Camera = camera;
 			controller.m_logo = logo;
@@ -359,6 +362,8 @@ namespace Host
 				}
 			}
 
+			AddIslandParts(scene, controller, prefabs);
+
 			// The chat's layout, as its prefab sets it: the size of a message slot, where a player's name is
 			// tapped, the direction it scrolls.
 			foreach (JalrizoSlot slot in ui.GetComponentsInChildren<JalrizoSlot>(true))
@@ -378,6 +383,256 @@ namespace Host
 			// The time line above a page is no message: it shows no voice state.
 			chat.m_TimeSlot.m_IsSystemMsgSlot = true;
 		}
+
+		// ---- The island's own parts that answer a tap (ship, signboards, expansion spots, explorer cave, fish book,
+		// wildlife, hide-and-seek), the cautions rising on the island and the event currency counter. ----
+
+		/// <summary>
+		/// The parts of the island scene that a tap reaches or the code finds, as the scene holds them (placed where the
+		/// island's first view shows them): the ship at its dock (a parent, as the second island's seesaw is), the
+		/// fishing campaign's signboard, the broken explorer cave (a building repaired for its price and time), the
+		/// expansion signboards and the bridge, staircase and beach spots, the fish book; the wildlife's templates are
+		/// prefabs (apart from the scene), each with its collider; the cautions' field texts; the hide-and-seek
+		/// characters' prefabs; and the UI's event currency counter.
+		/// </summary>
+		private static void AddIslandParts(Dictionary<Type, Component> scene, UIController controller, GameObject prefabs)
+		{
+			ShipController ship = GetComponent<ShipController>(scene);
+			GameObject dock = Child(null, "ShipDock", new Vector3(27f, 14f, 0f));
+			ship.transform.parent = dock.transform;
+			BoxCollider shipCollider = ((GameObject)typeof(ShipController).GetField("m_ShipObject", FIELDS).GetValue(ship)).AddComponent<BoxCollider>();
+			shipCollider.center = new Vector3(0f, 1f, 0f);
+			shipCollider.size = new Vector3(6f, 4f, 1f);
+			AddShipAnimations(ship.GetComponent<Animation>());
+
+			// The fishing campaign's signboard stands at the fishing place (FishingController.GetSignBoard finds it there).
+			SignboardController signboard = GetComponent<SignboardController>(scene);
+			signboard.name = "Signboard";
+			signboard.transform.parent = GetComponent<FishingController>(scene).m_FishingPoint.transform;
+			signboard.transform.localPosition = new Vector3(3f, 2f, 0f);
+			signboard.gameObject.AddComponent<Animation>();
+			signboard.m_Collider.AddComponent<BoxCollider>().size = new Vector3(2f, 3f, 1f);
+
+			ExplorerController explorer = GetComponent<ExplorerController>(scene);
+			GameObject cave = (GameObject)typeof(ExplorerController).GetField("m_BrokenCave", FIELDS).GetValue(explorer);
+			explorer.transform.localPosition = new Vector3(-16f, 0f, 0f);
+			cave.AddComponent<BoxCollider>().size = new Vector3(4f, 3f, 1f);
+			ExtendBuildingObject caveRepair = cave.AddComponent<ExtendBuildingObject>();
+			Set(caveRepair, "m_Price", 3000);
+			Set(caveRepair, "m_BuildTime", 600);
+			Set(caveRepair, "m_GateNyanCount", 0);
+			UIController.MakePlaceholder(caveRepair);
+			cave.AddComponent<BrokenExplorerCave>();
+			((GameObject)typeof(ExplorerController).GetField("m_ExplorerHouse", FIELDS).GetValue(explorer)).SetActive(false);
+
+			// The expansion signboards (one a bush area, SIGNBOARD_ID), on the land's left edge, and the spots of the
+			// bridge, staircase and beach.
+			FirstMapManager firstMap = GetComponent<MapController>(scene).GetFirstMapManager();
+			ExtendFieldManager[] kanbans = new ExtendFieldManager[2];
+			for (int i = 0; i < kanbans.Length; i++)
+			{
+				Vector2 cell = MapControllerConstant.FIRST_ORIGIN + MapControllerConstant.STEP_X * (9f + i * 11f) + MapControllerConstant.STEP_Y * 3f;
+				GameObject kanban = Child(firstMap.gameObject, "Kanban" + i, new Vector3(cell.x, cell.y, cell.y));
+				kanban.AddComponent<BoxCollider>().size = new Vector3(2f, 2f, 1f);
+				kanbans[i] = kanban.AddComponent<ExtendFieldManager>();
+				kanbans[i].m_SignboardId = i;
+				kanbans[i].m_TurnPoint = kanban.transform;
+				UIController.MakePlaceholder(kanbans[i]);
+			}
+			Set(firstMap, "m_KanbanList", kanbans);
+			foreach (ExtendFieldManager spot in new ExtendFieldManager[] { firstMap.GetBrokenBridge(), firstMap.GetBrokenStaircase(), firstMap.GetBrokenSandyBeach() })
+			{
+				spot.gameObject.AddComponent<BoxCollider>().size = new Vector3(4f, 3f, 1f);
+			}
+			// Their gate cats, who work the land until it is extended, are the island's cats.
+			foreach (ExtendFieldManager spot in firstMap.GetComponentsInChildren<ExtendFieldManager>(true))
+			{
+				spot.m_ExtendCharacter = GetComponent<CatController>(scene).characterPrefab;
+			}
+
+			// No rod is in hand until one is equipped (the scene's value).
+			GetComponent<FishingController>(scene).m_UsingRod = ItemList.NONE;
+
+			// The fish book at the fishing place.
+			FishDictionaryObject book = GetComponent<FishingController>(scene).m_FishingPoint.GetComponentInChildren<FishDictionaryObject>(true);
+			book.transform.localPosition = new Vector3(1.5f, 0.5f, 0f);
+			book.gameObject.AddComponent<BoxCollider>();
+
+			// The wildlife's templates (copied one by one as they come out) are prefabs apart from the scene.
+			AnimalController animals = GetComponent<AnimalController>(scene);
+			foreach (MonoBehaviour template in new MonoBehaviour[] { animals.m_Mole, animals.m_BigMole, animals.m_Crab, animals.m_BigCrab, animals.m_Butterfly, animals.m_FunassyiMole, animals.m_BigFunassyiMole })
+			{
+				template.transform.parent = prefabs.transform;
+				template.gameObject.AddComponent<BoxCollider>().size = new Vector3(1.5f, 1.5f, 1f);
+			}
+
+			// A tapped animal (as a harvest) gives an experience star, which fades and flies to the UI's experience gauge.
+			GameController game = GetComponent<GameController>(scene);
+			GameObject uiStar = Child(prefabs, "UIExpStar", Vector3.zero);
+			uiStar.AddComponent<exSprite>();
+			UIController.MakePlaceholder(uiStar.AddComponent<UIExpStarAnimation>());
+			game.m_ExpStarPrefab.AddComponent<exSprite>();
+			game.m_ExpStarPrefab.AddComponent<EX2D_AlphaAnimation>();
+			game.m_ExpStarPrefab.AddComponent<ExperienceStar>().m_UIStarObj = uiStar;
+			Child(controller.m_ExperienceGauge, "Experience", Vector3.zero).AddComponent<Animation>();
+
+			// The cautions rise as field texts.
+			TouchController touch = GetComponent<TouchController>(scene);
+			// A slide is measured on a camera of its own that stays put while the main camera follows the finger.
+			touch.m_TouchAssistCamera = Child(null, "TouchAssistCamera", GameCamera.POSITION_DEFAULT).AddComponent<Camera>();
+			touch.m_TouchAssistCamera.orthographicSize = GameCamera.DEFAULT_SIZE;
+			foreach (GameObject caution in new GameObject[] { touch.m_FieldCautionText, touch.m_UICautionText })
+			{
+				caution.transform.parent = prefabs.transform;
+				UIController.MakePlaceholder(caution.AddComponent<FieldText>());
+			}
+
+			// The event currency's count on the island screen.
+			GameObject currency = controller.m_DefaultUI.transform.Find("EventCurrency").gameObject;
+			currency.AddComponent<TextMesh>();
+			currency.AddComponent<TextMeshHelper>().m_TextMesh = currency.GetComponent<TextMesh>();
+			currency.AddComponent<EventCurrencyCounterManager>();
+
+			AddHideSeekPrefabs();
+			AddMoveFriendIslandDialog(prefabs);
+		}
+
+		/// <summary>
+		/// The islands' map the ship opens (Resources/Dialog/DialogMoveFriendIsland): a title and a button for each of
+		/// its modes (recommended, fans, favourites), the side buttons that page, and the box of islands with a point
+		/// for each island of a page and the island icon (its graphics animate, its name plate is a text on a border).
+		/// </summary>
+		private static void AddMoveFriendIslandDialog(GameObject prefabs)
+		{
+			GameObject template = Child(prefabs, "DialogMoveFriendIsland", Vector3.zero);
+			MoveFriendIslandDialog dialog = template.AddComponent<MoveFriendIslandDialog>();
+			foreach (string array in new string[] { "modeTitles", "modeSelectButtons", "sideButtons" })
+			{
+				GameObject[] parts = new GameObject[array == "sideButtons" ? 2 : 3];
+				for (int i = 0; i < parts.Length; i++)
+				{
+					parts[i] = array == "modeTitles" ? Child(template, "Title" + i, Vector3.zero)
+						: AddDialogButton(template, array == "sideButtons" ? SIDE_BUTTONS[i] : MODE_BUTTONS[i], new Vector3(array == "sideButtons" ? i * 900f - 450f : i * 120f - 120f, array == "sideButtons" ? 0f : -250f, 0f));
+				}
+				Set(dialog, array, parts);
+			}
+			GameObject box = Child(template, "islandBox", Vector3.zero);
+			IslandBox islandBox = box.AddComponent<IslandBox>();
+			Transform[] points = new Transform[6];
+			for (int i = 0; i < points.Length; i++)
+			{
+				points[i] = Child(box, "Point" + i, new Vector3((i % 3) * 300f - 300f, (i / 3) * -200f + 100f, 0f)).transform;
+			}
+			Set(islandBox, "m_IslandPoints", points);
+			Set(dialog, "islandBox", islandBox);
+			AddDialogButton(template, "CloseButton", new Vector3(480f, 250f, 0f));
+			GameObject icon = Child(prefabs, "FriendIslandIcon", Vector3.zero);
+			FriendIslandIcon islandIcon = icon.AddComponent<FriendIslandIcon>();
+			UIController.MakePlaceholder(islandIcon);
+			((Transform)typeof(FriendIslandIcon).GetField("graphics", FIELDS).GetValue(islandIcon)).gameObject.AddComponent<Animation>();
+			GameObject name = ((TextMesh)typeof(FriendIslandIcon).GetField("nameText", FIELDS).GetValue(islandIcon)).gameObject;
+			name.AddComponent<MeshRenderer>();
+			GameObject iconButton = (GameObject)typeof(FriendIslandIcon).GetField("button", FIELDS).GetValue(islandIcon);
+			iconButton.AddComponent<BoxCollider>().size = new Vector3(200f, 150f, 1f);
+			ButtonManager iconButtonManager = iconButton.AddComponent<ButtonManager>();
+			iconButtonManager.CallBackClass = icon;
+			Set(iconButtonManager, "m_ReleasedMethod", "PushIsland");
+			// The island's shop, with an option part for each shop level.
+			GameObject shopIcon = Child(prefabs, "ExtendShopIcon", Vector3.zero);
+			ExtendShopIconManager shop = shopIcon.AddComponent<ExtendShopIconManager>();
+			for (int i = 0; i < shop.m_OptionItem.Length; i++)
+			{
+				shop.m_OptionItem[i] = Child(shopIcon, "Option" + i, Vector3.zero);
+			}
+			UIController.MakePlaceholder(shop);
+			// Its picture is one of the shops' pictures (blank) on an atlas.
+			exAtlas shops = ScriptableObject.CreateInstance<exAtlas>();
+			shops.elements = new exAtlas.Element[] { new exAtlas.Element { name = "OrderShop0" }, new exAtlas.Element { name = "OrderShop1" }, new exAtlas.Element { name = "OrderShop2" } };
+			shop.m_ExtendShopIcon.SetSprite(shops, 0);
+			UnityEngine.Object.DestroyImmediate((GameObject)typeof(FriendIslandIcon).GetField("shopIconPrefab", FIELDS).GetValue(islandIcon));
+			Set(islandIcon, "shopIconPrefab", shopIcon);
+			Set(islandBox, "m_IconPrefab", islandIcon);
+			UIController.MakePlaceholder(dialog);
+			EngineHost.RegisterPrefab("Dialog/DialogMoveFriendIsland", template);
+		}
+
+		/// <summary>
+		/// The ship's animations (entering the port, setting out on a voyage) with their events, which call the ship back
+		/// as the animation asset's events do.
+		/// </summary>
+		private static void AddShipAnimations(Animation animation)
+		{
+			AnimationClip enter = new AnimationClip { length = 3f };
+			enter.AddEvent(new AnimationEvent { time = 3f, functionName = "OnFinishEnterPort" });
+			animation.AddClip(enter, "ShipEnterPort");
+			AnimationClip voyage = new AnimationClip { length = 4f };
+			voyage.AddEvent(new AnimationEvent { time = 2f, functionName = "OnReachRelayPointVoyage" });
+			voyage.AddEvent(new AnimationEvent { time = 4f, functionName = "OnFinishStartVoyage" });
+			animation.AddClip(voyage, "ShipStartVoyage");
+		}
+
+		/// <summary>
+		/// The hide-and-seek characters' prefabs (Resources/HideSeekEvent/&lt;name&gt;, one a target of the server's
+		/// events): the character's collider, its sprite (animated) and shadow, the particles it comes and goes
+		/// with, and the icon and count of what it gives.
+		/// </summary>
+		private static void AddHideSeekPrefabs()
+		{
+			GameObject getItem = (GameObject)Resources.Load("HideSeekEvent/GetItem");
+			GetItemAnimation getItemAnimation = getItem.AddComponent<GetItemAnimation>();
+			Child(getItem, "Icon", Vector3.zero).AddComponent<exSprite>();
+			getItemAnimation.m_Icon = getItem.transform.Find("Icon").gameObject.AddComponent<ItemIconSprite>();
+			getItemAnimation.m_Icon.changeFlag = true;
+			GameObject count = Child(getItem, "Count", Vector3.zero);
+			count.AddComponent<TextMesh>();
+			getItemAnimation.m_CountText = count.AddComponent<TextMeshHelper>();
+			getItemAnimation.m_CountText.m_TextMesh = count.GetComponent<TextMesh>();
+			ParticleSystem arrive = ((GameObject)Resources.Load("HideSeekEvent/ArriveParticle")).AddComponent<ParticleSystem>();
+			ParticleSystem leave = ((GameObject)Resources.Load("HideSeekEvent/LeaveParticle")).AddComponent<ParticleSystem>();
+			foreach (string name in HIDE_SEEK_TARGETS)
+			{
+				GameObject prefab = (GameObject)Resources.Load("HideSeekEvent/" + name);
+				prefab.AddComponent<BoxCollider>().size = new Vector3(1.5f, 1.5f, 1f);
+				GameObject sprite = Child(prefab, "Sprite", Vector3.zero);
+				sprite.AddComponent<Animation>();
+				sprite.AddComponent<exSprite>();
+				sprite.AddComponent<exSpriteAnimation>();
+				sprite.AddComponent<MeshRenderer>();
+				exSpriteAnimClip wait = ScriptableObject.CreateInstance<exSpriteAnimClip>();
+				wait.name = "Wait";
+				wait.wrapMode = WrapMode.Loop;
+				wait.frameInfos.Add(new exSpriteAnimClip.FrameInfo { length = 0.5f });
+				sprite.GetComponent<exSpriteAnimation>().animations.Add(wait);
+				Child(prefab, "Shadow", Vector3.zero).AddComponent<MeshRenderer>();
+				HideSeekEventObjectManager hidden = prefab.AddComponent<HideSeekEventObjectManager>();
+				HideSeekEventObjectManager.SpriteAnimationNames names = new HideSeekEventObjectManager.SpriteAnimationNames();
+				names.arrives = names.waits = names.taps = names.leaves = new List<HideSeekEventObjectManager.SpriteAnimationNames.Percent>
+				{
+					new HideSeekEventObjectManager.SpriteAnimationNames.Percent { percent = 100f, animation = "Wait" },
+				};
+				Set(hidden, "m_SpriteAnimationNames", names);
+				Set(hidden, "m_ArriveParticlePrefab", arrive);
+				Set(hidden, "m_LeaveParticlePrefab", leave);
+				Set(hidden, "m_GetItemAnimationPrefab", getItemAnimation);
+			}
+		}
+
+		private static readonly string[] MODE_BUTTONS = new string[] { "RecommendButton", "FanButton", "FavoriteButton" };
+		private static readonly string[] SIDE_BUTTONS = new string[] { "LeftArrow", "RightArrow" };
+
+		/// <summary>A button of a dialog (its size in the UI's pixels), which calls back the dialog.</summary>
+		private static GameObject AddDialogButton(GameObject dialog, string name, Vector3 localPosition)
+		{
+			GameObject button = Child(dialog, name, localPosition);
+			button.AddComponent<BoxCollider>().size = new Vector3(100f, 80f, 1f);
+			button.AddComponent<ButtonManager>().CallBackClass = dialog;
+			return button;
+		}
+
+		/// <summary>The characters the hide-and-seek events hide (their targets' names in the server's events).</summary>
+		private static readonly string[] HIDE_SEEK_TARGETS = new string[] { "HideSeekCat" };
+
+		// ---- end of the island's own parts ----
 
 		/// <summary>
 		/// The fishing screen (UI/UIFishingFight, which FishingFightUI is found by): the level, experience and rank
