@@ -48,6 +48,7 @@ public class GameServerTests : IDisposable
 		ui.AddComponent<BackGroundAnimation>();
 		ui.AddComponent<UIController>();
 		new GameObject("YoumeIMController").AddComponent<YoumeIMController>();
+		new GameObject("PlayerController").AddComponent<PlayerController>().m_AcceptedPresentIds = new List<long>();
 
 		GameObject network = new GameObject("Network");
 		network.SetActive(false);

@@ -94,6 +94,7 @@ public class IslandPartsTests : IDisposable
 		FriendIslandController.HasRegisterFinished = named;
 		EngineHost.LoadScene(IslandSwitchScene.SWITCH);
 		StepUntil(IslandSwitchScene.IslandLoaded);
+		LoginBonusTests.CloseStartDialogs();
 		EngineHost.Step(60);
 	}
 
