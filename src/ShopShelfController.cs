@@ -4,7 +4,8 @@ using UnityEngine;
 /// <summary>
 /// The shelves of the shop (ShopShelf, made from m_ShelfPrefab under this object, one row each):
 /// built from ShopData when the shop opens, every category deployed or shown by its button; a
-/// category's button shows that category alone. A tapped item is bought: an object to place goes to
+/// category's button shows that category alone. A tapped item waiting in the box is taken out to
+/// be put back (TouchController's reposit). Any other tapped item is bought: an object to place goes to
 /// the island in placing mode (paid for when placed, TouchController), an event item through its
 /// event's currency, and a tool, bait, rod or animal is paid for and given at once (for rubies
 /// through the server: WebRequest.CheckRuby); a new cat, an extension or the cat shop's colour is
@@ -73,6 +74,13 @@ public class ShopShelfController : MonoBehaviour
 		ItemListParam.InnerClass param = GameController.GetItemParam(item);
 		if (param == null)
 		{
+			return;
+		}
+		// One the player put in the box comes out of it to be put back, not bought again.
+		if (PlayerController.GetCountInBox(item) > 0)
+		{
+			UIController.CloseDialog(SHOP_DIALOG_NAME);
+			GameController.sInstance.ItemReposit(item, false, Vector2Int.minValue, true);
 			return;
 		}
 		if (GameController.GetEventCurrencyPrice(item) > 0)

@@ -266,6 +266,36 @@ public class IslandEditTests : IDisposable
 	}
 
 	[Fact]
+	public void DecorationPutInTheBox_ComesBackOutOfItThroughTheShop_Unpaid()
+	{
+		Vector2Int from = new Vector2Int(15, 5);
+		StartIsland(new SaveDataModel_2.ObjectData { x = from.x, y = from.y, item = (int)ItemList.WHITEBENCH });
+		PlayerController.SetLevel(1);
+		PlayerController.SetMoney(500);
+		StepUntil(() => ShopLayoutSettings.I.ShopLayoutData.ShopLayoutList != null);
+		Dictionary<string, GameObject> buttons = AssistButtons();
+		LiftAndDrag(Placed(ItemList.WHITEBENCH, from), from);
+		Press(buttons["InBoxButton"]);
+		Assert.Equal(1, PlayerController.GetCountInBox(ItemList.WHITEBENCH));
+		Assert.Equal(-1, MapController.sInstance.GetMapGrid(from).m_ObjectType);
+
+		// On the shop's shelf it is the one in the box: tapped, it comes out to be put down, and costs nothing.
+		Press(UIController.sInstance.m_ShopIcon);
+		EngineHost.Step(5);
+		Transform bench = Array.Find(ShopDialog.sInstance.GetComponentsInChildren<ShopItem>(), i => i.ItemId == (int)ItemList.WHITEBENCH)
+			.transform.Find("unlockedObject/unlockedItemIcon");
+		Press(bench.gameObject);
+		Assert.True(TouchController.IsMovingMode());
+		EngineHost.Step(3);
+		Press(buttons["DecideButton"]);
+		Assert.False(TouchController.IsMovingMode());
+		Assert.Equal(500, PlayerController.GetMoney());
+		Assert.Equal(0, PlayerController.GetCountInBox(ItemList.WHITEBENCH));
+		ObjectManager placed = GameController.sInstance.ObjectList.Find(c => c != null && c.m_Item == ItemList.WHITEBENCH);
+		Assert.Equal((int)ItemList.WHITEBENCH, MapController.sInstance.GetMapGrid(placed.m_Coord).m_ObjectType);
+	}
+
+	[Fact]
 	public void MovedDecoration_IsNotPutOnATakenCell_AndCancelSendsItBackAsItWas()
 	{
 		Vector2Int from = new Vector2Int(15, 5);
