@@ -216,6 +216,11 @@ namespace Host
 			// The order dialog dims the button and its icon while the bag holds items.
 			AddIcon(controller.m_OrderLineButton);
 			AddIcon(Child(controller.m_OrderLineButton, "Icon", Vector3.zero));
+			// It keeps its place on the screen, where the order dialog puts it back when it closes.
+			ScreenPlacement orderLinePlace = controller.m_OrderLineButton.AddComponent<ScreenPlacement>();
+			orderLinePlace.m_Camera = uiCamera;
+			orderLinePlace.m_ViewportPoint = new Vector2(0.5f - 480f / Screen.width, 0.5f - 240f / Screen.height);
+			orderLinePlace.Reposition();
 			controller.m_PresentIcon = AddUIButton(controller, "PresentBox", new Vector3(480f, -110f, 0f));
 			controller.m_LikeButton = AddUIButton(controller, "LikeButton", new Vector3(480f, 20f, 0f));
 			JalrizoChatDialog chat = Child(ui, "JalrizoChatDialog", Vector3.zero).AddComponent<JalrizoChatDialog>();
@@ -759,9 +764,10 @@ namespace Host
 					GameObject part = AddIcon(Child(Child(template, field.Name + i, Vector3.zero), "Part", Vector3.zero));
 					AddIcon(Child(part, "Item", Vector3.zero));
 					AddIcon(Child(part, "Item_Coin", Vector3.zero));
+					TextMeshHelper count = AddText(part, "Count", Vector3.zero);
 					if (field.Name == "m_ShopItemSprite")
 					{
-						part.AddComponent<OrderUserItem>().m_CountText = AddText(part, "Count", Vector3.zero);
+						part.AddComponent<OrderUserItem>().m_CountText = count;
 					}
 					parts.SetValue(type == typeof(GameObject) ? part : (part.GetComponent(type) ?? part.AddComponent(type)), i);
 				}
@@ -781,6 +787,15 @@ namespace Host
 			foreach (TextMeshHelper text in template.GetComponentsInChildren<TextMeshHelper>(true))
 			{
 				text.m_TextMesh = text.gameObject.AddComponent<TextMesh>();
+			}
+			// The faces it picks by name from its sprites' atlas: a blank atlas (no art).
+			exAtlas atlas = ScriptableObject.CreateInstance<exAtlas>();
+			foreach (exSprite sprite in template.GetComponentsInChildren<exSprite>(true))
+			{
+				if (sprite.atlas == null)
+				{
+					sprite.SetSprite(atlas, -1, false);
+				}
 			}
 			EngineHost.RegisterPrefab("Dialog/DialogShopOrder", template);
 		}

@@ -93,6 +93,67 @@ public class StartTests : IDisposable
 		return BootController.QuitBootScene && GameController.sInstance != null && SaveDataManager.LoadFinishFlag;
 	}
 
+	/// <summary>A tap where a camera of the host shows the object (as the host's dump gives it).</summary>
+	private static void TapOn(GameObject target)
+	{
+		Assert.NotNull(target);
+		foreach (Camera camera in Scenes.Cameras)
+		{
+			Vector3 p = camera == null ? Vector3.zero : camera.WorldToScreenPoint(target.transform.position);
+			if (camera != null && p.x >= 0f && p.x <= Screen.width && p.y >= 0f && p.y <= Screen.height && p.z > 0f)
+			{
+				EngineHost.Tap(new Vector2(p.x, p.y));
+				EngineHost.Step(3);
+				return;
+			}
+		}
+		Assert.Fail("not on the screen: " + target.name);
+	}
+
+	[Fact]
+	public void FirstRunOrderTutorial_GoesPastItsDialog_AndTheOrderIsDeliveredByTapsOnItsItem()
+	{
+		Launch();
+		StepUntil(() => GameObject.Find("AgreementDialog") != null);
+		TapButton("CheckBox");
+		TapButton("AgreeButton");
+		StepUntil(IslandStarted, new Vector2(10f, 10f));
+
+		// The tutorial's cat comes to the shop; a tap on it opens its order, the cat speaks, and a tap shows the
+		// tutorial's dialog with its moving picture; a tap closes it and the arrow points at the order's item.
+		StepUntil(() => GameObject.Find("OrderCharacter_0") != null && GameObject.Find("OrderCharacter_0").GetComponent<Collider>().enabled);
+		EngineHost.Step(150);
+		TapOn(GameObject.Find("OrderCharacter_0"));
+		ShopOrderDialog dialog = UIController.sInstance.GetShopOrderDialog();
+		StepUntil(() => dialog.GetState() == PanelState.OPENED);
+		EngineHost.Step(90);
+		EngineHost.Tap(new Vector2(10f, 10f));
+		StepUntil(() => GameObject.Find("TutorialAnime_Order(Clone)") != null);
+		EngineHost.Step(60);
+		EngineHost.Tap(new Vector2(10f, 10f));
+		StepUntil(() => GameObject.Find("UIArrow(Clone)") != null);
+		AssertNoException();
+
+		// With the ordered items at hand (a new player has none), a tap on the item hands one over each time;
+		// the last one clears the order for its coins and experience.
+		OrderList.InnerClass order = Array.Find(GameController.sInstance.m_OrderList.Param, o => o.OrderId == dialog.m_LastSetOrderId);
+		ItemList item = order.Order_0;
+		int need = order.OrderCount_0;
+		PlayerController.SetItemCount(item, need);
+		long money = PlayerController.GetMoney();
+		int experience = PlayerController.GetExperience();
+		for (int i = 0; i < need; i++)
+		{
+			TapOn(dialog.m_ShopItemSprite[0].gameObject);
+		}
+		AssertNoException();
+		Assert.Equal(0, PlayerController.GetItemCount(item));
+		Assert.True(PlayerController.GetMoney() > money);
+		Assert.True(PlayerController.GetExperience() > experience || PlayerController.GetLevel() > 0);
+		EngineHost.Step(400);
+		AssertNoException();
+	}
+
 	[Fact]
 	public void FirstRunCreatesTheAccountAndReachesTheIsland_SecondRunGoesStraightThere()
 	{
