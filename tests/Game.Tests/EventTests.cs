@@ -170,9 +170,14 @@ public class EventTests : IDisposable
 		StepUntil(() => listed);
 		Assert.True(UIController.sInstance.m_PresentIcon.activeSelf);
 
-		// "Take all" in the present box: the items are the player's, the box is empty and its icon goes.
+		// A tap on "Take all" in the present box: the items are the player's, the box is empty and its icon goes.
+		Camera camera = UIController.sInstance.m_UICamera;
+		camera.transform.position = new Vector3(0f, 0f, -1000f);
 		PresentBoxDialog dialog = UIController.GetDialog<PresentBoxDialog>("DialogPresentBox");
-		dialog.ButtonReleased(new GameObject("AcceptAllButton").AddComponent<ButtonManager>());
+		UIController.OpenDialog("DialogPresentBox");
+		StepUntil(() => dialog.GetState() == PanelState.OPENED);
+		Vector3 screen = camera.WorldToScreenPoint(dialog.transform.Find("AcceptAllButton").position);
+		EngineHost.Tap(new Vector2(screen.x, screen.y));
 		StepUntil(() => PlayerController.GetItemCount(ItemList.AX) != 0);
 		Assert.Equal(2, PlayerController.GetItemCount(ItemList.AX));
 		Assert.Empty(m_Server.store.Get(userId).presents);
