@@ -700,6 +700,11 @@ public partial class GameController : MonoBehaviour
 		user.exp = PlayerController.sInstance.m_Experience;
 		user.money = PlayerController.sInstance.m_Money;
 		user.items = (int[])PlayerController.sInstance.m_ItemCount.Clone();
+		if (map == MAP_TYPE.SECOND_MAP && CustomerManager.sInstance != null && save.m_secondIslandData != null)
+		{
+			save.m_secondIslandData.customerInfo = CustomerManager.sInstance.GetSaveData();
+			save.m_secondIslandData.welcomeList = CustomerManager.sInstance.GetWelcomeList();
+		}
 		SaveDataManager.Save();
 	}
 
@@ -906,6 +911,8 @@ public partial class GameController : MonoBehaviour
 		if (PlayerController.sInstance.GetMapType() == MAP_TYPE.SECOND_MAP && CustomerManager.sInstance != null)
 		{
 			CruiseShipManager.sInstance.CreateCruiseShip();
+			SaveDataModel_2.SecondIslandData island = SaveDataManager.GetSaveData().m_secondIslandData;
+			CustomerManager.sInstance.Load(island.customerInfo ?? new CustomerInfo(), island.welcomeList ?? new List<int>());
 			CustomerManager.sInstance.SaveDataLoad();
 		}
 	}

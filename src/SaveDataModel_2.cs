@@ -144,6 +144,9 @@ public class SaveDataModel_2
 	{
 		public CruiseShipInfo cruiseShipInfo = new CruiseShipInfo { cruiseShipLevel = CruiseShipInfo.KIND.LEVEL_01 };
 		public CatShopInfo catShopInfo = new CatShopInfo();
+		/// <summary>The customers' order counts and unlocks, and those still to be welcomed (CustomerManager.GetSaveData / GetWelcomeList / Load); null until the first save.</summary>
+		public CustomerInfo customerInfo;
+		public List<int> welcomeList;
 	}
 
 	public IslandData GetIslandData(MAP_TYPE map)
