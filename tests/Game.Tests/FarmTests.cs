@@ -248,6 +248,27 @@ public class FarmTests : IDisposable
 	}
 
 	[Fact]
+	public void EmptyField_Tapped_IsSownWithTheFirstCropOfTheLevel_AndTheSaveOnQuitKeepsIt()
+	{
+		StartIsland();
+		FieldManager field = PlaceObject(ItemList.FIELD, GameController.sInstance.m_FieldBox, new Vector2Int(12, 3), 4, obj =>
+		{
+			Tappable(obj, new Vector3(2f, 2f, 1f));
+			obj.AddComponent<FieldManager>();
+		}).GetComponent<FieldManager>();
+		EngineHost.Step();
+
+		Tap(field.transform);
+		Assert.Equal(FieldManager.FieldState.Grow, field.m_State);
+		Assert.Equal(ItemList.WHEAT, field.m_GrowItem);
+		Assert.Contains(field, FieldManager.GetGrowingField(ItemList.WHEAT));
+		// The engine's quit message saves the island.
+		EngineHost.Quit();
+		SaveDataModel_2.ObjectData saved = SaveDataManager.GetSaveData().m_firstIslandData.objects.Find(o => o.item == (int)ItemList.FIELD);
+		Assert.Equal(field.m_PlantTime, saved.plantTime);
+	}
+
+	[Fact]
 	public void FruitTreeAndField_PartGrown_GoOnGrowingAfterASaveAndANewLoadOfTheIsland()
 	{
 		StartIsland();

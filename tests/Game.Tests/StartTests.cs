@@ -118,6 +118,9 @@ public class StartTests : IDisposable
 		Assert.Same(GameController.sInstance, UnityEngine.Object.FindObjectOfType<GameController>());
 		Assert.True(PlayerController.sInstance.IsFirstMap());
 		Assert.NotEmpty(GameController.sInstance.ObjectList);
+		// A new player starts at level 1, with the shop still in its box.
+		Assert.Equal(1, PlayerController.GetLevel());
+		Assert.Equal(-1, ShopLevelController.GetShopLevel());
 		EngineHost.Step(60);
 		AssertNoException();
 
