@@ -85,6 +85,12 @@ namespace Host
 			{
 				line += " \"" + text.text.Replace("\n", " ") + "\"";
 			}
+			// A cat tells what it is doing (its state: walking, going to a decoration, using one).
+			Character chara = t.GetComponent<Character>();
+			if (chara != null)
+			{
+				line += " (" + chara.State + ")";
+			}
 			Collider collider = t.GetComponent<Collider>();
 			if (collider != null && collider.enabled)
 			{

@@ -245,6 +245,10 @@ namespace Host
 			cat.AddComponent<CharacterAccessoryManager>();
 			cat.AddComponent<CharacterAnimeManager>();
 			cat.AddComponent<Character>();
+			// Its shadow on the ground, which the decorations' states move apart from the cat (a jump, a swing).
+			GameObject shadow = Child(cat, "Shadow", Vector3.zero);
+			shadow.AddComponent<exSprite>();
+			shadow.AddComponent<MeshRenderer>();
 
 			// The managers, then what each one's fields refer to: the scene's one instance of a manager or camera,
 			// the shipped table of a table type, else a blank object (UIController.MakePlaceholder).
@@ -314,6 +318,17 @@ namespace Host
 			GameObject balloonCat = UnityEngine.Object.Instantiate(cat, game.m_BalloonCat.transform);
 			balloonCat.name = cat.name;
 			balloonCat.SetActive(false);
+			// Each picture of an item's prefab is drawn by its renderer (the blank parts Link made too).
+			foreach (string name in itemPrefabs)
+			{
+				foreach (exSprite sprite in s_Prefabs.Find(name).GetComponentsInChildren<exSprite>(true))
+				{
+					if (sprite.GetComponent<Renderer>() == null)
+					{
+						sprite.gameObject.AddComponent<MeshRenderer>();
+					}
+				}
+			}
 			// An obstacle tree is no fruit tree: it has no TreeManager.
 			foreach (ObstacleTreeManager tree in trees)
 			{
@@ -529,12 +544,17 @@ namespace Host
 
 		/// <summary>
 		/// The prefab (Resources/&lt;ObjectName&gt;) of an item whose own component needs parts of its prefab: a field
-		/// (FieldManager), an obstacle tree (ObstacleTreeManager), a rock (RockManager) and a decoration the shop sells
-		/// whose class is named after it (its DecopartsManager). Its template holds the item's picture, collider and
-		/// ObjectManager, with that component, whose parts Link makes; null for any other item.
+		/// (FieldManager), an obstacle tree (ObstacleTreeManager), a rock (RockManager), a processing facility
+		/// (ProcessingFacilityManager with its facility id), a flower bed (FlowerBedManager), a fruit tree (TreeManager
+		/// with its fruits), an animal pen (DomesticAnimalManager), the mission board (MissionBoard), the goddess statue
+		/// (RockStarGenerator), an event's reward (EventBreedManager of its event) and a decoration whose class is named
+		/// after it (its DecopartsManager, also on a facility or reward of that name). Its template holds the item's
+		/// picture, collider (as big as its cells) and ObjectManager, with those components, whose parts Link makes;
+		/// null for any other item.
 		/// </summary>
 		private static Component AddItemPrefab(GameObject prefabs, ItemListParam.InnerClass item)
 		{
+			string name = item.ObjectName.ToString();
 			Type type = null;
 			switch (item.ItemList)
 			{
@@ -552,24 +572,57 @@ namespace Host
 				case ItemList.ROCKSTAR:
 					type = typeof(RockManager);
 					break;
+				case ItemList.FLOWERBED:
+					type = typeof(FlowerBedManager);
+					break;
+				case ItemList.CHICKENCOOP:
+				case ItemList.APIARY:
+				case ItemList.COWPASTURE:
+				case ItemList.PIGPEN:
+					type = typeof(DomesticAnimalManager);
+					break;
+				case ItemList.MISSIONBOARD:
+					type = typeof(MissionBoard);
+					break;
+				case ItemList.GODDESSSTATUES:
+					type = typeof(RockStarGenerator);
+					break;
 				default:
-					if (item.ShopType == ShopType.DECORATION)
+					if (FacilityUtil.IsFacilityItem(item.ItemList))
 					{
-						type = typeof(DecopartsManager).Assembly.GetTypes().FirstOrDefault(t => typeof(DecopartsManager).IsAssignableFrom(t) && !t.IsAbstract
-							&& string.Equals(t.Name, item.ObjectName.ToString(), StringComparison.OrdinalIgnoreCase));
+						type = typeof(ProcessingFacilityManager);
+					}
+					else if (ItemUtility.IsTreeItem(item.ItemList))
+					{
+						type = typeof(TreeManager);
+					}
+					else if (item.ShopType == ShopType.EVENTBREED)
+					{
+						type = typeof(EventBreedManager);
 					}
 					break;
+			}
+			Type decoType = typeof(DecopartsManager).Assembly.GetTypes().FirstOrDefault(t => typeof(DecopartsManager).IsAssignableFrom(t) && !t.IsAbstract
+				&& string.Equals(t.Name, name, StringComparison.OrdinalIgnoreCase));
+			if (type == null && item.ShopType == ShopType.DECORATION)
+			{
+				type = decoType;
 			}
 			if (type == null)
 			{
 				return null;
 			}
-			string name = item.ObjectName.ToString();
 			GameObject template = Child(prefabs, name, Vector3.zero);
 			exSprite sprite = template.AddComponent<exSprite>();
-			template.AddComponent<MeshCollider>();
+			// The picture's mesh, about its foot: as wide and high as its cells' edge.
+			int edge = Mathf.CeilToInt(Mathf.Sqrt(item.DiamondSide));
+			template.AddComponent<MeshCollider>().sharedMesh = new Mesh { bounds = new Bounds(Vector3.zero, new Vector3(edge * 2f, edge * 2f, 1f)) };
 			ObjectManager objManager = template.AddComponent<ObjectManager>();
 			Component part = template.AddComponent(type);
+			if (decoType != null && decoType != type)
+			{
+				template.AddComponent(decoType);
+			}
 			RockManager rock = part as RockManager;
 			if (rock != null)
 			{
@@ -577,14 +630,179 @@ namespace Host
 				rock.m_ThisSprite = sprite;
 				rock.m_RockType = item.ItemList == ItemList.ROCKSTAR ? RockManager.RockType.STAR
 					: (item.ItemList == ItemList.ROCKBIG5 ? RockManager.RockType.OBSTRACLE_BIG : RockManager.RockType.OBSTRACLE);
+				if (rock.m_RockType == RockManager.RockType.STAR)
+				{
+					// A broken star rock shows its present (the item's icon), tapped on its own.
+					rock.m_LocalPresent = Child(template, "LocalPresent", new Vector3(0f, 1f, -1f));
+					rock.m_LocalPresent.AddComponent<BoxCollider>().size = new Vector3(1.5f, 1.5f, 1f);
+					rock.m_LocalPresent.SetActive(false);
+					rock.m_LocalItem = AddIcon(Child(template, "LocalItem", new Vector3(0f, 1f, -1.5f))).GetComponent<ItemIconSprite>();
+				}
 			}
 			ObstacleTreeManager tree = part as ObstacleTreeManager;
 			if (tree != null)
 			{
 				tree.m_ThisSprite = sprite;
 			}
+			ProcessingFacilityManager facility = part as ProcessingFacilityManager;
+			if (facility != null)
+			{
+				facility.m_ProcessingFacilityId = (int)Enum.Parse(typeof(FACILITY_ID), name);
+			}
+			TreeManager fruitTree = part as TreeManager;
+			if (fruitTree != null)
+			{
+				AddFruitTreeParts(prefabs, fruitTree);
+			}
+			DomesticAnimalManager pen = part as DomesticAnimalManager;
+			if (pen != null)
+			{
+				// The pen's animal and what it gives: the chicken's egg, the bee's honey, the cow's milk, the pig's pork.
+				pen.m_AnimalType = item.ItemList == ItemList.CHICKENCOOP ? DomesticAnimalManager.AnimalType.CHICKEN
+					: item.ItemList == ItemList.APIARY ? DomesticAnimalManager.AnimalType.BEE
+					: item.ItemList == ItemList.COWPASTURE ? DomesticAnimalManager.AnimalType.COW : DomesticAnimalManager.AnimalType.PIG;
+				ItemList[] products = new ItemList[] { ItemList.EGG, ItemList.HONEY, ItemList.MILK, ItemList.PORK };
+				pen.m_GrowItem = new ItemListProperty(products[(int)pen.m_AnimalType]);
+			}
+			RockStarGenerator statue = part as RockStarGenerator;
+			if (statue != null)
+			{
+				// The statue shakes and its tap counter pops (their animations); its caution rises as a field text.
+				Set(statue, "m_AnimateTarget", Child(template, "AnimateTarget", Vector3.zero));
+				((GameObject)typeof(RockStarGenerator).GetField("m_AnimateTarget", FIELDS).GetValue(statue)).AddComponent<Animation>();
+				TextMeshHelper counter = AddText(template, "Counter", new Vector3(0f, 3f, -1f));
+				counter.gameObject.AddComponent<Animation>();
+				Set(statue, "m_CounterHelper", counter);
+				Set(statue, "m_CounterMesh", counter.gameObject.AddComponent<TextMesh>());
+				GameObject caution = Child(prefabs, "StatueCautionText", Vector3.zero);
+				caution.AddComponent<FieldText>();
+				Set(statue, "m_FieldCautionText", caution);
+			}
+			EventBreedManager breed = part as EventBreedManager;
+			if (breed != null)
+			{
+				breed.m_EventType = (EventBreedManager.EventType)item.EventId;
+			}
+			DecopartsManager deco = template.GetComponent<DecopartsManager>();
+			if (deco != null)
+			{
+				FillEntryPoints(deco);
+				// Its parts (its objects) are the animated pieces of its picture: each holds its animation.
+				foreach (FieldInfo field in deco.GetType().GetFields(FIELDS))
+				{
+					if (field.FieldType == typeof(GameObject) && field.GetValue(deco) as GameObject == null && field.DeclaringType != typeof(DecopartsManager)
+						&& (field.IsPublic || Attribute.IsDefined(field, typeof(SerializeField))) && field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) < 0)
+					{
+						GameObject piece = Child(template, field.Name.StartsWith("m_") ? field.Name.Substring(2) : field.Name, Vector3.zero);
+						piece.AddComponent<Animation>();
+						field.SetValue(deco, piece);
+					}
+				}
+			}
+			if (deco is WhiteBench)
+			{
+				// The white bench's prefab sets the state its cats sit in (its own, not the plain bench's).
+				Set(deco, "changeState", CharacterState.Decoparts_WhiteBench);
+			}
 			EngineHost.RegisterPrefab(name, template);
 			return part;
+		}
+
+		/// <summary>
+		/// A decoration's points the prefab leaves empty, in one rule, where its serialized lists are all lists of points,
+		/// times or sounds (a list of routes or parts can't be made up): its entry points are the middles of its cell's four edges, where
+		/// the cats walk past (as a trampoline's are), at their depth; each other list of points (where a cat sits, lies,
+		/// jumps) has as many, half-way in to the middle and just in front of it, and each list of times as many.
+		/// </summary>
+		private static void FillEntryPoints(DecopartsManager deco)
+		{
+			Vector3[] entries = new Vector3[] { new Vector3(1f, -0.5f, -0.5f), new Vector3(-1f, -0.5f, -0.5f), new Vector3(1f, 0.5f, 0.5f), new Vector3(-1f, 0.5f, 0.5f) };
+			List<FieldInfo> fields = new List<FieldInfo>();
+			for (Type type = deco.GetType(); type != typeof(DecopartsManager); type = type.BaseType)
+			{
+				foreach (FieldInfo field in type.GetFields(FIELDS | BindingFlags.DeclaredOnly))
+				{
+					if (field.IsPublic || Attribute.IsDefined(field, typeof(SerializeField)))
+					{
+						fields.Add(field);
+					}
+				}
+			}
+			if (fields.Any(f => (f.FieldType.IsArray || typeof(System.Collections.IList).IsAssignableFrom(f.FieldType))
+				&& f.FieldType != typeof(Vector3[]) && f.FieldType != typeof(float[]) && f.FieldType != typeof(List<SoundManager.SE>)))
+			{
+				return;
+			}
+			foreach (FieldInfo field in fields)
+			{
+				Array points = field.GetValue(deco) as Array;
+				if (points != null && points.Length > 0)
+				{
+					continue;
+				}
+				if (field.FieldType == typeof(Vector3[]))
+				{
+					bool entry = field.Name.IndexOf("entry", StringComparison.OrdinalIgnoreCase) >= 0;
+					field.SetValue(deco, entries.Select(e => entry ? e : new Vector3(e.x * 0.5f, e.y * 0.5f, -0.1f)).ToArray());
+				}
+				else if (field.FieldType == typeof(float[]))
+				{
+					// Its times and timings, one a point: a second, or the whole way.
+					field.SetValue(deco, entries.Select(e => 1f).ToArray());
+				}
+			}
+		}
+
+		/// <summary>A picture of an atlas (blank), drawn by its renderer, as a prefab's sprites that change their picture are.</summary>
+		private static exSprite AtlasSprite(GameObject obj)
+		{
+			exSprite sprite = obj.GetComponent<exSprite>() ?? obj.AddComponent<exSprite>();
+			obj.AddComponent<MeshRenderer>();
+			sprite.SetSprite(ScriptableObject.CreateInstance<exAtlas>(), -1, false);
+			return sprite;
+		}
+
+		/// <summary>
+		/// A fruit tree's parts (as the banana tree's prefab holds them): its trunk, root and shadow pictures, the star
+		/// particles, and its eight fruits above it, each tapped on its own (FruitManager) and flying to the shutter as
+		/// a got item (one template for all trees).
+		/// </summary>
+		private static void AddFruitTreeParts(GameObject prefabs, TreeManager tree)
+		{
+			string fruitName = tree.name.Replace("TREE", string.Empty);
+			ItemList fruit = (ItemList)Enum.Parse(typeof(ItemList), fruitName);
+			tree.m_TreeId = (int)Enum.Parse(typeof(TreeManager.ID), fruitName);
+			tree.m_GrowItem = new ItemListProperty(fruit);
+			string texture = fruitName.ToLowerInvariant();
+			tree.m_Texture1Name = texture + "_tree01";
+			tree.m_Texture2Name = texture + "_tree02";
+			tree.m_Texture3Name = texture + "_tree03";
+			tree.m_RootDieTextureName = texture + "_root_die";
+			tree.m_FlowerTextureName = texture + "_flower";
+			tree.m_FruitTextureName = texture + "_fruit";
+			tree.m_ThisSprite = AtlasSprite(tree.gameObject);
+			tree.m_Root = AtlasSprite(Child(tree.gameObject, "Root", Vector3.zero));
+			tree.m_Shadow = AtlasSprite(Child(tree.gameObject, "Shadow", Vector3.zero));
+			tree.m_StarEmitter = Child(tree.gameObject, "Star", Vector3.zero).AddComponent<ParticleEmitter>();
+			Transform getItem = s_Prefabs.Find("GetItem");
+			if (getItem == null)
+			{
+				getItem = AddIcon(Child(prefabs, "GetItem", Vector3.zero)).transform;
+				Child(getItem.gameObject, "UIGetItemOption", Vector3.zero).AddComponent<exSprite>();
+				Child(getItem.gameObject, "BackLight", Vector3.zero).AddComponent<exSprite>();
+				Child(getItem.gameObject, "Particle", Vector3.zero);
+				getItem.gameObject.AddComponent<UIGetItemAnimation>();
+			}
+			tree.m_RemainingFruits = new int[tree.m_Fruits.Length];
+			for (int i = 0; i < tree.m_Fruits.Length; i++)
+			{
+				GameObject fruitObject = Child(tree.gameObject, "Fruit" + i, new Vector3((i % 4) * 1f - 1.5f, 2.5f + (i / 4) * 1f, -1f));
+				tree.m_Fruits[i] = AtlasSprite(fruitObject);
+				fruitObject.AddComponent<BoxCollider>().size = new Vector3(0.8f, 0.8f, 1f);
+				FruitManager fruitManager = fruitObject.AddComponent<FruitManager>();
+				fruitManager.m_GrowItem = new ItemListProperty(fruit);
+				fruitManager.m_GetItem = getItem.gameObject;
+			}
 		}
 
 		public static void SwitchFriendIsland()
@@ -883,7 +1101,10 @@ namespace Host
 							{
 								instance = Child(s_Prefabs.gameObject, field.Name, Vector3.zero).AddComponent(fieldType);
 								templates[fieldType] = instance;
-								todo.Enqueue(instance);
+								if (instance is MonoBehaviour)
+								{
+									todo.Enqueue(instance);
+								}
 							}
 							field.SetValue(component, instance);
 						}

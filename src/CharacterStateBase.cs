@@ -528,10 +528,13 @@ public abstract partial class CharacterStateBase
 		character.transform.localPosition = position;
 	}
 
-	/// <summary>The position with its z taken from its y.</summary>
+	/// <summary>
+	/// The position with its z taken from its y: as deep as a one-cell object standing at that y (ObjectManager.SetOnMap
+	/// draws it one unit under its grid point, at z = y + 1), a little in front of it.
+	/// </summary>
 	public static Vector3 NormalizePosition(Vector3 position)
 	{
-		return new Vector3(position.x, position.y, position.y + NORMALIZE_POSITION_REVISION);
+		return new Vector3(position.x, position.y, position.y + 1f + NORMALIZE_POSITION_REVISION);
 	}
 
 	protected void SetNormalizePosition()

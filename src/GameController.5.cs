@@ -37,8 +37,8 @@ public partial class GameController : MonoBehaviour
 	public Dictionary<int, ItemList> objectsItemList = new Dictionary<int, ItemList>();
 	public List<exAtlas> itemAtlasList = new List<exAtlas>();
 	public List<Material> itemSimpleColorMaterialList = new List<Material>();
-	/// <summary>The ball toss game's three team colours.</summary>
-	public Color[] BALLTOSSGAMECOLOR = new Color[] { Color.red, Color.white, Color.blue };
+	/// <summary>The ball toss game's four team colours, by index: white, red, yellow, blue (BallTossGame, ShopIconHelper).</summary>
+	public Color[] BALLTOSSGAMECOLOR = new Color[] { Color.white, Color.red, Color.yellow, Color.blue };
 
 	//===================================================================
 	// SCENE

@@ -174,9 +174,9 @@ public class DecorationTests : IDisposable
 		Assert.True(CatController.IsFree(cat));
 		CharacterState_Decoparts_Trampoline.Used = false;
 
-		// The cat stands on the front right entry and the trampoline takes it, as TryUseDecoparts does.
+		// The cat walks onto the front right entry (at a walking cat's depth) and the trampoline takes it, as TryUseDecoparts does.
 		Vector3[] entries = trampoline.GetEntryPoints();
-		cat.transform.localPosition = trampolineObject.transform.localPosition + entries[0];
+		cat.transform.localPosition = CharacterStateBase.NormalizePosition(trampolineObject.transform.localPosition + entries[0]);
 		DecopartsManager.Param param = trampoline.TryUse(cat);
 		Assert.NotNull(param);
 		Assert.True(trampoline.IsBusy());

@@ -24,8 +24,16 @@ public class ItemTableTests
 		Assert.Equal(ShopType.CRUISESHIP, table.Param[(int)ItemList.CRUISESHIP_EXTEND].ShopType);
 		Assert.True(table.Param[2381].CatCoin > 0);
 
-		// An item with no data row has a blank row, so scans over the whole table and the game's look-ups hold.
-		Assert.Equal(ShopType.NONE, CommonFunction.GetItemShopType(table, ItemList.SNOWMAN2));
+		// Every named item has its row (a decoration with its class, an event's reward, a facility's goods); a number
+		// no item bears has a blank row, so scans over the whole table and the game's look-ups hold.
+		foreach (ItemList item in System.Enum.GetValues(typeof(ItemList)))
+		{
+			Assert.True(item == ItemList.NONE || table.Param[(int)item].ObjectId != 0 || item == ItemList.WHEAT, item.ToString());
+		}
+		Assert.Equal(ShopType.DECORATION, CommonFunction.GetItemShopType(table, ItemList.CASTLE));
+		Assert.Equal(ShopType.EVENTBREED, CommonFunction.GetItemShopType(table, ItemList.GIRAFFEEVENTREWARD));
+		Assert.Equal(ItemList.BUTTER, table.Param.First(c => c.FacilityId == (int)FACILITY_ID.DAIRY).ItemList);
+		Assert.Equal(ShopType.NONE, CommonFunction.GetItemShopType(table, (ItemList)357));
 		Assert.Equal(ShopType.FISHINGROD, CommonFunction.GetItemShopType(table, ItemList.FISHROD2));
 		Assert.Equal(2, table.Param.Count(c => c.ShopType == ShopType.FISHINGROD));
 		Assert.Null(table.GetParam(ItemList.NONE));

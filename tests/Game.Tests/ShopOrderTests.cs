@@ -225,6 +225,14 @@ public class ShopOrderTests : IDisposable
 			icon.transform.parent = itemPrefab.transform;
 			field.SetValue(optionIcon, icon);
 		}
+		// The icon's overlay pictures (a decoration's door, candles, colours).
+		exSprite[] overlays = new exSprite[3];
+		for (int i = 0; i < overlays.Length; i++)
+		{
+			overlays[i] = new GameObject("ItemIconOption" + i).AddComponent<exSprite>();
+			overlays[i].transform.parent = itemPrefab.transform;
+		}
+		SetField(itemTemplate, "m_ItemIconOptions", overlays);
 		foreach (Transform icon in itemPrefab.GetComponentsInChildren<Transform>(true))
 		{
 			if (icon.name.StartsWith("NextUnlock"))
