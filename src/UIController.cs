@@ -520,9 +520,13 @@ public partial class UIController : MonoBehaviour
 		float unit = _GetUnit();
 		int spot = 0;
 		List<GameObject> buttons = new List<GameObject>();
+		List<string> rowNames = _GetRowButtonNames(dialog.GetType());
 		foreach (string name in _GetButtonNames(dialog.GetType()))
 		{
-			buttons.Add(_FindOrMakeChild(dialog.transform, name));
+			if (!rowNames.Contains(name))
+			{
+				buttons.Add(_FindOrMakeChild(dialog.transform, name));
+			}
 		}
 		foreach (FieldInfo field in dialog.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
 		{
@@ -580,6 +584,27 @@ public partial class UIController : MonoBehaviour
 			float y = Screen.height * 0.5f - SPOT_STEP_Y * (row + 0.5f);
 			button.transform.position = dialog.transform.position + new Vector3(x * unit, y * unit, -unit);
 		}
+	}
+
+	/// <summary>The buttons a list row's prefab holds as its fields (its rows' buttons, not the dialog's own).</summary>
+	private static List<string> _GetRowButtonNames(Type type)
+	{
+		List<string> names = new List<string>();
+		foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+		{
+			if (field.Name.IndexOf("Prefab", StringComparison.OrdinalIgnoreCase) < 0 || !typeof(MonoBehaviour).IsAssignableFrom(field.FieldType))
+			{
+				continue;
+			}
+			foreach (FieldInfo part in field.FieldType.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+			{
+				if (part.FieldType == typeof(ButtonManager))
+				{
+					names.Add(part.Name.StartsWith("m_") ? part.Name.Substring(2) : part.Name);
+				}
+			}
+		}
+		return names;
 	}
 
 	/// <summary>The buttons a list row's handlers compare names with, one under another below the row.</summary>
