@@ -14,7 +14,8 @@ public class Tutorial_Order : TutorialBase2<Tutorial_Order>
 
     /// <summary>
     /// The visitor transform is not saved; on resume from WAIT1 on it is retaken as the first
-    /// visiting cat.
+    /// visiting cat. The visitors are not kept in the save, so after a restart the visitor is sent
+    /// to the shop again.
     /// </summary>
     public override void OnTutorialResume(int progress)
     {
@@ -24,6 +25,14 @@ public class Tutorial_Order : TutorialBase2<Tutorial_Order>
             if (mountainCats.Count > 0)
             {
                 this.visitorCatTransform = mountainCats[0].transform;
+            }
+            else
+            {
+                OrderIsland1CharaManager orderCatManager = ShopLineManager.sInstance.SetVisitor(ShopLineManager.sInstance.TutorialSpawnPos, 0, true, null, null, false);
+                if (orderCatManager != null)
+                {
+                    this.visitorCatTransform = orderCatManager.GetCharaTrans();
+                }
             }
         }
     }
