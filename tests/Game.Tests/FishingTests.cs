@@ -276,9 +276,26 @@ public class FishingTests : IDisposable
 		Assert.Equal(fish.m_FishInfo.Exp, FishingController.GetExp());
 		Assert.Null(FishingController.m_TargetFish);
 
-		// Back to casting; quitting sends the cat back to its walk.
+		// Back to casting. A fish that is never struck gets away, and nothing throws while it goes.
 		EngineHost.Step(40);
 		Assert.Equal(FishingPoint.State.Ready, point.state);
+		int exceptions = 0;
+		Application.logMessageReceived += (message, stackTrace, type) =>
+		{
+			if (type == LogType.Exception)
+			{
+				exceptions++;
+			}
+		};
+		Assert.True(point.Cast(ItemList.FISHBAIT1));
+		for (int frame = 0; frame < 30 * 60 && point.state != FishingPoint.State.Ready; frame++)
+		{
+			EngineHost.Step();
+		}
+		Assert.Equal(FishingPoint.State.Ready, point.state);
+		Assert.Equal(0, exceptions);
+
+		// Quitting sends the cat back to its walk.
 		FishingPoint.Quit();
 		Assert.False(FishingPoint.IsActive);
 		EngineHost.Step(2);
