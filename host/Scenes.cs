@@ -258,6 +258,8 @@ namespace Host
 			GetComponent<CatController>(scene).characterPrefab = cat;
 			// The welcome of the second island's new customers (Singleton<WelComeManager>, found in the scene).
 			scene[typeof(WelComeManager)] = new GameObject("WelComeManager").AddComponent<WelComeManager>();
+			// The second island's customer book, which counts each customer's orders.
+			scene[typeof(CustomerBookManager)] = new GameObject("CustomerBookManager").AddComponent<CustomerBookManager>();
 			AddCruiseShip(GetComponent<CruiseShipManager>(scene), prefabs);
 			// The shop's clerk, who waits by the boxed shop until it opens, is one of the island's cats.
 			GetComponent<OrderShopPositionManager>(scene).m_waitCharaPrefab = cat;

@@ -910,6 +910,15 @@ public partial class GameController : MonoBehaviour
 	{
 		if (PlayerController.sInstance.GetMapType() == MAP_TYPE.SECOND_MAP && CustomerManager.sInstance != null)
 		{
+			// What the island's opening unlocked (the ship's coming, the order line) holds once the opening has ended.
+			if (TutorialController.IsTutorialEnd("Island2_Opening1"))
+			{
+				CustomerManager.sInstance.IsCruiseShipUnlocked = true;
+			}
+			if (TutorialController.IsTutorialEnd("Island2_Opening3"))
+			{
+				CustomerManager.sInstance.m_IsSecondOrderLineUnlocked = true;
+			}
 			CruiseShipManager.sInstance.CreateCruiseShip();
 			SaveDataModel_2.SecondIslandData island = SaveDataManager.GetSaveData().m_secondIslandData;
 			CustomerManager.sInstance.Load(island.customerInfo ?? new CustomerInfo(), island.welcomeList ?? new List<int>());
