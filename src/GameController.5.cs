@@ -644,6 +644,14 @@ public partial class GameController : MonoBehaviour
 					data.growItem = (int)field.m_GrowItem;
 				}
 			}
+			foreach (ProcessingFacilityManager facility in FindObjectsOfType<ProcessingFacilityManager>())
+			{
+				SaveDataModel_2.ObjectData data = FindObjectData(island, facility.GetComponent<ObjectManager>());
+				if (data != null)
+				{
+					facility.GetQueueSaveData(data);
+				}
+			}
 			foreach (FlowerBedManager bed in FindObjectsOfType<FlowerBedManager>())
 			{
 				SaveDataModel_2.ObjectData data = FindObjectData(island, bed.GetComponent<ObjectManager>());
@@ -759,6 +767,11 @@ public partial class GameController : MonoBehaviour
 			field.m_GrowItem = (ItemList)data.growItem;
 			field.m_PlantTime = data.plantTime;
 			field.m_State = FieldManager.FieldState.Grow;
+		}
+		ProcessingFacilityManager facility = objManager.GetComponent<ProcessingFacilityManager>();
+		if (facility != null)
+		{
+			facility.SetQueueSaveData(data);
 		}
 		FlowerBedManager bed = objManager.GetComponent<FlowerBedManager>();
 		if (bed != null && data.plantTime != 0)

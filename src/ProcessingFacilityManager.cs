@@ -347,6 +347,36 @@ public class ProcessingFacilityManager : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// What the save keeps of the production (GameController.SaveAll): the queued items with their
+	/// speed, the made ones not yet taken, and when the first queued one was begun.
+	/// </summary>
+	public void GetQueueSaveData(SaveDataModel_2.ObjectData data)
+	{
+		data.queue = m_WaitItemList.ConvertAll(w => (int)w.item).ToArray();
+		data.queueRate = m_WaitItemList.ConvertAll(w => w.timeCoefficient).ToArray();
+		data.made = m_CompletionItemList.ConvertAll(c => (int)c.item).ToArray();
+		data.plantTime = m_CookingStartTime;
+	}
+
+	/// <summary>The production comes back from the save (before Start); Update makes what fell due meanwhile.</summary>
+	public void SetQueueSaveData(SaveDataModel_2.ObjectData data)
+	{
+		for (int i = 0; data.queue != null && i < data.queue.Length; i++)
+		{
+			float rate = (data.queueRate != null && i < data.queueRate.Length) ? data.queueRate[i] : 1f;
+			m_WaitItemList.Add(new FacilityWaitItem((ItemList)data.queue[i], rate));
+			m_WaitTimeList.Add(GetMakingTime((ItemList)data.queue[i], rate));
+		}
+		for (int i = 0; data.made != null && i < data.made.Length; i++)
+		{
+			m_CompletionItemList.Add(new FacilityCompItem((ItemList)data.made[i], false));
+		}
+		m_CookingStartTime = m_WaitItemList.Count > 0 ? data.plantTime : 0;
+		m_WaitTime = m_WaitTimeList.Count > 0 ? m_WaitTimeList[0] : 0;
+		SetCompletionItemIcon();
+	}
+
 	private void SetCompletionItemIcon()
 	{
 		for (int i = 0; i < m_CompletionItem.Length; i++)

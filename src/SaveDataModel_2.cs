@@ -85,6 +85,10 @@ public class SaveDataModel_2
 		public int[] fruits;
 		public bool regrow;
 		public bool sign;
+		/// <summary>A processing facility's queue (its items and their speed) and its made goods not yet taken; plantTime is when the first queued one was begun (ProcessingFacilityManager.GetQueueSaveData).</summary>
+		public int[] queue;
+		public float[] queueRate;
+		public int[] made;
 	}
 
 	[Serializable]
