@@ -258,6 +258,16 @@ namespace Host
 			GetComponent<CatController>(scene).characterPrefab = cat;
 			// The welcome of the second island's new customers (Singleton<WelComeManager>, found in the scene).
 			scene[typeof(WelComeManager)] = new GameObject("WelComeManager").AddComponent<WelComeManager>();
+			// The second island's customer: an island cat's parts with the customer's own class.
+			GameObject customer = Child(prefabs, "Customer", Vector3.zero);
+			customer.AddComponent<exSprite>();
+			customer.AddComponent<exSpriteAnimation>();
+			customer.AddComponent<MeshRenderer>();
+			customer.AddComponent<BoxCollider>();
+			customer.AddComponent<CharacterAccessoryManager>();
+			customer.AddComponent<CharacterAnimeManager>();
+			customer.AddComponent<Customer>();
+			GetComponent<CustomerManager>(scene).characterPrefab = customer;
 			// The second island's customer book, which counts each customer's orders.
 			scene[typeof(CustomerBookManager)] = new GameObject("CustomerBookManager").AddComponent<CustomerBookManager>();
 			AddCruiseShip(GetComponent<CruiseShipManager>(scene), prefabs);
