@@ -644,6 +644,14 @@ public partial class GameController : MonoBehaviour
 					data.growItem = (int)field.m_GrowItem;
 				}
 			}
+			foreach (ProcessingFacilityManager facility in FindObjectsOfType<ProcessingFacilityManager>())
+			{
+				SaveDataModel_2.ObjectData data = FindObjectData(island, facility.GetComponent<ObjectManager>());
+				if (data != null)
+				{
+					facility.GetQueueSaveData(data);
+				}
+			}
 			foreach (FlowerBedManager bed in FindObjectsOfType<FlowerBedManager>())
 			{
 				SaveDataModel_2.ObjectData data = FindObjectData(island, bed.GetComponent<ObjectManager>());
@@ -759,6 +767,11 @@ public partial class GameController : MonoBehaviour
 			field.m_GrowItem = (ItemList)data.growItem;
 			field.m_PlantTime = data.plantTime;
 			field.m_State = FieldManager.FieldState.Grow;
+		}
+		ProcessingFacilityManager facility = objManager.GetComponent<ProcessingFacilityManager>();
+		if (facility != null)
+		{
+			facility.SetQueueSaveData(data);
 		}
 		FlowerBedManager bed = objManager.GetComponent<FlowerBedManager>();
 		if (bed != null && data.plantTime != 0)
@@ -910,6 +923,15 @@ public partial class GameController : MonoBehaviour
 	{
 		if (PlayerController.sInstance.GetMapType() == MAP_TYPE.SECOND_MAP && CustomerManager.sInstance != null)
 		{
+			// What the island's opening unlocked (the ship's coming, the order line) holds once the opening has ended.
+			if (TutorialController.IsTutorialEnd("Island2_Opening1"))
+			{
+				CustomerManager.sInstance.IsCruiseShipUnlocked = true;
+			}
+			if (TutorialController.IsTutorialEnd("Island2_Opening3"))
+			{
+				CustomerManager.sInstance.m_IsSecondOrderLineUnlocked = true;
+			}
 			CruiseShipManager.sInstance.CreateCruiseShip();
 			SaveDataModel_2.SecondIslandData island = SaveDataManager.GetSaveData().m_secondIslandData;
 			CustomerManager.sInstance.Load(island.customerInfo ?? new CustomerInfo(), island.welcomeList ?? new List<int>());
