@@ -249,6 +249,18 @@ namespace Host
 			GameObject shadow = Child(cat, "Shadow", Vector3.zero);
 			shadow.AddComponent<exSprite>();
 			shadow.AddComponent<MeshRenderer>();
+			// Its animations, one clip for each of its motions (blank: one picture's time), whose lengths the
+			// decorations' states time their moves by.
+			exSpriteAnimation catAnime = cat.GetComponent<exSpriteAnimation>();
+			Dictionary<CharaAnime, string[]> motions = (Dictionary<CharaAnime, string[]>)typeof(CharacterAnimeManager)
+				.GetField("anime2names", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+			foreach (string clipName in motions.Values.SelectMany(names => names).Distinct())
+			{
+				exSpriteAnimClip clip = ScriptableObject.CreateInstance<exSpriteAnimClip>();
+				clip.name = clipName;
+				clip.frameInfos.Add(new exSpriteAnimClip.FrameInfo { length = 0.5f });
+				catAnime.animations.Add(clip);
+			}
 
 			// The managers, then what each one's fields refer to: the scene's one instance of a manager or camera,
 			// the shipped table of a table type, else a blank object (UIController.MakePlaceholder).
@@ -687,7 +699,8 @@ namespace Host
 			if (deco != null)
 			{
 				FillEntryPoints(deco);
-				// Its parts (its objects) are the animated pieces of its picture: each holds its animation.
+				// Its picture and its parts (its objects) are animated: each holds its animation.
+				template.AddComponent<Animation>();
 				foreach (FieldInfo field in deco.GetType().GetFields(FIELDS))
 				{
 					if (field.FieldType == typeof(GameObject) && field.GetValue(deco) as GameObject == null && field.DeclaringType != typeof(DecopartsManager)
@@ -712,7 +725,8 @@ namespace Host
 		/// A decoration's points the prefab leaves empty, in one rule, where its serialized lists are all lists of points,
 		/// times or sounds (a list of routes or parts can't be made up): its entry points are the middles of its cell's four edges, where
 		/// the cats walk past (as a trampoline's are), at their depth; each other list of points (where a cat sits, lies,
-		/// jumps) has as many, half-way in to the middle and just in front of it, and each list of times as many.
+		/// jumps) has as many, half-way in to the middle and just in front of it, each list of times as many, and each
+		/// list of sounds the common tap.
 		/// </summary>
 		private static void FillEntryPoints(DecopartsManager deco)
 		{
@@ -735,8 +749,8 @@ namespace Host
 			}
 			foreach (FieldInfo field in fields)
 			{
-				Array points = field.GetValue(deco) as Array;
-				if (points != null && points.Length > 0)
+				System.Collections.ICollection points = field.GetValue(deco) as System.Collections.ICollection;
+				if (points != null && points.Count > 0)
 				{
 					continue;
 				}
@@ -749,6 +763,10 @@ namespace Host
 				{
 					// Its times and timings, one a point: a second, or the whole way.
 					field.SetValue(deco, entries.Select(e => 1f).ToArray());
+				}
+				else if (field.FieldType == typeof(List<SoundManager.SE>))
+				{
+					field.SetValue(deco, new List<SoundManager.SE> { SoundManager.SE.CommonTap });
 				}
 			}
 		}
