@@ -227,6 +227,10 @@ namespace Host
 			Set(exchange, "m_BoxCollider", exchangeButton.GetComponent<BoxCollider>());
 			exchangeButton.GetComponent<ButtonManager>().CallBackClass = exchangeButton;
 			Set(exchangeButton.GetComponent<ButtonManager>(), "m_ReleasedMethod", "OnTap");
+			controller.NamePlate = Child(ui, "NamePlate", Vector3.zero);
+			controller.m_NamePlateNameButton = Child(controller.NamePlate, "NameButton", new Vector3(0f, 40f, 0f));
+			controller.m_NamePlateNameButton.AddComponent<BoxCollider>().size = new Vector3(100f, 60f, 1f);
+			controller.m_NamePlateNameButton.AddComponent<ButtonManager>().CallBackClass = ui;
 			// --- end of the issue 23 block
 			JalrizoChatDialog chat = Child(ui, "JalrizoChatDialog", Vector3.zero).AddComponent<JalrizoChatDialog>();
 			chat.m_SlotPrefab_MyTexts = new List<GameObject> { Child(prefabs, "ChatMyText", Vector3.zero) };

@@ -762,7 +762,9 @@ public partial class TouchController : MonoBehaviour
 		{
 			if (!SpeechTraveler(chara))
 			{
-				TapReactionWhenCharacter(hitObj, true, m_UICamera != null ? m_UICamera.ScreenToWorldPoint(screenPos) : screenPos);
+				Vector3 platePos = m_UICamera != null ? m_UICamera.ScreenToWorldPoint(screenPos) : screenPos;
+				// The name plate stands in front of the UI (z -50), as ShowCharacterNamePlate places it.
+				TapReactionWhenCharacter(hitObj, true, new Vector3(platePos.x, platePos.y, -50f));
 			}
 			return;
 		}

@@ -696,6 +696,8 @@ public partial class UIController
 		NamePlate.SetActive(true);
 		NamePlate.transform.position = position;
 		m_NamePlateText.SetText(chara.m_NName);
+		m_NamePlateChara = chara;
+		m_NamePlateNameButton.SetActive((flags & 0x01) != 0);
 	}
 
 	#endregion

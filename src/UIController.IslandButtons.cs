@@ -5,11 +5,14 @@ using UnityEngine;
 /// The island screen's other buttons (ButtonReleased hands them here): settings and the ruby icon go
 /// through the parental gate (the ruby icon first asks the server for the player's age: no birthday yet
 /// opens the birthday entry, a limited age not yet unlocked the hard gate), and the share icon shows a
-/// capture of the screen.
+/// capture of the screen; the name plate of a tapped cat renames it.
 /// </summary>
 public partial class UIController
 {
 	public GameObject m_ConfigButton;
+	/// <summary>The name plate's button for the cat's name (shown with NamePlateActiveOn's flag 0x01).</summary>
+	public GameObject m_NamePlateNameButton;
+	private Character m_NamePlateChara;
 
 	private void _IslandButtonReleased(GameObject button)
 	{
@@ -24,6 +27,15 @@ public partial class UIController
 		else if (button == m_ShareIcon)
 		{
 			StartCoroutine(_OpenScreenShot());
+		}
+		else if (button == m_NamePlateNameButton && m_NamePlateChara != null)
+		{
+			UpdateDrarivanNameDialog dialog = _PrepareDialog<UpdateDrarivanNameDialog>("DialogUpdateDrarivanName");
+			if (dialog != null)
+			{
+				dialog.SetUp(m_NamePlateChara, m_NamePlateChara.GetComponent<CharacterAccessoryManager>(), name => m_NamePlateText.SetText(name));
+				_OpenDialog("DialogUpdateDrarivanName", false);
+			}
 		}
 	}
 

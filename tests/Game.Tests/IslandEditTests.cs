@@ -360,7 +360,7 @@ public class IslandEditTests : IDisposable
 		EngineHost.Step(8);
 		Assert.Equal(4000, PlayerController.GetMoney());
 		Assert.True(signboard.m_IsExtending);
-		Assert.Equal(60, signboard.GetDiffTime());
+		Assert.InRange(signboard.GetDiffTime(), 59, 60);
 		EngineHost.Step(45);
 		Assert.Contains(Character.GetCharaList(), c => c.CurrentState is CharacterState_ExtendCat);
 

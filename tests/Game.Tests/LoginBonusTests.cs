@@ -42,7 +42,7 @@ public class LoginBonusTests : IDisposable
 		{
 			Assert.True(watch.ElapsedMilliseconds < 30000, "start dialogs stalled");
 			DialogBase front = Singleton<DialogManager>.I.ForefrontPanel;
-			if (front != null && front.IsOpening())
+			if (front != null && front.GetState() == PanelState.OPENED)
 			{
 				UIController.CloseDialog(front.name);
 			}

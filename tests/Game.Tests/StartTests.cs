@@ -119,6 +119,8 @@ public class StartTests : IDisposable
 		Assert.Same(GameController.sInstance, UnityEngine.Object.FindObjectOfType<GameController>());
 		Assert.True(PlayerController.sInstance.IsFirstMap());
 		Assert.NotEmpty(GameController.sInstance.ObjectList);
+		// After the day's login bonus, the opening speech, tapped through.
+		StepUntil(() => TutorialSaveManager.IsTutorialEnd("Opening"), new Vector2(10f, 10f));
 		EngineHost.Step(60);
 		AssertNoException();
 

@@ -28,6 +28,8 @@ public class TutorialTests : IDisposable
 	/// </summary>
 	private static void BuildIsland(int level, params string[] open)
 	{
+		// As a new process: no island start (its login bonus) holds the tutorials back.
+		TutorialLine.ResetStaticValues();
 		GameObject ui = new GameObject("UIRoot");
 		ui.AddComponent<DialogManager>();
 		ui.AddComponent<BackGroundAnimation>();
