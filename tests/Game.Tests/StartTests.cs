@@ -183,6 +183,8 @@ public class StartTests : IDisposable
 		// A new player starts at level 1, with the shop still in its box.
 		Assert.Equal(1, PlayerController.GetLevel());
 		Assert.Equal(-1, ShopLevelController.GetShopLevel());
+		// After the day's login bonus, the opening speech, tapped through.
+		StepUntil(() => TutorialSaveManager.IsTutorialEnd("Opening"), new Vector2(10f, 10f));
 		EngineHost.Step(60);
 		AssertNoException();
 
