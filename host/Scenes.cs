@@ -45,7 +45,7 @@ namespace Host
 			typeof(FisheryController), typeof(EventController), typeof(AchievementController), typeof(TravelerController),
 			typeof(AccessoryManager), typeof(BonusItemController), typeof(FunctionController),
 			typeof(ServerParamManager), typeof(ResourceManager), typeof(TileDecopartsManager), typeof(ShipController),
-			typeof(BallTossGameManager), typeof(GameService), typeof(YoumeIMController), typeof(NativeReceiver),
+			typeof(BallTossGameManager), typeof(GameService), typeof(NativeReceiver),
 			typeof(ExplorerController),
 		};
 
@@ -63,7 +63,8 @@ namespace Host
 		{
 			GameObject boot = new GameObject("Boot");
 			AddServices(boot);
-			Camera camera = AddCamera("TitleCamera", TITLE_ORIGIN + new Vector3(0f, 0f, -10f), 5f);
+			// As far back as the UI camera: the dialogs the terms open stand at z -600 (DialogManager).
+			Camera camera = AddCamera("TitleCamera", TITLE_ORIGIN + new Vector3(0f, 0f, -1000f), 5f);
 			GameObject prefabs = Child(null, "Prefabs", TITLE_ORIGIN);
 			prefabs.SetActive(false);
 
@@ -633,6 +634,9 @@ namespace Host
 			root.AddComponent<ServerStatusController>();
 			root.AddComponent<ServerParameterController>();
 			root.AddComponent<SoundManager>();
+			// The chat's controller, found by its object's name (YoumeIMController.I); the account take-over at the
+			// title already sets its login state.
+			new GameObject("YoumeIMController").AddComponent<YoumeIMController>();
 			// It keeps itself across scenes (and a second one goes), so it stands alone.
 			ShopReceiver shop = new GameObject("ShopReceiver").AddComponent<ShopReceiver>();
 			// As the scene holds them, their serialized data objects are there (not null).

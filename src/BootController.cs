@@ -12,7 +12,8 @@ using UnityEngine;
 /// starts, and once the fall is over the title goes and QuitBootScene is set: until then the island runs
 /// under the title (GameController.IsStartBoot) without its own BGM, sounds or touches.
 /// CheckTouch is the boot screen's touch path (AgreementDialog calls it each frame): it hands the button
-/// under the touch its press and release, and a tap on the logo to the logo.
+/// under the touch its press and release (not a dialog's: DialogBase.CheckTouch does), and a tap on the logo
+/// to the logo.
 /// </summary>
 public class BootController : MonoBehaviour
 {
@@ -122,6 +123,11 @@ public class BootController : MonoBehaviour
 		RaycastHit hit;
 		bool isHit = Physics.Raycast(m_Camera.ScreenPointToRay(screenPos), out hit);
 		ButtonManager button = isHit ? hit.transform.GetComponent<ButtonManager>() : null;
+		if (button != null && button.GetComponentInParent<DialogBase>() != null)
+		{
+			// A dialog opened over the terms (taking over an account, the web view) takes its own buttons' touches.
+			button = null;
+		}
 
 		switch (phase)
 		{

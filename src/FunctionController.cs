@@ -4,11 +4,11 @@ using UnityEngine;
 /// <summary>
 /// Which game functions (FunctionType) the player has unlocked. Unlocks are kept in the save's
 /// function note (SaveDataModel_2.CommonSaveData.functionNote), by the function's name; items
-/// that belong to no function (NONE) are always open. Functions that an older version of the game
-/// switched on in the device's prefs are read with HasPrefsAccessorFunction. When a save has
-/// loaded, GameController.Start calls OnSaveDataLoaded (OnFriendSaveDataLoaded on a friend's
-/// island), which asks the server's function note (/function/getfunctionnote) for the functions
-/// it has released and tells the fishery.
+/// that belong to no function (NONE) are always open. When a save has loaded, GameController.Start
+/// calls OnSaveDataLoaded (OnFriendSaveDataLoaded on a friend's island), which asks the server's
+/// function note (/function/getfunctionnote) for the functions it has released and tells the
+/// fishery; the note's answer is also kept in the device's prefs, which HasPrefsAccessorFunction
+/// reads (the device's switches, such as the serial button).
 /// </summary>
 public class FunctionController : EL_Singleton<FunctionController>
 {
@@ -53,8 +53,9 @@ public class FunctionController : EL_Singleton<FunctionController>
 	}
 
 	/// <summary>
-	/// The player's own save has loaded: the functions the server's function note releases are added
-	/// to the save's note when it answers; the fishery is told at once.
+	/// The player's own save has loaded: when the server's function note answers, each function's
+	/// switch goes to the device's prefs and those it releases are added to the save's note; the
+	/// fishery is told at once.
 	/// </summary>
 	public void OnSaveDataLoaded()
 	{
@@ -64,6 +65,7 @@ public class FunctionController : EL_Singleton<FunctionController>
 			{
 				foreach (KeyValuePair<string, bool> function in result.data)
 				{
+					PlayerPrefs.SetInt(PREFS_KEY + function.Key, function.Value ? 1 : 0);
 					FunctionType type;
 					if (function.Value && System.Enum.TryParse<FunctionType>(function.Key, out type))
 					{
