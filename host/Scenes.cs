@@ -45,7 +45,7 @@ namespace Host
 			typeof(FisheryController), typeof(EventController), typeof(AchievementController), typeof(TravelerController),
 			typeof(AccessoryManager), typeof(BonusItemController), typeof(FunctionController),
 			typeof(ServerParamManager), typeof(ResourceManager), typeof(TileDecopartsManager), typeof(ShipController),
-			typeof(BallTossGameManager), typeof(GameService), typeof(YoumeIMController), typeof(NativeReceiver),
+			typeof(BallTossGameManager), typeof(GameService), typeof(NativeReceiver),
 			typeof(ExplorerController),
 		};
 
@@ -1156,6 +1156,9 @@ namespace Host
 			root.AddComponent<ServerStatusController>();
 			root.AddComponent<ServerParameterController>();
 			root.AddComponent<SoundManager>();
+			// The chat's controller, found by its object's name (YoumeIMController.I); the account take-over at the
+			// title already sets its login state.
+			new GameObject("YoumeIMController").AddComponent<YoumeIMController>();
 			// It keeps itself across scenes (and a second one goes), so it stands alone.
 			ShopReceiver shop = new GameObject("ShopReceiver").AddComponent<ShopReceiver>();
 			// As the scene holds them, their serialized data objects are there (not null).
