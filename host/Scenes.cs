@@ -227,6 +227,7 @@ namespace Host
 			AddFishingFightUI(ui);
 			FishingPopup baitPopup = AddBaitPopup(ui, prefabs);
 			AddShopOrderDialog(prefabs);
+			AddFacilityPopup(ui, prefabs);
 			List<Component> parts = new List<Component>(ui.GetComponents<MonoBehaviour>());
 			parts.Add(chat);
 			parts.Add(Child(controller.m_DefaultUI, "UIUpgradeEvent", Vector3.zero).AddComponent<UpgradeEventUIManager>());
@@ -272,6 +273,8 @@ namespace Host
 				scene[type] = new GameObject(type.Name).AddComponent(type);
 			}
 			GetComponent<CatController>(scene).characterPrefab = cat;
+			// Each facility's reserve slots, as the scene holds them (three to start; rubies add more).
+			GetComponent<PlayerController>(scene).m_FacilityCount = Enumerable.Repeat(3, PlayerController.FACILITIES).ToArray();
 			AddOrderLine(GetComponent<OrderShopPositionManager>(scene), GetComponent<ShopLineManager>(scene), prefabs);
 			// The ship comes in and sails with its own animation.
 			GetComponent<ShipController>(scene).gameObject.AddComponent<Animation>();
@@ -961,6 +964,113 @@ namespace Host
 			line.m_AllCats = new List<OrderIsland1CatManager>();
 			line.m_WaitCats = new List<OrderIsland1CatManager>();
 			line.m_VisitCats = new List<OrderIsland1CatManager>();
+		}
+
+		/// <summary>
+		/// A processing facility's popup (Resources/Dialog/FacilityPopUpEnhance, which ProcessingFacilityUI opens under
+		/// the UI): its eight menu buttons (the goods' icons, their lock key with the levels, their count and
+		/// background), the four goods panels (bread and the like, flowers, jewels, bait) with their materials, name,
+		/// time and cook button, the reserve column's eleven slots, and the close and cook buttons, which call it back.
+		/// The item shutter it opens with the materials (ShutterParentManager) stands in the UI.
+		/// </summary>
+		private static void AddFacilityPopup(GameObject ui, GameObject prefabs)
+		{
+			Child(ui, "Shutter", Vector3.zero).AddComponent<ShutterParentManager>();
+			GameObject template = Child(prefabs, "FacilityPopUpEnhance", Vector3.zero);
+			ProcessingFacilityUI popup = template.AddComponent<ProcessingFacilityUI>();
+			popup.m_MenuItemButton = new GameObject[8];
+			for (int i = 0; i < popup.m_MenuItemButton.Length; i++)
+			{
+				GameObject button = AddPopupButton(template, "MenuItem" + i, new Vector3(-200f + 130f * (i % 4), 300f - 160f * (i / 4), 0f));
+				button.AddComponent<exSpriteBorder>();
+				button.AddComponent<Animation>();
+				button.AddComponent<FacilityButton>();
+				AtlasSprite(Child(button, "Item", Vector3.zero));
+				GameObject key = Child(button, "Key", Vector3.zero);
+				foreach (string level in new string[] { "Star", "Fish" })
+				{
+					AddPopupText(Child(key, level, Vector3.zero), "Level");
+				}
+				AddPopupText(button, "ItemCount");
+				Child(button, "Bg", Vector3.zero).AddComponent<exSpriteBorder>();
+				popup.m_MenuItemButton[i] = button;
+			}
+			popup.m_Infos = new List<ProcessingFacilityUI.Informations>();
+			for (int i = 0; i < 4; i++)
+			{
+				GameObject panel = Child(template, "Goods" + i, new Vector3(0f, -100f, -1f));
+				panel.AddComponent<Animation>();
+				ProcessingFacilityUI.Informations info = new ProcessingFacilityUI.Informations();
+				info.m_GoodsInfromation = panel;
+				info.m_Material = new ItemIconSprite[4];
+				for (int k = 0; k < info.m_Material.Length; k++)
+				{
+					GameObject material = AddIcon(Child(panel, "Material" + k, new Vector3(-150f + 100f * k, 0f, 0f)));
+					AddPopupText(material, "Number");
+					info.m_Material[k] = material.GetComponent<ItemIconSprite>();
+				}
+				info.m_ColorPalettes = new FlowerColorPalette[0];
+				info.m_TargetName = AddPopupText(panel, "TargetName");
+				info.m_TargetTime = AddPopupText(panel, "TargetTime");
+				info.m_CookButtonText = AddPopupText(panel, "CookButtonText");
+				info.m_CookButtonSprite = AtlasSprite(Child(panel, "CookButtonSprite", Vector3.zero));
+				popup.m_Infos.Add(info);
+			}
+			AddPopupButton(template, "CookButton", new Vector3(300f, -100f, -2f)).AddComponent<CookButtonAnimationManager>();
+			AddPopupButton(template, "CloseButton", new Vector3(400f, 300f, -2f));
+			popup.m_ReserveFrameList = new exSpriteBorder[11];
+			popup.m_ReserveItemList = new exSprite[11];
+			popup.m_ReserveEnhanceFrameList = new exSpriteBorder[11];
+			for (int i = 0; i < popup.m_ReserveFrameList.Length; i++)
+			{
+				GameObject frame = Child(template, "ReserveFrame" + i, new Vector3(-450f, 250f - 45f * i, 0f));
+				popup.m_ReserveFrameList[i] = frame.AddComponent<exSpriteBorder>();
+				popup.m_ReserveItemList[i] = AtlasSprite(Child(frame, "ReserveItem", Vector3.zero));
+				popup.m_ReserveItemList[i].gameObject.AddComponent<Animation>();
+				popup.m_ReserveEnhanceFrameList[i] = Child(frame, "EnhanceFrame", Vector3.zero).AddComponent<exSpriteBorder>();
+			}
+			popup.m_ReserveGrowMeter = Child(Child(template, "GrowMeter", Vector3.zero), "Meter", Vector3.zero).AddComponent<exSpriteBorder>();
+			GameObject rubyPlate = Child(template, "AddSpace", Vector3.zero);
+			popup.m_ReserveAddSpace = rubyPlate;
+			popup.m_ReserveAddSpaceRubyFont = AddPopupText(Child(rubyPlate, "Plate", Vector3.zero), "Ruby");
+			popup.m_ReserveAddSpaceRubyFont.transform.parent.gameObject.AddComponent<exSpriteBorder>();
+			// The enhance button with its level stars (locked and unlocked, five each).
+			GameObject enhance = AddPopupButton(Child(template, "Menu", Vector3.zero), "EnhanceButton", new Vector3(300f, 300f, -2f));
+			enhance.GetComponent<ButtonManager>().CallBackClass = template;
+			ProcessingFacilityUI.EnhanceUI enhanceUI = new ProcessingFacilityUI.EnhanceUI();
+			enhanceUI.m_BaseButton = enhance;
+			enhanceUI.m_StarWidth = 200f;
+			GameObject stars = Child(enhance, "EnhanceLevel", Vector3.zero);
+			foreach (string row in new string[] { "StarsLock", "StarsUnlock" })
+			{
+				GameObject starRow = Child(stars, row, Vector3.zero);
+				for (int i = 0; i < 5; i++)
+				{
+					AtlasSprite(Child(starRow, "Star" + i, Vector3.zero));
+				}
+			}
+			Set(popup, "m_EnhanceUI", enhanceUI);
+			popup.m_ReserveAnimation = template.AddComponent<FacilityReserveAnimation>();
+			UIController.MakePlaceholder(popup);
+			UIController.MakePlaceholder(popup.m_ReserveAnimation);
+			template.SetActive(false);
+			EngineHost.RegisterPrefab("Dialog/FacilityPopUpEnhance", template);
+		}
+
+		/// <summary>A button of the facility popup (its size in the UI's pixels), which calls the popup back.</summary>
+		private static GameObject AddPopupButton(GameObject popup, string name, Vector3 localPosition)
+		{
+			GameObject button = Child(popup, name, localPosition);
+			button.AddComponent<BoxCollider>().size = new Vector3(100f, 100f, 1f);
+			button.AddComponent<ButtonManager>().CallBackClass = popup;
+			return button;
+		}
+
+		private static TextMeshHelper AddPopupText(GameObject parent, string name)
+		{
+			TextMeshHelper text = AddText(parent, name, Vector3.zero);
+			text.m_TextMesh = text.gameObject.AddComponent<TextMesh>();
+			return text;
 		}
 
 		/// <summary>
