@@ -257,6 +257,7 @@ namespace Host
 			AddShopOrderDialog(prefabs);
 			AddTutorialAnimes(prefabs);
 			AddLevelUpDialog(prefabs);
+			AddExchangeDialog(prefabs);
 			List<Component> parts = new List<Component>(ui.GetComponents<MonoBehaviour>());
 			parts.Add(chat);
 			parts.Add(Child(controller.m_DefaultUI, "UIUpgradeEvent", Vector3.zero).AddComponent<UpgradeEventUIManager>());
@@ -1404,6 +1405,45 @@ namespace Host
 			}
 			UIController.MakePlaceholder(dialog);
 			EngineHost.RegisterPrefab("Dialog/DialogLevelUp", template);
+		}
+
+		/// <summary>
+		/// The exchange dialog's prefab (Resources/Dialog/DialogExchange): its scroll with the shelf prefab (a badge
+		/// shelf of icons with prices) and its detail view with the exchange button; its other fields are filled as
+		/// UIController fills a placeholder.
+		/// </summary>
+		private static void AddExchangeDialog(GameObject prefabs)
+		{
+			GameObject icon = Child(prefabs, "ExchangeIcon", Vector3.zero);
+			icon.AddComponent<BoxCollider>();
+			icon.AddComponent<CommonPrice>();
+			icon.AddComponent<CommonIcon>().m_Collider = icon.GetComponent<BoxCollider>();
+			GameObject shelf = Child(prefabs, "ExchangeShelf", Vector3.zero);
+			Set(shelf.AddComponent<CommonBadgeShelf>(), "m_IconPrefab", icon);
+			GameObject template = Child(prefabs, "DialogExchange", Vector3.zero);
+			ExchangeDialog dialog = template.AddComponent<ExchangeDialog>();
+			ExchangeScroll scroll = Child(template, "Scroll", Vector3.zero).AddComponent<ExchangeScroll>();
+			Set(scroll, "m_shelfPrefab", shelf);
+			ExchangeView view = Child(template, "Detail", Vector3.zero).AddComponent<ExchangeView>();
+			ButtonManager exchange = Child(view.gameObject, "ExchangeButton", new Vector3(300f, -250f, -5f)).AddComponent<ButtonManager>();
+			exchange.gameObject.AddComponent<BoxCollider>().size = new Vector3(200f, 80f, 1f);
+			exchange.ButtonNo = 1;
+			exchange.CallBackClass = view.gameObject;
+			Set(exchange, "m_ReleasedMethod", "OnPressed");
+			Set(dialog, "m_scroll", scroll);
+			Set(dialog, "m_detail", view);
+			Set(dialog, "m_detailView", view.transform);
+			for (int depth = 0; depth < 3; depth++)
+			{
+				foreach (GameObject root in new GameObject[] { icon, shelf, template })
+				{
+					foreach (MonoBehaviour part in root.GetComponentsInChildren<MonoBehaviour>(true))
+					{
+						UIController.MakePlaceholder(part);
+					}
+				}
+			}
+			EngineHost.RegisterPrefab("Dialog/DialogExchange", template);
 		}
 
 		private static GameObject AddLevelUpSlot(GameObject parent, string name, params string[] icons)

@@ -129,12 +129,18 @@ public partial class UIController : MonoBehaviour
 		obj.transform.parent = root;
 		obj.transform.localPosition = Vector3.zero;
 		obj.transform.localScale = Vector3.one;
-		if (obj.GetComponent<DialogBase>() == null)
+		bool placeholder = obj.GetComponent<DialogBase>() == null;
+		if (placeholder)
 		{
 			obj.SetActive(false);
 			MakePlaceholder(obj.AddComponent(GetDialogType(name)));
 		}
 		_MakeButtons(obj.GetComponent<DialogBase>());
+		if (placeholder)
+		{
+			// An instantiated prefab (active) has woken before it is used: so does the placeholder.
+			obj.SetActive(true);
+		}
 		obj.SetActive(false);
 		return obj;
 	}
@@ -466,6 +472,11 @@ public partial class UIController : MonoBehaviour
 				((Keyboard)made).info.text_length_max = TEXT_FIELD_MAX_LENGTH;
 				new GameObject("Text").AddComponent<TextMesh>().transform.parent = child.transform;
 			}
+			else if (type == typeof(ItemIconSprite))
+			{
+				// An item icon draws with the sprite beside it (ItemIconSprite.SetupSprite).
+				child.AddComponent<exSprite>();
+			}
 			else if (made is MonoBehaviour && depth < 2 && field.Name.IndexOf("Prefab", StringComparison.OrdinalIgnoreCase) >= 0)
 			{
 				// A list row's prefab: its own parts and buttons, as the prefab holds them.
@@ -725,7 +736,7 @@ public partial class UIController : MonoBehaviour
 				else if (loaded != null && (code == System.Reflection.Emit.OpCodes.Call || code == System.Reflection.Emit.OpCodes.Callvirt))
 				{
 					MethodBase called = method.Module.ResolveMethod(BitConverter.ToInt32(il, at));
-					if (called.DeclaringType == typeof(string) && (called.Name == "op_Equality" || called.Name == "Equals") && !names.Contains(loaded))
+					if (called.DeclaringType == typeof(string) && (called.Name == "op_Equality" || called.Name == "op_Inequality" || called.Name == "Equals") && !names.Contains(loaded))
 					{
 						names.Add(loaded);
 					}

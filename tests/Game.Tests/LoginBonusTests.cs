@@ -66,6 +66,11 @@ public class LoginBonusTests : IDisposable
 		Assert.True(UIController.IsDialogOpened("DialogLoginBonus"));
 		Assert.True(TutorialLine.StopTutorialByNews);
 		Assert.Single(m_Server.store.Get(PlayerController.GetUserId()).presents);
+		// The present closes by a tap on its collider box (AddLoginBonusDialog.ButtonReleased).
+		EngineHost.Step(30);
+		UIController._GetDialog("DialogAddLoginBonus").transform.Find("ColliderBox").GetComponent<ButtonManager>().OnTouchEndCallBack();
+		EngineHost.Step(30);
+		Assert.False(UIController.IsDialogOpened("DialogAddLoginBonus"));
 		CloseStartDialogs();
 		Assert.False(UIController.IsDialogOpened("DialogLoginBonus"));
 	}
