@@ -1421,6 +1421,9 @@ namespace Host
 			icon.AddComponent<BoxCollider>().size = new Vector3(160f, 160f, 1f);
 			icon.AddComponent<ButtonManager>().CallBackClass = item;
 			Set(shopItem, "m_unlockedItemIcon", icon.GetComponent<exSprite>());
+			// The pictures laid over an item's icon (ShopIconHelper: two at most).
+			Set(shopItem, "m_ItemIconOptions", new exSprite[] { AddSprite(Child(unlocked, "ItemIconOption0", Vector3.zero)).GetComponent<exSprite>(),
+				AddSprite(Child(unlocked, "ItemIconOption1", Vector3.zero)).GetComponent<exSprite>() });
 			GameObject locked = Child(item, "lockedObject", Vector3.zero);
 			Set(shopItem, "m_lockedObject", locked);
 			Set(shopItem, "m_lockedItemIcon", AddSprite(Child(locked, "lockedItemIcon", Vector3.zero)).GetComponent<exSprite>());

@@ -725,7 +725,7 @@ public partial class UIController : MonoBehaviour
 				else if (loaded != null && (code == System.Reflection.Emit.OpCodes.Call || code == System.Reflection.Emit.OpCodes.Callvirt))
 				{
 					MethodBase called = method.Module.ResolveMethod(BitConverter.ToInt32(il, at));
-					if (called.DeclaringType == typeof(string) && (called.Name == "op_Equality" || called.Name == "Equals") && !names.Contains(loaded))
+					if (called.DeclaringType == typeof(string) && (called.Name == "op_Equality" || called.Name == "op_Inequality" || called.Name == "Equals") && !names.Contains(loaded))
 					{
 						names.Add(loaded);
 					}
