@@ -118,10 +118,11 @@ public class StartTests : IDisposable
 		TapButton("CheckBox");
 		TapButton("AgreeButton");
 		StepUntil(IslandStarted, new Vector2(10f, 10f));
+		LoginBonusTests.CloseStartDialogs();
 
 		// The tutorial's cat comes to the shop; a tap on it opens its order, the cat speaks, and a tap shows the
 		// tutorial's dialog with its moving picture; a tap closes it and the arrow points at the order's item.
-		StepUntil(() => GameObject.Find("OrderCharacter_0") != null && GameObject.Find("OrderCharacter_0").GetComponent<Collider>().enabled);
+		StepUntil(() => GameObject.Find("OrderCharacter_0") != null && GameObject.Find("OrderCharacter_0").GetComponent<Collider>().enabled, new Vector2(10f, 10f));
 		EngineHost.Step(150);
 		TapOn(GameObject.Find("OrderCharacter_0"));
 		ShopOrderDialog dialog = UIController.sInstance.GetShopOrderDialog();
