@@ -337,6 +337,7 @@ namespace Host
 			}
 			FishingController fishingController = GetComponent<FishingController>(scene);
 			AddFishingPlace(game.m_Game, prefabs, fishingController, baitPopup);
+			parts.AddRange(AddFisheryHarbour(GetComponent<FisheryController>(scene)));
 			parts.Add(fishingController.m_FishingPoint);
 			parts.Add(fishingController.m_BrokenFishingPoint);
 			parts.Add(fishingController.m_BrokenFishingPoint.GetComponent<BrokenFishingObject>());
@@ -748,6 +749,52 @@ namespace Host
 			controller.m_BrokenFishingPoint = broken.AddComponent<ExtendBuildingObject>();
 			broken.AddComponent<BrokenFishingObject>();
 		}
+
+		// ---- The fishery harbour (h23c) ----
+
+		/// <summary>
+		/// The fishery harbour (FisheryController's HarborLocator/FisheryHarbor) on the front edge left of the fishing
+		/// place: its FisheryManager, whose cats come by cell (10, 0) and go along its pier, and the boats (children
+		/// named after their items, one shown: the one in use), each in the sea before the pier with three seats;
+		/// a boat sails off to sea on a trip. Returns the parts the scene's links fill.
+		/// </summary>
+		private static List<Component> AddFisheryHarbour(FisheryController controller)
+		{
+			List<Component> parts = new List<Component>();
+			Vector2 cell = MapControllerConstant.FIRST_ORIGIN + MapControllerConstant.STEP_X * 10f;
+			GameObject locator = Child(controller.gameObject, "HarborLocator", new Vector3(cell.x, cell.y, 0f));
+			GameObject harbour = Child(locator, "FisheryHarbor", Vector3.zero);
+			Set(controller, "m_HarborLocator", locator);
+			Set(controller, "m_FisheryHarbor", harbour);
+			FisheryManager manager = Child(harbour, "FisheryManager", Vector3.zero).AddComponent<FisheryManager>();
+			manager.m_EntryCoord = new Vector2Int(10, 0);
+			manager.m_BoatRouteParam.entryPoint = Vector3.zero;
+			manager.m_BoatRouteParam.lastPoint = new Vector3(4f, -2f, 0f);
+			controller.m_FisheryManager = manager;
+			parts.Add(manager);
+			foreach (string name in new string[] { "FISHERYBOAT1", "FISHERYBOAT2", "FISHERYBOAT3" })
+			{
+				GameObject boatObject = Child(manager.gameObject, name, new Vector3(6f, -2.5f, -1f));
+				boatObject.AddComponent<BoxCollider>().size = new Vector3(3f, 2f, 1f);
+				FisheryBoat boat = boatObject.AddComponent<FisheryBoat>();
+				boat.m_Boat = Child(boatObject, "Boat", Vector3.zero);
+				boat.m_Boat.AddComponent<exSprite>();
+				boat.m_OriginPosition = boatObject.transform.localPosition;
+				boat.m_OutSidePosition = new Vector3(-12f, -8f, -1f);
+				for (int i = 0; i < 3; i++)
+				{
+					FisheryBoat.RouteParamChild seat = new FisheryBoat.RouteParamChild();
+					seat.landingPoint = new Vector3(-0.5f + i * 0.5f, 0.3f, 0f);
+					seat.actionPoint = seat.landingPoint;
+					boat.m_Route.Add(seat);
+				}
+				boatObject.SetActive(false);
+				parts.Add(boat);
+			}
+			return parts;
+		}
+
+		// ---- end of the fishery harbour (h23c) ----
 
 		/// <summary>The float's buoy: it drops in (WaveObject) with its shadow, and bobs; it makes no ripples.</summary>
 		private static Buoy AddBuoy(GameObject fishingFloat)

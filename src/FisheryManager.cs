@@ -160,6 +160,128 @@ public class FisheryManager : MonoBehaviour
 		sInstance.RepairTimeScale = 1f;
 	}
 
+	/// <summary>
+	/// A tap on the boat in use: back from its trip, its catch is taken; at the harbour, a broken boat shows the
+	/// broken-boat dialog, else the boat's routes are offered one by one (each with its time and crew; no: the next
+	/// one) and the one said yes to starts a trip.
+	/// </summary>
+	public void OnTapBoat()
+	{
+		if (m_FisheryState == FisheryState.FINISH)
+		{
+			TakeCatch();
+		}
+		else if (m_FisheryState == FisheryState.NONE && IsBrokenUsingBoat())
+		{
+			UIController.sInstance.OpenFisheryBoatBrokenDialog();
+		}
+		else if (m_FisheryState == FisheryState.NONE)
+		{
+			_OfferRoute(0);
+		}
+	}
+
+	private void _OfferRoute(int index)
+	{
+		FisheryController controller = FisheryController.sInstance;
+		List<string> routes = new List<string>();
+		foreach (string name in controller.m_RouteListIndexSorted.Keys)
+		{
+			if (controller.GetRouteParamByRouteName(GameController.GetItemNameByName(name)) != null)
+			{
+				routes.Add(name);
+			}
+		}
+		if (index >= routes.Count)
+		{
+			return;
+		}
+		controller.m_RouteList[routes[index]].hasTapped = true;
+		ItemList route = GameController.GetItemNameByName(routes[index]);
+		int needPeople = controller.GetRouteParamByRouteName(route).NeedPeople;
+		string message = string.Format(GameString.GetString("FISHERY_ROUTE_CHECK_GO", false, true), ItemFunction.GetItemName(route),
+			UIUtility.ConvertTime(controller.GetTimeByName(route), true), needPeople);
+		UIController.OpenYesNoDialog2(message, GameString.GetString("GO_YES"), GameString.GetString("GO_NO"), () => StartFishery(route), () => _OfferRoute(index + 1));
+	}
+
+	/// <summary>
+	/// Starts a trip on the route with the boat in use (one of its uses): the crew the route needs is asked for
+	/// (CAT_REQ_WAIT) and the boat waits for them to board (READY); with too few free cats it stays.
+	/// </summary>
+	public void StartFishery(ItemList route)
+	{
+		FisheryController controller = FisheryController.sInstance;
+		FisheryBoat boat = FisheryController.GetUsingBoatComponent();
+		int needPeople = controller.GetRouteParamByRouteAndBoatName(route, controller.m_UsingBoat).NeedPeople;
+		if (m_FisheryState != FisheryState.NONE || boat == null)
+		{
+			return;
+		}
+		if (CatController.GetNearFreeCat(MapController.sInstance.GetPositionByCoord(m_EntryCoord), needPeople).Length < needPeople)
+		{
+			UIController.OpenCatEmptyDialog();
+			return;
+		}
+		controller.m_UsingRoute = route;
+		m_FisheryTime = controller.GetTimeByName(route);
+		m_StartFisheryTime = 0;
+		m_richLevel = 0;
+		FisheryFlag = true;
+		IsWorkingCat = true;
+		FisheryController.UseUsingBoat();
+		boat.SetRichFlag();
+		boat.ResetRidingCat();
+		SetState(FisheryState.CAT_REQ_WAIT);
+		m_Cats = boat.AddCatController(needPeople);
+		SetState(FisheryState.READY);
+		GameController.SaveAll();
+	}
+
+	/// <summary>
+	/// The boat is back: each of its crew brings one fish, drawn by the route's rates; the fish are the player's,
+	/// the trip is logged to the server and told, and the crew gets off (END).
+	/// </summary>
+	public void TakeCatch()
+	{
+		FisheryController controller = FisheryController.sInstance;
+		Dictionary<ItemList, float> rates = controller.GetResultItemListByUsingRoute();
+		Dictionary<ItemList, int> items = new Dictionary<ItemList, int>();
+		float total = 0f;
+		foreach (float rate in rates.Values)
+		{
+			total += rate;
+		}
+		int crew = controller.GetRouteParamByRouteName(controller.m_UsingRoute).NeedPeople;
+		for (int i = 0; i < crew && rates.Count > 0; i++)
+		{
+			float lot = Random.Range(0f, total);
+			ItemList fish = ItemList.NONE;
+			foreach (KeyValuePair<ItemList, float> rate in rates)
+			{
+				fish = rate.Key;
+				lot -= rate.Value;
+				if (lot < 0f)
+				{
+					break;
+				}
+			}
+			items[fish] = (items.ContainsKey(fish) ? items[fish] : 0) + 1;
+		}
+		List<string> names = new List<string>();
+		foreach (KeyValuePair<ItemList, int> item in items)
+		{
+			PlayerController.AddItemCount(item.Key, item.Value);
+			names.Add(ItemFunction.GetItemName(item.Key) + " x" + item.Value);
+		}
+		WebRequest.sInstance.sendFisheryActionLog(FishingController.GetLevel(), controller.m_UsingBoat, controller.m_UsingRoute, items);
+		FisheryFlag = false;
+		m_StartFisheryTime = 0;
+		m_richLevel = 0;
+		SetState(FisheryState.END);
+		GameController.SaveAll();
+		UIController.OpenGetItemDialog(ItemList.NONE, string.Format(GameString.GetString("FISHERY_RESULT", false, true), string.Join(", ", names.ToArray())));
+	}
+
 	private void _ReturnBoat()
 	{
 		FisheryBoat boat = FisheryController.GetUsingBoatComponent();

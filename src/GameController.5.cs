@@ -687,6 +687,10 @@ public partial class GameController : MonoBehaviour
 		if (FisheryController.sInstance != null)
 		{
 			save.m_commonData.fishery.brokenInfo = FisheryController.sInstance.GetBrokenInfo();
+			// The boats (uses left, repair), the routes and the trip under way.
+			save.m_commonData.fishery.boat = FisheryController.sInstance.GetBoatInfo();
+			save.m_commonData.fishery.route = FisheryController.sInstance.GetRouteInfo();
+			save.m_commonData.fishery.fishingInfo = FisheryController.sInstance.GetFishingInfo();
 		}
 		save.m_commonData.achievement = AchievementController.GetSaveData();
 		save.m_commonData.facilityBuild = FacilityBuildController.sInstance.CreateSaveData();
@@ -785,6 +789,22 @@ public partial class GameController : MonoBehaviour
 				FlowerBedManager.GetGrowingField(bed.m_GrowItem).Add(bed);
 			}
 		}
+	}
+
+	/// <summary>
+	/// The fishery's boats, routes and trip from the save (once the island's cats are there: a trip under way goes
+	/// on with its crew aboard, a repair with its cat).
+	/// </summary>
+	private void ApplyFisherySaveData()
+	{
+		if (FisheryController.sInstance == null || FriendIslandController.In())
+		{
+			return;
+		}
+		FisheryModel fishery = SaveDataManager.GetSaveData().m_commonData.fishery;
+		FisheryController.sInstance.SetSaveDataToBoatInfo(fishery.fishingInfo.boat, fishery.boat);
+		FisheryController.sInstance.SetSaveDataToRouteInfo(fishery.route);
+		FisheryController.sInstance.SetSaveDataToFishing(fishery.fishingInfo.boat, fishery.fishingInfo.route, fishery.fishingInfo.isFishing, fishery.fishingInfo.startTime, fishery.fishingInfo.richLevel);
 	}
 
 	/// <summary>

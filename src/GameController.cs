@@ -304,6 +304,15 @@ public partial class GameController : MonoBehaviour
 
             try
             {
+                ApplyFisherySaveData();
+            }
+            catch (System.Exception e)
+            {
+                Debug.LogError(e);
+            }
+
+            try
+            {
                 CreateCustomer();
             }
             catch (System.Exception e)

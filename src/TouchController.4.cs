@@ -881,6 +881,12 @@ public partial class TouchController : MonoBehaviour
 			travelerBase.OnTap();
 			return;
 		}
+		// The harbour's boat: its routes for a trip, its catch when it is back, or its broken state.
+		if (hitObj.GetComponent<FisheryBoat>() != null && FisheryManager.sInstance != null)
+		{
+			FisheryManager.sInstance.OnTapBoat();
+			return;
+		}
 		MoleAnimationManager mole = hitObj.GetComponent<MoleAnimationManager>();
 		if (mole != null)
 		{
