@@ -337,7 +337,7 @@ namespace Host
 			}
 			FishingController fishingController = GetComponent<FishingController>(scene);
 			AddFishingPlace(game.m_Game, prefabs, fishingController, baitPopup);
-			parts.AddRange(AddFisheryHarbour(GetComponent<FisheryController>(scene)));
+			parts.AddRange(AddFisheryHarbour(GetComponent<FisheryController>(scene), prefabs));
 			parts.Add(fishingController.m_FishingPoint);
 			parts.Add(fishingController.m_BrokenFishingPoint);
 			parts.Add(fishingController.m_BrokenFishingPoint.GetComponent<BrokenFishingObject>());
@@ -756,10 +756,18 @@ namespace Host
 		/// The fishery harbour (FisheryController's HarborLocator/FisheryHarbor) on the front edge left of the fishing
 		/// place: its FisheryManager, whose cats come by cell (10, 0) and go along its pier, and the boats (children
 		/// named after their items, one shown: the one in use), each in the sea before the pier with three seats;
-		/// a boat sails off to sea on a trip. Returns the parts the scene's links fill.
+		/// a boat sails off to sea on a trip; and the broken-boat dialog's prefab (Resources/Dialog/DialogFisheryBoatBroken:
+		/// the boat's picture and its hint's icon). Returns the parts the scene's links fill.
 		/// </summary>
-		private static List<Component> AddFisheryHarbour(FisheryController controller)
+		private static List<Component> AddFisheryHarbour(FisheryController controller, GameObject prefabs)
 		{
+			GameObject broken = Child(prefabs, "DialogFisheryBoatBroken", Vector3.zero);
+			DialogFisheryBoatBroken brokenDialog = broken.AddComponent<DialogFisheryBoatBroken>();
+			AddIcon(Child(broken, "BoatSprite", Vector3.zero));
+			AddIcon(Child(Child(broken, "Hint", Vector3.zero), "Sprite", Vector3.zero));
+			UIController.MakePlaceholder(brokenDialog);
+			EngineHost.RegisterPrefab("Dialog/DialogFisheryBoatBroken", broken);
+
 			List<Component> parts = new List<Component>();
 			Vector2 cell = MapControllerConstant.FIRST_ORIGIN + MapControllerConstant.STEP_X * 10f;
 			GameObject locator = Child(controller.gameObject, "HarborLocator", new Vector3(cell.x, cell.y, 0f));
