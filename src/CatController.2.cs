@@ -92,6 +92,12 @@ public partial class CatController : MonoBehaviour
 		return _SendNearFreeCat(_GetHarbourPosition(), CharacterState.Fishery, route, true);
 	}
 
+	/// <summary>The free cat nearest the harbour goes to repair the broken boat in use.</summary>
+	public static void BoatRepair(FisheryManager manager)
+	{
+		_SendNearFreeCat(_GetHarbourPosition(), CharacterState.BoatRepair, manager, false);
+	}
+
 	/// <summary>After a load: a free cat goes on repairing the boat in use.</summary>
 	public static void ResumeBoatRepair(FisheryManager manager)
 	{

@@ -162,7 +162,7 @@ public class FisheryManager : MonoBehaviour
 
 	/// <summary>
 	/// A tap on the boat in use: back from its trip, its catch is taken; at the harbour, a broken boat shows the
-	/// broken-boat dialog, else the boat's routes are offered one by one (each with its time and crew; no: the next
+	/// broken-boat dialog (its repair started), else the boat's routes are offered one by one (each with its time and crew; no: the next
 	/// one) and the one said yes to starts a trip.
 	/// </summary>
 	public void OnTapBoat()
@@ -173,6 +173,13 @@ public class FisheryManager : MonoBehaviour
 		}
 		else if (m_FisheryState == FisheryState.NONE && IsBrokenUsingBoat())
 		{
+			// The broken boat is mended in its repair time (the dialog tells it), a cat at work on it.
+			if (!IsUsingBoatRepairing())
+			{
+				RepairingUsingBoat();
+				CatController.BoatRepair(this);
+				GameController.SaveAll();
+			}
 			UIController.sInstance.OpenFisheryBoatBrokenDialog();
 		}
 		else if (m_FisheryState == FisheryState.NONE)
