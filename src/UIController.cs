@@ -454,7 +454,15 @@ public partial class UIController : MonoBehaviour
 			{
 				return child.transform;
 			}
+			if (type == typeof(Renderer))
+			{
+				// A renderer part is a sprite: the renderer of an ex2D sprite beside it.
+				Renderer renderer = child.AddComponent<MeshRenderer>();
+				child.AddComponent<exSprite>();
+				return renderer;
+			}
 			Component made = child.AddComponent(type);
+			_AddPartComponents(made, depth);
 			if (type == typeof(ButtonManager))
 			{
 				_AddCollider(child);
@@ -496,6 +504,30 @@ public partial class UIController : MonoBehaviour
 			return value;
 		}
 		return null;
+	}
+
+	/// <summary>
+	/// What a made part's code reads beside it, as its prefab holds it: a text sits on its TextMesh, an icon on its
+	/// sprite, and the renderers it names are made.
+	/// </summary>
+	private static void _AddPartComponents(Component made, int depth)
+	{
+		if (made is TextMeshHelper && made.GetComponent<TextMesh>() == null)
+		{
+			made.gameObject.AddComponent<TextMesh>();
+		}
+		else if (made is ItemIconSprite && made.GetComponent<exSprite>() == null)
+		{
+			made.gameObject.AddComponent<MeshRenderer>();
+			made.gameObject.AddComponent<exSprite>();
+		}
+		foreach (FieldInfo field in made.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+		{
+			if (field.FieldType == typeof(Renderer) && (field.IsPublic || Attribute.IsDefined(field, typeof(SerializeField))) && (Renderer)field.GetValue(made) == null)
+			{
+				field.SetValue(made, _MakeFieldPlaceholder(field, made.transform, depth + 1));
+			}
+		}
 	}
 
 	#endregion
