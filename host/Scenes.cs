@@ -1682,9 +1682,6 @@ namespace Host
 				Set(shopItem, level, levelIcon.GetComponent<exSprite>());
 			}
 			Set(shopItem, "m_InformationText", AddText(unlocked, "InformationText", new Vector3(0f, -70f, -2f)));
-			// The icon's overlay sprites (an item shows two at most, ShopIconHelper.ItemIconOptionCheck).
-			Set(shopItem, "m_ItemIconOptions", new exSprite[] { AddSprite(Child(icon, "ItemIconOption0", Vector3.zero)).GetComponent<exSprite>(),
-				AddSprite(Child(icon, "ItemIconOption1", Vector3.zero)).GetComponent<exSprite>() });
 			// The shop's and the cruise ship's extension show an icon of their own, which is their button.
 			GameObject shopIcon = AddExtendIcon(prefabs, "ExtendShopIcon");
 			ExtendShopIconManager shopIconManager = shopIcon.AddComponent<ExtendShopIconManager>();
