@@ -249,6 +249,7 @@ namespace Host
 			rodDialog.SetActive(false);
 			rodDialog.AddComponent<FishingRodDialog>();
 			AddFishingFightUI(ui);
+			AddLvUpFishingDialog(prefabs);
 			AddShopDialog(prefabs);
 			// The UI's atlas (blank, no art), which the shop's price tags take their currency icons from.
 			controller.m_UIAtlas = ScriptableObject.CreateInstance<exAtlas>();
@@ -1428,6 +1429,28 @@ namespace Host
 			icon.AddComponent<MeshRenderer>();
 			icon.AddComponent<ItemIconSprite>();
 			return icon;
+		}
+
+		/// <summary>
+		/// The fishing level-up dialog's prefab (Resources/Dialog/DialogLvUpFishing): the animal box and the six unlock
+		/// slots with the parts it sets by name (a present's icon and count besides the level-up dialog's); its other
+		/// fields are filled as UIController fills a placeholder.
+		/// </summary>
+		private static void AddLvUpFishingDialog(GameObject prefabs)
+		{
+			GameObject template = Child(prefabs, "DialogLvUpFishing", Vector3.zero);
+			LvUpFishingDialog dialog = template.AddComponent<LvUpFishingDialog>();
+			dialog.m_AnimalBox = AddLevelUpSlot(template, "AnimalBox", "MainItem", "SubItem_0", "SubItem_1").transform;
+			dialog.m_UnlockItemList = new Transform[6];
+			for (int i = 0; i < dialog.m_UnlockItemList.Length; i++)
+			{
+				GameObject slot = AddLevelUpSlot(template, "UnlockItem" + i, "Item");
+				AddIcon(Child(Child(slot, "Present", Vector3.zero), "Item", Vector3.zero));
+				AddText(slot, "ItemCount", Vector3.zero);
+				dialog.m_UnlockItemList[i] = slot.transform;
+			}
+			UIController.MakePlaceholder(dialog);
+			EngineHost.RegisterPrefab("Dialog/DialogLvUpFishing", template);
 		}
 
 		/// <summary>

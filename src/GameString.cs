@@ -4,7 +4,8 @@ using UnityEngine;
 /// <summary>
 /// The game's texts by key, read from the string table Resources/GameString.txt: one
 /// "KEY&lt;tab&gt;text" a line, "\n" in a text standing for a line break. A key the table lacks
-/// gives the key itself. The table holds one text a key, so the system and popup flags find the
+/// gives the key itself, but a name's reading (KEY_r, read by the level-up and flower dialogs, which show
+/// it only when there is one) gives null. The table holds one text a key, so the system and popup flags find the
 /// same text.
 /// </summary>
 public static class GameString
@@ -24,7 +25,7 @@ public static class GameString
 		{
 			return text;
 		}
-		return key;
+		return key.EndsWith("_r") ? null : key;
 	}
 
 	/// <summary>The text as a part of a sentence: on one line.</summary>
