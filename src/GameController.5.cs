@@ -665,6 +665,8 @@ public partial class GameController : MonoBehaviour
 			if (map == MAP_TYPE.FIRST_MAP)
 			{
 				island.map.extend_area = new List<int>(ExtendFieldManager.m_ExtendedFieldIds);
+				// An extension under way is kept by its start time, one a spot of the first island (its order there).
+				island.map.extend_time = MapController.sInstance.GetFirstMapManager().GetComponentsInChildren<ExtendFieldManager>(true).Select(spot => spot.GetExtendStartTime().ToString()).ToList();
 			}
 			island.field.coords = island.objects.Where(c => c.item == (int)ItemList.FIELD).Select(c => new Vector2Int(c.x, c.y)).ToList();
 			island.drarivan.total = PlayerController.GetAllCatCount();
@@ -855,6 +857,16 @@ public partial class GameController : MonoBehaviour
 			}
 		}
 		PlayerController.SetAllCatCount(save.GetIslandData(PlayerController.sInstance.GetMapType()).drarivan.total);
+		// The first island's extensions under way go on (as the save keeps them).
+		if (PlayerController.sInstance.IsFirstMap() && !FriendIslandController.In())
+		{
+			ExtendFieldManager[] spots = MapController.sInstance.GetFirstMapManager().GetComponentsInChildren<ExtendFieldManager>(true);
+			List<string> times = save.m_firstIslandData.map.extend_time;
+			for (int i = 0; i < spots.Length && i < times.Count; i++)
+			{
+				spots[i].RequestResumeExtend(long.Parse(times[i]));
+			}
+		}
 		// The trees built growing from the save join the growing trees, and a cat goes on watering them.
 		TreeManager.ReloadTreeList();
 	}

@@ -107,6 +107,11 @@ public class MapController : MonoBehaviour
 		}
 
 		bool first = map != MAP_TYPE.SECOND_MAP;
+		// The first island's own parts (signboards, bridge, staircase, beach) are not on the second island.
+		if (m_FirstMapManager != null)
+		{
+			m_FirstMapManager.gameObject.SetActive(first);
+		}
 		int minRow = first ? -MapControllerConstant.FIRST_SEASIDE_ROWS : 0;
 		int columns = first ? MapControllerConstant.FIRST_COLUMNS : MapControllerConstant.SECOND_COLUMNS;
 		int rows = first ? MapControllerConstant.FIRST_ROWS : MapControllerConstant.SECOND_ROWS;
