@@ -1441,14 +1441,24 @@ namespace Host
 			GameObject template = Child(prefabs, "DialogLvUpFishing", Vector3.zero);
 			LvUpFishingDialog dialog = template.AddComponent<LvUpFishingDialog>();
 			dialog.m_AnimalBox = AddLevelUpSlot(template, "AnimalBox", "MainItem", "SubItem_0", "SubItem_1").transform;
+			// The six slots in one row, sized with the first slot by the row's back, the others by their own.
+			GameObject row = Child(template, "UnlockItems", Vector3.zero);
+			row.AddComponent<exSpriteBorder>();
 			dialog.m_UnlockItemList = new Transform[6];
 			for (int i = 0; i < dialog.m_UnlockItemList.Length; i++)
 			{
-				GameObject slot = AddLevelUpSlot(template, "UnlockItem" + i, "Item");
+				GameObject slot = AddLevelUpSlot(row, "UnlockItem" + i, "Item");
+				slot.AddComponent<exSpriteBorder>();
 				AddIcon(Child(Child(slot, "Present", Vector3.zero), "Item", Vector3.zero));
 				AddText(slot, "ItemCount", Vector3.zero);
 				dialog.m_UnlockItemList[i] = slot.transform;
 			}
+			// The back the dialog widens, and the rank text and close button it animates.
+			template.AddComponent<exSpriteBorder>();
+			dialog.m_LankText = Child(template, "LankText", Vector3.zero).transform;
+			dialog.m_LankText.gameObject.AddComponent<Animation>();
+			dialog.m_CloseButton = Child(template, "CloseButton", Vector3.zero).transform;
+			dialog.m_CloseButton.gameObject.AddComponent<Animation>();
 			UIController.MakePlaceholder(dialog);
 			EngineHost.RegisterPrefab("Dialog/DialogLvUpFishing", template);
 		}
