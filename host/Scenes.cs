@@ -249,6 +249,7 @@ namespace Host
 			rodDialog.SetActive(false);
 			rodDialog.AddComponent<FishingRodDialog>();
 			AddFishingFightUI(ui);
+			AddLvUpFishingDialog(prefabs);
 			AddShopDialog(prefabs);
 			// The UI's atlas (blank, no art), which the shop's price tags take their currency icons from.
 			controller.m_UIAtlas = ScriptableObject.CreateInstance<exAtlas>();
@@ -1642,6 +1643,38 @@ namespace Host
 			icon.AddComponent<MeshRenderer>();
 			icon.AddComponent<ItemIconSprite>();
 			return icon;
+		}
+
+		/// <summary>
+		/// The fishing level-up dialog's prefab (Resources/Dialog/DialogLvUpFishing): the animal box and the six unlock
+		/// slots with the parts it sets by name (a present's icon and count besides the level-up dialog's); its other
+		/// fields are filled as UIController fills a placeholder.
+		/// </summary>
+		private static void AddLvUpFishingDialog(GameObject prefabs)
+		{
+			GameObject template = Child(prefabs, "DialogLvUpFishing", Vector3.zero);
+			LvUpFishingDialog dialog = template.AddComponent<LvUpFishingDialog>();
+			dialog.m_AnimalBox = AddLevelUpSlot(template, "AnimalBox", "MainItem", "SubItem_0", "SubItem_1").transform;
+			// The six slots in one row, sized with the first slot by the row's back, the others by their own.
+			GameObject row = Child(template, "UnlockItems", Vector3.zero);
+			row.AddComponent<exSpriteBorder>();
+			dialog.m_UnlockItemList = new Transform[6];
+			for (int i = 0; i < dialog.m_UnlockItemList.Length; i++)
+			{
+				GameObject slot = AddLevelUpSlot(row, "UnlockItem" + i, "Item");
+				slot.AddComponent<exSpriteBorder>();
+				AddIcon(Child(Child(slot, "Present", Vector3.zero), "Item", Vector3.zero));
+				AddText(slot, "ItemCount", Vector3.zero);
+				dialog.m_UnlockItemList[i] = slot.transform;
+			}
+			// The back the dialog widens, and the rank text and close button it animates.
+			template.AddComponent<exSpriteBorder>();
+			dialog.m_LankText = Child(template, "LankText", Vector3.zero).transform;
+			dialog.m_LankText.gameObject.AddComponent<Animation>();
+			dialog.m_CloseButton = Child(template, "CloseButton", Vector3.zero).transform;
+			dialog.m_CloseButton.gameObject.AddComponent<Animation>();
+			UIController.MakePlaceholder(dialog);
+			EngineHost.RegisterPrefab("Dialog/DialogLvUpFishing", template);
 		}
 
 		/// <summary>
