@@ -1502,7 +1502,8 @@ namespace Host
 
 		/// <summary>
 		/// The level-up dialog's prefab (Resources/Dialog/DialogLevelUp): the animal box and the six unlock slots (in
-		/// one row the dialog moves) with the parts it sets by name; its other fields are filled as UIController fills
+		/// its ItemIconBox, the first in the frame the dialog moves) with the parts it sets by name, the frames it
+		/// sizes, and its close button with the clip it plays; its other fields are filled as UIController fills
 		/// a placeholder.
 		/// </summary>
 		private static void AddLevelUpDialog(GameObject prefabs)
@@ -1510,12 +1511,26 @@ namespace Host
 			GameObject template = Child(prefabs, "DialogLevelUp", Vector3.zero);
 			LvUpDialog dialog = template.AddComponent<LvUpDialog>();
 			dialog.m_AnimalBox = AddLevelUpSlot(template, "AnimalBox", "MainItem", "SubItem_0", "SubItem_1").transform;
-			GameObject row = Child(template, "UnlockItems", Vector3.zero);
+			GameObject row = Child(template, "ItemIconBox", Vector3.zero);
 			dialog.m_UnlockItemList = new Transform[6];
 			for (int i = 0; i < dialog.m_UnlockItemList.Length; i++)
 			{
-				dialog.m_UnlockItemList[i] = AddLevelUpSlot(row, "UnlockItem" + i, "Item").transform;
+				// The dialog sizes each slot's frame: the first slot's is its parent, the others' their own.
+				GameObject frame = i == 0 ? Child(row, "UnlockItemFrame", Vector3.zero) : row;
+				dialog.m_UnlockItemList[i] = AddLevelUpSlot(frame, "UnlockItem" + i, "Item").transform;
+				(i == 0 ? frame : dialog.m_UnlockItemList[i].gameObject).AddComponent<exSpriteBorder>();
 			}
+			template.AddComponent<exSpriteBorder>();
+			// The close button's collider, switched off on opening, comes back on at the end of its clip (the
+			// clip's event calls the collider switch's ColliderOn).
+			GameObject close = Child(template, "CloseButton", Vector3.zero);
+			KagoColliderManager colliderSwitch = close.AddComponent<KagoColliderManager>();
+			colliderSwitch.m_KagoCollider = close.AddComponent<BoxCollider>();
+			colliderSwitch.m_KagoCollider.size = new Vector3(140f, 44f, 1f);
+			AnimationClip clip = new AnimationClip { length = 1f };
+			clip.AddEvent(new AnimationEvent { time = 1f, functionName = "ColliderOn" });
+			close.AddComponent<Animation>().AddClip(clip, "CloseButtonAnimation");
+			dialog.m_CloseButton = close.transform;
 			UIController.MakePlaceholder(dialog);
 			EngineHost.RegisterPrefab("Dialog/DialogLevelUp", template);
 		}

@@ -119,6 +119,8 @@ public class FieldManager : MonoBehaviour
 		}
 		ItemList item = m_GrowItem;
 		PlayerController.AddExperience(GameController.sInstance.m_ItemList.Param[(int)item].ExperiencePoint);
+		// Its star flies to the gauge and adds the shown experience (the level-up dialog comes from that).
+		GameController.CreateExpStar(gameObject, item);
 		MissionController.I.AddCount(MissionType.HARVEST, 1, item);
 		m_State = FieldState.NONE;
 		m_GrowItem = ItemList.NONE;

@@ -326,10 +326,26 @@ public class MissionTests : IDisposable
 		star.transform.parent = UIController.sInstance.m_ExperienceGauge.transform;
 		star.AddComponent<exSprite>();
 		star.AddComponent<UIExpStarAnimation>().m_AddExpPoint = gain;
+		List<string> exceptions = new List<string>();
+		Application.logMessageReceived += (message, stackTrace, type) =>
+		{
+			if (type == LogType.Exception && stackTrace.Contains("LvUpDialog"))
+			{
+				exceptions.Add(message);
+			}
+		};
 		StepUntil(() => star == null);
 		Assert.Equal(7, PlayerController.GetDummyLevel());
 		Assert.Equal(2, PlayerController.GetDummyExperience());
 		Assert.Equal("7", UIController.sInstance.m_LevelText.text);
 		Assert.True(UIController.IsDialogOpened("DialogLevelUp"));
+
+		// The dialog shows its items (in the system's language, Japanese, with their readings) and, once its close
+		// button's clip has run, closes by that button.
+		LvUpDialog dialog = UnityEngine.Object.FindObjectOfType<LvUpDialog>();
+		StepUntil(() => dialog.m_CloseButton.GetComponent<Collider>().enabled);
+		dialog.m_CloseButton.GetComponent<ButtonManager>().OnTouchEndCallBack();
+		StepUntil(() => !UIController.IsDialogOpened("DialogLevelUp"));
+		Assert.Empty(exceptions);
 	}
 }
