@@ -259,6 +259,8 @@ namespace Host
 			AddLevelUpDialog(prefabs);
 			AddFacilityPopup(ui, prefabs);
 			AddExchangeDialog(prefabs);
+			AddConfigDialog(prefabs);
+			AddAddRubyDialog(prefabs);
 			List<Component> parts = new List<Component>(ui.GetComponents<MonoBehaviour>());
 			parts.Add(chat);
 			parts.Add(Child(controller.m_DefaultUI, "UIUpgradeEvent", Vector3.zero).AddComponent<UpgradeEventUIManager>());
@@ -277,6 +279,13 @@ namespace Host
 			cat.AddComponent<CharacterAccessoryManager>();
 			cat.AddComponent<CharacterAnimeManager>();
 			cat.AddComponent<Character>();
+			// The parts its motions take on and off (CharacterAnimeManager.AcquireChildObject): the stamping dust,
+			// the claws and the eyelids.
+			Child(cat, "jidanda", Vector3.zero).AddComponent<ParticleEmitter>();
+			foreach (string part in new string[] { "nail", "mabuta" })
+			{
+				Child(cat, part, Vector3.zero).AddComponent<exSprite>().gameObject.AddComponent<MeshRenderer>();
+			}
 			// Its shadow on the ground, which the decorations' states move apart from the cat (a jump, a swing).
 			GameObject shadow = Child(cat, "Shadow", Vector3.zero);
 			shadow.AddComponent<exSprite>();
@@ -1557,6 +1566,44 @@ namespace Host
 				}
 			}
 			EngineHost.RegisterPrefab("Dialog/DialogExchange", template);
+		}
+
+		/// <summary>
+		/// The settings dialog's prefab (Resources/Dialog/DialogConfig): each switch says which setting it is (the
+		/// dialog reads and saves a switch by its type); its other fields are filled as UIController fills a
+		/// placeholder.
+		/// </summary>
+		private static void AddConfigDialog(GameObject prefabs)
+		{
+			GameObject template = Child(prefabs, "DialogConfig", Vector3.zero);
+			ConfigDialog dialog = template.AddComponent<ConfigDialog>();
+			UIController.MakePlaceholder(dialog);
+			dialog.m_SEButton.m_ButtonType = OnOffButton.ButtonType.SE;
+			dialog.m_SEButtonUS.m_ButtonType = OnOffButton.ButtonType.SE;
+			dialog.m_BGMButton.m_ButtonType = OnOffButton.ButtonType.BGM;
+			dialog.m_BGMButtonUS.m_ButtonType = OnOffButton.ButtonType.BGM;
+			dialog.m_PushButton.m_ButtonType = OnOffButton.ButtonType.PUSH;
+			dialog.m_PushButtonUS.m_ButtonType = OnOffButton.ButtonType.PUSH;
+			dialog.m_StopperButton.m_ButtonType = OnOffButton.ButtonType.STOPPER;
+			dialog.m_SecurityButton.m_ButtonType = OnOffButton.ButtonType.SECURITY;
+			dialog.m_SNSButton.m_ButtonType = OnOffButton.ButtonType.SNS;
+			dialog.m_ChatBtn.m_ButtonType = OnOffButton.ButtonType.JALRIZO_CHAT;
+			EngineHost.RegisterPrefab("Dialog/DialogConfig", template);
+		}
+
+		/// <summary>
+		/// The premium store's prefab (Resources/Dialog/DialogAddRuby): a pack's buy button (its name starts
+		/// "Button_ruby", as the dialog reads it); its other fields are filled as UIController fills a placeholder.
+		/// </summary>
+		private static void AddAddRubyDialog(GameObject prefabs)
+		{
+			GameObject template = Child(prefabs, "DialogAddRuby", Vector3.zero);
+			AddRubyDialog dialog = template.AddComponent<AddRubyDialog>();
+			ButtonManager buy = Child(template, "Button_ruby_gold_5", new Vector3(300f, -250f, -5f)).AddComponent<ButtonManager>();
+			buy.gameObject.AddComponent<BoxCollider>().size = new Vector3(200f, 80f, 1f);
+			buy.CallBackClass = template;
+			UIController.MakePlaceholder(dialog);
+			EngineHost.RegisterPrefab("Dialog/DialogAddRuby", template);
 		}
 
 		private static GameObject AddLevelUpSlot(GameObject parent, string name, params string[] icons)
