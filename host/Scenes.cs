@@ -351,7 +351,7 @@ namespace Host
 			}
 			FishingController fishingController = GetComponent<FishingController>(scene);
 			AddFishingPlace(game.m_Game, prefabs, fishingController, baitPopup);
-			parts.AddRange(AddFisheryHarbour(GetComponent<FisheryController>(scene), prefabs, cat));
+			parts.AddRange(AddFisheryHarbour(GetComponent<FisheryController>(scene), prefabs));
 			parts.Add(fishingController.m_FishingPoint);
 			parts.Add(fishingController.m_BrokenFishingPoint);
 			parts.Add(fishingController.m_BrokenFishingPoint.GetComponent<BrokenFishingObject>());
@@ -771,16 +771,10 @@ namespace Host
 		/// place: its FisheryManager, whose cats come by cell (10, 0) and go along its pier, and the boats (children
 		/// named after their items, one shown: the one in use), each in the sea before the pier with three seats;
 		/// a boat sails off to sea on a trip; and the broken-boat dialog's prefab (Resources/Dialog/DialogFisheryBoatBroken:
-		/// the boat's picture and its hint's icon); the nail of the cat's prefab. Returns the parts the scene's links fill.
+		/// the boat's picture and its hint's icon). Returns the parts the scene's links fill.
 		/// </summary>
-		private static List<Component> AddFisheryHarbour(FisheryController controller, GameObject prefabs, GameObject cat)
+		private static List<Component> AddFisheryHarbour(FisheryController controller, GameObject prefabs)
 		{
-			// The nail a cat holds while it hammers (the boat's repair): a part of the cat's prefab, shown by its animation.
-			GameObject nail = Child(cat, "nail", Vector3.zero);
-			nail.AddComponent<exSprite>();
-			nail.AddComponent<MeshRenderer>();
-			nail.SetActive(false);
-
 			GameObject broken = Child(prefabs, "DialogFisheryBoatBroken", Vector3.zero);
 			DialogFisheryBoatBroken brokenDialog = broken.AddComponent<DialogFisheryBoatBroken>();
 			AddIcon(Child(broken, "BoatSprite", Vector3.zero));
