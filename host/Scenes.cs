@@ -262,6 +262,8 @@ namespace Host
 			AddExchangeDialog(prefabs);
 			AddConfigDialog(prefabs);
 			AddAddRubyDialog(prefabs);
+			AddMyTravelerDialog(prefabs);
+			AddAccessorySpeechDialog(prefabs);
 			List<Component> parts = new List<Component>(ui.GetComponents<MonoBehaviour>());
 			parts.Add(chat);
 			parts.Add(Child(controller.m_DefaultUI, "UIUpgradeEvent", Vector3.zero).AddComponent<UpgradeEventUIManager>());
@@ -927,7 +929,7 @@ namespace Host
 		/// (FieldManager), an obstacle tree (ObstacleTreeManager), a rock (RockManager), a processing facility
 		/// (ProcessingFacilityManager with its facility id), a flower bed (FlowerBedManager), a fruit tree (TreeManager
 		/// with its fruits), an animal pen (DomesticAnimalManager), the mission board (MissionBoard), the goddess statue
-		/// (RockStarGenerator), an event's reward (EventBreedManager of its event) and a decoration whose class is named
+		/// (RockStarGenerator), the accessory shop (AmuseBuildingManager), an event's reward (EventBreedManager of its event) and a decoration whose class is named
 		/// after it (its DecopartsManager, also on a facility or reward of that name). Its template holds the item's
 		/// picture, collider (as big as its cells) and ObjectManager, with those components, whose parts Link makes;
 		/// null for any other item.
@@ -966,6 +968,9 @@ namespace Host
 					break;
 				case ItemList.GODDESSSTATUES:
 					type = typeof(RockStarGenerator);
+					break;
+				case ItemList.ACCESSORYSHOP:
+					type = typeof(AmuseBuildingManager);
 					break;
 				default:
 					if (FacilityUtil.IsFacilityItem(item.ItemList))
@@ -1043,6 +1048,11 @@ namespace Host
 					: item.ItemList == ItemList.COWPASTURE ? DomesticAnimalManager.AnimalType.COW : DomesticAnimalManager.AnimalType.PIG;
 				ItemList[] products = new ItemList[] { ItemList.EGG, ItemList.HONEY, ItemList.MILK, ItemList.PORK };
 				pen.m_GrowItem = new ItemListProperty(products[(int)pen.m_AnimalType]);
+			}
+			AmuseBuildingManager amuse = part as AmuseBuildingManager;
+			if (amuse != null)
+			{
+				AddAmuseAdBalloon(template, amuse);
 			}
 			RockStarGenerator statue = part as RockStarGenerator;
 			if (statue != null)
@@ -1675,6 +1685,71 @@ namespace Host
 			buy.CallBackClass = template;
 			UIController.MakePlaceholder(dialog);
 			EngineHost.RegisterPrefab("Dialog/DialogAddRuby", template);
+		}
+
+		/// <summary>
+		/// The player's traveler menu's prefab (Resources/Dialog/DialogMyTraveler): its pages, only the first shown
+		/// (the dialog opens the others one at a time), and on the clothes page a button for each of the clothes
+		/// (the CLHEAD... and CLBODY... items, all of which the menu hands out), its ButtonNo the item's place among
+		/// them; its other fields are filled as UIController fills a placeholder.
+		/// </summary>
+		private static void AddMyTravelerDialog(GameObject prefabs)
+		{
+			GameObject template = Child(prefabs, "DialogMyTraveler", Vector3.zero);
+			MyTravelerDialog dialog = template.AddComponent<MyTravelerDialog>();
+			UIController.MakePlaceholder(dialog);
+			foreach (TravelerDialogBase page in template.GetComponentsInChildren<TravelerDialogBase>(true))
+			{
+				page.gameObject.SetActive(page is TravelerDialogMenu);
+			}
+			GameObject clothes = template.GetComponentInChildren<TravelerDialogCustomAcc>(true).gameObject;
+			int no = 0;
+			foreach (ItemList item in Enum.GetValues(typeof(ItemList)))
+			{
+				if (item.ToString().StartsWith("CLHEAD") || item.ToString().StartsWith("CLBODY"))
+				{
+					GameObject button = AddDialogButton(clothes, item.ToString(), new Vector3(no * 120f - 300f, -150f, -5f));
+					button.GetComponent<ButtonManager>().ButtonNo = no++;
+				}
+			}
+			EngineHost.RegisterPrefab("Dialog/DialogMyTraveler", template);
+		}
+
+		/// <summary>
+		/// The accessory shop's prefab (Resources/Dialog/DialogAccessorySpeech): the cat that models the accessory on
+		/// sale (a cat: its picture, its accessories and their pictures, on one object); its other fields are filled as
+		/// UIController fills a placeholder.
+		/// </summary>
+		private static void AddAccessorySpeechDialog(GameObject prefabs)
+		{
+			GameObject template = Child(prefabs, "DialogAccessorySpeech", Vector3.zero);
+			AccessorySpeechDialog dialog = template.AddComponent<AccessorySpeechDialog>();
+			GameObject model = Child(template, "Mannequin", Vector3.zero);
+			model.AddComponent<exSprite>();
+			model.AddComponent<exSpriteAnimation>();
+			Set(dialog, "m_AccessoryMannequin", model.AddComponent<AccessoryMannequin>());
+			Set(dialog, "m_CharacterAccessory", model.AddComponent<CharacterAccessoryManager>());
+			Set(dialog, "m_CharacterAnime", model.AddComponent<CharacterAnimeManager>());
+			// The cat only models the accessory: it does not walk about.
+			model.AddComponent<Character>().enabled = false;
+			UIController.MakePlaceholder(dialog);
+			EngineHost.RegisterPrefab("Dialog/DialogAccessorySpeech", template);
+		}
+
+		/// <summary>
+		/// The accessory shop's advertising balloon: the clip it rewinds each time it is shown or hidden, and its
+		/// sparkle; its pictures are blank.
+		/// </summary>
+		private static void AddAmuseAdBalloon(GameObject template, AmuseBuildingManager shop)
+		{
+			GameObject balloon = Child(template, "AdBalloon", new Vector3(0f, 3f, -1f));
+			AmuseAdBalloonManager manager = balloon.AddComponent<AmuseAdBalloonManager>();
+			Animation animation = balloon.AddComponent<Animation>();
+			animation.AddClip(new AnimationClip { length = 1f }, "AdBalloon");
+			Set(manager, "m_Animation", animation);
+			Set(manager, "m_ParticleEmitter", balloon.AddComponent<ParticleEmitter>());
+			Set(manager, "m_Manager", shop);
+			Set(shop, "m_AdBalloon", manager);
 		}
 
 		private static GameObject AddLevelUpSlot(GameObject parent, string name, params string[] icons)

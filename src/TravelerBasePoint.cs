@@ -77,6 +77,12 @@ public class TravelerBasePoint : MonoBehaviour
 		}
 	}
 
+	/// <summary>Quitting keeps it too (the traveler's looks, chosen in its menu, are kept by nothing else).</summary>
+	private void OnApplicationQuit()
+	{
+		OnDestroy();
+	}
+
 	/// <summary>The saved state comes back (TravelerController.LoadSaveData).</summary>
 	public void Initialize(TravelerSaveData saveData)
 	{
