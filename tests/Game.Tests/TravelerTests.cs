@@ -99,6 +99,47 @@ public class TravelerTests : IDisposable
 		EngineHost.Step(3);
 	}
 
+	/// <summary>Taps the shown button of that name in the dialog.</summary>
+	private static void Press(DialogBase dialog, string name)
+	{
+		ButtonManager button = Array.Find(dialog.GetComponentsInChildren<ButtonManager>(), b => b.name == name);
+		Assert.True(button != null, "no button " + name);
+		Vector3 screen = UIController.sInstance.m_UICamera.WorldToScreenPoint(button.transform.position);
+		EngineHost.Tap(new Vector2(screen.x, screen.y));
+		EngineHost.Step(2);
+	}
+
+	[Fact]
+	public void TheTravelerIsDressedInItsMenu_AndStillWearsItAtTheNextStart()
+	{
+		StartOnOwnIsland();
+		ExtendBuildingObject repair = EL_Singleton<TravelerController>.GetInstance().GetBasePoint().GetComponent<ExtendBuildingObject>();
+		SetField(repair, "m_extendType", ExtendBuildingObject.ExtendType.NONE);
+		repair.SkipTime();
+		EngineHost.Step(2);
+
+		// A tap on the traveler opens its menu; the clothes page puts the hat on, which is kept when the menu closes.
+		Tap(MyTraveler());
+		EngineHost.Step(30);
+		MyTravelerDialog menu = UIController.GetDialog<MyTravelerDialog>("DialogMyTraveler");
+		foreach (string button in new string[] { "CustomButton", "AccessoryButton", "CLHEADTRAVELERBLUE", "DecideButton", "BackButton", "BackButton" })
+		{
+			Press(menu, button);
+		}
+		EngineHost.Step(30);
+		Assert.False(menu.gameObject.activeSelf);
+		Assert.NotNull(MyTraveler().transform.Find("HEADTRAVELERBLUE"));
+		Assert.Null(MyTraveler().transform.Find("BODYTRAVELERBLUE"));
+
+		// Quitting saves it; at the next start the traveler waits by the base with the hat on.
+		EngineHost.Quit();
+		Assert.Contains("\"headID\":72", PlayerPrefs.GetString("TravelerSaveData"));
+		EngineHost.LoadScene(IslandSwitchScene.SWITCH);
+		StepUntil(IslandSwitchScene.IslandLoaded);
+		EngineHost.Step(2);
+		Assert.NotNull(MyTraveler().transform.Find("HEADTRAVELERBLUE"));
+	}
+
 	[Fact]
 	public void SendTheTraveler_ItComesBackWithAPresent_AndItsLetterIsRead()
 	{
