@@ -262,6 +262,7 @@ namespace Host
 			AddExchangeDialog(prefabs);
 			AddConfigDialog(prefabs);
 			AddAddRubyDialog(prefabs);
+			AddOrderLineDialog(prefabs);
 			List<Component> parts = new List<Component>(ui.GetComponents<MonoBehaviour>());
 			parts.Add(chat);
 			parts.Add(Child(controller.m_DefaultUI, "UIUpgradeEvent", Vector3.zero).AddComponent<UpgradeEventUIManager>());
@@ -537,6 +538,8 @@ namespace Host
 			game.m_ExpStarPrefab.AddComponent<exSprite>();
 			game.m_ExpStarPrefab.AddComponent<EX2D_AlphaAnimation>();
 			game.m_ExpStarPrefab.AddComponent<ExperienceStar>().m_UIStarObj = uiStar;
+			// A served order's experience star flies from the cat to the gauge the same way.
+			GetComponent<ShopLineManager>(scene).m_ExpObj = uiStar;
 			Child(controller.m_ExperienceGauge, "Experience", Vector3.zero).AddComponent<Animation>();
 
 			// The cautions rise as field texts.
@@ -1675,6 +1678,23 @@ namespace Host
 			buy.CallBackClass = template;
 			UIController.MakePlaceholder(dialog);
 			EngineHost.RegisterPrefab("Dialog/DialogAddRuby", template);
+		}
+
+		/// <summary>
+		/// The order line's prefab (Resources/Dialog/DialogOrderLine): a first-island visitor's card is a paper (the
+		/// sprite border it colours for a fish order or a plain one); its other fields are filled as UIController
+		/// fills a placeholder.
+		/// </summary>
+		private static void AddOrderLineDialog(GameObject prefabs)
+		{
+			GameObject template = Child(prefabs, "DialogOrderLine", Vector3.zero);
+			OrderLineDialog dialog = template.AddComponent<OrderLineDialog>();
+			GameObject card = Child(prefabs, "OrderLineCat1", Vector3.zero);
+			card.AddComponent<exSpriteBorder>();
+			UIController.MakePlaceholder(card.AddComponent<OrderLineDialogIsland1Cat>());
+			Set(dialog, "m_OrderLineDialogCat1Prefab", card.GetComponent<OrderLineDialogIsland1Cat>());
+			UIController.MakePlaceholder(dialog);
+			EngineHost.RegisterPrefab("Dialog/DialogOrderLine", template);
 		}
 
 		private static GameObject AddLevelUpSlot(GameObject parent, string name, params string[] icons)

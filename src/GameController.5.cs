@@ -667,6 +667,7 @@ public partial class GameController : MonoBehaviour
 				island.map.extend_area = new List<int>(ExtendFieldManager.m_ExtendedFieldIds);
 				// An extension under way is kept by its start time, one a spot of the first island (its order there).
 				island.map.extend_time = MapController.sInstance.GetFirstMapManager().GetComponentsInChildren<ExtendFieldManager>(true).Select(spot => spot.GetExtendStartTime().ToString()).ToList();
+				save.m_firstIslandData.visitors = ShopLineManager.sInstance.GetVisitorSaveData();
 			}
 			island.field.coords = island.objects.Where(c => c.item == (int)ItemList.FIELD).Select(c => new Vector2Int(c.x, c.y)).ToList();
 			island.drarivan.total = PlayerController.GetAllCatCount();
@@ -874,6 +875,10 @@ public partial class GameController : MonoBehaviour
 				{
 					OrderShopPositionManager.sInstance.SetShop(true);
 				}
+			}
+			if (PlayerController.sInstance.IsFirstMap())
+			{
+				ShopLineManager.sInstance.LoadVisitors(save.m_firstIslandData.visitors);
 			}
 		}
 		PlayerController.SetAllCatCount(save.GetIslandData(PlayerController.sInstance.GetMapType()).drarivan.total);

@@ -141,6 +141,8 @@ public class SaveDataModel_2
 	[Serializable]
 	public class FirstIslandData : IslandData
 	{
+		/// <summary>The visitors at the order shop (ShopLineManager.GetVisitorSaveData / LoadVisitors).</summary>
+		public List<OrderShopModel.VisitorData> visitors = new List<OrderShopModel.VisitorData>();
 	}
 
 	[Serializable]

@@ -320,6 +320,21 @@ public class ShopLineManager : MonoBehaviour
 		return _SetVisitor(startPos, orderId, skipLineStart, looks, specialPresents, isOnline);
 	}
 
+	/// <summary>The visitors in the line, in their order, as the save keeps them.</summary>
+	public List<OrderShopModel.VisitorData> GetVisitorSaveData()
+	{
+		return this.m_VisitCats.Select (cat => cat.GetSaveData ()).ToList ();
+	}
+
+	/// <summary>The saved visitors come back: each to the place it stood at, with its order, looks and presents.</summary>
+	public void LoadVisitors(List<OrderShopModel.VisitorData> visitors)
+	{
+		foreach (OrderShopModel.VisitorData data in visitors) {
+			CatLooks looks = new CatLooks (data.CatColor, data.OptionList, data.FlowerColor);
+			this.SetVisitor (new Vector3 (data.x, data.y, data.z), data.OrderId, false, looks, data.SpecialItems, data.IsOnline);
+		}
+	}
+
 	private void SetClearCat(int exp, int orderId)
 	{
 		OrderIsland1CatManager cat = null;

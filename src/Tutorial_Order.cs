@@ -14,8 +14,8 @@ public class Tutorial_Order : TutorialBase2<Tutorial_Order>
 
     /// <summary>
     /// The visitor transform is not saved; on resume from WAIT1 on it is retaken as the first
-    /// visiting cat. The visitors are not kept in the save, so after a restart the visitor is sent
-    /// to the shop again.
+    /// visiting cat (the save keeps the visitors); with none kept the visitor is sent to the shop
+    /// again.
     /// </summary>
     public override void OnTutorialResume(int progress)
     {
@@ -24,7 +24,7 @@ public class Tutorial_Order : TutorialBase2<Tutorial_Order>
             List<OrderIsland1CatManager> mountainCats = ShopLineManager.sInstance.m_VisitCats;
             if (mountainCats.Count > 0)
             {
-                this.visitorCatTransform = mountainCats[0].transform;
+                this.visitorCatTransform = mountainCats[0].GetCharaTrans();
             }
             else
             {

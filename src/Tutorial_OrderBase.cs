@@ -19,7 +19,7 @@ public class Tutorial_OrderBase : TutorialBase2<Tutorial_OrderBase>
             List<OrderIsland1CatManager> mountainCats = ShopLineManager.sInstance.m_VisitCats;
             if (mountainCats.Count > 0)
             {
-                this.visitorCatTransform = mountainCats[0].transform;
+                this.visitorCatTransform = mountainCats[0].GetCharaTrans();
             }
         }
     }

@@ -97,7 +97,7 @@ public class Tutorial_OrderForm : TutorialBase2<Tutorial_OrderForm>
         Vector2 standingPos = OrderShopPositionManager.sInstance.m_Mat.transform.position;
         foreach (var cat in ShopLineManager.sInstance.m_VisitCats)
         {
-            Vector2 catPos = cat.transform.position;
+            Vector2 catPos = cat.GetCharaTrans().position;
             var posDiff = catPos - standingPos;
             if (posDiff.sqrMagnitude < 1.0f)
             {

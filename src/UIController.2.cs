@@ -334,6 +334,9 @@ public partial class UIController
 		{
 			return;
 		}
+		// The line serves the cat whose order is open (its rewards, its leaving).
+		ShopLineManager.sInstance.m_SelectCat = cat;
+		ShopLineManager.sInstance.SelectOrder(cat.m_OrderId);
 		dialog.SetOrder(cat);
 		_OpenDialog("DialogShopOrder", false);
 	}
