@@ -1529,6 +1529,10 @@ namespace Host
 			dialog.m_NormalOrderAddMoney.m_Billing.AddComponent<Animation>();
 			dialog.m_NormalOrderAddMoney.gameObject.AddComponent<MeshRenderer>();
 			dialog.m_NormalOrderAddMoney.m_Spark.AddComponent<ParticleEmitter>();
+			// Its clear animation counts the served order's coins onto the shown money (the clip's event).
+			AnimationClip clear = new AnimationClip { length = 1f };
+			clear.AddEvent(new AnimationEvent { time = 1f, functionName = "AddMoneyCounter" });
+			dialog.m_NormalOrderAddMoney.gameObject.AddComponent<Animation>().AddClip(clear, dialog.m_NormalOrderAddMoney.name + "_clearAnimation");
 			// The visitors' usual animations are checked every frame.
 			foreach (Transform visitor in new Transform[] { dialog.m_VisitorCat, dialog.m_VisitorFunassyi, dialog.m_VisitorGachapin, dialog.m_VisitorMukku, dialog.m_VisitorCynolorEvent, dialog.m_ClerkCat })
 			{

@@ -314,8 +314,8 @@ public class ShopOrderTests : IDisposable
 		lineObject.SetActive(true);
 		EngineHost.Step();
 
-		// The first order's cat (as Tutorial_Order sends it) walks up to the shop and waits there.
-		OrderIsland1CharaManager cat = line.SetVisitor(line.TutorialSpawnPos, 0, true, null, null, false);
+		// An order cat (sent as Tutorial_Order sends its own) walks up to the shop and waits there.
+		OrderIsland1CharaManager cat = line.SetVisitor(line.TutorialSpawnPos, 1, true, null, null, false);
 		EngineHost.Step(90);
 		Assert.Equal(OrderIsland1Character.State.WAITSHOP, cat.m_Character.CharaState);
 
@@ -324,5 +324,43 @@ public class ShopOrderTests : IDisposable
 		EngineHost.Tap(new Vector2(screen.x, screen.y));
 		EngineHost.Step(3);
 		Assert.Same(cat, UIController.sInstance.GetShopOrderDialog().GetOrderCat());
+		// The line serves that cat: its order, its rewards and its leaving.
+		Assert.Same(cat, line.m_SelectCat);
+		Assert.Equal(1, line.m_SelectOrderId);
+	}
+
+	[Fact]
+	public void FirstIslandVisitor_WaitingAtTheShop_IsThereAgainAtTheNextStart()
+	{
+		Host.Scenes.Register();
+		IslandUITests.StartIsland();
+		LoginBonusTests.CloseStartDialogs();
+		// A new player: the first order tutorial's cat comes to the shop (the opening speech tapped through).
+		for (int frame = 0; ShopLineManager.sInstance.m_VisitCats.Count == 0 || ShopLineManager.sInstance.m_VisitCats[0].m_Character.CharaState != OrderIsland1Character.State.WAITSHOP; frame++)
+		{
+			Assert.True(frame < 3000, "no order cat came");
+			if (frame % 30 == 29)
+			{
+				EngineHost.Tap(new Vector2(10f, 10f));
+			}
+			EngineHost.Step();
+		}
+		OrderIsland1CatManager cat = ShopLineManager.sInstance.m_VisitCats[0];
+		int orderId = cat.m_OrderId;
+		Color color = cat.m_CatLooks.m_Color;
+
+		// The island is saved and started again: the same cat waits at the shop with its order.
+		GameController.SaveAll();
+		EngineHost.LoadScene(Host.Scenes.SWITCH_ISLAND);
+		for (int frame = 0; UnityEngine.Object.FindObjectOfType<FriendIslandSwitch>() != null || GameController.sInstance == null || !SaveDataManager.LoadFinishFlag; frame++)
+		{
+			Assert.True(frame < 3000, "the island did not start again");
+			EngineHost.Step();
+		}
+		EngineHost.Step(60);
+		cat = ShopLineManager.sInstance.m_VisitCats[0];
+		Assert.Equal(orderId, cat.m_OrderId);
+		Assert.Equal(color, cat.m_CatLooks.m_Color);
+		Assert.Equal(OrderIsland1Character.State.WAITSHOP, cat.m_Character.CharaState);
 	}
 }
