@@ -264,6 +264,7 @@ namespace Host
 			AddAddRubyDialog(prefabs);
 			AddMyTravelerDialog(prefabs);
 			AddAccessorySpeechDialog(prefabs);
+			AddOrderLineDialog(prefabs);
 			List<Component> parts = new List<Component>(ui.GetComponents<MonoBehaviour>());
 			parts.Add(chat);
 			parts.Add(Child(controller.m_DefaultUI, "UIUpgradeEvent", Vector3.zero).AddComponent<UpgradeEventUIManager>());
@@ -539,6 +540,8 @@ namespace Host
 			game.m_ExpStarPrefab.AddComponent<exSprite>();
 			game.m_ExpStarPrefab.AddComponent<EX2D_AlphaAnimation>();
 			game.m_ExpStarPrefab.AddComponent<ExperienceStar>().m_UIStarObj = uiStar;
+			// A served order's experience star flies from the cat to the gauge the same way.
+			GetComponent<ShopLineManager>(scene).m_ExpObj = uiStar;
 			Child(controller.m_ExperienceGauge, "Experience", Vector3.zero).AddComponent<Animation>();
 
 			// The cautions rise as field texts.
@@ -1536,6 +1539,10 @@ namespace Host
 			dialog.m_NormalOrderAddMoney.m_Billing.AddComponent<Animation>();
 			dialog.m_NormalOrderAddMoney.gameObject.AddComponent<MeshRenderer>();
 			dialog.m_NormalOrderAddMoney.m_Spark.AddComponent<ParticleEmitter>();
+			// Its clear animation counts the served order's coins onto the shown money (the clip's event).
+			AnimationClip clear = new AnimationClip { length = 1f };
+			clear.AddEvent(new AnimationEvent { time = 1f, functionName = "AddMoneyCounter" });
+			dialog.m_NormalOrderAddMoney.gameObject.AddComponent<Animation>().AddClip(clear, dialog.m_NormalOrderAddMoney.name + "_clearAnimation");
 			// The visitors' usual animations are checked every frame.
 			foreach (Transform visitor in new Transform[] { dialog.m_VisitorCat, dialog.m_VisitorFunassyi, dialog.m_VisitorGachapin, dialog.m_VisitorMukku, dialog.m_VisitorCynolorEvent, dialog.m_ClerkCat })
 			{
@@ -1750,6 +1757,23 @@ namespace Host
 			Set(manager, "m_ParticleEmitter", balloon.AddComponent<ParticleEmitter>());
 			Set(manager, "m_Manager", shop);
 			Set(shop, "m_AdBalloon", manager);
+		}
+
+		/// <summary>
+		/// The order line's prefab (Resources/Dialog/DialogOrderLine): a first-island visitor's card is a paper (the
+		/// sprite border it colours for a fish order or a plain one); its other fields are filled as UIController
+		/// fills a placeholder.
+		/// </summary>
+		private static void AddOrderLineDialog(GameObject prefabs)
+		{
+			GameObject template = Child(prefabs, "DialogOrderLine", Vector3.zero);
+			OrderLineDialog dialog = template.AddComponent<OrderLineDialog>();
+			GameObject card = Child(prefabs, "OrderLineCat1", Vector3.zero);
+			card.AddComponent<exSpriteBorder>();
+			UIController.MakePlaceholder(card.AddComponent<OrderLineDialogIsland1Cat>());
+			Set(dialog, "m_OrderLineDialogCat1Prefab", card.GetComponent<OrderLineDialogIsland1Cat>());
+			UIController.MakePlaceholder(dialog);
+			EngineHost.RegisterPrefab("Dialog/DialogOrderLine", template);
 		}
 
 		private static GameObject AddLevelUpSlot(GameObject parent, string name, params string[] icons)
