@@ -670,6 +670,8 @@ public partial class GameController : MonoBehaviour
 			}
 			island.field.coords = island.objects.Where(c => c.item == (int)ItemList.FIELD).Select(c => new Vector2Int(c.x, c.y)).ToList();
 			island.drarivan.total = PlayerController.GetAllCatCount();
+			// The island's own cats' names in the order they were made (not travelers, customers or the coloured workers).
+			island.drarivanName.names = Character.GetCharaList().Where(c => c != null && c.SubParam == null && c.IsNormal() && !(c is Customer)).Select(c => c.m_NName).ToArray();
 		}
 		if (FishingController.sInstance != null && FishingController.sInstance.m_BrokenFishingPoint != null)
 		{
@@ -934,6 +936,7 @@ public partial class GameController : MonoBehaviour
 		int count = PlayerController.GetAllCatCount() - CatController.sInstance.GetMovingCatCount();
 		MapController.sInstance.SetTransientPuttableCoords();
 		List<Vector2Int> coords = MapController.sInstance.GetTransientPuttableCoords(true);
+		string[] names = SaveDataManager.GetSaveData().GetIslandData(PlayerController.sInstance.GetMapType()).drarivanName.names;
 		for (int i = 0; i < count && coords.Count > 0; i++)
 		{
 			int index = UnityEngine.Random.Range(0, coords.Count);
@@ -946,6 +949,7 @@ public partial class GameController : MonoBehaviour
 			}
 			chara.SetPositionByCoord(coords[index]);
 			chara.SetStartState(CharacterState.Walk);
+			chara.m_NName = i < names.Length ? names[i] : string.Empty;
 			coords.RemoveAt(index);
 		}
 	}
