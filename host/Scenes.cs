@@ -537,6 +537,7 @@ namespace Host
 			game.m_ExpStarPrefab.AddComponent<exSprite>();
 			game.m_ExpStarPrefab.AddComponent<EX2D_AlphaAnimation>();
 			game.m_ExpStarPrefab.AddComponent<ExperienceStar>().m_UIStarObj = uiStar;
+			AddShopOrderIsland2Dialog(prefabs, GetComponent<CustomerManager>(scene), uiStar);
 			Child(controller.m_ExperienceGauge, "Experience", Vector3.zero).AddComponent<Animation>();
 
 			// The cautions rise as field texts.
@@ -1195,6 +1196,9 @@ namespace Host
 		{
 			// The services stand on a root of their own, since the loader goes once the island is up.
 			AddServices(Child(null, "Services", TITLE_ORIGIN));
+			// The keeper of the downloadable resources, which the loader asks for the second island's before the island
+			// (with its own, which then goes as a second one) is up.
+			new GameObject("ResourceManager").AddComponent<ResourceManager>();
 			Camera camera = AddCamera("LoadCamera", TITLE_ORIGIN + new Vector3(0f, 0f, -10f), 5f);
 			// The meter is made first and apart, so that it wakes (its parts made) before the loader sets it.
 			LoadingMeter meter = Child(null, "LoadingMeter", TITLE_ORIGIN + new Vector3(0f, -3f, -1f)).AddComponent<LoadingMeter>();
@@ -1545,6 +1549,36 @@ namespace Host
 				}
 			}
 			EngineHost.RegisterPrefab("Dialog/DialogShopOrder", template);
+		}
+
+		/// <summary>
+		/// The second island's order dialog's prefab (Resources/Dialog/DialogShopOrderIsland2): the customer's words, and
+		/// for each item an order can ask for (OrderListIsland2.ORDER_ITEM_MAX) an icon that takes the tap and shows the
+		/// player's count, and the count handed over; the reward effect's parts; the order's experience star, which the
+		/// customer manager sends off when the served customer leaves, is the one the island's stars fly as.
+		/// </summary>
+		private static void AddShopOrderIsland2Dialog(GameObject prefabs, CustomerManager customers, GameObject uiStar)
+		{
+			GameObject template = Child(prefabs, "DialogShopOrderIsland2", Vector3.zero);
+			ShopOrderIsland2Dialog dialog = template.AddComponent<ShopOrderIsland2Dialog>();
+			dialog.m_OrderItems = new OrderUserItem[OrderListIsland2.ORDER_ITEM_MAX];
+			exAtlas atlas = ScriptableObject.CreateInstance<exAtlas>();
+			for (int i = 0; i < dialog.m_OrderItems.Length; i++)
+			{
+				GameObject item = AddIcon(Child(template, "OrderItem" + i, new Vector3(-100f + i * 200f, -150f, -2f)));
+				item.GetComponent<exSprite>().SetSprite(atlas, -1, false);
+				dialog.m_OrderItems[i] = item.AddComponent<OrderUserItem>();
+				dialog.m_OrderItems[i].m_CountText = AddPopupText(item, "Count");
+				dialog.m_ItemCountTexts.Add(AddPopupText(item, "SetCount"));
+			}
+			dialog.m_SerifText = AddPopupText(template, "SerifText");
+			UIController.MakePlaceholder(dialog);
+			UIController.MakePlaceholder(dialog.NormalOrderAddMoney);
+			dialog.NormalOrderAddMoney.m_Billing.AddComponent<Animation>();
+			dialog.NormalOrderAddMoney.gameObject.AddComponent<MeshRenderer>();
+			dialog.NormalOrderAddMoney.m_Spark.AddComponent<ParticleEmitter>();
+			EngineHost.RegisterPrefab("Dialog/DialogShopOrderIsland2", template);
+			Set(customers, "m_UIExpPrefab", uiStar);
 		}
 
 		/// <summary>The moving pictures the tutorials' dialogs load by name (TutorialBase2.OpenDialog).</summary>

@@ -861,6 +861,9 @@ public partial class GameController : MonoBehaviour
 			if (user.items != null)
 			{
 				PlayerController.SetItemCount(user.items);
+				// The cat coins are kept as the item CATCOIN (PlayerController.SetCatCoin mirrors them there).
+				PlayerController.SetCatCoin(PlayerController.GetItemCount(ItemList.CATCOIN));
+				PlayerController.SetDisplayCatCoin(PlayerController.GetCatCoin(), false);
 			}
 			SaveDataModel_2.ShopLevelData shop = save.m_commonData.shopLevel;
 			if (shop == null)

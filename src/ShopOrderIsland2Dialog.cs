@@ -19,6 +19,8 @@ public class ShopOrderIsland2Dialog : DialogBase
 	public TextMeshHelper m_SerifText;
 	/// <summary>How many of each ordered item have been handed over.</summary>
 	public List<TextMeshHelper> m_ItemCountTexts = new List<TextMeshHelper>();
+	/// <summary>The ordered items, one a slot: a tap on one hands one over (OrderUserItem).</summary>
+	public OrderUserItem[] m_OrderItems;
 
 	private bool m_ClearDelayFlag;
 	private float m_ClearDelayTime;
@@ -50,6 +52,19 @@ public class ShopOrderIsland2Dialog : DialogBase
 		{
 			m_ItemCountTexts[i].SetText("0");
 		}
+		NormalOrderAddMoney.m_AlreadyAddMoneyFlag = false;
+		OrderListIsland2.InnerClass order = GameController.sInstance.OrderListIsland2.Param[cat.OrderId];
+		for (int i = 0; i < m_OrderItems.Length; i++)
+		{
+			ItemList item = order.GetOrderItem(i);
+			m_OrderItems[i].ResetItemParam();
+			m_OrderItems[i].gameObject.SetActive(item != ItemList.NONE);
+			if (item != ItemList.NONE)
+			{
+				m_OrderItems[i].SetItemParam(item, order.GetOrderItemCount(i), i);
+				m_OrderItems[i].GetComponent<ItemIconSprite>().SetSprite(item, null);
+			}
+		}
 	}
 
 	public OrderShopModel.CustomerData GetOrderCat()
@@ -79,6 +94,7 @@ public class ShopOrderIsland2Dialog : DialogBase
 		if (m_ClearDelayFlag)
 		{
 			m_ClearDelayFlag = false;
+			NormalOrderAddMoney.AddNyanCoinCounter();
 			CustomerManager.sInstance.ClearOrderFieldAction();
 		}
 		m_SelectCatName = string.Empty;
@@ -97,6 +113,7 @@ public class ShopOrderIsland2Dialog : DialogBase
 		{
 			m_ClearDelayFlag = false;
 			m_SelectCatName = string.Empty;
+			NormalOrderAddMoney.AddNyanCoinCounter();
 			CustomerManager.sInstance.ClearOrderFieldAction();
 			UIController.CloseDialog(name);
 		}

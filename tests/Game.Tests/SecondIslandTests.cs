@@ -88,6 +88,13 @@ public class SecondIslandTests : IDisposable
 		EngineHost.Step(5);
 	}
 
+	private static void TapOn(Camera camera, Transform target)
+	{
+		Vector3 screen = camera.WorldToScreenPoint(target.position);
+		EngineHost.Tap(new Vector2(screen.x, screen.y));
+		EngineHost.Step(2);
+	}
+
 	private static string ShipState(ShipController ship)
 	{
 		return typeof(ShipController).GetField("m_CurrentState", FIELDS).GetValue(ship).ToString();
@@ -125,5 +132,67 @@ public class SecondIslandTests : IDisposable
 		ship.OnFinishStartVoyage();
 		Assert.Equal(GameCamera.POSITION_SEASIDE.x, GameCamera.Get().transform.position.x);
 		Assert.Equal(GameCamera.POSITION_SEASIDE.y, GameCamera.Get().transform.position.y);
+	}
+
+	/// <summary>
+	/// The way to the second island (its tutorials done, what any order asks in the barn), as the map change
+	/// takes it: the cruise ship's first customer queues at the shop; tapped, it opens its order, and taps on the
+	/// order dialog's items hand them over: the order is served, its cat coins paid and shown, and the customer
+	/// leaves.
+	/// </summary>
+	[Fact]
+	public void SecondIsland_QueuedCustomer_IsServedByTheOrderDialogsItems_AndPays()
+	{
+		StartIsland();
+		SaveDataModel_2 save = SaveDataManager.GetSaveData();
+		save.m_commonData.systemData.isCreateSecondMap = true;
+		save.m_secondIslandData = new SaveDataModel_2.SecondIslandData();
+		foreach (string row in Resources.Load<TextAsset>("Tutorial/TutorialLine").text.Split('\n'))
+		{
+			string[] cols = row.Trim().Split('\t');
+			if (cols.Length > 2 && cols[1] == "SECOND_MAP")
+			{
+				save.m_secondIslandData.tutorialEnd.AddRange(Array.ConvertAll(cols[2].Split(','), name => name.Split('@')[0]));
+			}
+		}
+		foreach (ItemList item in new ItemList[] { ItemList.WHEAT, ItemList.CORN, ItemList.CARROT, ItemList.EGG, ItemList.BREAD, ItemList.HONEYTOAST })
+		{
+			PlayerController.SetItemCount(item, 2);
+		}
+		GameController.SaveAll();
+		SaveDataManager.LoadFinishFlag = false;
+		GameController.LoadMapNo = 1;
+		EngineHost.LoadScene(Scenes.SWITCH_ISLAND);
+		StepUntil(() => UnityEngine.Object.FindObjectOfType<FriendIslandSwitch>() == null && GameController.sInstance != null && SaveDataManager.LoadFinishFlag);
+		Assert.True(PlayerController.sInstance.IsSecondMap());
+		Customer customer = null;
+		for (int i = 0; i < 3000 && customer == null; i++)
+		{
+			EngineHost.Step();
+			customer = CustomerManager.sInstance.GetCustomer().Find(c => c.State == CharacterState.Customer_WaitLine);
+		}
+		Assert.NotNull(customer);
+
+		TapOn(GameController.sInstance.m_MainCamera, customer.transform);
+		EngineHost.Step(60);
+		ShopOrderIsland2Dialog dialog = UIController.sInstance.GetShopOrderIsland2Dialog();
+		Assert.True(dialog.gameObject.activeSelf);
+		OrderShopModel.CustomerData order = dialog.GetOrderCat();
+		Assert.Equal(customer.CustomerId, order.CustomerId);
+		int coins = PlayerController.GetCatCoin();
+		foreach (OrderUserItem item in dialog.m_OrderItems)
+		{
+			for (int n = 0; n < 2 && item.gameObject.activeInHierarchy; n++)
+			{
+				TapOn(UIController.sInstance.m_UICamera, item.transform);
+			}
+		}
+
+		Assert.Equal(coins + order.NyanCoinCount, PlayerController.GetCatCoin());
+		Assert.Null(CustomerManager.sInstance.GetCustomerData(customer.CustomerId));
+		EngineHost.Step(300);
+		Assert.False(dialog.gameObject.activeSelf);
+		Assert.Equal(PlayerController.GetCatCoin(), PlayerController.GetDisplayCatCoin());
+		Assert.Equal(CharacterState.Customer_CruiseShipIn, customer.State);
 	}
 }
