@@ -1555,7 +1555,8 @@ namespace Host
 		/// The second island's order dialog's prefab (Resources/Dialog/DialogShopOrderIsland2): the customer's words, and
 		/// for each item an order can ask for (OrderListIsland2.ORDER_ITEM_MAX) an icon that takes the tap and shows the
 		/// player's count, and the count handed over; the reward effect's parts; the order's experience star, which the
-		/// customer manager sends off when the served customer leaves, is the one the island's stars fly as.
+		/// customer manager sends off when the served customer leaves, is the one the island's stars fly as; and the
+		/// present an order gives.
 		/// </summary>
 		private static void AddShopOrderIsland2Dialog(GameObject prefabs, CustomerManager customers, GameObject uiStar)
 		{
@@ -1579,6 +1580,20 @@ namespace Host
 			dialog.NormalOrderAddMoney.m_Spark.AddComponent<ParticleEmitter>();
 			EngineHost.RegisterPrefab("Dialog/DialogShopOrderIsland2", template);
 			Set(customers, "m_UIExpPrefab", uiStar);
+
+			// An order's present as the dialog shows it given (Resources/UISpecialItem): the box and its lid, which
+			// open with their animations, the item's icon and the count on its frame.
+			GameObject present = Child(prefabs, "UISpecialItem", Vector3.zero);
+			UISpecialItemManager box = present.AddComponent<UISpecialItemManager>();
+			present.AddComponent<Animation>();
+			Child(present, "PresentFuta", Vector3.zero).AddComponent<Animation>();
+			GameObject presentItem = Child(present, "Item", Vector3.zero);
+			presentItem.AddComponent<Animation>();
+			box.m_GetItem = AddIcon(Child(presentItem, "GetItem", Vector3.zero)).GetComponent<exSprite>();
+			box.m_CounterBase = Child(present, "CounterBase", Vector3.zero).AddComponent<exSpriteBorder>();
+			box.m_ItemCountText = AddPopupText(box.m_CounterBase.gameObject, "ItemCount");
+			UIController.MakePlaceholder(box);
+			EngineHost.RegisterPrefab("UISpecialItem", present);
 		}
 
 		/// <summary>The moving pictures the tutorials' dialogs load by name (TutorialBase2.OpenDialog).</summary>

@@ -2,9 +2,10 @@ using System.Collections;
 using UnityEngine;
 
 /// <summary>
-/// A customer on its way home: it goes to the port and waits there for the cruise ship (the
-/// customer manager moves the waiting ones on, ApplyCruiseShipInWait). A customer whose order
-/// failed walks heartbroken; one that has eaten at a facility is glad first.
+/// A customer on its way home: it goes to the port and boards the cruise ship
+/// (Customer_CruiseShipInJump); while the ship is being replaced the customer manager moves the
+/// ones at the port to the row that waits for the new one (ApplyCruiseShipInWait). A customer whose
+/// order failed walks heartbroken; one that has eaten at a facility is glad first.
 /// </summary>
 public class CharacterState_Customer_CruiseShipIn : CharacterStateBase
 {
@@ -64,10 +65,11 @@ public class CharacterState_Customer_CruiseShipIn : CharacterStateBase
 		}
 
 		PlayLoop(CharaAnime.Wait);
-		while (true)
+		while (GameController.sInstance.ExtendCruiseShipFlag || CruiseShipManager.sInstance.CurrentCruiseShip() == null)
 		{
 			yield return null;
 		}
+		ChangeState(CharacterState.Customer_CruiseShipInJump);
 	}
 
 	public override CharaAnime _GetMoveAnime(float speed)

@@ -1019,7 +1019,7 @@ public partial class GameController : MonoBehaviour
 	/// <summary>
 	/// Gives a customer a place in the queue: with isWait a wandering customer takes the first free
 	/// place; with isMoveUp a queued one moves up to a free place in front of its own. It goes
-	/// there (WaitLine at the front, WaitStand behind). Returns the place, or -1.
+	/// there (WaitStand, which at the front place turns to WaitLine). Returns the place, or -1.
 	/// </summary>
 	public static int GetBlankIsland2StackInfo(Customer customer, bool isWait, bool isMoveUp = false)
 	{
@@ -1042,7 +1042,7 @@ public partial class GameController : MonoBehaviour
 			ReleaseIsland2StackInfo(customer);
 			island2StackInfo[i].Use = true;
 			customer.Island2StackInfoIndex = i;
-			customer.ChangeState(i == 0 ? CharacterState.Customer_WaitLine : CharacterState.Customer_WaitStand, island2StackInfo[i]);
+			customer.ChangeState(CharacterState.Customer_WaitStand, island2StackInfo[i]);
 			return i;
 		}
 		return -1;

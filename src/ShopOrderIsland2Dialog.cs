@@ -4,9 +4,9 @@ using UnityEngine;
 /// <summary>
 /// The order dialog of the second island (opened by name "DialogShopOrderIsland2" for a visiting
 /// customer's order; sInstance while it exists): the customer's words and the items the order
-/// needs, filled in as the player hands them over (CustomerManager.AddItem). When the order is
-/// complete, SetClearAnimation starts the wait after which the order field is cleared and the
-/// dialog closes.
+/// needs, handed over by a tap on each (OrderUserItem, CustomerManager.AddItem). When the order is
+/// complete, SetClearAnimation clears the order field and starts the wait after which the dialog
+/// closes.
 /// </summary>
 public class ShopOrderIsland2Dialog : DialogBase
 {
@@ -80,22 +80,26 @@ public class ShopOrderIsland2Dialog : DialogBase
 		}
 	}
 
-	/// <summary>The order is complete: after delay seconds the field is cleared and the dialog closes.</summary>
+	/// <summary>
+	/// The order is complete: the order's experience star rises from the customer, who is leaving
+	/// (CustomerManager.ClearOrderFieldAction), and after delay seconds the cat coins show and the
+	/// dialog closes.
+	/// </summary>
 	public void SetClearAnimation(float delay, int orderId)
 	{
 		m_ClearDelayTime = delay;
 		m_DelayTimer = 0f;
 		m_ClearDelayFlag = true;
+		CustomerManager.sInstance.ClearOrderFieldAction();
 	}
 
-	/// <summary>Closes; a clear still waiting is finished first.</summary>
+	/// <summary>Closes; a clear still waiting shows its cat coins first.</summary>
 	public void CloseDialog(System.Action onFinish = null)
 	{
 		if (m_ClearDelayFlag)
 		{
 			m_ClearDelayFlag = false;
 			NormalOrderAddMoney.AddNyanCoinCounter();
-			CustomerManager.sInstance.ClearOrderFieldAction();
 		}
 		m_SelectCatName = string.Empty;
 		UIController.CloseDialog(name, onFinish);
@@ -114,7 +118,6 @@ public class ShopOrderIsland2Dialog : DialogBase
 			m_ClearDelayFlag = false;
 			m_SelectCatName = string.Empty;
 			NormalOrderAddMoney.AddNyanCoinCounter();
-			CustomerManager.sInstance.ClearOrderFieldAction();
 			UIController.CloseDialog(name);
 		}
 	}
@@ -125,6 +128,8 @@ public class ShopOrderIsland2Dialog : DialogBase
 		{
 			if (item != null)
 			{
+				// A coin present's money is shown at the latest now (its box's sound adds it once).
+				item.GetComponent<UISpecialItemManager>().PlaySound();
 				Destroy(item);
 			}
 		}

@@ -33,6 +33,8 @@ public class SecondIslandTests : IDisposable
 
 	public void Dispose()
 	{
+		// The second island's orders are kept across island loads (a static list): none is left for other tests.
+		CustomerManager.customerData.Clear();
 		EngineHost.Reset();
 		m_Server.Stop();
 		Directory.Delete(m_Folder, true);
@@ -138,7 +140,7 @@ public class SecondIslandTests : IDisposable
 	/// The way to the second island (its tutorials done, what any order asks in the barn), as the map change
 	/// takes it: the cruise ship's first customer queues at the shop; tapped, it opens its order, and taps on the
 	/// order dialog's items hand them over: the order is served, its cat coins paid and shown, and the customer
-	/// leaves.
+	/// boards the ship and is gone.
 	/// </summary>
 	[Fact]
 	public void SecondIsland_QueuedCustomer_IsServedByTheOrderDialogsItems_AndPays()
@@ -193,6 +195,7 @@ public class SecondIslandTests : IDisposable
 		EngineHost.Step(300);
 		Assert.False(dialog.gameObject.activeSelf);
 		Assert.Equal(PlayerController.GetCatCoin(), PlayerController.GetDisplayCatCoin());
-		Assert.Equal(CharacterState.Customer_CruiseShipIn, customer.State);
+		// It has gone home aboard the ship.
+		Assert.True(customer == null);
 	}
 }
