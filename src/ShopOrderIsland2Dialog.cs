@@ -129,7 +129,11 @@ public class ShopOrderIsland2Dialog : DialogBase
 			if (item != null)
 			{
 				// A coin present's money is shown at the latest now (its box's sound adds it once).
-				item.GetComponent<UISpecialItemManager>().PlaySound();
+				UISpecialItemManager box = item.GetComponent<UISpecialItemManager>();
+				if (box.m_MoneyCount > 0)
+				{
+					box.PlaySound();
+				}
 				Destroy(item);
 			}
 		}
