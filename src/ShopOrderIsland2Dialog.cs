@@ -4,9 +4,9 @@ using UnityEngine;
 /// <summary>
 /// The order dialog of the second island (opened by name "DialogShopOrderIsland2" for a visiting
 /// customer's order; sInstance while it exists): the customer's words and the items the order
-/// needs, filled in as the player hands them over (CustomerManager.AddItem). When the order is
-/// complete, SetClearAnimation starts the wait after which the order field is cleared and the
-/// dialog closes.
+/// needs, handed over by a tap on each (OrderUserItem, CustomerManager.AddItem). When the order is
+/// complete, SetClearAnimation clears the order field and starts the wait after which the dialog
+/// closes.
 /// </summary>
 public class ShopOrderIsland2Dialog : DialogBase
 {
@@ -19,6 +19,8 @@ public class ShopOrderIsland2Dialog : DialogBase
 	public TextMeshHelper m_SerifText;
 	/// <summary>How many of each ordered item have been handed over.</summary>
 	public List<TextMeshHelper> m_ItemCountTexts = new List<TextMeshHelper>();
+	/// <summary>The ordered items, one a slot: a tap on one hands one over (OrderUserItem).</summary>
+	public OrderUserItem[] m_OrderItems;
 
 	private bool m_ClearDelayFlag;
 	private float m_ClearDelayTime;
@@ -50,6 +52,19 @@ public class ShopOrderIsland2Dialog : DialogBase
 		{
 			m_ItemCountTexts[i].SetText("0");
 		}
+		NormalOrderAddMoney.m_AlreadyAddMoneyFlag = false;
+		OrderListIsland2.InnerClass order = GameController.sInstance.OrderListIsland2.Param[cat.OrderId];
+		for (int i = 0; i < m_OrderItems.Length; i++)
+		{
+			ItemList item = order.GetOrderItem(i);
+			m_OrderItems[i].ResetItemParam();
+			m_OrderItems[i].gameObject.SetActive(item != ItemList.NONE);
+			if (item != ItemList.NONE)
+			{
+				m_OrderItems[i].SetItemParam(item, order.GetOrderItemCount(i), i);
+				m_OrderItems[i].GetComponent<ItemIconSprite>().SetSprite(item, null);
+			}
+		}
 	}
 
 	public OrderShopModel.CustomerData GetOrderCat()
@@ -65,21 +80,26 @@ public class ShopOrderIsland2Dialog : DialogBase
 		}
 	}
 
-	/// <summary>The order is complete: after delay seconds the field is cleared and the dialog closes.</summary>
+	/// <summary>
+	/// The order is complete: the order's experience star rises from the customer, who is leaving
+	/// (CustomerManager.ClearOrderFieldAction), and after delay seconds the cat coins show and the
+	/// dialog closes.
+	/// </summary>
 	public void SetClearAnimation(float delay, int orderId)
 	{
 		m_ClearDelayTime = delay;
 		m_DelayTimer = 0f;
 		m_ClearDelayFlag = true;
+		CustomerManager.sInstance.ClearOrderFieldAction();
 	}
 
-	/// <summary>Closes; a clear still waiting is finished first.</summary>
+	/// <summary>Closes; a clear still waiting shows its cat coins first.</summary>
 	public void CloseDialog(System.Action onFinish = null)
 	{
 		if (m_ClearDelayFlag)
 		{
 			m_ClearDelayFlag = false;
-			CustomerManager.sInstance.ClearOrderFieldAction();
+			NormalOrderAddMoney.AddNyanCoinCounter();
 		}
 		m_SelectCatName = string.Empty;
 		UIController.CloseDialog(name, onFinish);
@@ -97,7 +117,7 @@ public class ShopOrderIsland2Dialog : DialogBase
 		{
 			m_ClearDelayFlag = false;
 			m_SelectCatName = string.Empty;
-			CustomerManager.sInstance.ClearOrderFieldAction();
+			NormalOrderAddMoney.AddNyanCoinCounter();
 			UIController.CloseDialog(name);
 		}
 	}
@@ -108,6 +128,12 @@ public class ShopOrderIsland2Dialog : DialogBase
 		{
 			if (item != null)
 			{
+				// A coin present's money is shown at the latest now (its box's sound adds it once).
+				UISpecialItemManager box = item.GetComponent<UISpecialItemManager>();
+				if (box.m_MoneyCount > 0)
+				{
+					box.PlaySound();
+				}
 				Destroy(item);
 			}
 		}
