@@ -1809,7 +1809,7 @@ namespace Host
 		}
 
 		/// <summary>
-		/// The order line's prefab (Resources/Dialog/DialogOrderLine): a first-island visitor's card is a paper (the
+		/// The order line's prefab (Resources/Dialog/DialogOrderLine): a visitor's card (either island's) is a paper (the
 		/// sprite border it colours for a fish order or a plain one); its other fields are filled as UIController
 		/// fills a placeholder.
 		/// </summary>
@@ -1821,6 +1821,10 @@ namespace Host
 			card.AddComponent<exSpriteBorder>();
 			UIController.MakePlaceholder(card.AddComponent<OrderLineDialogIsland1Cat>());
 			Set(dialog, "m_OrderLineDialogCat1Prefab", card.GetComponent<OrderLineDialogIsland1Cat>());
+			GameObject card2 = Child(prefabs, "OrderLineCat2", Vector3.zero);
+			card2.AddComponent<exSpriteBorder>();
+			UIController.MakePlaceholder(card2.AddComponent<OrderLineDialogIsland2Cat>());
+			Set(dialog, "m_OrderLineDialogCat2Prefab", card2.GetComponent<OrderLineDialogIsland2Cat>());
 			UIController.MakePlaceholder(dialog);
 			EngineHost.RegisterPrefab("Dialog/DialogOrderLine", template);
 		}
