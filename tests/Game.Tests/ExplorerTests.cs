@@ -39,17 +39,6 @@ public class ExplorerTests : IDisposable
 		Directory.Delete(m_Folder, true);
 	}
 
-	private static void StepUntil(Func<bool> done)
-	{
-		Stopwatch watch = Stopwatch.StartNew();
-		while (!done())
-		{
-			Assert.True(watch.ElapsedMilliseconds < 20000, "no answer");
-			EngineHost.Step();
-			Thread.Sleep(5);
-		}
-	}
-
 	private static void Set(object target, string name, object value)
 	{
 		target.GetType().GetField(name, FIELDS).SetValue(target, value);
@@ -61,37 +50,15 @@ public class ExplorerTests : IDisposable
 	/// </summary>
 	private static void StartIsland(params int[] extendArea)
 	{
-		EngineHost.Reset();
-		SaveDataManager.SetFriendSaveData(false);
-		PlayerController.m_UserId = 0;
-		GameObject ui = new GameObject("UIRoot");
-		ui.AddComponent<DialogManager>();
-		ui.AddComponent<BackGroundAnimation>();
-		ui.AddComponent<UIController>();
-		GameObject network = new GameObject("Network");
-		network.SetActive(false);
-		network.AddComponent<Credentials>().m_hostType = Credentials.HostType.LOCAL;
-		network.AddComponent<HTTPRequest2>();
-		network.AddComponent<WebRequest>();
-		network.AddComponent<ApiRequester>();
-		network.AddComponent<Drarivan.Networking.HTTP>();
-		network.SetActive(true);
-		EngineHost.Step();
-		WebRequest.sInstance.CreateUserData();
-		StepUntil(() => WebRequest.sInstance.m_CreateFlag);
-
+		IslandSwitchScene.NewDevice();
 		SaveDataModel_2 save = new SaveDataModel_2();
 		save.m_firstIslandData.map.extend_area.AddRange(extendArea);
-		SaveDataManager.WriteStringData(Drarivan.JSONSerializer.Serialize(save.m_commonData), new List<UserBackupIslandModel>
-		{
-			new UserBackupIslandModel { islandId = 1, data = Drarivan.JSONSerializer.Serialize(save.m_firstIslandData) },
-		});
-		PrefsAccessor.SetFirstActive(true);
+		IslandSwitchScene.WriteSave(save);
 		SaveDataManager.Backup(SaveDataManager.GetAllSaveData());
-		StepUntil(() => !UIController.sInstance.m_NetworkConnectPanel.activeSelf);
+		IslandSwitchScene.StepUntil(() => !UIController.sInstance.m_NetworkConnectPanel.activeSelf);
 
 		EngineHost.LoadScene(Scenes.SWITCH_ISLAND);
-		StepUntil(() => UnityEngine.Object.FindObjectOfType<FriendIslandSwitch>() == null && GameController.sInstance != null && SaveDataManager.LoadFinishFlag);
+		IslandSwitchScene.StepUntil(IslandSwitchScene.IslandLoaded);
 		EngineHost.Step(5);
 	}
 
@@ -184,203 +151,96 @@ public class ExplorerTests : IDisposable
 	}
 
 	/// <summary>
-	/// A device with its account, as the boot scene holds its screen and network objects, and the island's
-	/// player and tables (GameController's Awake; its start is not part of these jobs).
+	/// A player at level 12, past the tutorials, with four eggs, on the island as the host starts it. Its exchange
+	/// button opens the exchange the server's parameters name (exchange 1 of data/trade.json, paid in eggs: trade
+	/// 101 gives a white bench for three eggs, once).
 	/// </summary>
-	private static void StartDevice()
+	private static void StartTrading()
 	{
-		EngineHost.Reset();
-		PlayerController.m_UserId = 0;
-		GameObject ui = new GameObject("UIRoot");
-		ui.AddComponent<DialogManager>();
-		ui.AddComponent<BackGroundAnimation>();
-		ui.AddComponent<UIController>();
-		ui.AddComponent<SoundManager>();
-		GameObject network = new GameObject("Network");
-		network.SetActive(false);
-		network.AddComponent<Credentials>().m_hostType = Credentials.HostType.LOCAL;
-		network.AddComponent<HTTPRequest2>();
-		network.AddComponent<WebRequest>();
-		network.AddComponent<ApiRequester>();
-		network.AddComponent<Drarivan.Networking.HTTP>();
-		network.SetActive(true);
-		new GameObject("GameController").AddComponent<GameController>().gameObject.SetActive(false);
-		GameObject player = new GameObject("PlayerController");
-		player.SetActive(false);
-		PlayerController playerController = player.AddComponent<PlayerController>();
-		playerController.m_ItemList = GameController.sInstance.m_ItemList;
-		playerController.m_LvController = GameController.sInstance.m_LevelController;
-		player.AddComponent<ShopLevelController>();
-		player.AddComponent<FunctionController>();
-		player.SetActive(true);
-		SaveDataManager.Load(0, true);
-		EngineHost.Step();
-		WebRequest.sInstance.CreateUserData();
-		StepUntil(() => WebRequest.sInstance.m_CreateFlag);
+		IslandSwitchScene.NewDevice();
+		SaveDataModel_2 save = IslandSwitchScene.PastTutorials();
+		save.m_commonData.user.level = 12;
+		IslandSwitchScene.StartIsland(save);
+		PlayerController.SetItemCount(ItemList.EGG, 4);
 	}
 
-	/// <summary>
-	/// The exchange dialog as its prefab holds it: the shelves it scrolls (made from its shelf template, whose
-	/// icons come from an icon template), and the detail view of a trade, whose exchange button (number 1) calls
-	/// the view's OnPressed. Made from its prefab, it has woken before it is hidden; the templates hold all their
-	/// parts.
-	/// </summary>
-	private static ButtonManager AddExchangeDialog()
-	{
-		GameObject prefabs = new GameObject("Prefabs");
-		prefabs.SetActive(false);
-		GameObject icon = new GameObject("Icon");
-		icon.transform.parent = prefabs.transform;
-		icon.AddComponent<BoxCollider>();
-		icon.AddComponent<CommonPrice>();
-		CommonIcon commonIcon = icon.AddComponent<CommonIcon>();
-		commonIcon.m_Collider = icon.GetComponent<BoxCollider>();
-		GameObject shelf = new GameObject("Shelf");
-		shelf.transform.parent = prefabs.transform;
-		Set(shelf.AddComponent<CommonBadgeShelf>(), "m_IconPrefab", icon);
-		for (int depth = 0; depth < 3; depth++)
-		{
-			foreach (MonoBehaviour part in prefabs.GetComponentsInChildren<MonoBehaviour>(true))
-			{
-				UIController.MakePlaceholder(part);
-			}
-		}
-
-		GameObject dialogObject = new GameObject("DialogExchange");
-		dialogObject.transform.parent = UIController.sInstance.transform;
-		ExchangeDialog dialog = dialogObject.AddComponent<ExchangeDialog>();
-		ExchangeScroll scroll = new GameObject("Scroll").AddComponent<ExchangeScroll>();
-		scroll.transform.parent = dialogObject.transform;
-		Set(scroll, "m_shelfPrefab", shelf);
-		ExchangeView view = new GameObject("Detail").AddComponent<ExchangeView>();
-		view.transform.parent = dialogObject.transform;
-		ButtonManager exchange = new GameObject("ExchangeButton").AddComponent<ButtonManager>();
-		exchange.transform.parent = view.transform;
-		exchange.ButtonNo = 1;
-		exchange.CallBackClass = view.gameObject;
-		Set(exchange, "m_ReleasedMethod", "OnPressed");
-		Set(dialog, "m_scroll", scroll);
-		Set(dialog, "m_detail", view);
-		Set(dialog, "m_detailView", view.transform);
-		for (int depth = 0; depth < 3; depth++)
-		{
-			foreach (MonoBehaviour part in dialogObject.GetComponentsInChildren<MonoBehaviour>(true))
-			{
-				UIController.MakePlaceholder(part);
-			}
-		}
-		dialogObject.SetActive(false);
-		return exchange;
-	}
-
-	/// <summary>
-	/// The exchange the server runs (data/trade.json): exchange 1, paid in eggs; trade 101 gives a white bench
-	/// for three eggs, once; trade 102 gives 20 coins for an egg.
-	/// </summary>
-	private void RunExchange()
-	{
-		m_Server.SetMaster("trade", System.Text.Json.Nodes.JsonNode.Parse(
-			"{\"exchanges\":[{\"id\":1,\"layout\":{\"srcItemID\":101},\"groupList\":[{\"layout\":{\"shelfName\":\"shelf\",\"badgeName\":\"badge\",\"badgeIconName\":\"egg\",\"badgeText\":\"\",\"labelText\":\"\"},\"lineList\":[{\"objList\":["
-			+ "{\"id\":101,\"limit\":1,\"layout\":{\"showID\":529},\"itemList\":{\"sourceItems\":[{\"itemID\":101,\"count\":3}],\"destinationItem\":[{\"itemID\":529,\"count\":1}]}},"
-			+ "{\"id\":102,\"layout\":{\"showID\":75},\"itemList\":{\"sourceItems\":[{\"itemID\":101,\"count\":1}],\"destinationItem\":[{\"itemID\":75,\"count\":20}]}}"
-			+ "]}]}]}]}"));
-		// The parameters of the island name the exchange its button opens.
-		GameObject button = new GameObject("ExchangeButton");
-		button.transform.parent = UIController.sInstance.transform;
-		UIController.MakePlaceholder(button.AddComponent<ExchangeButtonManager>());
-		UIController.sInstance.SetUIButtonSettings(new ExchangeUIButtonModel { exchangeId = 1 });
-	}
-
-	/// <summary>Taps the exchange button and waits for the exchange the server shows.</summary>
+	/// <summary>Taps the island's exchange button (once it shows) and waits for the exchange the server shows.</summary>
 	private static ExchangeDialog OpenExchange()
 	{
-		ExchangeButtonManager.sInstance.OnTap(ExchangeButtonManager.sInstance.GetComponent<ButtonManager>());
-		ExchangeDialog dialog = UIController.GetDialog<ExchangeDialog>("DialogExchange");
-		StepUntil(() => dialog.gameObject.activeSelf);
+		BoxCollider button = ExchangeButtonManager.sInstance.GetComponent<BoxCollider>();
+		IslandSwitchScene.StepUntil(() => button.enabled);
+		IslandSwitchScene.TapUI(button.transform);
+		IslandSwitchScene.StepUntil(() => UIController.IsDialogOpened("DialogExchange"));
 		EngineHost.Step(10);
-		return dialog;
+		return UIController.GetDialog<ExchangeDialog>("DialogExchange");
 	}
 
-	/// <summary>Taps the trade's icon on the shelves (false when the shelves hold it not or it cannot be tapped).</summary>
-	private static bool TapTrade(ExchangeDialog dialog, int tradeId)
+	/// <summary>
+	/// Taps the trade's icon on the shelves; its detail's exchange button, or null when the shelves hold no such
+	/// icon that can be tapped.
+	/// </summary>
+	private static Transform TapTrade(ExchangeDialog dialog, int tradeId)
 	{
 		foreach (CommonIcon icon in dialog.GetComponentsInChildren<CommonIcon>())
 		{
 			if (icon.GetID() == tradeId && icon.m_Collider.enabled)
 			{
-				icon.GetComponent<ButtonManager>().OnTouchEndCallBack();
+				IslandSwitchScene.TapUI(icon.transform);
 				EngineHost.Step(5);
-				return true;
+				return dialog.GetComponentInChildren<ExchangeView>().transform.Find("ExchangeButton");
 			}
 		}
-		return false;
+		return null;
 	}
 
 	[Fact]
-	public void Trade_ExchangesThePlayersItemsForTheReward_AsManyTimesAsTheServerAllows()
+	public void ExchangeButton_OpensTheServersExchange_WhoseTradeTakesTheItemsForTheReward()
 	{
-		StartDevice();
-		ButtonManager exchange = AddExchangeDialog();
-		RunExchange();
-		PlayerController.SetItemCount(ItemList.EGG, 4);
-
+		StartTrading();
 		ExchangeDialog dialog = OpenExchange();
 		Assert.Equal(ItemList.EGG, dialog.GetMainCurrency());
-		Assert.True(TapTrade(dialog, 101));
-		Assert.True(exchange.transform.parent.gameObject.activeSelf);
-		exchange.OnTouchEndCallBack();
-		StepUntil(() => PlayerController.GetItemCount(ItemList.EGG) != 4);
+		IslandSwitchScene.TapUI(TapTrade(dialog, 101));
+		IslandSwitchScene.StepUntil(() => PlayerController.GetItemCount(ItemList.EGG) != 4);
 
 		// The eggs are paid, the bench waits in the box, and the trade is used up on the server.
 		Assert.Equal(1, PlayerController.GetItemCount(ItemList.EGG));
 		Assert.True(PlayerController.InBox(ItemList.WHITEBENCH));
 		Assert.Equal(1, m_Server.store.Get(PlayerController.GetUserId()).tradeCounts["101"]);
-		EngineHost.Step(5);
-		Assert.True(UIController.GetDialog<CommonTextDialog>("DialogCommonText").gameObject.activeSelf);
-
-		// Shown again, the used-up trade cannot be opened; the other one still can, for coins.
-		UIController.CloseDialogNonAnimation("DialogCommonText");
-		UIController.CloseDialogNonAnimation("DialogExchange");
-		EngineHost.Step(10);
-		long money = PlayerController.GetMoney();
-		dialog = OpenExchange();
-		Assert.True(dialog.GetExchangeData(101).isLimit);
-		Assert.False(TapTrade(dialog, 101));
-		Assert.True(TapTrade(dialog, 102));
-		exchange.OnTouchEndCallBack();
-		StepUntil(() => PlayerController.GetItemCount(ItemList.EGG) == 0);
-		Assert.Equal(money + 20, PlayerController.GetMoney());
+		IslandSwitchScene.StepUntil(() => UIController.IsDialogOpened("DialogCommonText"));
 	}
 
 	[Fact]
-	public void Trade_WithTooFewItemsOrOnceUsedUp_TakesNothing()
+	public void Trade_WithTooFewItemsOrUsedUp_TakesNothing_AndOnceUsedUpCannotBeOpened()
 	{
-		StartDevice();
-		ButtonManager exchange = AddExchangeDialog();
-		RunExchange();
-		PlayerController.SetItemCount(ItemList.EGG, 4);
+		StartTrading();
+		PlayerController.SetItemCount(ItemList.EGG, 1);
+		UserState user = m_Server.store.Get(PlayerController.GetUserId());
 		ExchangeDialog dialog = OpenExchange();
-		Assert.True(TapTrade(dialog, 101));
-		exchange.OnTouchEndCallBack();
-		StepUntil(() => PlayerController.GetItemCount(ItemList.EGG) == 1);
-		int userId = PlayerController.GetUserId();
+		Transform exchange = TapTrade(dialog, 101);
 
 		// One egg for a three-egg trade: the player is told, and the server is not asked.
-		Assert.True(TapTrade(dialog, 101));
-		exchange.OnTouchEndCallBack();
+		IslandSwitchScene.TapUI(exchange);
+		IslandSwitchScene.StepUntil(() => UIController.IsDialogOpened("DialogCaution"));
+		Assert.False(user.tradeCounts.ContainsKey("101"));
+		UIController.CloseDialogNonAnimation("DialogCaution");
 		EngineHost.Step(5);
-		Assert.True(UIController.GetDialog<CautionDialog>("DialogCaution").gameObject.activeSelf);
-		Assert.True(exchange.transform.parent.gameObject.activeSelf);
-		Assert.Equal(1, m_Server.store.Get(userId).tradeCounts["101"]);
 
-		// With the eggs, the used-up trade is refused by the server: nothing is taken or given.
+		// Made meanwhile on another device, the trade is used up: the server refuses it, nothing is taken or given.
+		user.tradeCounts["101"] = 1;
 		PlayerController.SetItemCount(ItemList.EGG, 10);
-		exchange.OnTouchEndCallBack();
-		NetworkErrorDialog error = UIController.GetDialog<NetworkErrorDialog>("DialogNetworkError");
-		StepUntil(() => error.gameObject.activeSelf);
+		IslandSwitchScene.TapUI(exchange);
+		IslandSwitchScene.StepUntil(() => UIController.IsDialogOpened("DialogNetworkError"));
 		Assert.Equal(10, PlayerController.GetItemCount(ItemList.EGG));
-		Assert.Equal(1, PlayerController.sInstance.m_BoxItemList2[ItemList.WHITEBENCH]);
-		Assert.Equal(1, m_Server.store.Get(userId).tradeCounts["101"]);
+		Assert.False(PlayerController.InBox(ItemList.WHITEBENCH));
+		Assert.Equal(1, user.tradeCounts["101"]);
+
+		// Shown again, the used-up trade cannot be opened.
+		UIController.CloseDialogNonAnimation("DialogNetworkError");
+		UIController.CloseDialogNonAnimation("DialogExchange");
+		EngineHost.Step(10);
+		dialog = OpenExchange();
+		Assert.True(dialog.GetExchangeData(101).isLimit);
+		Assert.Null(TapTrade(dialog, 101));
 	}
 
 	/// <summary>
@@ -473,7 +333,7 @@ public class ExplorerTests : IDisposable
 		record.achieve2_state = 3;
 		EventFishDictionaryController.I.SetFishRecord(record, ItemList.FISHFISHMAIWASHI, true);
 		UserState user = m_Server.store.Get(PlayerController.GetUserId());
-		StepUntil(() => user.eventFishBooks.ContainsKey("SUMMER"));
+		IslandSwitchScene.StepUntil(() => user.eventFishBooks.ContainsKey("SUMMER"));
 		System.Text.Json.Nodes.JsonNode sent = System.Text.Json.Nodes.JsonNode.Parse(user.eventFishBooks["SUMMER"])[0];
 		Assert.Equal(GameController.GetItemParam(ItemList.FISHFISHMAIWASHI).ObjectId, (int)sent["id"]);
 		Assert.Equal(2, (int)sent["c"]);

@@ -1,12 +1,7 @@
 using System;
-using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
-using System.Threading;
 using Drarivan.Models;
-using Drarivan.Networking;
 using GameServer;
-using Host;
 using UnityEngine;
 using Xunit;
 
@@ -34,40 +29,11 @@ public class FisheryTests : IDisposable
 		Directory.Delete(m_Folder, true);
 	}
 
-	private static void StepUntil(Func<bool> done)
-	{
-		Stopwatch watch = Stopwatch.StartNew();
-		while (!done())
-		{
-			Assert.True(watch.ElapsedMilliseconds < 30000, "no answer");
-			EngineHost.Step();
-			Thread.Sleep(1);
-		}
-	}
-
 	/// <summary>A new account whose save has the harbour mended, its function open, boat 1 bought and three cats.</summary>
 	private static void StartIsland()
 	{
-		EngineHost.Reset();
-		SaveDataManager.SetFriendSaveData(false);
-		PlayerController.m_UserId = 0;
-		GameObject ui = new GameObject("UIRoot");
-		ui.AddComponent<DialogManager>();
-		ui.AddComponent<BackGroundAnimation>();
-		ui.AddComponent<UIController>();
-		GameObject network = new GameObject("Network");
-		network.SetActive(false);
-		network.AddComponent<Credentials>().m_hostType = Credentials.HostType.LOCAL;
-		network.AddComponent<HTTPRequest2>();
-		network.AddComponent<WebRequest>();
-		network.AddComponent<ApiRequester>();
-		network.AddComponent<Drarivan.Networking.HTTP>();
-		network.SetActive(true);
-		EngineHost.Step();
-		WebRequest.sInstance.CreateUserData();
-		StepUntil(() => WebRequest.sInstance.m_CreateFlag);
-
-		SaveDataModel_2 save = new SaveDataModel_2();
+		IslandSwitchScene.NewDevice();
+		SaveDataModel_2 save = IslandSwitchScene.PastTutorials();
 		save.m_commonData.user.level = 20;
 		save.m_commonData.user.items = new int[0];
 		save.m_commonData.fishing.brokenInfo.hasExtended = true;
@@ -76,31 +42,8 @@ public class FisheryTests : IDisposable
 		save.m_commonData.fishery.boat["FISHERYBOAT1"] = new FisheryModel.BoatInfo { isBuy = true, count = 5 };
 		save.m_commonData.fishery.fishingInfo = new FisheryModel.FishingInfo { boat = "NONE", route = "NONE", startTime = "0" };
 		save.m_firstIslandData.drarivan.total = 3;
-		foreach (Type type in typeof(TutorialBase).Assembly.GetTypes())
-		{
-			if (type.IsSubclassOf(typeof(TutorialBase)) && type.Name.StartsWith("Tutorial_"))
-			{
-				save.m_firstIslandData.tutorialEnd.Add(type.Name.Replace("Tutorial_", string.Empty));
-			}
-		}
-		SaveDataManager.WriteStringData(Drarivan.JSONSerializer.Serialize(save.m_commonData), new List<UserBackupIslandModel>
-		{
-			new UserBackupIslandModel { islandId = 1, data = Drarivan.JSONSerializer.Serialize(save.m_firstIslandData) },
-		});
-		PrefsAccessor.SetFirstActive(true);
-		EngineHost.LoadScene(IslandSwitchScene.SWITCH);
-		StepUntil(IslandSwitchScene.IslandLoaded);
-		LoginBonusTests.CloseStartDialogs();
+		IslandSwitchScene.StartIsland(save);
 		EngineHost.Step(60);
-	}
-
-	private static void TapOn(Transform target)
-	{
-		GameCamera.InstantMove(target.position);
-		EngineHost.Step();
-		Vector3 screen = GameController.sInstance.m_MainCamera.WorldToScreenPoint(target.position);
-		EngineHost.Tap(new Vector2(screen.x, screen.y));
-		EngineHost.Step(2);
 	}
 
 	private static int CatchCount()
@@ -113,10 +56,10 @@ public class FisheryTests : IDisposable
 	{
 		StartIsland();
 		Transform boat = FisheryController.GetUsingBoatObject().transform;
-		TapOn(boat);
+		IslandSwitchScene.TapOn(boat);
 		Assert.True(Singleton<DialogManager>.I.IsDialogShowingForefrontAndStack("DialogYesNo"));
 		UIController.GetDialog<YesNoDialog>("DialogYesNo").ButtonReleased(new GameObject("ButtonOK").AddComponent<ButtonManager>());
-		StepUntil(() => FisheryManager.sInstance.m_FisheryState == FisheryManager.FisheryState.OUTFISHING);
+		IslandSwitchScene.StepUntil(() => FisheryManager.sInstance.m_FisheryState == FisheryManager.FisheryState.OUTFISHING);
 		Assert.Equal(ItemList.FISHERYMAP1, FisheryController.sInstance.m_UsingRoute);
 		Assert.Equal(4, FisheryController.GetUsingBoatCount());
 		GameController.SaveAll();
@@ -124,11 +67,11 @@ public class FisheryTests : IDisposable
 
 		// Its time over (the trip started that long ago), the boat comes back; a tap takes one fish of the route.
 		FisheryManager.sInstance.m_StartFisheryTime -= 400 * TimeSpan.TicksPerSecond;
-		StepUntil(() => FisheryManager.sInstance.m_FisheryState == FisheryManager.FisheryState.FINISH);
+		IslandSwitchScene.StepUntil(() => FisheryManager.sInstance.m_FisheryState == FisheryManager.FisheryState.FINISH);
 		int before = CatchCount();
-		TapOn(boat);
+		IslandSwitchScene.TapOn(boat);
 		Assert.Equal(before + 1, CatchCount());
 		Assert.False(SaveDataManager.GetSaveData().m_commonData.fishery.fishingInfo.isFishing);
-		StepUntil(() => FisheryManager.sInstance.m_FisheryState == FisheryManager.FisheryState.NONE);
+		IslandSwitchScene.StepUntil(() => FisheryManager.sInstance.m_FisheryState == FisheryManager.FisheryState.NONE);
 	}
 }

@@ -53,33 +53,10 @@ public class FriendIslandTests : IDisposable
 	/// </summary>
 	private static int NewPlayer(ItemList item, Vector2Int cell)
 	{
-		EngineHost.Reset();
-		SaveDataManager.SetFriendSaveData(false);
-		PlayerController.m_UserId = 0;
-		GameObject ui = new GameObject("UIRoot");
-		ui.AddComponent<DialogManager>();
-		ui.AddComponent<BackGroundAnimation>();
-		ui.AddComponent<UIController>();
-		GameObject network = new GameObject("Network");
-		network.SetActive(false);
-		network.AddComponent<Credentials>().m_hostType = Credentials.HostType.LOCAL;
-		network.AddComponent<HTTPRequest2>();
-		network.AddComponent<WebRequest>();
-		network.AddComponent<ApiRequester>();
-		network.AddComponent<Drarivan.Networking.HTTP>();
-		network.SetActive(true);
-		EngineHost.Step();
-
-		WebRequest.sInstance.CreateUserData();
-		StepUntil(() => WebRequest.sInstance.m_CreateFlag);
-
+		IslandSwitchScene.NewDevice();
 		SaveDataModel_2 save = new SaveDataModel_2();
 		save.m_firstIslandData.objects.Add(new SaveDataModel_2.ObjectData { x = cell.x, y = cell.y, item = (int)item });
-		SaveDataManager.WriteStringData(Drarivan.JSONSerializer.Serialize(save.m_commonData), new List<UserBackupIslandModel>
-		{
-			new UserBackupIslandModel { islandId = 1, data = Drarivan.JSONSerializer.Serialize(save.m_firstIslandData) },
-		});
-		PrefsAccessor.SetFirstActive(true);
+		IslandSwitchScene.WriteSave(save);
 		SaveDataManager.Backup(SaveDataManager.GetAllSaveData());
 		StepUntil(() => !UIController.sInstance.m_NetworkConnectPanel.activeSelf);
 		return PlayerController.GetUserId();
@@ -154,5 +131,96 @@ internal static class IslandSwitchScene
 	public static bool IslandLoaded()
 	{
 		return UnityEngine.Object.FindObjectOfType<FriendIslandSwitch>() == null && GameController.sInstance != null && SaveDataManager.LoadFinishFlag;
+	}
+
+	/// <summary>Steps frames until done, failing when nothing comes of it.</summary>
+	public static void StepUntil(Func<bool> done)
+	{
+		Stopwatch watch = Stopwatch.StartNew();
+		while (!done())
+		{
+			Assert.True(watch.ElapsedMilliseconds < 30000, "no answer");
+			EngineHost.Step();
+			Thread.Sleep(1);
+		}
+	}
+
+	/// <summary>
+	/// A new device, as the boot scene holds its screen and network objects, whose account is made on the server
+	/// (/user/create).
+	/// </summary>
+	public static void NewDevice()
+	{
+		EngineHost.Reset();
+		SaveDataManager.SetFriendSaveData(false);
+		PlayerController.m_UserId = 0;
+		GameObject ui = new GameObject("UIRoot");
+		ui.AddComponent<DialogManager>();
+		ui.AddComponent<BackGroundAnimation>();
+		ui.AddComponent<UIController>();
+		GameObject network = new GameObject("Network");
+		network.SetActive(false);
+		network.AddComponent<Credentials>().m_hostType = Credentials.HostType.LOCAL;
+		network.AddComponent<HTTPRequest2>();
+		network.AddComponent<WebRequest>();
+		network.AddComponent<ApiRequester>();
+		network.AddComponent<Drarivan.Networking.HTTP>();
+		network.SetActive(true);
+		EngineHost.Step();
+		WebRequest.sInstance.CreateUserData();
+		StepUntil(() => WebRequest.sInstance.m_CreateFlag);
+	}
+
+	/// <summary>A new save whose island has finished every tutorial but those kept (it lists them by class name).</summary>
+	public static SaveDataModel_2 PastTutorials(params string[] keep)
+	{
+		SaveDataModel_2 save = new SaveDataModel_2();
+		foreach (Type type in typeof(TutorialBase).Assembly.GetTypes())
+		{
+			if (type.IsSubclassOf(typeof(TutorialBase)) && type.Name.StartsWith("Tutorial_") && Array.IndexOf(keep, type.Name) < 0)
+			{
+				save.m_firstIslandData.tutorialEnd.Add(type.Name.Replace("Tutorial_", string.Empty));
+			}
+		}
+		return save;
+	}
+
+	/// <summary>The save (its common part and first island) kept on the device as the player's.</summary>
+	public static void WriteSave(SaveDataModel_2 save)
+	{
+		SaveDataManager.WriteStringData(Drarivan.JSONSerializer.Serialize(save.m_commonData), new List<UserBackupIslandModel>
+		{
+			new UserBackupIslandModel { islandId = 1, data = Drarivan.JSONSerializer.Serialize(save.m_firstIslandData) },
+		});
+		PrefsAccessor.SetFirstActive(true);
+	}
+
+	/// <summary>
+	/// The device's save is the save, and the island starts on it by the island switch; what its start opens over
+	/// it (the login bonus, the news) is closed.
+	/// </summary>
+	public static void StartIsland(SaveDataModel_2 save)
+	{
+		WriteSave(save);
+		EngineHost.LoadScene(SWITCH);
+		StepUntil(IslandLoaded);
+		LoginBonusTests.CloseStartDialogs();
+	}
+
+	/// <summary>A finger on the island's object: the view centred on it, a tap on its point of the screen.</summary>
+	public static void TapOn(Transform target)
+	{
+		GameCamera.InstantMove(target.position);
+		EngineHost.Step();
+		Vector3 screen = GameController.sInstance.m_MainCamera.WorldToScreenPoint(target.position);
+		EngineHost.Tap(new Vector2(screen.x, screen.y));
+		EngineHost.Step(2);
+	}
+
+	/// <summary>A finger on the screen's (the UI camera's) object.</summary>
+	public static void TapUI(Transform target)
+	{
+		Vector3 screen = UIController.sInstance.m_UICamera.WorldToScreenPoint(target.position);
+		EngineHost.Tap(new Vector2(screen.x, screen.y));
 	}
 }

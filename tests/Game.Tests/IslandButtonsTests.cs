@@ -1,10 +1,6 @@
 using System;
-using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
-using System.Threading;
 using Drarivan.Models;
-using Drarivan.Networking;
 using GameServer;
 using Host;
 using UnityEngine;
@@ -37,20 +33,8 @@ public class IslandButtonsTests : IDisposable
 
 	private static void Tap(GameObject button, Func<bool> done)
 	{
-		Vector3 screen = UIController.sInstance.m_UICamera.WorldToScreenPoint(button.transform.position);
-		EngineHost.Tap(new Vector2(screen.x, screen.y));
-		StepUntil(done);
-	}
-
-	private static void StepUntil(Func<bool> done)
-	{
-		Stopwatch watch = Stopwatch.StartNew();
-		while (!done())
-		{
-			Assert.True(watch.ElapsedMilliseconds < 30000, "stalled");
-			EngineHost.Step();
-			Thread.Sleep(1);
-		}
+		IslandSwitchScene.TapUI(button.transform);
+		IslandSwitchScene.StepUntil(done);
 	}
 
 	private static void StartIsland()
@@ -104,49 +88,15 @@ public class IslandButtonsTests : IDisposable
 	public void TappedCat_ShowsItsNamePlate_WhoseNameButtonOpensTheRenaming()
 	{
 		// A player past the first tutorials, with a cat on the island.
-		EngineHost.Reset();
-		SaveDataManager.SetFriendSaveData(false);
-		PlayerController.m_UserId = 0;
-		GameObject ui = new GameObject("UIRoot");
-		ui.AddComponent<DialogManager>();
-		ui.AddComponent<BackGroundAnimation>();
-		ui.AddComponent<UIController>();
-		GameObject network = new GameObject("Network");
-		network.SetActive(false);
-		network.AddComponent<Credentials>().m_hostType = Credentials.HostType.LOCAL;
-		network.AddComponent<HTTPRequest2>();
-		network.AddComponent<WebRequest>();
-		network.AddComponent<ApiRequester>();
-		network.AddComponent<Drarivan.Networking.HTTP>();
-		network.SetActive(true);
-		EngineHost.Step();
-		WebRequest.sInstance.CreateUserData();
-		StepUntil(() => WebRequest.sInstance.m_CreateFlag);
-		SaveDataModel_2 save = new SaveDataModel_2();
-		foreach (Type type in typeof(TutorialBase).Assembly.GetTypes())
-		{
-			if (type.IsSubclassOf(typeof(TutorialBase)) && type.Name.StartsWith("Tutorial_"))
-			{
-				save.m_firstIslandData.tutorialEnd.Add(type.Name.Replace("Tutorial_", string.Empty));
-			}
-		}
+		IslandSwitchScene.NewDevice();
+		SaveDataModel_2 save = IslandSwitchScene.PastTutorials();
 		save.m_firstIslandData.drarivan.total = 1;
-		SaveDataManager.WriteStringData(Drarivan.JSONSerializer.Serialize(save.m_commonData), new List<UserBackupIslandModel>
-		{
-			new UserBackupIslandModel { islandId = 1, data = Drarivan.JSONSerializer.Serialize(save.m_firstIslandData) },
-		});
-		PrefsAccessor.SetFirstActive(true);
-		EngineHost.LoadScene(Scenes.SWITCH_ISLAND);
-		StepUntil(() => UnityEngine.Object.FindObjectOfType<FriendIslandSwitch>() == null && GameController.sInstance != null && SaveDataManager.LoadFinishFlag);
-		LoginBonusTests.CloseStartDialogs();
+		IslandSwitchScene.StartIsland(save);
 
 		Character cat = null;
-		StepUntil(() => (cat = Character.GetCharaList().Find(c => c != null && c.State == CharacterState.Walk)) != null);
-		GameCamera.InstantMove(cat.transform.position);
+		IslandSwitchScene.StepUntil(() => (cat = Character.GetCharaList().Find(c => c != null && c.State == CharacterState.Walk)) != null);
+		IslandSwitchScene.TapOn(cat.transform);
 		EngineHost.Step();
-		Vector3 screen = GameController.sInstance.m_MainCamera.WorldToScreenPoint(cat.transform.position);
-		EngineHost.Tap(new Vector2(screen.x, screen.y));
-		EngineHost.Step(3);
 		Assert.True(UIController.sInstance.NamePlate.activeSelf);
 		Tap(UIController.sInstance.m_NamePlateNameButton, () => UIController.IsDialogOpened("DialogUpdateDrarivanName"));
 	}

@@ -1,9 +1,6 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Reflection;
-using System.Threading;
-using Drarivan.Networking;
 using GameServer;
 using Host;
 using UnityEngine;
@@ -34,45 +31,16 @@ public class IslandUITests : IDisposable
 		Directory.Delete(m_Folder, true);
 	}
 
-	private static void StepUntil(Func<bool> done)
-	{
-		Stopwatch watch = Stopwatch.StartNew();
-		while (!done())
-		{
-			Assert.True(watch.ElapsedMilliseconds < 30000, "stalled");
-			EngineHost.Step();
-			Thread.Sleep(1);
-		}
-	}
-
 	/// <summary>A new device makes its account and starts on its first island, the way the island switch starts it.</summary>
 	internal static void StartIsland()
 	{
-		EngineHost.Reset();
-		SaveDataManager.SetFriendSaveData(false);
-		PlayerController.m_UserId = 0;
 		foreach (string name in new string[] { "server_time", "request_count" })
 		{
 			typeof(ServerStatusController).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
 		}
-		GameObject ui = new GameObject("UIRoot");
-		ui.AddComponent<DialogManager>();
-		ui.AddComponent<BackGroundAnimation>();
-		ui.AddComponent<UIController>();
-		GameObject network = new GameObject("Network");
-		network.SetActive(false);
-		network.AddComponent<Credentials>().m_hostType = Credentials.HostType.LOCAL;
-		network.AddComponent<HTTPRequest2>();
-		network.AddComponent<WebRequest>();
-		network.AddComponent<ApiRequester>();
-		network.AddComponent<Drarivan.Networking.HTTP>();
-		network.SetActive(true);
-		EngineHost.Step();
-		WebRequest.sInstance.CreateUserData();
-		StepUntil(() => WebRequest.sInstance.m_CreateFlag);
-
+		IslandSwitchScene.NewDevice();
 		EngineHost.LoadScene(Scenes.SWITCH_ISLAND);
-		StepUntil(() => UnityEngine.Object.FindObjectOfType<FriendIslandSwitch>() == null && GameController.sInstance != null && SaveDataManager.LoadFinishFlag);
+		IslandSwitchScene.StepUntil(IslandSwitchScene.IslandLoaded);
 		EngineHost.Step(5);
 	}
 
@@ -88,7 +56,7 @@ public class IslandUITests : IDisposable
 		LoginBonusTests.CloseStartDialogs();
 		PlayerController.SetLevel(1);
 		// The shop's shelves are laid out as the server's parameters say.
-		StepUntil(() => ShopLayoutSettings.I.ShopLayoutData.ShopLayoutList != null);
+		IslandSwitchScene.StepUntil(() => ShopLayoutSettings.I.ShopLayoutData.ShopLayoutList != null);
 		Vector3 icon = UIController.sInstance.m_UICamera.WorldToScreenPoint(UIController.sInstance.m_ShopIcon.transform.position);
 		EngineHost.Tap(new Vector2(icon.x, icon.y));
 		EngineHost.Step(3);
