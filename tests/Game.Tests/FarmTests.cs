@@ -13,14 +13,12 @@ using Xunit;
 
 /// <summary>
 /// Farming, obstacles and star rocks on the island as the host program builds it (its scene builders, loaded
-/// under the island switch) against the game-server stand-in on this machine. A tree, a rock or the goddess
-/// statue is put on its cell the way the island places its objects, with the parts its prefab holds (the host
-/// has no art, so its item prefabs are blank); the player's taps go through the island's touch path.
+/// under the island switch) against the game-server stand-in on this machine. A tree or a rock is put on its cell
+/// the way the island places its objects, with the parts its prefab holds; the goddess statue is built by the
+/// island from the save; the player's taps go through the island's touch path.
 /// </summary>
 public class FarmTests : IDisposable
 {
-	private const BindingFlags FIELDS = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-
 	private readonly string m_Folder;
 	private readonly Server m_Server;
 
@@ -72,52 +70,17 @@ public class FarmTests : IDisposable
 	/// <summary>A new device makes its account and starts on its first island, the way the island switch starts it.</summary>
 	private static void StartIsland(bool pastTutorials = false)
 	{
-		EngineHost.Reset();
-		SaveDataManager.SetFriendSaveData(false);
-		PlayerController.m_UserId = 0;
-		// As a new process: the server's clock is asked again.
-		foreach (string name in new string[] { "server_time", "request_count" })
-		{
-			typeof(ServerStatusController).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
-		}
-		GameObject ui = new GameObject("UIRoot");
-		ui.AddComponent<DialogManager>();
-		ui.AddComponent<BackGroundAnimation>();
-		ui.AddComponent<UIController>();
-		GameObject network = new GameObject("Network");
-		network.SetActive(false);
-		network.AddComponent<Credentials>().m_hostType = Credentials.HostType.LOCAL;
-		network.AddComponent<HTTPRequest2>();
-		network.AddComponent<WebRequest>();
-		network.AddComponent<ApiRequester>();
-		network.AddComponent<Drarivan.Networking.HTTP>();
-		network.SetActive(true);
-		EngineHost.Step();
-		WebRequest.sInstance.CreateUserData();
-		StepUntil(() => WebRequest.sInstance.m_CreateFlag);
+		IslandSwitchScene.ForgetServerClock();
+		IslandSwitchScene.NewDevice();
 		if (pastTutorials)
 		{
 			// A player past the first tutorials (the order tutorial holds the island's touches).
-			SaveDataModel_2 save = new SaveDataModel_2();
-			foreach (Type type in typeof(TutorialBase).Assembly.GetTypes())
-			{
-				if (type.IsSubclassOf(typeof(TutorialBase)) && type.Name.StartsWith("Tutorial_"))
-				{
-					save.m_firstIslandData.tutorialEnd.Add(type.Name.Replace("Tutorial_", string.Empty));
-				}
-			}
-			SaveDataManager.WriteStringData(Drarivan.JSONSerializer.Serialize(save.m_commonData), new List<UserBackupIslandModel>
-			{
-				new UserBackupIslandModel { islandId = 1, data = Drarivan.JSONSerializer.Serialize(save.m_firstIslandData) },
-			});
-			PrefsAccessor.SetFirstActive(true);
+			IslandSwitchScene.WriteSave(IslandSwitchScene.PastTutorials());
 		}
 
 		EngineHost.LoadScene(Scenes.SWITCH_ISLAND);
-		StepUntil(() => UnityEngine.Object.FindObjectOfType<FriendIslandSwitch>() == null && GameController.sInstance != null && SaveDataManager.LoadFinishFlag);
+		StepUntil(IslandSwitchScene.IslandLoaded);
 		LoginBonusTests.CloseStartDialogs();
-		// The caution that rises from a spot of the island, as the scene's prefab holds it.
-		TouchController.sInstance.m_FieldCautionText = Prefab("FieldCautionText", typeof(FieldText));
 	}
 
 	/// <summary>An object of the island on its cell, in its box, as GameController places it (its parts built before it wakes).</summary>
@@ -293,7 +256,7 @@ public class FarmTests : IDisposable
 		Assert.Equal(TreeManager.TreeState.Step2, tree.m_State);
 		GameController.SaveAll();
 		EngineHost.LoadScene(Scenes.SWITCH_ISLAND);
-		StepUntil(() => UnityEngine.Object.FindObjectOfType<FriendIslandSwitch>() == null && GameController.sInstance != null && SaveDataManager.LoadFinishFlag);
+		StepUntil(IslandSwitchScene.IslandLoaded);
 		LoginBonusTests.CloseStartDialogs();
 
 		// They go on from where they were.
@@ -358,51 +321,27 @@ public class FarmTests : IDisposable
 		Assert.Equal(-1, map.GetMapGrid(cell).m_ObjectType);
 	}
 
-	private static void Set(object target, string name, object value)
-	{
-		target.GetType().GetField(name, FIELDS).SetValue(target, value);
-	}
-
-	/// <summary>The goddess statue with its counter, particles and camera point, as its prefab holds them.</summary>
-	private static RockStarGenerator GoddessStatue(Vector2Int coord)
-	{
-		RockStarGenerator statue = null;
-		PlaceObject(ItemList.GODDESSSTATUES, GameController.sInstance.m_Game, coord, 4, obj =>
-		{
-			Sprite(obj);
-			Tappable(obj, new Vector3(3f, 4f, 1f));
-			statue = obj.AddComponent<RockStarGenerator>();
-			Set(statue, "m_AnimateTarget", Part<Animation>(obj, "AnimateTarget").gameObject);
-			TextMeshHelper counter = Part<TextMeshHelper>(obj, "Counter");
-			counter.gameObject.AddComponent<Animation>();
-			Set(statue, "m_CounterHelper", counter);
-			Set(statue, "m_CounterMesh", counter.gameObject.AddComponent<TextMesh>());
-			Set(statue, "m_FieldCautionText", Prefab("StatueCautionText", typeof(FieldText)));
-			UIController.MakePlaceholder(statue);
-		});
-		return statue;
-	}
-
 	/// <summary>
-	/// The star rock's prefab as the host registers it, with what its art would give it: the rock is tapped on its
-	/// picture, its present (hidden until the rock is broken) on its own, and the present's icon is a sprite.
+	/// A player past the tutorials whose island holds the goddess statue on the cell: the island builds it from the
+	/// save, out of the host's prefab.
 	/// </summary>
-	private static void StarRockPrefab()
+	private static RockStarGenerator StartWithGoddessStatue(Vector2Int coord)
 	{
-		RockManager rock = ((GameObject)Resources.Load(ItemList.ROCKSTAR.ToString())).GetComponent<RockManager>();
-		Tappable(rock.gameObject, new Vector3(2f, 2f, 1f));
-		rock.m_LocalPresent.AddComponent<BoxCollider>();
-		rock.m_LocalPresent.SetActive(false);
-		rock.m_LocalItem.gameObject.AddComponent<exSprite>();
+		IslandSwitchScene.ForgetServerClock();
+		IslandSwitchScene.NewDevice();
+		SaveDataModel_2 save = IslandSwitchScene.PastTutorials();
+		save.m_firstIslandData.objects.Add(new SaveDataModel_2.ObjectData { x = coord.x, y = coord.y, item = (int)ItemList.GODDESSSTATUES });
+		IslandSwitchScene.StartIsland(save);
+		RockStarGenerator statue = null;
+		StepUntil(() => (statue = UnityEngine.Object.FindObjectOfType<RockStarGenerator>()) != null);
+		EngineHost.Step(2);
+		return statue;
 	}
 
 	[Fact]
 	public void GoddessStatue_TenTapsCallAStarRock_WhichThePickaxeBreaksForItsPresent()
 	{
-		StartIsland();
-		StarRockPrefab();
-		RockStarGenerator statue = GoddessStatue(new Vector2Int(14, 8));
-		EngineHost.Step(2);
+		RockStarGenerator statue = StartWithGoddessStatue(new Vector2Int(14, 8));
 
 		// Ten taps in a row: the statue asks the server for the star rocks' table and one falls on a free cell.
 		for (int i = 0; i < 10; i++)
@@ -426,9 +365,7 @@ public class FarmTests : IDisposable
 		Assert.False(GameController.IsFirstStarRockExisting());
 		ItemList present = rock.m_RockStarItem;
 		int count = rock.m_RockStarItemCount;
-		// (The dialog's present icon is a sprite, as in its prefab.)
 		RockStarItemDialog dialog = UIController.GetDialog<RockStarItemDialog>("DialogRockStarItem");
-		Sprite(dialog.m_ItemSprite.gameObject);
 		Tap(rock.m_LocalPresent.transform);
 		Assert.Equal(count, PlayerController.GetCountInBox(present));
 		Assert.True(dialog.gameObject.activeSelf);
@@ -439,10 +376,7 @@ public class FarmTests : IDisposable
 	[Fact]
 	public void GoddessStatue_SlowTapsStartOver_AndNoSecondStarRockFallsBesideAnUnbrokenOne()
 	{
-		StartIsland(true);
-		StarRockPrefab();
-		RockStarGenerator statue = GoddessStatue(new Vector2Int(14, 8));
-		EngineHost.Step(2);
+		RockStarGenerator statue = StartWithGoddessStatue(new Vector2Int(14, 8));
 		GameObject rocks = GameController.sInstance.m_StarRockBox;
 
 		// Nine taps, then a pause of more than three seconds: the tenth tap counts as a first one.

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using Drarivan.Models;
 using Drarivan.Networking;
@@ -169,6 +170,15 @@ internal static class IslandSwitchScene
 		EngineHost.Step();
 		WebRequest.sInstance.CreateUserData();
 		StepUntil(() => WebRequest.sInstance.m_CreateFlag);
+	}
+
+	/// <summary>As a new process: the server's clock is asked again.</summary>
+	public static void ForgetServerClock()
+	{
+		foreach (string name in new string[] { "server_time", "request_count" })
+		{
+			typeof(ServerStatusController).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
+		}
 	}
 
 	/// <summary>A new save whose island has finished every tutorial but those kept (it lists them by class name).</summary>

@@ -163,7 +163,7 @@ public class IslandBuildTests
 	private static void LoadIsland()
 	{
 		EngineHost.LoadScene(Scenes.SWITCH_ISLAND);
-		StepUntil(() => UnityEngine.Object.FindObjectOfType<FriendIslandSwitch>() == null && GameController.sInstance != null && SaveDataManager.LoadFinishFlag);
+		StepUntil(IslandSwitchScene.IslandLoaded);
 		EngineHost.Step(5);
 	}
 
@@ -175,25 +175,8 @@ public class IslandBuildTests
 		server.Start();
 		try
 		{
-			EngineHost.Reset();
-			SaveDataManager.SetFriendSaveData(false);
-			PlayerController.m_UserId = 0;
+			IslandSwitchScene.NewDevice();
 			Scenes.Register();
-			GameObject ui = new GameObject("UIRoot");
-			ui.AddComponent<DialogManager>();
-			ui.AddComponent<BackGroundAnimation>();
-			ui.AddComponent<UIController>();
-			GameObject network = new GameObject("Network");
-			network.SetActive(false);
-			network.AddComponent<Credentials>().m_hostType = Credentials.HostType.LOCAL;
-			network.AddComponent<HTTPRequest2>();
-			network.AddComponent<WebRequest>();
-			network.AddComponent<ApiRequester>();
-			network.AddComponent<Drarivan.Networking.HTTP>();
-			network.SetActive(true);
-			EngineHost.Step();
-			WebRequest.sInstance.CreateUserData();
-			StepUntil(() => WebRequest.sInstance.m_CreateFlag);
 			LoadIsland();
 
 			// Two cats join the island and the fishing place is mended (its repair's time skipped).

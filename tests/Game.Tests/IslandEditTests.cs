@@ -59,62 +59,19 @@ public class IslandEditTests : IDisposable
 		return prefab;
 	}
 
-	private static bool IslandLoaded()
-	{
-		return UnityEngine.Object.FindObjectOfType<FriendIslandSwitch>() == null && GameController.sInstance != null && SaveDataManager.LoadFinishFlag;
-	}
-
 	/// <summary>
 	/// A device with its account and its save (the first island with the objects, every tutorial done) starts on
 	/// the island the way the island switch starts it.
 	/// </summary>
 	private static void StartIsland(params SaveDataModel_2.ObjectData[] objects)
 	{
-		EngineHost.Reset();
-		SaveDataManager.SetFriendSaveData(false);
-		PlayerController.m_UserId = 0;
-		// As a new process: the server's clock is asked again.
-		foreach (string name in new string[] { "server_time", "request_count" })
-		{
-			typeof(ServerStatusController).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
-		}
-		GameObject ui = new GameObject("UIRoot");
-		ui.AddComponent<DialogManager>();
-		ui.AddComponent<BackGroundAnimation>();
-		ui.AddComponent<UIController>();
-		GameObject network = new GameObject("Network");
-		network.SetActive(false);
-		network.AddComponent<Credentials>().m_hostType = Credentials.HostType.LOCAL;
-		network.AddComponent<HTTPRequest2>();
-		network.AddComponent<WebRequest>();
-		network.AddComponent<ApiRequester>();
-		network.AddComponent<Drarivan.Networking.HTTP>();
-		network.SetActive(true);
-		EngineHost.Step();
-		WebRequest.sInstance.CreateUserData();
-		StepUntil(() => WebRequest.sInstance.m_CreateFlag);
+		IslandSwitchScene.ForgetServerClock();
+		IslandSwitchScene.NewDevice();
 
-		SaveDataModel_2 save = new SaveDataModel_2();
-		save.m_firstIslandData.objects.AddRange(objects);
 		// A player past the tutorials.
-		foreach (Type type in typeof(TutorialBase).Assembly.GetTypes())
-		{
-			if (type.IsSubclassOf(typeof(TutorialBase)) && type.Name.StartsWith("Tutorial_"))
-			{
-				save.m_firstIslandData.tutorialEnd.Add(type.Name.Replace("Tutorial_", string.Empty));
-			}
-		}
-		SaveDataManager.WriteStringData(Drarivan.JSONSerializer.Serialize(save.m_commonData), new List<UserBackupIslandModel>
-		{
-			new UserBackupIslandModel { islandId = 1, data = Drarivan.JSONSerializer.Serialize(save.m_firstIslandData) },
-		});
-		PrefsAccessor.SetFirstActive(true);
-
-		EngineHost.LoadScene(Scenes.SWITCH_ISLAND);
-		StepUntil(IslandLoaded);
-		LoginBonusTests.CloseStartDialogs();
-		// The caution that rises from a spot of the island, as the scene's prefab holds it.
-		TouchController.sInstance.m_FieldCautionText = Prefab("FieldCautionText", typeof(FieldText));
+		SaveDataModel_2 save = IslandSwitchScene.PastTutorials();
+		save.m_firstIslandData.objects.AddRange(objects);
+		IslandSwitchScene.StartIsland(save);
 	}
 
 	private static Vector2 Screen(Camera camera, Vector3 world)
@@ -221,7 +178,7 @@ public class IslandEditTests : IDisposable
 		Assert.Equal(to, new Vector2Int(saved.x, saved.y));
 		Assert.True(saved.turn);
 		EngineHost.LoadScene(Scenes.SWITCH_ISLAND);
-		StepUntil(IslandLoaded);
+		StepUntil(IslandSwitchScene.IslandLoaded);
 		LoginBonusTests.CloseStartDialogs();
 		ObjectManager rebuilt = GameController.sInstance.ObjectList.Find(c => c != null && c.m_Item == ItemList.WHITEBENCH);
 		Assert.Equal(to, rebuilt.m_Coord);

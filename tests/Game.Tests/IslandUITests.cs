@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using GameServer;
 using Host;
 using UnityEngine;
@@ -34,10 +33,7 @@ public class IslandUITests : IDisposable
 	/// <summary>A new device makes its account and starts on its first island, the way the island switch starts it.</summary>
 	internal static void StartIsland()
 	{
-		foreach (string name in new string[] { "server_time", "request_count" })
-		{
-			typeof(ServerStatusController).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
-		}
+		IslandSwitchScene.ForgetServerClock();
 		IslandSwitchScene.NewDevice();
 		EngineHost.LoadScene(Scenes.SWITCH_ISLAND);
 		IslandSwitchScene.StepUntil(IslandSwitchScene.IslandLoaded);

@@ -69,27 +69,11 @@ public class MissionTests : IDisposable
 		EngineHost.Reset();
 		// A new start of the app: the mission controller (a plain singleton) holds nothing yet.
 		typeof(MissionController).GetField("m_Instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-		SaveDataManager.SetFriendSaveData(false);
-		PlayerController.m_UserId = 0;
-		GameObject ui = new GameObject("UIRoot");
-		ui.AddComponent<DialogManager>();
-		ui.AddComponent<BackGroundAnimation>();
-		ui.AddComponent<UIController>();
-		GameObject network = new GameObject("Network");
-		network.SetActive(false);
-		network.AddComponent<Credentials>().m_hostType = Credentials.HostType.LOCAL;
-		network.AddComponent<HTTPRequest2>();
-		network.AddComponent<WebRequest>();
-		network.AddComponent<ApiRequester>();
-		network.AddComponent<Drarivan.Networking.HTTP>();
-		network.SetActive(true);
-		EngineHost.Step();
-		WebRequest.sInstance.CreateUserData();
-		StepUntil(() => WebRequest.sInstance.m_CreateFlag);
+		IslandSwitchScene.NewDevice();
 		m_Server.store.Get(PlayerController.GetUserId()).level = serverLevel;
 
 		EngineHost.LoadScene(Scenes.SWITCH_ISLAND);
-		StepUntil(() => UnityEngine.Object.FindObjectOfType<FriendIslandSwitch>() == null && GameController.sInstance != null && SaveDataManager.LoadFinishFlag);
+		StepUntil(IslandSwitchScene.IslandLoaded);
 		LoginBonusTests.CloseStartDialogs();
 		if (serverLevel >= 10)
 		{
