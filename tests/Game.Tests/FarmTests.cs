@@ -13,9 +13,9 @@ using Xunit;
 
 /// <summary>
 /// Farming, obstacles and star rocks on the island as the host program builds it (its scene builders, loaded
-/// under the island switch) against the game-server stand-in on this machine. A tree or a rock is put on its cell
-/// the way the island places its objects, with the parts its prefab holds; the goddess statue is built by the
-/// island from the save; the player's taps go through the island's touch path.
+/// under the island switch) against the game-server stand-in on this machine. The trees, fields and the goddess
+/// statue are the island's own, built from the save out of the host's prefabs; the player's taps go through the
+/// island's touch path.
 /// </summary>
 public class FarmTests : IDisposable
 {
@@ -56,26 +56,21 @@ public class FarmTests : IDisposable
 		ServerStatusController.SetServerTime((int)now + seconds);
 	}
 
-	/// <summary>A prefab (an asset, not in the scene) with the components.</summary>
-	private static GameObject Prefab(string name, params Type[] components)
-	{
-		GameObject prefab = Resources.Load<GameObject>("FarmTests/" + name);
-		foreach (Type component in components)
-		{
-			prefab.AddComponent(component);
-		}
-		return prefab;
-	}
-
-	/// <summary>A new device makes its account and starts on its first island, the way the island switch starts it.</summary>
-	private static void StartIsland(bool pastTutorials = false)
+	/// <summary>
+	/// A new device makes its account and starts on its first island, the way the island switch starts it; with
+	/// objects, its save is a player's past the tutorials whose island holds them (built by the island from the save,
+	/// out of the host's prefabs) and a cat.
+	/// </summary>
+	private static void StartIsland(params SaveDataModel_2.ObjectData[] objects)
 	{
 		IslandSwitchScene.ForgetServerClock();
 		IslandSwitchScene.NewDevice();
-		if (pastTutorials)
+		if (objects.Length > 0)
 		{
-			// A player past the first tutorials (the order tutorial holds the island's touches).
-			IslandSwitchScene.WriteSave(IslandSwitchScene.PastTutorials());
+			SaveDataModel_2 save = IslandSwitchScene.PastTutorials();
+			save.m_firstIslandData.objects.AddRange(objects);
+			save.m_firstIslandData.drarivan.total = 1;
+			IslandSwitchScene.WriteSave(save);
 		}
 
 		EngineHost.LoadScene(Scenes.SWITCH_ISLAND);
@@ -83,44 +78,18 @@ public class FarmTests : IDisposable
 		LoginBonusTests.CloseStartDialogs();
 	}
 
-	/// <summary>An object of the island on its cell, in its box, as GameController places it (its parts built before it wakes).</summary>
-	private static GameObject PlaceObject(ItemList item, GameObject box, Vector2Int coord, int sideDiamond, Action<GameObject> parts)
+	private static SaveDataModel_2.ObjectData On(ItemList item, int x, int y)
 	{
-		GameObject obj = new GameObject(item.ToString());
-		obj.SetActive(false);
-		obj.transform.parent = box.transform;
-		ObjectManager objManager = obj.AddComponent<ObjectManager>();
-		objManager.m_Item = item;
-		objManager.m_SideDiamond = sideDiamond;
-		parts(obj);
-		obj.SetActive(true);
-		objManager.m_ObjectType = (int)item;
-		objManager.SetOnMap(coord);
-		return obj;
+		return new SaveDataModel_2.ObjectData { x = x, y = y, item = (int)item };
 	}
 
-	private static T Part<T>(GameObject parent, string name) where T : Component
+	/// <summary>The island's object on its cell, once the island has placed it.</summary>
+	private static T Placed<T>(ItemList item, int x, int y) where T : Component
 	{
-		GameObject part = new GameObject(name);
-		part.transform.parent = parent.transform;
-		part.transform.localPosition = Vector3.zero;
-		return part.AddComponent<T>();
-	}
-
-	/// <summary>A sprite of an atlas, as the prefab's sprites are.</summary>
-	private static exSprite Sprite(GameObject obj)
-	{
-		exSprite sprite = obj.AddComponent<exSprite>();
-		obj.AddComponent<MeshRenderer>();
-		sprite.SetSprite(ScriptableObject.CreateInstance<exAtlas>(), -1, false);
-		return sprite;
-	}
-
-	/// <summary>A collider the island's camera hits, of the size given, around the object.</summary>
-	private static void Tappable(GameObject obj, Vector3 size)
-	{
-		MeshCollider collider = obj.GetComponent<MeshCollider>() ?? obj.AddComponent<MeshCollider>();
-		collider.sharedMesh = new Mesh { bounds = new Bounds(Vector3.zero, size) };
+		ObjectManager placed = null;
+		StepUntil(() => (placed = Array.Find(GameController.sInstance.m_Game.GetComponentsInChildren<ObjectManager>(), o => o.m_Item == item && o.m_Coord == new Vector2Int(x, y))) != null);
+		EngineHost.Step();
+		return placed.GetComponent<T>();
 	}
 
 	/// <summary>Taps the object on the screen (the island's camera first brought over it).</summary>
@@ -134,55 +103,11 @@ public class FarmTests : IDisposable
 		EngineHost.Step(3);
 	}
 
-	/// <summary>A banana tree with the prefab's trunk, root and shadow sprites and its eight fruits.</summary>
-	private static TreeManager BananaTree(Vector2Int coord)
-	{
-		TreeManager tree = null;
-		PlaceObject(ItemList.BANANATREE, GameController.sInstance.m_ValuableTreeBox, coord, 4, obj => tree = BananaTreeParts(obj));
-		return tree;
-	}
-
-	private static TreeManager BananaTreeParts(GameObject obj)
-	{
-		TreeManager tree = obj.AddComponent<TreeManager>();
-		tree.m_TreeId = (int)TreeManager.ID.BANANA;
-		tree.m_GrowItem = ItemList.BANANA;
-		tree.m_Texture1Name = "banana_tree01";
-		tree.m_Texture2Name = "banana_tree02";
-		tree.m_Texture3Name = "banana_tree03";
-		tree.m_RootDieTextureName = "banana_root_die";
-		tree.m_FlowerTextureName = "banana_flower";
-		tree.m_FruitTextureName = "banana_fruit";
-		tree.m_ThisSprite = Sprite(obj);
-		tree.m_Root = Sprite(Part<Transform>(obj, "Root").gameObject);
-		tree.m_Shadow = Sprite(Part<Transform>(obj, "Shadow").gameObject);
-		tree.m_StarEmitter = Part<ParticleEmitter>(obj, "Star");
-		// The harvested fruit's icon flying to the shutter, with its parts.
-		GameObject getItem = Prefab("GetItem", typeof(exSprite), typeof(ItemIconSprite));
-		Part<exSprite>(getItem, "UIGetItemOption");
-		Part<exSprite>(getItem, "BackLight");
-		Part<Transform>(getItem, "Particle");
-		getItem.AddComponent<UIGetItemAnimation>();
-		for (int i = 0; i < tree.m_Fruits.Length; i++)
-		{
-			GameObject fruit = Part<Transform>(obj, "Fruit" + i).gameObject;
-			fruit.transform.localPosition = new Vector3(i - 3.5f, 2f, -1f);
-			tree.m_Fruits[i] = Sprite(fruit);
-			fruit.AddComponent<BoxCollider>().size = new Vector3(0.8f, 0.8f, 1f);
-			FruitManager fruitManager = fruit.AddComponent<FruitManager>();
-			fruitManager.m_GrowItem = ItemList.BANANA;
-			fruitManager.m_GetItem = getItem;
-		}
-		return tree;
-	}
-
 	[Fact]
 	public void FruitTree_GrowsInItsTime_AndItsTappedFruitsGoToThePlayer()
 	{
-		StartIsland();
-		new GameObject("EventController").AddComponent<EventController>();
-		TreeManager tree = BananaTree(new Vector2Int(15, 5));
-		EngineHost.Step();
+		StartIsland(On(ItemList.BANANATREE, 15, 5));
+		TreeManager tree = Placed<TreeManager>(ItemList.BANANATREE, 15, 5);
 		Assert.Equal(TreeManager.TreeState.WAIT, tree.m_State);
 		Assert.False(tree.m_Fruits[0].gameObject.activeSelf);
 
@@ -213,13 +138,8 @@ public class FarmTests : IDisposable
 	[Fact]
 	public void EmptyField_Tapped_IsSownWithTheFirstCropOfTheLevel_AndTheSaveOnQuitKeepsIt()
 	{
-		StartIsland();
-		FieldManager field = PlaceObject(ItemList.FIELD, GameController.sInstance.m_FieldBox, new Vector2Int(12, 3), 4, obj =>
-		{
-			Tappable(obj, new Vector3(2f, 2f, 1f));
-			obj.AddComponent<FieldManager>();
-		}).GetComponent<FieldManager>();
-		EngineHost.Step();
+		StartIsland(On(ItemList.FIELD, 12, 3));
+		FieldManager field = Placed<FieldManager>(ItemList.FIELD, 12, 3);
 
 		Tap(field.transform);
 		Assert.Equal(FieldManager.FieldState.Grow, field.m_State);
@@ -234,19 +154,9 @@ public class FarmTests : IDisposable
 	[Fact]
 	public void FruitTreeAndField_PartGrown_GoOnGrowingAfterASaveAndANewLoadOfTheIsland()
 	{
-		StartIsland();
-		new GameObject("EventController").AddComponent<EventController>();
-		// The tree's and the field's prefabs, as the island builds them from the save.
-		GameObject treePrefab = (GameObject)Resources.Load(ItemList.BANANATREE.ToString());
-		treePrefab.AddComponent<ObjectManager>().m_SideDiamond = 4;
-		BananaTreeParts(treePrefab);
-		GameObject fieldPrefab = (GameObject)Resources.Load(ItemList.FIELD.ToString());
-		fieldPrefab.AddComponent<ObjectManager>().m_SideDiamond = 4;
-		fieldPrefab.AddComponent<MeshCollider>();
-		fieldPrefab.AddComponent<FieldManager>();
-		TreeManager tree = BananaTree(new Vector2Int(15, 5));
-		FieldManager field = PlaceObject(ItemList.FIELD, GameController.sInstance.m_FieldBox, new Vector2Int(12, 3), 4, obj => obj.AddComponent<FieldManager>()).GetComponent<FieldManager>();
-		EngineHost.Step();
+		StartIsland(On(ItemList.BANANATREE, 15, 5), On(ItemList.FIELD, 12, 3));
+		TreeManager tree = Placed<TreeManager>(ItemList.BANANATREE, 15, 5);
+		FieldManager field = Placed<FieldManager>(ItemList.FIELD, 12, 3);
 
 		// The tree (600 s) and the carrots (300 s) grow for a while, then the game is saved and the island loaded anew.
 		tree.SetGrowStart();
@@ -275,35 +185,15 @@ public class FarmTests : IDisposable
 		Assert.Equal(ItemList.CARROT, field.Harvest());
 	}
 
-	/// <summary>An obstacle tree as the island strews them: trunk, root, shadow, dust and the spot its stars rise from.</summary>
-	private static ObstacleTreeManager ObstacleTree(Vector2Int coord)
-	{
-		ObstacleTreeManager tree = null;
-		PlaceObject(ItemList.TREE1, GameController.sInstance.m_TreeBox, coord, 1, obj =>
-		{
-			tree = obj.AddComponent<ObstacleTreeManager>();
-			tree.m_ThisSprite = Sprite(obj);
-			tree.m_Root = Sprite(Part<Transform>(obj, "Root").gameObject);
-			tree.m_Shadow = Sprite(Part<Transform>(obj, "Shadow").gameObject);
-			tree.m_CloudOfDustForward = Part<ParticleEmitter>(obj, "DustForward");
-			tree.m_CloudOfDustBack = Part<ParticleEmitter>(obj, "DustBack");
-			tree.m_StarSpawnPoint = Part<Transform>(obj, "StarSpawnPoint").gameObject;
-			Tappable(obj, new Vector3(2f, 3f, 1f));
-		});
-		return tree;
-	}
-
 	[Fact]
 	public void ObstacleTree_TappedWithTheAx_IsFelledByACat_AndItsCellFreed_NotWithoutTheAx()
 	{
-		StartIsland();
+		StartIsland(On(ItemList.TREE1, 15, 8));
 		Vector2Int cell = new Vector2Int(15, 8);
-		ObstacleTreeManager tree = ObstacleTree(cell);
+		ObstacleTreeManager tree = Placed<ObstacleTreeManager>(ItemList.TREE1, 15, 8);
 		MapController map = MapController.sInstance;
-		GameObject cat = (GameObject)UnityEngine.Object.Instantiate(CatController.sInstance.characterPrefab);
-		cat.transform.parent = GameController.sInstance.m_Game.transform;
-		cat.transform.localPosition = CharacterStateBase.NormalizePosition(map.GetPositionByCoord(new Vector2Int(17, 10)));
-		EngineHost.Step(3);
+		// The island's cat walks free.
+		StepUntil(() => Character.GetCharaList().Exists(c => c != null && c.State == CharacterState.Walk));
 
 		// Without an ax the tap only tells what is missing.
 		PlayerController.SetItemCount(ItemList.AX, 0);
@@ -321,27 +211,11 @@ public class FarmTests : IDisposable
 		Assert.Equal(-1, map.GetMapGrid(cell).m_ObjectType);
 	}
 
-	/// <summary>
-	/// A player past the tutorials whose island holds the goddess statue on the cell: the island builds it from the
-	/// save, out of the host's prefab.
-	/// </summary>
-	private static RockStarGenerator StartWithGoddessStatue(Vector2Int coord)
-	{
-		IslandSwitchScene.ForgetServerClock();
-		IslandSwitchScene.NewDevice();
-		SaveDataModel_2 save = IslandSwitchScene.PastTutorials();
-		save.m_firstIslandData.objects.Add(new SaveDataModel_2.ObjectData { x = coord.x, y = coord.y, item = (int)ItemList.GODDESSSTATUES });
-		IslandSwitchScene.StartIsland(save);
-		RockStarGenerator statue = null;
-		StepUntil(() => (statue = UnityEngine.Object.FindObjectOfType<RockStarGenerator>()) != null);
-		EngineHost.Step(2);
-		return statue;
-	}
-
 	[Fact]
 	public void GoddessStatue_TenTapsCallAStarRock_WhichThePickaxeBreaksForItsPresent()
 	{
-		RockStarGenerator statue = StartWithGoddessStatue(new Vector2Int(14, 8));
+		StartIsland(On(ItemList.GODDESSSTATUES, 14, 8));
+		RockStarGenerator statue = Placed<RockStarGenerator>(ItemList.GODDESSSTATUES, 14, 8);
 
 		// Ten taps in a row: the statue asks the server for the star rocks' table and one falls on a free cell.
 		for (int i = 0; i < 10; i++)
@@ -376,7 +250,8 @@ public class FarmTests : IDisposable
 	[Fact]
 	public void GoddessStatue_SlowTapsStartOver_AndNoSecondStarRockFallsBesideAnUnbrokenOne()
 	{
-		RockStarGenerator statue = StartWithGoddessStatue(new Vector2Int(14, 8));
+		StartIsland(On(ItemList.GODDESSSTATUES, 14, 8));
+		RockStarGenerator statue = Placed<RockStarGenerator>(ItemList.GODDESSSTATUES, 14, 8);
 		GameObject rocks = GameController.sInstance.m_StarRockBox;
 
 		// Nine taps, then a pause of more than three seconds: the tenth tap counts as a first one.
