@@ -497,7 +497,8 @@ namespace Host
 				Vector2 cell = MapControllerConstant.FIRST_ORIGIN + MapControllerConstant.STEP_X * (9f + i * 11f) + MapControllerConstant.STEP_Y * 3f;
 				GameObject kanban = Child(firstMap.gameObject, "Kanban" + i, new Vector3(cell.x, cell.y, cell.y));
 				kanban.AddComponent<BoxCollider>().size = new Vector3(2f, 2f, 1f);
-				kanbans[i] = kanban.AddComponent<ExtendFieldManager>();
+				// The board's manager stands on a child of it: once its land is open it turns off its parent's collider.
+				kanbans[i] = Child(kanban, "Signboard", Vector3.zero).AddComponent<ExtendFieldManager>();
 				kanbans[i].m_SignboardId = i;
 				kanbans[i].m_TurnPoint = kanban.transform;
 				UIController.MakePlaceholder(kanbans[i]);

@@ -48,17 +48,6 @@ public class IslandEditTests : IDisposable
 		}
 	}
 
-	/// <summary>A prefab (an asset, not in the scene) with the components.</summary>
-	private static GameObject Prefab(string name, params Type[] components)
-	{
-		GameObject prefab = Resources.Load<GameObject>("IslandEditTests/" + name);
-		foreach (Type component in components)
-		{
-			prefab.AddComponent(component);
-		}
-		return prefab;
-	}
-
 	/// <summary>
 	/// A device with its account and its save (the first island with the objects, every tutorial done) starts on
 	/// the island the way the island switch starts it.
@@ -293,35 +282,18 @@ public class IslandEditTests : IDisposable
 		ServerStatusController.SetServerTime((int)now + seconds);
 	}
 
-	/// <summary>
-	/// The signboard of the first land's back side (signboard 0), as the island scene holds it: a tappable board
-	/// over its manager, whose gate cats are the island's cats.
-	/// </summary>
-	private static ExtendFieldManager Signboard(Vector2Int coord)
+	/// <summary>The signboard of the first land's back side (signboard 0), as the island scene holds it.</summary>
+	private static ExtendFieldManager Signboard()
 	{
-		GameObject board = new GameObject("Kanban0");
-		board.transform.parent = GameController.sInstance.m_Game.transform;
-		Vector3 point = MapController.sInstance.GetMapGrid(coord).m_MapPoint;
-		board.transform.localPosition = new Vector3(point.x, point.y, point.y - 5f);
-		board.AddComponent<BoxCollider>().size = new Vector3(2f, 2f, 1f);
-		GameObject managerObject = new GameObject("Signboard");
-		managerObject.SetActive(false);
-		managerObject.transform.parent = board.transform;
-		managerObject.transform.localPosition = Vector3.zero;
-		ExtendFieldManager manager = managerObject.AddComponent<ExtendFieldManager>();
-		manager.m_SignboardId = 0;
-		manager.m_ExtendCharacter = CatController.sInstance.characterPrefab;
-		manager.m_ExtendParticle = Prefab("ExtendParticle");
-		manager.m_TurnPoint = board.transform;
-		managerObject.SetActive(true);
-		return manager;
+		ExtendFieldManager[] kanbans = (ExtendFieldManager[])typeof(FirstMapManager).GetField("m_KanbanList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(MapController.sInstance.GetFirstMapManager());
+		return kanbans[0];
 	}
 
 	[Fact]
 	public void Signboard_BelowItsLevelOrWithoutTheCoins_StartsNoExtension()
 	{
 		StartIsland();
-		ExtendFieldManager signboard = Signboard(new Vector2Int(10, 6));
+		ExtendFieldManager signboard = Signboard();
 		EngineHost.Step();
 
 		// Below level 10 the board only tells the level.
@@ -350,7 +322,7 @@ public class IslandEditTests : IDisposable
 		StartIsland();
 		PlayerController.SetLevel(10);
 		PlayerController.SetMoney(5000);
-		ExtendFieldManager signboard = Signboard(new Vector2Int(10, 6));
+		ExtendFieldManager signboard = Signboard();
 		EngineHost.Step();
 		MapController map = MapController.sInstance;
 		Vector2Int land = new Vector2Int(8, 5);

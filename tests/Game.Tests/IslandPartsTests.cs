@@ -8,8 +8,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The island's own parts that a tap reaches (the ship, the explorer cave, the expansion signboard, the fishing
-/// place's signboard and book, the moles), on the island as the host program builds it, by taps on the screen.
+/// The island's own parts that a tap reaches (the ship, the explorer cave, the fishing place's signboard and book,
+/// the moles), on the island as the host program builds it, by taps on the screen.
 /// </summary>
 public class IslandPartsTests : IDisposable
 {
@@ -77,18 +77,12 @@ public class IslandPartsTests : IDisposable
 	}
 
 	[Fact]
-	public void ExplorerCave_AndExpansionSignboard_OpenTheirDialogsOnATap()
+	public void ExplorerCave_OpensItsRepairDialogOnATap()
 	{
 		StartIsland(20, false);
 		GameObject cave = (GameObject)typeof(ExplorerController).GetField("m_BrokenCave", FIELDS).GetValue(ExplorerController.sInstance);
 		IslandSwitchScene.TapOn(cave.transform);
 		IslandSwitchScene.StepUntil(() => DialogShows("DialogExtendBuilding"));
-		UIController.CloseDialogNonAnimation("DialogExtendBuilding", null);
-		EngineHost.Step(10);
-
-		ExtendFieldManager[] kanbans = (ExtendFieldManager[])typeof(FirstMapManager).GetField("m_KanbanList", FIELDS).GetValue(MapController.sInstance.GetFirstMapManager());
-		IslandSwitchScene.TapOn(kanbans[0].transform);
-		IslandSwitchScene.StepUntil(() => DialogShows("DialogYesNo"));
 	}
 
 	[Fact]
