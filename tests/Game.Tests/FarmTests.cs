@@ -13,14 +13,12 @@ using Xunit;
 
 /// <summary>
 /// Farming, obstacles and star rocks on the island as the host program builds it (its scene builders, loaded
-/// under the island switch) against the game-server stand-in on this machine. A tree, a rock or the goddess
-/// statue is put on its cell the way the island places its objects, with the parts its prefab holds (the host
-/// has no art, so its item prefabs are blank); the player's taps go through the island's touch path.
+/// under the island switch) against the game-server stand-in on this machine. The trees, fields and the goddess
+/// statue are the island's own, built from the save out of the host's prefabs; the player's taps go through the
+/// island's touch path.
 /// </summary>
 public class FarmTests : IDisposable
 {
-	private const BindingFlags FIELDS = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-
 	private readonly string m_Folder;
 	private readonly Server m_Server;
 
@@ -58,106 +56,40 @@ public class FarmTests : IDisposable
 		ServerStatusController.SetServerTime((int)now + seconds);
 	}
 
-	/// <summary>A prefab (an asset, not in the scene) with the components.</summary>
-	private static GameObject Prefab(string name, params Type[] components)
+	/// <summary>
+	/// A new device makes its account and starts on its first island, the way the island switch starts it; with
+	/// objects, its save is a player's past the tutorials whose island holds them (built by the island from the save,
+	/// out of the host's prefabs) and a cat.
+	/// </summary>
+	private static void StartIsland(params SaveDataModel_2.ObjectData[] objects)
 	{
-		GameObject prefab = Resources.Load<GameObject>("FarmTests/" + name);
-		foreach (Type component in components)
+		IslandSwitchScene.ForgetServerClock();
+		IslandSwitchScene.NewDevice();
+		if (objects.Length > 0)
 		{
-			prefab.AddComponent(component);
-		}
-		return prefab;
-	}
-
-	/// <summary>A new device makes its account and starts on its first island, the way the island switch starts it.</summary>
-	private static void StartIsland(bool pastTutorials = false)
-	{
-		EngineHost.Reset();
-		SaveDataManager.SetFriendSaveData(false);
-		PlayerController.m_UserId = 0;
-		// As a new process: the server's clock is asked again.
-		foreach (string name in new string[] { "server_time", "request_count" })
-		{
-			typeof(ServerStatusController).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
-		}
-		GameObject ui = new GameObject("UIRoot");
-		ui.AddComponent<DialogManager>();
-		ui.AddComponent<BackGroundAnimation>();
-		ui.AddComponent<UIController>();
-		GameObject network = new GameObject("Network");
-		network.SetActive(false);
-		network.AddComponent<Credentials>().m_hostType = Credentials.HostType.LOCAL;
-		network.AddComponent<HTTPRequest2>();
-		network.AddComponent<WebRequest>();
-		network.AddComponent<ApiRequester>();
-		network.AddComponent<Drarivan.Networking.HTTP>();
-		network.SetActive(true);
-		EngineHost.Step();
-		WebRequest.sInstance.CreateUserData();
-		StepUntil(() => WebRequest.sInstance.m_CreateFlag);
-		if (pastTutorials)
-		{
-			// A player past the first tutorials (the order tutorial holds the island's touches).
-			SaveDataModel_2 save = new SaveDataModel_2();
-			foreach (Type type in typeof(TutorialBase).Assembly.GetTypes())
-			{
-				if (type.IsSubclassOf(typeof(TutorialBase)) && type.Name.StartsWith("Tutorial_"))
-				{
-					save.m_firstIslandData.tutorialEnd.Add(type.Name.Replace("Tutorial_", string.Empty));
-				}
-			}
-			SaveDataManager.WriteStringData(Drarivan.JSONSerializer.Serialize(save.m_commonData), new List<UserBackupIslandModel>
-			{
-				new UserBackupIslandModel { islandId = 1, data = Drarivan.JSONSerializer.Serialize(save.m_firstIslandData) },
-			});
-			PrefsAccessor.SetFirstActive(true);
+			SaveDataModel_2 save = IslandSwitchScene.PastTutorials();
+			save.m_firstIslandData.objects.AddRange(objects);
+			save.m_firstIslandData.drarivan.total = 1;
+			IslandSwitchScene.WriteSave(save);
 		}
 
 		EngineHost.LoadScene(Scenes.SWITCH_ISLAND);
-		StepUntil(() => UnityEngine.Object.FindObjectOfType<FriendIslandSwitch>() == null && GameController.sInstance != null && SaveDataManager.LoadFinishFlag);
+		StepUntil(IslandSwitchScene.IslandLoaded);
 		LoginBonusTests.CloseStartDialogs();
-		// The caution that rises from a spot of the island, as the scene's prefab holds it.
-		TouchController.sInstance.m_FieldCautionText = Prefab("FieldCautionText", typeof(FieldText));
 	}
 
-	/// <summary>An object of the island on its cell, in its box, as GameController places it (its parts built before it wakes).</summary>
-	private static GameObject PlaceObject(ItemList item, GameObject box, Vector2Int coord, int sideDiamond, Action<GameObject> parts)
+	private static SaveDataModel_2.ObjectData On(ItemList item, int x, int y)
 	{
-		GameObject obj = new GameObject(item.ToString());
-		obj.SetActive(false);
-		obj.transform.parent = box.transform;
-		ObjectManager objManager = obj.AddComponent<ObjectManager>();
-		objManager.m_Item = item;
-		objManager.m_SideDiamond = sideDiamond;
-		parts(obj);
-		obj.SetActive(true);
-		objManager.m_ObjectType = (int)item;
-		objManager.SetOnMap(coord);
-		return obj;
+		return new SaveDataModel_2.ObjectData { x = x, y = y, item = (int)item };
 	}
 
-	private static T Part<T>(GameObject parent, string name) where T : Component
+	/// <summary>The island's object on its cell, once the island has placed it.</summary>
+	private static T Placed<T>(ItemList item, int x, int y) where T : Component
 	{
-		GameObject part = new GameObject(name);
-		part.transform.parent = parent.transform;
-		part.transform.localPosition = Vector3.zero;
-		return part.AddComponent<T>();
-	}
-
-	/// <summary>A sprite of an atlas, as the prefab's sprites are.</summary>
-	private static exSprite Sprite(GameObject obj)
-	{
-		exSprite sprite = obj.AddComponent<exSprite>();
-		obj.AddComponent<MeshRenderer>();
-		sprite.SetSprite(ScriptableObject.CreateInstance<exAtlas>(), -1, false);
-		return sprite;
-	}
-
-	/// <summary>A collider the island's camera hits, of the size given, around the object.</summary>
-	private static void Tappable(GameObject obj, Vector3 size)
-	{
-		MeshCollider collider = obj.GetComponent<MeshCollider>() ?? obj.AddComponent<MeshCollider>();
-		collider.sharedMesh = new Mesh { bounds = new Bounds(Vector3.zero, size) };
+		ObjectManager placed = null;
+		StepUntil(() => (placed = Array.Find(GameController.sInstance.m_Game.GetComponentsInChildren<ObjectManager>(), o => o.m_Item == item && o.m_Coord == new Vector2Int(x, y))) != null);
+		EngineHost.Step();
+		return placed.GetComponent<T>();
 	}
 
 	/// <summary>Taps the object on the screen (the island's camera first brought over it).</summary>
@@ -171,55 +103,11 @@ public class FarmTests : IDisposable
 		EngineHost.Step(3);
 	}
 
-	/// <summary>A banana tree with the prefab's trunk, root and shadow sprites and its eight fruits.</summary>
-	private static TreeManager BananaTree(Vector2Int coord)
-	{
-		TreeManager tree = null;
-		PlaceObject(ItemList.BANANATREE, GameController.sInstance.m_ValuableTreeBox, coord, 4, obj => tree = BananaTreeParts(obj));
-		return tree;
-	}
-
-	private static TreeManager BananaTreeParts(GameObject obj)
-	{
-		TreeManager tree = obj.AddComponent<TreeManager>();
-		tree.m_TreeId = (int)TreeManager.ID.BANANA;
-		tree.m_GrowItem = ItemList.BANANA;
-		tree.m_Texture1Name = "banana_tree01";
-		tree.m_Texture2Name = "banana_tree02";
-		tree.m_Texture3Name = "banana_tree03";
-		tree.m_RootDieTextureName = "banana_root_die";
-		tree.m_FlowerTextureName = "banana_flower";
-		tree.m_FruitTextureName = "banana_fruit";
-		tree.m_ThisSprite = Sprite(obj);
-		tree.m_Root = Sprite(Part<Transform>(obj, "Root").gameObject);
-		tree.m_Shadow = Sprite(Part<Transform>(obj, "Shadow").gameObject);
-		tree.m_StarEmitter = Part<ParticleEmitter>(obj, "Star");
-		// The harvested fruit's icon flying to the shutter, with its parts.
-		GameObject getItem = Prefab("GetItem", typeof(exSprite), typeof(ItemIconSprite));
-		Part<exSprite>(getItem, "UIGetItemOption");
-		Part<exSprite>(getItem, "BackLight");
-		Part<Transform>(getItem, "Particle");
-		getItem.AddComponent<UIGetItemAnimation>();
-		for (int i = 0; i < tree.m_Fruits.Length; i++)
-		{
-			GameObject fruit = Part<Transform>(obj, "Fruit" + i).gameObject;
-			fruit.transform.localPosition = new Vector3(i - 3.5f, 2f, -1f);
-			tree.m_Fruits[i] = Sprite(fruit);
-			fruit.AddComponent<BoxCollider>().size = new Vector3(0.8f, 0.8f, 1f);
-			FruitManager fruitManager = fruit.AddComponent<FruitManager>();
-			fruitManager.m_GrowItem = ItemList.BANANA;
-			fruitManager.m_GetItem = getItem;
-		}
-		return tree;
-	}
-
 	[Fact]
 	public void FruitTree_GrowsInItsTime_AndItsTappedFruitsGoToThePlayer()
 	{
-		StartIsland();
-		new GameObject("EventController").AddComponent<EventController>();
-		TreeManager tree = BananaTree(new Vector2Int(15, 5));
-		EngineHost.Step();
+		StartIsland(On(ItemList.BANANATREE, 15, 5));
+		TreeManager tree = Placed<TreeManager>(ItemList.BANANATREE, 15, 5);
 		Assert.Equal(TreeManager.TreeState.WAIT, tree.m_State);
 		Assert.False(tree.m_Fruits[0].gameObject.activeSelf);
 
@@ -250,13 +138,8 @@ public class FarmTests : IDisposable
 	[Fact]
 	public void EmptyField_Tapped_IsSownWithTheFirstCropOfTheLevel_AndTheSaveOnQuitKeepsIt()
 	{
-		StartIsland();
-		FieldManager field = PlaceObject(ItemList.FIELD, GameController.sInstance.m_FieldBox, new Vector2Int(12, 3), 4, obj =>
-		{
-			Tappable(obj, new Vector3(2f, 2f, 1f));
-			obj.AddComponent<FieldManager>();
-		}).GetComponent<FieldManager>();
-		EngineHost.Step();
+		StartIsland(On(ItemList.FIELD, 12, 3));
+		FieldManager field = Placed<FieldManager>(ItemList.FIELD, 12, 3);
 
 		Tap(field.transform);
 		Assert.Equal(FieldManager.FieldState.Grow, field.m_State);
@@ -271,19 +154,9 @@ public class FarmTests : IDisposable
 	[Fact]
 	public void FruitTreeAndField_PartGrown_GoOnGrowingAfterASaveAndANewLoadOfTheIsland()
 	{
-		StartIsland();
-		new GameObject("EventController").AddComponent<EventController>();
-		// The tree's and the field's prefabs, as the island builds them from the save.
-		GameObject treePrefab = (GameObject)Resources.Load(ItemList.BANANATREE.ToString());
-		treePrefab.AddComponent<ObjectManager>().m_SideDiamond = 4;
-		BananaTreeParts(treePrefab);
-		GameObject fieldPrefab = (GameObject)Resources.Load(ItemList.FIELD.ToString());
-		fieldPrefab.AddComponent<ObjectManager>().m_SideDiamond = 4;
-		fieldPrefab.AddComponent<MeshCollider>();
-		fieldPrefab.AddComponent<FieldManager>();
-		TreeManager tree = BananaTree(new Vector2Int(15, 5));
-		FieldManager field = PlaceObject(ItemList.FIELD, GameController.sInstance.m_FieldBox, new Vector2Int(12, 3), 4, obj => obj.AddComponent<FieldManager>()).GetComponent<FieldManager>();
-		EngineHost.Step();
+		StartIsland(On(ItemList.BANANATREE, 15, 5), On(ItemList.FIELD, 12, 3));
+		TreeManager tree = Placed<TreeManager>(ItemList.BANANATREE, 15, 5);
+		FieldManager field = Placed<FieldManager>(ItemList.FIELD, 12, 3);
 
 		// The tree (600 s) and the carrots (300 s) grow for a while, then the game is saved and the island loaded anew.
 		tree.SetGrowStart();
@@ -293,7 +166,7 @@ public class FarmTests : IDisposable
 		Assert.Equal(TreeManager.TreeState.Step2, tree.m_State);
 		GameController.SaveAll();
 		EngineHost.LoadScene(Scenes.SWITCH_ISLAND);
-		StepUntil(() => UnityEngine.Object.FindObjectOfType<FriendIslandSwitch>() == null && GameController.sInstance != null && SaveDataManager.LoadFinishFlag);
+		StepUntil(IslandSwitchScene.IslandLoaded);
 		LoginBonusTests.CloseStartDialogs();
 
 		// They go on from where they were.
@@ -312,35 +185,15 @@ public class FarmTests : IDisposable
 		Assert.Equal(ItemList.CARROT, field.Harvest());
 	}
 
-	/// <summary>An obstacle tree as the island strews them: trunk, root, shadow, dust and the spot its stars rise from.</summary>
-	private static ObstacleTreeManager ObstacleTree(Vector2Int coord)
-	{
-		ObstacleTreeManager tree = null;
-		PlaceObject(ItemList.TREE1, GameController.sInstance.m_TreeBox, coord, 1, obj =>
-		{
-			tree = obj.AddComponent<ObstacleTreeManager>();
-			tree.m_ThisSprite = Sprite(obj);
-			tree.m_Root = Sprite(Part<Transform>(obj, "Root").gameObject);
-			tree.m_Shadow = Sprite(Part<Transform>(obj, "Shadow").gameObject);
-			tree.m_CloudOfDustForward = Part<ParticleEmitter>(obj, "DustForward");
-			tree.m_CloudOfDustBack = Part<ParticleEmitter>(obj, "DustBack");
-			tree.m_StarSpawnPoint = Part<Transform>(obj, "StarSpawnPoint").gameObject;
-			Tappable(obj, new Vector3(2f, 3f, 1f));
-		});
-		return tree;
-	}
-
 	[Fact]
 	public void ObstacleTree_TappedWithTheAx_IsFelledByACat_AndItsCellFreed_NotWithoutTheAx()
 	{
-		StartIsland();
+		StartIsland(On(ItemList.TREE1, 15, 8));
 		Vector2Int cell = new Vector2Int(15, 8);
-		ObstacleTreeManager tree = ObstacleTree(cell);
+		ObstacleTreeManager tree = Placed<ObstacleTreeManager>(ItemList.TREE1, 15, 8);
 		MapController map = MapController.sInstance;
-		GameObject cat = (GameObject)UnityEngine.Object.Instantiate(CatController.sInstance.characterPrefab);
-		cat.transform.parent = GameController.sInstance.m_Game.transform;
-		cat.transform.localPosition = CharacterStateBase.NormalizePosition(map.GetPositionByCoord(new Vector2Int(17, 10)));
-		EngineHost.Step(3);
+		// The island's cat walks free.
+		StepUntil(() => Character.GetCharaList().Exists(c => c != null && c.State == CharacterState.Walk));
 
 		// Without an ax the tap only tells what is missing.
 		PlayerController.SetItemCount(ItemList.AX, 0);
@@ -358,51 +211,11 @@ public class FarmTests : IDisposable
 		Assert.Equal(-1, map.GetMapGrid(cell).m_ObjectType);
 	}
 
-	private static void Set(object target, string name, object value)
-	{
-		target.GetType().GetField(name, FIELDS).SetValue(target, value);
-	}
-
-	/// <summary>The goddess statue with its counter, particles and camera point, as its prefab holds them.</summary>
-	private static RockStarGenerator GoddessStatue(Vector2Int coord)
-	{
-		RockStarGenerator statue = null;
-		PlaceObject(ItemList.GODDESSSTATUES, GameController.sInstance.m_Game, coord, 4, obj =>
-		{
-			Sprite(obj);
-			Tappable(obj, new Vector3(3f, 4f, 1f));
-			statue = obj.AddComponent<RockStarGenerator>();
-			Set(statue, "m_AnimateTarget", Part<Animation>(obj, "AnimateTarget").gameObject);
-			TextMeshHelper counter = Part<TextMeshHelper>(obj, "Counter");
-			counter.gameObject.AddComponent<Animation>();
-			Set(statue, "m_CounterHelper", counter);
-			Set(statue, "m_CounterMesh", counter.gameObject.AddComponent<TextMesh>());
-			Set(statue, "m_FieldCautionText", Prefab("StatueCautionText", typeof(FieldText)));
-			UIController.MakePlaceholder(statue);
-		});
-		return statue;
-	}
-
-	/// <summary>
-	/// The star rock's prefab as the host registers it, with what its art would give it: the rock is tapped on its
-	/// picture, its present (hidden until the rock is broken) on its own, and the present's icon is a sprite.
-	/// </summary>
-	private static void StarRockPrefab()
-	{
-		RockManager rock = ((GameObject)Resources.Load(ItemList.ROCKSTAR.ToString())).GetComponent<RockManager>();
-		Tappable(rock.gameObject, new Vector3(2f, 2f, 1f));
-		rock.m_LocalPresent.AddComponent<BoxCollider>();
-		rock.m_LocalPresent.SetActive(false);
-		rock.m_LocalItem.gameObject.AddComponent<exSprite>();
-	}
-
 	[Fact]
 	public void GoddessStatue_TenTapsCallAStarRock_WhichThePickaxeBreaksForItsPresent()
 	{
-		StartIsland();
-		StarRockPrefab();
-		RockStarGenerator statue = GoddessStatue(new Vector2Int(14, 8));
-		EngineHost.Step(2);
+		StartIsland(On(ItemList.GODDESSSTATUES, 14, 8));
+		RockStarGenerator statue = Placed<RockStarGenerator>(ItemList.GODDESSSTATUES, 14, 8);
 
 		// Ten taps in a row: the statue asks the server for the star rocks' table and one falls on a free cell.
 		for (int i = 0; i < 10; i++)
@@ -426,9 +239,7 @@ public class FarmTests : IDisposable
 		Assert.False(GameController.IsFirstStarRockExisting());
 		ItemList present = rock.m_RockStarItem;
 		int count = rock.m_RockStarItemCount;
-		// (The dialog's present icon is a sprite, as in its prefab.)
 		RockStarItemDialog dialog = UIController.GetDialog<RockStarItemDialog>("DialogRockStarItem");
-		Sprite(dialog.m_ItemSprite.gameObject);
 		Tap(rock.m_LocalPresent.transform);
 		Assert.Equal(count, PlayerController.GetCountInBox(present));
 		Assert.True(dialog.gameObject.activeSelf);
@@ -439,10 +250,8 @@ public class FarmTests : IDisposable
 	[Fact]
 	public void GoddessStatue_SlowTapsStartOver_AndNoSecondStarRockFallsBesideAnUnbrokenOne()
 	{
-		StartIsland(true);
-		StarRockPrefab();
-		RockStarGenerator statue = GoddessStatue(new Vector2Int(14, 8));
-		EngineHost.Step(2);
+		StartIsland(On(ItemList.GODDESSSTATUES, 14, 8));
+		RockStarGenerator statue = Placed<RockStarGenerator>(ItemList.GODDESSSTATUES, 14, 8);
 		GameObject rocks = GameController.sInstance.m_StarRockBox;
 
 		// Nine taps, then a pause of more than three seconds: the tenth tap counts as a first one.

@@ -48,73 +48,19 @@ public class IslandEditTests : IDisposable
 		}
 	}
 
-	/// <summary>A prefab (an asset, not in the scene) with the components.</summary>
-	private static GameObject Prefab(string name, params Type[] components)
-	{
-		GameObject prefab = Resources.Load<GameObject>("IslandEditTests/" + name);
-		foreach (Type component in components)
-		{
-			prefab.AddComponent(component);
-		}
-		return prefab;
-	}
-
-	private static bool IslandLoaded()
-	{
-		return UnityEngine.Object.FindObjectOfType<FriendIslandSwitch>() == null && GameController.sInstance != null && SaveDataManager.LoadFinishFlag;
-	}
-
 	/// <summary>
 	/// A device with its account and its save (the first island with the objects, every tutorial done) starts on
 	/// the island the way the island switch starts it.
 	/// </summary>
 	private static void StartIsland(params SaveDataModel_2.ObjectData[] objects)
 	{
-		EngineHost.Reset();
-		SaveDataManager.SetFriendSaveData(false);
-		PlayerController.m_UserId = 0;
-		// As a new process: the server's clock is asked again.
-		foreach (string name in new string[] { "server_time", "request_count" })
-		{
-			typeof(ServerStatusController).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
-		}
-		GameObject ui = new GameObject("UIRoot");
-		ui.AddComponent<DialogManager>();
-		ui.AddComponent<BackGroundAnimation>();
-		ui.AddComponent<UIController>();
-		GameObject network = new GameObject("Network");
-		network.SetActive(false);
-		network.AddComponent<Credentials>().m_hostType = Credentials.HostType.LOCAL;
-		network.AddComponent<HTTPRequest2>();
-		network.AddComponent<WebRequest>();
-		network.AddComponent<ApiRequester>();
-		network.AddComponent<Drarivan.Networking.HTTP>();
-		network.SetActive(true);
-		EngineHost.Step();
-		WebRequest.sInstance.CreateUserData();
-		StepUntil(() => WebRequest.sInstance.m_CreateFlag);
+		IslandSwitchScene.ForgetServerClock();
+		IslandSwitchScene.NewDevice();
 
-		SaveDataModel_2 save = new SaveDataModel_2();
-		save.m_firstIslandData.objects.AddRange(objects);
 		// A player past the tutorials.
-		foreach (Type type in typeof(TutorialBase).Assembly.GetTypes())
-		{
-			if (type.IsSubclassOf(typeof(TutorialBase)) && type.Name.StartsWith("Tutorial_"))
-			{
-				save.m_firstIslandData.tutorialEnd.Add(type.Name.Replace("Tutorial_", string.Empty));
-			}
-		}
-		SaveDataManager.WriteStringData(Drarivan.JSONSerializer.Serialize(save.m_commonData), new List<UserBackupIslandModel>
-		{
-			new UserBackupIslandModel { islandId = 1, data = Drarivan.JSONSerializer.Serialize(save.m_firstIslandData) },
-		});
-		PrefsAccessor.SetFirstActive(true);
-
-		EngineHost.LoadScene(Scenes.SWITCH_ISLAND);
-		StepUntil(IslandLoaded);
-		LoginBonusTests.CloseStartDialogs();
-		// The caution that rises from a spot of the island, as the scene's prefab holds it.
-		TouchController.sInstance.m_FieldCautionText = Prefab("FieldCautionText", typeof(FieldText));
+		SaveDataModel_2 save = IslandSwitchScene.PastTutorials();
+		save.m_firstIslandData.objects.AddRange(objects);
+		IslandSwitchScene.StartIsland(save);
 	}
 
 	private static Vector2 Screen(Camera camera, Vector3 world)
@@ -221,7 +167,7 @@ public class IslandEditTests : IDisposable
 		Assert.Equal(to, new Vector2Int(saved.x, saved.y));
 		Assert.True(saved.turn);
 		EngineHost.LoadScene(Scenes.SWITCH_ISLAND);
-		StepUntil(IslandLoaded);
+		StepUntil(IslandSwitchScene.IslandLoaded);
 		LoginBonusTests.CloseStartDialogs();
 		ObjectManager rebuilt = GameController.sInstance.ObjectList.Find(c => c != null && c.m_Item == ItemList.WHITEBENCH);
 		Assert.Equal(to, rebuilt.m_Coord);
@@ -336,35 +282,18 @@ public class IslandEditTests : IDisposable
 		ServerStatusController.SetServerTime((int)now + seconds);
 	}
 
-	/// <summary>
-	/// The signboard of the first land's back side (signboard 0), as the island scene holds it: a tappable board
-	/// over its manager, whose gate cats are the island's cats.
-	/// </summary>
-	private static ExtendFieldManager Signboard(Vector2Int coord)
+	/// <summary>The signboard of the first land's back side (signboard 0), as the island scene holds it.</summary>
+	private static ExtendFieldManager Signboard()
 	{
-		GameObject board = new GameObject("Kanban0");
-		board.transform.parent = GameController.sInstance.m_Game.transform;
-		Vector3 point = MapController.sInstance.GetMapGrid(coord).m_MapPoint;
-		board.transform.localPosition = new Vector3(point.x, point.y, point.y - 5f);
-		board.AddComponent<BoxCollider>().size = new Vector3(2f, 2f, 1f);
-		GameObject managerObject = new GameObject("Signboard");
-		managerObject.SetActive(false);
-		managerObject.transform.parent = board.transform;
-		managerObject.transform.localPosition = Vector3.zero;
-		ExtendFieldManager manager = managerObject.AddComponent<ExtendFieldManager>();
-		manager.m_SignboardId = 0;
-		manager.m_ExtendCharacter = CatController.sInstance.characterPrefab;
-		manager.m_ExtendParticle = Prefab("ExtendParticle");
-		manager.m_TurnPoint = board.transform;
-		managerObject.SetActive(true);
-		return manager;
+		ExtendFieldManager[] kanbans = (ExtendFieldManager[])typeof(FirstMapManager).GetField("m_KanbanList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(MapController.sInstance.GetFirstMapManager());
+		return kanbans[0];
 	}
 
 	[Fact]
 	public void Signboard_BelowItsLevelOrWithoutTheCoins_StartsNoExtension()
 	{
 		StartIsland();
-		ExtendFieldManager signboard = Signboard(new Vector2Int(10, 6));
+		ExtendFieldManager signboard = Signboard();
 		EngineHost.Step();
 
 		// Below level 10 the board only tells the level.
@@ -393,7 +322,7 @@ public class IslandEditTests : IDisposable
 		StartIsland();
 		PlayerController.SetLevel(10);
 		PlayerController.SetMoney(5000);
-		ExtendFieldManager signboard = Signboard(new Vector2Int(10, 6));
+		ExtendFieldManager signboard = Signboard();
 		EngineHost.Step();
 		MapController map = MapController.sInstance;
 		Vector2Int land = new Vector2Int(8, 5);
