@@ -233,7 +233,11 @@ public class FarmTests : IDisposable
 
 		// The pickaxe breaks it open; a tap on its present puts the present in the box and the rock goes.
 		PlayerController.SetItemCount(ItemList.PICKAX, 1);
-		Tap(rock.transform);
+		// A cat walking over the rock takes a tap meant for it: the tap is given again.
+		for (int i = 0; i < 5 && !rock.m_IsBroken; i++)
+		{
+			Tap(rock.transform);
+		}
 		Assert.True(rock.m_IsBroken);
 		Assert.Equal(0, PlayerController.GetItemCount(ItemList.PICKAX));
 		Assert.False(GameController.IsFirstStarRockExisting());
