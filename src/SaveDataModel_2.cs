@@ -132,7 +132,7 @@ public class SaveDataModel_2
 		public FieldData field = new FieldData();
 		public MapData map = new MapData();
 		public DrarivanModel drarivan = new DrarivanModel();
-		/// <summary>The island's cats' names, in the order the cats were made (CatController.GetCatNames).</summary>
+		/// <summary>The island's cats' names, in the order the cats were made (GameController.SaveAll writes them, CreateFreeCat gives them back).</summary>
 		public DrarivanNameModel drarivanName = new DrarivanNameModel();
 		/// <summary>
 		/// The tutorials finished on this island.
