@@ -259,6 +259,7 @@ namespace Host
 			AddTutorialAnimes(prefabs);
 			AddLevelUpDialog(prefabs);
 			AddFacilityPopup(ui, prefabs);
+			AddFacilityEnhanceDetailDialog(prefabs);
 			AddExchangeDialog(prefabs);
 			AddConfigDialog(prefabs);
 			AddAddRubyDialog(prefabs);
@@ -764,6 +765,10 @@ namespace Host
 			controller.m_FishingPoint = point;
 			// A new island's fishing place is broken until it is mended (FishingController.UnlockFishing).
 			pointObject.SetActive(false);
+			// The bait factory beside it (FishingController.GetBaitFactory), a processing facility with its id.
+			GameObject baitFactory = Child(pointObject, ItemList.FISHBAITFACTORY.ToString(), new Vector3(1.5f, 1f, 0f));
+			baitFactory.AddComponent<BoxCollider>();
+			baitFactory.AddComponent<ProcessingFacilityManager>().m_ProcessingFacilityId = (int)FACILITY_ID.FISHBAITFACTORY;
 
 			GameObject broken = Child(locater, "BrokenFishingPoint", Vector3.zero);
 			broken.AddComponent<BoxCollider>();
@@ -786,6 +791,8 @@ namespace Host
 			DialogFisheryBoatBroken brokenDialog = broken.AddComponent<DialogFisheryBoatBroken>();
 			AddIcon(Child(broken, "BoatSprite", Vector3.zero));
 			AddIcon(Child(Child(broken, "Hint", Vector3.zero), "Sprite", Vector3.zero));
+			// Its price, what the repair takes: the repair time (SetTimer's Info/Time/CounterFont).
+			Set(brokenDialog, "m_Price", AddPopupText(Child(Child(broken, "Info", Vector3.zero), "Time", Vector3.zero), "CounterFont"));
 			UIController.MakePlaceholder(brokenDialog);
 			EngineHost.RegisterPrefab("Dialog/DialogFisheryBoatBroken", broken);
 
@@ -1402,13 +1409,27 @@ namespace Host
 		/// </summary>
 		private static void AddFacilityPopup(GameObject ui, GameObject prefabs)
 		{
-			Child(ui, "Shutter", Vector3.zero).AddComponent<ShutterParentManager>();
+			GameObject shutter = Child(ui, "Shutter", Vector3.zero);
+			shutter.AddComponent<ShutterParentManager>();
+			// The item shutter itself (ShutterNormalManager), which a menu item's choice and its second tap set: its
+			// shelf prefab holds three slots, each an item's picture (on its slot) and count.
+			GameObject shelf = Child(prefabs, "ShutterShelf", Vector3.zero);
+			ShutterShelf.Item[] slots = new ShutterShelf.Item[3];
+			for (int i = 0; i < slots.Length; i++)
+			{
+				GameObject slot = Child(shelf, "Slot" + i, new Vector3(-150f + 150f * i, 0f, 0f));
+				slots[i] = new ShutterShelf.Item();
+				slots[i].sprite = AtlasSprite(Child(slot, "Sprite", Vector3.zero));
+				slots[i].counter = AddPopupText(slot, "Count");
+			}
+			Set(shelf.AddComponent<ShutterShelf>(), "m_items", slots);
+			Set(shutter.AddComponent<ShutterNormalManager>(), "m_ShelfPrefab", shelf.GetComponent<ShutterShelf>());
 			GameObject template = Child(prefabs, "FacilityPopUpEnhance", Vector3.zero);
 			ProcessingFacilityUI popup = template.AddComponent<ProcessingFacilityUI>();
 			popup.m_MenuItemButton = new GameObject[8];
 			for (int i = 0; i < popup.m_MenuItemButton.Length; i++)
 			{
-				GameObject button = AddPopupButton(template, "MenuItem" + i, new Vector3(-200f + 130f * (i % 4), 300f - 160f * (i / 4), 0f));
+				GameObject button = AddPopupButton(template, "Button_" + i, new Vector3(-200f + 130f * (i % 4), 300f - 160f * (i / 4), 0f));
 				button.AddComponent<exSpriteBorder>();
 				button.AddComponent<Animation>();
 				button.AddComponent<FacilityButton>();
@@ -1482,6 +1503,27 @@ namespace Host
 			UIController.MakePlaceholder(popup.m_ReserveAnimation);
 			template.SetActive(false);
 			EngineHost.RegisterPrefab("Dialog/FacilityPopUpEnhance", template);
+		}
+
+		/// <summary>
+		/// A facility's enhance dialog (Resources/Dialog/DialogFacilityEnhanceDetail): the facility's name and, where
+		/// the facility enhance tutorial finds them (Dialog/Dialog/SelectContents/SubContents), a button for each
+		/// ability, named after it, with its cost text.
+		/// </summary>
+		private static void AddFacilityEnhanceDetailDialog(GameObject prefabs)
+		{
+			GameObject template = Child(prefabs, "DialogFacilityEnhanceDetail", Vector3.zero);
+			FacilityEnhanceDetailDialog dialog = template.AddComponent<FacilityEnhanceDetailDialog>();
+			dialog.m_NameText = AddPopupText(template, "NameText");
+			GameObject abilities = Child(Child(Child(Child(template, "Dialog", Vector3.zero), "Dialog", Vector3.zero), "SelectContents", Vector3.zero), "SubContents", Vector3.zero);
+			foreach (FacilityEnhanceUtil.ABILITY ability in Enum.GetValues(typeof(FacilityEnhanceUtil.ABILITY)))
+			{
+				GameObject button = AddDialogButton(template, ability.ToString(), new Vector3(-300f + 300f * (int)ability, 0f, -1f));
+				button.transform.parent = abilities.transform;
+				AddPopupText(button, "Cost");
+			}
+			UIController.MakePlaceholder(dialog);
+			EngineHost.RegisterPrefab("Dialog/DialogFacilityEnhanceDetail", template);
 		}
 
 		/// <summary>A button of the facility popup (its size in the UI's pixels), which calls the popup back.</summary>

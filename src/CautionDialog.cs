@@ -4,10 +4,10 @@ using UnityEngine;
 
 /// <summary>
 /// Tells the player what is missing: money, premium currency, items, event currency or room.
-/// The amounts come as named values ("LostMoney", "LostRuby", "ItemId" and "NeedCount", "EventID"
-/// and "LostEventCurrency", "FacilityId"). Its buttons lead on: to the coin shop, to the premium
-/// currency store, or to buying the missing items with premium currency when a receiver for them
-/// is given.
+/// The amounts come as named values ("LostMoney", "LostRuby", "ItemId" and "NeedCount", a facility's
+/// "Item_&lt;i&gt;" and "ShortageCountItem_&lt;i&gt;", "EventID" and "LostEventCurrency", "FacilityId"). Its
+/// buttons lead on: to the coin shop, to the premium currency store, or to buying the missing items
+/// with premium currency when a receiver for them is given.
 /// </summary>
 public class CautionDialog : DialogBase
 {
@@ -47,9 +47,19 @@ public class CautionDialog : DialogBase
 			m_MessageText.SetText(string.Format(GameString.GetString("CAUTION_SHORTAGE_RUBY", false, true), Util.Number2StringComma(_Get("LostRuby"))));
 			break;
 		case CautionType.SHORTAGE_ITEM:
-		case CautionType.SHORTAGE_FACILITY_ITEM:
 			m_MessageText.SetText(string.Format(GameString.GetString("CAUTION_SHORTAGE_ITEM", false, true), GameString.GetString(((ItemList)_Get("ItemId")).ToString()), _Get("NeedCount")));
 			break;
+		case CautionType.SHORTAGE_FACILITY_ITEM:
+		{
+			// A facility's short materials come as "Item_<i>" and "ShortageCountItem_<i>", one line each.
+			List<string> lines = new List<string>();
+			for (int i = 0; m_Param.ContainsKey("Item_" + i); i++)
+			{
+				lines.Add(string.Format(GameString.GetString("CAUTION_SHORTAGE_ITEM", false, true), GameString.GetString(((ItemList)_Get("Item_" + i)).ToString()), _Get("ShortageCountItem_" + i)));
+			}
+			m_MessageText.SetText(string.Join("\n", lines.ToArray()));
+			break;
+		}
 		case CautionType.SHORTAGE_EVENT_CURRENCY:
 		{
 			ItemList item = ItemList.NONE;

@@ -56,6 +56,7 @@ public class DialogFisheryBoatBroken : DialogBase {
             ItemIconSprite hintSprite = this.transform.FindChild("Hint/Sprite").GetComponent<ItemIconSprite>();
             hintSprite.SetSprite(usingBoat, null);
             hintSprite.SetColor(new UnityEngine.Color32(255, 255, 255, 255));
+            this.SetTimer(usingBoat);
         }
     }
     private void SetTimer(ItemList item) {

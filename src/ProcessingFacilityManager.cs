@@ -276,6 +276,11 @@ public class ProcessingFacilityManager : MonoBehaviour
 			m_WaitTime = m_WaitTimeList[0];
 			m_DeltaTime = 0;
 		}
+		// An open popup of this facility shows the new reservation.
+		if (ProcessingFacilityUI.isActive() && ProcessingFacilityUI.sInstance.m_FacilityManager == this)
+		{
+			ProcessingFacilityUI.sInstance.SetReserveSpace(m_WaitItemList, false);
+		}
 		return true;
 	}
 
@@ -419,6 +424,11 @@ public class ProcessingFacilityManager : MonoBehaviour
 				PlayerController.AddExperience(param.ExperiencePoint);
 			}
 			return;
+		}
+		if (IsBaitFactory())
+		{
+			Tutorial_FishingCreateBait.OnTapBaitFactory();
+			Tutorial_FishingLostBait.OnTapBaitFactory();
 		}
 		ProcessingFacilityUI ui = ProcessingFacilityUI.sInstance;
 		if (ui != null)
