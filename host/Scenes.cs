@@ -247,7 +247,7 @@ namespace Host
 			// The rod box's dialog, under the name the fishing tutorials find it by (no class is named after it).
 			GameObject rodDialog = Child(ui, FishingRodDialog.DIALOG_NAME, Vector3.zero);
 			rodDialog.SetActive(false);
-			rodDialog.AddComponent<FishingRodDialog>();
+			AddFishingRodDialogParts(rodDialog.AddComponent<FishingRodDialog>());
 			AddFishingFightUI(ui);
 			AddLvUpFishingDialog(prefabs);
 			AddShopDialog(prefabs);
@@ -1503,6 +1503,31 @@ namespace Host
 			UIController.MakePlaceholder(popup.m_ReserveAnimation);
 			template.SetActive(false);
 			EngineHost.RegisterPrefab("Dialog/FacilityPopUpEnhance", template);
+		}
+
+		/// <summary>
+		/// The rod box dialog's parts, where the fishing tutorials find them: the rod list (Menu/FrontPage, whose rods are
+		/// copies of its rod button, calling the dialog back, 1.2 of its units apart), the chosen rod's panel (Info: its
+		/// casts, repair time, equip and repair buttons) and the close button.
+		/// </summary>
+		private static void AddFishingRodDialogParts(FishingRodDialog dialog)
+		{
+			GameObject root = dialog.gameObject;
+			dialog.m_Menu = new FishingRodDialog.MenuParts();
+			dialog.m_Menu.m_FrontPage = Child(Child(root, "Menu", new Vector3(-250f, 150f, -1f)), "FrontPage", Vector3.zero).transform;
+			dialog.m_Menu.m_FrontPage.localScale = new Vector3(100f, 100f, 1f);
+			GameObject rodButton = AddDialogButton(root, "RodButton", Vector3.zero);
+			rodButton.GetComponent<BoxCollider>().size = new Vector3(2f, 1f, 0.01f);
+			dialog.m_RodButtonPrefab = rodButton.GetComponent<ButtonManager>();
+			GameObject info = Child(root, "Info", new Vector3(200f, 0f, -1f));
+			dialog.m_Info = new FishingRodDialog.InfoParts();
+			dialog.m_Info.m_CountText = AddPopupText(info, "CountText");
+			dialog.m_Info.m_TimeText = AddPopupText(info, "TimeText");
+			dialog.m_Info.m_EquipButton = AddDialogButton(info, "EquipButton", new Vector3(0f, -150f, -1f));
+			dialog.m_Info.m_RepairButton = AddDialogButton(info, "RepairButton", new Vector3(0f, -250f, -1f));
+			dialog.m_Info.m_EquipButton.GetComponent<ButtonManager>().CallBackClass = root;
+			dialog.m_Info.m_RepairButton.GetComponent<ButtonManager>().CallBackClass = root;
+			AddDialogButton(root, "CloseButton", new Vector3(450f, 250f, -1f));
 		}
 
 		/// <summary>

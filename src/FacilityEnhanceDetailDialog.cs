@@ -112,7 +112,8 @@ public class FacilityEnhanceDetailDialog : DialogBase
 				return;
 			}
 		}
-		PlayerController.AddMoney(-coin, true, "FacilityEnhance");
+		PlayerController.AddMoney(-coin, false, "FacilityEnhance");
+		PlayerController.AddDummyMoney(-coin, true);
 		if (catCoin > 0)
 		{
 			PlayerController.SubCatCoin(catCoin, "FacilityEnhance");

@@ -1,10 +1,10 @@
 // Part of the game-server stand-in (stubs/GameServer): the events (stack A: /scoreevent/addpoint,
-// /itemgetcountevent/seteventparam, /ordercountevent/seteventparam, /event/jalrizocoincampaignstatus,
+// /itemgetcountevent/seteventparam, /ordercountevent/seteventparam, /fishing/seteventparam, /event/jalrizocoincampaignstatus,
 // /user-event-upgrade/start, /user-event-upgrade/complete, /evolveevent/hasevolved). Which events run and what they
 // ask for come from the master parameters (data/parameter.json, as /parameter/get sends them to the client:
 // SCORE_EVENT_INFO_LIST, SCORE_EVENT_INFO_POINT_LIST, ITEM_GET_COUNT_EVENT_LIST, ORDER_COUNT_EVENT_LIST, upgradeEvent);
 // the presents of each event's goals and the points at which a score event's reward evolves come from the server's
-// own table (data/eventpresents.json: goals by "<item|order|score>_<event id>", each {count, item, itemCount}).
+// own table (data/eventpresents.json: goals by "<item|order|score|fishing>_<event id>", each {count, item, itemCount}).
 using System;
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
@@ -18,6 +18,7 @@ namespace GameServer
 			h["/scoreevent/addpoint"] = AddPoint;
 			h["/itemgetcountevent/seteventparam"] = ItemGetCounts;
 			h["/ordercountevent/seteventparam"] = OrderCounts;
+			h["/fishing/seteventparam"] = FishingEventParam;
 			h["/event/jalrizocoincampaignstatus"] = CampaignStatus;
 			h["/user-event-upgrade/start"] = StartUpgrade;
 			h["/user-event-upgrade/complete"] = CompleteUpgrade;
@@ -182,6 +183,22 @@ namespace GameServer
 			}
 			JsonObject model = new JsonObject();
 			model["countedEventList"] = list;
+			return model;
+		}
+
+		/// <summary>
+		/// The player's record in a fishing campaign (version; length: the longest fish in cm; count: the fish caught): the
+		/// presents of the goals its length has newly reached ("fishing_<version>") go into the present box.
+		/// FishingEventModel: the running campaign's version and how many of its presents the player has got.
+		/// </summary>
+		static JsonNode FishingEventParam(Request req)
+		{
+			UserState u = req.RequireUser();
+			string key = "fishing_" + req.GetInt("version");
+			GiveGoalPresents(req, u, key, req.GetInt("length"));
+			JsonObject model = new JsonObject();
+			model["versionId"] = (int)req.server.Master("parameter")["FISHING_EVENT_VERSION"];
+			model["alreadyGotPresentNum"] = u.eventGoalsGot[key];
 			return model;
 		}
 
