@@ -766,7 +766,7 @@ namespace Host
 			// A new island's fishing place is broken until it is mended (FishingController.UnlockFishing).
 			pointObject.SetActive(false);
 			// The bait factory beside it (FishingController.GetBaitFactory), a processing facility with its id.
-			GameObject baitFactory = Child(pointObject, ItemList.FISHBAITFACTORY.ToString(), new Vector3(1.5f, 1f, 0f));
+			GameObject baitFactory = Child(pointObject, ItemList.FISHBAITFACTORY.ToString(), new Vector3(3f, 1f, 0f));
 			baitFactory.AddComponent<BoxCollider>();
 			baitFactory.AddComponent<ProcessingFacilityManager>().m_ProcessingFacilityId = (int)FACILITY_ID.FISHBAITFACTORY;
 
