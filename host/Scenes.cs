@@ -1095,6 +1095,16 @@ namespace Host
 					}
 				}
 			}
+			if (deco != null && deco.GetType().GetField("param1") != null)
+			{
+				// A trampoline's prefab sets its spring (param1 to param6): the pull down in the air, the spring under the
+				// rest height, the push back up, and how far and how much it squashes; without them a bounce never ends.
+				float[] spring = new float[] { -20f, -400f, 60f, -1f, 0.3f, 0.5f };
+				for (int i = 0; i < spring.Length; i++)
+				{
+					Set(deco, "param" + (i + 1), spring[i]);
+				}
+			}
 			if (deco is WhiteBench)
 			{
 				// The white bench's prefab sets the state its cats sit in (its own, not the plain bench's).
@@ -1106,14 +1116,16 @@ namespace Host
 
 		/// <summary>
 		/// A decoration's points the prefab leaves empty, in one rule, where its serialized lists are all lists of points,
-		/// times or sounds (a list of routes or parts can't be made up): its entry points are the middles of its cell's four edges, where
-		/// the cats walk past (as a trampoline's are), at their depth; each other list of points (where a cat sits, lies,
-		/// jumps) has as many, half-way in to the middle and just in front of it, each list of times as many, and each
-		/// list of sounds the common tap.
+		/// times or sounds (a list of routes or parts can't be made up): its entry points are the middles of the four cells
+		/// beside its cell's edges (the object stands on its cell's lower corner), where the walking cats step, at their
+		/// depth; each other list of points (where a cat sits, lies, jumps) has as many, half-way in to the cell's middle
+		/// (its edges' middles) and just in front of it, each list of times as many, and each list of sounds the common
+		/// tap. A cat that has used it leaves on an entry point: it waits ten seconds (extraUseInterval; the stepping
+		/// stones and hurdles keep a cat off themselves as long) before it takes a decoration again, not at once.
 		/// </summary>
 		private static void FillEntryPoints(DecopartsManager deco)
 		{
-			Vector3[] entries = new Vector3[] { new Vector3(1f, -0.5f, -0.5f), new Vector3(-1f, -0.5f, -0.5f), new Vector3(1f, 0.5f, 0.5f), new Vector3(-1f, 0.5f, 0.5f) };
+			Vector3[] entries = new Vector3[] { new Vector3(2f, 0f, 0f), new Vector3(-2f, 0f, 0f), new Vector3(2f, 2f, 2f), new Vector3(-2f, 2f, 2f) };
 			List<FieldInfo> fields = new List<FieldInfo>();
 			for (Type type = deco.GetType(); type != typeof(DecopartsManager); type = type.BaseType)
 			{
@@ -1130,6 +1142,7 @@ namespace Host
 			{
 				return;
 			}
+			deco.extraUseInterval = 10;
 			foreach (FieldInfo field in fields)
 			{
 				System.Collections.ICollection points = field.GetValue(deco) as System.Collections.ICollection;
@@ -1140,7 +1153,7 @@ namespace Host
 				if (field.FieldType == typeof(Vector3[]))
 				{
 					bool entry = field.Name.IndexOf("entry", StringComparison.OrdinalIgnoreCase) >= 0;
-					field.SetValue(deco, entries.Select(e => entry ? e : new Vector3(e.x * 0.5f, e.y * 0.5f, -0.1f)).ToArray());
+					field.SetValue(deco, entries.Select(e => entry ? e : new Vector3(e.x * 0.5f, (e.y + 1f) * 0.5f, -0.1f)).ToArray());
 				}
 				else if (field.FieldType == typeof(float[]))
 				{
