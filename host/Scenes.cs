@@ -354,6 +354,7 @@ namespace Host
 			}
 			FishingController fishingController = GetComponent<FishingController>(scene);
 			AddFishingPlace(game.m_Game, prefabs, fishingController, baitPopup);
+			AddIslandPopups(ui, prefabs, GetComponent<TouchController>(scene));
 			parts.AddRange(AddFisheryHarbour(GetComponent<FisheryController>(scene), prefabs));
 			parts.Add(fishingController.m_FishingPoint);
 			parts.Add(fishingController.m_BrokenFishingPoint);
@@ -870,6 +871,26 @@ namespace Host
 			SetBase(popup, "m_ArrowBack", Child(popupObject, "ArrowBack", new Vector3(-200f, 0f, 0f)).AddComponent<exSprite>());
 			SetBase(popup, "m_ArrowNext", Child(popupObject, "ArrowNext", new Vector3(200f, 0f, 0f)).AddComponent<exSprite>());
 			return popup;
+		}
+
+		/// <summary>
+		/// The popups over the island's objects that a tap opens (TouchController's): the items' popup, a bean popup of
+		/// the bait popup's item buttons, and the fruit tree's, whose one button is its watering can.
+		/// </summary>
+		private static void AddIslandPopups(GameObject ui, GameObject prefabs, TouchController touch)
+		{
+			GameObject popupObject = Child(ui, "IslandItemPopup", new Vector3(0f, 0f, -10f));
+			popupObject.AddComponent<Animation>();
+			touch.m_ItemPopup = popupObject.AddComponent<IslandItemPopup>();
+			SetBase(touch.m_ItemPopup, "m_BeanPopupItemPrefab", prefabs.transform.Find("BeanPopupItem").GetComponent<BeanPopupItem>());
+			SetBase(touch.m_ItemPopup, "m_BeanPopupItemBox", Child(popupObject, "ItemBox", Vector3.zero).transform);
+			SetBase(touch.m_ItemPopup, "m_Background", Child(popupObject, "Background", new Vector3(0f, 0f, 1f)).AddComponent<exSprite>());
+			SetBase(touch.m_ItemPopup, "m_ArrowBack", Child(popupObject, "ArrowBack", new Vector3(-200f, 0f, 0f)).AddComponent<exSprite>());
+			SetBase(touch.m_ItemPopup, "m_ArrowNext", Child(popupObject, "ArrowNext", new Vector3(200f, 0f, 0f)).AddComponent<exSprite>());
+			GameObject treePopup = Child(ui, "TreePopup", new Vector3(0f, 0f, -10f));
+			treePopup.SetActive(false);
+			AddPopupButton(treePopup, "WateringCan", new Vector3(-137f, 130f, -1f));
+			touch.m_TreePopup = treePopup.AddComponent<TreePopup>();
 		}
 
 		/// <summary>A fish as its prefab holds it: its movers, its shadow (a skinned picture with bones), body, name plate and ripple.</summary>

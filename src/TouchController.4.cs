@@ -445,7 +445,7 @@ public partial class TouchController : MonoBehaviour
 		TutorialController.OnGoCat(type);
 	}
 
-	/// <summary>A tree or a rock of the island is cleared with the axe or the pickaxe, which it uses up.</summary>
+	/// <summary>A tree or a rock of the island is cleared with the axe or the pickaxe chosen in its popup, which it uses up.</summary>
 	private bool _TapObstacle(GameObject hitObj)
 	{
 		ObstacleTreeManager tree = hitObj.GetComponent<ObstacleTreeManager>();
@@ -472,14 +472,22 @@ public partial class TouchController : MonoBehaviour
 		{
 			return true;
 		}
+		// The tool is used from the object's popup.
+		m_ItemPopup.Open(tree != null ? Tutorial.PopupType.AX : Tutorial.PopupType.PICKAXE, hitObj, new List<ItemList> { tool }, item => _UseTool(hitObj, tool, count, tree != null ? "TREEDESTROY" : "ROCK"));
+		return true;
+	}
+
+	/// <summary>The axe or pickaxe chosen in the popup: count of them are used up and a cat goes (goCat); false when too few are held.</summary>
+	private bool _UseTool(GameObject hitObj, ItemList tool, int count, string goCat)
+	{
 		if (PlayerController.GetItemCount(tool) < count)
 		{
 			CreateFieldCaution(hitObj.transform, GameString.GetString(ItemNameCache.ToStringCache(tool), false, true), Color.black, count);
-			return true;
+			return false;
 		}
 		PlayerController.AddItemCount(tool, -count);
 		m_GoCatTarget = hitObj;
-		GoCat(tree != null ? "TREEDESTROY" : "ROCK");
+		GoCat(goCat);
 		return true;
 	}
 

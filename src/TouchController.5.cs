@@ -1,16 +1,20 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Sowing by a tap (TouchController.4.cs _Tap): an empty field is sown with the crop sown last
-/// (at first the first crop the player's level unlocks) for its coin price, an empty flower bed
-/// with a seed the player holds, and a young tree waiting for water starts to grow; a free cat then
-/// tends what grows (CharacterState Farming / FlowerBedGrow; a tree sends its own).
+/// Sowing by a tap (TouchController.4.cs _Tap) goes through the tapped object's popup: an empty field's popup offers
+/// the crops the player's level unlocks (sown for their coin price), an empty flower bed's the seeds held, and a
+/// young tree waiting for water its watering can; a free cat then tends what grows (CharacterState Farming /
+/// FlowerBedGrow; a tree sends its own).
 /// </summary>
 public partial class TouchController : MonoBehaviour
 {
-	private static ItemList s_LastSowCrop = ItemList.NONE;
+	/// <summary>The popup of the items used on an island object (crops, seeds, axe, pickaxe).</summary>
+	public IslandItemPopup m_ItemPopup;
+	/// <summary>The popup of a fruit tree's watering can.</summary>
+	public TreePopup m_TreePopup;
 
-	/// <summary>Sows what was tapped; false when it is nothing to sow.</summary>
+	/// <summary>Opens the popup of what was tapped to sow it; false when it is nothing to sow.</summary>
 	private bool _TapToSow(GameObject hitObj)
 	{
 		// A touch that began on a ripe harvest (m_MoveUIFlag) reaps; it sows nothing where it reaped.
@@ -21,57 +25,73 @@ public partial class TouchController : MonoBehaviour
 		FieldManager field = hitObj.GetComponent<FieldManager>();
 		if (field != null && field.m_State == FieldManager.FieldState.NONE)
 		{
-			ItemList crop = _GetSowItem(ShopType.CROP, s_LastSowCrop, false);
-			int price = crop == ItemList.NONE ? 0 : Mathf.Max(GameController.GetCoinPrice(crop), 0);
-			if (crop == ItemList.NONE || !PlayerController.HasMoney(-price))
+			List<ItemList> crops = _GetSowItems(ShopType.CROP, false);
+			if (crops.Count > 0)
 			{
-				return true;
+				m_ItemPopup.Open(Tutorial.PopupType.HARVEST, hitObj, crops, crop => _SowField(field, crop));
 			}
-			PlayerController.AddMoney(-price, true, "Sow");
-			field.SetGrowStart(crop);
-			s_LastSowCrop = crop;
-			_SendFreeCat(field.transform.localPosition, CharacterState.Farming, crop);
 			return true;
 		}
 		FlowerBedManager bed = hitObj.GetComponent<FlowerBedManager>();
 		if (bed != null && bed.m_GrowState == FlowerBedManager.GrowState.NONE)
 		{
-			ItemList seed = _GetSowItem(ShopType.FLOWERSEED, ItemList.NONE, true);
-			if (seed != ItemList.NONE && bed.SetGrowStart(seed))
+			List<ItemList> seeds = _GetSowItems(ShopType.FLOWERSEED, true);
+			if (seeds.Count > 0)
 			{
-				_SendFreeCat(bed.transform.localPosition, CharacterState.FlowerBedGrow, seed);
+				m_ItemPopup.Open(Tutorial.PopupType.FLOWERBED, hitObj, seeds, seed => _SowFlowerBed(bed, seed));
 			}
 			return true;
 		}
 		TreeManager tree = hitObj.GetComponent<TreeManager>();
 		if (tree != null && tree.m_State == TreeManager.TreeState.WAIT)
 		{
-			tree.SetGrowStart();
+			if (!tree.LockedPopUp)
+			{
+				m_TreePopup.Open(tree);
+			}
 			return true;
 		}
 		return false;
 	}
 
-	/// <summary>The item of the kind to sow: last if it is still unlocked, else the first unlocked (held, if held is asked).</summary>
-	private static ItemList _GetSowItem(ShopType type, ItemList last, bool held)
+	/// <summary>Sows the crop chosen in the field's popup, for its coin price; false when it can't be paid or sown.</summary>
+	private static bool _SowField(FieldManager field, ItemList crop)
 	{
-		ItemList found = ItemList.NONE;
+		int price = Mathf.Max(GameController.GetCoinPrice(crop), 0);
+		if (field == null || field.m_State != FieldManager.FieldState.NONE || !PlayerController.HasMoney(-price))
+		{
+			return false;
+		}
+		PlayerController.AddMoney(-price, true, "Sow");
+		field.SetGrowStart(crop);
+		_SendFreeCat(field.transform.localPosition, CharacterState.Farming, crop);
+		return true;
+	}
+
+	/// <summary>Sows the seed chosen in the flower bed's popup; false when it can't be sown.</summary>
+	private static bool _SowFlowerBed(FlowerBedManager bed, ItemList seed)
+	{
+		if (bed == null || !bed.SetGrowStart(seed))
+		{
+			return false;
+		}
+		_SendFreeCat(bed.transform.localPosition, CharacterState.FlowerBedGrow, seed);
+		return true;
+	}
+
+	/// <summary>The items of the kind the player's level unlocks (those held, if held is asked), in the item table's order.</summary>
+	private static List<ItemList> _GetSowItems(ShopType type, bool held)
+	{
+		List<ItemList> items = new List<ItemList>();
 		foreach (ItemListParam.InnerClass param in GameController.sInstance.m_ItemList.Param)
 		{
 			if (param == null || param.ShopType != type || param.UnLockLevel > PlayerController.GetLevel() || (held && PlayerController.GetItemCount(param.ObjectName) <= 0))
 			{
 				continue;
 			}
-			if (param.ObjectName == last)
-			{
-				return last;
-			}
-			if (found == ItemList.NONE)
-			{
-				found = param.ObjectName;
-			}
+			items.Add(param.ObjectName);
 		}
-		return found;
+		return items;
 	}
 
 	private static void _SendFreeCat(Vector3 position, CharacterState state, ItemList item)

@@ -103,6 +103,18 @@ public class FarmTests : IDisposable
 		EngineHost.Step(3);
 	}
 
+	/// <summary>Taps the item of the popup open over the island.</summary>
+	private static void TapPopupItem(string name)
+	{
+		IslandSwitchScene.TapUI(Array.Find(UIController.sInstance.GetComponentsInChildren<Transform>(), t => t.name == name));
+		EngineHost.Step(3);
+	}
+
+	private static bool Offered(string name)
+	{
+		return Array.Exists(UIController.sInstance.GetComponentsInChildren<Transform>(), t => t.name == name);
+	}
+
 	[Fact]
 	public void FruitTree_GrowsInItsTime_AndItsTappedFruitsGoToThePlayer()
 	{
@@ -136,15 +148,20 @@ public class FarmTests : IDisposable
 	}
 
 	[Fact]
-	public void EmptyField_Tapped_IsSownWithTheFirstCropOfTheLevel_AndTheSaveOnQuitKeepsIt()
+	public void EmptyField_Tapped_OffersTheCropsOfTheLevel_AndIsSownWithTheOneChosen_WhichTheSaveOnQuitKeeps()
 	{
-		StartIsland(On(ItemList.FIELD, 12, 3));
+		StartIsland(2, "", new ItemList[0], On(ItemList.FIELD, 12, 3));
 		FieldManager field = Placed<FieldManager>(ItemList.FIELD, 12, 3);
 
+		// Level 2 unlocks wheat and corn, not yet carrots.
 		Tap(field.transform);
+		Assert.True(Offered("WHEAT"));
+		Assert.False(Offered("CARROT"));
+		TapPopupItem("CORN");
 		Assert.Equal(FieldManager.FieldState.Grow, field.m_State);
-		Assert.Equal(ItemList.WHEAT, field.m_GrowItem);
-		Assert.Contains(field, FieldManager.GetGrowingField(ItemList.WHEAT));
+		Assert.Equal(ItemList.CORN, field.m_GrowItem);
+		Assert.Contains(field, FieldManager.GetGrowingField(ItemList.CORN));
+		Assert.False(Offered("CORN"));
 		// The engine's quit message saves the island.
 		EngineHost.Quit();
 		SaveDataModel_2.ObjectData saved = SaveDataManager.GetSaveData().m_firstIslandData.objects.Find(o => o.item == (int)ItemList.FIELD);
@@ -198,12 +215,13 @@ public class FarmTests : IDisposable
 		// Without an ax the tap only tells what is missing.
 		PlayerController.SetItemCount(ItemList.AX, 0);
 		Tap(tree.transform);
+		TapPopupItem("AX");
 		Assert.Equal((int)ItemList.TREE1, map.GetMapGrid(cell).m_ObjectType);
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<FieldText>());
 
 		// With one, the ax is used up, a free cat goes to chop the tree and it falls: its cell is free again.
 		PlayerController.SetItemCount(ItemList.AX, 1);
-		Tap(tree.transform);
+		TapPopupItem("AX");
 		Assert.Equal(0, PlayerController.GetItemCount(ItemList.AX));
 		Assert.Contains(Character.GetCharaList(), c => c.State == CharacterState.TreeDestroy);
 		Assert.Equal(MapControllerConstant.DESTROYING_OBJECT, map.GetMapGrid(cell).m_ObjectType);
@@ -234,10 +252,11 @@ public class FarmTests : IDisposable
 		// The pickaxe breaks it open; a tap on its present puts the present in the box and the rock goes.
 		PlayerController.SetItemCount(ItemList.PICKAX, 1);
 		// A cat walking over the rock takes a tap meant for it: the tap is given again.
-		for (int i = 0; i < 5 && !rock.m_IsBroken; i++)
+		for (int i = 0; i < 5 && !Offered("PICKAX"); i++)
 		{
 			Tap(rock.transform);
 		}
+		TapPopupItem("PICKAX");
 		Assert.True(rock.m_IsBroken);
 		Assert.Equal(0, PlayerController.GetItemCount(ItemList.PICKAX));
 		Assert.False(GameController.IsFirstStarRockExisting());
@@ -283,5 +302,93 @@ public class FarmTests : IDisposable
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<FieldText>());
 		EngineHost.Step(300);
 		Assert.Equal(1, rocks.transform.childCount);
+	}
+
+	/// <summary>The island started on a save past the tutorials but those kept, at the level, holding the items and objects.</summary>
+	private static void StartIsland(int level, string keep, ItemList[] items, params SaveDataModel_2.ObjectData[] objects)
+	{
+		IslandSwitchScene.ForgetServerClock();
+		IslandSwitchScene.NewDevice();
+		SaveDataModel_2 save = IslandSwitchScene.PastTutorials(keep);
+		save.m_commonData.user.level = level;
+		save.m_commonData.user.money = 500;
+		save.m_commonData.user.items = new int[(int)ItemList.NORMALFLOWERSEEDA + 1];
+		foreach (ItemList item in items)
+		{
+			save.m_commonData.user.items[(int)item] = 1;
+		}
+		save.m_firstIslandData.objects.AddRange(objects);
+		save.m_firstIslandData.drarivan.total = 1;
+		IslandSwitchScene.StartIsland(save);
+	}
+
+	[Fact]
+	public void Level25Save_IsApplied_AndAFlowerSeedHeldIsSownFromTheFlowerBedsPopup()
+	{
+		StartIsland(25, "", new[] { ItemList.NORMALFLOWERSEEDA }, On(ItemList.FLOWERBED, 12, 3));
+		Assert.Equal(25, PlayerController.GetLevel());
+		Assert.Equal(500, PlayerController.GetMoney());
+		FlowerBedManager bed = Placed<FlowerBedManager>(ItemList.FLOWERBED, 12, 3);
+
+		Tap(bed.transform);
+		Assert.False(Offered("NORMALFLOWERSEEDB"));
+		TapPopupItem("NORMALFLOWERSEEDA");
+		Assert.Equal(FlowerBedManager.GrowState.Empty, bed.m_GrowState);
+		Assert.Equal(ItemList.NORMALFLOWERSEEDA, bed.m_GrowItem);
+		Assert.Equal(0, PlayerController.GetItemCount(ItemList.NORMALFLOWERSEEDA));
+	}
+
+	[Fact]
+	public void AxTutorial_GoesThroughTheTreesAndTheRocksPopups_ToItsEnd()
+	{
+		StartIsland(6, "Tutorial_Ax", new[] { ItemList.AX, ItemList.PICKAX }, On(ItemList.TREE1, 16, 7), On(ItemList.ROCK, 19, 7));
+		ObstacleTreeManager tree = Placed<ObstacleTreeManager>(ItemList.TREE1, 16, 7);
+		RockManager rock = Placed<RockManager>(ItemList.ROCK, 19, 7);
+		Tutorial_Ax ax = null;
+		StepUntil(() => (ax = TutorialController.GetTutorial<Tutorial_Ax>()) != null);
+		// The first step waits for an ax to come (the tutorial counts the axes before the new one is added).
+		PlayerController.AddItemCount(ItemList.AX, 1);
+		StepUntil(() => ax.Progress == 2 && !GameCamera.IsMoved());
+
+		// The tree's popup (AX0), its ax (AX1): a cat fells the tree and the pickaxe's steps follow.
+		Tap(tree.transform);
+		Assert.Equal(3, ax.Progress);
+		TapPopupItem("AX");
+		// The step is given a second before it runs.
+		StepUntil(() => ax.Progress == 6);
+		EngineHost.Step(45);
+		StepUntil(() => !GameCamera.IsMoved());
+		Tap(rock.transform);
+		Assert.Equal(7, ax.Progress);
+		TapPopupItem("PICKAX");
+		StepUntil(() => TutorialController.IsTutorialEnd("Ax"));
+		Assert.Equal(0, PlayerController.GetItemCount(ItemList.PICKAX));
+	}
+
+	[Fact]
+	public void BananaWateringTutorial_GoesThroughTheTreesPopup_ToItsEnd()
+	{
+		StartIsland(4, "Tutorial_BananaWatering", new ItemList[0], On(ItemList.BANANATREE, 15, 5));
+		TreeManager tree = Placed<TreeManager>(ItemList.BANANATREE, 15, 5);
+		Tutorial_BananaWatering watering = null;
+		StepUntil(() => (watering = TutorialController.GetTutorial<Tutorial_BananaWatering>()) != null);
+
+		// Its picture's dialog, then the tree's popup (WATERING0) and its watering can (WATERING1).
+		for (int frame = 1; watering.Progress != 2 || GameCamera.IsMoved(); frame++)
+		{
+			Assert.True(frame < 3000, "stalled");
+			if (frame % 30 == 0)
+			{
+				EngineHost.Tap(new Vector2(10f, 10f));
+			}
+			EngineHost.Step();
+		}
+		EngineHost.Step(45);
+		StepUntil(() => !GameCamera.IsMoved());
+		Tap(tree.transform);
+		Assert.Equal(3, watering.Progress);
+		TapPopupItem("WateringCan");
+		Assert.NotEqual(TreeManager.TreeState.WAIT, tree.m_State);
+		StepUntil(() => TutorialController.IsTutorialEnd("BananaWatering"));
 	}
 }
