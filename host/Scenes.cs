@@ -1730,16 +1730,18 @@ namespace Host
 		}
 
 		/// <summary>
-		/// The premium store's prefab (Resources/Dialog/DialogAddRuby): a pack's buy button (its name starts
-		/// "Button_ruby", as the dialog reads it); its other fields are filled as UIController fills a placeholder.
+		/// The premium store's prefab (Resources/Dialog/DialogAddRuby): the buy button the dialog copies for each pack
+		/// (hidden, at the first pack's place); its other fields are filled as UIController fills a placeholder.
 		/// </summary>
 		private static void AddAddRubyDialog(GameObject prefabs)
 		{
 			GameObject template = Child(prefabs, "DialogAddRuby", Vector3.zero);
 			AddRubyDialog dialog = template.AddComponent<AddRubyDialog>();
-			ButtonManager buy = Child(template, "Button_ruby_gold_5", new Vector3(300f, -250f, -5f)).AddComponent<ButtonManager>();
+			ButtonManager buy = Child(template, "PackButton", new Vector3(-300f, 60f, -5f)).AddComponent<ButtonManager>();
 			buy.gameObject.AddComponent<BoxCollider>().size = new Vector3(200f, 80f, 1f);
 			buy.CallBackClass = template;
+			buy.gameObject.SetActive(false);
+			dialog.m_PackButtonPrefab = buy;
 			UIController.MakePlaceholder(dialog);
 			EngineHost.RegisterPrefab("Dialog/DialogAddRuby", template);
 		}

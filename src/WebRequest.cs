@@ -1991,6 +1991,7 @@ public class WebRequest : MonoBehaviour
 			case ErrorCode.NON_ERROR:
 				if (result.success)
 				{
+					PlayerController.sInstance.m_MyIslandInfo = result.myIsland;
 					base.StartCoroutine(UpdateIslandNameDialog.OnSuccessUpdateIslandName());
 					sInstance.GetPresentList(null, null);
 				}
@@ -2004,6 +2005,7 @@ public class WebRequest : MonoBehaviour
 			case ErrorCode.ERR_FRIENDISLAND_ALREADY_REGISTERED:
 				UIController.OpenNetworkErrorDialog(result.error, delegate
 				{
+					PlayerController.sInstance.m_MyIslandInfo = result.myIsland;
 					base.StartCoroutine(UpdateIslandNameDialog.OnSuccessUpdateIslandName());
 				});
 				break;

@@ -88,7 +88,9 @@ namespace GameServer
 			UserState u = req.RequireUser();
 			if (u.island != null)
 			{
-				throw new ApiError(ApiError.FRIENDISLAND_ALREADY_REGISTERED, "island already registered");
+				JsonObject registered = new JsonObject();
+				registered["myIsland"] = Info(req, u);
+				throw new ApiError(ApiError.FRIENDISLAND_ALREADY_REGISTERED, "island already registered", registered);
 			}
 			u.island = new UserState.Island();
 			u.island.name = req.Get("name");
@@ -96,6 +98,7 @@ namespace GameServer
 			u.island.extendFieldLevel = req.GetInt("extendFieldLevel");
 			JsonObject model = new JsonObject();
 			model["success"] = true;
+			model["myIsland"] = Info(req, u);
 			return model;
 		}
 

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using Drarivan.Networking;
 using GameServer;
@@ -223,10 +224,12 @@ public class SettingsTests : IDisposable
 		StepUntil(() => store.GetState() == PanelState.OPENED);
 		Assert.False(gate.gameObject.activeSelf);
 		Assert.NotEmpty(store.ItemList.goldItems);
+		// A buy button for each pack, named by the pack.
+		Assert.Equal(store.ItemList.goldItems.Select(pack => "Button_ruby_" + pack.productId),
+			store.GetComponentsInChildren<ButtonManager>().Select(button => button.name).Where(name => name.StartsWith("Button_ruby")));
 
-		// Buying a pack (its button is named by the pack): no store takes the payment, so the player is told and
-		// gets no currency.
-		store.ButtonReleased(new GameObject("Button_ruby01").AddComponent<ButtonManager>());
+		// Buying a pack: no store takes the payment, so the player is told and gets no currency.
+		store.ButtonReleased(store.transform.Find("Button_ruby_" + store.ItemList.goldItems[1].productId).GetComponent<ButtonManager>());
 		StepUntil(() => OkMessage() != null);
 		Assert.Equal(GameString.GetString("PURCHASE_FAILURE", false, true), OkMessage());
 		StepUntilNoRequest();
