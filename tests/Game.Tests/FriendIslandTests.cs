@@ -112,6 +112,31 @@ public class FriendIslandTests : IDisposable
 		Assert.Equal((int)ItemList.WHITEBENCH, saved[myCell]);
 		Assert.False(saved.ContainsKey(friendCell));
 	}
+
+	[Fact]
+	public void NamingTheIsland_InItsTutorial_ClosesTheDialog_AndTheNameIsThePlayersIsland()
+	{
+		// A player at the naming tutorial's level, back at its wait for the name (the ship opens the dialog again).
+		IslandSwitchScene.NewDevice();
+		SaveDataModel_2 save = IslandSwitchScene.PastTutorials("Tutorial_InputIslandName");
+		save.m_commonData.user.level = 8;
+		TutorialSaveManager.SetCurrentTutorialSubState("Friend", (int)Tutorial_InputIslandName.StateList.WAIT_OPEN_DIALOG);
+		IslandSwitchScene.StartIsland(save);
+		Assert.Null(PlayerController.sInstance.m_MyIslandInfo);
+		IslandSwitchScene.TapOn(ShipController.I.transform.Find("ShipObject"));
+		UpdateIslandNameDialog dialog = UIController.GetDialog<UpdateIslandNameDialog>("DialogIslandName");
+		StepUntil(() => dialog.GetState() == PanelState.OPENED);
+
+		// The name typed and registered (/friendisland/create): the dialog closes, the tutorial goes on.
+		IslandSwitchScene.TapUI(dialog.transform.Find("NameInputButton"));
+		EngineHost.Step(2);
+		Assert.True(EngineHost.Type("Vdisle"));
+		IslandSwitchScene.TapUI(dialog.transform.Find("RegisterButton"));
+		StepUntil(() => !dialog.gameObject.activeSelf);
+		Assert.Equal("Vdisle", PlayerController.sInstance.m_MyIslandInfo.friendDetail.name);
+		Assert.Equal("Vdisle", m_Server.store.Get(PlayerController.GetUserId()).island.name);
+		Assert.True(FriendIslandController.HasRegisterFinished);
+	}
 }
 
 /// <summary>
