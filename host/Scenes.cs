@@ -241,9 +241,7 @@ namespace Host
 			controller.m_NamePlateNameButton.AddComponent<BoxCollider>().size = new Vector3(100f, 60f, 1f);
 			controller.m_NamePlateNameButton.AddComponent<ButtonManager>().CallBackClass = ui;
 			// --- end of the issue 23 block
-			JalrizoChatDialog chat = Child(ui, "JalrizoChatDialog", Vector3.zero).AddComponent<JalrizoChatDialog>();
-			chat.m_SlotPrefab_MyTexts = new List<GameObject> { Child(prefabs, "ChatMyText", Vector3.zero) };
-			chat.m_SlotPrefab_OtherTexts = new List<GameObject> { Child(prefabs, "ChatOtherText", Vector3.zero) };
+			JalrizoChatDialog chat = AddChatDialog(ui, prefabs);
 			// The rod box's dialog, under the name the fishing tutorials find it by (no class is named after it).
 			GameObject rodDialog = Child(ui, FishingRodDialog.DIALOG_NAME, Vector3.zero);
 			rodDialog.SetActive(false);
@@ -269,7 +267,7 @@ namespace Host
 			parts.Add(chat);
 			parts.Add(Child(controller.m_DefaultUI, "UIUpgradeEvent", Vector3.zero).AddComponent<UpgradeEventUIManager>());
 			parts.Add(Child(controller.m_DefaultUI, "UIScoreEvent", Vector3.zero).AddComponent<ScoreEventCounterManager>());
-			foreach (GameObject slot in chat.m_SlotPrefab_MyTexts.Concat(chat.m_SlotPrefab_OtherTexts))
+			foreach (GameObject slot in chat.m_SlotPrefab_MyTexts.Concat(chat.m_SlotPrefab_OtherTexts).Concat(new GameObject[] { chat.m_SlotPrefab_MyVoice, chat.m_SlotPrefab_OtherVoice }))
 			{
 				parts.Add(slot.AddComponent<JalrizoChatMessageSlot>());
 			}
@@ -440,7 +438,12 @@ namespace Host
 			{
 				slot.m_SlotSize = new Vector2(600f, 60f);
 				slot.m_SimpleContentWidth = 500f;
-				slot.m_PlayerButton.gameObject.AddComponent<BoxCollider>();
+				// Its buttons (a player's name, a voice's play and stop) answer to the slot itself.
+				foreach (ButtonManager button in new ButtonManager[] { slot.m_PlayerButton, slot.m_PlayVoiceButton, slot.m_StopPlayVoiceButton })
+				{
+					button.gameObject.AddComponent<BoxCollider>().size = new Vector3(100f, 40f, 1f);
+					button.CallBackClass = slot.gameObject;
+				}
 			}
 			foreach (JalrizoScrollView view in ui.GetComponentsInChildren<JalrizoScrollView>(true))
 			{
@@ -1744,6 +1747,79 @@ namespace Host
 			dialog.m_PackButtonPrefab = buy;
 			UIController.MakePlaceholder(dialog);
 			EngineHost.RegisterPrefab("Dialog/DialogAddRuby", template);
+		}
+
+		/// <summary>
+		/// The island's chat (UI/JalrizoChatDialog), as its code reads it: the simple mode's bar (the last message, the
+		/// send, voice and full-mode buttons) and the full mode's board (the messages' scrolled list with its time line
+		/// and paging prompts, the message keyboard, the send, voice, option and simple-mode buttons), the day's
+		/// present prompt and button, and the message box with its blocking board and OK button; its buttons answer to
+		/// the chat (JalrizoChatDialog.ButtonReleased, by name). The message slots' prefabs (text, one each for the
+		/// player's own and the others', and voice) wait with the prefabs; their parts are filled as a placeholder's.
+		/// </summary>
+		private static JalrizoChatDialog AddChatDialog(GameObject ui, GameObject prefabs)
+		{
+			GameObject root = Child(ui, "JalrizoChatDialog", Vector3.zero);
+			JalrizoChatDialog chat = root.AddComponent<JalrizoChatDialog>();
+			chat.m_SlotPrefab_MyTexts = new List<GameObject> { Child(prefabs, "ChatMyText", Vector3.zero) };
+			chat.m_SlotPrefab_OtherTexts = new List<GameObject> { Child(prefabs, "ChatOtherText", Vector3.zero) };
+			chat.m_SlotPrefab_MyVoice = Child(prefabs, "ChatMyVoice", Vector3.zero);
+			chat.m_SlotPrefab_OtherVoice = Child(prefabs, "ChatOtherVoice", Vector3.zero);
+
+			chat.m_SimpleModeGroup = Child(root, "SimpleModeGroup", Vector3.zero);
+			chat.m_SimpleModeMsgSlot = Child(chat.m_SimpleModeGroup, "SimpleModeMsgSlot", new Vector3(-330f, -250f, 0f)).AddComponent<JalrizoChatMessageSlot>();
+			chat.m_SimpleModeMsgSlot.m_IsSimpleModeSlot = true;
+			chat.m_SimpleChatMsgKeyboard = AddChatKeyboard(chat.m_SimpleModeGroup, "SimpleChatMsgKeyboard", new Vector3(-290f, -320f, -1f));
+			AddChatButton(chat.m_SimpleModeGroup, "SimToggleRecordVoiceBtn", new Vector3(10f, -260f, -1f), root);
+			AddChatButton(chat.m_SimpleModeGroup, "SimSendTextButton", new Vector3(120f, -260f, -1f), root);
+			AddChatButton(chat.m_SimpleModeGroup, "FullModeButton", new Vector3(230f, -260f, -1f), root);
+
+			chat.m_FullModeGroup = Child(root, "FullModeGroup", Vector3.zero);
+			// The list scrolls from its top (the scroll view keeps it between 0 and its limit).
+			chat.m_ScrollObj = Child(Child(chat.m_FullModeGroup, "MessageList", new Vector3(-250f, 260f, 0f)), "ScrollObj", Vector3.zero);
+			chat.m_JalrizoScrollView = Child(chat.m_FullModeGroup, "ScrollView", Vector3.zero).AddComponent<JalrizoScrollView>();
+			chat.m_JalrizoScrollView.m_ScrollObj = chat.m_ScrollObj;
+			chat.m_TimeSlot = Child(chat.m_ScrollObj, "TimeSlot", Vector3.zero).AddComponent<JalrizoChatMessageSlot>();
+			chat.m_PromptSlot_ScrollUp = Child(chat.m_ScrollObj, "PromptSlot_ScrollUp", Vector3.zero).AddComponent<JalrizoSlot>();
+			chat.m_PromptSlot_ScrollDown = Child(chat.m_ScrollObj, "PromptSlot_ScrollDown", Vector3.zero).AddComponent<JalrizoSlot>();
+			// The message keyboard is a button too: a tap on it opens it.
+			chat.m_ChatMessageKeyboard = AddChatKeyboard(chat.m_FullModeGroup, "MessageKeyboard", new Vector3(-290f, -260f, -1f));
+			chat.m_ChatMessageKeyboard.gameObject.AddComponent<BoxCollider>().size = new Vector3(260f, 60f, 1f);
+			chat.m_ChatMessageKeyboard.gameObject.AddComponent<ButtonManager>().CallBackClass = root;
+			AddChatButton(chat.m_FullModeGroup, "SendTextButton", new Vector3(-100f, -260f, -1f), root);
+			AddChatButton(chat.m_FullModeGroup, "RecordVoiceButton", new Vector3(10f, -260f, -1f), root);
+			AddChatButton(chat.m_FullModeGroup, "SendVoiceButton", new Vector3(120f, -260f, -1f), root);
+			AddChatButton(chat.m_FullModeGroup, "SimpleModeButton", new Vector3(230f, -260f, -1f), root);
+			AddChatButton(chat.m_FullModeGroup, "ToggleRecordVoiceBtn", new Vector3(170f, 280f, -1f), root);
+			AddChatButton(chat.m_FullModeGroup, "OptionButton", new Vector3(280f, 280f, -1f), root);
+
+			chat.m_PresentPromptLabel = Child(root, "PresentPromptLabel", new Vector3(-50f, 290f, 0f)).AddComponent<TextMesh>();
+			chat.m_PresentBtn = AddChatButton(root, "PresentButton", new Vector3(60f, 280f, -1f), root);
+
+			chat.m_MessageBox = Child(root, "MessageBox", new Vector3(0f, 0f, -20f));
+			chat.m_MessageBoxTitleLabel = Child(chat.m_MessageBox, "MessageBoxTitleLabel", new Vector3(0f, 60f, -1f)).AddComponent<TextMesh>();
+			chat.m_MessageBoxContentLabel = Child(chat.m_MessageBox, "MessageBoxContentLabel", new Vector3(0f, 0f, -1f)).AddComponent<TextMesh>();
+			chat.m_MessageBoxBlockBoard = Child(chat.m_MessageBox, "MessageBoxBlockBoard", Vector3.zero).AddComponent<BoxCollider>();
+			chat.m_MessageBoxBlockBoard.size = new Vector3(1136f, 640f, 1f);
+			chat.m_MessageBoxOkBtn = AddChatButton(chat.m_MessageBox, "MsgBoxOkButton", new Vector3(0f, -80f, -2f), root);
+			return chat;
+		}
+
+		private static ButtonManager AddChatButton(GameObject parent, string name, Vector3 localPosition, GameObject chat)
+		{
+			GameObject button = Child(parent, name, localPosition);
+			button.AddComponent<BoxCollider>().size = new Vector3(100f, 60f, 1f);
+			ButtonManager manager = button.AddComponent<ButtonManager>();
+			manager.CallBackClass = chat;
+			return manager;
+		}
+
+		/// <summary>A touch keyboard's field, which shows its text.</summary>
+		private static Keyboard AddChatKeyboard(GameObject parent, string name, Vector3 localPosition)
+		{
+			Keyboard keyboard = Child(parent, name, localPosition).AddComponent<Keyboard>();
+			Child(keyboard.gameObject, "Text", Vector3.zero).AddComponent<TextMesh>();
+			return keyboard;
 		}
 
 		/// <summary>

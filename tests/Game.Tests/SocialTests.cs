@@ -251,4 +251,33 @@ public class SocialTests : IDisposable
 		other.Logout();
 		Assert.Empty(m_Exceptions);
 	}
+
+	[Fact]
+	public void Chat_OnTheIsland_AMessageTypedIsSent_AndShownAsASlot()
+	{
+		// A player at the chat's level whose island has a name, on the island as the host builds it.
+		m_Server = new Server(Server.DEFAULT_PORT, Path.Combine(m_Folder, "GameServerState"));
+		m_Server.Start();
+		IslandSwitchScene.Register();
+		IslandSwitchScene.NewDevice();
+		m_Server.store.Get(PlayerController.GetUserId()).island = new UserState.Island { name = "Tama" };
+		SaveDataModel_2 save = IslandSwitchScene.PastTutorials();
+		save.m_commonData.user.level = YoumeIMController.ENALBE_CHAT_FUNCTION_PLAYER_LEVEL;
+		IslandSwitchScene.StartIsland(save);
+		IslandSwitchScene.StepUntil(() => YoumeIMController.I.IsJoinRoom);
+		JalrizoChatDialog chat = JalrizoChatDialog.I;
+
+		// The simple mode's send button opens the full mode's keyboard; the message typed goes to the room and
+		// shows in the list, under the player's island name.
+		IslandSwitchScene.TapUI(chat.m_SimpleModeGroup.transform.Find("SimSendTextButton"));
+		EngineHost.Step(2);
+		Assert.True(chat.m_FullModeGroup.activeSelf);
+		Assert.True(EngineHost.Type("Hello island"));
+		IslandSwitchScene.StepUntil(() => YoumeIMController.I.GetMessageCount() == 1);
+		EngineHost.Step(2);
+		JalrizoChatMessageSlot shown = Array.Find(chat.m_ScrollObj.GetComponentsInChildren<JalrizoChatMessageSlot>(), slot => slot.m_MessageLabel.text == "Hello island");
+		Assert.NotNull(shown);
+		Assert.Equal("Tama", shown.m_NicknameLabel.text);
+		Assert.Empty(m_Exceptions);
+	}
 }

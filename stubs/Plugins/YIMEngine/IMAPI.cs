@@ -1,6 +1,7 @@
 // Stand-in for the IM chat SDK (namespace YIMEngine), run in-process with no chat server: Init and Login succeed
 // and are reported to the listeners; chat rooms live in this process, where a room's text messages go into its
-// history and to the listeners of the room's other members (a sender hears back through OnSendMessageStatus).
+// history and to the listeners of the room's other members (a sender hears back through OnSendMessageStatus, as
+// from the SDK's server: on the next frame, after the send call has returned).
 // Voice messages need the SDK's recorder and server and are answered with an error code. The result codes are
 // the game's own ErrorCode (Success, or ERR_UNKNOWN for a call refused), which the chat code reads them as.
 using System.Collections.Generic;
@@ -110,6 +111,8 @@ namespace YIMEngine
 		private static Dictionary<string, List<IMAPI>> s_roomMembers = new Dictionary<string, List<IMAPI>>();
 		private static Dictionary<string, List<HistoryMsg>> s_roomHistory = new Dictionary<string, List<HistoryMsg>>();
 		private static ulong s_lastRequestID;
+		// The senders' answers, given on the next frame (CallbackPump).
+		private static List<System.Action> s_pending = new List<System.Action>();
 
 		private bool m_initialized;
 		private string m_userID;
@@ -292,7 +295,10 @@ namespace YIMEngine
 			receivers.Remove(this);
 			if (m_messageListen != null)
 			{
-				m_messageListen.OnSendMessageStatus(requestID, ErrorCode.Success);
+				MessageListen listen = m_messageListen;
+				ulong sent = requestID;
+				s_pending.Add(() => listen.OnSendMessageStatus(sent, ErrorCode.Success));
+				CallbackPump.Ensure();
 			}
 			foreach (IMAPI member in receivers)
 			{
@@ -351,6 +357,37 @@ namespace YIMEngine
 
 		public void OnResume()
 		{
+		}
+
+		internal static void RunPending()
+		{
+			List<System.Action> pending = s_pending;
+			s_pending = new List<System.Action>();
+			foreach (System.Action callback in pending)
+			{
+				callback();
+			}
+		}
+	}
+
+	/// <summary>Gives the SDK's waiting answers to the game each frame.</summary>
+	internal class CallbackPump : UnityEngine.MonoBehaviour
+	{
+		private static CallbackPump s_pump;
+
+		internal static void Ensure()
+		{
+			if (s_pump == null)
+			{
+				UnityEngine.GameObject pump = new UnityEngine.GameObject("YIMCallbackPump");
+				DontDestroyOnLoad(pump);
+				s_pump = pump.AddComponent<CallbackPump>();
+			}
+		}
+
+		private void Update()
+		{
+			IMAPI.RunPending();
 		}
 	}
 }
