@@ -3,8 +3,9 @@ using System.Collections.Generic;
 
 /// <summary>
 /// The premium currency store (opened by name "DialogAddRuby"): the packs the server sells
-/// (/gold/purchaseitemlist), a buy button each ("Button_ruby_" and the pack's product id). Buying goes through the platform's store, which is not here: the
-/// billing stand-in answers that nothing was paid, so the dialog says so and nothing is granted.
+/// (/gold/purchaseitemlist), a buy button each ("Button_ruby_" and the pack's product id). Buying
+/// goes through the platform's store, which is not here: the billing stand-in answers that nothing
+/// was paid, so the dialog says so and nothing is granted.
 /// ShopReceiver.buyItem is where a paid purchase would come back.
 /// </summary>
 public class AddRubyDialog : DialogBase
