@@ -352,6 +352,12 @@ namespace Host
 					field.SetValue(game, Child(game.m_Game, field.Name, Vector3.zero));
 				}
 			}
+			// --- Issue 31 (5, 7): the explorer's house and its popup, the flower beds the butterflies come to (the
+			// game's own box) and the island's clouds and weathercock.
+			AddExplorerHouse(GetComponent<ExplorerController>(scene), baitPopup, ui);
+			GetComponent<AnimalController>(scene).m_FlowerBedBox = game.m_FlowerBedBox.transform;
+			AddSkyParts();
+			// --- end of the issue 31 block
 			FishingController fishingController = GetComponent<FishingController>(scene);
 			AddFishingPlace(game.m_Game, prefabs, fishingController, baitPopup);
 			parts.AddRange(AddFisheryHarbour(GetComponent<FisheryController>(scene), prefabs));
@@ -870,6 +876,50 @@ namespace Host
 			SetBase(popup, "m_ArrowBack", Child(popupObject, "ArrowBack", new Vector3(-200f, 0f, 0f)).AddComponent<exSprite>());
 			SetBase(popup, "m_ArrowNext", Child(popupObject, "ArrowNext", new Vector3(200f, 0f, 0f)).AddComponent<exSprite>());
 			return popup;
+		}
+
+		/// <summary>
+		/// The repaired cave's explorer house (a tap on its collider: ExplorerController.OnTapHouse) and its popup of the
+		/// explorer's tools, made as the bait popup is (its item buttons are the bait popup's template).
+		/// </summary>
+		private static void AddExplorerHouse(ExplorerController explorer, FishingPopup baitPopup, GameObject ui)
+		{
+			GameObject house = Child(explorer.gameObject, "ExplorerHouse", Vector3.zero);
+			house.AddComponent<BoxCollider>().size = new Vector3(4f, 3f, 1f);
+			house.AddComponent<exSprite>();
+			Set(explorer, "m_ExplorerHouse", house);
+			GameObject popupObject = Child(ui, "ExplorerPopup", new Vector3(0f, 0f, -10f));
+			popupObject.AddComponent<Animation>();
+			ExplorerPopup popup = popupObject.AddComponent<ExplorerPopup>();
+			SetBase(popup, "m_BeanPopupItemPrefab", typeof(BeanPopupBase).GetField("m_BeanPopupItemPrefab", FIELDS).GetValue(baitPopup));
+			SetBase(popup, "m_BeanPopupItemBox", Child(popupObject, "ItemBox", Vector3.zero).transform);
+			SetBase(popup, "m_Background", Child(popupObject, "Background", new Vector3(0f, 0f, 1f)).AddComponent<exSprite>());
+			SetBase(popup, "m_ArrowBack", Child(popupObject, "ArrowBack", new Vector3(-200f, 0f, 0f)).AddComponent<exSprite>());
+			SetBase(popup, "m_ArrowNext", Child(popupObject, "ArrowNext", new Vector3(200f, 0f, 0f)).AddComponent<exSprite>());
+			Set(explorer, "m_Popup", popup);
+		}
+
+		/// <summary>
+		/// The island's sky and roof: clouds drifting on their looped clip (Cloud plays it from a random point) and the
+		/// weathercock, which turns in the gusts it draws.
+		/// </summary>
+		private static void AddSkyParts()
+		{
+			GameObject sky = Child(null, "Sky", Vector3.zero);
+			Vector3[] clouds = new Vector3[] { new Vector3(-45f, 12f, 20f), new Vector3(-20f, 16f, 20f), new Vector3(5f, 10f, 20f) };
+			for (int i = 0; i < clouds.Length; i++)
+			{
+				GameObject cloud = Child(sky, "Cloud" + i, clouds[i]);
+				cloud.AddComponent<exSprite>();
+				Animation animation = cloud.AddComponent<Animation>();
+				AnimationClip clip = new AnimationClip { length = 60f };
+				clip.wrapMode = WrapMode.Loop;
+				animation.AddClip(clip, "CloudMove");
+				Set(cloud.AddComponent<Cloud>(), "animeName", "CloudMove");
+			}
+			GameObject weatherCock = Child(sky, "WeatherCock", new Vector3(-24f, 6f, 0f));
+			weatherCock.AddComponent<exSprite>();
+			weatherCock.AddComponent<WeatherCock>();
 		}
 
 		/// <summary>A fish as its prefab holds it: its movers, its shadow (a skinned picture with bones), body, name plate and ripple.</summary>

@@ -697,6 +697,11 @@ public partial class GameController : MonoBehaviour
 			save.m_commonData.fishery.route = FisheryController.sInstance.GetRouteInfo();
 			save.m_commonData.fishery.fishingInfo = FisheryController.sInstance.GetFishingInfo();
 		}
+		// The explorer's cave (its repair) and trip, which stand on the first island.
+		if (ExplorerController.sInstance != null && PlayerController.sInstance.IsFirstMap())
+		{
+			save.m_commonData.explorer = ExplorerController.sInstance.GetSaveData();
+		}
 		save.m_commonData.achievement = AchievementController.GetSaveData();
 		save.m_commonData.facilityBuild = FacilityBuildController.sInstance.CreateSaveData();
 		if (EventController.sInstance != null)
@@ -843,6 +848,10 @@ public partial class GameController : MonoBehaviour
 		{
 			FisheryModel.BrokenInfo harbour = save.m_commonData.fishery.brokenInfo;
 			FisheryController.sInstance.SetSaveDataToBrokenInfo(long.Parse(harbour.extendStartTime), harbour.hasExtended);
+		}
+		if (ExplorerController.sInstance != null && PlayerController.sInstance.IsFirstMap())
+		{
+			ExplorerController.sInstance.SetSaveData(save.m_commonData.explorer);
 		}
 		if (!FriendIslandController.In())
 		{

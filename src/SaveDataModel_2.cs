@@ -44,6 +44,8 @@ public class SaveDataModel_2
 		public FishingModel fishing = new FishingModel();
 		/// <summary>The fishery's save record (FisheryController.GetBrokenInfo / SetSaveDataToBrokenInfo: the harbour's repair).</summary>
 		public FisheryModel fishery = new FisheryModel();
+		/// <summary>The explorer's save record (ExplorerController.GetSaveData / SetSaveData: the cave's repair and the trip).</summary>
+		public ExplorerModel explorer = new ExplorerModel();
 		/// <summary>Achievement progress (AchievementController.GetSaveData / SetSaveData).</summary>
 		public AchievementSaveData achievement = new AchievementSaveData();
 		/// <summary>The facilities running (FacilityBuildController.CreateSaveData / Load).</summary>

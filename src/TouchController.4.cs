@@ -852,6 +852,11 @@ public partial class TouchController : MonoBehaviour
 			cave.OnTap();
 			return;
 		}
+		if (ExplorerController.sInstance != null && ExplorerController.sInstance.IsHouse(hitObj))
+		{
+			ExplorerController.sInstance.OnTapHouse();
+			return;
+		}
 		BrokenFishingObject fishing = hitObj.GetComponent<BrokenFishingObject>();
 		if (fishing != null)
 		{
