@@ -17,7 +17,7 @@ public class ExplorerPopup : BeanPopupBase
 		m_OnTapTool = onTapTool;
 		SetUpItem();
 		OpenByWorldPosition(worldPosition, true);
-		TutorialController.OnPopUpOpen(Tutorial.PopupType.EXPLORER, name);
+		TutorialController.OnPopUpOpen(Tutorial.PopupType.EXPLORER, ItemNameCache.ToStringCache(ItemList.EXPLORER_HOUME));
 	}
 
 	void TapStart(ButtonManager button)
