@@ -259,6 +259,7 @@ namespace Host
 			AddTutorialAnimes(prefabs);
 			AddLevelUpDialog(prefabs);
 			AddFacilityPopup(ui, prefabs);
+			AddAnimalPopup(ui);
 			AddExchangeDialog(prefabs);
 			AddConfigDialog(prefabs);
 			AddAddRubyDialog(prefabs);
@@ -1053,6 +1054,7 @@ namespace Host
 					: item.ItemList == ItemList.COWPASTURE ? DomesticAnimalManager.AnimalType.COW : DomesticAnimalManager.AnimalType.PIG;
 				ItemList[] products = new ItemList[] { ItemList.EGG, ItemList.HONEY, ItemList.MILK, ItemList.PORK };
 				pen.m_GrowItem = new ItemListProperty(products[(int)pen.m_AnimalType]);
+				AddPenParts(prefabs, template, pen);
 			}
 			AmuseBuildingManager amuse = part as AmuseBuildingManager;
 			if (amuse != null)
@@ -1164,6 +1166,63 @@ namespace Host
 		}
 
 		/// <summary>
+		/// A pen's parts (as its prefab holds them): its animals (as many as the pen takes, hidden until they come,
+		/// each with its collider and its "feed me" bubble), the points they walk between, the icons of the items
+		/// waiting to be taken, the experience stars and the got-item effect.
+		/// </summary>
+		private static void AddPenParts(GameObject prefabs, GameObject template, DomesticAnimalManager pen)
+		{
+			int max = pen.m_AnimalMax[(int)pen.m_AnimalType];
+			pen.m_AnimalsObject = Child(template, "Animals", new Vector3(0f, 0f, -1f));
+			for (int i = 0; i < max; i++)
+			{
+				GameObject animalObject = Child(pen.m_AnimalsObject, "Animal" + i, Vector3.zero);
+				AtlasSprite(animalObject);
+				animalObject.AddComponent<BoxCollider>().size = new Vector3(1f, 1f, 1f);
+				AnimalManager animal = animalObject.AddComponent<AnimalManager>();
+				animal.m_ProperId = i;
+				animal.m_AnimalType = (CreatureManager.CreatureType)pen.m_AnimalType;
+				animal.m_PopUp = Child(animalObject, "PopUp", new Vector3(0f, 1f, -0.5f));
+				animal.m_PopUp.SetActive(false);
+				animalObject.SetActive(false);
+			}
+			Vector2[] points = new Vector2[max * 2];
+			for (int i = 0; i < points.Length; i++)
+			{
+				points[i] = new Vector2((i % 4) * 0.6f - 0.9f, (i / 4) * 0.5f - 0.6f);
+			}
+			Set(pen, "points", points);
+			pen.m_CompletionItem = new GameObject[max];
+			pen.m_ExpStarList = new GameObject[max];
+			for (int i = 0; i < max; i++)
+			{
+				pen.m_CompletionItem[i] = AddIcon(Child(template, "CompletionItem" + i, new Vector3(i * 0.5f - 1f, 2f, -2f)));
+				pen.m_CompletionItem[i].SetActive(false);
+				pen.m_ExpStarList[i] = Child(template, "ExpStar" + i, new Vector3(0f, 2f, -2f));
+				pen.m_ExpStarList[i].AddComponent<exSprite>();
+				pen.m_ExpStarList[i].AddComponent<EX2D_AlphaAnimation>();
+				pen.m_ExpStarList[i].AddComponent<ExperienceStar>();
+				pen.m_ExpStarList[i].SetActive(false);
+			}
+			pen.m_GetItem = GetItemTemplate(prefabs);
+		}
+
+		/// <summary>The item that flies to the shutter when got (one template for all).</summary>
+		private static GameObject GetItemTemplate(GameObject prefabs)
+		{
+			Transform getItem = s_Prefabs.Find("GetItem");
+			if (getItem == null)
+			{
+				getItem = AddIcon(Child(prefabs, "GetItem", Vector3.zero)).transform;
+				Child(getItem.gameObject, "UIGetItemOption", Vector3.zero).AddComponent<exSprite>();
+				Child(getItem.gameObject, "BackLight", Vector3.zero).AddComponent<exSprite>();
+				Child(getItem.gameObject, "Particle", Vector3.zero);
+				getItem.gameObject.AddComponent<UIGetItemAnimation>();
+			}
+			return getItem.gameObject;
+		}
+
+		/// <summary>
 		/// A fruit tree's parts (as the banana tree's prefab holds them): its trunk, root and shadow pictures, the star
 		/// particles, and its eight fruits above it, each tapped on its own (FruitManager) and flying to the shutter as
 		/// a got item (one template for all trees).
@@ -1185,15 +1244,7 @@ namespace Host
 			tree.m_Root = AtlasSprite(Child(tree.gameObject, "Root", Vector3.zero));
 			tree.m_Shadow = AtlasSprite(Child(tree.gameObject, "Shadow", Vector3.zero));
 			tree.m_StarEmitter = Child(tree.gameObject, "Star", Vector3.zero).AddComponent<ParticleEmitter>();
-			Transform getItem = s_Prefabs.Find("GetItem");
-			if (getItem == null)
-			{
-				getItem = AddIcon(Child(prefabs, "GetItem", Vector3.zero)).transform;
-				Child(getItem.gameObject, "UIGetItemOption", Vector3.zero).AddComponent<exSprite>();
-				Child(getItem.gameObject, "BackLight", Vector3.zero).AddComponent<exSprite>();
-				Child(getItem.gameObject, "Particle", Vector3.zero);
-				getItem.gameObject.AddComponent<UIGetItemAnimation>();
-			}
+			Transform getItem = GetItemTemplate(prefabs).transform;
 			tree.m_RemainingFruits = new int[tree.m_Fruits.Length];
 			for (int i = 0; i < tree.m_Fruits.Length; i++)
 			{
@@ -1391,6 +1442,18 @@ namespace Host
 			ship.ParticleObj = Child(template, "Particle", Vector3.zero);
 			EngineHost.RegisterPrefab("CruiseShip", template);
 			manager.cruiseShipPrefab = new string[] { "CruiseShip", "CruiseShip", "CruiseShip", "CruiseShip", "CruiseShip" };
+		}
+
+		/// <summary>The ANIMAL popup over a pen (a UI popup that follows the pen): the feed (its item "Dialog"), its icon and count.</summary>
+		private static void AddAnimalPopup(GameObject ui)
+		{
+			GameObject popupObject = Child(ui, "AnimalPopup", new Vector3(0f, 0f, -10f));
+			popupObject.AddComponent<Animation>();
+			AnimalPopup popup = popupObject.AddComponent<AnimalPopup>();
+			GameObject feed = AddPopupButton(popupObject, "Dialog", new Vector3(-120f, 130f, -1f));
+			popup.m_FeedIcon = AddIcon(Child(feed, "Icon", Vector3.zero)).GetComponent<ItemIconSprite>();
+			popup.m_FeedCount = AddPopupText(feed, "Count");
+			Child(popupObject, "Background", new Vector3(0f, 0f, 1f)).AddComponent<exSprite>();
 		}
 
 		/// <summary>

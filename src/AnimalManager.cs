@@ -8,8 +8,7 @@ using UnityEngine;
 /// pen to be taken (FINISH; the pen sets the animal back to NONE when the player takes it). While
 /// shown on screen it wanders between the pen's points.
 ///
-/// Seam with the island's touch handling (TouchController), which feeds by dragging the feed over
-/// the animals: it calls Feed().
+/// The ANIMAL popup (AnimalPopup) feeds by the feed dragged over the animals: it calls Feed().
 /// </summary>
 public class AnimalManager : CreatureManager
 {
@@ -40,6 +39,12 @@ public class AnimalManager : CreatureManager
 	private int m_PointIndex = -1;
 	private Vector3 m_Target;
 	private float m_StayTimer;
+
+	/// <summary>What the animal eats (the ANIMAL popup offers it).</summary>
+	public ItemList FeedItem
+	{
+		get { return m_FeedItem; }
+	}
 
 	private DomesticAnimalManager Pen
 	{

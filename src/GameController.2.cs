@@ -387,6 +387,7 @@ public partial class GameController : MonoBehaviour
 			if (dom != null) {
 				dom.m_DomesticAnimalProperId = m_ChickenCoopBox.transform.childCount;
 				dom.transform.parent = m_ChickenCoopBox.transform;
+				dom.FirstStartSet();
 			}
 		} else if (item == ItemList.APIARY) {   // 養蜂場
 			DomesticAnimalManager dom = gObil.GetComponent<DomesticAnimalManager>();

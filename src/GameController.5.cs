@@ -652,6 +652,14 @@ public partial class GameController : MonoBehaviour
 					facility.GetQueueSaveData(data);
 				}
 			}
+			foreach (DomesticAnimalManager pen in FindObjectsOfType<DomesticAnimalManager>())
+			{
+				SaveDataModel_2.ObjectData data = FindObjectData(island, pen.GetComponent<ObjectManager>());
+				if (data != null)
+				{
+					data.animals = pen.m_AnimalsObject.GetComponentsInChildren<AnimalManager>().Select(a => a.m_CareTime).ToArray();
+				}
+			}
 			foreach (FlowerBedManager bed in FindObjectsOfType<FlowerBedManager>())
 			{
 				SaveDataModel_2.ObjectData data = FindObjectData(island, bed.GetComponent<ObjectManager>());
@@ -782,6 +790,16 @@ public partial class GameController : MonoBehaviour
 		{
 			facility.SetQueueSaveData(data);
 		}
+		// A pen's animals come back, hungry or growing their item from when they were fed.
+		DomesticAnimalManager pen = objManager.GetComponent<DomesticAnimalManager>();
+		for (int i = 0; pen != null && data.animals != null && i < data.animals.Length && i < pen.m_AnimalsObject.transform.childCount; i++)
+		{
+			AnimalManager animal = pen.m_AnimalsObject.transform.GetChild(i).GetComponent<AnimalManager>();
+			animal.gameObject.SetActive(true);
+			animal.SetStart();
+			animal.m_CareTime = data.animals[i];
+			animal.m_State = data.animals[i] != 0 ? AnimalManager.AnimalState.GROW : AnimalManager.AnimalState.NONE;
+		}
 		FlowerBedManager bed = objManager.GetComponent<FlowerBedManager>();
 		if (bed != null && data.plantTime != 0)
 		{
@@ -904,7 +922,9 @@ public partial class GameController : MonoBehaviour
 	/// <summary>
 	/// A new first island gets its first objects: trees and rocks on the side land its extension has
 	/// not opened yet (three rows of six, as RockTreeGenerator strews them), to be cleared with the
-	/// axe and the pickaxe. The second island starts empty.
+	/// axe and the pickaxe; a chicken coop with its three chickens on the open land; and the items of
+	/// the first order (the order table's first row), which the order tutorial asks for. The second
+	/// island starts empty.
 	/// </summary>
 	private void FirstObjectSet()
 	{
@@ -927,6 +947,19 @@ public partial class GameController : MonoBehaviour
 					objects.Add(new SaveDataModel_2.ObjectData { x = x, y = y, item = (int)obstacles[n % obstacles.Length] });
 				}
 				n++;
+			}
+		}
+		objects.Add(new SaveDataModel_2.ObjectData { x = 12, y = 10, item = (int)ItemList.CHICKENCOOP, animals = new long[3] });
+		SaveDataModel_2.UserData user = save.m_commonData.user;
+		user.items = user.items ?? new int[m_ItemList.Param.Length];
+		OrderList.InnerClass order = m_OrderList.Param[0];
+		ItemList[] orderItems = { order.Order_0, order.Order_1, order.Order_2 };
+		int[] orderCounts = { order.OrderCount_0, order.OrderCount_1, order.OrderCount_2 };
+		for (int i = 0; i < orderItems.Length; i++)
+		{
+			if (orderItems[i] != ItemList.NONE)
+			{
+				user.items[(int)orderItems[i]] += orderCounts[i];
 			}
 		}
 	}

@@ -89,6 +89,8 @@ public class SaveDataModel_2
 		public int[] queue;
 		public float[] queueRate;
 		public int[] made;
+		/// <summary>A pen's animals that are there, in order: each one's feeding time (AnimalManager.m_CareTime; 0 hungry).</summary>
+		public long[] animals;
 	}
 
 	[Serializable]

@@ -103,6 +103,13 @@ public class ShopShelfController : MonoBehaviour
 			}
 			if (_PayCoins(item))
 			{
+				// A bought animal goes to a pen of its kind with room (the camera goes there first).
+				if (ItemUtility.IsAnimalItem(item))
+				{
+					UIController.CloseDialog(SHOP_DIALOG_NAME);
+					GameController.sInstance.ActivateAnimal(item);
+					return;
+				}
 				ItemUtility.AddItem(item, 1);
 			}
 			return;

@@ -810,6 +810,13 @@ public partial class TouchController : MonoBehaviour
 			facility.OnTap();
 			return;
 		}
+		// A pen (or one of its animals): its animals' items are taken, else its ANIMAL popup opens.
+		DomesticAnimalManager pen = hitObj.GetComponentInParent<DomesticAnimalManager>();
+		if (pen != null)
+		{
+			AnimalPopup.OnTapPen(pen);
+			return;
+		}
 		AmuseBuildingManager amuse = hitObj.GetComponent<AmuseBuildingManager>();
 		if (amuse != null)
 		{
