@@ -39,9 +39,9 @@ public class AnimalPopup : Popup
 			return;
 		}
 		sInstance.m_Pen = pen;
+		sInstance.OpenByWorldPosition(pen.transform.position + Vector3.up * 3f, true);
 		sInstance.m_FeedIcon.SetSprite(animal.FeedItem);
 		sInstance.m_FeedCount.SetText(Util.FormatItemCount(PlayerController.GetItemCount(animal.FeedItem)));
-		sInstance.OpenByWorldPosition(pen.transform.position + Vector3.up * 3f, true);
 		TutorialController.OnPopUpOpen(Tutorial.PopupType.ANIMAL, pen.name);
 	}
 

@@ -147,9 +147,9 @@ public class Tutorial_Feedstuff : TutorialBase2<Tutorial_Feedstuff>
 		int feed_cnt = 0;
 		foreach (AnimalManager ac in managers)
 		{
-			// Both NONE and FINISH are counted, so this is compared against the chicken count to
-			// decide whether feeding is complete.
-			if (ac.m_State == AnimalManager.AnimalState.NONE || ac.m_State == AnimalManager.AnimalState.FINISH)
+			// A fed chicken is growing its egg (GROW) or has it ready (FINISH); the count is compared
+			// against the chicken count to decide whether feeding is complete.
+			if (ac.m_State == AnimalManager.AnimalState.GROW || ac.m_State == AnimalManager.AnimalState.FINISH)
 			{
 				feed_cnt++;
 			}
