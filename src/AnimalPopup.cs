@@ -53,10 +53,6 @@ public class AnimalPopup : Popup
 		TutorialController.OnTapPopupItem(button.name);
 	}
 
-	void ButtonReleased(ButtonManager button)
-	{
-	}
-
 	protected override void Update()
 	{
 		base.Update();
