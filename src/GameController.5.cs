@@ -652,6 +652,16 @@ public partial class GameController : MonoBehaviour
 					facility.GetQueueSaveData(data);
 				}
 			}
+			foreach (RockManager rock in _GetStarRocks())
+			{
+				SaveDataModel_2.ObjectData data = FindObjectData(island, rock.GetComponent<ObjectManager>());
+				if (data != null)
+				{
+					data.rockItem = (int)rock.m_RockStarItem;
+					data.rockCount = rock.m_RockStarItemCount;
+					data.rockBroken = rock.m_IsBroken;
+				}
+			}
 			foreach (FlowerBedManager bed in FindObjectsOfType<FlowerBedManager>())
 			{
 				SaveDataModel_2.ObjectData data = FindObjectData(island, bed.GetComponent<ObjectManager>());
@@ -712,6 +722,7 @@ public partial class GameController : MonoBehaviour
 			shop.yetCount[pair.Key.ToString()] = pair.Value;
 		}
 		save.m_commonData.shopLevel = shop;
+		save.m_commonData.box = PlayerController.GetBox().ToDictionary(pair => pair.Key.ToString(), pair => pair.Value);
 		SaveDataModel_2.UserData user = save.m_commonData.user;
 		user.level = PlayerController.GetLevel();
 		user.exp = PlayerController.sInstance.m_Experience;
@@ -781,6 +792,14 @@ public partial class GameController : MonoBehaviour
 		if (facility != null)
 		{
 			facility.SetQueueSaveData(data);
+		}
+		RockManager rock = objManager.GetComponent<RockManager>();
+		if (rock != null && data.rockItem != (int)ItemList.NONE)
+		{
+			rock.m_RockStarItem = (ItemList)data.rockItem;
+			rock.m_RockStarItemCount = data.rockCount;
+			rock.m_IsBroken = data.rockBroken;
+			rock.m_LocalItem.SetSprite(rock.m_RockStarItem);
 		}
 		FlowerBedManager bed = objManager.GetComponent<FlowerBedManager>();
 		if (bed != null && data.plantTime != 0)
@@ -867,6 +886,11 @@ public partial class GameController : MonoBehaviour
 				// The cat coins are kept as the item CATCOIN (PlayerController.SetCatCoin mirrors them there).
 				PlayerController.SetCatCoin(PlayerController.GetItemCount(ItemList.CATCOIN));
 				PlayerController.SetDisplayCatCoin(PlayerController.GetCatCoin(), false);
+			}
+			PlayerController.GetBox().Clear();
+			foreach (KeyValuePair<string, int> pair in save.m_commonData.box)
+			{
+				PlayerController.AddBoxItemList(GetItemNameByName(pair.Key), pair.Value);
 			}
 			SaveDataModel_2.ShopLevelData shop = save.m_commonData.shopLevel;
 			if (shop == null)

@@ -52,6 +52,8 @@ public class SaveDataModel_2
 		public NewEventCurrencyModel eventCurrency = new NewEventCurrencyModel();
 		/// <summary>The order shop's level state (ShopLevelController.Initialize); null until the first save.</summary>
 		public ShopLevelData shopLevel;
+		/// <summary>The storage box (PlayerController.m_BoxItemList2): item name to count.</summary>
+		public Dictionary<string, int> box = new Dictionary<string, int>();
 	}
 
 	/// <summary>What ShopLevelController.Initialize takes back: the highest level, whether the shop is open, the experience from orders and the items still owed by name.</summary>
@@ -89,6 +91,10 @@ public class SaveDataModel_2
 		public int[] queue;
 		public float[] queueRate;
 		public int[] made;
+		/// <summary>A star rock's present (RockManager.m_RockStarItem, NONE: none kept, and m_RockStarItemCount) and whether it was broken (m_IsBroken).</summary>
+		public int rockItem = (int)ItemList.NONE;
+		public int rockCount;
+		public bool rockBroken;
 	}
 
 	[Serializable]

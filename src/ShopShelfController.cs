@@ -164,6 +164,7 @@ public class ShopShelfController : MonoBehaviour
 			return false;
 		}
 		PlayerController.AddMoney(-coin, true, "Purchase");
+		PlayerController.AddDummyMoney(-coin, true);
 		EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Casher);
 		return true;
 	}

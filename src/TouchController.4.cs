@@ -166,11 +166,35 @@ public partial class TouchController : MonoBehaviour
 		m_RubyPurchaseFlag = isPurchase && isRubyPrice;
 		m_RepositFlag = !isPurchase;
 		m_LiftedObject = null;
+		objManager.m_Coord = _FreeCoordNear(objManager);
 		_StartMovingMode(objManager);
 		if (ObjectMoveAssistButtons.sInstance != null)
 		{
 			ObjectMoveAssistButtons.sInstance.PurchasePattern(objManager);
 		}
+	}
+
+	/// <summary>The free cell nearest to the object's cell, ring by ring, where it may be put (its own cell if none is).</summary>
+	private Vector2Int _FreeCoordNear(ObjectManager objManager)
+	{
+		MapController map = MapController.sInstance;
+		MapController.MapRect rect = map.GetCurMapSize();
+		int reach = Mathf.Max(rect.maxColumn - rect.minColumn, rect.maxRow - rect.minRow);
+		for (int r = 0; r <= reach; r++)
+		{
+			for (int dx = -r; dx <= r; dx++)
+			{
+				for (int dy = -r; dy <= r; dy++)
+				{
+					Vector2Int coord = new Vector2Int(objManager.m_Coord.x + dx, objManager.m_Coord.y + dy);
+					if (Mathf.Max(Mathf.Abs(dx), Mathf.Abs(dy)) == r && map.IsSpaced(coord, objManager.EdgeLength(), objManager))
+					{
+						return coord;
+					}
+				}
+			}
+		}
+		return objManager.m_Coord;
 	}
 
 	private void _StartMovingMode(ObjectManager objManager)
@@ -279,7 +303,7 @@ public partial class TouchController : MonoBehaviour
 		}
 		if (!MapController.sInstance.IsSpaced(objManager.m_Coord, objManager.EdgeLength(), objManager))
 		{
-			CreateFieldCaution(m_MovingObjInfo.transform, GameString.GetString("FIELDCAUTION1", false, true), Color.black);
+			CreateFieldCaution(m_MovingObjInfo.transform, GameString.GetString("FIELDCAUTION6", false, true), Color.black);
 			m_PushDisideButtonFlag = false;
 			return;
 		}
@@ -321,6 +345,7 @@ public partial class TouchController : MonoBehaviour
 					return;
 				}
 				PlayerController.AddMoney(-coin, true, "Purchase");
+				PlayerController.AddDummyMoney(-coin, true);
 				EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Casher);
 				CreateParticle(m_MovingObjInfo);
 			}

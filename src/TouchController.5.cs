@@ -28,6 +28,7 @@ public partial class TouchController : MonoBehaviour
 				return true;
 			}
 			PlayerController.AddMoney(-price, true, "Sow");
+			PlayerController.AddDummyMoney(-price, true);
 			field.SetGrowStart(crop);
 			s_LastSowCrop = crop;
 			_SendFreeCat(field.transform.localPosition, CharacterState.Farming, crop);

@@ -277,13 +277,19 @@ public partial class UIController
 		_OpenDialog("DialogExtendBuilding", false);
 	}
 
-	/// <summary>Asks whether to extend the field for its price; yes starts the extension. Not before its level.</summary>
+	/// <summary>Asks whether to extend the field for its price; yes starts the extension. Not before its level; under way, the ruby skip.</summary>
 	public static void OpenExtendFieldDialog(ExtendFieldManager field)
 	{
 		// Below the level the field opens at (999: never), it is only told.
 		if (PlayerController.GetLevel() < field.GetUnlockLevel())
 		{
 			OpenOkDialogStartCoroutine(string.Empty, string.Format(GameString.GetString("EXTEND_FIELD_LEVEL", false, true), field.GetUnlockLevel()), null);
+			return;
+		}
+		// Under way, it offers to finish now for rubies (the field's SkipTime).
+		if (field.m_IsExtending)
+		{
+			OpenUseRubyDialog(GameController.getShortageRubyCount(field.GetDiffTime()), field.gameObject, CautionDetailType.SKIPTIME);
 			return;
 		}
 		int price = field.GetPrice();
