@@ -231,6 +231,17 @@ public class FarmTests : IDisposable
 		Assert.Equal((int)ItemList.ROCKSTAR, MapController.sInstance.GetMapGrid(cell).m_ObjectType);
 		Assert.True(GameController.IsFirstStarRockExisting());
 
+		// The island started again from its save has the rock with the present it was given (not the default tile).
+		ItemList given = rock.m_RockStarItem;
+		int givenCount = rock.m_RockStarItemCount;
+		GameController.SaveAll();
+		EngineHost.LoadScene(Scenes.SWITCH_ISLAND);
+		StepUntil(IslandSwitchScene.IslandLoaded);
+		LoginBonusTests.CloseStartDialogs();
+		rock = Placed<RockManager>(ItemList.ROCKSTAR, cell.x, cell.y);
+		Assert.Equal(given, rock.m_RockStarItem);
+		Assert.Equal(givenCount, rock.m_RockStarItemCount);
+
 		// The pickaxe breaks it open; a tap on its present puts the present in the box and the rock goes.
 		PlayerController.SetItemCount(ItemList.PICKAX, 1);
 		// A cat walking over the rock takes a tap meant for it: the tap is given again.

@@ -180,11 +180,23 @@ public class IslandEditTests : IDisposable
 		StartIsland();
 		PlayerController.SetLevel(10);
 		PlayerController.SetMoney(500);
+		PlayerController.SetDummyMoney(500, false);
 		// The shop's shelves are laid out as the server's parameters say.
 		StepUntil(() => ShopLayoutSettings.I.ShopLayoutData.ShopLayoutList != null);
+		Dictionary<string, GameObject> buttons = AssistButtons();
+
+		// A field first, decided where it came up: the coins shown go down by its price.
 		Press(UIController.sInstance.m_ShopIcon);
 		EngineHost.Step(5);
-		Dictionary<string, GameObject> buttons = AssistButtons();
+		Press(Array.Find(ShopDialog.sInstance.GetComponentsInChildren<ShopItem>(), i => i.ItemId == (int)ItemList.FIELD).transform.Find("unlockedObject/unlockedItemIcon").gameObject);
+		EngineHost.Step(3);
+		Press(buttons["DecideButton"]);
+		ObjectManager field = GameController.sInstance.ObjectList.Find(c => c != null && c.m_Item == ItemList.FIELD);
+		Assert.Equal((int)ItemList.FIELD, MapController.sInstance.GetMapGrid(field.m_Coord).m_ObjectType);
+		int price = GameController.GetCoinPrice(ItemList.FIELD);
+		Assert.Equal(500 - price, PlayerController.GetDummyMoney());
+		Press(UIController.sInstance.m_ShopIcon);
+		EngineHost.Step(5);
 
 		// The bench's shelf is below the screen: a drag on the shelves' back brings it up.
 		Transform bench = Array.Find(ShopDialog.sInstance.GetComponentsInChildren<ShopItem>(), i => i.ItemId == (int)ItemList.WHITEBENCH)
@@ -201,11 +213,15 @@ public class IslandEditTests : IDisposable
 		EngineHost.Step(3);
 		Assert.False(UIController.IsDialogOpened("DialogSHOP"));
 
-		// Decided where it stands: paid for, on the map, and in the save.
+		// It comes up on a free cell, not on the field; decided where it stands: paid for (the coins shown too), on
+		// the map, and in the save.
+		ObjectManager placed = ObjectMoveAssistButtons.sInstance.TargetObject;
+		Assert.True(MapController.sInstance.IsSpaced(placed.m_Coord, placed.EdgeLength(), placed));
 		Press(buttons["DecideButton"]);
 		Assert.False(TouchController.IsMovingMode());
-		Assert.Equal(500 - GameController.GetCoinPrice(ItemList.WHITEBENCH), PlayerController.GetMoney());
-		ObjectManager placed = GameController.sInstance.ObjectList.Find(c => c != null && c.m_Item == ItemList.WHITEBENCH);
+		price += GameController.GetCoinPrice(ItemList.WHITEBENCH);
+		Assert.Equal(500 - price, PlayerController.GetMoney());
+		Assert.Equal(500 - price, PlayerController.GetDummyMoney());
 		Assert.Equal((int)ItemList.WHITEBENCH, MapController.sInstance.GetMapGrid(placed.m_Coord).m_ObjectType);
 		EngineHost.Step(3);
 		Assert.Contains("\"item\":" + (int)ItemList.WHITEBENCH + ",", PlayerPrefs.GetString("savedata_island1"));
@@ -224,6 +240,17 @@ public class IslandEditTests : IDisposable
 		Press(buttons["InBoxButton"]);
 		Assert.Equal(1, PlayerController.GetCountInBox(ItemList.WHITEBENCH));
 		Assert.Equal(-1, MapController.sInstance.GetMapGrid(from).m_ObjectType);
+
+		// The box is kept in the save: the island started again from it still has the bench in the box.
+		GameController.SaveAll();
+		PlayerController.GetBox().Clear();
+		EngineHost.LoadScene(Scenes.SWITCH_ISLAND);
+		StepUntil(IslandSwitchScene.IslandLoaded);
+		LoginBonusTests.CloseStartDialogs();
+		StepUntil(() => ShopLayoutSettings.I.ShopLayoutData.ShopLayoutList != null);
+		Assert.Equal(1, PlayerController.GetCountInBox(ItemList.WHITEBENCH));
+		Assert.Equal(500, PlayerController.GetMoney());
+		buttons = AssistButtons();
 
 		// On the shop's shelf it is the one in the box: tapped, it comes out to be put down, and costs nothing.
 		Press(UIController.sInstance.m_ShopIcon);
@@ -259,7 +286,7 @@ public class IslandEditTests : IDisposable
 		Press(buttons["DecideButton"]);
 		Assert.True(TouchController.IsMovingMode());
 		Assert.Equal((int)ItemList.STREETLIGHT, map.GetMapGrid(taken).m_ObjectType);
-		Assert.NotNull(UnityEngine.Object.FindObjectOfType<FieldText>());
+		Assert.Equal("There is no room here.", UnityEngine.Object.FindObjectOfType<FieldText>().GetComponentInChildren<TextMeshHelper>().text);
 
 		// Cancelled, it is back on its own cell, unturned.
 		Press(buttons["CancelButton"]);
@@ -339,6 +366,17 @@ public class IslandEditTests : IDisposable
 		Assert.Equal(4000, PlayerController.GetMoney());
 		Assert.True(signboard.m_IsExtending);
 		Assert.InRange(signboard.GetDiffTime(), 59, 60);
+
+		// Tapped again while under way, it offers only to finish now for rubies: no coins go, the time runs on.
+		EngineHost.Tap(Screen(camera, signboard.transform.position));
+		EngineHost.Step(3);
+		Assert.False(dialog.gameObject.activeSelf);
+		UseRubyDialog skip = UIController.GetDialog<UseRubyDialog>("DialogUseRuby");
+		Assert.True(skip.gameObject.activeSelf);
+		skip.ButtonReleased(new GameObject("NoButton").AddComponent<ButtonManager>());
+		EngineHost.Step(8);
+		Assert.Equal(4000, PlayerController.GetMoney());
+		Assert.InRange(signboard.GetDiffTime(), 58, 60);
 		EngineHost.Step(45);
 		Assert.Contains(Character.GetCharaList(), c => c.CurrentState is CharacterState_ExtendCat);
 
