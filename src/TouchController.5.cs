@@ -63,6 +63,7 @@ public partial class TouchController : MonoBehaviour
 			return false;
 		}
 		PlayerController.AddMoney(-price, true, "Sow");
+		PlayerController.AddDummyMoney(-price, true);
 		field.SetGrowStart(crop);
 		_SendFreeCat(field.transform.localPosition, CharacterState.Farming, crop);
 		return true;
