@@ -265,6 +265,7 @@ namespace Host
 			AddMyTravelerDialog(prefabs);
 			AddAccessorySpeechDialog(prefabs);
 			AddOrderLineDialog(prefabs);
+			AddMissionDialogs(prefabs);
 			List<Component> parts = new List<Component>(ui.GetComponents<MonoBehaviour>());
 			parts.Add(chat);
 			parts.Add(Child(controller.m_DefaultUI, "UIUpgradeEvent", Vector3.zero).AddComponent<UpgradeEventUIManager>());
@@ -1828,6 +1829,47 @@ namespace Host
 			Set(dialog, "m_OrderLineDialogCat2Prefab", card2.GetComponent<OrderLineDialogIsland2Cat>());
 			UIController.MakePlaceholder(dialog);
 			EngineHost.RegisterPrefab("Dialog/DialogOrderLine", template);
+		}
+
+		/// <summary>
+		/// The mission board's prefabs (Resources/Dialog/DialogMission, DialogMissionAccept): a mission's row (MissionObject),
+		/// which takes the tap (its OnTapped) on its paper, with its timer and points each in a frame it hides, and the
+		/// reward popup's parts it finds by name and the reward icon it makes.
+		/// </summary>
+		private static void AddMissionDialogs(GameObject prefabs)
+		{
+			GameObject template = Child(prefabs, "DialogMission", Vector3.zero);
+			MissionDialog dialog = template.AddComponent<MissionDialog>();
+			GameObject row = Child(prefabs, "MissionObject", Vector3.zero);
+			MissionObject mission = row.AddComponent<MissionObject>();
+			row.AddComponent<BoxCollider>().size = new Vector3(600f, 180f, 1f);
+			ButtonManager button = row.AddComponent<ButtonManager>();
+			button.CallBackClass = row;
+			Set(button, "m_ReleasedMethod", "OnTapped");
+			Set(mission, "timerText", AddPopupText(Child(row, "Timer", Vector3.zero), "timerText"));
+			Set(mission, "pointText", AddPopupText(Child(row, "Point", Vector3.zero), "pointText"));
+			UIController.MakePlaceholder(mission);
+			foreach (string part in new string[] { "targetIcon", "missionBorder" })
+			{
+				((Component)typeof(MissionObject).GetField(part, FIELDS).GetValue(mission)).gameObject.AddComponent<MeshRenderer>();
+			}
+			Set(dialog, "m_ObjectPrefab", row);
+			UIController.MakePlaceholder(dialog);
+			EngineHost.RegisterPrefab("Dialog/DialogMission", template);
+
+			GameObject accept = Child(prefabs, "DialogMissionAccept", Vector3.zero);
+			MissionAcceptDialog acceptDialog = accept.AddComponent<MissionAcceptDialog>();
+			AddPopupText(accept, "MessageText");
+			Child(accept, "AchieveAccept", Vector3.zero);
+			Child(accept, "AchieveNetworkError", Vector3.zero);
+			GameObject icon = Child(prefabs, "RewardIcon", Vector3.zero);
+			icon.AddComponent<MeshRenderer>();
+			GameObject item = Child(icon, "item", Vector3.zero);
+			item.AddComponent<exSprite>();
+			item.AddComponent<MeshRenderer>();
+			Set(acceptDialog, "m_rewardIconPrefab", icon);
+			UIController.MakePlaceholder(acceptDialog);
+			EngineHost.RegisterPrefab("Dialog/DialogMissionAccept", accept);
 		}
 
 		private static GameObject AddLevelUpSlot(GameObject parent, string name, params string[] icons)
