@@ -1556,7 +1556,8 @@ namespace Host
 			}
 			foreach (TextMeshHelper text in template.GetComponentsInChildren<TextMeshHelper>(true))
 			{
-				text.m_TextMesh = text.gameObject.AddComponent<TextMesh>();
+				// The placeholder's texts (the memo's) already sit on theirs.
+				text.m_TextMesh = text.GetComponent<TextMesh>() != null ? text.GetComponent<TextMesh>() : text.gameObject.AddComponent<TextMesh>();
 			}
 			// The faces it picks by name from its sprites' atlas: a blank atlas (no art).
 			exAtlas atlas = ScriptableObject.CreateInstance<exAtlas>();
@@ -1833,8 +1834,8 @@ namespace Host
 
 		/// <summary>
 		/// The mission board's prefabs (Resources/Dialog/DialogMission, DialogMissionAccept): a mission's row (MissionObject),
-		/// which takes the tap (its OnTapped) on its paper, with its timer and points each in a frame it hides, and the
-		/// reward popup's parts it finds by name and the reward icon it makes.
+		/// which takes the tap (its OnTapped) on its paper, with its timer and points each in a frame it hides; the list
+		/// of rows is the dialog's scrolling object; the reward popup's parts it finds by name and the reward icon it makes.
 		/// </summary>
 		private static void AddMissionDialogs(GameObject prefabs)
 		{
@@ -1854,6 +1855,11 @@ namespace Host
 				((Component)typeof(MissionObject).GetField(part, FIELDS).GetValue(mission)).gameObject.AddComponent<MeshRenderer>();
 			}
 			Set(dialog, "m_ObjectPrefab", row);
+			// The list is what scrolls (its height).
+			GameObject scroller = Child(template, "Scroller", Vector3.zero);
+			Set(dialog, "m_scroller", scroller.transform);
+			dialog.m_ScrollObj = scroller;
+			dialog.m_ScrollState = DialogBase.ScrollState.HEIGHT;
 			UIController.MakePlaceholder(dialog);
 			EngineHost.RegisterPrefab("Dialog/DialogMission", template);
 

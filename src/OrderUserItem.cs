@@ -31,7 +31,7 @@ public class OrderUserItem : MonoBehaviour
 		m_NeedCount = needCount;
 		m_OrderNum = orderNum;
 		m_SetCount = 0;
-		_UpdateCount();
+		_UpdateCount(0);
 	}
 
 	public void ResetItemParam()
@@ -52,6 +52,7 @@ public class OrderUserItem : MonoBehaviour
 		{
 			return;
 		}
+		int held = PlayerController.GetItemCount(m_Item);
 		bool added;
 		if (PlayerController.sInstance.IsSecondMap())
 		{
@@ -66,15 +67,17 @@ public class OrderUserItem : MonoBehaviour
 		{
 			m_SetCount++;
 			EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.BasketTap);
-			_UpdateCount();
+			// The served order takes its items from those held: none handed over is counted off again.
+			_UpdateCount(PlayerController.GetItemCount(m_Item) < held ? 0 : m_SetCount);
 		}
 	}
 
-	private void _UpdateCount()
+	/// <summary>Shows how many are held, less those handed over and not yet taken.</summary>
+	private void _UpdateCount(int handedOver)
 	{
 		if (m_CountText != null && m_Item != ItemList.NONE)
 		{
-			m_CountText.SetText(Util.Number2StringComma(PlayerController.GetItemCount(m_Item) - m_SetCount));
+			m_CountText.SetText(Util.Number2StringComma(PlayerController.GetItemCount(m_Item) - handedOver));
 		}
 	}
 }
