@@ -1813,7 +1813,7 @@ namespace Host
 
 		/// <summary>
 		/// The order line's prefab (Resources/Dialog/DialogOrderLine): a visitor's card (either island's) is a paper (the
-		/// sprite border it colours for a fish order or a plain one); its other fields are filled as UIController
+		/// sprite border it colours for a fish order or a plain one) that takes the tap; its other fields are filled as UIController
 		/// fills a placeholder.
 		/// </summary>
 		private static void AddOrderLineDialog(GameObject prefabs)
@@ -1828,6 +1828,12 @@ namespace Host
 			card2.AddComponent<exSpriteBorder>();
 			UIController.MakePlaceholder(card2.AddComponent<OrderLineDialogIsland2Cat>());
 			Set(dialog, "m_OrderLineDialogCat2Prefab", card2.GetComponent<OrderLineDialogIsland2Cat>());
+			// A card takes the tap on its paper and calls itself back (its ButtonReleased).
+			foreach (GameObject paper in new GameObject[] { card, card2 })
+			{
+				paper.AddComponent<BoxCollider>().size = new Vector3(360f, 400f, 1f);
+				paper.AddComponent<ButtonManager>().CallBackClass = paper;
+			}
 			UIController.MakePlaceholder(dialog);
 			EngineHost.RegisterPrefab("Dialog/DialogOrderLine", template);
 		}
