@@ -54,11 +54,6 @@ public class MissionTests : IDisposable
 		}
 	}
 
-	private static void Set(object target, string name, object value)
-	{
-		target.GetType().GetField(name, FIELDS).SetValue(target, value);
-	}
-
 	/// <summary>
 	/// A new device makes its account and starts on its first island, the way the island switch starts it. The
 	/// island's start asks the server's function note, which releases the missions to a player the server knows
@@ -99,42 +94,6 @@ public class MissionTests : IDisposable
 		objManager.m_ObjectType = (int)ItemList.MISSIONBOARD;
 		objManager.SetOnMap(coord);
 		return board;
-	}
-
-	/// <summary>The mission dialog's row and the reward popup's parts, as their prefabs hold them.</summary>
-	private static void PrepareMissionDialogs()
-	{
-		GameObject rowPrefab = new GameObject("MissionObject");
-		rowPrefab.SetActive(false);
-		MissionObject row = rowPrefab.AddComponent<MissionObject>();
-		UIController.MakePlaceholder(row);
-		foreach (string part in new string[] { "targetIcon", "missionBorder" })
-		{
-			((Component)typeof(MissionObject).GetField(part, FIELDS).GetValue(row)).gameObject.AddComponent<MeshRenderer>();
-		}
-		foreach (string part in new string[] { "timerText", "pointText" })
-		{
-			GameObject frame = new GameObject(part + "Frame");
-			frame.transform.parent = row.transform;
-			((Component)typeof(MissionObject).GetField(part, FIELDS).GetValue(row)).transform.parent = frame.transform;
-		}
-		Set(UIController.GetDialog<MissionDialog>("DialogMission"), "m_ObjectPrefab", rowPrefab);
-
-		MissionAcceptDialog accept = UIController.GetDialog<MissionAcceptDialog>("DialogMissionAccept");
-		foreach (string part in new string[] { "MessageText", "AchieveAccept", "AchieveNetworkError" })
-		{
-			GameObject child = new GameObject(part);
-			child.transform.parent = accept.transform;
-		}
-		accept.transform.Find("MessageText").gameObject.AddComponent<TextMeshHelper>();
-		GameObject icon = new GameObject("RewardIcon");
-		icon.SetActive(false);
-		icon.AddComponent<MeshRenderer>();
-		GameObject item = new GameObject("item");
-		item.transform.parent = icon.transform;
-		item.AddComponent<exSprite>();
-		item.AddComponent<MeshRenderer>();
-		Set(accept, "m_rewardIconPrefab", icon);
 	}
 
 	/// <summary>Taps the object on the screen (the island's camera first brought over it).</summary>
@@ -180,7 +139,6 @@ public class MissionTests : IDisposable
 		StartIsland(10);
 		int userId = PlayerController.GetUserId();
 		MissionBoard board = PlaceMissionBoard(new Vector2Int(15, 5));
-		PrepareMissionDialogs();
 
 		// With the missions released (the server knows the player at level 10), the island's start (here, its
 		// next one) asks the missions open at the player's level: the harvest and order missions and the daily
@@ -212,10 +170,10 @@ public class MissionTests : IDisposable
 		MissionObject[] rows = dialog.GetComponentsInChildren<MissionObject>();
 		Assert.Equal(3, rows.Length);
 
-		// A tap on the unfinished order mission does nothing; on the finished daily one its reward is taken:
+		// A tap on the unfinished order mission's row does nothing; on the finished daily one its reward is taken:
 		// the popup says so, the mission leaves the list and the dialog, and its reward is in the present box.
-		Array.Find(rows, r => r.mission.key == "DEFAULT_2").OnTapped();
-		Array.Find(rows, r => r.mission.key == "DAILY_1").OnTapped();
+		Array.Find(rows, r => r.mission.key == "DEFAULT_2").GetComponent<ButtonManager>().OnTouchEndCallBack();
+		Array.Find(rows, r => r.mission.key == "DAILY_1").GetComponent<ButtonManager>().OnTouchEndCallBack();
 		StepUntil(() => UIController.IsDialogOpened("DialogMissionAccept"));
 		Assert.Null(Mission("DAILY_1"));
 		Assert.Equal(3, Mission("DEFAULT_1").count);

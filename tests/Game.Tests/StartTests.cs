@@ -143,12 +143,19 @@ public class StartTests : IDisposable
 		PlayerController.SetItemCount(item, need);
 		long money = PlayerController.GetMoney();
 		int experience = PlayerController.GetExperience();
+		// The memo shows the order's title, coins and experience.
+		ShopOrderDialog.MemoUI memo = (ShopOrderDialog.MemoUI)typeof(ShopOrderDialog).GetField("m_MemoUI", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
+		Assert.Equal(GameString.GetString("NORMAL_MEMO_TITLE", false, true), dialog.m_MemoTitle.GetComponent<TextMesh>().text);
+		Assert.Equal(order.ExperiencePoint.ToString(), memo.m_ExpCount.GetComponent<TextMesh>().text);
+		Assert.False(string.IsNullOrEmpty(memo.m_MoneyCount.GetComponent<TextMesh>().text));
 		for (int i = 0; i < need; i++)
 		{
 			TapOn(dialog.m_ShopItemSprite[0].gameObject);
 		}
 		AssertNoException();
 		Assert.Equal(0, PlayerController.GetItemCount(item));
+		// The item's count shows what is held: the served order took its items once.
+		Assert.Equal("0", dialog.m_ShopItemCount[0].m_CountText.GetComponent<TextMesh>().text);
 		Assert.True(PlayerController.GetMoney() > money);
 		Assert.True(PlayerController.GetExperience() > experience || PlayerController.GetLevel() > 0);
 		EngineHost.Step(400);
