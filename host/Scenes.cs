@@ -472,6 +472,18 @@ namespace Host
 			shipCollider.size = new Vector3(6f, 4f, 1f);
 			AddShipAnimations(ship.GetComponent<Animation>());
 
+			// The tram to the other island (MapController.m_tramObject), where either island's first view sees it: a
+			// building repaired for its price and time like the cave.
+			GameObject tram = Child(null, "Tram", new Vector3(-16f, 2f, -20f));
+			tram.AddComponent<BoxCollider>().size = new Vector3(4f, 3f, 1f);
+			TramController tramController = tram.AddComponent<TramController>();
+			tramController.m_tram = Child(tram, "Car", Vector3.zero);
+			ExtendBuildingObject tramRepair = tram.AddComponent<ExtendBuildingObject>();
+			Set(tramRepair, "m_extendType", ExtendBuildingObject.ExtendType.TRAM);
+			UIController.MakePlaceholder(tramRepair);
+			UIController.MakePlaceholder(tramController);
+			GetComponent<MapController>(scene).m_tramObject = tramController;
+
 			// The fishing campaign's signboard stands at the fishing place (FishingController.GetSignBoard finds it there).
 			SignboardController signboard = GetComponent<SignboardController>(scene);
 			signboard.name = "Signboard";

@@ -944,6 +944,12 @@ public partial class TouchController : MonoBehaviour
 			UIController.OpenDialog(EventFishDictionarySettings.I.IsEventEnable() ? "DialogEventFishDictionary" : "DialogFishDictionary");
 			return true;
 		}
+		TramController tram = hitObj.GetComponentInParent<TramController>();
+		if (tram != null)
+		{
+			tram.OnTap();
+			return true;
+		}
 		return false;
 	}
 }

@@ -26,6 +26,35 @@ public class TramController : MonoBehaviour
 		return extend != null && extend.HasExtended();
 	}
 
+	/// <summary>
+	/// A tap: the tutorials waiting for it hear of it; a tram that has run (repaired, or once the second island is
+	/// made) offers the ride to the other island, the map change the order line's second-island card offers too.
+	/// </summary>
+	public void OnTap()
+	{
+		Tutorial_LetsIsland2.OnTappedTram();
+		if (Tutorial_Island2_Tram.sInstance != null && Tutorial_Island2_Tram.sInstance.Progress == (int)Tutorial_Island2_Tram.StateList.FOCUS_TRAM)
+		{
+			Tutorial_Island2_Tram.sInstance.OnTappedTram();
+		}
+		if (!HasExtended() && !SaveDataManager.GetSaveData().m_commonData.systemData.isCreateSecondMap)
+		{
+			return;
+		}
+		int otherMap = PlayerController.sInstance.IsFirstMap() ? 1 : 0;
+		UIController.OpenMapChangeDialog(delegate(bool isOK)
+		{
+			if (isOK)
+			{
+				MapController.I.UpdateLeaveTime();
+				GameController.SaveAll();
+				SaveDataManager.LoadFinishFlag = false;
+				GameController.LoadMapNo = otherMap;
+				Application.LoadLevel("SwitchFriendIsland");
+			}
+		});
+	}
+
 	/// <summary>Calls the apron cats onto the tram (once it runs).</summary>
 	public void SummonApronTram()
 	{

@@ -73,6 +73,22 @@ public class SecondIslandTests : IDisposable
 		EngineHost.Step(5);
 	}
 
+	/// <summary>The second island made, its tutorials done.</summary>
+	private static void MakeSecondIsland()
+	{
+		SaveDataModel_2 save = SaveDataManager.GetSaveData();
+		save.m_commonData.systemData.isCreateSecondMap = true;
+		save.m_secondIslandData = new SaveDataModel_2.SecondIslandData();
+		foreach (string row in Resources.Load<TextAsset>("Tutorial/TutorialLine").text.Split('\n'))
+		{
+			string[] cols = row.Trim().Split('\t');
+			if (cols.Length > 2 && cols[1] == "SECOND_MAP")
+			{
+				save.m_secondIslandData.tutorialEnd.AddRange(Array.ConvertAll(cols[2].Split(','), name => name.Split('@')[0]));
+			}
+		}
+	}
+
 	private static void TapOn(Camera camera, Transform target)
 	{
 		Vector3 screen = camera.WorldToScreenPoint(target.position);
@@ -119,6 +135,28 @@ public class SecondIslandTests : IDisposable
 		Assert.Equal(GameCamera.POSITION_SEASIDE.y, GameCamera.Get().transform.position.y);
 	}
 
+	/// <summary>Once the second island is made, a tap on the tram offers the map change; yes takes the player to the other island, and back.</summary>
+	[Fact]
+	public void Tram_Tapped_TakesThePlayerToTheOtherIsland_AndBack()
+	{
+		StartIsland();
+		MakeSecondIsland();
+		// The first island's opening tutorial holds the touches: the tram hears its tap from the touch path directly.
+		MapController.sInstance.m_tramObject.OnTap();
+		TakeMapChange(MAP_TYPE.SECOND_MAP);
+		TapOn(GameController.sInstance.m_MainCamera, MapController.sInstance.m_tramObject.transform);
+		TakeMapChange(MAP_TYPE.FIRST_MAP);
+	}
+
+	private void TakeMapChange(MAP_TYPE map)
+	{
+		EngineHost.Step(10);
+		Assert.True(UIController.IsDialogOpened("DialogMapChange"));
+		UIController._GetDialog("DialogMapChange").transform.Find("ButtonOK").GetComponent<ButtonManager>().OnTouchEndCallBack();
+		StepUntil(() => UnityEngine.Object.FindObjectOfType<FriendIslandSwitch>() == null && GameController.sInstance != null && SaveDataManager.LoadFinishFlag && PlayerController.sInstance.GetMapType() == map);
+		EngineHost.Step(5);
+	}
+
 	/// <summary>
 	/// The way to the second island (its tutorials done, what any order asks in the barn), as the map change
 	/// takes it: the cruise ship's first customer queues at the shop; tapped, it opens its order, and taps on the
@@ -129,17 +167,7 @@ public class SecondIslandTests : IDisposable
 	public void SecondIsland_QueuedCustomer_IsServedByTheOrderDialogsItems_AndPays()
 	{
 		StartIsland();
-		SaveDataModel_2 save = SaveDataManager.GetSaveData();
-		save.m_commonData.systemData.isCreateSecondMap = true;
-		save.m_secondIslandData = new SaveDataModel_2.SecondIslandData();
-		foreach (string row in Resources.Load<TextAsset>("Tutorial/TutorialLine").text.Split('\n'))
-		{
-			string[] cols = row.Trim().Split('\t');
-			if (cols.Length > 2 && cols[1] == "SECOND_MAP")
-			{
-				save.m_secondIslandData.tutorialEnd.AddRange(Array.ConvertAll(cols[2].Split(','), name => name.Split('@')[0]));
-			}
-		}
+		MakeSecondIsland();
 		foreach (ItemList item in new ItemList[] { ItemList.WHEAT, ItemList.CORN, ItemList.CARROT, ItemList.EGG, ItemList.BREAD, ItemList.HONEYTOAST })
 		{
 			PlayerController.SetItemCount(item, 2);
