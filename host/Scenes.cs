@@ -265,6 +265,7 @@ namespace Host
 			AddMyTravelerDialog(prefabs);
 			AddAccessorySpeechDialog(prefabs);
 			AddOrderLineDialog(prefabs);
+			AddMissionDialogs(prefabs);
 			List<Component> parts = new List<Component>(ui.GetComponents<MonoBehaviour>());
 			parts.Add(chat);
 			parts.Add(Child(controller.m_DefaultUI, "UIUpgradeEvent", Vector3.zero).AddComponent<UpgradeEventUIManager>());
@@ -482,6 +483,18 @@ namespace Host
 			shipCollider.center = new Vector3(0f, 1f, 0f);
 			shipCollider.size = new Vector3(6f, 4f, 1f);
 			AddShipAnimations(ship.GetComponent<Animation>());
+
+			// The tram to the other island (MapController.m_tramObject), where either island's first view sees it: a
+			// building repaired for its price and time like the cave.
+			GameObject tram = Child(null, "Tram", new Vector3(-16f, 2f, -20f));
+			tram.AddComponent<BoxCollider>().size = new Vector3(4f, 3f, 1f);
+			TramController tramController = tram.AddComponent<TramController>();
+			tramController.m_tram = Child(tram, "Car", Vector3.zero);
+			ExtendBuildingObject tramRepair = tram.AddComponent<ExtendBuildingObject>();
+			Set(tramRepair, "m_extendType", ExtendBuildingObject.ExtendType.TRAM);
+			UIController.MakePlaceholder(tramRepair);
+			UIController.MakePlaceholder(tramController);
+			GetComponent<MapController>(scene).m_tramObject = tramController;
 
 			// The fishing campaign's signboard stands at the fishing place (FishingController.GetSignBoard finds it there).
 			SignboardController signboard = GetComponent<SignboardController>(scene);
@@ -1772,7 +1785,8 @@ namespace Host
 			}
 			foreach (TextMeshHelper text in template.GetComponentsInChildren<TextMeshHelper>(true))
 			{
-				text.m_TextMesh = text.gameObject.AddComponent<TextMesh>();
+				// The placeholder's texts (the memo's) already sit on theirs.
+				text.m_TextMesh = text.GetComponent<TextMesh>() != null ? text.GetComponent<TextMesh>() : text.gameObject.AddComponent<TextMesh>();
 			}
 			// The faces it picks by name from its sprites' atlas: a blank atlas (no art).
 			exAtlas atlas = ScriptableObject.CreateInstance<exAtlas>();
@@ -2103,7 +2117,7 @@ namespace Host
 
 		/// <summary>
 		/// The order line's prefab (Resources/Dialog/DialogOrderLine): a visitor's card (either island's) is a paper (the
-		/// sprite border it colours for a fish order or a plain one); its other fields are filled as UIController
+		/// sprite border it colours for a fish order or a plain one) that takes the tap; its other fields are filled as UIController
 		/// fills a placeholder.
 		/// </summary>
 		private static void AddOrderLineDialog(GameObject prefabs)
@@ -2118,8 +2132,60 @@ namespace Host
 			card2.AddComponent<exSpriteBorder>();
 			UIController.MakePlaceholder(card2.AddComponent<OrderLineDialogIsland2Cat>());
 			Set(dialog, "m_OrderLineDialogCat2Prefab", card2.GetComponent<OrderLineDialogIsland2Cat>());
+			// A card takes the tap on its paper and calls itself back (its ButtonReleased).
+			foreach (GameObject paper in new GameObject[] { card, card2 })
+			{
+				paper.AddComponent<BoxCollider>().size = new Vector3(360f, 400f, 1f);
+				paper.AddComponent<ButtonManager>().CallBackClass = paper;
+			}
 			UIController.MakePlaceholder(dialog);
 			EngineHost.RegisterPrefab("Dialog/DialogOrderLine", template);
+		}
+
+		/// <summary>
+		/// The mission board's prefabs (Resources/Dialog/DialogMission, DialogMissionAccept): a mission's row (MissionObject),
+		/// which takes the tap (its OnTapped) on its paper, with its timer and points each in a frame it hides; the list
+		/// of rows is the dialog's scrolling object; the reward popup's parts it finds by name and the reward icon it makes.
+		/// </summary>
+		private static void AddMissionDialogs(GameObject prefabs)
+		{
+			GameObject template = Child(prefabs, "DialogMission", Vector3.zero);
+			MissionDialog dialog = template.AddComponent<MissionDialog>();
+			GameObject row = Child(prefabs, "MissionObject", Vector3.zero);
+			MissionObject mission = row.AddComponent<MissionObject>();
+			row.AddComponent<BoxCollider>().size = new Vector3(600f, 180f, 1f);
+			ButtonManager button = row.AddComponent<ButtonManager>();
+			button.CallBackClass = row;
+			Set(button, "m_ReleasedMethod", "OnTapped");
+			Set(mission, "timerText", AddPopupText(Child(row, "Timer", Vector3.zero), "timerText"));
+			Set(mission, "pointText", AddPopupText(Child(row, "Point", Vector3.zero), "pointText"));
+			UIController.MakePlaceholder(mission);
+			foreach (string part in new string[] { "targetIcon", "missionBorder" })
+			{
+				((Component)typeof(MissionObject).GetField(part, FIELDS).GetValue(mission)).gameObject.AddComponent<MeshRenderer>();
+			}
+			Set(dialog, "m_ObjectPrefab", row);
+			// The list is what scrolls (its height).
+			GameObject scroller = Child(template, "Scroller", Vector3.zero);
+			Set(dialog, "m_scroller", scroller.transform);
+			dialog.m_ScrollObj = scroller;
+			dialog.m_ScrollState = DialogBase.ScrollState.HEIGHT;
+			UIController.MakePlaceholder(dialog);
+			EngineHost.RegisterPrefab("Dialog/DialogMission", template);
+
+			GameObject accept = Child(prefabs, "DialogMissionAccept", Vector3.zero);
+			MissionAcceptDialog acceptDialog = accept.AddComponent<MissionAcceptDialog>();
+			AddPopupText(accept, "MessageText");
+			Child(accept, "AchieveAccept", Vector3.zero);
+			Child(accept, "AchieveNetworkError", Vector3.zero);
+			GameObject icon = Child(prefabs, "RewardIcon", Vector3.zero);
+			icon.AddComponent<MeshRenderer>();
+			GameObject item = Child(icon, "item", Vector3.zero);
+			item.AddComponent<exSprite>();
+			item.AddComponent<MeshRenderer>();
+			Set(acceptDialog, "m_rewardIconPrefab", icon);
+			UIController.MakePlaceholder(acceptDialog);
+			EngineHost.RegisterPrefab("Dialog/DialogMissionAccept", accept);
 		}
 
 		private static GameObject AddLevelUpSlot(GameObject parent, string name, params string[] icons)
