@@ -492,6 +492,13 @@ namespace Host
 			tramController.m_tram = Child(tram, "Car", Vector3.zero);
 			ExtendBuildingObject tramRepair = tram.AddComponent<ExtendBuildingObject>();
 			Set(tramRepair, "m_extendType", ExtendBuildingObject.ExtendType.TRAM);
+			Set(tramRepair, "m_Price", 3000);
+			Set(tramRepair, "m_BuildTime", 600);
+			Set(tramRepair, "m_GateNyanCount", 0);
+			// The way the tutorial's workers come from the beach, line up and take their seats (in the car's space).
+			tramController.m_FromBeachRoute = new List<Vector3> { new Vector3(-6f, -3f, 0f), new Vector3(-3f, -2f, 0f) };
+			tramController.m_TramMatrixPositions = new List<Vector3> { new Vector3(-2.5f, -1.5f, -1f), new Vector3(-1.5f, -1.8f, -1f), new Vector3(-0.5f, -2.1f, -1f) };
+			tramController.m_TramRidePositions = new List<Vector3> { new Vector3(-1f, 0.5f, -1f), new Vector3(0f, 0.5f, -1f), new Vector3(1f, 0.5f, -1f) };
 			UIController.MakePlaceholder(tramRepair);
 			UIController.MakePlaceholder(tramController);
 			GetComponent<MapController>(scene).m_tramObject = tramController;
@@ -1383,6 +1390,65 @@ namespace Host
 			Set(loader, "loadingMeter", meter);
 			Set(loader, "shootingStar", AddShootingStars(root, prefabs, camera));
 			Set(loader, "m_loadCamera", camera);
+			AddOpeningSecond(prefabs, camera);
+		}
+
+		/// <summary>
+		/// The second island's opening story (Resources/OpeningSecond), which the loader shows the first time the
+		/// player's own second island is entered: four pictures told by the star, a tap a caption, then its fall.
+		/// </summary>
+		private static void AddOpeningSecond(GameObject prefabs, Camera camera)
+		{
+			GameObject template = Child(prefabs, "OpeningSecond", Vector3.zero);
+			Animation animation = template.AddComponent<Animation>();
+			animation.AddClip(new AnimationClip { length = 3f }, "Fall");
+			animation.AddClip(new AnimationClip { length = 1.5f }, "Fall2");
+			OpeningSecond opening = template.AddComponent<OpeningSecond>();
+			MeshFilter bg = Child(template, "Bg", new Vector3(0f, 0f, 10f)).AddComponent<MeshFilter>();
+			bg.sharedMesh = new Mesh { colors32 = new Color32[] { Color.white, Color.white } };
+			MeshRenderer bgRenderer = bg.gameObject.AddComponent<MeshRenderer>();
+			bgRenderer.sharedMaterial = new Material((Shader)null);
+			GameObject storyBox = Child(template, "StoryBox", Vector3.zero);
+			Transform[] stories = new Transform[4];
+			Color32[] colors = new Color32[stories.Length * 2];
+			for (int i = 0; i < stories.Length; i++)
+			{
+				stories[i] = Child(storyBox, "Story" + i, new Vector3(i * 12f, 0f, 0f)).transform;
+				stories[i].gameObject.AddComponent<exSprite>();
+				colors[i * 2] = new Color32((byte)(20 + i * 30), 30, 90, 255);
+				colors[i * 2 + 1] = new Color32((byte)(60 + i * 30), 90, 160, 255);
+			}
+			GameObject star = Child(template, "Star", new Vector3(4f, 3f, -1f));
+			star.AddComponent<Animation>();
+			Child(star, "starDustParticle", Vector3.zero).AddComponent<ParticleEmitter>();
+			Star starBody = Child(star, "StarBody", Vector3.zero).AddComponent<Star>();
+			starBody.gameObject.AddComponent<exSprite>();
+			starBody.gameObject.AddComponent<BoxCollider>();
+			AddPath(template, "StarIn", new Vector3(8f, 6f, -1f), new Vector3(4f, 3f, -1f));
+			AddPath(template, "StarFall", new Vector3(4f, 3f, -1f), new Vector3(0f, -8f, -1f));
+			Set(opening, "m_bgRenderer", bgRenderer);
+			Set(opening, "bgMeshFilter", bg);
+			Set(opening, "storyBox", storyBox.transform);
+			Set(opening, "stories", stories);
+			Set(opening, "colorTable", colors);
+			Set(opening, "pictureFadeInColor", new Color32(0, 0, 0, 255));
+			Set(opening, "star", star.transform);
+			exSpriteAnimation starAnime = star.AddComponent<exSpriteAnimation>();
+			exSpriteAnimClip starClip = ScriptableObject.CreateInstance<exSpriteAnimClip>();
+			starClip.name = "StarAnime";
+			starClip.wrapMode = WrapMode.Loop;
+			starClip.frameInfos.Add(new exSpriteAnimClip.FrameInfo { length = 0.2f });
+			starAnime.animations.Add(starClip);
+			Set(opening, "starAnime", starAnime);
+			Set(opening, "m_star", starBody);
+			Set(opening, "m_storyPictureList", stories.Select(story => (Renderer)story.gameObject.AddComponent<MeshRenderer>()).ToList());
+			Set(opening, "textMesh", Child(template, "Text", new Vector3(0f, -3.5f, -2f)).AddComponent<TextMesh>());
+			// Its shooting stars' template goes with it (the loader's scene goes before it does).
+			GameObject parts = Child(template, "Prefabs", Vector3.zero);
+			parts.SetActive(false);
+			Set(opening, "shootingStarManager", AddShootingStars(template, parts, camera));
+			UIController.MakePlaceholder(opening);
+			EngineHost.RegisterPrefab("OpeningSecond", template);
 		}
 
 		/// <summary>

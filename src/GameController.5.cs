@@ -596,7 +596,7 @@ public partial class GameController : MonoBehaviour
 	/// <summary>
 	/// Writes the island into the save: the items on its cells (each object once, on its front
 	/// corner, and the floor tiles; its fruit trees', fields' and flower beds' growth), the fields its extension opened, its farm fields and cat count,
-	/// the fishing place's repair and fishing progress, the fishery harbour's repair, achievements,
+	/// the fishing place's repair and fishing progress, the tram's repair, the fishery harbour's repair, achievements,
 	/// running facilities and the event currencies; then stores the save.
 	/// </summary>
 	public static void SaveAll()
@@ -695,6 +695,12 @@ public partial class GameController : MonoBehaviour
 		if (FishingController.sInstance != null && FishingController.sInstance.m_BrokenFishingPoint != null)
 		{
 			save.m_commonData.fishing.brokenInfo = FishingController.sInstance.GetBrokenInfo();
+		}
+		// The tram's repair (under way or done).
+		if (MapController.sInstance.m_tramObject != null)
+		{
+			ExtendBuildingObject tram = MapController.sInstance.m_tramObject.GetComponent<ExtendBuildingObject>();
+			save.m_commonData.tram = new FishingModel.BrokenInfo { extendStartTime = tram.GetExtendStartTime().ToString(), hasExtended = tram.HasExtended() };
 		}
 		if (FishingController.sInstance != null)
 		{
@@ -856,7 +862,7 @@ public partial class GameController : MonoBehaviour
 
 	/// <summary>
 	/// Hands the loaded save to the game (what SaveAll writes besides the cells): the fishing
-	/// place's repair and fishing progress, the fishery harbour's repair, achievements, running
+	/// place's repair and fishing progress, the tram's repair, the fishery harbour's repair, achievements, running
 	/// facilities, the player's event currencies, level, coins and items, and the island's cat count.
 	/// </summary>
 	private void ApplySaveData()
@@ -866,6 +872,10 @@ public partial class GameController : MonoBehaviour
 		{
 			FishingModel.BrokenInfo broken = save.m_commonData.fishing.brokenInfo;
 			FishingController.sInstance.SetSaveDataToBroken(long.Parse(broken.extendStartTime), broken.hasExtended, PlayerController.sInstance.IsFirstMap());
+		}
+		if (MapController.sInstance != null && MapController.sInstance.m_tramObject != null)
+		{
+			MapController.sInstance.m_tramObject.GetComponent<ExtendBuildingObject>().SetSaveData(long.Parse(save.m_commonData.tram.extendStartTime), save.m_commonData.tram.hasExtended);
 		}
 		if (FishingController.sInstance != null && !FriendIslandController.In())
 		{

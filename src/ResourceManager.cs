@@ -34,7 +34,8 @@ public class ResourceManager : Singleton<ResourceManager>
 		ResourceHolder holder;
 		if (!m_Holders.TryGetValue(name, out holder) || holder.Resource == null)
 		{
-			holder = new ResourceHolder(name, Resources.Load(name));
+			// A texture's name starts with TEX_ (its users take it as a Texture).
+			holder = new ResourceHolder(name, Resources.Load(name, name.StartsWith("TEX_") ? typeof(Texture2D) : typeof(Object)));
 			m_Holders[name] = holder;
 		}
 		return holder;

@@ -28,7 +28,8 @@ public class TramController : MonoBehaviour
 
 	/// <summary>
 	/// A tap: the tutorials waiting for it hear of it; a tram that has run (repaired, or once the second island is
-	/// made) offers the ride to the other island, the map change the order line's second-island card offers too.
+	/// made) offers the ride to the other island, the map change the order line's second-island card offers too;
+	/// one not yet repaired, its repair.
 	/// </summary>
 	public void OnTap()
 	{
@@ -39,6 +40,22 @@ public class TramController : MonoBehaviour
 		}
 		if (!HasExtended() && !SaveDataManager.GetSaveData().m_commonData.systemData.isCreateSecondMap)
 		{
+			// Unrepaired: not before the second island's function; its repair under way shows its grow meter,
+			// else its repair is offered for its price and time (the explorer cave's way).
+			ExtendBuildingObject extend = GetComponent<ExtendBuildingObject>();
+			if (!FunctionController.I.IsFunctionUnlocked(FunctionType.SECOND_ISLAND))
+			{
+				TouchController.sInstance.CreateFieldCaution(transform, string.Format(GameString.GetString("FIELDCAUTION0"), Island2Settings.TRAM_UNLOCK_LEVEL), Color.black);
+			}
+			else if (extend.IsExtending())
+			{
+				Vector3 pos = UICamera.Get().ScreenToWorldPoint(GameCamera.Get().WorldToScreenPoint(transform.position));
+				UIController.GrowMeterActiveOn(extend, new Vector3(pos.x - 100f, pos.y - 20f, -50f));
+			}
+			else
+			{
+				UIController.OpenTramExtendDialog(extend);
+			}
 			return;
 		}
 		int otherMap = PlayerController.sInstance.IsFirstMap() ? 1 : 0;

@@ -255,7 +255,7 @@ public partial class UIController
 		_OpenDialog("DialogConnectMethodMeowing", false);
 	}
 
-	/// <summary>Extending a building (explorer cave, fishing hut): its time and price.</summary>
+	/// <summary>Extending a building (explorer cave, fishing hut, tram): its time and price.</summary>
 	public static void OpenExplorerExtendDialog(ExtendBuildingObject extend)
 	{
 		_OpenExtendBuildingDialog(extend, "EXTEND_EXPLORER");
@@ -264,6 +264,11 @@ public partial class UIController
 	public static void OpenFishingExtendDialog(ExtendBuildingObject extend)
 	{
 		_OpenExtendBuildingDialog(extend, "EXTEND_FISHING");
+	}
+
+	public static void OpenTramExtendDialog(ExtendBuildingObject extend)
+	{
+		_OpenExtendBuildingDialog(extend, "EXTEND_TRAM");
 	}
 
 	private static void _OpenExtendBuildingDialog(ExtendBuildingObject extend, string key)

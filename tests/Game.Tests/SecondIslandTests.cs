@@ -135,17 +135,39 @@ public class SecondIslandTests : IDisposable
 		Assert.Equal(GameCamera.POSITION_SEASIDE.y, GameCamera.Get().transform.position.y);
 	}
 
-	/// <summary>Once the second island is made, a tap on the tram offers the map change; yes takes the player to the other island, and back.</summary>
+	/// <summary>
+	/// Once the second island is released, a tap on the tram offers its repair; paid, it goes on across a restart and
+	/// is done when its time is over; then a tap offers the map change: yes makes the second island and takes the
+	/// player there, and back, where the tram stays repaired.
+	/// </summary>
 	[Fact]
-	public void Tram_Tapped_TakesThePlayerToTheOtherIsland_AndBack()
+	public void Tram_Repaired_TakesThePlayerToTheSecondIsland_AndBack()
 	{
 		StartIsland();
-		MakeSecondIsland();
+		FunctionController.I.AddUnlockedFunction(FunctionType.SECOND_ISLAND);
+		PlayerController.SetMoney(5000);
 		// The first island's opening tutorial holds the touches: the tram hears its tap from the touch path directly.
 		MapController.sInstance.m_tramObject.OnTap();
+		EngineHost.Step(3);
+		UIController.GetDialog<ExtendBuildingDialog>("DialogExtendBuilding").ButtonReleased(new GameObject("ConsumeButton").AddComponent<ButtonManager>());
+		Assert.Equal(2000, PlayerController.GetMoney());
+		GameController.SaveAll();
+		SaveDataManager.LoadFinishFlag = false;
+		GameController.LoadMapNo = 0;
+		EngineHost.LoadScene(Scenes.SWITCH_ISLAND);
+		StepUntil(() => UnityEngine.Object.FindObjectOfType<FriendIslandSwitch>() == null && GameController.sInstance != null && SaveDataManager.LoadFinishFlag);
+
+		ExtendBuildingObject repair = MapController.sInstance.m_tramObject.GetComponent<ExtendBuildingObject>();
+		Assert.True(repair.IsExtending());
+		repair.SetSaveData(repair.GetExtendStartTime() - 601 * TimeSpan.TicksPerSecond, false);
+		EngineHost.Step(2);
+		Assert.True(repair.HasExtended());
+		MapController.sInstance.m_tramObject.OnTap();
 		TakeMapChange(MAP_TYPE.SECOND_MAP);
-		TapOn(GameController.sInstance.m_MainCamera, MapController.sInstance.m_tramObject.transform);
+		Assert.True(SaveDataManager.GetSaveData().m_commonData.systemData.isCreateSecondMap);
+		MapController.sInstance.m_tramObject.OnTap();
 		TakeMapChange(MAP_TYPE.FIRST_MAP);
+		Assert.True(MapController.sInstance.m_tramObject.HasExtended());
 	}
 
 	private void TakeMapChange(MAP_TYPE map)
@@ -153,7 +175,16 @@ public class SecondIslandTests : IDisposable
 		EngineHost.Step(10);
 		Assert.True(UIController.IsDialogOpened("DialogMapChange"));
 		UIController._GetDialog("DialogMapChange").transform.Find("ButtonOK").GetComponent<ButtonManager>().OnTouchEndCallBack();
-		StepUntil(() => UnityEngine.Object.FindObjectOfType<FriendIslandSwitch>() == null && GameController.sInstance != null && SaveDataManager.LoadFinishFlag && PlayerController.sInstance.GetMapType() == map);
+		// The second island's first time shows its opening story: a tap a caption.
+		int frame = 0;
+		StepUntil(() =>
+		{
+			if (++frame % 20 == 0)
+			{
+				EngineHost.Tap(new Vector2(10f, 10f));
+			}
+			return UnityEngine.Object.FindObjectOfType<FriendIslandSwitch>() == null && GameController.sInstance != null && SaveDataManager.LoadFinishFlag && PlayerController.sInstance.GetMapType() == map;
+		});
 		EngineHost.Step(5);
 	}
 
