@@ -617,7 +617,8 @@ public class MapController : MonoBehaviour
 		}
 		if (MapControllerConstant.FIRST_OPEN_COLUMN_MIN <= coord.x && coord.x < MapControllerConstant.FIRST_OPEN_COLUMN_MAX)
 		{
-			return true;
+			// The second land's middle opens with the bridge, the third's with the staircase (ExtendFieldManager: OpenArea4, OpenArea5).
+			return coord.y < MapControllerConstant.FIRST_LAND_ROW_MIN[1] || ExtendFieldManager.m_ExtendedFieldIds.Contains(coord.y < MapControllerConstant.FIRST_LAND_ROW_MIN[2] ? MapControllerConstant.FIRST_BRIDGE_ID : MapControllerConstant.FIRST_STAIRCASE_ID);
 		}
 		foreach (int id in ExtendFieldManager.m_ExtendedFieldIds)
 		{

@@ -18,7 +18,7 @@ public static class MapControllerConstant
 	public static readonly Vector2 STEP_X = new Vector2(2f, -1f);
 	public static readonly Vector2 STEP_Y = new Vector2(2f, 1f);
 
-	// 島1: 30列 x 56行 (RockTreeGenerator: cell (x, 32 + q) stands at (2x + 2q + 4, -x + q + 31)). 拡張前に使えるのは中央の列だけ
+	// 島1: 30列 x 56行 (RockTreeGenerator: cell (x, 32 + q) stands at (2x + 2q + 4, -x + q + 31)). 拡張前に使えるのは手前の陸の中央の列だけ (奥の陸は橋、その奥は階段で開く)
 	public static readonly Vector2 FIRST_ORIGIN = new Vector2(-60f, 0f);
 	public const int FIRST_COLUMNS = 30;
 	public const int FIRST_ROWS = 56;
@@ -31,6 +31,9 @@ public static class MapControllerConstant
 	public static readonly int[] FIRST_LAND_ROW_MAX = { 13, 31, FIRST_ROWS };
 	/// <summary>Field ids of the third land start here (20-24 are the bridge, the staircase and the landings).</summary>
 	public const int FIRST_THIRD_LAND_ID = 25;
+	/// <summary>The field ids of the bridge to the second land and the staircase to the third.</summary>
+	public const int FIRST_BRIDGE_ID = 20;
+	public const int FIRST_STAIRCASE_ID = 21;
 	/// <summary>Each field id opens two columns: the first five of a land to the front (8-9, 6-7 ... 0-1), the next five to the back (20-21 ... 28-29).</summary>
 	public const int FIELD_ID_PER_SIDE = 5;
 

@@ -53,4 +53,20 @@ public class IslandDecorationTests : IDisposable
 		EngineHost.Step(60);
 		Assert.NotEqual(CharacterState.Decoparts_WhiteBench, cat.State);
 	}
+
+	[Fact]
+	public void IslandCats_BeforeTheBridgeIsBuilt_StartOnTheFirstLand()
+	{
+		// The cats start on the open cells (those past the unbuilt bridge are not), near the view and its decorations.
+		IslandSwitchScene.NewDevice();
+		SaveDataModel_2 save = IslandSwitchScene.PastTutorials();
+		save.m_firstIslandData.drarivan.total = 20;
+		IslandSwitchScene.StartIsland(save);
+		Character[] cats = GameController.sInstance.m_Game.GetComponentsInChildren<Character>();
+		Assert.True(cats.Length >= 20);
+		foreach (Character cat in cats)
+		{
+			Assert.True(MapController.sInstance.Position2NearCoord(cat.transform.localPosition).y < MapControllerConstant.FIRST_LAND_ROW_MIN[1]);
+		}
+	}
 }
