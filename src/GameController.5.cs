@@ -992,6 +992,17 @@ public partial class GameController : MonoBehaviour
 				n++;
 			}
 		}
+		// The tree and the rock the ax tutorial has the player cut, on the open land (Tutorial_Ax.TreeCoord, RockCoord).
+		Vector2Int[] axCells = { Tutorial_Ax.TreeCoord, Tutorial_Ax.RockCoord };
+		ItemList[] axObstacles = { ItemList.TREE1, ItemList.ROCK };
+		for (int i = 0; i < axCells.Length; i++)
+		{
+			Vector2Int cell = axCells[i];
+			if (!objects.Any(c => c.x == cell.x && c.y == cell.y))
+			{
+				objects.Add(new SaveDataModel_2.ObjectData { x = cell.x, y = cell.y, item = (int)axObstacles[i] });
+			}
+		}
 		objects.Add(new SaveDataModel_2.ObjectData { x = 12, y = 10, item = (int)ItemList.CHICKENCOOP, animals = new long[3] });
 		SaveDataModel_2.UserData user = save.m_commonData.user;
 		user.items = user.items ?? new int[m_ItemList.Param.Length];

@@ -510,6 +510,11 @@ public partial class TouchController : MonoBehaviour
 			CreateFieldCaution(hitObj.transform, GameString.GetString(ItemNameCache.ToStringCache(tool), false, true), Color.black, count);
 			return false;
 		}
+		// A tree is felled by a free cat: with none (all asleep or at work) the axe is kept and the popup stays.
+		if (goCat == "TREEDESTROY" && CatController.GetNearFreeCat(hitObj.transform.localPosition, 1).Length == 0)
+		{
+			return false;
+		}
 		PlayerController.AddItemCount(tool, -count);
 		m_GoCatTarget = hitObj;
 		GoCat(goCat);

@@ -350,6 +350,14 @@ public class FarmTests : IDisposable
 	}
 
 	[Fact]
+	public void NewIsland_HoldsTheAxTutorialsTreeAndRock_OnTheOpenLand()
+	{
+		StartIsland();
+		Assert.True(Placed<ObstacleTreeManager>(ItemList.TREE1, 16, 7).GetComponent<Collider>().enabled);
+		Assert.True(Placed<RockManager>(ItemList.ROCK, 19, 7).GetComponent<Collider>().enabled);
+	}
+
+	[Fact]
 	public void AxTutorial_GoesThroughTheTreesAndTheRocksPopups_ToItsEnd()
 	{
 		StartIsland(6, "Tutorial_Ax", new[] { ItemList.AX, ItemList.PICKAX }, On(ItemList.TREE1, 16, 7), On(ItemList.ROCK, 19, 7));
@@ -364,6 +372,13 @@ public class FarmTests : IDisposable
 		// The tree's popup (AX0), its ax (AX1): a cat fells the tree and the pickaxe's steps follow.
 		Tap(tree.transform);
 		Assert.Equal(3, ax.Progress);
+		// With the island's one cat asleep, no cat can fell the tree: the axe is kept, the popup stays.
+		Character cat = Character.GetCharaList().Find(c => c != null);
+		cat.ForceChangeState(CharacterState.Sleep);
+		TapPopupItem("AX");
+		Assert.Equal(2, PlayerController.GetItemCount(ItemList.AX));
+		cat.ForceChangeState(CharacterState.Walk);
+		EngineHost.Step();
 		TapPopupItem("AX");
 		// The step is given a second before it runs.
 		StepUntil(() => ax.Progress == 6);
