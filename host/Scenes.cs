@@ -22,7 +22,7 @@ using UnityEngine;
 
 namespace Host
 {
-	public static class Scenes
+	public static partial class Scenes
 	{
 		public const string BOOT = "boot";
 		public const string ISLAND = "game_newIsland";
