@@ -266,6 +266,7 @@ namespace Host
 			AddAccessorySpeechDialog(prefabs);
 			AddOrderLineDialog(prefabs);
 			AddMissionDialogs(prefabs);
+			AddRockStarItemDialog(prefabs);
 			List<Component> parts = new List<Component>(ui.GetComponents<MonoBehaviour>());
 			parts.Add(chat);
 			parts.Add(Child(controller.m_DefaultUI, "UIUpgradeEvent", Vector3.zero).AddComponent<UpgradeEventUIManager>());
@@ -332,6 +333,7 @@ namespace Host
 			GetComponent<CustomerManager>(scene).characterPrefab = customer;
 			// The second island's customer book, which counts each customer's orders.
 			scene[typeof(CustomerBookManager)] = new GameObject("CustomerBookManager").AddComponent<CustomerBookManager>();
+			AddCustomerBook(GetComponent<CustomerBookManager>(scene), prefabs);
 			AddCruiseShip(GetComponent<CruiseShipManager>(scene), prefabs);
 			// The shop's clerk, who waits by the boxed shop until it opens, is one of the island's cats.
 			GetComponent<OrderShopPositionManager>(scene).m_waitCharaPrefab = cat;
@@ -419,6 +421,7 @@ namespace Host
 			{
 				UnityEngine.Object.DestroyImmediate(tree.m_TreeManager.gameObject);
 			}
+			AddExplorerTimberCrop(prefabs, trees);
 
 			// Any other item's prefab (Resources/<ObjectName>, blank with no art) holds what every placed item has.
 			foreach (ItemListParam.InnerClass item in game.m_ItemList.Param)
@@ -1972,7 +1975,8 @@ namespace Host
 		private static void AddExchangeDialog(GameObject prefabs)
 		{
 			GameObject icon = Child(prefabs, "ExchangeIcon", Vector3.zero);
-			icon.AddComponent<BoxCollider>();
+			// An offer's icon is tapped anywhere on its picture (the shelf's icons stand 240 apart).
+			icon.AddComponent<BoxCollider>().size = new Vector3(200f, 200f, 1f);
 			icon.AddComponent<CommonPrice>();
 			icon.AddComponent<CommonIcon>().m_Collider = icon.GetComponent<BoxCollider>();
 			GameObject shelf = Child(prefabs, "ExchangeShelf", Vector3.zero);

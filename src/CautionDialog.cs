@@ -5,7 +5,8 @@ using UnityEngine;
 /// <summary>
 /// Tells the player what is missing: money, premium currency, items, event currency or room.
 /// The amounts come as named values ("LostMoney", "LostRuby", "ItemId" and "NeedCount", a facility's
-/// "Item_&lt;i&gt;" and "ShortageCountItem_&lt;i&gt;", "EventID" and "LostEventCurrency", "FacilityId"). Its
+/// "Item_&lt;i&gt;" and "ShortageCountItem_&lt;i&gt;", "EventID" and "LostEventCurrency", "FacilityId"); the count
+/// short is shown as a number of items, since the exchange gives it as held minus needed. Its
 /// buttons lead on: to the coin shop, to the premium currency store, or to buying the missing items
 /// with premium currency when a receiver for them is given.
 /// </summary>
@@ -47,7 +48,7 @@ public class CautionDialog : DialogBase
 			m_MessageText.SetText(string.Format(GameString.GetString("CAUTION_SHORTAGE_RUBY", false, true), Util.Number2StringComma(_Get("LostRuby"))));
 			break;
 		case CautionType.SHORTAGE_ITEM:
-			m_MessageText.SetText(string.Format(GameString.GetString("CAUTION_SHORTAGE_ITEM", false, true), GameString.GetString(((ItemList)_Get("ItemId")).ToString()), _Get("NeedCount")));
+			m_MessageText.SetText(string.Format(GameString.GetString("CAUTION_SHORTAGE_ITEM", false, true), GameString.GetString(((ItemList)_Get("ItemId")).ToString()), Mathf.Abs(_Get("NeedCount"))));
 			break;
 		case CautionType.SHORTAGE_FACILITY_ITEM:
 		{
@@ -114,7 +115,7 @@ public class CautionDialog : DialogBase
 				return null;
 			}
 			int itemId = _Get("ItemId");
-			int count = _Get("NeedCount");
+			int count = Mathf.Abs(_Get("NeedCount"));
 			long ruby = (long)GameController.GetRubyPrice((ItemList)itemId) * count;
 			return () => UIController.OpenUseRubyDialog(ruby, receiver, CautionDetailType.SHORTAGE, itemId, count);
 		}

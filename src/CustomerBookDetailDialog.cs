@@ -20,6 +20,31 @@ public class CustomerBookDetailDialog : DialogBase
 		m_CommentText.SetTextByKeyString(customerId + "_COMMENT", true);
 	}
 
+	/// <summary>
+	/// Once open, the page asks the server for the reward of the next rank the customer's served orders have reached
+	/// (as the fish book's page asks for its goals) and shows what came of it.
+	/// </summary>
+	protected override void FinishOpen()
+	{
+		Customer.CUSTOMER_ID customerId = m_CustomerId;
+		CustomerCatBookSetting.RANK rank = CustomerBookManager.sInstance.GetReceivedRank(customerId) + 1;
+		if (rank > CustomerBookManager.sInstance.GetRank(customerId))
+		{
+			return;
+		}
+		WebRequest.sInstance.SetCustomerAchievement(customerId, rank, (result) =>
+		{
+			CustomerBookManager.sInstance.SetReceivedRank(customerId, rank);
+			_OpenAchieveAccept(result.acceptCount <= 0 ? CustomerBookAchieveAcceptDialog.Type.Exist : rank == CustomerCatBookSetting.RANK.RANK1 ? CustomerBookAchieveAcceptDialog.Type.AcceptFirst : CustomerBookAchieveAcceptDialog.Type.Accept);
+		}, () => _OpenAchieveAccept(CustomerBookAchieveAcceptDialog.Type.NetworkError));
+	}
+
+	private static void _OpenAchieveAccept(CustomerBookAchieveAcceptDialog.Type type)
+	{
+		UIController.GetDialog<CustomerBookAchieveAcceptDialog>("DialogCustomerBookAchieveAccept").SetUp(type, null);
+		UIController.OpenDialog("DialogCustomerBookAchieveAccept");
+	}
+
 	protected override void Opened()
 	{
 		CheckTouch();

@@ -1,8 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// The customer book standing on the second island (sInstance): its look (m_Book) shows once the
-/// book has appeared (CustomerBookManager.ApperCustomerBook); Check brings it up to date.
+/// The customer book standing on the second island (sInstance): its look (m_Book) shows there once
+/// the book has appeared (CustomerBookManager.ApperCustomerBook), and a tap on it opens the book;
+/// Check brings it up to date.
 /// </summary>
 public class CustomerBookGameObject : MonoBehaviour
 {
@@ -30,7 +31,8 @@ public class CustomerBookGameObject : MonoBehaviour
 
 	public void Check()
 	{
-		bool unlocked = CustomerBookManager.sInstance != null && CustomerBookManager.sInstance.IsUnlocked;
+		bool unlocked = CustomerBookManager.sInstance != null && CustomerBookManager.sInstance.IsUnlocked
+			&& PlayerController.sInstance != null && PlayerController.sInstance.IsSecondMap();
 		if (m_Book != null)
 		{
 			m_Book.SetActive(unlocked);

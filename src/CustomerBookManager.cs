@@ -107,6 +107,13 @@ public class CustomerBookManager : MonoBehaviour
 		return rank;
 	}
 
+	/// <summary>The rank's reward has been received.</summary>
+	public void SetReceivedRank(Customer.CUSTOMER_ID customerId, CustomerCatBookSetting.RANK rank)
+	{
+		_GetInfo(customerId).IsAchieveClearedList[(int)rank] = ACHIEVE_RECEIVED;
+		_Save();
+	}
+
 	/// <summary>The customer has been welcomed to the island.</summary>
 	public bool HasWelcomeMessaged(Customer.CUSTOMER_ID customerId)
 	{

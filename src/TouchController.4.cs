@@ -974,7 +974,8 @@ public partial class TouchController : MonoBehaviour
 
 	/// <summary>
 	/// The island's own parts that answer a tap: the ship (to friends' islands), the fishing campaign's signboard
-	/// (its news), the fish book at the fishing place (the event's book while its event runs) and the tram.
+	/// (its news), the fish book at the fishing place (the event's book while its event runs), the tram and the second
+	/// island's customer book.
 	/// </summary>
 	private bool _TapIslandPart(GameObject hitObj)
 	{
@@ -998,6 +999,11 @@ public partial class TouchController : MonoBehaviour
 		if (tram != null)
 		{
 			tram.OnTap();
+			return true;
+		}
+		if (hitObj.GetComponentInParent<CustomerBookGameObject>() != null)
+		{
+			UIController.OpenDialog("DialogCustomerBook");
 			return true;
 		}
 		return false;

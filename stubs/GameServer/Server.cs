@@ -58,6 +58,7 @@ namespace GameServer
 			MasterHandlers.Register(m_handlers);
 			TradeHandlers.Register(m_handlers);
 			EventFishBookHandlers.Register(m_handlers);
+			CustomerHandlers.Register(m_handlers);
 			EventHandlers.Register(m_handlers);
 		}
 

@@ -80,6 +80,10 @@ namespace GameServer
 		public Dictionary<string, string> eventFishBooks = new Dictionary<string, string>();
 		public Dictionary<string, int[]> eventFishGoals = new Dictionary<string, int[]>();
 		/// <summary>
+		/// The customer book's ranks accepted for this user, by "<customer id>_<rank>" (the rank as the client sends it).
+		/// </summary>
+		public List<string> customerRanks = new List<string>();
+		/// <summary>
 		/// The serial codes this user redeemed ("<campaign id>:<code>"), the achievements whose reward it claimed,
 		/// and the event goals whose presents it got (how many, by "<kind>_<event id>").
 		/// </summary>
