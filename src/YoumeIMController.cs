@@ -682,7 +682,7 @@ public class YoumeIMController : MonoBehaviour, YIMPlayListener, ChatRoomListen,
                 break;
 
             case ProcessState.Fail:
-                JalrizoChatDialog.I.ShowMsgBoxBlockedByKey("ChatDialog_MsgBox_Title", "ChatDialog_InitFail_SDKLogin\t");
+                JalrizoChatDialog.I.ShowMsgBoxBlockedByKey("ChatDialog_MsgBox_Title", "ChatDialog_InitFail_SDKLogin");
                 DisableSDK();
                 break;
 
