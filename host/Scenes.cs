@@ -2204,6 +2204,7 @@ namespace Host
 				paper.AddComponent<BoxCollider>().size = new Vector3(360f, 400f, 1f);
 				paper.AddComponent<ButtonManager>().CallBackClass = paper;
 			}
+			AddOrderLineScroll(template, dialog);
 			UIController.MakePlaceholder(dialog);
 			EngineHost.RegisterPrefab("Dialog/DialogOrderLine", template);
 		}

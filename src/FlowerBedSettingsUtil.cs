@@ -14,7 +14,8 @@ public class FlowerBedSettingsUtil
 
 	/// <summary>
 	/// The flower table (FlowerBedSettings.FLOWER_POP_RATE) of each seed, by season (spring, summer,
-	/// autumn) and grade (normal, good, best).
+	/// autumn) and grade (normal, good, best): the florist's seeds and the normal seeds the explorer
+	/// finds (each the key of its own table).
 	/// </summary>
 	private static readonly Dictionary<ItemList, ItemList> SEED_POP_TABLE = new Dictionary<ItemList, ItemList>()
 	{
@@ -27,6 +28,15 @@ public class FlowerBedSettingsUtil
 		{ ItemList.FLORISTSEEDAUTUMNNORMAL,	ItemList.NORMALFLOWERSEEDG },
 		{ ItemList.FLORISTSEEDAUTUMNGOOD,	ItemList.NORMALFLOWERSEEDH },
 		{ ItemList.FLORISTSEEDAUTUMNBEST,	ItemList.NORMALFLOWERSEEDI },
+		{ ItemList.NORMALFLOWERSEEDA,		ItemList.NORMALFLOWERSEEDA },
+		{ ItemList.NORMALFLOWERSEEDB,		ItemList.NORMALFLOWERSEEDB },
+		{ ItemList.NORMALFLOWERSEEDC,		ItemList.NORMALFLOWERSEEDC },
+		{ ItemList.NORMALFLOWERSEEDD,		ItemList.NORMALFLOWERSEEDD },
+		{ ItemList.NORMALFLOWERSEEDE,		ItemList.NORMALFLOWERSEEDE },
+		{ ItemList.NORMALFLOWERSEEDF,		ItemList.NORMALFLOWERSEEDF },
+		{ ItemList.NORMALFLOWERSEEDG,		ItemList.NORMALFLOWERSEEDG },
+		{ ItemList.NORMALFLOWERSEEDH,		ItemList.NORMALFLOWERSEEDH },
+		{ ItemList.NORMALFLOWERSEEDI,		ItemList.NORMALFLOWERSEEDI },
 	};
 
 	static FlowerBedSettingsUtil m_Instance = null;

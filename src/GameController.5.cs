@@ -596,7 +596,7 @@ public partial class GameController : MonoBehaviour
 	/// <summary>
 	/// Writes the island into the save: the items on its cells (each object once, on its front
 	/// corner, and the floor tiles; its fruit trees', fields' and flower beds' growth), the fields its extension opened, its farm fields and cat count,
-	/// the fishing place's repair and fishing progress, the tram's repair, the fishery harbour's repair, achievements,
+	/// the fishing place's repair, fishing progress and the bait factory's queue, the tram's repair, the fishery harbour's repair, achievements,
 	/// running facilities and the event currencies; then stores the save.
 	/// </summary>
 	public static void SaveAll()
@@ -712,6 +712,7 @@ public partial class GameController : MonoBehaviour
 			fishing.record = new Dictionary<string, FishingModel.FishRecord>(FishingController.sInstance.m_FishRecordList);
 			fishing.fishevent = FishingController.GetFishingEventModel();
 			fishing.isUnlockOrder = FishingController.sInstance.IsUnlockFishOrder();
+			FishingController.GetBaitFactory().GetComponent<ProcessingFacilityManager>().GetQueueSaveData(save.m_commonData.baitFactory);
 		}
 		if (FisheryController.sInstance != null)
 		{
@@ -862,7 +863,7 @@ public partial class GameController : MonoBehaviour
 
 	/// <summary>
 	/// Hands the loaded save to the game (what SaveAll writes besides the cells): the fishing
-	/// place's repair and fishing progress, the tram's repair, the fishery harbour's repair, achievements, running
+	/// place's repair, fishing progress and the bait factory's queue, the tram's repair, the fishery harbour's repair, achievements, running
 	/// facilities, the player's event currencies, level, coins and items, and the island's cat count.
 	/// </summary>
 	private void ApplySaveData()
@@ -886,6 +887,7 @@ public partial class GameController : MonoBehaviour
 			FishingController.sInstance.m_FishRecordList = new Dictionary<string, FishingModel.FishRecord>(fishing.record);
 			FishingController.SetFishingEventModel(fishing.fishevent);
 			FishingController.sInstance.SetUnlockFishOrder(fishing.isUnlockOrder);
+			FishingController.GetBaitFactory().GetComponent<ProcessingFacilityManager>().SetQueueSaveData(save.m_commonData.baitFactory);
 			if (fishing.rod.ContainsKey(fishing.useRod))
 			{
 				FishingController.EquipRod(GetItemNameByName(fishing.useRod));

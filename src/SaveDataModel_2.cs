@@ -42,6 +42,8 @@ public class SaveDataModel_2
 		public ItemList easelId = ItemList.NONE;
 		/// <summary>Fishing's save record (FishingController: the fishing place's repair, level, experience, rods, catches, event and order unlock).</summary>
 		public FishingModel fishing = new FishingModel();
+		/// <summary>The bait factory's queue and its made bait (it stands at the fishing place, not among an island's objects).</summary>
+		public ObjectData baitFactory = new ObjectData();
 		/// <summary>The tram's repair (its ExtendBuildingObject: start time, done), which takes the player to the second island.</summary>
 		public FishingModel.BrokenInfo tram = new FishingModel.BrokenInfo();
 		/// <summary>The fishery's save record (FisheryController.GetBrokenInfo / SetSaveDataToBrokenInfo: the harbour's repair).</summary>
