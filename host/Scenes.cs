@@ -258,6 +258,7 @@ namespace Host
 			AddLevelUpDialog(prefabs);
 			AddFacilityPopup(ui, prefabs);
 			AddFacilityEnhanceDetailDialog(prefabs);
+			AddFacilityEnhanceDialog(prefabs);
 			AddAnimalPopup(ui);
 			AddExchangeDialog(prefabs);
 			AddConfigDialog(prefabs);
@@ -1036,7 +1037,7 @@ namespace Host
 		/// (FieldManager), an obstacle tree (ObstacleTreeManager), a rock (RockManager), a processing facility
 		/// (ProcessingFacilityManager with its facility id), a flower bed (FlowerBedManager), a fruit tree (TreeManager
 		/// with its fruits), an animal pen (DomesticAnimalManager), the mission board (MissionBoard), the goddess statue
-		/// (RockStarGenerator), the accessory shop (AmuseBuildingManager), an event's reward (EventBreedManager of its event) and a decoration whose class is named
+		/// (RockStarGenerator), the accessory shop (AmuseBuildingManager), the facility enhancer (FacilityEnhancer), an event's reward (EventBreedManager of its event) and a decoration whose class is named
 		/// after it (its DecopartsManager, also on a facility or reward of that name). Its template holds the item's
 		/// picture, collider (as big as its cells) and ObjectManager, with those components, whose parts Link makes;
 		/// null for any other item.
@@ -1078,6 +1079,9 @@ namespace Host
 					break;
 				case ItemList.ACCESSORYSHOP:
 					type = typeof(AmuseBuildingManager);
+					break;
+				case ItemList.FACILITYENHANCER:
+					type = typeof(FacilityEnhancer);
 					break;
 				default:
 					if (FacilityUtil.IsFacilityItem(item.ItemList))

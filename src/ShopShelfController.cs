@@ -7,7 +7,7 @@ using UnityEngine;
 /// category's button shows that category alone. A tapped item waiting in the box is taken out to
 /// be put back (TouchController's reposit). Any other tapped item is bought: an object to place goes to
 /// the island in placing mode (paid for when placed, TouchController), an event item through its
-/// event's currency, and a tool, bait, rod or animal is paid for and given at once (for rubies
+/// event's currency, and a tool, bait, flower seed, rod or animal is paid for and given at once (for rubies
 /// through the server: WebRequest.CheckRuby); a new cat, an extension or the cat shop's colour is
 /// paid for and bought through GameController's purchase of its own. The belongings screen's
 /// shelves are the same controller named "DetailShelfController".
@@ -93,6 +93,7 @@ public class ShopShelfController : MonoBehaviour
 		{
 		case ShopType.TOOL:
 		case ShopType.FISHINGBAIT:
+		case ShopType.FLOWERSEED:
 		case ShopType.FISHINGROD:
 		case ShopType.ANIMAL:
 			if (rubyPrice > 0)
