@@ -523,31 +523,8 @@ namespace Host
 			cave.AddComponent<BrokenExplorerCave>();
 			((GameObject)typeof(ExplorerController).GetField("m_ExplorerHouse", FIELDS).GetValue(explorer)).SetActive(false);
 
-			// The expansion signboards (one a bush area, SIGNBOARD_ID), on the land's left edge, and the spots of the
-			// bridge, staircase and beach.
-			FirstMapManager firstMap = GetComponent<MapController>(scene).GetFirstMapManager();
-			ExtendFieldManager[] kanbans = new ExtendFieldManager[2];
-			for (int i = 0; i < kanbans.Length; i++)
-			{
-				Vector2 cell = MapControllerConstant.FIRST_ORIGIN + MapControllerConstant.STEP_X * (9f + i * 11f) + MapControllerConstant.STEP_Y * 3f;
-				GameObject kanban = Child(firstMap.gameObject, "Kanban" + i, new Vector3(cell.x, cell.y, cell.y));
-				kanban.AddComponent<BoxCollider>().size = new Vector3(2f, 2f, 1f);
-				// The board's manager stands on a child of it: once its land is open it turns off its parent's collider.
-				kanbans[i] = Child(kanban, "Signboard", Vector3.zero).AddComponent<ExtendFieldManager>();
-				kanbans[i].m_SignboardId = i;
-				kanbans[i].m_TurnPoint = kanban.transform;
-				UIController.MakePlaceholder(kanbans[i]);
-			}
-			Set(firstMap, "m_KanbanList", kanbans);
-			foreach (ExtendFieldManager spot in new ExtendFieldManager[] { firstMap.GetBrokenBridge(), firstMap.GetBrokenStaircase(), firstMap.GetBrokenSandyBeach() })
-			{
-				spot.gameObject.AddComponent<BoxCollider>().size = new Vector3(4f, 3f, 1f);
-			}
-			// Their gate cats, who work the land until it is extended, are the island's cats.
-			foreach (ExtendFieldManager spot in firstMap.GetComponentsInChildren<ExtendFieldManager>(true))
-			{
-				spot.m_ExtendCharacter = GetComponent<CatController>(scene).characterPrefab;
-			}
+			// The expansion signboards and the bridge, staircase and beach (Scenes.P34a.cs).
+			AddExtendFields(scene);
 
 			// No rod is in hand until one is equipped (the scene's value).
 			GetComponent<FishingController>(scene).m_UsingRod = ItemList.NONE;

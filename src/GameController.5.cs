@@ -957,6 +957,11 @@ public partial class GameController : MonoBehaviour
 			{
 				spots[i].RequestResumeExtend(long.Parse(times[i]));
 			}
+			// Each signboard stands where its extended lines put it, the bridge, staircase and beach as they are opened.
+			foreach (ExtendFieldManager spot in spots)
+			{
+				spot.ResetExtendField();
+			}
 		}
 		// The trees built growing from the save join the growing trees, and a cat goes on watering them.
 		TreeManager.ReloadTreeList();
@@ -965,9 +970,9 @@ public partial class GameController : MonoBehaviour
 	/// <summary>
 	/// A new first island gets its first objects: trees and rocks on the side land its extension has
 	/// not opened yet (three rows of six, as RockTreeGenerator strews them), to be cleared with the
-	/// axe and the pickaxe; a chicken coop with its three chickens on the open land; and the items of
-	/// the first order (the order table's first row), which the order tutorial asks for. The second
-	/// island starts empty.
+	/// axe and the pickaxe; a chicken coop with its three chickens on the open land; the goddess statue
+	/// on the third land; and the items of the first order (the order table's first row), which the
+	/// order tutorial asks for. The second island starts empty.
 	/// </summary>
 	private void FirstObjectSet()
 	{
@@ -1004,6 +1009,8 @@ public partial class GameController : MonoBehaviour
 			}
 		}
 		objects.Add(new SaveDataModel_2.ObjectData { x = 12, y = 10, item = (int)ItemList.CHICKENCOOP, animals = new long[3] });
+		// The goddess statue on the third land, beside the top of the staircase (Tutorial_HowToGoddess shows it once the staircase is open).
+		objects.Add(new SaveDataModel_2.ObjectData { x = 18, y = 36, item = (int)ItemList.GODDESSSTATUES });
 		SaveDataModel_2.UserData user = save.m_commonData.user;
 		user.items = user.items ?? new int[m_ItemList.Param.Length];
 		OrderList.InnerClass order = m_OrderList.Param[0];

@@ -380,13 +380,19 @@ public class IslandEditTests : IDisposable
 		EngineHost.Step(45);
 		Assert.Contains(Character.GetCharaList(), c => c.CurrentState is CharacterState_ExtendCat);
 
-		// A minute on, the land is open and the board no longer takes taps.
+		// A minute on, the land is open and the board stands on its next line (two columns on), taking taps for it.
+		Vector3 from = signboard.transform.position;
 		Later(61);
 		EngineHost.Step(2);
 		Assert.False(signboard.m_IsExtending);
 		Assert.True(signboard.HasExtended(0));
 		Assert.True(map.GetMapGrid(land).m_IsExtended);
-		Assert.False(signboard.transform.parent.GetComponent<BoxCollider>().enabled);
+		Assert.Equal(from + new Vector3(-4f, 2f, 2f), signboard.transform.position);
+		camera = LookAt(signboard.transform.position);
+		EngineHost.Tap(Screen(camera, signboard.transform.position));
+		EngineHost.Step(3);
+		Assert.True(dialog.gameObject.activeSelf);
+		Assert.Equal(10000, signboard.GetPrice());
 		GameController.SaveAll();
 		Assert.Contains(0, SaveDataManager.GetSaveData().m_firstIslandData.map.extend_area);
 	}
