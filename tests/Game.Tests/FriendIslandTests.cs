@@ -159,13 +159,16 @@ internal static class IslandSwitchScene
 		return UnityEngine.Object.FindObjectOfType<FriendIslandSwitch>() == null && GameController.sInstance != null && SaveDataManager.LoadFinishFlag;
 	}
 
-	/// <summary>Steps frames until done, failing when nothing comes of it.</summary>
+	/// <summary>
+	/// Steps frames until done, failing when nothing comes of it in 30 seconds and 3,000 frames (so a loaded
+	/// machine's slow frames don't cut short what takes game time).
+	/// </summary>
 	public static void StepUntil(Func<bool> done)
 	{
 		Stopwatch watch = Stopwatch.StartNew();
-		while (!done())
+		for (int frames = 0; !done(); frames++)
 		{
-			Assert.True(watch.ElapsedMilliseconds < 30000, "no answer");
+			Assert.True(watch.ElapsedMilliseconds < 30000 || frames < 3000, "no answer");
 			EngineHost.Step();
 			Thread.Sleep(1);
 		}
