@@ -263,6 +263,7 @@ namespace Host
 			AddConfigDialog(prefabs);
 			AddAddRubyDialog(prefabs);
 			AddMyTravelerDialog(prefabs);
+			AddOtherTravelerDialog(prefabs);
 			AddAccessorySpeechDialog(prefabs);
 			AddOrderLineDialog(prefabs);
 			AddMissionDialogs(prefabs);
@@ -318,6 +319,7 @@ namespace Host
 				scene[type] = new GameObject(type.Name).AddComponent(type);
 			}
 			GetComponent<CatController>(scene).characterPrefab = cat;
+			AddSpeechPrefab(GetComponent<CatController>(scene), prefabs);
 			// The welcome of the second island's new customers (Singleton<WelComeManager>, found in the scene).
 			scene[typeof(WelComeManager)] = new GameObject("WelComeManager").AddComponent<WelComeManager>();
 			// The second island's customer: an island cat's parts with the customer's own class.
@@ -370,6 +372,7 @@ namespace Host
 			GameObject travelerBase = Child(game.m_Game, "TravelerBasePoint", TravelerController.FIRST_MAP_BASE_POS);
 			travelerBase.AddComponent<BoxCollider>();
 			Set(travelerBase.AddComponent<ExtendBuildingObject>(), "m_BuildingType", ExtendBuildingObject.ExtendBuildingType.TRAVELER);
+			SetTravelBaseRepair(travelerBase.GetComponent<ExtendBuildingObject>());
 			parts.Add(travelerBase.AddComponent<TravelerBasePoint>());
 			parts.Add(travelerBase.GetComponent<ExtendBuildingObject>());
 			parts.AddRange(cat.GetComponents<MonoBehaviour>());
@@ -833,6 +836,7 @@ namespace Host
 			GameObject harbour = Child(locator, "FisheryHarbor", Vector3.zero);
 			Set(controller, "m_HarborLocator", locator);
 			Set(controller, "m_FisheryHarbor", harbour);
+			AddBrokenHarbour(controller, locator);
 			FisheryManager manager = Child(harbour, "FisheryManager", Vector3.zero).AddComponent<FisheryManager>();
 			manager.m_EntryCoord = new Vector2Int(10, 0);
 			manager.m_BoatRouteParam.entryPoint = Vector3.zero;
@@ -2141,6 +2145,7 @@ namespace Host
 					button.GetComponent<ButtonManager>().ButtonNo = no++;
 				}
 			}
+			AddTripTimeButtons(template);
 			EngineHost.RegisterPrefab("Dialog/DialogMyTraveler", template);
 		}
 

@@ -908,6 +908,22 @@ public partial class TouchController : MonoBehaviour
 			fishing.OnTap();
 			return;
 		}
+		// The broken harbour (shown once the fishing place is repaired and the fishery released): its repair under way
+		// shows its grow meter, else its repair is offered, as the fishing place's.
+		ExtendBuildingObject harbour = hitObj.GetComponent<ExtendBuildingObject>();
+		if (harbour != null && harbour.BuildingType == ExtendBuildingObject.ExtendBuildingType.FISHERY)
+		{
+			if (harbour.IsExtending())
+			{
+				Vector3 pos = UICamera.Get().ScreenToWorldPoint(GameCamera.Get().WorldToScreenPoint(harbour.transform.position));
+				UIController.GrowMeterActiveOn(harbour, new Vector3(pos.x - 100f, pos.y - 20f, -50f));
+			}
+			else
+			{
+				UIController.OpenFisheryExtendDialog(harbour);
+			}
+			return;
+		}
 		if (hitObj.name == "RodBox" && hitObj.transform.parent != null && hitObj.transform.parent.GetComponent<FishingPoint>() != null)
 		{
 			UIController.OpenDialog(FishingRodDialog.DIALOG_NAME);

@@ -8,7 +8,8 @@ using UnityEngine;
 /// player's own traveler waits by it (CharacterState_MyTraveler); DepartMyTraveler sends it on a trip,
 /// and when the trip's time is over it is back with a present (CharacterState_MyTravelerPresent).
 /// It shows the new-letter and new-treasure marks and the present box, gives each leaving traveler its
-/// place in the queue (GetNewQueueNo), and a tap on it opens the letters (TravelerMailBoxDialog).
+/// place in the queue (GetNewQueueNo), and a tap on it offers its repair, once repaired opens the letters
+/// (TravelerMailBoxDialog).
 /// </summary>
 public class TravelerBasePoint : MonoBehaviour
 {
@@ -87,6 +88,11 @@ public class TravelerBasePoint : MonoBehaviour
 	public void Initialize(TravelerSaveData saveData)
 	{
 		m_Dictionary.SetActive(saveData.process.isUnlockDictionary);
+		// A repair under way goes on for the time it still took (TravelerController keeps it each frame).
+		if (m_Repair != null && !saveData.process.isRepair && saveData.process.repairTime > 0)
+		{
+			m_Repair.SetSaveData(GameController.GetAfterTime(saveData.process.repairTime - m_Repair.GetExtendTime()), false);
+		}
 		ShowPresentBox(saveData.chara.hasPresent);
 		if (saveData.process.isRepair && saveData.process.startTime == 0)
 		{
@@ -161,9 +167,25 @@ public class TravelerBasePoint : MonoBehaviour
 		return (m_Repair != null && m_Repair.IsExtending()) ? Mathf.Max(m_Repair.GetDiffTime(), 0) : 0;
 	}
 
-	/// <summary>A tap on the base opens the letters the travelers brought.</summary>
+	/// <summary>
+	/// A tap on the base: until it is repaired, its repair (under way, its grow meter), as the fishing place's;
+	/// then the letters the travelers brought.
+	/// </summary>
 	public void OnTap()
 	{
+		if (!m_Controller.IsRepair())
+		{
+			if (m_Repair.IsExtending())
+			{
+				Vector3 pos = UICamera.Get().ScreenToWorldPoint(GameCamera.Get().WorldToScreenPoint(transform.position));
+				UIController.GrowMeterActiveOn(m_Repair, new Vector3(pos.x - 100f, pos.y - 20f, -50f));
+			}
+			else
+			{
+				UIController.OpenTravelerExtendDialog(m_Repair);
+			}
+			return;
+		}
 		TravelerMailBoxDialog dialog = UIController.GetDialog<TravelerMailBoxDialog>(MAIL_BOX_DIALOG);
 		dialog.Initialize(null, m_Controller.GetServerData());
 		UIController.OpenDialog(MAIL_BOX_DIALOG);

@@ -255,7 +255,7 @@ public partial class UIController
 		_OpenDialog("DialogConnectMethodMeowing", false);
 	}
 
-	/// <summary>Extending a building (explorer cave, fishing hut, tram): its time and price.</summary>
+	/// <summary>Extending a building (explorer cave, fishing hut, tram, fishery harbour, travel base): its time and price.</summary>
 	public static void OpenExplorerExtendDialog(ExtendBuildingObject extend)
 	{
 		_OpenExtendBuildingDialog(extend, "EXTEND_EXPLORER");
@@ -269,6 +269,16 @@ public partial class UIController
 	public static void OpenTramExtendDialog(ExtendBuildingObject extend)
 	{
 		_OpenExtendBuildingDialog(extend, "EXTEND_TRAM");
+	}
+
+	public static void OpenFisheryExtendDialog(ExtendBuildingObject extend)
+	{
+		_OpenExtendBuildingDialog(extend, "EXTEND_FISHERY");
+	}
+
+	public static void OpenTravelerExtendDialog(ExtendBuildingObject extend)
+	{
+		_OpenExtendBuildingDialog(extend, "EXTEND_TRAVELER");
 	}
 
 	private static void _OpenExtendBuildingDialog(ExtendBuildingObject extend, string key)
