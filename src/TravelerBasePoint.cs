@@ -88,7 +88,7 @@ public class TravelerBasePoint : MonoBehaviour
 	public void Initialize(TravelerSaveData saveData)
 	{
 		m_Dictionary.SetActive(saveData.process.isUnlockDictionary);
-		// A repair under way goes on for the time it still took (TravelerController keeps it each frame).
+		// A repair under way goes on for the time it had left (TravelerController keeps it each frame).
 		if (m_Repair != null && !saveData.process.isRepair && saveData.process.repairTime > 0)
 		{
 			m_Repair.SetSaveData(GameController.GetAfterTime(saveData.process.repairTime - m_Repair.GetExtendTime()), false);

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using System.Reflection;
 using System.Threading;
 using Drarivan.Models;
 using Drarivan.Networking;
@@ -51,11 +50,6 @@ public class TravelerTests : IDisposable
 		Assert.True(done());
 	}
 
-	private static void SetField(object target, string name, object value)
-	{
-		target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
-	}
-
 	/// <summary>A new device with its account, on its own island (loaded through the island switch).</summary>
 	private static void StartOnOwnIsland()
 	{
@@ -97,7 +91,6 @@ public class TravelerTests : IDisposable
 	{
 		StartOnOwnIsland();
 		ExtendBuildingObject repair = EL_Singleton<TravelerController>.GetInstance().GetBasePoint().GetComponent<ExtendBuildingObject>();
-		SetField(repair, "m_extendType", ExtendBuildingObject.ExtendType.NONE);
 		repair.SkipTime();
 		EngineHost.Step(2);
 
@@ -133,8 +126,6 @@ public class TravelerTests : IDisposable
 		TravelerBasePoint basePoint = travelers.GetBasePoint();
 		Assert.Equal(TravelerController.FIRST_MAP_BASE_POS, basePoint.transform.localPosition);
 		ExtendBuildingObject repair = basePoint.GetComponent<ExtendBuildingObject>();
-		// The repair unlocks nothing else (the scene's own setting, which the host's scene leaves out).
-		SetField(repair, "m_extendType", ExtendBuildingObject.ExtendType.NONE);
 		Assert.Null(MyTraveler());
 		repair.SkipTime();
 		Assert.True(travelers.IsRepair());
