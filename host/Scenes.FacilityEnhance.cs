@@ -1,3 +1,4 @@
+// The facility enhancer's list dialog.
 using UnityEngine;
 
 namespace Host

@@ -1,5 +1,5 @@
 // The harbour's and the travel base's repairs, the traveler menu's trip lengths, the cats' speech balloon and the
-// visiting traveler's dialog (issue 34, points 3-4): the parts of the island scene and prefabs they need, as the scene
+// visiting traveler's dialog: the parts of the island scene and prefabs they need, as the scene
 // would hold them.
 using UnityEngine;
 

@@ -1,4 +1,4 @@
-// The order line's scroll (issue 36, point 7).
+// The order line's scroll.
 using UnityEngine;
 
 namespace Host

@@ -1,5 +1,5 @@
-// The island scene's parts of issue 36 (1-4): the second island's customer book (the book on the island and its
-// dialogs), the crop icon the explorer's timber flies to the storage with, and the star rock's present dialog.
+// The island scene's parts for the second island's customer book (the book on the island and its dialogs), the crop
+// icon the explorer's timber flies to the storage with, and the star rock's present dialog.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
