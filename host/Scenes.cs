@@ -249,6 +249,7 @@ namespace Host
 			AddFishingFightUI(ui);
 			AddLvUpFishingDialog(prefabs);
 			AddShopDialog(prefabs);
+			AddShopAkindoDialog(prefabs);
 			// The UI's atlas (blank, no art), which the shop's price tags take their currency icons from.
 			controller.m_UIAtlas = ScriptableObject.CreateInstance<exAtlas>();
 			controller.m_ObjectMoveAssistButtons = AddObjectMoveAssistButtons(ui);
@@ -420,19 +421,21 @@ namespace Host
 				UnityEngine.Object.DestroyImmediate(tree.m_TreeManager.gameObject);
 			}
 
-			// Any other item's prefab (Resources/<ObjectName>, blank with no art) holds what every placed item has.
+			// Any other item's prefab (Resources/<ObjectName>, blank with no art) holds what every placed item has; every
+			// item's prefab holds its object's size in cells (the item table's DiamondSide), as a bought one is placed by it
+			// before its ObjectManager starts.
 			foreach (ItemListParam.InnerClass item in game.m_ItemList.Param)
 			{
-				if (itemPrefabs.Contains(item.ObjectName.ToString()))
-				{
-					continue;
-				}
 				GameObject prefab = Resources.Load(item.ObjectName.ToString()) as GameObject;
-				if (prefab != null && prefab.GetComponent<ObjectManager>() == null)
+				if (!itemPrefabs.Contains(item.ObjectName.ToString()) && prefab != null && prefab.GetComponent<ObjectManager>() == null)
 				{
 					prefab.AddComponent<exSprite>();
 					prefab.AddComponent<MeshCollider>();
 					prefab.AddComponent<ObjectManager>();
+				}
+				if (prefab != null && prefab.GetComponent<ObjectManager>() != null)
+				{
+					prefab.GetComponent<ObjectManager>().m_SideDiamond = item.DiamondSide;
 				}
 			}
 
@@ -2331,7 +2334,8 @@ namespace Host
 			ShopItem shopItem = item.AddComponent<ShopItem>();
 			GameObject unlocked = Child(item, "unlockedObject", Vector3.zero);
 			Set(shopItem, "m_unlockedObject", unlocked);
-			GameObject icon = AddSprite(Child(unlocked, "unlockedItemIcon", Vector3.zero));
+			// Named as the tutorials know an item's tap (TutorialBase2.OnShopButtonReleased).
+			GameObject icon = AddSprite(Child(unlocked, "ShopItemIcon", Vector3.zero));
 			icon.AddComponent<BoxCollider>().size = new Vector3(160f, 160f, 1f);
 			icon.AddComponent<ButtonManager>().CallBackClass = item;
 			Set(shopItem, "m_unlockedItemIcon", icon.GetComponent<exSprite>());

@@ -4,8 +4,9 @@ using UnityEngine;
 /// <summary>
 /// The shelves of the shop (ShopShelf, made from m_ShelfPrefab under this object, one row each):
 /// built from ShopData when the shop opens, every category deployed or shown by its button; a
-/// category's button shows that category alone. A tapped item waiting in the box is taken out to
-/// be put back (TouchController's reposit). Any other tapped item is bought: an object to place goes to
+/// category's button shows that category alone. A tapped item is offered in the buy dialog
+/// ("DialogSHOPAkindo"), whose buy button takes it: one waiting in the box is taken out to
+/// be put back (TouchController's reposit). Any other item is bought: an object to place goes to
 /// the island in placing mode (paid for when placed, TouchController), an event item through its
 /// event's currency, and a tool, bait, rod or animal is paid for and given at once (for rubies
 /// through the server: WebRequest.CheckRuby); a new cat, an extension or the cat shop's colour is
@@ -15,6 +16,7 @@ using UnityEngine;
 public class ShopShelfController : MonoBehaviour
 {
 	private const string SHOP_DIALOG_NAME = "DialogSHOP";
+	private const string AKINDO_DIALOG_NAME = "DialogSHOPAkindo";
 
 	[SerializeField]
 	private ShopShelf m_ShelfPrefab;
@@ -35,6 +37,8 @@ public class ShopShelfController : MonoBehaviour
 		{
 			if (shelf != null)
 			{
+				// Out of the shop at once: its items wait for the frame's end to go.
+				shelf.transform.parent = null;
 				shelf.Destroy();
 			}
 		}
@@ -67,15 +71,27 @@ public class ShopShelfController : MonoBehaviour
 		Build(category);
 	}
 
-	/// <summary>Buys the tapped item (its number).</summary>
+	/// <summary>
+	/// Offers the tapped item (its number) in the buy dialog: its buy button buys it, its other
+	/// button tells the tutorials it was not bought.
+	/// </summary>
 	public void OnTapItem(int itemId)
 	{
 		ItemList item = (ItemList)itemId;
-		ItemListParam.InnerClass param = GameController.GetItemParam(item);
-		if (param == null)
+		if (GameController.GetItemParam(item) == null)
 		{
 			return;
 		}
+		UIController.GetDialog<ShopAkindoDialog>(AKINDO_DIALOG_NAME).SetUI(item, AkindoShopType.Default, offered => _Purchase(item),
+			() => TutorialController.OnShopButtonReleased("NonPurchaseButton", item.ToString()));
+		UIController.OpenDialog(AKINDO_DIALOG_NAME, true);
+	}
+
+	/// <summary>Buys the tapped item (the dialog offers a ship's extension as the ship it gives).</summary>
+	private void _Purchase(ItemList item)
+	{
+		UIController.CloseDialogNonAnimation(AKINDO_DIALOG_NAME);
+		ItemListParam.InnerClass param = GameController.GetItemParam(item);
 		// One the player put in the box comes out of it to be put back, not bought again.
 		if (PlayerController.GetCountInBox(item) > 0)
 		{

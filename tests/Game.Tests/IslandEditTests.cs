@@ -188,7 +188,9 @@ public class IslandEditTests : IDisposable
 		// A field first, decided where it came up: the coins shown go down by its price.
 		Press(UIController.sInstance.m_ShopIcon);
 		EngineHost.Step(5);
-		Press(Array.Find(ShopDialog.sInstance.GetComponentsInChildren<ShopItem>(), i => i.ItemId == (int)ItemList.FIELD).transform.Find("unlockedObject/unlockedItemIcon").gameObject);
+		Press(Array.Find(ShopDialog.sInstance.GetComponentsInChildren<ShopItem>(), i => i.ItemId == (int)ItemList.FIELD).transform.Find("unlockedObject/ShopItemIcon").gameObject);
+		EngineHost.Step(5);
+		Press(UIController.GetDialog<ShopAkindoDialog>("DialogSHOPAkindo").m_BuyButton);
 		EngineHost.Step(3);
 		Press(buttons["DecideButton"]);
 		ObjectManager field = GameController.sInstance.ObjectList.Find(c => c != null && c.m_Item == ItemList.FIELD);
@@ -200,7 +202,7 @@ public class IslandEditTests : IDisposable
 
 		// The bench's shelf is below the screen: a drag on the shelves' back brings it up.
 		Transform bench = Array.Find(ShopDialog.sInstance.GetComponentsInChildren<ShopItem>(), i => i.ItemId == (int)ItemList.WHITEBENCH)
-			.transform.Find("unlockedObject/unlockedItemIcon");
+			.transform.Find("unlockedObject/ShopItemIcon");
 		Camera ui = UIController.sInstance.m_UICamera;
 		Assert.True(Screen(ui, bench.position).y < 0f);
 		EngineHost.Drag(new Vector2(568f, 40f), new Vector2(568f, 600f), 20);
@@ -209,6 +211,8 @@ public class IslandEditTests : IDisposable
 		Assert.InRange(at.y, 0f, 640f);
 		EngineHost.Tap(at);
 		EngineHost.Step(3);
+		EngineHost.Step(5);
+		Press(UIController.GetDialog<ShopAkindoDialog>("DialogSHOPAkindo").m_BuyButton);
 		Assert.True(TouchController.IsMovingMode());
 		EngineHost.Step(3);
 		Assert.False(UIController.IsDialogOpened("DialogSHOP"));
@@ -256,8 +260,10 @@ public class IslandEditTests : IDisposable
 		Press(UIController.sInstance.m_ShopIcon);
 		EngineHost.Step(5);
 		Transform bench = Array.Find(ShopDialog.sInstance.GetComponentsInChildren<ShopItem>(), i => i.ItemId == (int)ItemList.WHITEBENCH)
-			.transform.Find("unlockedObject/unlockedItemIcon");
+			.transform.Find("unlockedObject/ShopItemIcon");
 		Press(bench.gameObject);
+		EngineHost.Step(5);
+		Press(UIController.GetDialog<ShopAkindoDialog>("DialogSHOPAkindo").m_BuyButton);
 		Assert.True(TouchController.IsMovingMode());
 		EngineHost.Step(3);
 		Press(buttons["DecideButton"]);

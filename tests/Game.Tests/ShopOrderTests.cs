@@ -265,12 +265,14 @@ public class ShopOrderTests : IDisposable
 		ShopItem axe = Array.Find(shop.GetComponentsInChildren<ShopItem>(true), item => item.ItemId == (int)ItemList.AX);
 		Assert.NotNull(axe);
 		axe.ButtonReleased(new GameObject("AX").AddComponent<ButtonManager>());
+		UIController.GetDialog<ShopAkindoDialog>("DialogSHOPAkindo").OnTappedAcceptButton(new GameObject("PurchaseButton").AddComponent<ButtonManager>());
 		Assert.Equal(500 - GameController.GetCoinPrice(ItemList.AX), PlayerController.GetMoney());
 		Assert.Equal(1, PlayerController.GetItemCount(ItemList.AX));
 
 		// Without the coins nothing is given.
 		PlayerController.SetMoney(10);
 		axe.ButtonReleased(new GameObject("AX").AddComponent<ButtonManager>());
+		UIController.GetDialog<ShopAkindoDialog>("DialogSHOPAkindo").OnTappedAcceptButton(new GameObject("PurchaseButton").AddComponent<ButtonManager>());
 		Assert.Equal(10, PlayerController.GetMoney());
 		Assert.Equal(1, PlayerController.GetItemCount(ItemList.AX));
 	}
