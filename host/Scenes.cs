@@ -927,6 +927,9 @@ namespace Host
 			SetBase(touch.m_ItemPopup, "m_Background", Child(popupObject, "Background", new Vector3(0f, 0f, 1f)).AddComponent<exSprite>());
 			SetBase(touch.m_ItemPopup, "m_ArrowBack", Child(popupObject, "ArrowBack", new Vector3(-200f, 0f, 0f)).AddComponent<exSprite>());
 			SetBase(touch.m_ItemPopup, "m_ArrowNext", Child(popupObject, "ArrowNext", new Vector3(200f, 0f, 0f)).AddComponent<exSprite>());
+			// The view goes to two units above the tapped object, so that the items laid out above it (the first row up to
+			// 330 pixels) stay on the screen.
+			SetBase(touch.m_ItemPopup, "m_CameraMoveOffset", new Vector2(0f, 2f));
 			GameObject treePopup = Child(ui, "TreePopup", new Vector3(0f, 0f, -10f));
 			treePopup.SetActive(false);
 			AddPopupButton(treePopup, "WateringCan", new Vector3(-137f, 130f, -1f));

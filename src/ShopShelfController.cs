@@ -126,6 +126,12 @@ public class ShopShelfController : MonoBehaviour
 					GameController.sInstance.ActivateAnimal(item);
 					return;
 				}
+				// A ten-piece set (the shop shows it as ten of its tool) gives ten of the tool.
+				if (item == ItemList.AX10 || item == ItemList.PICKAX10)
+				{
+					ItemUtility.AddItem(item == ItemList.AX10 ? ItemList.AX : ItemList.PICKAX, 10);
+					return;
+				}
 				ItemUtility.AddItem(item, 1);
 			}
 			return;

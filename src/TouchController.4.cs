@@ -393,7 +393,8 @@ public partial class TouchController : MonoBehaviour
 		GameController.sInstance.m_UnderConnectDecoPart.AllDecoPartCheck();
 		AutoSave.SaveWhenNextFrame(bought);
 		TutorialController.OnAssistButtonDecide(objManager);
-		if (bought)
+		// One taken out of the box (the tutorial's present) is put out as a bought one is.
+		if (bought || reposited)
 		{
 			TutorialController.OnPurchaseObject(objManager);
 		}

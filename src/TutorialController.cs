@@ -66,8 +66,11 @@ public class TutorialController : MonoBehaviour
 	public int m_ShopScrollLvMax = 10;
 	/// <summary>From this player level on, the tutorials' targets no longer pulse.</summary>
 	public int m_AdvertiseLimitLevel = 10;
-	/// <summary>The pulse enlarges a target's largest side by this many pixels.</summary>
-	public float m_AdvertiseZoomPixel = 20.0f;
+	/// <summary>
+	/// The pulse enlarges a target's largest side by this many pixels: a fifth of one, as the pictures here are
+	/// blank placeholders one unit wide (on art of 100 pixels, 20), so a target swells to 1.2 times, not 21.
+	/// </summary>
+	public float m_AdvertiseZoomPixel = 0.2f;
 	/// <summary>Seconds at rest between two pulses.</summary>
 	public float m_AdvertiseZoomInterval = 2.0f;
 	/// <summary>Seconds a pulse lasts.</summary>

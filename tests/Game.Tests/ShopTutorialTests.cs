@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using GameServer;
 using UnityEngine;
 using Xunit;
@@ -8,7 +9,9 @@ using Xunit;
 /// <summary>
 /// The tutorials' shop steps, on the island as the host program builds it: a tapped shop item opens the buy dialog
 /// ("DialogSHOPAkindo"), whose buy button buys it (and the tutorial goes on); the level-ups pay for what their
-/// tutorials send a new player to buy; a bought building is put down where there is room.
+/// tutorials send a new player to buy; a bought building is put down where there is room; the present put out from
+/// the box counts as put out for the tutorial that waits for it; what a tutorial points at swells a little, so a tap
+/// beside it is the tap's own; a field's crops are on the screen; a ten-piece set gives ten tools.
 /// </summary>
 public class ShopTutorialTests : IDisposable
 {
@@ -108,5 +111,92 @@ public class ShopTutorialTests : IDisposable
 		Assert.False(TouchController.IsMovingMode());
 		Assert.Equal(2000 - GameController.GetCoinPrice(ItemList.BAKERY), PlayerController.GetMoney());
 		Assert.Equal((int)ItemList.BAKERY, MapController.sInstance.GetMapGrid(bakery.m_Coord).m_ObjectType);
+	}
+
+	[Fact]
+	public void PresentTrampoline_PutOutFromTheBoxThroughTheBuyDialog_DecopartsPointsAtIt()
+	{
+		// The DecoParts line at its shop step, the present trampoline in the box (as its first step gave it).
+		TutorialSaveManager.SetCurrentTutorialSubState("DecoParts", 2);
+		StartIsland(2, "Tutorial_AddDecoParts", "Tutorial_Decoparts");
+		ShopAkindoDialog dialog = OfferInShop(ItemList.TRAMPOLINE);
+		int held = PlayerController.GetCountInBox(ItemList.TRAMPOLINE);
+		IslandSwitchScene.TapUI(dialog.m_BuyButton.transform);
+		IslandSwitchScene.StepUntil(() => TouchController.IsMovingMode() && UnityEngine.Object.FindObjectOfType<Tutorial_Decoparts>() != null);
+
+		// Put out: out of the box, on the island, and the tutorial that waited for it points at it.
+		TouchController.sInstance.OnPushDecideButton();
+		EngineHost.Step(3);
+		Assert.False(TouchController.IsMovingMode());
+		Assert.Equal(held - 1, PlayerController.GetCountInBox(ItemList.TRAMPOLINE));
+		Assert.Equal(1, UnityEngine.Object.FindObjectOfType<Tutorial_Decoparts>().Progress);
+	}
+
+	[Fact]
+	public void ShopItemATutorialPointsAt_SwellsALittle_ATapOnTheItemBesideItOffersThatItem()
+	{
+		// The cat tutorial points at the cat on its shelf; its picture swells in its pulses (the pictures here are
+		// blank, one unit wide).
+		TutorialSaveManager.SetCurrentTutorialSubState("AddCat", 1);
+		StartIsland(3, "Tutorial_AddCat");
+		IslandSwitchScene.TapUI(UIController.sInstance.m_ShopIcon.transform);
+		EngineHost.Step(5);
+		ShopItem[] items = ShopDialog.sInstance.GetComponentsInChildren<ShopItem>();
+		Transform cat = Array.Find(items, i => i.ItemId == (int)ItemList.DRARIVAN).transform;
+		IslandSwitchScene.StepUntil(() => cat.localScale.x > 1.1f);
+		Assert.True(cat.localScale.x <= 1.25f);
+
+		// At the pulse's height, the field beside it tapped: the buy dialog offers the field.
+		IslandSwitchScene.TapUI(Array.Find(items, i => i.ItemId == (int)ItemList.FIELD).transform.Find("unlockedObject/ShopItemIcon"));
+		ShopAkindoDialog dialog = UIController.GetDialog<ShopAkindoDialog>("DialogSHOPAkindo");
+		IslandSwitchScene.StepUntil(() => dialog.GetState() == PanelState.OPENED);
+		Assert.Equal(ItemList.FIELD, typeof(ShopAkindoDialog).GetField("m_SelectItem", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog));
+	}
+
+	[Fact]
+	public void EmptyFieldTapped_AtLevelFive_ItsFiveCropsAreOnTheScreen_WheatSowsIt()
+	{
+		// A level-5 island with an empty field.
+		IslandSwitchScene.ForgetServerClock();
+		IslandSwitchScene.NewDevice();
+		SaveDataModel_2 save = IslandSwitchScene.PastTutorials();
+		save.m_commonData.user.level = 5;
+		save.m_firstIslandData.objects.Add(new SaveDataModel_2.ObjectData { x = 12, y = 3, item = (int)ItemList.FIELD });
+		save.m_firstIslandData.drarivan.total = 1;
+		IslandSwitchScene.StartIsland(save);
+		FieldManager field = null;
+		IslandSwitchScene.StepUntil(() => (field = UnityEngine.Object.FindObjectOfType<FieldManager>()) != null);
+		EngineHost.Step();
+
+		// Tapped, its popup offers the five crops of level 5, the wheat on the screen; tapped, it sows.
+		Camera camera = GameController.sInstance.m_MainCamera;
+		GameCamera.InstantMove(new Vector3(field.transform.position.x, field.transform.position.y, camera.transform.position.z));
+		EngineHost.Step();
+		Vector3 point = camera.WorldToScreenPoint(field.transform.position);
+		EngineHost.Tap(new Vector2(point.x, point.y));
+		EngineHost.Step(30);
+		IslandItemPopup popup = TouchController.sInstance.m_ItemPopup;
+		Assert.True(popup.IsOpened());
+		Transform wheat = TutorialUtility.FindChild(popup.transform, "WHEAT");
+		Vector3 screen = UIController.sInstance.m_UICamera.WorldToScreenPoint(wheat.position);
+		Assert.InRange(screen.x, 0f, Screen.width);
+		Assert.InRange(screen.y, 0f, Screen.height);
+		IslandSwitchScene.TapUI(wheat);
+		EngineHost.Step(3);
+		Assert.Equal(FieldManager.FieldState.Grow, field.m_State);
+	}
+
+	[Fact]
+	public void AxTenPieceSet_BoughtThroughTheBuyDialog_GivesTenAxes()
+	{
+		StartIsland(6);
+		PlayerController.SetMoney(GameController.GetCoinPrice(ItemList.AX10));
+		int axes = PlayerController.GetItemCount(ItemList.AX);
+		ShopAkindoDialog dialog = OfferInShop(ItemList.AX10);
+		IslandSwitchScene.TapUI(dialog.m_BuyButton.transform);
+		EngineHost.Step(5);
+		Assert.Equal(0, PlayerController.GetMoney());
+		Assert.Equal(axes + 10, PlayerController.GetItemCount(ItemList.AX));
+		Assert.Equal(0, PlayerController.GetItemCount(ItemList.AX10));
 	}
 }
