@@ -41,10 +41,18 @@ public class IslandDecorationTests : IDisposable
 		IslandSwitchScene.StepUntil(() => (bench = GameController.sInstance.m_Game.GetComponentInChildren<WhiteBench>()) != null);
 		Character cat = Array.Find(GameController.sInstance.m_Game.GetComponentsInChildren<Character>(), c => CatController.IsFree(c));
 
-		// The cat walks in the cell in front of the bench's right side, in view.
+		// The cat walks in the cell in front of the bench's right side, in view (kept there until it tries the
+		// decorations: its random steps would take it off).
 		GameCamera.InstantMove(bench.transform.position);
-		cat.transform.localPosition = CharacterStateBase.NormalizePosition(MapController.sInstance.GetPositionByCoord(new Vector2Int(16, 5)));
-		IslandSwitchScene.StepUntil(() => cat.State == CharacterState.Decoparts_WhiteBench);
+		Vector3 cell = CharacterStateBase.NormalizePosition(MapController.sInstance.GetPositionByCoord(new Vector2Int(16, 5)));
+		IslandSwitchScene.StepUntil(() =>
+		{
+			if (cat.State == CharacterState.Walk)
+			{
+				cat.transform.localPosition = cell;
+			}
+			return cat.State == CharacterState.Decoparts_WhiteBench;
+		});
 		Assert.True(bench.IsBusy());
 
 		// It sits or naps, gets up and walks on; it doesn't take the bench again from the entry point it leaves on.
