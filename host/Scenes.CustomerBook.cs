@@ -78,13 +78,14 @@ namespace Host
 
 		/// <summary>
 		/// The star rock's present dialog (Resources/Dialog/DialogRockStarItem): its opening animation's clip ends with the
-		/// event that lets it be closed (RockStarItemDialog.FinishEffects); its other fields are filled as UIController
+		/// event that lets it be closed (RockStarItemDialog.FinishEffects), and a finger-sized close button; its other fields are filled as UIController
 		/// fills a placeholder.
 		/// </summary>
 		private static void AddRockStarItemDialog(GameObject prefabs)
 		{
 			GameObject template = Child(prefabs, "DialogRockStarItem", Vector3.zero);
 			RockStarItemDialog dialog = template.AddComponent<RockStarItemDialog>();
+			dialog.m_CloseButton = AddDialogButton(template, "CloseButton", new Vector3(450f, 250f, -1f)).GetComponent<BoxCollider>();
 			AnimationClip clip = new AnimationClip { length = 1f };
 			clip.AddEvent(new AnimationEvent { time = 1f, functionName = "FinishEffects" });
 			template.AddComponent<Animation>().AddClip(clip, "OpenDialog");

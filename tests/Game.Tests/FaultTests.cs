@@ -269,9 +269,9 @@ public class FaultTests : IDisposable
 		Tap(rock.m_LocalPresent.transform);
 		Assert.True(UIController.IsDialogOpened("DialogRockStarItem"));
 
-		// Its effects play as it opens; then its close button closes it.
+		// Its effects play as it opens; then its close button, touched off its middle as a finger does, closes it.
 		EngineHost.Step(60);
-		TapUI(Find(UIController._GetDialog("DialogRockStarItem").transform, "CloseButton"));
+		TapUI(Find(UIController._GetDialog("DialogRockStarItem").transform, "CloseButton"), 20f);
 		StepUntil(() => !UIController.IsDialogOpened("DialogRockStarItem"));
 	}
 }
