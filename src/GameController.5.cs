@@ -752,6 +752,7 @@ public partial class GameController : MonoBehaviour
 		{
 			save.m_secondIslandData.customerInfo = CustomerManager.sInstance.GetSaveData();
 			save.m_secondIslandData.welcomeList = CustomerManager.sInstance.GetWelcomeList();
+			save.m_secondIslandData.orders = CustomerManager.customerData;
 		}
 		SaveDataManager.Save();
 	}
@@ -1075,6 +1076,7 @@ public partial class GameController : MonoBehaviour
 			CruiseShipManager.sInstance.CreateCruiseShip();
 			SaveDataModel_2.SecondIslandData island = SaveDataManager.GetSaveData().m_secondIslandData;
 			CustomerManager.sInstance.Load(island.customerInfo ?? new CustomerInfo(), island.welcomeList ?? new List<int>());
+			CustomerManager.customerData = island.orders ?? CustomerManager.customerData;
 			CustomerManager.sInstance.SaveDataLoad();
 		}
 	}

@@ -169,6 +169,8 @@ public class SaveDataModel_2
 		/// <summary>The customers' order counts and unlocks, and those still to be welcomed (CustomerManager.GetSaveData / GetWelcomeList / Load); null until the first save.</summary>
 		public CustomerInfo customerInfo;
 		public List<int> welcomeList;
+		/// <summary>The customers' orders (CustomerManager.customerData): each customer comes back at the next start (SaveDataLoad).</summary>
+		public List<OrderShopModel.CustomerData> orders;
 	}
 
 	public IslandData GetIslandData(MAP_TYPE map)

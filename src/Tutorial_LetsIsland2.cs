@@ -76,8 +76,9 @@ public class Tutorial_LetsIsland2 : TutorialBase2<Tutorial_LetsIsland2>
     public void WAIT_TAP_TRAM_BEFORE_REPAIR()
     {
         SaveProgress();
-        // m_TramTrans is filled in by Update before the switch runs; this step assumes Update has
-        // already seen the tram on the first map.
+        // Taken up again at a start, this step runs before Update has looked for the tram.
+        m_Tram = MapController.sInstance.m_tramObject;
+        m_TramTrans = m_Tram.transform;
         line.ActiveGameArrow(m_TramOffset, m_TramTrans);
         GameCamera.MoveHighSpeed(m_TramTrans.position);
 
