@@ -5,9 +5,10 @@ using UnityEngine;
 /// Which game functions (FunctionType) the player has unlocked. Unlocks are kept in the save's
 /// function note (SaveDataModel_2.CommonSaveData.functionNote), by the function's name; items
 /// that belong to no function (NONE) are always open. When a save has loaded, GameController.Start
-/// calls OnSaveDataLoaded (OnFriendSaveDataLoaded on a friend's island), which asks the server's
-/// function note (/function/getfunctionnote) for the functions it has released and tells the
-/// fishery; the note's answer is also kept in the device's prefs, which HasPrefsAccessorFunction
+/// calls OnSaveDataLoaded (OnFriendSaveDataLoaded on a friend's island), and so does the level-up
+/// log's answer (the server has heard the new level): it asks the server's function note
+/// (/function/getfunctionnote) for the functions it has released and tells the fishery; the
+/// note's answer is also kept in the device's prefs, which HasPrefsAccessorFunction
 /// reads (the device's switches, such as the serial button).
 /// </summary>
 public class FunctionController : EL_Singleton<FunctionController>

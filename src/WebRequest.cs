@@ -2936,6 +2936,7 @@ public class WebRequest : MonoBehaviour
 		}), new APISuccess<LogModel>(delegate(LogModel result)
 		{
 			this.m_VisibleConnectingPanel = true;
+			FunctionController.I.OnSaveDataLoaded();
 		}), delegate
 		{
 			this.m_VisibleConnectingPanel = true;
