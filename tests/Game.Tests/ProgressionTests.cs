@@ -62,7 +62,8 @@ public class ProgressionTests : IDisposable
 		Assert.True(FunctionController.I.IsFunctionUnlocked(FunctionType.MISSION));
 		Assert.False(FunctionController.I.IsFunctionUnlocked(FunctionType.FACILITY_ENHANCE));
 
-		// Level 15 by experience: the level-up log tells the server, whose note releases the enhancer at the next start.
+		// Level 15 by experience: the level-up log tells the server, whose note releases the enhancer (asked
+		// again on the log's answer, and at each start).
 		PlayerController.AddExperience(PlayerController.GetNextLevelExperience() - PlayerController.GetExperience());
 		Assert.Equal(15, PlayerController.GetLevel());
 		IslandSwitchScene.StepUntil(() => m_Server.store.Find(PlayerController.GetUserId()).level == 15);
