@@ -30,7 +30,7 @@ namespace UnityEngine
 		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
 		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.Japanese;
+		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 
 		public static string loadedLevelName { get { return Engine.s_LoadedLevelName; } }
 		public static int loadedLevel { get { return Engine.s_LoadedLevel; } }

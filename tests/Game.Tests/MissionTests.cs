@@ -282,7 +282,7 @@ public class MissionTests : IDisposable
 		Assert.Equal("7", UIController.sInstance.m_LevelText.text);
 		Assert.True(UIController.IsDialogOpened("DialogLevelUp"));
 
-		// The dialog shows its items (in the system's language, Japanese, with their readings) and, once its close
+		// The dialog shows its items (in the system's language) and, once its close
 		// button's clip has run, closes by that button.
 		LvUpDialog dialog = UnityEngine.Object.FindObjectOfType<LvUpDialog>();
 		StepUntil(() => dialog.m_CloseButton.GetComponent<Collider>().enabled);
