@@ -56,7 +56,11 @@ public class FisheryTests : IDisposable
 	{
 		StartIsland();
 		Transform boat = FisheryController.GetUsingBoatObject().transform;
-		IslandSwitchScene.TapOn(boat);
+		// A cat walking in front of the boat takes a tap meant for it: the tap is given again.
+		for (int i = 0; i < 5 && !Singleton<DialogManager>.I.IsDialogShowingForefrontAndStack("DialogYesNo"); i++)
+		{
+			IslandSwitchScene.TapOn(boat);
+		}
 		Assert.True(Singleton<DialogManager>.I.IsDialogShowingForefrontAndStack("DialogYesNo"));
 		UIController.GetDialog<YesNoDialog>("DialogYesNo").ButtonReleased(new GameObject("ButtonOK").AddComponent<ButtonManager>());
 		IslandSwitchScene.StepUntil(() => FisheryManager.sInstance.m_FisheryState == FisheryManager.FisheryState.OUTFISHING);

@@ -95,8 +95,13 @@ public class IslandButtonsTests : IDisposable
 
 		Character cat = null;
 		IslandSwitchScene.StepUntil(() => (cat = Character.GetCharaList().Find(c => c != null && c.State == CharacterState.Walk)) != null);
-		IslandSwitchScene.TapOn(cat.transform);
-		EngineHost.Step();
+		// A tap in a frame where the cat turns to another state (a jump, a sit) shows no plate: the tap is given again.
+		for (int i = 0; i < 5 && !UIController.sInstance.NamePlate.activeSelf; i++)
+		{
+			IslandSwitchScene.StepUntil(() => cat.State == CharacterState.Walk);
+			IslandSwitchScene.TapOn(cat.transform);
+			EngineHost.Step();
+		}
 		Assert.True(UIController.sInstance.NamePlate.activeSelf);
 		Tap(UIController.sInstance.m_NamePlateNameButton, () => UIController.IsDialogOpened("DialogUpdateDrarivanName"));
 	}
