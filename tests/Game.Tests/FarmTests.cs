@@ -262,9 +262,10 @@ public class FarmTests : IDisposable
 
 		// The pickaxe breaks it open; a tap on its present puts the present in the box and the rock goes.
 		PlayerController.SetItemCount(ItemList.PICKAX, 1);
-		// A cat walking over the rock takes a tap meant for it: the tap is given again.
-		for (int i = 0; i < 5 && !Offered("PICKAX"); i++)
+		// A cat walking or resting over the rock takes a tap meant for it: the tap is given again, a moment later.
+		for (int i = 0; i < 20 && !Offered("PICKAX"); i++)
 		{
+			EngineHost.Step(i * 10);
 			Tap(rock.transform);
 		}
 		TapPopupItem("PICKAX");
