@@ -23,6 +23,7 @@ namespace Host
 			Set(dialog, "m_subPriceIcon", AddSprite(Child(template, "SubPriceIcon", Vector3.zero)).GetComponent<exSprite>());
 			Set(dialog, "m_ItemOptions", new exSprite[] { AddSprite(Child(template, "ItemIconOption0", Vector3.zero)).GetComponent<exSprite>(),
 				AddSprite(Child(template, "ItemIconOption1", Vector3.zero)).GetComponent<exSprite>() });
+			AddAkindoCruiseShipIcon(dialog);
 			UIController.MakePlaceholder(dialog);
 			foreach (TextMeshHelper text in template.GetComponentsInChildren<TextMeshHelper>(true))
 			{

@@ -339,6 +339,7 @@ namespace Host
 			scene[typeof(CustomerBookManager)] = new GameObject("CustomerBookManager").AddComponent<CustomerBookManager>();
 			AddCustomerBook(GetComponent<CustomerBookManager>(scene), prefabs);
 			AddCruiseShip(GetComponent<CruiseShipManager>(scene), prefabs);
+			AddExtendAreaManager(scene);
 			// The shop's clerk, who waits by the boxed shop until it opens, is one of the island's cats.
 			GetComponent<OrderShopPositionManager>(scene).m_waitCharaPrefab = cat;
 			// Each facility's reserve slots, as the scene holds them (three to start; rubies add more).

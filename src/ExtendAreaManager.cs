@@ -25,8 +25,9 @@ public class ExtendAreaManager : EL_Singleton<ExtendAreaManager>
 
 	void Start()
 	{
-		List<string> times = GetExtendTimes();
 		ExtendAreaObject[] areas = GetComponentsInChildren<ExtendAreaObject>(true);
+		// The times are the second island's, read only for its areas (the first island has no second island's save).
+		List<string> times = areas.Length > 0 ? GetExtendTimes() : null;
 		for (int id = 0; id < areas.Length; id++)
 		{
 			while (times.Count <= id)
@@ -48,7 +49,6 @@ public class ExtendAreaManager : EL_Singleton<ExtendAreaManager>
 
 	void Update()
 	{
-		List<string> times = GetExtendTimes();
 		for (int i = m_Areas.Count - 1; i >= 0; i--)
 		{
 			ExtendAreaObject area = m_Areas[i];
@@ -58,7 +58,7 @@ public class ExtendAreaManager : EL_Singleton<ExtendAreaManager>
 				continue;
 			}
 			// A begun extension is kept in the save.
-			times[area.GetID()] = area.GetExtendStartTime().ToString();
+			GetExtendTimes()[area.GetID()] = area.GetExtendStartTime().ToString();
 			area.UpdateCanExtend();
 			area.OnUpdate();
 		}

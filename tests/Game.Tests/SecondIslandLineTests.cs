@@ -169,4 +169,54 @@ public class SecondIslandLineTests : IDisposable
 		Assert.Same(customer.transform, tutorial.line.GetGameArrow().arrow.transform.parent);
 		Assert.Empty(m_Exceptions);
 	}
+	/// <summary>The second island's tutorials all done but those named.</summary>
+	private static readonly string[] SECOND_ISLAND_TUTORIALS = { "Island2_Opening1", "Island2_Opening2", "Island2_Opening3",
+		"Island2_Opening4", "Island2_Opening5", "Island2_Opening6", "Island2_Opening7", "Island2Start5", "UnlockIsland2OrderList",
+		"Island2_CruiseShip", "Island2_MakeoverShop", "Island2_DressMaker", "Island2_NewCat", "Island2_Tram" };
+
+	private static string[] SecondIslandTutorialsBut(string kept)
+	{
+		return Array.FindAll(SECOND_ISLAND_TUTORIALS, name => name != kept);
+	}
+
+	[Fact]
+	public void SecondIslandShop_ShowsTheDressmaker_AndTheShipsExtensionTapped_OpensItsBuyDialog()
+	{
+		StartFirstIsland();
+		GoToSecondIsland(SECOND_ISLAND_TUTORIALS);
+		IslandSwitchScene.TapUI(UIController.sInstance.m_ShopIcon.transform);
+		EngineHost.Step(10);
+
+		// The dressmaker the merchant sends the player to build (AKINDOSPEECH54: "Look in the shop").
+		Assert.NotNull(TutorialUtility.GetItemOnShop(ItemList.DRESSMAKER.ToString()));
+		// The ship's extension tapped: its buy dialog, its picture the ship's.
+		UnityEngine.Object.FindObjectOfType<ShopShelfController>().OnTapItem((int)ItemList.CRUISESHIP_EXTEND);
+		EngineHost.Step(10);
+		Assert.Empty(m_Exceptions);
+		Assert.True(UIController.GetDialog<ShopAkindoDialog>("DialogSHOPAkindo").gameObject.activeInHierarchy);
+	}
+
+	[Fact]
+	public void SecondIslandOrders_AtLevel100_SomeAsksForADonut_AsTheOpeningsDonutStepWaitsFor()
+	{
+		StartFirstIsland();
+		OrderListIsland2.InnerClass[] orders = GameController.sInstance.OrderListIsland2.Param;
+		bool donut = false;
+		for (int i = 0; i < 300 && !donut; i++)
+		{
+			OrderListIsland2.InnerClass order = orders[OrderUtilIsland2.sInstance.GetOrderId(Customer.CUSTOMER_ID.PATTERN001)];
+			donut = order.GetOrderItem(0) == ItemList.DONUTCLULLER || order.GetOrderItem(1) == ItemList.DONUTCLULLER;
+		}
+		Assert.True(donut);
+	}
+
+	[Fact]
+	public void CelebsTutorial_TakenUpAgainAtItsBushStep_GoesOnWithoutException()
+	{
+		StartFirstIsland();
+		PlayerPrefs.SetInt("TutorialSubState_" + MAP_TYPE.SECOND_MAP + "_Island2Start5", (int)Tutorial_Island2Start5.StateList.WAIT_TAP_EXTENDAREA);
+		GoToSecondIsland(SecondIslandTutorialsBut("Island2Start5"));
+		TalkUntil(() => TutorialController.IsTutorialEnd("Island2Start5") || m_Exceptions.Count > 0);
+		Assert.Empty(m_Exceptions);
+	}
 }
