@@ -8,7 +8,7 @@ using Xunit;
 /// <summary>
 /// A player's way on by level, on the island as the host program builds it against the game-server stand-in on this
 /// machine: the functions the server's note releases at the levels it has heard, the enhancer's list of the player's
-/// facilities, the shop's shelf at level 25.
+/// facilities, the shop's shelf at level 25, the level-up dialog at a level reached in play.
 /// </summary>
 public class ProgressionTests : IDisposable
 {
@@ -114,5 +114,31 @@ public class ProgressionTests : IDisposable
 		Transform price = bed.transform.Find("unlockedObject/InformationText");
 		Assert.True(price.gameObject.activeInHierarchy);
 		Assert.Equal("300", price.GetComponent<TextMesh>().text);
+	}
+
+	[Fact]
+	public void LevelUpTo25_TheDialogListsTheFlowerBed()
+	{
+		// A level-24 player whose server has heard level 24 (the first start's backup): the next start's note keeps
+		// the flower bed's function back.
+		IslandSwitchScene.StartIsland(NewSave(24));
+		IslandSwitchScene.StepUntil(() => m_Server.store.Find(PlayerController.GetUserId()).level == 24);
+		Restart();
+		Assert.False(FunctionController.I.IsFunctionUnlocked(FunctionType.FLOWER));
+
+		// Level 25 by a harvest's experience; its star reaches the gauge a second later and the level-up dialog opens.
+		int gain = PlayerController.GetNextLevelExperience() - PlayerController.GetExperience();
+		PlayerController.AddExperience(gain);
+		Assert.Equal(25, PlayerController.GetLevel());
+		EngineHost.Step(30);
+		PlayerController.AddDummyExperience(gain);
+		IslandSwitchScene.StepUntil(() => UIController.IsDialogOpened("DialogLevelUp"));
+		EngineHost.Step(10);
+
+		// The level's new item, the flower bed, is on it by its name.
+		LvUpDialog dialog = UnityEngine.Object.FindObjectOfType<LvUpDialog>();
+		string[] names = dialog.m_UnlockItemList.Where(t => t.gameObject.activeInHierarchy)
+			.Select(t => t.Find("Name").GetComponent<TextMesh>().text).ToArray();
+		Assert.Contains(GameString.GetString(ItemList.FLOWERBED.ToString()), names);
 	}
 }
