@@ -41,7 +41,7 @@ namespace GameServer
 				{
 					if (reached >= got)
 					{
-						u.AddPresent((int)goal["item"], (int)goal["itemCount"], "event goal " + goal["count"]);
+						u.AddPresent((int)goal["item"], (int)goal["itemCount"], "Event reward: goal of " + goal["count"] + " reached");
 					}
 					reached++;
 				}

@@ -201,13 +201,13 @@ namespace GameServer
 			}
 
 			u.completedMissions.Add(key);
-			AddRewards(u, mission["rewards"], "MISSION " + key);
+			AddRewards(u, mission["rewards"], "Mission reward: " + mission["description"]);
 			int titleBefore = (int)Title(u, master)["id"];
 			u.missionPoint += (int)mission["point"];
 			JsonObject title = Title(u, master);
 			if ((int)title["id"] > titleBefore)
 			{
-				AddRewards(u, title["rewards"], "TITLE " + title["id"]);
+				AddRewards(u, title["rewards"], "Title reward: " + title["name"]);
 			}
 			return IndexModel(u, master);
 		}

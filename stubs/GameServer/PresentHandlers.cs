@@ -125,7 +125,7 @@ namespace GameServer
 				u.usedSerials.Add(key);
 				foreach (JsonNode gift in campaign["presents"].AsArray())
 				{
-					u.AddPresent((int)gift["item"], (int)gift["itemCount"], "serial " + code);
+					u.AddPresent((int)gift["item"], (int)gift["itemCount"], "Serial code gift (" + code + ")");
 				}
 				JsonObject model = ListModel(u);
 				model["message"] = (string)campaign["message"];
@@ -169,7 +169,7 @@ namespace GameServer
 			if (u.loginBonusDay != Clock.Today() && days.Count > 0)
 			{
 				JsonObject day = days[u.loginBonusCount % days.Count].AsObject();
-				UserState.Present p = u.AddPresent((int)day["itemId"], (int)day["count"], (string)master["message"]);
+				UserState.Present p = u.AddPresent((int)day["itemId"], (int)day["count"], string.Format((string)master["message"], u.loginBonusCount + 1));
 				u.loginBonusDay = Clock.Today();
 				u.loginBonusCount++;
 				model["isAdd"] = true;

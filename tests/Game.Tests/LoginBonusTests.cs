@@ -65,7 +65,7 @@ public class LoginBonusTests : IDisposable
 		}
 		Assert.True(UIController.IsDialogOpened("DialogLoginBonus"));
 		Assert.True(TutorialLine.StopTutorialByNews);
-		Assert.Single(m_Server.store.Get(PlayerController.GetUserId()).presents);
+		Assert.Equal("Login bonus: day 1", Assert.Single(m_Server.store.Get(PlayerController.GetUserId()).presents).message);
 		// The present closes by a tap on its collider box (AddLoginBonusDialog.ButtonReleased).
 		EngineHost.Step(30);
 		UIController._GetDialog("DialogAddLoginBonus").transform.Find("ColliderBox").GetComponent<ButtonManager>().OnTouchEndCallBack();

@@ -178,7 +178,7 @@ public class MissionTests : IDisposable
 		Assert.Null(Mission("DAILY_1"));
 		Assert.Equal(3, Mission("DEFAULT_1").count);
 		Assert.Equal(new[] { "DAILY_1" }, m_Server.store.Get(userId).completedMissions.ToArray());
-		Assert.Contains(m_Server.store.Get(userId).presents, p => p.itemId == 115);
+		Assert.Contains(m_Server.store.Get(userId).presents, p => p.itemId == 115 && p.message == "Mission reward: Harvest 3 crops today");
 		EngineHost.Step();
 		Assert.Equal(2, dialog.GetComponentsInChildren<MissionObject>().Length);
 		StepUntil(() => UIController.sInstance.m_PresentIcon.activeSelf);
