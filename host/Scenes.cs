@@ -555,9 +555,7 @@ namespace Host
 
 			// A tapped animal (as a harvest) gives an experience star, which fades and flies to the UI's experience gauge.
 			GameController game = GetComponent<GameController>(scene);
-			GameObject uiStar = Child(prefabs, "UIExpStar", Vector3.zero);
-			uiStar.AddComponent<exSprite>();
-			UIController.MakePlaceholder(uiStar.AddComponent<UIExpStarAnimation>());
+			GameObject uiStar = UIStarTemplate(prefabs);
 			game.m_ExpStarPrefab.AddComponent<exSprite>();
 			game.m_ExpStarPrefab.AddComponent<EX2D_AlphaAnimation>();
 			game.m_ExpStarPrefab.AddComponent<ExperienceStar>().m_UIStarObj = uiStar;
@@ -1331,6 +1329,19 @@ namespace Host
 			return getItem.gameObject;
 		}
 
+		/// <summary>The experience star that flies to the UI's experience gauge (one template for all).</summary>
+		private static GameObject UIStarTemplate(GameObject prefabs)
+		{
+			Transform uiStar = s_Prefabs.Find("UIExpStar");
+			if (uiStar == null)
+			{
+				uiStar = Child(prefabs, "UIExpStar", Vector3.zero).transform;
+				uiStar.gameObject.AddComponent<exSprite>();
+				UIController.MakePlaceholder(uiStar.gameObject.AddComponent<UIExpStarAnimation>());
+			}
+			return uiStar.gameObject;
+		}
+
 		/// <summary>
 		/// A fruit tree's parts (as the banana tree's prefab holds them): its trunk, root and shadow pictures, the star
 		/// particles, and its eight fruits above it, each tapped on its own (FruitManager) and flying to the shutter as
@@ -1363,6 +1374,8 @@ namespace Host
 				FruitManager fruitManager = fruitObject.AddComponent<FruitManager>();
 				fruitManager.m_GrowItem = new ItemListProperty(fruit);
 				fruitManager.m_GetItem = getItem.gameObject;
+				// Its experience star (ExpStar_0), which the fruit taken sends to the gauge.
+				Child(fruitObject, "ExpStar_0", Vector3.zero).AddComponent<ExperienceStar>().m_UIStarObj = UIStarTemplate(prefabs);
 			}
 		}
 

@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// A butterfly over a flower bed (AnimalController.AppearButterfly...): it flits from spot to spot
 /// around where it came in, and after its moves (SetMinMoveCount; int.MaxValue keeps it) flies
-/// off. A tap (OnTouch) startles it away, leaving an experience star.
+/// off. A tap (OnTouch) startles it away, leaving an experience star and giving the flower seed it holds.
 /// </summary>
 public class ButterflyAnimationManager : MonoBehaviour
 {
@@ -83,7 +83,29 @@ public class ButterflyAnimationManager : MonoBehaviour
 			return;
 		}
 		GameController.CreateExpStar(gameObject, ItemList.WHEAT);
+		_GiveSeed();
 		_FlyAway(AnimeState.TOUCH);
+	}
+
+	/// <summary>The seed (and how many), drawn by the weights of NORMAL_BUTTERFLY_PARAM, goes to the player and the log.</summary>
+	void _GiveSeed()
+	{
+		int total = 0;
+		foreach (DropPerItem drop in FlowerBedSettings.NORMAL_BUTTERFLY_PARAM)
+		{
+			total += drop.Per;
+		}
+		int lot = Random.Range(0, total);
+		foreach (DropPerItem drop in FlowerBedSettings.NORMAL_BUTTERFLY_PARAM)
+		{
+			if (lot < drop.Per)
+			{
+				ItemUtility.AddItem(drop.Item, drop.Qua);
+				WebRequest.sInstance.sendTapButterflyActionLog(GameController.GetItemParam(drop.Item).ObjectId, drop.Qua);
+				return;
+			}
+			lot -= drop.Per;
+		}
 	}
 
 	void _FlyAway(AnimeState state)

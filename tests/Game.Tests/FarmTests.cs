@@ -118,7 +118,7 @@ public class FarmTests : IDisposable
 	[Fact]
 	public void FruitTree_GrowsInItsTime_AndItsTappedFruitsGoToThePlayer()
 	{
-		StartIsland(On(ItemList.BANANATREE, 15, 5));
+		StartIsland(25, "", new ItemList[0], On(ItemList.BANANATREE, 15, 5));
 		TreeManager tree = Placed<TreeManager>(ItemList.BANANATREE, 15, 5);
 		Assert.Equal(TreeManager.TreeState.WAIT, tree.m_State);
 		Assert.False(tree.m_Fruits[0].gameObject.activeSelf);
@@ -135,11 +135,14 @@ public class FarmTests : IDisposable
 		Assert.Equal(TreeManager.TreeState.FINISH, tree.m_State);
 		Assert.DoesNotContain(tree, TreeManager.GetGrowingTree(ItemList.BANANA));
 
-		// Each tapped fruit goes to the player; the last one leaves the tree waiting for its next watering.
+		// Each tapped fruit goes to the player with its experience; the last one leaves the tree waiting for its next
+		// watering.
+		int exp = PlayerController.GetExperience();
 		for (int i = 0; i < tree.m_Fruits.Length; i++)
 		{
 			Tap(tree.m_Fruits[i].transform);
 			Assert.Equal(i + 1, PlayerController.GetItemCount(ItemList.BANANA));
+			Assert.Equal(exp + (i + 1) * GameController.GetItemParam(ItemList.BANANA).ExperiencePoint, PlayerController.GetExperience());
 			Assert.False(tree.m_Fruits[i].gameObject.activeSelf);
 		}
 		Assert.Equal(1, tree.m_HarvestCount);
@@ -348,6 +351,26 @@ public class FarmTests : IDisposable
 		Assert.Equal(FlowerBedManager.GrowState.Empty, bed.m_GrowState);
 		Assert.Equal(ItemList.NORMALFLOWERSEEDA, bed.m_GrowItem);
 		Assert.Equal(0, PlayerController.GetItemCount(ItemList.NORMALFLOWERSEEDA));
+	}
+
+	[Fact]
+	public void Butterfly_OverTheFlowerBed_TappedGivesASeedOfItsTable_AndLogsIt()
+	{
+		// The server stand-in's lines (each request it answered).
+		StringWriter server = new StringWriter();
+		TextWriter console = Console.Out;
+		Console.SetOut(TextWriter.Synchronized(server));
+		StartIsland(25, "", new ItemList[0], On(ItemList.FLOWERBED, 12, 3));
+		Placed<FlowerBedManager>(ItemList.FLOWERBED, 12, 3);
+
+		// With no seed held, a butterfly comes over the bed; tapped, it flies off and its seed goes to the player.
+		ButterflyAnimationManager butterfly = null;
+		StepUntil(() => (butterfly = AnimalController.sInstance.m_ButterflyBox.GetComponentInChildren<ButterflyAnimationManager>()) != null);
+		Tap(butterfly.transform);
+		Assert.Equal(ButterflyAnimationManager.AnimeState.TOUCH, butterfly.State);
+		Assert.Contains(FlowerBedSettings.NORMAL_BUTTERFLY_PARAM, drop => PlayerController.GetItemCount(drop.Item) == drop.Qua);
+		StepUntil(() => server.ToString().Contains("/actionlog/tapbutterfly"));
+		Console.SetOut(console);
 	}
 
 	[Fact]
