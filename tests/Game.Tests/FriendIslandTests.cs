@@ -137,6 +137,36 @@ public class FriendIslandTests : IDisposable
 		Assert.Equal("Vdisle", m_Server.store.Get(PlayerController.GetUserId()).island.name);
 		Assert.True(FriendIslandController.HasRegisterFinished);
 	}
+
+	[Fact]
+	public void NamingTheIsland_FromTheShipTappedDuringTheTutorialsFirstSpeech_ThenTheShipOpensTheIslandList()
+	{
+		// The naming tutorial from its start: the ship docks, the first speech comes, and the player taps the ship then.
+		IslandSwitchScene.NewDevice();
+		SaveDataModel_2 save = IslandSwitchScene.PastTutorials("Tutorial_InputIslandName");
+		save.m_commonData.user.level = 8;
+		IslandSwitchScene.StartIsland(save);
+		Tutorial_InputIslandName tutorial = TutorialController.GetTutorial<Tutorial_InputIslandName>();
+		StepUntil(() => tutorial.Progress == (int)Tutorial_InputIslandName.StateList.EP_SPEECH22);
+		Transform ship = ShipController.I.transform.Find("ShipObject");
+		IslandSwitchScene.TapOn(ship);
+		UpdateIslandNameDialog dialog = UIController.GetDialog<UpdateIslandNameDialog>("DialogIslandName");
+		StepUntil(() => dialog.GetState() == PanelState.OPENED);
+
+		// Registered there (before the tutorial's own step asks), the island counts as registered.
+		IslandSwitchScene.TapUI(dialog.transform.Find("NameInputButton"));
+		EngineHost.Step(2);
+		Assert.True(EngineHost.Type("Vdisle"));
+		IslandSwitchScene.TapUI(dialog.transform.Find("RegisterButton"));
+		StepUntil(() => !dialog.gameObject.activeSelf);
+		Assert.Equal("Vdisle", m_Server.store.Get(PlayerController.GetUserId()).island.name);
+		Assert.True(FriendIslandController.HasRegisterFinished);
+
+		// The ship now sails to the island list instead of asking for the name again.
+		IslandSwitchScene.TapOn(ship);
+		StepUntil(() => UIController._GetDialog("DialogMoveFriendIsland").activeSelf);
+		Assert.False(dialog.gameObject.activeSelf);
+	}
 }
 
 /// <summary>
