@@ -215,6 +215,7 @@ namespace GameServer
 		/// <summary>
 		/// The traveler comes home once its time is over, with the next gift and the next letter of
 		/// data/traveler.json (UserTravelerModel: self.presents, and mails: every letter kept, newest first).
+		/// The gift goes into the present box (the client counts only treasures itself; the file's gifts are none).
 		/// </summary>
 		static JsonNode Return(Request req)
 		{
@@ -228,7 +229,9 @@ namespace GameServer
 			JsonArray presents = new JsonArray();
 			if (gifts.Count > 0)
 			{
-				presents.Add(gifts[u.travelCount % gifts.Count].DeepClone());
+				JsonNode gift = gifts[u.travelCount % gifts.Count];
+				presents.Add(gift.DeepClone());
+				u.AddPresent((int)gift["item"], (int)gift["itemCount"], "traveler's present");
 			}
 			self["presents"] = presents;
 			self["goodCount"] = self["goodCount"] != null ? (int)self["goodCount"] : 0;

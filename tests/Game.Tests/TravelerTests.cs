@@ -147,9 +147,15 @@ public class TravelerTests : IDisposable
 		Assert.Equal(CharacterState.MyTravelerPresent, traveler.State);
 		Assert.True(travelers.HasPresent());
 
-		// A tap takes the present and the letters it brought.
+		// A tap takes the present and the letters it brought; the present (the axe the tap tells of) waits in the
+		// present box.
+		List<UserState.Present> box = m_Server.store.Get(PlayerController.GetUserId()).presents;
+		int boxed = box.Count;
 		Tap(traveler);
 		StepUntil(() => !travelers.HasPresent());
+		box = m_Server.store.Get(PlayerController.GetUserId()).presents;
+		Assert.Equal(boxed + 1, box.Count);
+		Assert.Equal((int)ItemList.AX, box[boxed].itemId);
 		List<TravelerMailModel> mails = travelers.GetServerData().mailList;
 		Assert.NotEmpty(mails);
 
