@@ -24,6 +24,12 @@ namespace Host
 			Set(dialog, "m_ItemOptions", new exSprite[] { AddSprite(Child(template, "ItemIconOption0", Vector3.zero)).GetComponent<exSprite>(),
 				AddSprite(Child(template, "ItemIconOption1", Vector3.zero)).GetComponent<exSprite>() });
 			AddAkindoCruiseShipIcon(dialog);
+			// The shop's extension shows the shop's picture (on a blank atlas) with an option part for each shop level.
+			GameObject shopIcon = AddSprite(Child(template, "ExtendShopIcon", new Vector3(-120f, -20f, -1f)));
+			shopIcon.GetComponent<exSprite>().SetSprite(ScriptableObject.CreateInstance<exAtlas>(), -1, false);
+			dialog.m_ExtendShopIcon = shopIcon.AddComponent<ExtendShopIconManager>();
+			dialog.m_ExtendShopIcon.m_ExtendShopIcon = shopIcon.GetComponent<exSprite>();
+			UIController.MakePlaceholder(dialog.m_ExtendShopIcon);
 			UIController.MakePlaceholder(dialog);
 			foreach (TextMeshHelper text in template.GetComponentsInChildren<TextMeshHelper>(true))
 			{

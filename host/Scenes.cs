@@ -1512,8 +1512,9 @@ namespace Host
 		/// OrderIsland1CatManager.GetByCoord reads them): the prefabs of an order cat, its character (picture,
 		/// collider, blank animations) and its option parts (the MABUTA eyelid). A cat comes from the back of the
 		/// land (m_ForSpawnPos), turns (m_ForTurnPos, where a tutorial's cat starts), steps to the cell behind its
-		/// waiting spot and then onto it; the first spot is on the mat, the next ones in a row to its front right.
-		/// It leaves by the back turn to the back spawn.
+		/// waiting spot and then onto it; the first spot is on the mat, the next ones in a row to its front right, as
+		/// many as the longest line has visitors (shop level 4's 11 and 3 fishing orders). It leaves by the back turn
+		/// to the back spawn.
 		/// </summary>
 		private static void AddOrderLine(OrderShopPositionManager shop, ShopLineManager line, GameObject prefabs)
 		{
@@ -1555,7 +1556,7 @@ namespace Host
 			Vector3 stepY = MapControllerConstant.STEP_Y;
 			List<Vector3> spots = new List<Vector3>();
 			List<Vector3> preSpots = new List<Vector3>();
-			for (int i = 0; i < 5; i++)
+			for (int i = 0; i < 14; i++)
 			{
 				spots.Add(CharacterStateBase.NormalizePosition(new Vector3(mat.x, mat.y, 0f) + stepX * i));
 				preSpots.Add(CharacterStateBase.NormalizePosition(spots[i] + stepY));
@@ -2189,11 +2190,13 @@ namespace Host
 			OrderLineDialog dialog = template.AddComponent<OrderLineDialog>();
 			GameObject card = Child(prefabs, "OrderLineCat1", Vector3.zero);
 			card.AddComponent<exSpriteBorder>();
-			UIController.MakePlaceholder(card.AddComponent<OrderLineDialogIsland1Cat>());
+			AddOrderLineCardParts(card.AddComponent<OrderLineDialogIsland1Cat>());
+			UIController.MakePlaceholder(card.GetComponent<OrderLineDialogIsland1Cat>());
 			Set(dialog, "m_OrderLineDialogCat1Prefab", card.GetComponent<OrderLineDialogIsland1Cat>());
 			GameObject card2 = Child(prefabs, "OrderLineCat2", Vector3.zero);
 			card2.AddComponent<exSpriteBorder>();
-			UIController.MakePlaceholder(card2.AddComponent<OrderLineDialogIsland2Cat>());
+			AddOrderLineCardParts(card2.AddComponent<OrderLineDialogIsland2Cat>());
+			UIController.MakePlaceholder(card2.GetComponent<OrderLineDialogIsland2Cat>());
 			Set(dialog, "m_OrderLineDialogCat2Prefab", card2.GetComponent<OrderLineDialogIsland2Cat>());
 			// A card takes the tap on its paper and calls itself back (its ButtonReleased).
 			foreach (GameObject paper in new GameObject[] { card, card2 })

@@ -89,6 +89,7 @@ public partial class GameController : MonoBehaviour
 
     public void ShopExtendPurchase()
     {
+        ShopLevelController.AddShopLevel();
         if (PlayerController.sInstance.GetMapType() != MAP_TYPE.FIRST_MAP)
         {
             return;

@@ -11,7 +11,8 @@ using Xunit;
 /// ("DialogSHOPAkindo"), whose buy button buys it (and the tutorial goes on); the level-ups pay for what their
 /// tutorials send a new player to buy; a bought building is put down where there is room; the present put out from
 /// the box counts as put out for the tutorial that waits for it; what a tutorial points at swells a little, so a tap
-/// beside it is the tap's own; a field's crops are on the screen; a ten-piece set gives ten tools.
+/// beside it is the tap's own; a field's crops are on the screen; a ten-piece set gives ten tools; the shop's extension
+/// raises the shop; a visitor's card sends it home, or ticks it for the order line's sending home.
 /// </summary>
 public class ShopTutorialTests : IDisposable
 {
@@ -184,6 +185,65 @@ public class ShopTutorialTests : IDisposable
 		IslandSwitchScene.TapUI(wheat);
 		EngineHost.Step(3);
 		Assert.Equal(FieldManager.FieldState.Grow, field.m_State);
+	}
+
+	[Fact]
+	public void ShopExtension_BoughtThroughTheBuyDialog_RaisesTheShop_AndItsLineTakesMoreVisitors()
+	{
+		StartIsland(8);
+		PlayerController.SetMoney(GameController.GetCoinPrice(ItemList.EXTENDSHOP));
+		Assert.Equal(0, ShopLevelController.GetShopLevel());
+		int visitors = ShopLineManager.MaxVisitorCount();
+		ShopAkindoDialog dialog = OfferInShop(ItemList.EXTENDSHOP);
+		IslandSwitchScene.TapUI(dialog.m_BuyButton.transform);
+		EngineHost.Step(5);
+		Assert.Equal(0, PlayerController.GetMoney());
+		Assert.Equal(1, ShopLevelController.GetShopLevel());
+		Assert.True(ShopLineManager.MaxVisitorCount() > visitors);
+	}
+
+	/// <summary>The order line opened by its button once the first visitors wait at the shop.</summary>
+	private static OrderLineDialog OpenOrderLine(int waiting)
+	{
+		List<OrderIsland1CatManager> line = ShopLineManager.sInstance.m_VisitCats;
+		IslandSwitchScene.StepUntil(() => line.Count >= waiting && line.GetRange(0, waiting).TrueForAll(c => c.m_Character.CharaState == OrderIsland1Character.State.WAITSHOP));
+		IslandSwitchScene.TapUI(UIController.sInstance.m_OrderLineButton.transform);
+		OrderLineDialog dialog = UIController.GetDialog<OrderLineDialog>("DialogOrderLine");
+		IslandSwitchScene.StepUntil(() => dialog.GetState() == PanelState.OPENED);
+		return dialog;
+	}
+
+	[Fact]
+	public void OrderLineCard_ByeByeButton_SendsThatVisitorHome()
+	{
+		StartIsland(8);
+		OrderLineDialog dialog = OpenOrderLine(1);
+		OrderIsland1CatManager cat = ShopLineManager.sInstance.m_VisitCats[0];
+		IslandSwitchScene.TapUI(dialog.m_Island1List[0].transform.Find("ButtonByeBye"));
+		EngineHost.Step(2);
+		Assert.DoesNotContain(cat, ShopLineManager.sInstance.m_VisitCats);
+		Assert.Equal(OrderIsland1Character.State.BYEBYEMOTION, cat.m_Character.CharaState);
+		Assert.True(TutorialSaveManager.GetCatByebye());
+	}
+
+	[Fact]
+	public void OrderLineCard_Ticked_OnlyItsVisitorGoesByDeleteSelect_AndTheTickGoesWithIt()
+	{
+		// The line full (each card a visitor's: the dialog's sending home stops at a card without one).
+		StartIsland(8);
+		OrderLineDialog dialog = OpenOrderLine(ShopLineManager.MaxVisitorCount());
+		List<OrderIsland1CatManager> cats = new List<OrderIsland1CatManager>(ShopLineManager.sInstance.m_VisitCats);
+		IslandSwitchScene.TapUI(dialog.m_Island1List[1].transform.Find("SelectCheckBox"));
+		EngineHost.Step(2);
+		Assert.True(dialog.m_Island1List[1].SelectFlag);
+		IslandSwitchScene.TapUI(dialog.transform.Find("DeleteSelectButton"));
+		EngineHost.Step(2);
+		Assert.Equal(cats.FindAll(c => c != cats[1]), ShopLineManager.sInstance.m_VisitCats.FindAll(cats.Contains));
+
+		// Opened again, the card shows the next visitor, unticked.
+		IslandSwitchScene.StepUntil(() => !UIController.IsDialogOpened("DialogOrderLine"));
+		dialog = OpenOrderLine(2);
+		Assert.False(dialog.m_Island1List[1].SelectFlag);
 	}
 
 	[Fact]
