@@ -33,6 +33,9 @@ public class ButterflyAnimationManager : MonoBehaviour
 
 	void Start()
 	{
+		// Its coming starts the wait before the next one and counts in the term's butterflies.
+		AnimalController.sInstance.m_ButterFlyLastSpawnTime = Time.time;
+		FlowerBedSettingsUtil.I.CountButterfly();
 		m_Center = transform.localPosition;
 		_NextTarget();
 	}

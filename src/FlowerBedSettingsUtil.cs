@@ -224,6 +224,12 @@ public class FlowerBedSettingsUtil
 		return PlayerPrefs.GetInt(BUTTERFLY_COUNT, 0);
 	}
 
+	/// <summary>One more butterfly came in the present term.</summary>
+	public void CountButterfly()
+	{
+		PlayerPrefs.SetInt(BUTTERFLY_COUNT, GetButterflyDayCount() + 1);
+	}
+
 	/// <summary>
 	/// The draws are made again from the settings now in force.
 	/// </summary>

@@ -231,7 +231,7 @@ namespace GameServer
 			{
 				JsonNode gift = gifts[u.travelCount % gifts.Count];
 				presents.Add(gift.DeepClone());
-				u.AddPresent((int)gift["item"], (int)gift["itemCount"], "traveler's present");
+				u.AddPresent((int)gift["item"], (int)gift["itemCount"], "Traveler's present");
 			}
 			self["presents"] = presents;
 			self["goodCount"] = self["goodCount"] != null ? (int)self["goodCount"] : 0;
@@ -373,7 +373,7 @@ namespace GameServer
 						throw new ApiError(ApiError.UNKNOWN, "nothing left to find");
 					}
 					u.hideSeekFound[eventId + "_" + islandId] = Found(u, eventId, islandId) + 1;
-					u.AddPresent((int)e["reward"]["item"], (int)e["reward"]["itemCount"], "hide and seek");
+					u.AddPresent((int)e["reward"]["item"], (int)e["reward"]["itemCount"], "Hide and seek reward");
 					JsonObject model = new JsonObject();
 					model["reward"] = e["reward"].DeepClone();
 					model["seeks"] = Seeks(u, e.AsObject());

@@ -450,7 +450,7 @@ public class EventTests : IDisposable
 		Vector3 screen = GameController.sInstance.m_MainCamera.WorldToScreenPoint(hidden.transform.position);
 		EngineHost.Tap(new Vector2(screen.x, screen.y));
 		StepUntil(() => controller.GetModel()[0].seeks[0].remainingCount == 0);
-		Assert.Single(m_Server.store.Get(userId).presents, p => p.message == "hide and seek" && p.itemId == (int)ItemList.CORN);
+		Assert.Single(m_Server.store.Get(userId).presents, p => p.message == "Hide and seek reward" && p.itemId == (int)ItemList.CORN);
 		Assert.True(UIController.sInstance.m_PresentIcon.activeSelf);
 
 		// No other cat comes out on this island.
