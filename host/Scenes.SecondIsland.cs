@@ -1,5 +1,5 @@
-// The second island's parts the scene holds: the keeper of its extension areas, and the buy dialog's picture of the
-// cruise ship's extension, as the dialog's prefab holds it.
+// The second island's parts the scene holds: the keeper of its extension areas, the map change dialog's question, and
+// the buy dialog's picture of the cruise ship's extension, as the dialogs' prefabs hold them.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -15,6 +15,21 @@ namespace Host
 		private static void AddExtendAreaManager(Dictionary<Type, Component> scene)
 		{
 			scene[typeof(ExtendAreaManager)] = new GameObject("ExtendAreaManager").AddComponent<ExtendAreaManager>();
+		}
+
+		/// <summary>
+		/// The map change dialog's prefab (Resources/Dialog/DialogMapChange), which asks before the tram or an order
+		/// card takes the player to the other island: its question (m_titleText), which the prefab holds.
+		/// </summary>
+		private static void AddMapChangeDialog(GameObject prefabs)
+		{
+			GameObject template = Child(prefabs, "DialogMapChange", Vector3.zero);
+			MapChangeDialog dialog = template.AddComponent<MapChangeDialog>();
+			TextMeshHelper title = AddPopupText(template, "titleText");
+			title.SetText("Go to the other island?");
+			Set(dialog, "m_titleText", title);
+			UIController.MakePlaceholder(dialog);
+			EngineHost.RegisterPrefab("Dialog/DialogMapChange", template);
 		}
 
 		/// <summary>

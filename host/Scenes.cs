@@ -340,6 +340,7 @@ namespace Host
 			AddCustomerBook(GetComponent<CustomerBookManager>(scene), prefabs);
 			AddCruiseShip(GetComponent<CruiseShipManager>(scene), prefabs);
 			AddExtendAreaManager(scene);
+			AddMapChangeDialog(prefabs);
 			// The shop's clerk, who waits by the boxed shop until it opens, is one of the island's cats.
 			GetComponent<OrderShopPositionManager>(scene).m_waitCharaPrefab = cat;
 			// Each facility's reserve slots, as the scene holds them (three to start; rubies add more).
@@ -522,8 +523,10 @@ namespace Host
 			signboard.gameObject.AddComponent<Animation>();
 			signboard.m_Collider.AddComponent<BoxCollider>().size = new Vector3(2f, 3f, 1f);
 
+			// The explorer's cave and house are the first island's own parts (not on the second island).
 			ExplorerController explorer = GetComponent<ExplorerController>(scene);
 			GameObject cave = (GameObject)typeof(ExplorerController).GetField("m_BrokenCave", FIELDS).GetValue(explorer);
+			explorer.transform.parent = GetComponent<MapController>(scene).GetFirstMapManager().transform;
 			explorer.transform.localPosition = new Vector3(-16f, 0f, 0f);
 			cave.AddComponent<BoxCollider>().size = new Vector3(4f, 3f, 1f);
 			ExtendBuildingObject caveRepair = cave.AddComponent<ExtendBuildingObject>();
@@ -1629,7 +1632,8 @@ namespace Host
 		/// the UI): its eight menu buttons (the goods' icons, their lock key with the levels, their count and
 		/// background), the four goods panels (bread and the like, flowers, jewels, bait) with their materials, name,
 		/// time and cook button, the reserve column's eleven slots, and the close and cook buttons, which call it back.
-		/// The item shutter it opens with the materials (ShutterParentManager) stands in the UI.
+		/// It stands in front of the UI's buttons (the ruby icon). The item shutter it opens with the materials
+		/// (ShutterParentManager) stands in the UI.
 		/// </summary>
 		private static void AddFacilityPopup(GameObject ui, GameObject prefabs)
 		{
@@ -1648,7 +1652,7 @@ namespace Host
 			}
 			Set(shelf.AddComponent<ShutterShelf>(), "m_items", slots);
 			Set(shutter.AddComponent<ShutterNormalManager>(), "m_ShelfPrefab", shelf.GetComponent<ShutterShelf>());
-			GameObject template = Child(prefabs, "FacilityPopUpEnhance", Vector3.zero);
+			GameObject template = Child(prefabs, "FacilityPopUpEnhance", new Vector3(0f, 0f, -10f));
 			ProcessingFacilityUI popup = template.AddComponent<ProcessingFacilityUI>();
 			popup.m_MenuItemButton = new GameObject[8];
 			for (int i = 0; i < popup.m_MenuItemButton.Length; i++)

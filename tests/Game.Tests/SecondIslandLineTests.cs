@@ -9,7 +9,7 @@ using Xunit;
 /// The second island's tutorial line (issue 36, 1), on the island as the host program builds it (its scene builders,
 /// loaded under the island switch) against the game-server stand-in on this machine: the second island's shop shows
 /// its building shelf, the ship's extension on it, to the tutorials that send the player there; the tram's tutorial and the second island's opening taken
-/// up again at the next start.
+/// up again at the next start; the donut step's popup and the tram's map change on the second island (issue 41, 4).
 /// </summary>
 public class SecondIslandLineTests : IDisposable
 {
@@ -218,5 +218,54 @@ public class SecondIslandLineTests : IDisposable
 		GoToSecondIsland(SecondIslandTutorialsBut("Island2Start5"));
 		TalkUntil(() => TutorialController.IsTutorialEnd("Island2Start5") || m_Exceptions.Count > 0);
 		Assert.Empty(m_Exceptions);
+	}
+
+	[Fact]
+	public void DonutTutorial_ItsArrowsButtonTapped_ShowsTheCrullerAndItsMaterials_AndMakesIt()
+	{
+		StartFirstIsland();
+		PlayerController.SetItemCount(ItemList.WHEAT, 2);
+		PlayerController.SetItemCount(ItemList.EGG, 1);
+		// The donut shop built, a cat to work it: the opening's donut step says so, then waits for its popup.
+		PlayerPrefs.SetInt("TutorialSubState_" + MAP_TYPE.SECOND_MAP + "_Island2Opening", (int)Tutorial_Island2_Opening5.StateList.SPEECH59);
+		SaveDataModel_2 save = SaveDataManager.GetSaveData();
+		save.m_commonData.systemData.isCreateSecondMap = true;
+		save.m_secondIslandData = new SaveDataModel_2.SecondIslandData();
+		save.m_secondIslandData.tutorialEnd.AddRange(SecondIslandTutorialsBut("Island2_Opening5"));
+		save.m_secondIslandData.objects.Add(new SaveDataModel_2.ObjectData { x = 16, y = 16, item = (int)ItemList.DONUTSHOP });
+		save.m_secondIslandData.drarivan.total = 1;
+		Restart(MAP_TYPE.SECOND_MAP);
+		Tutorial_Island2_Opening5 tutorial = null;
+		TalkUntil(() => (tutorial = UnityEngine.Object.FindObjectOfType<Tutorial_Island2_Opening5>()) != null
+			&& tutorial.Progress == (int)Tutorial_Island2_Opening5.StateList.WAIT_OPEN_POPUP);
+		ProcessingFacilityManager shop = TutorialUtility.GetDonutShop().GetComponent<ProcessingFacilityManager>();
+		IslandSwitchScene.TapOn(shop.transform);
+		Assert.Equal((int)Tutorial_Island2_Opening5.StateList.WAIT_CREATE1, tutorial.Progress);
+
+		// The arrow's button (Button_0), in front of the ruby icon: the cruller, its name and materials shown.
+		ProcessingFacilityUI popup = ProcessingFacilityUI.sInstance;
+		IslandSwitchScene.TapUI(popup.m_MenuItemButton[0].transform);
+		EngineHost.Step(2);
+		Assert.Equal((int)Tutorial_Island2_Opening5.StateList.WAIT_CREATE2, tutorial.Progress);
+		ProcessingFacilityUI.Informations goods = popup.m_Infos[(int)ProcessingFacilityUI.CREATE_BUTTON_ID.FACILITY];
+		Assert.Equal("Cruller", goods.m_TargetName.text);
+		Assert.Equal("2", goods.m_Material[0].transform.Find("Number").GetComponent<TextMeshHelper>().text);
+		IslandSwitchScene.TapUI(popup.transform.Find("CookButton"));
+		EngineHost.Step(2);
+		Assert.True(shop.IsCreatingItem(ItemList.DONUTCLULLER));
+		Assert.Empty(m_Exceptions);
+	}
+
+	[Fact]
+	public void SecondIsland_TheTramTapped_OffersTheRide_AndAsksItsQuestion()
+	{
+		StartFirstIsland();
+		GoToSecondIsland(SECOND_ISLAND_TUTORIALS);
+		// The first island's broken explorer cave is not on the second island.
+		Assert.Null(GameObject.Find("BrokenCave"));
+		IslandSwitchScene.TapOn(MapController.sInstance.m_tramObject.transform);
+		EngineHost.Step(10);
+		Assert.True(UIController.IsDialogOpened("DialogMapChange"));
+		Assert.Equal("Go to the other island?", UIController._GetDialog("DialogMapChange").transform.Find("titleText").GetComponent<TextMeshHelper>().text);
 	}
 }
