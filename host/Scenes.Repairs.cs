@@ -8,13 +8,14 @@ namespace Host
 	public static partial class Scenes
 	{
 		/// <summary>
-		/// The broken harbour (FisheryController's BrokenFisheryHarbor) on the harbour's pier under its HarborLocator,
-		/// shown instead of the harbour until it is repaired: a building of the FISHERY kind repaired for its price and
-		/// time; done, it gives the first boat (ExtendBuildingObject.FinishExtendFisheryHarbor, found by its name).
+		/// The broken harbour (FisheryController's BrokenFisheryHarbor) at the foot of the harbour's pier under its
+		/// HarborLocator, clear of the fishing place's rod box, shown instead of the harbour until it is repaired: a
+		/// building of the FISHERY kind repaired for its price and time; done, it gives the first boat
+		/// (ExtendBuildingObject.FinishExtendFisheryHarbor, found by its name).
 		/// </summary>
 		private static void AddBrokenHarbour(FisheryController controller, GameObject locator)
 		{
-			GameObject broken = Child(locator, "BrokenFisheryHarbor", new Vector3(2f, -1f, -1f));
+			GameObject broken = Child(locator, "BrokenFisheryHarbor", new Vector3(0f, 0f, -1f));
 			broken.AddComponent<BoxCollider>().size = new Vector3(4f, 2f, 1f);
 			ExtendBuildingObject repair = broken.AddComponent<ExtendBuildingObject>();
 			Set(repair, "m_BuildingType", ExtendBuildingObject.ExtendBuildingType.FISHERY);

@@ -133,6 +133,11 @@ public class ShopShelfController : MonoBehaviour
 					ItemUtility.AddItem(item == ItemList.AX10 ? ItemList.AX : ItemList.PICKAX, 10);
 					return;
 				}
+				if (param.ShopType == ShopType.FISHINGROD)
+				{
+					FishingController.BuyRod(item.ToString());
+					return;
+				}
 				ItemUtility.AddItem(item, 1);
 			}
 			return;

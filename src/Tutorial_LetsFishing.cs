@@ -3,7 +3,8 @@ using UnityEngine;
 /// <summary>
 /// Fishing's first tutorial (the other fishing tutorials wait for its end): once the player has the
 /// level fishing opens at, an arrow stands on the broken fishing spot until it is tapped; then the
-/// tutorial waits for a bait to be picked at the fishing spot. The static flags are set by the spot
+/// tutorial presents its rod (equipped) and baits (FishingController.TutorialParam) and waits for a bait
+/// to be picked at the fishing spot. The static flags are set by the spot
 /// (BrokenFishingObject) and the bait popup (FishingPopup) and polled in Update.
 /// </summary>
 public class Tutorial_LetsFishing : TutorialBase2<Tutorial_LetsFishing>
@@ -12,6 +13,7 @@ public class Tutorial_LetsFishing : TutorialBase2<Tutorial_LetsFishing>
 	{
 		WAIT_UNLOCK_LEVEL,
 		WAIT_TAP_BROKEN_FISH_POINT,
+		PRESENT_ROD,
 		WAIT_TAP_BAIT,
 	}
 
@@ -30,6 +32,15 @@ public class Tutorial_LetsFishing : TutorialBase2<Tutorial_LetsFishing>
 		{
 			line.ActiveGameArrow(new Vector3(0.0f, 3.0f, -1.0f), point.transform);
 		}
+	}
+
+	public void PRESENT_ROD()
+	{
+		FishingController.TutorialParam param = FishingController.sInstance.m_TutorialParam;
+		FishingController.BuyRod(param.PresentRod.ToString());
+		FishingController.EquipRod(param.PresentRod);
+		PlayerController.AddItemCount(param.PresentBait, param.PresentBaitNum);
+		NextTutorial(0.0f);
 	}
 
 	public void WAIT_TAP_BAIT()

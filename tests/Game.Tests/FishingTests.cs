@@ -1,5 +1,7 @@
 using System;
+using System.IO;
 using System.Reflection;
+using GameServer;
 using UnityEngine;
 using Xunit;
 
@@ -11,20 +13,103 @@ using Xunit;
 /// (FishingController's book record, the item, the experience). A boat repair going on at a load
 /// (FisheryController.SetSaveDataToBoatInfo) has a free cat repair it aboard until it is mended
 /// (CatController.ResumeBoatRepair, FisheryManager). With no scene or prefab art, the test
-/// builds the objects the scene and the prefabs would hold, with the game's own components.
+/// builds the objects the scene and the prefabs would hold, with the game's own components. On the island as the
+/// host program builds it: the fishing tutorial's rod and baits (issue 40.1), a rod bought in the shop, and the rod
+/// box beside the broken harbour (issue 41.1).
 /// </summary>
 public class FishingTests : IDisposable
 {
+	private readonly string m_Folder;
+	private readonly Server m_Server;
 	private Transform m_Prefabs;
 
 	public FishingTests()
 	{
 		EngineHost.Reset();
+		m_Folder = Path.Combine(Path.GetTempPath(), "FishingTests-" + Guid.NewGuid().ToString("N"));
+		m_Server = new Server(Server.DEFAULT_PORT, Path.Combine(m_Folder, "GameServerState"));
+		m_Server.Start();
+		IslandSwitchScene.Register();
 	}
 
 	public void Dispose()
 	{
 		EngineHost.Reset();
+		m_Server.Stop();
+		Directory.Delete(m_Folder, true);
+	}
+
+	/// <summary>A new account at level 30 with three cats and 1,000 coins, the fishery released, its tutorials done but those kept.</summary>
+	private static SaveDataModel_2 NewSave(params string[] keep)
+	{
+		IslandSwitchScene.NewDevice();
+		SaveDataModel_2 save = IslandSwitchScene.PastTutorials(keep);
+		save.m_commonData.user.level = 30;
+		save.m_commonData.user.money = 1000;
+		save.m_commonData.user.items = new int[0];
+		save.m_commonData.functionNote.data["FISHERY"] = true;
+		save.m_firstIslandData.drarivan.total = 3;
+		return save;
+	}
+
+	private static void TapUI(Transform target)
+	{
+		IslandSwitchScene.TapUI(target);
+		EngineHost.Step(3);
+	}
+
+	[Fact]
+	public void LetsFishing_GivesItsRodInHandAndItsBaits_SoTheMendedPlaceFishes_AndABaitEndsIt()
+	{
+		IslandSwitchScene.StartIsland(NewSave("Tutorial_LetsFishing"));
+		EngineHost.Step(30);
+		IslandSwitchScene.TapOn(FishingController.sInstance.m_BrokenFishingPoint.transform);
+		EngineHost.Step(5);
+		Assert.Equal(ItemList.FISHROD1, FishingController.GetEquipRod());
+		Assert.Equal(10, FishingController.GetRodCount("FISHROD1"));
+		Assert.Equal(10, PlayerController.GetItemCount(ItemList.FISHBAIT1));
+
+		FishingController.sInstance.m_BrokenFishingPoint.SkipTime();
+		EngineHost.Step(2);
+		IslandSwitchScene.TapOn(FishingController.sInstance.m_FishingPoint.transform);
+		Assert.True(FishingPoint.IsActive);
+		EngineHost.Step(10);
+		TapUI(Array.Find(UnityEngine.Object.FindObjectOfType<FishingPopup>().GetComponentsInChildren<ButtonManager>(), b => b.name == "FISHBAIT1").transform);
+		Assert.Equal(9, PlayerController.GetItemCount(ItemList.FISHBAIT1));
+		EngineHost.Step(5);
+		Assert.True(TutorialController.IsTutorialEnd("LetsFishing"));
+	}
+
+	[Fact]
+	public void RodBoughtInTheShop_IsEquippedFromTheRodBox_WhileTheHarbourIsBroken()
+	{
+		SaveDataModel_2 save = NewSave();
+		save.m_commonData.fishing.brokenInfo.hasExtended = true;
+		save.m_commonData.fishing.level = 2;
+		save.m_commonData.fishing.useRod = "FISHROD1";
+		save.m_commonData.fishing.rod["FISHROD1"] = new FishingModel.RodInfo { isBuy = true, count = 10 };
+		IslandSwitchScene.StartIsland(save);
+		EngineHost.Step(30);
+		IslandSwitchScene.StepUntil(() => ShopLayoutSettings.I.ShopLayoutData.ShopLayoutList != null);
+		TapUI(UIController.sInstance.m_ShopIcon.transform);
+		// The rod's shelf is the shop's last, out of the view: its item is tapped as the shelf takes it.
+		UnityEngine.Object.FindObjectOfType<ShopShelfController>().OnTapItem((int)ItemList.FISHROD2);
+		EngineHost.Step(10);
+		TapUI(UIController.GetDialog<ShopAkindoDialog>("DialogSHOPAkindo").m_BuyButton.transform);
+		Assert.Equal(20, FishingController.GetRodCount("FISHROD2"));
+		Assert.Equal(700, PlayerController.GetMoney());
+		EngineHost.Step(30);
+		TapUI(Array.Find(ShopDialog.sInstance.GetComponentsInChildren<ButtonManager>(), b => b.name == "CloseButton").transform);
+		EngineHost.Step(30);
+
+		Assert.True(FisheryController.sInstance.transform.Find("HarborLocator/BrokenFisheryHarbor").gameObject.activeInHierarchy);
+		IslandSwitchScene.TapOn(FishingController.sInstance.m_FishingPoint.transform.Find("RodBox"));
+		FishingRodDialog dialog = FishingRodDialog.sInstance;
+		EngineHost.Step(30);
+		Assert.True(UIController.IsDialogOpened(FishingRodDialog.DIALOG_NAME));
+		TapUI(dialog.m_Menu.m_FrontPage.Find("Button_1"));
+		TapUI(dialog.m_Info.m_EquipButton.transform);
+		Assert.Equal(ItemList.FISHROD2, FishingController.GetEquipRod());
 	}
 
 	private static void SetField(object target, string name, object value)
