@@ -357,6 +357,7 @@ public class FishingPoint : MonoBehaviour
 			return;
 		}
 		state = State.Cancel;
+		Tutorial_FishingBuyRod.OnLose();
 		m_Fish.StopMove();
 		m_Fish.Escape(transform.TransformPoint(fishingPoint), true);
 		m_Fish = null;
@@ -396,6 +397,7 @@ public class FishingPoint : MonoBehaviour
 	/// <summary>After a catch or an escape: the watchers calm down and the cat casts again, unless its rod broke.</summary>
 	private IEnumerator _BackToReady()
 	{
+		Tutorial_FishingBuyBambooRod.OnFinishFishing();
 		yield return new WaitForSeconds(1f);
 		foreach (CharacterState_WatchFishing watcher in m_Watchers)
 		{
@@ -403,6 +405,7 @@ public class FishingPoint : MonoBehaviour
 		}
 		if (FishingController.IsCurrentRodBroken())
 		{
+			Tutorial_FishingBuyRod.OnNeedAnotherRod();
 			_Quit();
 			yield break;
 		}

@@ -112,6 +112,41 @@ public class FishingTests : IDisposable
 		Assert.Equal(ItemList.FISHROD2, FishingController.GetEquipRod());
 	}
 
+	[Fact]
+	public void FishGettingAway_AtTheNewRodLevel_BringsTheRodTutorialsToTheirSpeeches()
+	{
+		SaveDataModel_2 save = NewSave("Tutorial_FishingBuyRod", "Tutorial_FishingBuyBambooRod");
+		save.m_commonData.fishing.brokenInfo.hasExtended = true;
+		save.m_commonData.fishing.level = 2;
+		save.m_commonData.fishing.useRod = "FISHROD1";
+		save.m_commonData.fishing.rod["FISHROD1"] = new FishingModel.RodInfo { isBuy = true, count = 10 };
+		IslandSwitchScene.StartIsland(save);
+		EngineHost.Step(30);
+		Assert.Equal(FishingController.GetLevel(), FishingController.sInstance.m_TutorialParam.NewRodLevel);
+		PlayerController.AddItemCount(ItemList.FISHBAIT1, 1);
+		IslandSwitchScene.TapOn(FishingController.sInstance.m_FishingPoint.transform);
+		EngineHost.Step(10);
+		TapUI(Array.Find(UnityEngine.Object.FindObjectOfType<FishingPopup>().GetComponentsInChildren<ButtonManager>(), b => b.name == "FISHBAIT1").transform);
+
+		// The fish bites, and the player's taps miss it until it gets away.
+		FishingPoint point = FishingController.sInstance.m_FishingPoint;
+		IslandSwitchScene.StepUntil(() => point.state == FishingPoint.State.Fighting);
+		while (point.state == FishingPoint.State.Fighting)
+		{
+			FishingCircleController circle = point.GetComponentInChildren<FishingCircleController>();
+			if (circle != null && circle.GetStarCount(FishingController.m_TargetFish.transform) == 0)
+			{
+				point.OnTapWater();
+			}
+			EngineHost.Step();
+		}
+		Tutorial_FishingBuyRod buyRod = TutorialController.GetTutorial<Tutorial_FishingBuyRod>();
+		Tutorial_FishingBuyBambooRod bambooRod = TutorialController.GetTutorial<Tutorial_FishingBuyBambooRod>();
+		IslandSwitchScene.StepUntil(() => buyRod.Progress >= (int)Tutorial_FishingBuyRod.StateList.SPEECH);
+		IslandSwitchScene.StepUntil(() => bambooRod.Progress >= (int)Tutorial_FishingBuyBambooRod.StateList.SPEECH);
+		Assert.False(FishingPoint.IsActive);
+	}
+
 	private static void SetField(object target, string name, object value)
 	{
 		for (Type t = target.GetType(); t != null; t = t.BaseType)
