@@ -354,6 +354,9 @@ namespace Host
 			// The island's objects go in the boxes under the game object, beside the fishing place.
 			GameController game = GetComponent<GameController>(scene);
 			game.m_Game = Child(game.gameObject, "Game", Vector3.zero);
+			// The order shop is the game's cat house (Game/CATHOUSE), where its extension's celebration finds it.
+			GetComponent<OrderShopPositionManager>(scene).name = "CATHOUSE";
+			GetComponent<OrderShopPositionManager>(scene).transform.parent = game.m_Game.transform;
 			foreach (FieldInfo field in typeof(GameController).GetFields(BindingFlags.Instance | BindingFlags.Public))
 			{
 				if (field.FieldType == typeof(GameObject) && field.Name.EndsWith("Box"))
@@ -1539,6 +1542,7 @@ namespace Host
 			line.transform.localPosition = shop.transform.localPosition;
 			Vector3 mat = ((Vector3[])typeof(OrderShopPositionManager).GetField("m_ShopMatPosition", FIELDS).GetValue(shop))[0];
 			shop.m_Mat = Child(shop.gameObject, "Mat", mat).AddComponent<exSprite>();
+			shop.m_Collider = shop.gameObject.AddComponent<MeshCollider>();
 			GameObject cat = Child(prefabs, "OrderCat", Vector3.zero);
 			cat.AddComponent<OrderIsland1CatManager>();
 			GameObject chara = Child(prefabs, "OrderCharacter", Vector3.zero);

@@ -689,8 +689,8 @@ public partial class GameController : MonoBehaviour
 			}
 			island.field.coords = island.objects.Where(c => c.item == (int)ItemList.FIELD).Select(c => new Vector2Int(c.x, c.y)).ToList();
 			island.drarivan.total = PlayerController.GetAllCatCount();
-			// The names of the island's own cats in the order they were made (not travelers, customers or the coloured workers).
-			island.drarivanName.names = sInstance.m_Game.GetComponentsInChildren<Character>(true).Where(c => c.SubParam == null && c.IsNormal() && !(c is Customer)).Select(c => c.m_NName).ToArray();
+			// The names of the island's own cats in the order they were made (not travelers, customers, the shop's clerk or the coloured workers).
+			island.drarivanName.names = sInstance.m_Game.GetComponentsInChildren<Character>(true).Where(c => c.SubParam == null && c.IsNormal() && !(c is Customer) && c.State != CharacterState.ShopCat).Select(c => c.m_NName).ToArray();
 		}
 		if (FishingController.sInstance != null && FishingController.sInstance.m_BrokenFishingPoint != null)
 		{

@@ -45,7 +45,7 @@ public class CatNameTests : IDisposable
 			Thread.Sleep(1);
 		}
 		EngineHost.Step(5);
-		return Array.FindAll(GameController.sInstance.m_Game.GetComponentsInChildren<Character>(), c => c.SubParam == null);
+		return Array.FindAll(GameController.sInstance.m_Game.GetComponentsInChildren<Character>(), c => c.SubParam == null && c.State != CharacterState.ShopCat);
 	}
 
 	[Fact]

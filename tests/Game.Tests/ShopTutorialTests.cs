@@ -200,6 +200,8 @@ public class ShopTutorialTests : IDisposable
 		Assert.Equal(0, PlayerController.GetMoney());
 		Assert.Equal(1, ShopLevelController.GetShopLevel());
 		Assert.True(ShopLineManager.MaxVisitorCount() > visitors);
+		// Its celebration at the cat house ends with the shop's level-1 look, and touch comes back.
+		IslandSwitchScene.StepUntil(() => OrderShopPositionManager.sInstance.m_OptionParts[1].activeSelf && TouchController.m_TouchableFlag);
 	}
 
 	/// <summary>The order line opened by its button once the first visitors wait at the shop.</summary>
