@@ -1967,16 +1967,7 @@ namespace Host
 				(i == 0 ? frame : dialog.m_UnlockItemList[i].gameObject).AddComponent<exSpriteBorder>();
 			}
 			template.AddComponent<exSpriteBorder>();
-			// The close button's collider, switched off on opening, comes back on at the end of its clip (the
-			// clip's event calls the collider switch's ColliderOn).
-			GameObject close = Child(template, "CloseButton", Vector3.zero);
-			KagoColliderManager colliderSwitch = close.AddComponent<KagoColliderManager>();
-			colliderSwitch.m_KagoCollider = close.AddComponent<BoxCollider>();
-			colliderSwitch.m_KagoCollider.size = new Vector3(140f, 44f, 1f);
-			AnimationClip clip = new AnimationClip { length = 1f };
-			clip.AddEvent(new AnimationEvent { time = 1f, functionName = "ColliderOn" });
-			close.AddComponent<Animation>().AddClip(clip, "CloseButtonAnimation");
-			dialog.m_CloseButton = close.transform;
+			dialog.m_CloseButton = AddLevelUpCloseButton(template);
 			UIController.MakePlaceholder(dialog);
 			EngineHost.RegisterPrefab("Dialog/DialogLevelUp", template);
 		}
@@ -2301,6 +2292,22 @@ namespace Host
 		}
 
 		/// <summary>
+		/// A level-up dialog's close button: its collider, switched off on opening, comes back on at the end of its clip
+		/// (the clip's event calls the collider switch's ColliderOn).
+		/// </summary>
+		private static Transform AddLevelUpCloseButton(GameObject template)
+		{
+			GameObject close = Child(template, "CloseButton", Vector3.zero);
+			KagoColliderManager colliderSwitch = close.AddComponent<KagoColliderManager>();
+			colliderSwitch.m_KagoCollider = close.AddComponent<BoxCollider>();
+			colliderSwitch.m_KagoCollider.size = new Vector3(140f, 44f, 1f);
+			AnimationClip clip = new AnimationClip { length = 1f };
+			clip.AddEvent(new AnimationEvent { time = 1f, functionName = "ColliderOn" });
+			close.AddComponent<Animation>().AddClip(clip, "CloseButtonAnimation");
+			return close.transform;
+		}
+
+		/// <summary>
 		/// The fishing level-up dialog's prefab (Resources/Dialog/DialogLvUpFishing): the animal box and the six unlock
 		/// slots with the parts it sets by name (a present's icon and count besides the level-up dialog's); its other
 		/// fields are filled as UIController fills a placeholder.
@@ -2326,8 +2333,7 @@ namespace Host
 			template.AddComponent<exSpriteBorder>();
 			dialog.m_LankText = Child(template, "LankText", Vector3.zero).transform;
 			dialog.m_LankText.gameObject.AddComponent<Animation>();
-			dialog.m_CloseButton = Child(template, "CloseButton", Vector3.zero).transform;
-			dialog.m_CloseButton.gameObject.AddComponent<Animation>();
+			dialog.m_CloseButton = AddLevelUpCloseButton(template);
 			UIController.MakePlaceholder(dialog);
 			EngineHost.RegisterPrefab("Dialog/DialogLvUpFishing", template);
 		}

@@ -147,6 +147,40 @@ public class FishingTests : IDisposable
 		Assert.False(FishingPoint.IsActive);
 	}
 
+	[Fact]
+	public void FishLanded_RaisesTheFishingLevel_WhoseDialogItsCloseButtonClosesAfterItsOpening()
+	{
+		SaveDataModel_2 save = NewSave();
+		save.m_commonData.fishing.brokenInfo.hasExtended = true;
+		save.m_commonData.fishing.useRod = "FISHROD1";
+		save.m_commonData.fishing.rod["FISHROD1"] = new FishingModel.RodInfo { isBuy = true, count = 10 };
+		IslandSwitchScene.StartIsland(save);
+		EngineHost.Step(30);
+		FishingController.sInstance.m_FishingExp = FishingController.GetFishingLevelParam(1).Exp - 1;
+		PlayerController.AddItemCount(ItemList.FISHBAIT1, 1);
+		IslandSwitchScene.TapOn(FishingController.sInstance.m_FishingPoint.transform);
+		EngineHost.Step(10);
+		TapUI(Array.Find(UnityEngine.Object.FindObjectOfType<FishingPopup>().GetComponentsInChildren<ButtonManager>(), b => b.name == "FISHBAIT1").transform);
+
+		// The player strikes while the fish is in the circle until it is landed.
+		FishingPoint point = FishingController.sInstance.m_FishingPoint;
+		IslandSwitchScene.StepUntil(() => point.state == FishingPoint.State.Fighting);
+		while (point.state == FishingPoint.State.Fighting)
+		{
+			EngineHost.Step();
+			FishingCircleController circle = point.GetComponentInChildren<FishingCircleController>();
+			if (circle != null && circle.GetStarCount(FishingController.m_TargetFish.transform) > 0)
+			{
+				point.OnTapWater();
+			}
+		}
+		IslandSwitchScene.StepUntil(() => UIController.IsDialogOpened("DialogLvUpFishing"));
+		Assert.Equal(2, FishingController.GetLevel());
+		EngineHost.Step(40);
+		TapUI(UnityEngine.Object.FindObjectOfType<LvUpFishingDialog>().m_CloseButton);
+		IslandSwitchScene.StepUntil(() => !UIController.IsDialogOpened("DialogLvUpFishing"));
+	}
+
 	private static void SetField(object target, string name, object value)
 	{
 		for (Type t = target.GetType(); t != null; t = t.BaseType)
