@@ -112,34 +112,45 @@ public class FishingTests : IDisposable
 		Assert.Equal(ItemList.FISHROD2, FishingController.GetEquipRod());
 	}
 
-	[Fact]
-	public void FishGettingAway_AtTheNewRodLevel_BringsTheRodTutorialsToTheirSpeeches()
+	/// <summary>The save with the fishing place repaired and FISHROD1 (10 uses) in hand.</summary>
+	private static SaveDataModel_2 RodInHand(SaveDataModel_2 save)
 	{
-		SaveDataModel_2 save = NewSave("Tutorial_FishingBuyRod", "Tutorial_FishingBuyBambooRod");
 		save.m_commonData.fishing.brokenInfo.hasExtended = true;
-		save.m_commonData.fishing.level = 2;
 		save.m_commonData.fishing.useRod = "FISHROD1";
 		save.m_commonData.fishing.rod["FISHROD1"] = new FishingModel.RodInfo { isBuy = true, count = 10 };
-		IslandSwitchScene.StartIsland(save);
-		EngineHost.Step(30);
-		Assert.Equal(FishingController.GetLevel(), FishingController.sInstance.m_TutorialParam.NewRodLevel);
+		return save;
+	}
+
+	/// <summary>A bait cast at the fishing place, and the fight with the fish that bites: the player taps only while the
+	/// fish is in the circle (strike) or only while it is out of it.</summary>
+	private static void CastAndFight(bool strike)
+	{
 		PlayerController.AddItemCount(ItemList.FISHBAIT1, 1);
 		IslandSwitchScene.TapOn(FishingController.sInstance.m_FishingPoint.transform);
 		EngineHost.Step(10);
 		TapUI(Array.Find(UnityEngine.Object.FindObjectOfType<FishingPopup>().GetComponentsInChildren<ButtonManager>(), b => b.name == "FISHBAIT1").transform);
-
-		// The fish bites, and the player's taps miss it until it gets away.
 		FishingPoint point = FishingController.sInstance.m_FishingPoint;
 		IslandSwitchScene.StepUntil(() => point.state == FishingPoint.State.Fighting);
 		while (point.state == FishingPoint.State.Fighting)
 		{
+			EngineHost.Step();
 			FishingCircleController circle = point.GetComponentInChildren<FishingCircleController>();
-			if (circle != null && circle.GetStarCount(FishingController.m_TargetFish.transform) == 0)
+			if (circle != null && (circle.GetStarCount(FishingController.m_TargetFish.transform) > 0) == strike)
 			{
 				point.OnTapWater();
 			}
-			EngineHost.Step();
 		}
+	}
+
+	[Fact]
+	public void FishGettingAway_AtTheNewRodLevel_BringsTheRodTutorialsToTheirSpeeches()
+	{
+		SaveDataModel_2 save = RodInHand(NewSave("Tutorial_FishingBuyRod", "Tutorial_FishingBuyBambooRod"));
+		save.m_commonData.fishing.level = 2;
+		IslandSwitchScene.StartIsland(save);
+		EngineHost.Step(30);
+		Assert.Equal(FishingController.GetLevel(), FishingController.sInstance.m_TutorialParam.NewRodLevel);
+		CastAndFight(false);
 		Tutorial_FishingBuyRod buyRod = TutorialController.GetTutorial<Tutorial_FishingBuyRod>();
 		Tutorial_FishingBuyBambooRod bambooRod = TutorialController.GetTutorial<Tutorial_FishingBuyBambooRod>();
 		IslandSwitchScene.StepUntil(() => buyRod.Progress >= (int)Tutorial_FishingBuyRod.StateList.SPEECH);
@@ -150,30 +161,10 @@ public class FishingTests : IDisposable
 	[Fact]
 	public void FishLanded_RaisesTheFishingLevel_WhoseDialogItsCloseButtonClosesAfterItsOpening()
 	{
-		SaveDataModel_2 save = NewSave();
-		save.m_commonData.fishing.brokenInfo.hasExtended = true;
-		save.m_commonData.fishing.useRod = "FISHROD1";
-		save.m_commonData.fishing.rod["FISHROD1"] = new FishingModel.RodInfo { isBuy = true, count = 10 };
-		IslandSwitchScene.StartIsland(save);
+		IslandSwitchScene.StartIsland(RodInHand(NewSave()));
 		EngineHost.Step(30);
 		FishingController.sInstance.m_FishingExp = FishingController.GetFishingLevelParam(1).Exp - 1;
-		PlayerController.AddItemCount(ItemList.FISHBAIT1, 1);
-		IslandSwitchScene.TapOn(FishingController.sInstance.m_FishingPoint.transform);
-		EngineHost.Step(10);
-		TapUI(Array.Find(UnityEngine.Object.FindObjectOfType<FishingPopup>().GetComponentsInChildren<ButtonManager>(), b => b.name == "FISHBAIT1").transform);
-
-		// The player strikes while the fish is in the circle until it is landed.
-		FishingPoint point = FishingController.sInstance.m_FishingPoint;
-		IslandSwitchScene.StepUntil(() => point.state == FishingPoint.State.Fighting);
-		while (point.state == FishingPoint.State.Fighting)
-		{
-			EngineHost.Step();
-			FishingCircleController circle = point.GetComponentInChildren<FishingCircleController>();
-			if (circle != null && circle.GetStarCount(FishingController.m_TargetFish.transform) > 0)
-			{
-				point.OnTapWater();
-			}
-		}
+		CastAndFight(true);
 		IslandSwitchScene.StepUntil(() => UIController.IsDialogOpened("DialogLvUpFishing"));
 		Assert.Equal(2, FishingController.GetLevel());
 		EngineHost.Step(40);

@@ -128,14 +128,20 @@ public class FriendIslandTests : IDisposable
 		StepUntil(() => dialog.GetState() == PanelState.OPENED);
 
 		// The name typed and registered (/friendisland/create): the dialog closes, the tutorial goes on.
-		IslandSwitchScene.TapUI(dialog.transform.Find("NameInputButton"));
-		EngineHost.Step(2);
-		Assert.True(EngineHost.Type("Vdisle"));
-		IslandSwitchScene.TapUI(dialog.transform.Find("RegisterButton"));
-		StepUntil(() => !dialog.gameObject.activeSelf);
+		Register(dialog, "Vdisle");
 		Assert.Equal("Vdisle", PlayerController.sInstance.m_MyIslandInfo.friendDetail.name);
 		Assert.Equal("Vdisle", m_Server.store.Get(PlayerController.GetUserId()).island.name);
 		Assert.True(FriendIslandController.HasRegisterFinished);
+	}
+
+	/// <summary>The name typed in the open name dialog and registered (/friendisland/create): the dialog closes.</summary>
+	private static void Register(UpdateIslandNameDialog dialog, string name)
+	{
+		IslandSwitchScene.TapUI(dialog.transform.Find("NameInputButton"));
+		EngineHost.Step(2);
+		Assert.True(EngineHost.Type(name));
+		IslandSwitchScene.TapUI(dialog.transform.Find("RegisterButton"));
+		StepUntil(() => !dialog.gameObject.activeSelf);
 	}
 
 	[Fact]
@@ -154,11 +160,7 @@ public class FriendIslandTests : IDisposable
 		StepUntil(() => dialog.GetState() == PanelState.OPENED);
 
 		// Registered there (before the tutorial's own step asks), the island counts as registered.
-		IslandSwitchScene.TapUI(dialog.transform.Find("NameInputButton"));
-		EngineHost.Step(2);
-		Assert.True(EngineHost.Type("Vdisle"));
-		IslandSwitchScene.TapUI(dialog.transform.Find("RegisterButton"));
-		StepUntil(() => !dialog.gameObject.activeSelf);
+		Register(dialog, "Vdisle");
 		Assert.Equal("Vdisle", m_Server.store.Get(PlayerController.GetUserId()).island.name);
 		Assert.True(FriendIslandController.HasRegisterFinished);
 
