@@ -39,7 +39,8 @@ public class IslandDecorationTests : IDisposable
 		IslandSwitchScene.StartIsland(save);
 		WhiteBench bench = null;
 		IslandSwitchScene.StepUntil(() => (bench = GameController.sInstance.m_Game.GetComponentInChildren<WhiteBench>()) != null);
-		Character cat = Array.Find(GameController.sInstance.m_Game.GetComponentsInChildren<Character>(), c => CatController.IsFree(c));
+		Character cat = null;
+		IslandSwitchScene.StepUntil(() => (cat = Array.Find(GameController.sInstance.m_Game.GetComponentsInChildren<Character>(), c => CatController.IsFree(c))) != null);
 
 		// The cat walks in the cell in front of the bench's right side, in view (kept there until it tries the
 		// decorations: its random steps would take it off).
