@@ -52,13 +52,19 @@ public class ProgressionTests : IDisposable
 		IslandSwitchScene.StepUntil(() => PlayerPrefs.HasKey("Function_MISSION"));
 	}
 
+	/// <summary>A new account at the level starts, its server hears the level (the first start's backup), and it restarts.</summary>
+	private void StartHeardAndRestart(int level)
+	{
+		IslandSwitchScene.StartIsland(NewSave(level));
+		IslandSwitchScene.StepUntil(() => m_Server.store.Find(PlayerController.GetUserId()).level == level);
+		Restart();
+	}
+
 	[Fact]
 	public void FunctionNote_ReleasesTheEnhancerAtTheLevelUpTo15TheServerHeard_TheFlowerBedNotBefore25()
 	{
 		// The server hears level 14 from the first start's backup; its note answers the next start.
-		IslandSwitchScene.StartIsland(NewSave(14));
-		IslandSwitchScene.StepUntil(() => m_Server.store.Find(PlayerController.GetUserId()).level == 14);
-		Restart();
+		StartHeardAndRestart(14);
 		Assert.True(FunctionController.I.IsFunctionUnlocked(FunctionType.MISSION));
 		Assert.False(FunctionController.I.IsFunctionUnlocked(FunctionType.FACILITY_ENHANCE));
 
@@ -121,9 +127,7 @@ public class ProgressionTests : IDisposable
 	{
 		// A level-24 player whose server has heard level 24 (the first start's backup): the next start's note keeps
 		// the flower bed's function back.
-		IslandSwitchScene.StartIsland(NewSave(24));
-		IslandSwitchScene.StepUntil(() => m_Server.store.Find(PlayerController.GetUserId()).level == 24);
-		Restart();
+		StartHeardAndRestart(24);
 		Assert.False(FunctionController.I.IsFunctionUnlocked(FunctionType.FLOWER));
 
 		// Level 25 by a harvest's experience; its star reaches the gauge a second later and the level-up dialog opens.
