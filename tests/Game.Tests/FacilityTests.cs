@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -134,6 +135,8 @@ public class FacilityTests : IDisposable
 	[Fact]
 	public void FlowerBed_GrowsASeedToAFlower_WhichGoesToTheFlowerBook()
 	{
+		// A new start of the app: the flower book (a plain singleton) holds no flower another test picked.
+		typeof(FlowerBedController).GetField("m_Instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		NewFlowerDialog dialog = AddNewFlowerDialog();
 		ItemList seed = ItemList.FLORISTSEEDSPRINGNORMAL;
 		GameController.sInstance.m_ItemList.Param[(int)seed].WaitTime = 600f;
