@@ -144,6 +144,7 @@ public partial class GameController : MonoBehaviour
         {
             return;
         }
+        CruiseShipManager.sInstance.AddCruiseLevel();
 
         // The ship is checked once, then fetched again and checked again. The flag and customer
         // lock are set only after every check passes, so an early return never leaves the customer

@@ -975,11 +975,17 @@ public partial class GameController : MonoBehaviour
 	/// not opened yet (three rows of six, as RockTreeGenerator strews them), to be cleared with the
 	/// axe and the pickaxe; a chicken coop with its three chickens on the open land; the goddess statue
 	/// on the third land; and the items of the first order (the order table's first row), which the
-	/// order tutorial asks for. The second island starts empty.
+	/// order tutorial asks for. A new second island gets its cat shop (red, CatShopInfo's first colour) on the
+	/// four cells its customers' queue goes round (island2StackInfo), whose colour the shop changes.
 	/// </summary>
 	private void FirstObjectSet()
 	{
 		SaveDataModel_2 save = SaveDataManager.GetSaveData();
+		if (save != null && PlayerController.sInstance.GetMapType() == MAP_TYPE.SECOND_MAP)
+		{
+			save.m_secondIslandData.objects.Add(new SaveDataModel_2.ObjectData { x = 15, y = 8, item = (int)ItemList.CATSHOP2_RED });
+			return;
+		}
 		if (save == null || PlayerController.sInstance.GetMapType() != MAP_TYPE.FIRST_MAP)
 		{
 			return;

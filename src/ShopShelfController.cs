@@ -82,13 +82,13 @@ public class ShopShelfController : MonoBehaviour
 		{
 			return;
 		}
-		UIController.GetDialog<ShopAkindoDialog>(AKINDO_DIALOG_NAME).SetUI(item, AkindoShopType.Default, offered => _Purchase(item),
+		UIController.GetDialog<ShopAkindoDialog>(AKINDO_DIALOG_NAME).SetUI(item, AkindoShopType.Default, offered => _Purchase(item, offered),
 			() => TutorialController.OnShopButtonReleased("NonPurchaseButton", item.ToString()));
 		UIController.OpenDialog(AKINDO_DIALOG_NAME, true);
 	}
 
-	/// <summary>Buys the tapped item (the dialog offers a ship's extension as the ship it gives).</summary>
-	private void _Purchase(ItemList item)
+	/// <summary>Buys the tapped item (the dialog offers a ship's extension as the ship it gives, at that ship's price).</summary>
+	private void _Purchase(ItemList item, ItemList offered)
 	{
 		UIController.CloseDialogNonAnimation(AKINDO_DIALOG_NAME);
 		ItemListParam.InnerClass param = GameController.GetItemParam(item);
@@ -145,7 +145,7 @@ public class ShopShelfController : MonoBehaviour
 		System.Action purchase = _GetOwnPurchase(item);
 		if (purchase != null)
 		{
-			if (_PayCoins(item))
+			if (_PayCoins(offered))
 			{
 				UIController.CloseDialog(SHOP_DIALOG_NAME);
 				purchase();
@@ -180,8 +180,8 @@ public class ShopShelfController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Pays the coin price (what has none, its cat coin price); without the coins, says how many are
-	/// missing, and tells whether it was paid.
+	/// Pays the coin price (what has none, its cat coin price, shown at once); without the coins or
+	/// cat coins, says how many are missing, and tells whether it was paid.
 	/// </summary>
 	private bool _PayCoins(ItemList item)
 	{
@@ -189,7 +189,16 @@ public class ShopShelfController : MonoBehaviour
 		int catCoin = GameController.GetCatCoinPrice(item);
 		if (coin == 0 && catCoin > 0)
 		{
-			return PlayerController.SubCatCoin(catCoin, "Purchase") >= 0;
+			if (PlayerController.SubCatCoin(catCoin, "Purchase") >= 0)
+			{
+				PlayerController.AddDisplayCatCoin(-catCoin, true);
+				return true;
+			}
+			Dictionary<string, int> need = new Dictionary<string, int>();
+			need.Add("ItemId", (int)ItemList.CATCOIN);
+			need.Add("NeedCount", catCoin - PlayerController.GetCatCoin());
+			UIController.OpenCautionDialog(CautionDialog.CautionType.SHORTAGE_ITEM, need);
+			return false;
 		}
 		if (!PlayerController.HasMoney(-coin))
 		{
