@@ -976,7 +976,7 @@ public partial class GameController : MonoBehaviour
 	/// axe and the pickaxe; a chicken coop with its three chickens on the open land; the goddess statue
 	/// on the third land; and the items of the first order (the order table's first row), which the
 	/// order tutorial asks for. A new second island gets its cat shop (red, CatShopInfo's first colour) on the
-	/// four cells its customers' queue goes round (island2StackInfo), whose colour the shop changes.
+	/// cells its customers' queue places (island2StackInfo) go round, whose colour the shop changes.
 	/// </summary>
 	private void FirstObjectSet()
 	{
