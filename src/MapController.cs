@@ -609,7 +609,9 @@ public class MapController : MonoBehaviour
 	{
 		if (m_MapType == MAP_TYPE.SECOND_MAP)
 		{
-			return true;
+			// The second island's cells are open but those of its extension areas not yet extended.
+			ExtendAreaManager areas = ExtendAreaManager.GetInstance();
+			return areas == null || !areas.IsClosedCell(coord);
 		}
 		if (coord.y < 0)
 		{
@@ -666,6 +668,8 @@ public class MapController : MonoBehaviour
 	public void OpenArea9(int next) { _UpdateExtended(); }
 	public void OpenArea10(int next) { _UpdateExtended(); }
 	public void OpenSeasideArea() { _UpdateExtended(); }
+	/// <summary>A second island's extension area is extended (ExtendAreaManager).</summary>
+	public void OpenExtendArea() { _UpdateExtended(); }
 
 	/// <summary>True when the signboard field areaId is extended.</summary>
 	public bool HasExtendedArea(int areaId)

@@ -37,7 +37,7 @@ public static class MapControllerConstant
 	/// <summary>Each field id opens two columns: the first five of a land to the front (8-9, 6-7 ... 0-1), the next five to the back (20-21 ... 28-29).</summary>
 	public const int FIELD_ID_PER_SIDE = 5;
 
-	// 島2: 32 x 32, すべて使える
+	// 島2: 32 x 32, 拡張エリアのマス (ExtendAreaManager) は拡張するまで使えない
 	public static readonly Vector2 SECOND_ORIGIN = new Vector2(-82.5f, -4.5f);
 	public const int SECOND_COLUMNS = 32;
 	public const int SECOND_ROWS = 32;

@@ -892,6 +892,14 @@ public partial class TouchController : MonoBehaviour
 			TutorialController.OnTapExtendField(extend);
 			return;
 		}
+		// The second island's extension area (one of its blocks): its extension offered, or its time left.
+		ExtendAreaObject area = hitObj.GetComponentInParent<ExtendAreaObject>();
+		if (area != null)
+		{
+			ExtendAreaManager.GetInstance().OnTapArea(area);
+			Tutorial_Island2Start5.OnTapExtendArea(area.GetID());
+			return;
+		}
 		BrokenExplorerCave cave = hitObj.GetComponent<BrokenExplorerCave>();
 		if (cave != null)
 		{
