@@ -37,7 +37,7 @@ namespace Host
 				area.transform.position = SecondCell((AREA_SIZE.x - 1) / 2f, AREA_ROWS[id] + 0.5f);
 				for (int x = 0; x < AREA_SIZE.x; x += 2)
 				{
-					GameObject block = Child(area, "Block" + x / 2, Vector3.zero);
+					GameObject block = Child(area, "Area" + id + "Block" + x / 2, Vector3.zero);
 					block.transform.position = SecondCell(x + 0.5f, AREA_ROWS[id] + 0.5f);
 					block.AddComponent<MeshRenderer>();
 					block.AddComponent<BoxCollider>().size = new Vector3(4f, 2f, 1f);
