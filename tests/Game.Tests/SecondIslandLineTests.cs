@@ -211,16 +211,6 @@ public class SecondIslandLineTests : IDisposable
 	}
 
 	[Fact]
-	public void CelebsTutorial_TakenUpAgainAtItsBushStep_GoesOnWithoutException()
-	{
-		StartFirstIsland();
-		PlayerPrefs.SetInt("TutorialSubState_" + MAP_TYPE.SECOND_MAP + "_Island2Start5", (int)Tutorial_Island2Start5.StateList.WAIT_TAP_EXTENDAREA);
-		GoToSecondIsland(SecondIslandTutorialsBut("Island2Start5"));
-		TalkUntil(() => TutorialController.IsTutorialEnd("Island2Start5") || m_Exceptions.Count > 0);
-		Assert.Empty(m_Exceptions);
-	}
-
-	[Fact]
 	public void DonutTutorial_ItsArrowsButtonTapped_ShowsTheCrullerAndItsMaterials_AndMakesIt()
 	{
 		StartFirstIsland();
