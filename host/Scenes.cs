@@ -448,6 +448,8 @@ namespace Host
 				if (prefab != null && prefab.GetComponent<ObjectManager>() != null)
 				{
 					prefab.GetComponent<ObjectManager>().m_SideDiamond = item.DiamondSide;
+					// The item that flies to the shop icon when it is put away (ObjectManager.ObjectPutAway).
+					prefab.GetComponent<ObjectManager>().m_GetItem = GetItemTemplate(prefabs);
 				}
 			}
 

@@ -275,6 +275,20 @@ public class IslandEditTests : IDisposable
 	}
 
 	[Fact]
+	public void ArchPutInTheBox_FliesToTheShopIcon_AndIsInTheBox()
+	{
+		// A decoration of no class of its own (the balloon arch's prefab holds only what every placed item has).
+		Vector2Int from = new Vector2Int(15, 5);
+		StartIsland(new SaveDataModel_2.ObjectData { x = from.x, y = from.y, item = (int)ItemList.BALLOONARCH });
+		Dictionary<string, GameObject> buttons = AssistButtons();
+		LiftAndDrag(Placed(ItemList.BALLOONARCH, from), from);
+		Press(buttons["InBoxButton"]);
+		Assert.NotNull(UIController.sInstance.m_ShopIcon.GetComponentInChildren<UIGetItemAnimation>(true));
+		Assert.Equal(1, PlayerController.GetCountInBox(ItemList.BALLOONARCH));
+		Assert.Equal(-1, MapController.sInstance.GetMapGrid(from).m_ObjectType);
+	}
+
+	[Fact]
 	public void MovedDecoration_IsNotPutOnATakenCell_AndCancelSendsItBackAsItWas()
 	{
 		Vector2Int from = new Vector2Int(15, 5);
