@@ -412,6 +412,12 @@ namespace Host
 				parts.Add(scene[type]);
 			}
 			Link(parts, scene, uiCamera);
+			// The tutorials' dark screen (behind a speech or a tutorial dialog) covers the UI's screen in front of its
+			// dialogs, so a tap under it reaches nothing (TouchController.CheckMoveUIObj and the dialogs meet it first).
+			TutorialBg bgBlack = GetComponent<TutorialController>(scene).m_BgBlack;
+			bgBlack.transform.parent = ui.transform;
+			bgBlack.transform.localPosition = new Vector3(0f, 0f, -900f);
+			bgBlack.gameObject.AddComponent<BoxCollider>().size = new Vector3(1136f, 640f, 1f);
 			GameObject balloonCat = UnityEngine.Object.Instantiate(cat, game.m_BalloonCat.transform);
 			balloonCat.name = cat.name;
 			balloonCat.SetActive(false);

@@ -114,11 +114,11 @@ public class Tutorial_InputIslandName : TutorialBase2<Tutorial_InputIslandName>
 
     public void OnUpdateIslandName(string name)
     {
-        // Registration is marked finished whenever the name is registered (also from a dialog the ship
-        // opened before step 5); SPEECH2 then saves on the next frame so the name is kept.
-        FriendIslandController.HasRegisterFinished = true;
         if (Progress == 5)
         {
+            // Registration is marked finished before the speech; SPEECH2 then saves on the next
+            // frame so the name is kept.
+            FriendIslandController.HasRegisterFinished = true;
             MoveTutorial((int)StateList.SPEECH2, 0f);
         }
     }

@@ -145,28 +145,37 @@ public class FriendIslandTests : IDisposable
 	}
 
 	[Fact]
-	public void NamingTheIsland_FromTheShipTappedDuringTheTutorialsFirstSpeech_ThenTheShipOpensTheIslandList()
+	public void NamingTutorial_TheShipTappedDuringItsFirstSpeech_OnlyEndsIt_ThenItsDialogNamesTheIslandOnce_AndItEnds()
 	{
-		// The naming tutorial from its start: the ship docks, the first speech comes, and the player taps the ship then.
+		// The naming tutorial from its start: the ship docks, the first speech comes over its dark screen, and the
+		// player taps the ship then: the speech ends, no name dialog opens.
 		IslandSwitchScene.NewDevice();
 		SaveDataModel_2 save = IslandSwitchScene.PastTutorials("Tutorial_InputIslandName");
 		save.m_commonData.user.level = 8;
 		IslandSwitchScene.StartIsland(save);
 		Tutorial_InputIslandName tutorial = TutorialController.GetTutorial<Tutorial_InputIslandName>();
-		StepUntil(() => tutorial.Progress == (int)Tutorial_InputIslandName.StateList.EP_SPEECH22);
+		StepUntil(() => tutorial.Progress == (int)Tutorial_InputIslandName.StateList.EP_SPEECH22 && SpeechManager.m_SpeechingFlag);
 		Transform ship = ShipController.I.transform.Find("ShipObject");
 		IslandSwitchScene.TapOn(ship);
+		StepUntil(() => tutorial.Progress == (int)Tutorial_InputIslandName.StateList.SPEECH1);
 		UpdateIslandNameDialog dialog = UIController.GetDialog<UpdateIslandNameDialog>("DialogIslandName");
-		StepUntil(() => dialog.GetState() == PanelState.OPENED);
+		Assert.False(dialog.gameObject.activeSelf);
 
-		// Registered there (before the tutorial's own step asks), the island counts as registered.
+		// Its own dialog asks for the name, once; the name registered, its speeches, and the ship it points at.
+		StepUntil(() => SpeechManager.m_SpeechingFlag);
+		IslandSwitchScene.TapOn(ship);
+		StepUntil(() => dialog.GetState() == PanelState.OPENED);
 		Register(dialog, "Vdisle");
 		Assert.Equal("Vdisle", m_Server.store.Get(PlayerController.GetUserId()).island.name);
 		Assert.True(FriendIslandController.HasRegisterFinished);
-
-		// The ship now sails to the island list instead of asking for the name again.
+		while (tutorial.Progress < (int)Tutorial_InputIslandName.StateList.WAIT_PUSH_BUTTON)
+		{
+			StepUntil(() => SpeechManager.m_SpeechingFlag || tutorial.Progress == (int)Tutorial_InputIslandName.StateList.WAIT_PUSH_BUTTON);
+			IslandSwitchScene.TapOn(ship);
+		}
 		IslandSwitchScene.TapOn(ship);
 		StepUntil(() => UIController._GetDialog("DialogMoveFriendIsland").activeSelf);
+		Assert.True(TutorialSaveManager.IsTutorialEnd("InputIslandName"));
 		Assert.False(dialog.gameObject.activeSelf);
 	}
 }
