@@ -126,6 +126,7 @@ public class FishingTests : IDisposable
 	private static void CastAndFight(bool strike)
 	{
 		PlayerController.AddItemCount(ItemList.FISHBAIT1, 1);
+		IslandSwitchScene.EndSpeech();
 		IslandSwitchScene.TapOn(FishingController.sInstance.m_FishingPoint.transform);
 		EngineHost.Step(10);
 		TapUI(Array.Find(UnityEngine.Object.FindObjectOfType<FishingPopup>().GetComponentsInChildren<ButtonManager>(), b => b.name == "FISHBAIT1").transform);

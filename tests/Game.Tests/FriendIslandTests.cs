@@ -296,6 +296,16 @@ internal static class IslandSwitchScene
 		EngineHost.Step(2);
 	}
 
+	/// <summary>A tutorial's speech takes a tap of its own (its dark screen holds the touch).</summary>
+	public static void EndSpeech()
+	{
+		while (SpeechManager.m_SpeechingFlag)
+		{
+			EngineHost.Tap(new Vector2(10f, 10f));
+			EngineHost.Step(3);
+		}
+	}
+
 	/// <summary>A finger on the screen's (the UI camera's) object.</summary>
 	public static void TapUI(Transform target)
 	{

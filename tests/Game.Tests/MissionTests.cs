@@ -99,6 +99,7 @@ public class MissionTests : IDisposable
 	/// <summary>Taps the object on the screen (the island's camera first brought over it).</summary>
 	private static void Tap(Transform target)
 	{
+		IslandSwitchScene.EndSpeech();
 		Camera camera = GameController.sInstance.m_MainCamera;
 		GameCamera.InstantMove(new Vector3(target.position.x, target.position.y, camera.transform.position.z));
 		EngineHost.Step();

@@ -45,20 +45,10 @@ public class ShopTutorialTests : IDisposable
 		IslandSwitchScene.StepUntil(() => ShopLayoutSettings.I.ShopLayoutData.ShopLayoutList != null);
 	}
 
-	/// <summary>The tutorial's speech takes a tap of its own (its dark screen holds the touch).</summary>
-	private static void EndSpeech()
-	{
-		while (SpeechManager.m_SpeechingFlag)
-		{
-			EngineHost.Tap(new Vector2(10f, 10f));
-			EngineHost.Step(3);
-		}
-	}
-
 	/// <summary>The shop opened by its button, and the buy dialog of the item tapped on its shelf.</summary>
 	private static ShopAkindoDialog OfferInShop(ItemList item)
 	{
-		EndSpeech();
+		IslandSwitchScene.EndSpeech();
 		IslandSwitchScene.TapUI(UIController.sInstance.m_ShopIcon.transform);
 		EngineHost.Step(5);
 		ShopItem shopItem = Array.Find(ShopDialog.sInstance.GetComponentsInChildren<ShopItem>(), i => i.ItemId == (int)item);
@@ -151,7 +141,7 @@ public class ShopTutorialTests : IDisposable
 		// blank, one unit wide).
 		TutorialSaveManager.SetCurrentTutorialSubState("AddCat", 1);
 		StartIsland(3, "Tutorial_AddCat");
-		EndSpeech();
+		IslandSwitchScene.EndSpeech();
 		IslandSwitchScene.TapUI(UIController.sInstance.m_ShopIcon.transform);
 		EngineHost.Step(5);
 		ShopItem[] items = ShopDialog.sInstance.GetComponentsInChildren<ShopItem>();

@@ -67,19 +67,9 @@ public class TravelerTests : IDisposable
 	}
 
 	/// <summary>Taps the cat on the screen (the island's camera first brought over it).</summary>
-	/// <summary>A tutorial's speech takes a tap of its own (its dark screen holds the touch).</summary>
-	private static void EndSpeech()
-	{
-		while (SpeechManager.m_SpeechingFlag)
-		{
-			EngineHost.Tap(new Vector2(10f, 10f));
-			EngineHost.Step(3);
-		}
-	}
-
 	private static void Tap(Character chara)
 	{
-		EndSpeech();
+		IslandSwitchScene.EndSpeech();
 		GameCamera.InstantMove(chara.transform.localPosition);
 		EngineHost.Step();
 		Vector3 screen = GameController.sInstance.m_MainCamera.WorldToScreenPoint(chara.transform.position);
@@ -90,7 +80,7 @@ public class TravelerTests : IDisposable
 	/// <summary>Taps the shown button of that name in the dialog.</summary>
 	private static void Press(DialogBase dialog, string name)
 	{
-		EndSpeech();
+		IslandSwitchScene.EndSpeech();
 		ButtonManager button = Array.Find(dialog.GetComponentsInChildren<ButtonManager>(), b => b.name == name);
 		Assert.True(button != null, "no button " + name);
 		Vector3 screen = UIController.sInstance.m_UICamera.WorldToScreenPoint(button.transform.position);
