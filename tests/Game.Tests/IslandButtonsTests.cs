@@ -33,6 +33,7 @@ public class IslandButtonsTests : IDisposable
 
 	private static void Tap(GameObject button, Func<bool> done)
 	{
+		IslandSwitchScene.EndSpeech();
 		IslandSwitchScene.TapUI(button.transform);
 		IslandSwitchScene.StepUntil(done);
 	}

@@ -53,6 +53,7 @@ public class IslandUITests : IDisposable
 		PlayerController.SetLevel(1);
 		// The shop's shelves are laid out as the server's parameters say.
 		IslandSwitchScene.StepUntil(() => ShopLayoutSettings.I.ShopLayoutData.ShopLayoutList != null);
+		IslandSwitchScene.EndSpeech();
 		Vector3 icon = UIController.sInstance.m_UICamera.WorldToScreenPoint(UIController.sInstance.m_ShopIcon.transform.position);
 		EngineHost.Tap(new Vector2(icon.x, icon.y));
 		EngineHost.Step(3);
