@@ -132,6 +132,7 @@ public class IslandPartsTests : IDisposable
 		MoleAnimationManager[] moles = animals.m_MoleBox.GetComponentsInChildren<MoleAnimationManager>();
 		Assert.Equal(2, moles.Length);
 		int experience = PlayerController.GetDummyExperience();
+		IslandSwitchScene.EndSpeech();
 		IslandSwitchScene.TapOn(moles[0].transform);
 		IslandSwitchScene.StepUntil(() => PlayerController.GetDummyExperience() > experience);
 	}
