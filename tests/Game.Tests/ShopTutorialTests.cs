@@ -48,6 +48,7 @@ public class ShopTutorialTests : IDisposable
 	/// <summary>The shop opened by its button, and the buy dialog of the item tapped on its shelf.</summary>
 	private static ShopAkindoDialog OfferInShop(ItemList item)
 	{
+		IslandSwitchScene.EndSpeech();
 		IslandSwitchScene.TapUI(UIController.sInstance.m_ShopIcon.transform);
 		EngineHost.Step(5);
 		ShopItem shopItem = Array.Find(ShopDialog.sInstance.GetComponentsInChildren<ShopItem>(), i => i.ItemId == (int)item);
@@ -140,6 +141,7 @@ public class ShopTutorialTests : IDisposable
 		// blank, one unit wide).
 		TutorialSaveManager.SetCurrentTutorialSubState("AddCat", 1);
 		StartIsland(3, "Tutorial_AddCat");
+		IslandSwitchScene.EndSpeech();
 		IslandSwitchScene.TapUI(UIController.sInstance.m_ShopIcon.transform);
 		EngineHost.Step(5);
 		ShopItem[] items = ShopDialog.sInstance.GetComponentsInChildren<ShopItem>();

@@ -69,6 +69,7 @@ public class TravelerTests : IDisposable
 	/// <summary>Taps the cat on the screen (the island's camera first brought over it).</summary>
 	private static void Tap(Character chara)
 	{
+		IslandSwitchScene.EndSpeech();
 		GameCamera.InstantMove(chara.transform.localPosition);
 		EngineHost.Step();
 		Vector3 screen = GameController.sInstance.m_MainCamera.WorldToScreenPoint(chara.transform.position);
@@ -79,6 +80,7 @@ public class TravelerTests : IDisposable
 	/// <summary>Taps the shown button of that name in the dialog.</summary>
 	private static void Press(DialogBase dialog, string name)
 	{
+		IslandSwitchScene.EndSpeech();
 		ButtonManager button = Array.Find(dialog.GetComponentsInChildren<ButtonManager>(), b => b.name == name);
 		Assert.True(button != null, "no button " + name);
 		Vector3 screen = UIController.sInstance.m_UICamera.WorldToScreenPoint(button.transform.position);
