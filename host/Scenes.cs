@@ -654,6 +654,12 @@ namespace Host
 			UnityEngine.Object.DestroyImmediate((GameObject)typeof(FriendIslandIcon).GetField("shopIconPrefab", FIELDS).GetValue(islandIcon));
 			Set(islandIcon, "shopIconPrefab", shopIcon);
 			Set(islandBox, "m_IconPrefab", islandIcon);
+			// The menu of the player's own island in the list shows the same island icon.
+			GameObject menu = Child(prefabs, "DialogMyIslandMenu", Vector3.zero);
+			MyIslandMenuDialog menuDialog = menu.AddComponent<MyIslandMenuDialog>();
+			Set(menuDialog, "m_FriendIslandIcon_Prefab", islandIcon);
+			UIController.MakePlaceholder(menuDialog);
+			EngineHost.RegisterPrefab("Dialog/DialogMyIslandMenu", menu);
 			UIController.MakePlaceholder(dialog);
 			EngineHost.RegisterPrefab("Dialog/DialogMoveFriendIsland", template);
 		}

@@ -56,14 +56,19 @@ public class IslandPartsTests : IDisposable
 	}
 
 	[Fact]
-	public void Ship_OnceTheIslandIsNamed_SailsOnATap_AndItsMapShowsTheIslands()
+	public void Ship_OnceTheIslandIsNamed_SailsOnATap_AndItsMapShowsTheIslands_TheOwnWithItsMenu()
 	{
 		StartIsland(10, true);
 		IslandSwitchScene.TapOn(ShipController.I.transform.Find("ShipObject"));
 		IslandSwitchScene.StepUntil(() => DialogShows("DialogMoveFriendIsland"));
 		IslandSwitchScene.StepUntil(() => !MoveFriendIslandDialog.IsOpeningDialog);
-		// The player's own island stands on the map's first page of favourites.
-		Assert.NotNull(UnityEngine.Object.FindObjectOfType<FriendIslandIcon>());
+		// The player's own island stands on the map's first page of favourites; a tap opens its menu, with its icon.
+		FriendIslandIcon mine = UnityEngine.Object.FindObjectOfType<FriendIslandIcon>();
+		Assert.NotNull(mine);
+		IslandSwitchScene.TapUI(mine.transform.Find("button"));
+		GameObject menu = UIController._GetDialog("DialogMyIslandMenu");
+		IslandSwitchScene.StepUntil(() => DialogShows("DialogMyIslandMenu") && menu.GetComponentInChildren<FriendIslandIcon>() != null);
+		Assert.NotNull(menu.GetComponentInChildren<ExtendShopIconManager>());
 	}
 
 	[Fact]
