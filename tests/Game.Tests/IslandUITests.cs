@@ -65,9 +65,11 @@ public class IslandUITests : IDisposable
 		int cats = PlayerController.GetAllCatCount();
 		int onIsland = IslandCats();
 		ShopItem cat = Array.Find(ShopDialog.sInstance.GetComponentsInChildren<ShopItem>(), i => i.ItemId == (int)ItemList.DRARIVAN);
+		IslandSwitchScene.EndSpeech();
 		Vector3 at = UIController.sInstance.m_UICamera.WorldToScreenPoint(cat.transform.Find("unlockedObject/ShopItemIcon").position);
 		EngineHost.Tap(new Vector2(at.x, at.y));
 		EngineHost.Step(8);
+		IslandSwitchScene.EndSpeech();
 		at = UIController.sInstance.m_UICamera.WorldToScreenPoint(UIController.GetDialog<ShopAkindoDialog>("DialogSHOPAkindo").m_BuyButton.transform.position);
 		EngineHost.Tap(new Vector2(at.x, at.y));
 		EngineHost.Step(3);
