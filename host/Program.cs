@@ -118,6 +118,12 @@ namespace Host
 			{
 				line += " (" + chara.State + ")";
 			}
+			// A sprite drawn in a tint tells it (the fish book's uncaught fish are black).
+			exSpriteBase sprite = t.GetComponent<exSpriteBase>();
+			if (sprite != null && sprite.color != Color.white)
+			{
+				line += " (tint " + sprite.color + ")";
+			}
 			Collider collider = t.GetComponent<Collider>();
 			if (collider != null && collider.enabled)
 			{
