@@ -270,6 +270,7 @@ namespace Host
 			AddOrderLineDialog(prefabs);
 			AddMissionDialogs(prefabs);
 			AddRockStarItemDialog(prefabs);
+			AddFishBook(prefabs);
 			List<Component> parts = new List<Component>(ui.GetComponents<MonoBehaviour>());
 			parts.Add(chat);
 			parts.Add(Child(controller.m_DefaultUI, "UIUpgradeEvent", Vector3.zero).AddComponent<UpgradeEventUIManager>());

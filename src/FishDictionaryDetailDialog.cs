@@ -349,7 +349,8 @@ public class FishDictionaryDetailDialog : DialogBase
 		// 全実績達成時の背景色
 		m_DialogBg.color = (stampCount != 3) ? Color.white : BG_COLOR_CLEAR;
 		// fishInfo.Name is passed as the fish id, and AchieveRequest looks it up with
-		// GetItemParam.
+		// GetItemParam. The dialog is readied before it opens: it is made active for its routine to run.
+		gameObject.SetActive(true);
 		StartCoroutine(AfterOpenDialog(fishInfo.Name, record, stampCount));
 	}
 

@@ -258,33 +258,6 @@ public class ExplorerTests : IDisposable
 		EventFishDictionarySettings.I.SetServerEventModel(parameters.EVENT_FISH_DICTIONARY);
 	}
 
-	/// <summary>
-	/// The event fish book as its prefab holds it: a photo template with its button ("Photo", with its NEW mark),
-	/// the fish and the background.
-	/// </summary>
-	private static EventFishDictionaryDialog AddEventFishBook()
-	{
-		GameObject dialogObject = new GameObject("DialogEventFishDictionary");
-		dialogObject.transform.parent = UIController.sInstance.transform;
-		EventFishDictionaryDialog dialog = dialogObject.AddComponent<EventFishDictionaryDialog>();
-		GameObject photo = new GameObject("PhotoObject");
-		photo.transform.parent = dialogObject.transform;
-		GameObject button = new GameObject("Photo");
-		button.transform.parent = photo.transform;
-		button.AddComponent<ButtonManager>();
-		new GameObject("New").transform.parent = button.transform;
-		foreach (string part in new string[] { "Fish", "Background" })
-		{
-			GameObject sprite = new GameObject(part);
-			sprite.transform.parent = photo.transform;
-			sprite.AddComponent<exSprite>();
-		}
-		dialog.m_PhotoObject = photo;
-		UIController.MakePlaceholder(dialog);
-		dialogObject.SetActive(false);
-		return dialog;
-	}
-
 	private static Transform Photo(EventFishDictionaryDialog book, ItemList fish)
 	{
 		foreach (Transform photo in book.m_ScrollObj.transform)
@@ -301,7 +274,7 @@ public class ExplorerTests : IDisposable
 	public void EventFishBook_KeepsTheEventsCatches_ShowsThemNew_AndSendsTheBookToTheServer()
 	{
 		StartIsland();
-		EventFishDictionaryDialog book = AddEventFishBook();
+		EventFishDictionaryDialog book = UIController.GetDialog<EventFishDictionaryDialog>("DialogEventFishDictionary");
 		SetFishBookEvent("SUMMER", string.Empty, 3600f);
 
 		// A sardine is caught during the event (the fishing point records it in the event's book too); a
