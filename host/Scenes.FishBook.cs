@@ -81,7 +81,7 @@ namespace Host
 			EventFishDictionaryDialog bookDialog = book.AddComponent<EventFishDictionaryDialog>();
 			bookDialog.m_ScrollObj = Child(book, "Scroll", new Vector3(0f, 170f, -1f));
 			bookDialog.m_PhotoObject = Child(book, "PhotoObject", Vector3.zero);
-			GameObject button = Child(bookDialog.m_PhotoObject, "Photo", Vector3.zero);
+			GameObject button = Child(bookDialog.m_PhotoObject, "Photo", new Vector3(0f, 0f, -1f));
 			button.AddComponent<BoxCollider>().size = new Vector3(140f, 160f, 1f);
 			button.AddComponent<ButtonManager>().CallBackClass = book;
 			Child(button, "New", new Vector3(50f, 60f, -1f));

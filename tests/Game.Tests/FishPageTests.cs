@@ -70,5 +70,15 @@ public class FishPageTests : IDisposable
 		JsonNode sent = JsonNode.Parse(user.eventFishBooks["SUMMER"])[0];
 		Assert.Equal(3, (int)sent["a3s"]);
 		Assert.False((bool)sent["n"]);
+
+		// The fish book's own page of the same catch asks the server under no event; the stamped goals come back
+		// into the fishing record, so the page asks no more.
+		UIController.CloseDialogNonAnimation("DialogFishingAchieveAccept");
+		UIController.CloseDialogNonAnimation("DialogFishDictionaryDetail");
+		EngineHost.Step(5);
+		FishingController.sInstance.SetFishRecord(FishingController.GetFishParam(ItemList.FISHFISHMAIWASHI), 19f, 0);
+		UIController.OpenDialogFishDictionaryDetail(ItemList.FISHFISHMAIWASHI);
+		IslandSwitchScene.StepUntil(() => FishingController.GetFishRecord(ItemList.FISHFISHMAIWASHI).achieve3_state == 3);
+		Assert.Equal(new int[] { 0, 3, 3 }, user.eventFishGoals["_" + GameController.GetItemParam(ItemList.FISHFISHMAIWASHI).ObjectId]);
 	}
 }
