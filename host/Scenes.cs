@@ -271,6 +271,7 @@ namespace Host
 			AddMissionDialogs(prefabs);
 			AddRockStarItemDialog(prefabs);
 			AddFishDictionaryDialog(prefabs);
+			AddFishBook(prefabs);
 			List<Component> parts = new List<Component>(ui.GetComponents<MonoBehaviour>());
 			parts.Add(chat);
 			parts.Add(Child(controller.m_DefaultUI, "UIUpgradeEvent", Vector3.zero).AddComponent<UpgradeEventUIManager>());
