@@ -270,6 +270,7 @@ namespace Host
 			AddOrderLineDialog(prefabs);
 			AddMissionDialogs(prefabs);
 			AddRockStarItemDialog(prefabs);
+			AddFlowerBookDialogs(prefabs);
 			List<Component> parts = new List<Component>(ui.GetComponents<MonoBehaviour>());
 			parts.Add(chat);
 			parts.Add(Child(controller.m_DefaultUI, "UIUpgradeEvent", Vector3.zero).AddComponent<UpgradeEventUIManager>());
@@ -1046,7 +1047,7 @@ namespace Host
 		/// (FieldManager), an obstacle tree (ObstacleTreeManager), a rock (RockManager), a processing facility
 		/// (ProcessingFacilityManager with its facility id), a flower bed (FlowerBedManager), a fruit tree (TreeManager
 		/// with its fruits), an animal pen (DomesticAnimalManager), the mission board (MissionBoard), the goddess statue
-		/// (RockStarGenerator), the accessory shop (AmuseBuildingManager), the facility enhancer (FacilityEnhancer), an event's reward (EventBreedManager of its event) and a decoration whose class is named
+		/// (RockStarGenerator), the accessory shop (AmuseBuildingManager), the facility enhancer (FacilityEnhancer), the flower book (FlowerDictionary), an event's reward (EventBreedManager of its event) and a decoration whose class is named
 		/// after it (its DecopartsManager, also on a facility or reward of that name). Its template holds the item's
 		/// picture, collider (as big as its cells) and ObjectManager, with those components, whose parts Link makes;
 		/// null for any other item.
@@ -1091,6 +1092,9 @@ namespace Host
 					break;
 				case ItemList.FACILITYENHANCER:
 					type = typeof(FacilityEnhancer);
+					break;
+				case ItemList.FLORISTFLOWERBOOK:
+					type = typeof(FlowerDictionary);
 					break;
 				default:
 					if (FacilityUtil.IsFacilityItem(item.ItemList))

@@ -275,7 +275,7 @@ public class FlowerBedController
         UIController.OpenDialogFlowerDictionaryDetail(data);
     }
 
-    private int GetFlowerCountOnDictionary(ItemList item)
+    public int GetFlowerCountOnDictionary(ItemList item)
     {
         if (m_dictionaryInfos.ContainsKey(item.ToString()))
         {

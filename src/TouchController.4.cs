@@ -867,6 +867,11 @@ public partial class TouchController : MonoBehaviour
 			UIController.OpenDialog("DialogMission");
 			return;
 		}
+		if (hitObj.GetComponent<FlowerDictionary>() != null)
+		{
+			UIController.OpenDialog("DialogFlowerDictionary");
+			return;
+		}
 		FacilityEnhancer enhancer = hitObj.GetComponent<FacilityEnhancer>();
 		if (enhancer != null)
 		{
