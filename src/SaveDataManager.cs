@@ -10,7 +10,8 @@ using UnityEngine;
 /// of the last save that loaded cleanly is kept under the _backup keys: after a failed load
 /// (SetDirty) the next Load starts from that copy.
 /// Seam: filling the model from the running game before Save, and handing the loaded parts to the
-/// game's controllers, is GameController's (SaveAll and its load path); this class only stores.
+/// game's controllers, is GameController's (SaveAll and its load path); this class only stores,
+/// but for the flower records it hands at the start (StartUniteFlowerDictionarySaveData).
 /// </summary>
 public static class SaveDataManager
 {
@@ -251,10 +252,13 @@ public static class SaveDataManager
 
 	/// <summary>
 	/// Older saves kept a flower dictionary per island; this save keeps only the common one, so
-	/// there is nothing to unite.
+	/// there is nothing to unite: the common part's flower records are handed to
+	/// FlowerBedController, which changes them in place, so Save writes them.
 	/// </summary>
 	public static void StartUniteFlowerDictionarySaveData()
 	{
+		FlowerBedController.I.Recoard2 = s_SaveData.m_commonData.flowerRecord;
+		FlowerBedController.I.Achieve = s_SaveData.m_commonData.flowerDictionary;
 	}
 
 	/// <summary>

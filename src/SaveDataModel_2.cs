@@ -60,6 +60,9 @@ public class SaveDataModel_2
 		public ShopLevelData shopLevel;
 		/// <summary>The storage box (PlayerController.m_BoxItemList2): item name to count.</summary>
 		public Dictionary<string, int> box = new Dictionary<string, int>();
+		/// <summary>The flower book's records, one for both islands: the harvest totals (FlowerBedController.Recoard2) and the book's entries (Achieve), which FlowerBedController changes in place once SaveDataManager.StartUniteFlowerDictionarySaveData hands them over.</summary>
+		public Dictionary<string, FlowerBedModel.FlowerRecordNew> flowerRecord = new Dictionary<string, FlowerBedModel.FlowerRecordNew>();
+		public Dictionary<string, FlowerDictionaryModel.Info> flowerDictionary = new Dictionary<string, FlowerDictionaryModel.Info>();
 	}
 
 	/// <summary>What ShopLevelController.Initialize takes back: the highest level, whether the shop is open, the experience from orders and the items still owed by name.</summary>
