@@ -349,8 +349,7 @@ public class FishDictionaryDetailDialog : DialogBase
 		// 全実績達成時の背景色
 		m_DialogBg.color = (stampCount != 3) ? Color.white : BG_COLOR_CLEAR;
 		// fishInfo.Name is passed as the fish id, and AchieveRequest looks it up with
-		// GetItemParam. The dialog is readied before it opens: it is made active for its routine to run.
-		gameObject.SetActive(true);
+		// GetItemParam.
 		StartCoroutine(AfterOpenDialog(fishInfo.Name, record, stampCount));
 	}
 

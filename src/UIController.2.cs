@@ -219,6 +219,8 @@ public partial class UIController
 		{
 			return;
 		}
+		// Its Setup starts the page's routine (the goals' request), which runs only on an active dialog.
+		dialog.gameObject.SetActive(true);
 		dialog.Setup(fish, isEvent);
 		_OpenDialog("DialogFishDictionaryDetail", false);
 	}
