@@ -582,6 +582,8 @@ public partial class TouchController : MonoBehaviour
 			RaycastHit hit;
 			m_TouchOnUI = false;
 			m_HitUI = null;
+			// A reaping touch whose end came while a dialog held the touches (the first flower's) reaps no more.
+			m_MoveUIFlag = false;
 			if (m_UICamera != null && Physics.Raycast(m_UICamera.ScreenPointToRay(position), out hit) && hit.transform.gameObject.layer == m_UICamera.gameObject.layer)
 			{
 				m_TouchOnUI = true;

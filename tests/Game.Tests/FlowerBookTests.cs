@@ -48,8 +48,9 @@ public class FlowerBookTests : IDisposable
 		Transform book = GameController.sInstance.FlowerDictionaryBox.transform.GetChild(0);
 		Assert.Equal("FLORISTFLOWERBOOK", book.name);
 
-		// The rose is picked: its first-flower dialog (DialogNewFlower) is closed, and the book shows its new mark.
-		Assert.Equal(ItemList.FLORISTROSEPINK, GameController.sInstance.m_FlowerBedBox.transform.GetChild(0).GetComponent<FlowerBedManager>().Harvest());
+		// The rose is picked by a tap: its first-flower dialog (DialogNewFlower) is closed, and the book shows its new
+		// mark; the next tap (on the book) is the book's.
+		IslandSwitchScene.TapOn(GameController.sInstance.m_FlowerBedBox.transform.GetChild(0));
 		EngineHost.Step(30);
 		IslandSwitchScene.TapUI(UIController.GetDialog<NewFlowerDialog>("DialogNewFlower").transform.Find("CloseButton"));
 		EngineHost.Step(30);
