@@ -48,15 +48,21 @@ namespace Host
 			UIController.MakePlaceholder(detail);
 			EngineHost.RegisterPrefab("Dialog/DialogCustomerBookDetail", detailTemplate);
 
-			GameObject accept = Child(prefabs, "DialogCustomerBookAchieveAccept", Vector3.zero);
-			CustomerBookAchieveAcceptDialog acceptDialog = accept.AddComponent<CustomerBookAchieveAcceptDialog>();
+			AddBookAcceptDialog<CustomerBookAchieveAcceptDialog>(prefabs, "DialogCustomerBookAchieveAccept");
+		}
+
+		/// <summary>A book's reward dialog (the customer book's, also the fish book's): its message and its three results' parts.</summary>
+		private static void AddBookAcceptDialog<T>(GameObject prefabs, string name) where T : CustomerBookAchieveAcceptDialog
+		{
+			GameObject accept = Child(prefabs, name, Vector3.zero);
+			T acceptDialog = accept.AddComponent<T>();
 			AddPopupText(accept, "MessageText");
 			foreach (string part in new string[] { "AchieveAccept", "AchieveExist", "AchieveNetworkError" })
 			{
 				Child(accept, part, Vector3.zero);
 			}
 			UIController.MakePlaceholder(acceptDialog);
-			EngineHost.RegisterPrefab("Dialog/DialogCustomerBookAchieveAccept", accept);
+			EngineHost.RegisterPrefab("Dialog/" + name, accept);
 		}
 
 		/// <summary>

@@ -67,15 +67,7 @@ namespace Host
 			UIController.MakePlaceholder(page.GetComponent<FishDictionaryDetailDialog>());
 			EngineHost.RegisterPrefab("Dialog/DialogFishDictionaryDetail", page);
 
-			GameObject accept = Child(prefabs, "DialogFishingAchieveAccept", Vector3.zero);
-			FishingAchieveAcceptDialog acceptDialog = accept.AddComponent<FishingAchieveAcceptDialog>();
-			AddPopupText(accept, "MessageText");
-			foreach (string part in new string[] { "AchieveAccept", "AchieveExist", "AchieveNetworkError" })
-			{
-				Child(accept, part, Vector3.zero);
-			}
-			UIController.MakePlaceholder(acceptDialog);
-			EngineHost.RegisterPrefab("Dialog/DialogFishingAchieveAccept", accept);
+			AddBookAcceptDialog<FishingAchieveAcceptDialog>(prefabs, "DialogFishingAchieveAccept");
 
 			GameObject book = Child(prefabs, "DialogEventFishDictionary", Vector3.zero);
 			EventFishDictionaryDialog bookDialog = book.AddComponent<EventFishDictionaryDialog>();
