@@ -1,8 +1,9 @@
 // Part of the game-server stand-in (stubs/GameServer): the seasonal event fish book (stack A: /fishing/setsavedata,
-// /fishing/geteventachieve) and the goals of the fish book itself (/fishing/getachieve: kept as a book with no
-// event name). The server keeps each player's book of each event (the fishes' records as the client
-// sends them) and the goals the player has had accepted. A goal the client reports reached (state 1 or 2) is
-// accepted once: its state becomes 3 (stamped). No reward items come with it here.
+// /fishing/geteventachieve), the goals of the fish book itself (/fishing/getachieve: kept as a book with no
+// event name) and those of the flower book (/flower/getachieve: a flower's two goals). The server keeps each
+// player's book of each event (the fishes' records as the client sends them) and the goals the player has had
+// accepted. A goal the client reports reached (state 1 or 2) is accepted once: its state becomes 3 (stamped).
+// No reward items come with it here.
 using System;
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
@@ -21,6 +22,7 @@ namespace GameServer
 			h["/fishing/setsavedata"] = SetSaveData;
 			h["/fishing/geteventachieve"] = GetEventAchieve;
 			h["/fishing/getachieve"] = GetEventAchieve;
+			h["/flower/getachieve"] = GetFlowerAchieve;
 		}
 
 		/// <summary>
@@ -47,12 +49,27 @@ namespace GameServer
 		/// </summary>
 		static JsonNode GetEventAchieve(Request req)
 		{
-			UserState u = req.RequireUser();
-			string key = req.Get("eventName") + "_" + req.GetInt("fishId");
+			return Accept(req, req.RequireUser().eventFishGoals, req.Get("eventName") + "_" + req.GetInt("fishId"), 3);
+		}
+
+		/// <summary>
+		/// Accepts the reached goals of a flower of the flower book (FlowerAchieveServerModel: acceptCount).
+		/// </summary>
+		static JsonNode GetFlowerAchieve(Request req)
+		{
+			return Accept(req, req.RequireUser().flowerGoals, req.GetInt("flowerId").ToString(), 2);
+		}
+
+		/// <summary>
+		/// Stamps each of the count goals (achieve1, achieve2, ...) the client sends as reached and the server kept in
+		/// goals under key has not stamped yet; answers the goals' states and how many were stamped now.
+		/// </summary>
+		static JsonNode Accept(Request req, Dictionary<string, int[]> goals, string key, int count)
+		{
 			int[] states;
-			if (!u.eventFishGoals.TryGetValue(key, out states))
+			if (!goals.TryGetValue(key, out states))
 			{
-				states = new int[3];
+				states = new int[count];
 			}
 			JsonObject model = new JsonObject();
 			int accepted = 0;
@@ -66,7 +83,7 @@ namespace GameServer
 				}
 				model["achieve" + (i + 1)] = states[i];
 			}
-			u.eventFishGoals[key] = states;
+			goals[key] = states;
 			model["acceptCount"] = accepted;
 			return model;
 		}

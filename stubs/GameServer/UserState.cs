@@ -80,6 +80,10 @@ namespace GameServer
 		public Dictionary<string, string> eventFishBooks = new Dictionary<string, string>();
 		public Dictionary<string, int[]> eventFishGoals = new Dictionary<string, int[]>();
 		/// <summary>
+		/// The flower book's goals the server has stamped, by flower id (its two goals' states).
+		/// </summary>
+		public Dictionary<string, int[]> flowerGoals = new Dictionary<string, int[]>();
+		/// <summary>
 		/// The customer book's ranks accepted for this user, by "<customer id>_<rank>" (the rank as the client sends it).
 		/// </summary>
 		public List<string> customerRanks = new List<string>();
