@@ -9,7 +9,8 @@ namespace Host
 		/// The flower book's list (Resources/Dialog/DialogFlowerDictionary): where its buttons stand (List, twelve to a
 		/// row across the screen), the flower button it copies there for each flower (with its name's and count's texts
 		/// and its new mark), hidden, and the close button; and a flower's page (DialogFlowerDictionaryDetail) with its
-		/// two goals' texts, its other fields filled as UIController fills a placeholder.
+		/// two goals' texts and marks (a mark shown while its goal is reached), its other fields filled as UIController
+		/// fills a placeholder.
 		/// </summary>
 		private static void AddFlowerBookDialogs(GameObject prefabs)
 		{
@@ -31,6 +32,8 @@ namespace Host
 			FlowerDictionaryDetailDialog detail = page.AddComponent<FlowerDictionaryDetailDialog>();
 			detail.m_AchieveTexts.Add(AddPopupText(page, "AchieveText1"));
 			detail.m_AchieveTexts.Add(AddPopupText(page, "AchieveText2"));
+			detail.m_AchieveMarks.Add(Child(page, "AchieveMark1", Vector3.zero));
+			detail.m_AchieveMarks.Add(Child(page, "AchieveMark2", Vector3.zero));
 			UIController.MakePlaceholder(detail);
 			EngineHost.RegisterPrefab("Dialog/DialogFlowerDictionaryDetail", page);
 		}
