@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Reflection;
+using System.Threading;
 using GameServer;
 using UnityEngine;
 using Xunit;
@@ -73,6 +75,81 @@ public class FlowerBookTests : IDisposable
 		Assert.Equal("Rose (pink)", page.m_NameText.GetComponent<TextMesh>().text);
 		Assert.Equal("1", page.m_CountText.GetComponent<TextMesh>().text);
 		Assert.False(FlowerBedController.I.IsNewFlowerOnDictionary(ItemList.FLORISTROSEPINK));
+	}
+
+	/// <summary>
+	/// A flower picked from its bed reaches its first goal (the save's count 2 and the pick's one make the table's 3): its
+	/// page sends the goal, and on the server's answer the goal is seen (2) in the save, so neither the flower nor the
+	/// book is new; reopened, the page sends nothing. The server stopped, the page tells of the failed request, and the
+	/// goal stays unseen.
+	/// </summary>
+	[Fact]
+	public void AGoalReachedByAPick_ItsPageSendsItOnce_TheServerKeepsIt_AndTheSaveHoldsItSeen()
+	{
+		IslandSwitchScene.ForgetServerClock();
+		IslandSwitchScene.NewDevice();
+		SaveDataModel_2 save = IslandSwitchScene.PastTutorials();
+		save.m_commonData.user.level = 25;
+		save.m_commonData.flowerRecord[((int)ItemList.FLORISTROSEPINK).ToString()] = new FlowerBedModel.FlowerRecordNew { c = 2 };
+		save.m_commonData.flowerDictionary["FLORISTROSEPINK"] = new FlowerDictionaryModel.Info { count = 2, opened = true };
+		save.m_firstIslandData.objects.Add(new SaveDataModel_2.ObjectData { x = 12, y = 8, item = (int)ItemList.FLORISTFLOWERBOOK });
+		save.m_firstIslandData.objects.Add(new SaveDataModel_2.ObjectData { x = 16, y = 8, item = (int)ItemList.FLOWERBED,
+			plantTime = 1, growItem = (int)ItemList.FLORISTSEEDSPRINGBEST, flower = (int)ItemList.FLORISTROSEPINK });
+		IslandSwitchScene.StartIsland(save);
+		EngineHost.Step(60);
+		Transform book = GameController.sInstance.FlowerDictionaryBox.transform.GetChild(0);
+		// The third rose picked by a tap: its first goal is reached, not yet seen, and the book is new again.
+		IslandSwitchScene.TapOn(GameController.sInstance.m_FlowerBedBox.transform.GetChild(0));
+		EngineHost.Step(30);
+		Assert.Equal(new[] { 1, 0 }, FlowerBedController.I.GetFlowerAchieveStateList(ItemList.FLORISTROSEPINK));
+		Assert.True(book.Find("NewMark").gameObject.activeSelf);
+
+		IslandSwitchScene.EndSpeech();
+		IslandSwitchScene.TapOn(book);
+		EngineHost.Step(30);
+		Transform rose = UIController.GetDialog<FlowerDictionaryDialog>("DialogFlowerDictionary").m_List.Find("FLORISTROSEPINK");
+		// The server stopped, the page's request fails: the goal stays unseen, the rose new.
+		m_Server.Stop();
+		IslandSwitchScene.TapUI(rose);
+		IslandSwitchScene.StepUntil(() => AnswerShows("AchieveNetworkError"));
+		Assert.Equal(new[] { 1, 0 }, FlowerBedController.I.GetFlowerAchieveStateList(ItemList.FLORISTROSEPINK));
+		Assert.True(FlowerBedController.I.IsNewFlowerOnDictionary(ItemList.FLORISTROSEPINK));
+
+		// The server back, the page opened again: the server stamps the goal, the save holds it seen, nothing is new.
+		m_Server.Start();
+		ReopenPage(rose);
+		IslandSwitchScene.StepUntil(() => AnswerShows("AchieveAccept"));
+		UserState user = m_Server.store.Get(PlayerController.GetUserId());
+		Assert.Equal(new[] { 3, 0 }, user.flowerGoals[GameController.GetItemParam(ItemList.FLORISTROSEPINK).ObjectId.ToString()]);
+		GameController.SaveAll();
+		SaveDataModel_2.CommonSaveData saved = Drarivan.JSONSerializer.Deserialize<SaveDataModel_2.CommonSaveData>(PlayerPrefs.GetString("savedata_common"));
+		Assert.Equal(new[] { 2, 0 }, saved.flowerDictionary["FLORISTROSEPINK"].isAchieveClearedList);
+		Assert.False(FlowerBedController.I.IsNewFlowerOnDictionary(ItemList.FLORISTROSEPINK));
+		Assert.False(book.Find("NewMark").gameObject.activeSelf);
+
+		// Reopened, the page sends nothing: no answer's dialog comes.
+		ReopenPage(rose);
+		for (Stopwatch watch = Stopwatch.StartNew(); watch.ElapsedMilliseconds < 1000; Thread.Sleep(10))
+		{
+			EngineHost.Step();
+		}
+		Assert.False(UIController.IsDialogOpened("DialogFishingAchieveAccept"));
+		Assert.True(Singleton<DialogManager>.I.IsForefront(UIController.GetDialog<FlowerDictionaryDetailDialog>("DialogFlowerDictionaryDetail")));
+	}
+
+	/// <summary>The flower's page, with the dialog of its goals' answer, closed, and its row in the list tapped.</summary>
+	private static void ReopenPage(Transform row)
+	{
+		UIController.CloseDialogNonAnimation("DialogFishingAchieveAccept");
+		UIController.CloseDialogNonAnimation("DialogFlowerDictionaryDetail");
+		EngineHost.Step(5);
+		IslandSwitchScene.TapUI(row);
+	}
+
+	/// <summary>The dialog of a page's goals' answer (the fish book's) shows the answer given (its image group).</summary>
+	private static bool AnswerShows(string answer)
+	{
+		return UIController.IsDialogOpened("DialogFishingAchieveAccept") && UIController._GetDialog("DialogFishingAchieveAccept").transform.Find(answer).gameObject.activeSelf;
 	}
 
 	/// <summary>
