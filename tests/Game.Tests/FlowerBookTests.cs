@@ -38,16 +38,7 @@ public class FlowerBookTests : IDisposable
 	[Fact]
 	public void PlacedBook_ListsThePickedFlowerWithItsCountAndNewMark_WhoseTapOpensItsPage()
 	{
-		IslandSwitchScene.ForgetServerClock();
-		IslandSwitchScene.NewDevice();
-		SaveDataModel_2 save = IslandSwitchScene.PastTutorials();
-		save.m_commonData.user.level = 25;
-		save.m_firstIslandData.objects.Add(new SaveDataModel_2.ObjectData { x = 12, y = 8, item = (int)ItemList.FLORISTFLOWERBOOK });
-		save.m_firstIslandData.objects.Add(new SaveDataModel_2.ObjectData { x = 16, y = 8, item = (int)ItemList.FLOWERBED,
-			plantTime = 1, growItem = (int)ItemList.FLORISTSEEDSPRINGBEST, flower = (int)ItemList.FLORISTROSEPINK });
-		IslandSwitchScene.StartIsland(save);
-		EngineHost.Step(60);
-		Transform book = GameController.sInstance.FlowerDictionaryBox.transform.GetChild(0);
+		Transform book = StartIsland(NewSave());
 		Assert.Equal("FLORISTFLOWERBOOK", book.name);
 
 		// The rose is picked by a tap: its first-flower dialog (DialogNewFlower) is closed, and the book shows its new
@@ -86,18 +77,10 @@ public class FlowerBookTests : IDisposable
 	[Fact]
 	public void AGoalReachedByAPick_ItsPageSendsItOnce_TheServerKeepsIt_AndTheSaveHoldsItSeen()
 	{
-		IslandSwitchScene.ForgetServerClock();
-		IslandSwitchScene.NewDevice();
-		SaveDataModel_2 save = IslandSwitchScene.PastTutorials();
-		save.m_commonData.user.level = 25;
+		SaveDataModel_2 save = NewSave();
 		save.m_commonData.flowerRecord[((int)ItemList.FLORISTROSEPINK).ToString()] = new FlowerBedModel.FlowerRecordNew { c = 2 };
 		save.m_commonData.flowerDictionary["FLORISTROSEPINK"] = new FlowerDictionaryModel.Info { count = 2, opened = true };
-		save.m_firstIslandData.objects.Add(new SaveDataModel_2.ObjectData { x = 12, y = 8, item = (int)ItemList.FLORISTFLOWERBOOK });
-		save.m_firstIslandData.objects.Add(new SaveDataModel_2.ObjectData { x = 16, y = 8, item = (int)ItemList.FLOWERBED,
-			plantTime = 1, growItem = (int)ItemList.FLORISTSEEDSPRINGBEST, flower = (int)ItemList.FLORISTROSEPINK });
-		IslandSwitchScene.StartIsland(save);
-		EngineHost.Step(60);
-		Transform book = GameController.sInstance.FlowerDictionaryBox.transform.GetChild(0);
+		Transform book = StartIsland(save);
 		// The third rose picked by a tap: its first goal is reached, not yet seen, and the book is new again.
 		IslandSwitchScene.TapOn(GameController.sInstance.m_FlowerBedBox.transform.GetChild(0));
 		EngineHost.Step(30);
@@ -135,6 +118,27 @@ public class FlowerBookTests : IDisposable
 		}
 		Assert.False(UIController.IsDialogOpened("DialogFishingAchieveAccept"));
 		Assert.True(Singleton<DialogManager>.I.IsForefront(UIController.GetDialog<FlowerDictionaryDetailDialog>("DialogFlowerDictionaryDetail")));
+	}
+
+	/// <summary>A new device's save of a level-25 player past the tutorials.</summary>
+	private static SaveDataModel_2 NewSave()
+	{
+		IslandSwitchScene.ForgetServerClock();
+		IslandSwitchScene.NewDevice();
+		SaveDataModel_2 save = IslandSwitchScene.PastTutorials();
+		save.m_commonData.user.level = 25;
+		return save;
+	}
+
+	/// <summary>The island of the save, with the placed book and a bed whose pink rose is ready to pick; answers the book.</summary>
+	private static Transform StartIsland(SaveDataModel_2 save)
+	{
+		save.m_firstIslandData.objects.Add(new SaveDataModel_2.ObjectData { x = 12, y = 8, item = (int)ItemList.FLORISTFLOWERBOOK });
+		save.m_firstIslandData.objects.Add(new SaveDataModel_2.ObjectData { x = 16, y = 8, item = (int)ItemList.FLOWERBED,
+			plantTime = 1, growItem = (int)ItemList.FLORISTSEEDSPRINGBEST, flower = (int)ItemList.FLORISTROSEPINK });
+		IslandSwitchScene.StartIsland(save);
+		EngineHost.Step(60);
+		return GameController.sInstance.FlowerDictionaryBox.transform.GetChild(0);
 	}
 
 	/// <summary>The flower's page, with the dialog of its goals' answer, closed, and its row in the list tapped.</summary>
