@@ -204,8 +204,8 @@ public class AutamnMushroomPlayground
         for( int i=0;i<m_MaxEnteringCount;i++ ) {
             Vector3 entryPoint = RevisionTurn(m_EntryPoint[i]);
             int mask = ( 1 << i );
-            // The occupancy bit is checked here. `used` is never set inside this method, so slot
-            // exclusion depends on bits set elsewhere.
+            // The occupancy bit is checked here. It is set below when the slot is handed out and
+            // cleared by Finish.
             if( ( mask & used ) != 0 ) {
                 continue;
             }
@@ -240,6 +240,7 @@ public class AutamnMushroomPlayground
 
             // Counted on entry. It is decremented by Finish.
             m_EnteringCount++;
+            used |= mask;
 
             return CreateParam( changeState, param );
         }
