@@ -318,8 +318,7 @@ public class Balanco : DecopartsManager
         deceleate = true;
         if (onStop != null)
         {
-            // Callbacks are added, not replaced, and are never removed, even after they have run
-            // once.
+            // Callbacks are added, not replaced, and are removed once they have run.
             this.onStop += onStop;
         }
     }
@@ -391,9 +390,11 @@ public class Balanco : DecopartsManager
 
                 if (this.onStop != null)
                 {
-                    // The callback list is not cleared, so callbacks added earlier run again on
-                    // later stops.
-                    this.onStop();
+                    // The callback list is cleared before it runs, so each callback fires on one
+                    // stop only.
+                    var callback = this.onStop;
+                    this.onStop = null;
+                    callback();
                 }
             }
         }
