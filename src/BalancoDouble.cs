@@ -282,14 +282,13 @@ public class BalancoDouble : DecopartsManager
         /// <returns>遊んでいるパートナーの状態</returns>
         public CharaState GetPartnerState(RoutineParam param)
         {
-            // This reads the caller's own seat, not the other one, so it returns the state the
-            // caller itself registered.
-            if (m_AssignedCharacter[param.characterIndex].partner == null)
+            // 1 - index reads the other seat, so it returns the state the partner registered.
+            if (m_AssignedCharacter[1 - param.characterIndex].partner == null)
             {
                 return CharaState.NONE;
             }
 
-            return m_AssignedCharacter[param.characterIndex].state;
+            return m_AssignedCharacter[1 - param.characterIndex].state;
         }
 
         /// <summary>
@@ -433,7 +432,7 @@ public class BalancoDouble : DecopartsManager
             deceleate = true;
             if (onStop != null)
             {
-                // Callbacks are added and never removed, so they run again on every later stop.
+                // Callbacks are added here and cleared once the swing stops.
                 this.onStop += onStop;
             }
         }
@@ -498,9 +497,11 @@ public class BalancoDouble : DecopartsManager
                     angularSpeed = 0;
                     deceleate = false;
 
-                    if (this.onStop != null)
+                    var stopHandler = this.onStop;
+                    this.onStop = null;
+                    if (stopHandler != null)
                     {
-                        this.onStop();
+                        stopHandler();
                     }
                 }
             }
