@@ -28,7 +28,7 @@ public class BallTossGameManager : Singleton<BallTossGameManager>
 
 	protected override void Initialize()
 	{
-		this.m_State              = BallTossGameManagerState.ACCEPTING;
+		this.m_State              = BallTossGameManagerState.ACCEPTING_NEVER;
 		this.m_AcceptCountDown    = 0;
 		this.m_StartCountDown     = 0;
 		this.m_ResultingCountDown = 0;
