@@ -190,9 +190,10 @@ public class BalloonHouse : DecopartsManager {
 	}
 	private IEnumerator _StopSwingAnimation()
 	{
+		float startCycle = Mathf.Floor (m_BalloonSwingAnimationState.normalizedTime);
 		while (true) {
-			// Exact zero only occurs when the clip wraps or is rewound, which is the neutral pose.
-			if (m_BalloonSwingAnimationState.time == 0) {
+			// A new cycle starting, or the clip being rewound to zero, means the neutral pose.
+			if (Mathf.Floor (m_BalloonSwingAnimationState.normalizedTime) > startCycle || m_BalloonSwingAnimationState.time == 0) {
 				m_SwingAnimation.Stop (ANIM_BALLOON_SWING);
 				break;
 			}
