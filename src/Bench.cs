@@ -235,8 +235,8 @@ public class Bench : DecopartsManager
                 param.action2StartTiming = diveAnimeSwitchTimings[i];
                 param.diveJumpHeight = diveJumpHeight[i];
                 param.entryPoint = entryPoint;
-                // Both kinds of dive take their landing offset from diveLandingOffset.
-                param.diveLandingOffset = diveLandingOffset[i];
+                // Each kind of dive takes its landing offset from its own offset array.
+                param.diveLandingOffset = param.actionType == ActionType.DiveWithSleep ? diveWithSleepLandingOffset[i] : diveLandingOffset[i];
             }
             param.useFlag = useFlag;
             param.minSitTime = minSitTime;
