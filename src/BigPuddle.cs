@@ -184,9 +184,13 @@ public class BigPuddle : DecopartsManager
     {
         if (m_RippleAnimations != null)
         {
-            // Unlike the single-index calls, every element here must be non-null.
+            // As in the single-index calls, empty elements are skipped.
             foreach (exSpriteAnimation animation in m_RippleAnimations)
             {
+                if (animation == null)
+                {
+                    continue;
+                }
                 animation.Stop();
                 animation.gameObject.SetActive(false);
             }
