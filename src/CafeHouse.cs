@@ -299,13 +299,14 @@ public class CafeHouse : DecopartsManager
 			userData.asignNo = (int)actionNo;
 			return script.cmdList;
 		} else {
-			// An explicit next slot is used as given, without checking or setting its bit in
-			// m_asignBit.
+			// An explicit next slot is used as given, without checking its bit; its bit is set
+			// after the old slot is cleared.
 			actionNo = (ActionNo)next;
 			CharaScript script = this.GetCharaParam(actionNo);
 			UserData userData = (UserData)_userData;
 			// 自身の予約をクリア
 			m_asignBit &= ~(1 << (userData.asignNo & 31));
+			m_asignBit |= 1 << ((int)actionNo & 31);
 			userData.asignNo = (int)actionNo;
 			return script.cmdList;
 		}
