@@ -529,14 +529,14 @@ public partial class CharacterAnimeManager : MonoBehaviour
         _RegisterToolAnime(CharaAnime.Tumble, "HeadBack", "tumbleBackHeadFront_00", ToolAnimeType.Back);
         _RegisterToolAnime(CharaAnime.Tumble, "Tail", "tumbleBackTail_00", ToolAnimeType.Back);
         _RegisterToolAnime(CharaAnime.Tumble, "HandMask", "tumbleBack_HandBackMask_00", ToolAnimeType.Back);
-        _RegisterToolAnime(CharaAnime.Tumble2, "LegMask", "tumbleBackHeadMask_00", ToolAnimeType.Back);
+        _RegisterToolAnime(CharaAnime.Tumble, "LegMask", "tumbleBackHeadMask_00", ToolAnimeType.Back);
         _RegisterToolAnime(CharaAnime.Tumble1, "HandBackLeft", "tumbleBackHandLeft_01", ToolAnimeType.Back);
         _RegisterToolAnime(CharaAnime.Tumble1, "HandFrontRight", "tumbleBackHandRight_01", ToolAnimeType.Back);
         _RegisterToolAnime(CharaAnime.Tumble1, "LegFrontRight", "tumbleBackLegRight_01", ToolAnimeType.Back);
         _RegisterToolAnime(CharaAnime.Tumble1, "HeadBack", "tumbleBackHeadFront_01", ToolAnimeType.Back);
         _RegisterToolAnime(CharaAnime.Tumble1, "Tail", "tumbleBackTail_01", ToolAnimeType.Back);
         _RegisterToolAnime(CharaAnime.Tumble1, "HandMask", "tumbleBack_HandBackMask_01", ToolAnimeType.Back);
-        _RegisterToolAnime(CharaAnime.Tumble2, "LegMask", "tumbleBackHeadMask_01", ToolAnimeType.Back);
+        _RegisterToolAnime(CharaAnime.Tumble1, "LegMask", "tumbleBackHeadMask_01", ToolAnimeType.Back);
         _RegisterToolAnime(CharaAnime.Tumble2, "HandBackLeft", "tumbleBackHandLeft_02", ToolAnimeType.Back);
         _RegisterToolAnime(CharaAnime.Tumble2, "HandFrontRight", "tumbleBackHandRight_02", ToolAnimeType.Back);
         _RegisterToolAnime(CharaAnime.Tumble2, "LegFrontRight", "tumbleBackLegRight_02", ToolAnimeType.Back);
