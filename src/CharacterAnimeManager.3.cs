@@ -322,6 +322,7 @@ void _UpdateAnimeControll()
 
 	// The repeat count includes the current play, so repeat 1 stops at the first finish and repeat
 	// 3 plays the clip three times.
+	if (nowAnime == CharaAnime.None) return;
 	animeRepeat--;
 	if (animeRepeat > 0)
 	{
