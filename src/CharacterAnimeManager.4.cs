@@ -285,6 +285,7 @@ public partial class CharacterAnimeManager : MonoBehaviour {
 			if(nail == null)
 			{
 				nailObject = AcquireChildObject("nail");
+				if(nailObject == null) { return; }
 				nail = nailObject.GetComponent<exSprite>();
 			}else
 			{
@@ -320,6 +321,7 @@ public partial class CharacterAnimeManager : MonoBehaviour {
 			if(particle == null)
 			{
 				var particleObject = AcquireChildObject("jidanda");
+				if(particleObject == null) { return; }
 				jidandaParticle = particle = particleObject.GetComponent<ParticleEmitter>();
 				_SetTransformPositionLR(particle.transform);
 				particle.gameObject.SetActive(true);
@@ -614,7 +616,11 @@ public partial class CharacterAnimeManager : MonoBehaviour {
 		// match here.
 		var toolAnims = toolAnimeItem.Where(def => def.ToolName == targetObjectName && def.Type == toolAnimeKey.Value).ToArray();
 		// More than one match for the same tool and facing is treated as a setup error and throws;
-		// zero matches is not checked before toolAnims[0] is read below.
+		// zero matches returns false.
+		if(toolAnims.Length == 0)
+		{
+			return false;
+		}
 		if(toolAnims.Length > 1)
 		{
 			Debug.LogError("あるアニメのツールに複数のアニメが設定されています。エンジニアを呼んで下さい。");
@@ -720,6 +726,7 @@ public partial class CharacterAnimeManager : MonoBehaviour {
 			if(mabuta == null)
 			{
 				mabutaObject = AcquireChildObject("mabuta");
+				if(mabutaObject == null) { return; }
 				mabuta = mabutaObject.GetComponent<exSprite>();
 			}else
 			{
@@ -754,7 +761,7 @@ public partial class CharacterAnimeManager : MonoBehaviour {
 	public GameObject AcquireChildObject(string name, bool actived = true)
 	{
 		// Returns null for names disabled through SetActiveChildObject or when creation is turned
-		// off; callers above use the result without checking.
+		// off.
 		if(noCreatedChildObject || m_DisableChildObject.Contains(name))
 		{
 			return null;
