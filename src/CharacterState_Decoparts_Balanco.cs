@@ -31,7 +31,7 @@ public class CharacterState_Decoparts_Balanco : CharacterState_DecopartsBase {
 	bool taped;
 
 	public CharacterState_Decoparts_Balanco( Character chara, CharacterAnimeManager anime, object param, bool resume)
-	  : base( chara, anime, CharacterState.Decoparts_Flower) {
+	  : base( chara, anime, CharacterState.Decoparts_Balanco) {
 	}
 
 	override public void OnFinished() {
