@@ -119,7 +119,7 @@ public class CharacterState_Decoparts_BalancoDouble : CharacterState_DecopartsBa
 		}
 
 		// Both riders must be seated before either starts, so the swing motions begin together.
-		while ( !m_Param.isSleepingMode && ( _GetPartner() == null || !_GetPartner().m_IsSitting)) {
+		while ( !m_Param.isSleepingMode && _GetPartner() != null && !_GetPartner().m_IsSitting && !RequestingAbort()) {
 			yield return null;
 		}
 
