@@ -200,6 +200,10 @@ public class CharacterState_Decoparts_BallPool : CharacterState_DecopartsBase
 			SetLookDirectionLR(fromPosition);
 			animeManager.Play(CharaAnime.Tumble2);
 			yield return null;
+			while (animeManager.IsPlaying())
+			{
+				yield return null;
+			}
 			character.SetFront();
 
 		}
