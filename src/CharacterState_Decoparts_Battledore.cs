@@ -201,6 +201,7 @@ public class CharacterState_Decoparts_Battledore : CharacterState_DecopartsBase
 	{
 		float t		= 0.0f;
 		float time	= m_Deco.playingTime;
+		float startTime	= Time.time;
 
 		// The first pet serves at once; the other waits for the first hit to set playAnime.
 		if (!m_Param.isFirst)
@@ -218,7 +219,7 @@ public class CharacterState_Decoparts_Battledore : CharacterState_DecopartsBase
 		{
 			// Rally length is playingTime in scaled time; with timeScale 2 and playingTime 10, the
 			// rally ends after about 5 seconds.
-			t += Time.deltaTime * m_Deco.timeScale;
+			t = (Time.time - startTime) * m_Deco.timeScale;
 			// Rolled before the swing and read by the callback at frame 0 of the swing animation.
 			success = UnityEngine.Random.value < m_Deco.succeedThrowRate;
 
