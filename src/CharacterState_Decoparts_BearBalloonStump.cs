@@ -45,7 +45,7 @@ public class CharacterState_Decoparts_BearBalloonStump : CharacterState_Decopart
 		playing = false;
 		RestoreShadow();
 		animeManager.SetActiveShadow(true);
-		if (decoparts != null)
+		if (decoparts != null && m_param != null)
 			((BearBalloonStump)decoparts).Finish(m_param.type);
 		yield return null;
 	}
@@ -57,7 +57,7 @@ public class CharacterState_Decoparts_BearBalloonStump : CharacterState_Decopart
 		RestoreShadow();
 		animeManager.SetActiveShadow(true);
 
-		if (decoparts != null)
+		if (decoparts != null && m_param != null)
 			((BearBalloonStump)decoparts).Finish(m_param.type);
 	}
 
