@@ -63,7 +63,7 @@ public class CharacterState_Decoparts_BubbleSeaShell : CharacterState_DecopartsB
 		playing = false;
 		RestoreShadow();
 		animeManager.SetActiveShadow(true);
-		if (decoparts != null)
+		if (decoparts != null && m_param != null)
 		{
 			((BubbleSeaShell)decoparts).Finish(m_param.type);
 		}
@@ -75,7 +75,7 @@ public class CharacterState_Decoparts_BubbleSeaShell : CharacterState_DecopartsB
 		base.OnFinished();
 		RestoreShadow();
 		animeManager.SetActiveShadow(true);
-		if (decoparts != null)
+		if (decoparts != null && m_param != null)
 		{
 			((BubbleSeaShell)decoparts).Finish(m_param.type);
 		}
