@@ -297,8 +297,8 @@ public class CharacterState_Decoparts_CircusStage
 
 			act1_act = true;
 			// Copies the partner's random box result so both characters react the same in _Finish.
-			// The partner is not null-checked here.
-			success = _GetPartner().success;
+			// If the partner has left, the current value is kept.
+			if( _GetPartner() != null ) { success = _GetPartner().success; }
 
 			// 終わるのを待つ
 			WaitForSecondWithRequestingAbort( 2f );
