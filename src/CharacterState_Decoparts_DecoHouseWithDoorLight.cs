@@ -50,7 +50,10 @@ public class CharacterState_Decoparts_DecoHouseWithDoorLight : CharacterState_De
 			} else if (decoparts is Halloween15ClockTower) {
 				((Halloween15ClockTower)decoparts).DecoPartsMove ();
 			} else {
-				((DecoHouseWithDoorLight)decoparts).ResetDoor ();
+				DecoHouseWithDoorLight house = decoparts as DecoHouseWithDoorLight;
+				if (house != null) {
+					house.ResetDoor ();
+				}
 			}
 		}
 
