@@ -41,7 +41,9 @@ public class CharacterState_Decoparts_DeptSpring : CharacterState_DecopartsBase
 		if (this.decoparts != null) {
 			((DeptSpring)this.decoparts).StopSpriteAnimation ();
 			((DeptSpring)this.decoparts).RequestStopBGM ();
-			((DeptSpring)this.decoparts).Finish (this.routineParam.useMask);
+			if (this.routineParam != null) {
+				((DeptSpring)this.decoparts).Finish (this.routineParam.useMask);
+			}
 		}
 		return base.OnDecopartsMoving ();
 	}
