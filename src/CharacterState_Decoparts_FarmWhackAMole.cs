@@ -67,7 +67,7 @@ public class CharacterState_Decoparts_FarmWhackAMole : CharacterState_DecopartsB
 			int idx = 0;
 			// With one target idx stays 0; the nearest-mole scan is skipped whenever a waiting big
 			// mole takes priority anyway.
-			if( targets.Count >= 2 )
+			if( targets != null && targets.Count >= 2 )
 			{
 				if( bigMoles == null || bigMoles.Count <= 0 || !bigMoles[0].IsWait() )
 				{
@@ -97,9 +97,9 @@ public class CharacterState_Decoparts_FarmWhackAMole : CharacterState_DecopartsB
 			List<int> targetNodes = targetMole.GetNearNodeIndex();
 			if( targetNodes == null || targetNodes.Count <= 0 )
 			{
-				// Skips this mole without yielding; if it keeps returning no nodes the loop spins
-				// inside one frame.
+				// Skips this mole and waits a frame before choosing again.
 				Debug.LogError( string.Empty );
+				yield return null;
 				continue;
 			}
 			var ret = SearchPathUtil.SearchPath_AStar( param.pathNodes, startIdx, targetNodes[ 0 ] );
