@@ -29,7 +29,7 @@ public class CharacterState_Decoparts_FilmPopcornWagon : CharacterState_Decopart
         if( m_Decoparts != null && m_Param != null )
         {
             // 設置フラグを解放して終わりきる
-            m_Decoparts.Finish( m_Param.index );
+            m_Decoparts.Finish( m_Param.useMask );
         }
 
         RestoreShadow();
