@@ -165,13 +165,13 @@ public class CharacterState_Decoparts_FunassyiFountain : CharacterState_Decopart
             yield return null;
 
             float t = 0.0f;
+            float startTime = Time.time;
             float time = UnityEngine.Random.Range( routineParam.minPlayTime, routineParam.maxPlayTime );
 
             // Play time is picked at random; each loop runs a whole pose or fishing pass, so the
             // actual time can run past it.
-            while( t < time && !RequestingAbort() )
+            while( ( t = Time.time - startTime ) < time && !RequestingAbort() )
             {
-                t += Time.deltaTime;
 
                 // ポーズ
                 bool isPose = UnityEngine.Random.value < routineParam.poseProbability;
