@@ -51,16 +51,6 @@ public class CharacterState_Decoparts_GachaMukBalloon : CharacterState_Decoparts
             // up.
             if (actionTimer < 0f)
             {
-                if (decoparts.GetGotoDecopartsChara() == 0)
-                {
-                    // 猫出す
-                    character.GotoFreeCatToDecoparts(objManager, false, 1);
-                }
-                else
-                {
-                    limit += actionTimer * 0.5f;
-                }
-
                 if (actionTimer < 0f)
                 {
                     if (decoparts.GetGotoDecopartsChara() == 0)
