@@ -30,9 +30,9 @@ public class CharacterState_Decoparts_Halloween16DollHouse : CharacterState_Deco
 	{
 		base.OnFinished();
 		RestoreShadow();
-		ResetAnimation();
 		if ((UnityEngine.Object)m_Decoparts != (UnityEngine.Object)null && m_Param != null)
 		{
+			ResetAnimation();
 			m_Decoparts.Finish(m_Param.useMask);
 		}
 	}
