@@ -188,7 +188,7 @@ public class CharacterState_Decoparts_IceStage : CharacterState_DecopartsBase
         {
             0f,
             0f,
-            6f
+            -6f
         };
         float eps = 0.001f;
         float[][] limit = new float[][]
