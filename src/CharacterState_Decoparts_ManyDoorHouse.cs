@@ -366,7 +366,7 @@ public class CharacterState_Decoparts_ManyDoorHouse : CharacterState_DecopartsBa
                     // reaches 1.
                     SetPosition(bezier.GetPointAtTime(1f));
 
-                    animeManager.PlayLoop(CharaAnime.Jump3);
+                    animeManager.Play(CharaAnime.Jump3);
 
                     while (animeManager.IsPlaying())
                     {
