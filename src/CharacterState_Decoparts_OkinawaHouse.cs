@@ -160,10 +160,11 @@ public class CharacterState_Decoparts_OkinawaHouse : CharacterState_DecopartsBas
 
             var t_nowTime = 0.0f;
             float t_limit = m_Param.minPlayTime;
-            // Each pass adds only one frame's deltaTime to t_nowTime.
+            var t_startTime = Time.time;
+            // t_nowTime is the time elapsed since the cat started walking inside.
             while (t_limit > t_nowTime)
             {
-                t_nowTime += Time.deltaTime;
+                t_nowTime = Time.time - t_startTime;
                 // ハウスに入って中を歩き回るメソッド
                 RunAsyncAndBlockedResume(_ActionInHouse(fromPosition, toPosition));
                 yield return null;
