@@ -142,12 +142,12 @@ public class CharacterState_Decoparts_PastaShopDecoparts : CharacterState_Decopa
         // out.
         float waitTime = UnityEngine.Random.Range( m_Facility.m_MinSitTime, m_Facility.m_MaxSitTime );
         float waitDeltaTime = 0;
+        float waitStartTime = Time.time;
 
         while (!this.RequestingAbort() && ( m_Facility.GetFacilityManager().IsCreating ) && ( waitDeltaTime < waitTime ) )
         {
-            // Only the frame delta is added, although each pass also waits about a second, so the
-            // count runs far slower than real seconds.
-            waitDeltaTime += Time.deltaTime;
+            // The time elapsed since sitting down is counted, including each pass's wait of about a second.
+            waitDeltaTime = Time.time - waitStartTime;
 
             animeManager.PlayLoop( CharaAnime.Sit2 );
             WaitForSecondWithRequestingAbort(1f);
