@@ -42,6 +42,7 @@ public class CharacterState_Decoparts_Piano : CharacterState_DecopartsBase
 		Vector3 basePosition = this.decoparts.transform.localPosition;
 		Vector3 fromPosition = basePosition + param.entryPoint;
 		Vector3 toPosition = basePosition + param.playPoint;
+		this.defaultPosition = fromPosition;
 		this.playing = true;
 		// The walk ends part way between entry and seat, at fraction sitStartTimings; the sit-down
 		// animation covers the rest.
