@@ -609,6 +609,9 @@ public class CharacterState_Decoparts_PictureBook : CharacterState_DecopartsBase
 
 		animeManager.Play( CharaAnime.Sitdown);
 
+		if( routeParam == null)
+			yield break;
+
 		t = 0.0f;
 		time = 0.2f;
 		while( t < time)
@@ -648,7 +651,7 @@ public class CharacterState_Decoparts_PictureBook : CharacterState_DecopartsBase
 			yield return null;
 		}
 
-		if( routineParam.season == PictureBook.SEASON.SPRING)
+		if( routineParam.season == PictureBook.SEASON.SPRING && routeParam != null)
 		{
 			int count = 4;
 			bool sleep = false;
@@ -827,7 +830,7 @@ public class CharacterState_Decoparts_PictureBook : CharacterState_DecopartsBase
 				sleep = true;
 			}
 
-			if( sleep)
+			if( sleep && routeParam != null)
 			{
 				//アニメーション：寝﻿る
 				animeManager.Play( CharaAnime.SleepBegin);
@@ -1066,6 +1069,9 @@ public class CharacterState_Decoparts_PictureBook : CharacterState_DecopartsBase
 		//アニメーション：座る
 		animeManager.Play( CharaAnime.Sitdown);
 
+		if( routeParam == null)
+			yield break;
+
 		t = 0.0f;
 		time = 0.2f;
 		while( t < time)
@@ -1175,6 +1181,9 @@ public class CharacterState_Decoparts_PictureBook : CharacterState_DecopartsBase
 
 		//アニメーション：座る
 		animeManager.Play( CharaAnime.Sitdown);
+
+		if( routeParam == null)
+			yield break;
 
 		t = 0.0f;
 		time = 0.2f;
@@ -1416,6 +1425,16 @@ public class CharacterState_Decoparts_PictureBook : CharacterState_DecopartsBase
 		{
 			PlayJumpMotionAsync( TransformPoint( routeParam.path[0]));
 			yield return null;
+		}
+
+		if( routeParam == null)
+		{
+			if(  drarivanStatue != null)
+				drarivanStatue.DecLockRefCount();
+
+			while( changeAction == PictureBook.ActionType.NUM)
+				yield return null;
+			yield break;
 		}
 
 		//アニメーション：後ずさり
