@@ -15,9 +15,11 @@ public class CharacterState_Decoparts_PoolBigBucket : CharacterState_DecopartsBa
         base.OnFinished();
         RestoreShadow();
 
-		// m_Decoparts is dereferenced here before the null check below, so it must have been set
-		// by DecopartsRoutine.
-		m_Decoparts.UnregisterTarget(this);
+		// m_Decoparts is set by DecopartsRoutine and may still be null here
+		// if the state finishes early.
+		if( m_Decoparts != null ) {
+			m_Decoparts.UnregisterTarget(this);
+		}
 
         if( this.m_Decoparts != null && this.m_Param != null ) {
             (this.m_Decoparts as PoolBigBucket).Finish(this.m_Param.useMask);
