@@ -130,8 +130,8 @@ public class CharacterState_Decoparts_PrizeExchangePlace : CharacterState_Decopa
 			animeManager.PlayLoop(CharaAnime.Wait);
 			WaitForSecondWithRequestingAbort(2f);
 			yield return null;
-			// A roll above winningRate counts as a win, so a higher rate gives fewer wins.
-			if (UnityEngine.Random.value > m_Decoparts.winningRate)
+			// A roll below winningRate counts as a win, so a higher rate gives more wins.
+			if (UnityEngine.Random.value < m_Decoparts.winningRate)
 			{
 				win = true;
 			}
