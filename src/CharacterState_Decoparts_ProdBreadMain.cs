@@ -44,14 +44,6 @@ public class CharacterState_Decoparts_ProdBreadMain : CharacterState_DecopartsBa
 			limit -= dt;
 			if (actionTimer < 0f)
 			{
-				if (decoparts.GetGotoDecopartsChara() == 0)
-				{
-					character.GotoFreeCatToDecoparts(objManager, far: false, 1);
-				}
-				else
-				{
-					limit += actionTimer * 0.5f;
-				}
 				// Always true here, since the outer check already passed.
 				if (actionTimer < 0f)
 				{
