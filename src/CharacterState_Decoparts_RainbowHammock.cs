@@ -60,7 +60,7 @@ public class CharacterState_Decoparts_RainbowHammock : CharacterState_DecopartsB
     RestoreShadow();
     animeManager.SetActiveShadow( true );
     
-    if( decoparts != null )
+    if( decoparts != null && m_param != null )
     {
       ((RainbowHammock)decoparts).Finish( m_param.type );
     }
