@@ -149,7 +149,7 @@ public class CharacterState_Decoparts_SakuraTreeHouse : CharacterState_Decoparts
 	IEnumerator ChangeRoutine (SakuraTreeHouse.RoutineParam param, bool resumed)
 	{
 		// Takes a ref lock on the house; each action routine releases it with DecRefLock once the
-		// pet has reached its spot. If no route is returned, the early exit keeps the lock.
+		// pet has reached its spot. If no route is returned, the early exit releases the lock.
 		drarivanStatue.IncRefLock ();
 
 		routeParam = drarivanStatue.GetRouteParam (routineParam.index);
@@ -157,6 +157,7 @@ public class CharacterState_Decoparts_SakuraTreeHouse : CharacterState_Decoparts
 		if (routeParam == null) {
 			// Without a route actionType is left as it was, so the dispatch loop runs CHANGE again
 			// on the next pass.
+			drarivanStatue.DecRefLock ();
 			yield break;
 		}
 
