@@ -90,9 +90,9 @@ public class CharacterState_Decoparts_Script : CharacterState_DecopartsBase
 			CharaScriptData.Data endCommand = m_localCommand[m_rno + cnt - 1];
 			bool isWaitCommand = false;
 			float waitTimer = 0.0f;
-			// A NEXT or END block, or a final block without a blocking command, has no command of
-			// its own to run, so its last entry is left out of executeCount.
-			if( endCommand.actionType == CharaScript.Type.NEXT || endCommand.actionType == CharaScript.Type.END || (m_rno + cnt) >= m_localCommand.Count )
+			// A NEXT or END block has no command of its own to run, so its last entry is left out
+			// of executeCount.
+			if( endCommand.actionType == CharaScript.Type.NEXT || endCommand.actionType == CharaScript.Type.END )
 			{
 				isWaitCommand = true;
 			}
