@@ -183,7 +183,9 @@ public class CharacterState_Decoparts_SecondannivStagePerfomer : CharacterState_
 	/// <returns></returns>
 	private IEnumerator _WaitPerfomanceStart ()
 	{
-		m_PerformerState = PerformerState.Wait;
+		if (m_PerformerState != PerformerState.StartPerformance) {
+			m_PerformerState = PerformerState.Wait;
+		}
 		SetLookDirection (m_Stage.GetVisitorCenter ());
 		animeManager.PlayLoop (CharaAnime.Wait, false);
 
