@@ -305,7 +305,7 @@ public class CharacterState_Decoparts_SnowBallFight : CharacterState_DecopartsBa
 			}
 			
 			// Plays the surprise reaction when the opponent's last throw hit.
-			if (_GetEnemy().success)
+			if (_GetEnemy() != null && _GetEnemy().success)
 			{
 				PlayAnimeAsync(CharaAnime.Surprise);
 				yield return null;
