@@ -73,6 +73,7 @@ public class CharacterState_Decoparts_SnowMan2 : CharacterState_DecopartsBase
 
         // Falls back to walking home if aborted; the snowman is finished afterwards either way.
         GotoRunningOrWalkNoNormalizeIfAbort( param.entryPoint );
+        yield return null;
         snowman.Finish();
     }
 }
