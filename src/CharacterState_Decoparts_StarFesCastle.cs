@@ -350,7 +350,7 @@ public class CharacterState_Decoparts_StarFesCastle : CharacterState_DecopartsBa
 			{
 				isFirst = false;
 			}
-			else if (GetSign(curMove.y) != GetSign(prevMove.y))
+			else if (GetSign(prevMove.y) != 0 && GetSign(curMove.y) != GetSign(prevMove.y))
 			{
 				if (_onReverseY != null) _onReverseY();
 			}
