@@ -42,9 +42,12 @@ public class CharacterState_Decoparts_SumoRing : CharacterState_DecopartsBase
 		//影を戻す
 		RestoreShadow();
 
-		// This runs even when DecopartsRoutine never ran, in which case m_Decoparts is still null;
-		// the Finish call below, by contrast, is guarded.
-		m_Decoparts.UnregisterWrestler(this);
+		// m_Decoparts is still null when DecopartsRoutine never ran, so this call, like the
+		// Finish call below, is guarded.
+		if (m_Decoparts != null)
+		{
+			m_Decoparts.UnregisterWrestler(this);
+		}
 
 		character.animeManager.SetJitandaParticle(false);
 
