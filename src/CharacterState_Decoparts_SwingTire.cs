@@ -183,8 +183,7 @@ public class CharacterState_Decoparts_SwingTire : CharacterState_DecopartsBase
 				}
 
 				//角度がゼロに向かってるならおしまい
-				if((Mathf.Abs(swingSpeed) < 1f && Mathf.Abs(angle) < 1f) ||
-				   (Mathf.Abs(swingSpeed) < 1f))
+				if(Mathf.Abs(swingSpeed) < 1f && Mathf.Abs(angle) < 1f)
 				{
 					break;
 				}
