@@ -60,10 +60,9 @@ public class CharacterState_Decoparts_Table2 : CharacterState_DecopartsBase {
   /// </summary>
   private IEnumerator _JumpTo(CharaAnime sit, CharaAnime anime) {
     float sitTime = Random.Range(table.minSitTime, table.maxSitTime);
-    // sitTime only loses one frame's delta per round, while every round also waits at least two
-    // frames plus 0.2 to 1.0 seconds, so the real duration is far longer than sitTime itself.
-    while (0.0f < sitTime) {
-      sitTime -= Time.deltaTime;
+    float sitEnd = Time.time + sitTime;
+    // Rounds go on until sitTime seconds have passed.
+    while (Time.time < sitEnd) {
 
       // The int overload of Random.Range excludes the upper bound, so this yields 1, 2 or 3.
       int random = Random.Range(1, 4);
