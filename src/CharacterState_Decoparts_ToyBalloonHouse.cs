@@ -201,10 +201,11 @@ public class CharacterState_Decoparts_ToyBalloonHouse : CharacterState_Decoparts
 			m_Decoparts.PlayDecoAnimation();
 			while (m_Decoparts.IsAnimating())
 			{
+				now += Time.deltaTime;
 				yield return null;
 			}
-			// Only the frame after each deco animation is counted, so the time spent inside the
-			// animation wait is not added to now.
+			// The time spent inside the animation wait is added to now, along with the frame
+			// after each deco animation.
 			now += Time.deltaTime;
 			yield return null;
 		}
