@@ -325,7 +325,7 @@ public class CharacterState_Decoparts_TropicalHouse : CharacterState_DecopartsBa
 
 	private Character.DIRECTION _GetDirection(Vector3 from, Vector3 to)
 	{
-		Character.DIRECTION direction = ((from.x >= to.x) ? Character.DIRECTION.BACK : Character.DIRECTION.FRONT) | ((from.y >= to.y + 0.3f) ? Character.DIRECTION.BACK : Character.DIRECTION.RIGHT);
+		Character.DIRECTION direction = ((from.x >= to.x) ? Character.DIRECTION.LEFT : Character.DIRECTION.RIGHT) | ((from.y >= to.y + 0.3f) ? Character.DIRECTION.FRONT : Character.DIRECTION.BACK);
 		return direction;
 	}
 
