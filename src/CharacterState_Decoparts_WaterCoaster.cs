@@ -27,6 +27,10 @@ public class CharacterState_Decoparts_WaterCoaster : CharacterState_DecopartsBas
             coaster.StopSplashAnimation();
             coaster.ResetBoat();
             coaster.ReleaseBoat(routineParam);
+            if (currentState == WaterCoaster.MoveState.GO_RIDING_POINT || currentState == WaterCoaster.MoveState.RIDING)
+            {
+                coaster.CanRide(routineParam.useMask);
+            }
         }
     }
 
