@@ -175,7 +175,7 @@ public class CharacterState_Decoparts_WaterMelonBust : CharacterState_DecopartsB
 				}
 				base.WaitForSecondWithRequestingAbort(0.32f);
 				yield return null;
-				t += Time.deltaTime;
+				t += 0.32f;
 			}
 			yield return null;
 			if (RequestingAbort())
