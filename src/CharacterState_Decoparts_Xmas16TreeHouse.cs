@@ -161,14 +161,15 @@ public class CharacterState_Decoparts_Xmas16TreeHouse : CharacterState_Decoparts
     IEnumerator ChangeRoutine(Xmas16TreeHouse.RoutineParam param, bool resumed)
     {
         // Every spot routine except FloorBootsRoutine calls DecRefLock once the character has
-        // settled. The early exit on a null route skips that call.
+        // settled. The early exit on a null route releases it straight away.
         drarivanStatue.IncRefLock();
 
         // A null route ends this step without setting actionType. The loop then runs CHANGE again,
-        // and IncRefLock is called again each time.
+        // and the lock is released before each retry.
         routeParam = drarivanStatue.GetRouteParam(routineParam.index);
         if (null == routeParam)
         {
+            drarivanStatue.DecRefLock();
             yield break;
         }
 
