@@ -427,11 +427,13 @@ public class CharacterState_Decoparts_Xmas2015DollHouse : CharacterState_Decopar
                     case 2:
                         PlayLoop(CharaAnime.Sit2);
                         yield return new WaitForSeconds(2.0f);
+                        time += 2.0f;
                         yield return null;
                         break;
                     default:
                         PlayAnimeAsync(CharaAnime.SitShake, 4);
                         yield return null;
+                        time += GetAnimeLength(CharaAnime.SitShake) * 4;
                         break;
                 }
 
