@@ -171,7 +171,7 @@ public class CharacterState_ExtendCat2 : CharacterStateBase
 
         // Reverses the outward path, skipping the work cell where the cat already stands.
         var path = new[] {
-            (PathPoint)param.walkPointList[1],
+            (PathPoint)(MapController.sInstance.GetPositionByCoord(param.walkPointList[1]) + new Vector3(0, -1, 0)),
             (PathPoint)(MapController.sInstance.GetPositionByCoord(param.walkPointList[0]) + new Vector3(0, -1, 0)),
         };
         Move(path);
