@@ -190,8 +190,8 @@ public class CloudHouse : DecopartsManager {
 		Vector3 delta = chara.transform.localPosition - transform.localPosition;
 		var entryPoint = RevisionTurn(m_EntryPoint);
 
-        // Each pass may claim one slot; the index also picks the stay point, so m_StayPoints needs
-        // m_MaxEnteringCount items.
+        // Each pass may claim one slot; the entering count picks the stay point, so m_StayPoints
+        // needs m_MaxEnteringCount items.
         for (int i = 0; i < m_MaxEnteringCount; ++i) {
 			
 			// Out of reach ends the search at once, since all passes test the same point.
@@ -213,7 +213,7 @@ public class CloudHouse : DecopartsManager {
             var param = new RoutineParam();
             param.entryPoint = entryPoint;
             param.thresholdPoint = RevisionTurn(m_ThresholdPoint);
-            param.stayPoint = RevisionTurn(m_StayPoints[i]);
+            param.stayPoint = RevisionTurn(m_StayPoints[Mathf.Max(m_EnteringCount - 1, 0)]);
             param.stayAnimTime = m_StayAnimTime;
             param.jumpSpeed = m_JumpSpeed;
             param.jumpHeight = m_JumpHeight;
@@ -310,7 +310,7 @@ public class CloudHouse : DecopartsManager {
 		ActionType type = ActionType.NONE;
 		var rate = UnityEngine.Random.Range(0, 100);
 		// An empty house always gives ENTER; NONE comes only when both kinds are full.
-		if (m_EnteringCount == 0 || rate < m_enterProbability)
+		if ((m_EnteringCount == 0 || rate < m_enterProbability) && m_EnteringCount < m_MaxEnteringCount)
 		{
 			type = ActionType.ENTER;
 		}
