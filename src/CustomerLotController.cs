@@ -63,6 +63,8 @@ public class CustomerLotController : MonoBehaviour
             // Example: two visitors with orderCount 3 and 5 give m_totalOrder 8 before any unlock
             // check runs.
             m_totalOrder += customer.Value.orderCount;
+            if (customer.Value.items == null)
+                customer.Value.items = new Dictionary<ItemList, int>();
             foreach (var item in customer.Value.items)
             {
                 if (m_totalItems.ContainsKey(item.Key))
