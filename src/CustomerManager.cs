@@ -816,7 +816,7 @@ public class CustomerManager : MonoBehaviour
 			var obj = (GameObject)GameObject.Instantiate(Resources.Load("UISpecialItem"));
 			obj.transform.parent = UIController.sInstance.GetShopOrderIsland2Dialog().transform;
 			obj.transform.localPosition = Vector3.zero;
-			obj.GetComponent<UISpecialItemManager>().SetItem(itemListRef, getNum, itemCount, cat.OrderId);
+			obj.GetComponent<UISpecialItemManager>().SetItem(getItem, getNum, itemCount, cat.OrderId);
 			UIController.sInstance.GetShopOrderIsland2Dialog().m_SpecialItems.Add(obj);
 			
 			ItemUtility.AddItem (itemListRef, getNum);
