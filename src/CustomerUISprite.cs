@@ -33,6 +33,9 @@ public class CustomerUISprite : MonoBehaviour
 
     private Texture m_accessoryTexture;
 
+    // Number of live previews sharing the atlas texture.
+    private static int s_previewCount;
+
 	/// <summary>
 	/// お客の見た目を設定する
 	/// </summary>
@@ -46,6 +49,7 @@ public class CustomerUISprite : MonoBehaviour
         // Awake sets the shared atlas texture before Start builds sprites from that atlas.
         m_accessoryTexture = Resources.Load("ShopCustomerEquipItemAtlas") as Texture;
         m_accessoryAtlas.material.mainTexture = m_accessoryTexture;
+        s_previewCount++;
     }
 
 	void Start ()
@@ -61,6 +65,11 @@ public class CustomerUISprite : MonoBehaviour
     private void OnDestroy()
     {
         //Resourcesのロード解放
+        s_previewCount--;
+        if (s_previewCount > 0)
+        {
+            return;
+        }
         m_accessoryAtlas.material.mainTexture = null;
         Resources.UnloadAsset(m_accessoryTexture);
     }
