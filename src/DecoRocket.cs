@@ -309,6 +309,12 @@ public class DecoRocket : DecopartsManager
 		if (IsFreeAction(ActionType.BIT_CUSTOMER_02)){
 			return ActionType.CUSTOMER_02;
 		}
+		if (IsFreeAction(ActionType.BIT_CUSTOMER_03)){
+			return ActionType.CUSTOMER_03;
+		}
+		if (IsFreeAction(ActionType.BIT_CUSTOMER_04)){
+			return ActionType.CUSTOMER_04;
+		}
 
 		return ActionType.MAX;
 	}
