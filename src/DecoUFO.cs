@@ -573,9 +573,9 @@ public class DecoUFO : DecopartsManager
 	//---------------------------------------------------------
 	private void SpotLightAnime(float t)
 	{
-		float t1 = Mathf.Max(t - ENTRY_DISTANCE_LIMIT_SQR,0.0f);
+		float t1 = Mathf.Max(t - 0.2f,0.0f);
 		float width = Mathf.Lerp(0.0002f, 0.03f, t1 / 0.8f);
-		float height = Mathf.Lerp(0.0f, 0.03f, Mathf.Min(t / ENTRY_DISTANCE_LIMIT_SQR,1.0f));
+		float height = Mathf.Lerp(0.0f, 0.03f, Mathf.Min(t / 0.2f,1.0f));
 		m_spotLight.scale = new Vector2(width, height);
 	}
 }
