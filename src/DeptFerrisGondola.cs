@@ -52,7 +52,6 @@ public class DeptFerrisGondola : MonoBehaviour {
 		}
 		int index = availableSits [UnityEngine.Random.Range (0, numAvailableSit)];
 		useSeat |= 1 << (index&0x1f);
-		index = 0;
 		Seat seat = new Seat ();
 		seat.offset = deptFerris.RevisionTurn (array [index]);
 		seat.index = index;
