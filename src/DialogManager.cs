@@ -20,7 +20,7 @@ public class DialogManager : Singleton<DialogManager>
     private int MONEY_DEFAULT_Z_ORDER = 490;
     private int MONEY_WEIGHT_Z_ORDER = -35;
     private int EVENT_CURRENCY_DEFAULT_Z_ORDER = 455;
-    private int EVENT_CURRENCY_Z_ORDER;
+    private int EVENT_CURRENCY_Z_ORDER = -35;
     private int DIALOG_DEFAULT_Z_ORDER = -600;
     private int DIALOG_WEIGHT_Z_ORDER = -40;
     private int UPGRADE_EVENT_DEFAULT_Z = 490;
@@ -108,7 +108,7 @@ public class DialogManager : Singleton<DialogManager>
             }else{
                 // A non-stacking panel is not remembered; it is only moved 40 units back so the
                 // new dialog draws over it.
-                m_ForefrontPanel.transform.localPosition += Vector3.forward*DIALOG_WEIGHT_Z_ORDER;
+                m_ForefrontPanel.transform.localPosition -= Vector3.forward*DIALOG_WEIGHT_Z_ORDER;
             }
         }
         m_ForefrontPanel = nextOpenPanel;
