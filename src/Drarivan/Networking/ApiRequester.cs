@@ -119,14 +119,16 @@ namespace Drarivan.Networking
                         m_workingLock.Unlock();
                         isDone = true;
 
-                        // A null response means deserialization threw; the caller is told here,
-                        // and again by the else branch further down.
+                        // A null response means deserialization threw; the caller is told here
+                        // and the connect panel is hidden before returning.
                         if (response == null)
                         {
                             Error exception = Error.CreateFailedToDeserialize(ex).AssignCode(ClientErrorCode.FAILED_TO_DESERIALIZE_API_RESPONSE);
                             logger.Error("{0}, {1}", exception, api);
                             OnError.SafeInvoke(exception);
                             callback(exception, default(T), null);
+                            UIController.SetNetworkConnectPanel(false);
+                            return;
                         }
                         else if (response.error.hasError)
                         {
