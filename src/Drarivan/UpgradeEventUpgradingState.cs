@@ -129,6 +129,7 @@ namespace Drarivan
 			// The building is replaced only after the animation, and UpdateState then returns to
 			// waiting because the model is no longer upgrading.
 			manager.OnUpgrade ( oldObj, newObj);
+			isAnimation = false;
 
             UpdateState();
         }
