@@ -187,9 +187,8 @@ public class Easel : DecopartsManager
 			}
 
 			// 相対距離がある規定より大きいなら
-			float dist = Vector2.Distance(new Vector2(entry_point.x, entry_point.y), new Vector2(relative_pos.x, relative_pos.y));
-			// This is a plain 2D distance, not a squared one, but it is compared with the squared
-			// limit, and z is ignored.
+			float dist = (new Vector2(entry_point.x, entry_point.y) - new Vector2(relative_pos.x, relative_pos.y)).sqrMagnitude;
+			// This is a squared 2D distance, compared with the squared limit, and z is ignored.
 			if (dist > ENTRY_DISTANCE_LIMIT_SQR)
 			{
 				// 次へ
