@@ -122,13 +122,13 @@ public class EventBoardOrder : MonoBehaviour
 			}
 		}
 		List<EventBoardOrderLottery.Order> list3 = this.m_lottery.Lot((int)PlayerController.GetLevel(), list.Count, list2);
-		// The lottery returns fewer orders when too few items remain; the loop below still indexes
-		// by list.Count.
+		// The lottery returns fewer orders when too few items remain; the slots left over stay
+		// empty.
 		if (list3.Count != list.Count)
 		{
 			Debug.LogError("Error!");
 		}
-		for (int k = 0; k < list.Count; k++)
+		for (int k = 0; k < list.Count && k < list3.Count; k++)
 		{
 			int num = list[k];
 			ItemList itemList = list3[k].itemID;

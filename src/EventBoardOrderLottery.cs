@@ -44,8 +44,12 @@ public class EventBoardOrderLottery
 		// Draws without replacement, so one batch never holds the same item twice.
 		for (int i = 0; i < _num; i++)
 		{
-			// With an empty pool Range(0,0) returns 0 and list2[0] throws; callers must not ask
-			// for more orders than there are items.
+			// The batch stops early when the pool runs out, so it may hold fewer orders than
+			// requested.
+			if (list2.Count == 0)
+			{
+				break;
+			}
 			int index = UnityEngine.Random.Range(0, list2.Count);
 			EventBoardOrderLottery.Order order = new EventBoardOrderLottery.Order();
 			order.itemID = list2[index];
