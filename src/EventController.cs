@@ -633,18 +633,7 @@ public class EventController : EL_Singleton<EventController>
 
 	public void ShopDecoPartsUpdateForOffline()
 	{
-		List<string> list = new List<string>(PrefsAccessor.GetShopDecoPartsList().Split());
-		List<ShopDecoPartsModel> list2 = new List<ShopDecoPartsModel>();
-		if (list != null && 0 < list.Count)
-		{
-			foreach (string item in list)
-			{
-				if (item != null && item != string.Empty)
-				{
-					list2.Add(JSONSerializer.Deserialize<ShopDecoPartsModel>(item));
-				}
-			}
-		}
+		List<ShopDecoPartsModel> list2 = JSONSerializer.Deserialize<List<ShopDecoPartsModel>>("[" + PrefsAccessor.GetShopDecoPartsList() + "]");
 		if (list2 != null)
 		{
 			foreach (ShopDecoPartsModel item2 in list2)
