@@ -52,9 +52,16 @@ public class ExchangeScroll : ScrollControllerBase
         {
             // Records the index of each group's first shelf; OnShelfCreated matches against it to
             // decide which shelves get a badge. Example: groups with 2 and 3 lines give tops {0,2}
-            // and a total of 5.
-            m_shelfTopNo.Add(m_totalShelfCount);
-            m_totalShelfCount += m_data.groupList[i].lineList.Count;
+            // and a total of 5. Lines without objects are not counted, and a group with no shelf
+            // records -1.
+            int lineCount = 0;
+            foreach (var line in m_data.groupList[i].lineList)
+            {
+                if (line.objList != null && line.objList.Count > 0)
+                    lineCount++;
+            }
+            m_shelfTopNo.Add(lineCount > 0 ? m_totalShelfCount : -1);
+            m_totalShelfCount += lineCount;
         }
     }
 
@@ -109,9 +116,8 @@ public class ExchangeScroll : ScrollControllerBase
 
     protected override bool IsCreateShelf(int no)
     {
-        // Valid shelf numbers run from 0 to m_totalShelfCount-1. The total counts every line,
-        // including empty ones that GetLineData skips, so shelves near the end can return null
-        // there.
+        // Valid shelf numbers run from 0 to m_totalShelfCount-1. The total counts only the lines
+        // that GetLineData numbers.
         if (no < 0 || no > m_totalShelfCount - 1)
         {
             return false;
