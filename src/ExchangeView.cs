@@ -115,10 +115,11 @@ public class ExchangeView : MonoBehaviour
                             var sub = PlayerController.GetItemCount(item.itemID) - item.count;
                             if (sub < 0)
                             {
-                                // Add with fixed keys throws if a second source item is also
-                                // short, so only a single shortage can be reported this way.
+                                // The keys are fixed, so only the first short source item is
+                                // reported this way.
                                 dic.Add("ItemId", (int)item.itemID);
                                 dic.Add("NeedCount", sub);
+                                break;
                             }
                         }
 
