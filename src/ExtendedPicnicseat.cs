@@ -126,7 +126,7 @@ public class ExtendedPicnicseat : DecopartsManager {
             for (int j = 0; j < entryPointArray[i].entryPoints.Length; j++) {
                 // The groups are stored flat, one after another, in the same order as in
                 // IsBusyByEntryPoint.
-                allEntries[iAll++] = RevisionTurn(entryPointArray[i].entryPoints[j]);
+                allEntries[iAll++] = entryPointArray[i].entryPoints[j];
             }
         }
     }
