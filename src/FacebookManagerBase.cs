@@ -325,6 +325,7 @@ public class FacebookManagerBase : MonoBehaviour, IFacebookManager
     protected virtual void OnLoggedIn()
     {
         Debug.Log("Logged in. ID: " + AccessToken.CurrentAccessToken.UserId);
+        QueryMeError = 0;
         FB.API(meQueryString, HttpMethod.GET, QueryMeCallBack);
         LoadPictureAPI(AccessToken.CurrentAccessToken.UserId, FaceBookUtil.GetPictureURL(AccessToken.CurrentAccessToken.UserId, 128, 128), OnMyPictureLoad);
         if (CallOnLoggdIn != null)
@@ -339,8 +340,11 @@ public class FacebookManagerBase : MonoBehaviour, IFacebookManager
         if (result.Error != null)
         {
             Debug.LogWarning(result.Error);
-            // The same query is sent again after every error. This method keeps no attempt count.
-            FB.API(meQueryString, HttpMethod.GET, QueryMeCallBack);
+            // The same query is sent again after an error, at most 3 times per login.
+            if (QueryMeError++ < 3)
+            {
+                FB.API(meQueryString, HttpMethod.GET, QueryMeCallBack);
+            }
             return;
         }
         profile = FaceBookUtil.DeserializeJSONProfile(result.RawResult);
@@ -956,6 +960,8 @@ public class FacebookManagerBase : MonoBehaviour, IFacebookManager
             return;
         }
         string queryFID = facebook_id + "/?fields=id,name,picture";
+        userQueryString = queryFID;
+        QueryUserError = 0;
         FB.API(queryFID, HttpMethod.GET, QueryUserCallback);
         // The picture loaded is the signed-in user's, not facebook_id's.
         LoadPictureAPI(AccessToken.CurrentAccessToken.UserId, FaceBookUtil.GetPictureURL(AccessToken.CurrentAccessToken.UserId, 128, 128), OnMyPictureLoad);
@@ -967,7 +973,10 @@ public class FacebookManagerBase : MonoBehaviour, IFacebookManager
         if (result.Error != null)
         {
             Debug.LogWarning(result.Error);
-            FB.API(meQueryString, HttpMethod.GET, QueryUserCallback);
+            if (QueryUserError++ < 3)
+            {
+                FB.API(userQueryString, HttpMethod.GET, QueryUserCallback);
+            }
             return;
         }
 
@@ -1049,6 +1058,9 @@ public class FacebookManagerBase : MonoBehaviour, IFacebookManager
     private string invitableriendPageQuery = string.Empty;
     private int InvitableFriendError;
     private int InGameFriendError;
+    private int QueryMeError;
+    private int QueryUserError;
+    private string userQueryString = string.Empty;
     protected string InGameFriendPageQuery = string.Empty;
     protected string requestQueryPage = string.Empty;
 }
