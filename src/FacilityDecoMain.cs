@@ -866,6 +866,7 @@ public class FacilityDecoMain : MonoBehaviour {
 			GameCamera.MoveAndSpeed( transform.position + ( Vector3.up * 5.0f ), -1.0f, 8.0f, onComplete: null );
 			yield return null;
 		} else {
+			m_EffectFinish = true;
 			yield break;
 		}
 
