@@ -179,8 +179,10 @@ public class FacilityDecoSub : MonoBehaviour {
 			temp = this.transform.position + (Vector3.up * 3);
 			temp.z = temp.z - 1;
 			// パーティクルを表示させる
-			m_TraceParticle.emit = true;
-			m_TraceParticle.transform.position = temp;
+			if(m_TraceParticle != null) {
+				m_TraceParticle.emit = true;
+				m_TraceParticle.transform.position = temp;
+			}
 
 			// カメラをパーティクルのところまで移動させる
 			GameCamera.MoveAndSpeed(temp, -1.0f, 8.0f, null);
@@ -201,7 +203,9 @@ public class FacilityDecoSub : MonoBehaviour {
 				}
 				// The time is clamped to timeMax, so the last frame lands exactly on end. The
 				// flight always takes 0.7 seconds.
-				m_TraceParticle.transform.position = Vector3.Lerp(start, end, time / timeMax);
+				if(m_TraceParticle != null) {
+					m_TraceParticle.transform.position = Vector3.Lerp(start, end, time / timeMax);
+				}
 				if(time >= timeMax) {
 					break;
 				}
@@ -234,8 +238,10 @@ public class FacilityDecoSub : MonoBehaviour {
 			temp = this.transform.position + (Vector3.up * 3);
 			temp.z = temp.z - 1;
 			// パーティクルを表示させる
-			m_TraceParticle.emit = true;
-			m_TraceParticle.transform.position = temp;
+			if(m_TraceParticle != null) {
+				m_TraceParticle.emit = true;
+				m_TraceParticle.transform.position = temp;
+			}
 
 			// 移動前
 			start = temp;
@@ -254,7 +260,9 @@ public class FacilityDecoSub : MonoBehaviour {
 				if(time >= timeMax) {
 					time = timeMax;
 				}
-				m_TraceParticle.transform.position = Vector3.Lerp(start, end, time / timeMax);
+				if(m_TraceParticle != null) {
+					m_TraceParticle.transform.position = Vector3.Lerp(start, end, time / timeMax);
+				}
 				if(time >= timeMax) {
 					break;
 				}
@@ -278,12 +286,14 @@ public class FacilityDecoSub : MonoBehaviour {
 			end = temp;
 
 			// パーティクルを初期化
-			m_TraceParticle.ClearParticles();
+			if(m_TraceParticle != null) {
+				m_TraceParticle.ClearParticles();
 
-			m_TraceParticle.emit = true;
-			m_TraceParticle.minSize = 8.75f;
-			m_TraceParticle.maxSize = 10.0f;
-			m_TraceParticle.transform.position = start;
+				m_TraceParticle.emit = true;
+				m_TraceParticle.minSize = 8.75f;
+				m_TraceParticle.maxSize = 10.0f;
+				m_TraceParticle.transform.position = start;
+			}
 
 			// カメラを動かす
 			GameCamera.MoveAndSpeed(end, -1.0f, 8.0f, null);
@@ -298,7 +308,9 @@ public class FacilityDecoSub : MonoBehaviour {
 				if(time >= timeMax) {
 					time = timeMax;
 				}
-				m_TraceParticle.transform.position = Vector3.Lerp(start, end, time / timeMax);
+				if(m_TraceParticle != null) {
+					m_TraceParticle.transform.position = Vector3.Lerp(start, end, time / timeMax);
+				}
 				if(time >= timeMax) {
 					break;
 				}
