@@ -34,6 +34,7 @@ public class FarmPetPark : DecopartsManager
 	private Vector3[] 	m_horseFeedPoints;
 
 	private int			m_useBit;
+	private int[]		m_actionEntry = new int[(int)ActionType.MAX];	// アクションタイプごとの入場ポイント
 	
 	private EnvData		m_envData = new EnvData();
 
@@ -56,10 +57,15 @@ public class FarmPetPark : DecopartsManager
 	// 入場ポイントが使用中かどうか
 	public override bool IsBusyByEntryPoint( int entryPointIndex )
 	{
-		// Assumes entry point i maps to the action with bit i. This mapping is not tied to which
-		// action IsUsable actually assigns there.
-		int	type = 1 << entryPointIndex;
-		return (m_useBit & type) == type;
+		// Checks every action in use for the entry point IsUsable recorded for it.
+		for( int t = 0; t < (int)ActionType.MAX; t++ )
+		{
+			if( (m_useBit & (1 << t)) != 0 && m_actionEntry[t] == entryPointIndex )
+			{
+				return true;
+			}
+		}
+		return false;
 	}
 
 	// 入場ポイント位置の配列を返す
@@ -189,6 +195,7 @@ public class FarmPetPark : DecopartsManager
 			
 			//取得した空いてる入場口を使用状態に切り替える
 			this.m_useBit = this.m_useBit | (1 << (int)actionType);
+			this.m_actionEntry[(int)actionType] = i;
 
 			//移動用のパラメータを作成
 			var param = new RoutineParam();
