@@ -166,21 +166,22 @@ public class FesTent : DecopartsManager
 
             //先ほど弾いた入場情報を入れて、ドアを開く命令へ
             RoutineParam rp             = new RoutineParam();
-            // The route points come from slot m_EnteringCount, the order of arrival, and not from
-            // the entry i that matched; entry i only sets the reserved bit.
-            rp.entryPoint               = RevisionTurn( m_EntryPoint		[ m_EnteringCount ] );
-            rp.thresholdPoint           = RevisionTurn( m_ThresholdPoint	[ m_EnteringCount ] );
-            rp.stayPoint                = RevisionTurn( m_StayPoint		[ m_EnteringCount ] );
-            rp.middlePoint              = RevisionTurn( m_MiddlePoint		[ m_EnteringCount ] );
+            // The route points come from the entry i that matched, the same slot whose bit is
+            // reserved.
+            rp.entryPoint               = RevisionTurn( m_EntryPoint		[ i ] );
+            rp.thresholdPoint           = RevisionTurn( m_ThresholdPoint	[ i ] );
+            rp.stayPoint                = RevisionTurn( m_StayPoint		[ i ] );
+            rp.middlePoint              = RevisionTurn( m_MiddlePoint		[ i ] );
             rp.stayAnimTime             = m_StayAnimTime;
             rp.minStayCount             = m_MinStayCount;
             rp.maxStayCount             = m_MaxStayCount;
-            rp.index                    = m_EnteringCount;
+            rp.index                    = i;
             rp.useFlag                  = useFlag;
-            rp.thresholdPointReachTime	= m_ThresholdPointReachTime	[ m_EnteringCount ];
-            rp.stayPointReachTime       = m_StayPointReachTime		[ m_EnteringCount ];
+            rp.thresholdPointReachTime	= m_ThresholdPointReachTime	[ i ];
+            rp.stayPointReachTime       = m_StayPointReachTime		[ i ];
 
             // Counted when the route is handed out; Finish gives the place back.
+            used |= useFlag;
             m_EnteringCount ++;
 
             return CreateParam( changeState, rp );
