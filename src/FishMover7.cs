@@ -124,7 +124,7 @@ public class FishMover7 : MonoBehaviour{
 		circle = fishingCircle;
 		fightParam = FishingController.GetFishFightParam(fightTypes[0]);
 		_NormalizePosition();
-		positionOffset = transform.position - circle.transform.position;
+		positionOffset = Vector2.Scale(transform.position - circle.transform.position, new Vector2(1f / pathScale.x, 1f / pathScale.y));
 		var shadow = GetComponent<Fish>();
 		minMoveSpeed = shadow.m_FishInfo.MinSpeed;
 		maxMoveSpeed = shadow.m_FishInfo.MaxSpeed;
