@@ -73,6 +73,7 @@ public class FishShadow : MonoBehaviour{
 			if(anime.animeName == animeType.ToString())
 			{
 				frames = anime.frames;
+				beforeFrameCount = -1;
 			}
 		}
 	}
