@@ -63,8 +63,8 @@ public class FlowerClock : DecopartsManager
 	private void _UpdateClockScale(int hour, int minute, Clock clock)
 	{
 		// The hour hand is smallest at 0:00, largest at 6:00, and shrinks again toward 12:00. Past
-		// 12:00, t goes above 1 and Lerp clamps it, so the hand stays at minimum size.
-		int num = hour * 60 + minute;
+		// 12:00, the same cycle repeats.
+		int num = hour % 12 * 60 + minute;
 		if (num == 0)
 		{
 			clock.hourHand.scale = new Vector2(m_MinScale, m_MinScale);
