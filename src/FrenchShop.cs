@@ -264,6 +264,7 @@ public class FrenchShop : DecopartsManager
 			// The slot is reserved now, before the character arrives, so no second character can
 			// claim it.
 			m_UseMask |= param.useMask;
+			m_EnteringCount++;
 
 			return CreateParam(CharacterState.Decoparts_FrenchShop, param);
 		}
