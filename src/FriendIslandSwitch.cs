@@ -350,6 +350,10 @@ public class FriendIslandSwitch : MonoBehaviour
 			}
 		}
 
+		if (!success) {
+			errorCode = ISLAND_LOAD_ERROR.LOAD_ERROR;
+		}
+
 		// セーブデータが新しいバージョン
 		if (success && version > Property.SAVE_DATA_VERSION) {
 			errorCode = ISLAND_LOAD_ERROR.VERSION_ERROR;
