@@ -220,8 +220,6 @@ public class FruitsDecoHouse15 : DecopartsManager
 		{
 			Vector3 entryPoint = RevisionTurn(m_EntryPoint[i]);
 			int useFlag = 1 << i;
-			// Nothing in this method sets this bit in used, so the skip only applies if used is
-			// set somewhere else.
 			if ((useFlag & used) != 0)
 				continue;
 
@@ -230,28 +228,28 @@ public class FruitsDecoHouse15 : DecopartsManager
 				continue;
 			}
 
-			// The distance test uses entry i, but every point here comes from slot
-			// m_EnteringCount, so the two can be different slots. Whatever slot the points come
-			// from, m_EnteringCount must stay below the array lengths.
+			// The distance test and every point here use the same entry i, so all the point
+			// arrays need at least m_MaxEnteringCount elements.
 			RoutineParam routineParam = new RoutineParam()
 			{
-				entryPoint = RevisionTurn(m_EntryPoint[m_EnteringCount]),
-				thresholdPoint = RevisionTurn(m_ThresholdPoint[m_EnteringCount]),
-				stayPoint = RevisionTurn(m_StayPoint[m_EnteringCount]),
-				middlePointOne = RevisionTurn(m_MiddlePointOne[m_EnteringCount]),
-				middlePointTwo = RevisionTurn(m_MiddlePointTwo[m_EnteringCount]),
-				exitPoint = RevisionTurn(m_ExitPoint[m_EnteringCount]),
+				entryPoint = RevisionTurn(m_EntryPoint[i]),
+				thresholdPoint = RevisionTurn(m_ThresholdPoint[i]),
+				stayPoint = RevisionTurn(m_StayPoint[i]),
+				middlePointOne = RevisionTurn(m_MiddlePointOne[i]),
+				middlePointTwo = RevisionTurn(m_MiddlePointTwo[i]),
+				exitPoint = RevisionTurn(m_ExitPoint[i]),
 				stayAnimTime = m_StayAnimTime,
 				minStayCount = m_MinStayCount,
 				maxStayCount = m_MaxStayCount,
-				index = m_EnteringCount,
+				index = i,
 				useFlag = useFlag,
-				thresholdReversePoint = RevisionTurn(m_ThresholdReversePoint[m_EnteringCount]),
+				thresholdReversePoint = RevisionTurn(m_ThresholdReversePoint[i]),
 				thresholdPointReachTime = m_ThresholdPointReachTime,
 				stayPointReachTime = m_StayPointReachTime
 			};
 			// The slot counts as taken only once the character is in range; characters that are
 			// too far away leave the count unchanged.
+			used |= useFlag;
 			m_EnteringCount += 1;
 			// 変更ステートに設定して返却する
 			return CreateParam(changeState, routineParam);
