@@ -37,6 +37,7 @@ public class FunassyiMoleAnimationManager : TransientObjectManager
 
     public TextMeshHelper m_Counter;
     private int m_TouchCount = 0;
+    private int m_PearAnimationCount = 0;
 
     void Start()
     {
@@ -174,6 +175,10 @@ public class FunassyiMoleAnimationManager : TransientObjectManager
                     PlayerController.AddItemCount (pair.Key, pair.Value);
 					PlayerController.AddItemCount (ItemList.PEARFUNASSYITOTAL, pair.Value);
                 }
+                else
+                {
+                    AnimalController.sInstance.DecrementFunassyiMoleCount();
+                }
             }
             // The spawn time and state change are set on the same frame the reward is granted, so
             // the reward branch runs only once.
@@ -270,11 +275,13 @@ public class FunassyiMoleAnimationManager : TransientObjectManager
                 }
             }
         } while ( count != 0 );
+        while (m_PearAnimationCount > 0) { yield return null; }
         DestoryObject();
     }
 
     IEnumerator _AnyPears(List<Pair<ItemList, int>> pears)
     {
+        m_PearAnimationCount++;
         foreach (var pear in pears) {
             StartCoroutine(_AutoGetPearAnimation(pear));
             
@@ -282,10 +289,12 @@ public class FunassyiMoleAnimationManager : TransientObjectManager
             // apart.
             yield return new WaitForSeconds(0.3f);
         }
+        m_PearAnimationCount--;
     }
 
     IEnumerator _AutoGetPearAnimation(Pair<ItemList,int> pear)
     {
+        m_PearAnimationCount++;
         for (var i = 0; i < pear.Value; ++ i)
         {
             var o = (PearFunassyi)Instantiate(m_PearFunassyiPrefab);
@@ -299,6 +308,7 @@ public class FunassyiMoleAnimationManager : TransientObjectManager
             o.StartToShutterAnimation(pear);
             yield return new WaitForSeconds(0.2f);
         }
+        m_PearAnimationCount--;
     }
 
 #endregion
