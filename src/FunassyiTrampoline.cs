@@ -129,10 +129,9 @@ public class FunassyiTrampoline : DecopartsManager
 
         Vector3 local = (chara.transform.localPosition - transform.localPosition);
 
-        foreach (Vector3 p in entryPoint)
+        foreach (Vector3 p in RevisionTurn(entryPoint))
         {
-            // Entry points are compared unturned here, and the route receives the raw arrays, so a
-            // turned trampoline keeps its unturned points.
+            // Entry points are compared turned here, while the route receives the raw arrays.
             if ((p - local).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR)
             {
                 continue;
