@@ -718,6 +718,7 @@ public partial class GameController : MonoBehaviour
             , () =>
             {
                 Debug.LogError("SaveBackup. Request Error");
+                onFail();
             }
         );
     }
