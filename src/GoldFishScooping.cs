@@ -190,9 +190,15 @@ public class GoldFishScooping : DecopartsManager {
 			bool useSitting = true;
 
 			// A zero vector marks an entry point without a sit or dive spot; with neither,
-			// useSitting is false and the dive branch runs.
+			// useSitting is false and the dive branch runs. An entry point past the end of the
+			// dive points, with no sit spot either, is released and skipped.
 			bool sittingPointExists = (i < sitPoints.Length && sitPoints[i] != Vector3.zero);
 			bool divingPointExists = (i < divePoints.Length && divePoints[i] != Vector3.zero);
+
+			if ( !sittingPointExists && i >= divePoints.Length ) {
+				used &= ~flag;
+				continue;
+			}
 
 			if ( sittingPointExists && divingPointExists ) {
 				// diveParsent is the chance of diving, e.g. 0.5 gives an even split.
