@@ -460,7 +460,7 @@ public class HTTPRequest2 : Singleton<HTTPRequest2>
             StartCoroutine(this.Request_New<T>(REQ_TYPE.API, url, form,
                 (WWW ret, ERROR_TYPE errorType) => // completed
                 {
-                    if (ret.isDone && errorType == ERROR_TYPE.NONE)
+                    if (ret.isDone && errorType == ERROR_TYPE.NONE && ret.error == null)
                     {
                         this.ReqesutAPISuccess<T>(ret, oncomplete);
                     }
@@ -621,7 +621,7 @@ public class HTTPRequest2 : Singleton<HTTPRequest2>
             // Only on a first launch with neither "lt" nor "pf" stored.
             if (PrefsAccessor.GetFirstActive() && string.IsNullOrEmpty(lt) && string.IsNullOrEmpty(plt))
             {
-                string url = Credentials.Instance.apiHost + "/web/sns/c";
+                string url = Credentials.Instance.scheme + "://" + Credentials.Instance.apiHost + "/web/sns/c";
                 Debug.Log("HandleOpenInviteWebOpenURL: " + url);
                 Native.OpenURL(url);
             }
