@@ -237,6 +237,7 @@ public class Halloween15Castle1 : DecopartsManager
 			// The slot is claimed here, in the same call that hands out the param, so the next
 			// caller sees it as busy.
 			m_UseMask |= param.useMask;
+			++m_EnteringCount;
 			
 			return CreateParam( CharacterState.Decoparts_Halloween15Castle1, param );
 		}
