@@ -245,15 +245,18 @@ public class Halloween15House2 : DecopartsManager
         float time = 20;
         float waitTime = 0.5f;
         float t = 0.0f;
-        // t only adds one frame's delta per cycle, while each cycle also waits about half a
-        // second. The loop runs far longer than 20 seconds unless lighting is cleared.
+        // t adds the waits of each cycle, so the loop ends after about 20 seconds unless
+        // lighting is cleared first.
         while (t < time && this.lighting)
         {
-            t += Time.deltaTime;
             StartCoroutine(this.LightFadeIn());
-            yield return new WaitForSeconds(Random.Range(waitTime/5, waitTime*2));
+            float onWait = Random.Range(waitTime/5, waitTime*2);
+            t += onWait;
+            yield return new WaitForSeconds(onWait);
             LightFadeOut();
-            yield return new WaitForSeconds(Random.Range(waitTime/5, waitTime));
+            float offWait = Random.Range(waitTime/5, waitTime);
+            t += offWait;
+            yield return new WaitForSeconds(offWait);
         }
         LightFadeOut();
         yield return null;
