@@ -388,7 +388,7 @@ public class Halloween16DollHouse : DecopartsManager {
 	/// ライティングをoff
 	public void DisableLamp(){
 		m_Lamp[ 0 ].SetActive( false );
-		m_Lamp[ 1 ].SetActive( true );
+		m_Lamp[ 1 ].SetActive( false );
 	}
 
 
