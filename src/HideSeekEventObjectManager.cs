@@ -293,23 +293,15 @@ public class HideSeekEventObjectManager : TransientObjectManager
 
     private IEnumerator _GetAnimation(ItemRewardModel reward)
     {
-       // One collect animation per unit, each started 0.2 seconds after the previous one.
-       for (int i = 0; i < reward.itemCount; i++)
-        {
-            var anim = Instantiate(m_GetItemAnimationPrefab);
-            anim.transform.parent = GameController.sInstance.HideSeekBox.transform;
-            anim.transform.position = transform.position;
-            anim.transform.localScale = Vector3.one;
-            anim.gameObject.SetActive(true);
-            // For NYANOVAL each animation shows 100; for other items each shows the full
-            // itemCount.
-            if (reward.item == ItemList.NYANOVAL)
-                anim.SetItem(reward.item, 100, new Vector2(0.013f, 0.013f));
-            else
-                anim.SetItem(reward.item, reward.itemCount, new Vector2(0.013f, 0.013f));
-            anim.StartToShutterAnimation(reward);
-            yield return new WaitForSeconds(0.2f);
-        }
+        // A single collect animation shows the whole reward.
+        var anim = Instantiate(m_GetItemAnimationPrefab);
+        anim.transform.parent = GameController.sInstance.HideSeekBox.transform;
+        anim.transform.position = transform.position;
+        anim.transform.localScale = Vector3.one;
+        anim.gameObject.SetActive(true);
+        anim.SetItem(reward.item, reward.itemCount, new Vector2(0.013f, 0.013f));
+        anim.StartToShutterAnimation(reward);
+        yield return new WaitForSeconds(0.2f);
     }
 
     #endregion ごさわり
