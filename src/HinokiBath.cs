@@ -329,7 +329,7 @@ public class HinokiBath : DecopartsManager
 	{
 		// Without force, a close request is ignored while any lid clip is playing, including an
 		// open still in progress.
-		if (!m_LidAnimation.isPlaying && !forceToPlay)
+		if (!m_LidAnimation.isPlaying)
 		{
 			m_LidAnimation.Play(LID_CLOSE_ANIM);
 		}
