@@ -217,6 +217,7 @@ public class HouseWithPhenom : DecopartsManager
 			// The slot is claimed here, before the visit starts, so a second character cannot take
 			// the same entry point; Finish must later clear this same mask.
 			m_UseMask |= param.useMask;
+			m_EnteringCount++;
 
 			return CreateParam(CharacterState.Decoparts_HouseWithPhenom, param);
 		}
