@@ -131,7 +131,10 @@ public class HouseWithRide : DecopartsManager {
 	{
 		// Frees only the bits passed in, so other characters keep their slots.
 		m_UseMask &= ~useMask;
-		m_EnteringCount--;
+		if ((useMask & ((1 << MAX_ENTERING_COUNT) - 1)) != 0)
+		{
+			m_EnteringCount--;
+		}
 		// Light and smoke switch off only once m_EnteringCount is back to zero, which keeps them
 		// on while another character is inside.
 		SetLight(false);
