@@ -271,6 +271,7 @@ public class HouseWithWindow : DecopartsManager
 			// The spot is claimed here, before the character acts; Finish must later be called
 			// with the same useMask to free it again.
 			m_UseMask |= routineParams.useMask;
+			++m_EnteringCount;
 
 			return CreateParam(CharacterState.Decoparts_HouseWithWindow, routineParams);
 		}
