@@ -298,6 +298,7 @@ public class HouseWithWindow2 : DecopartsManager
 			// The bit is set before returning, so one slot goes to only one character until Finish
 			// clears it.
 			this.m_UseMask |= rp.useMask;
+			this.m_EnteringCount++;
 			return this.CreateParam(CharacterState.Decoparts_HouseWithWindow2, rp);
 		}
 		return null;
