@@ -28,10 +28,14 @@ public class HttpManager : Singleton<HttpManager>
         // contacted. Each call also starts the test coroutine.
         bool bResult = Application.internetReachability != NetworkReachability.NotReachable;
 
-        StartCoroutine(test());
+        if (testRoutine != null)
+            StopCoroutine(testRoutine);
+        testRoutine = StartCoroutine(test());
 
         return bResult;
     }
+
+    private Coroutine testRoutine;
 
     IEnumerator test()
     {
