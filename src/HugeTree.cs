@@ -164,8 +164,8 @@ public class HugeTree : DecopartsManager
             }
 
             param.actionPoint = actionPoints;
-            // Unlike the entry and action points, the exit point is passed on without mirroring.
-            param.exitPoint = exitPoint;
+            // Like the entry and action points, the exit point is mirrored when the tree is turned.
+            param.exitPoint = RevisionTurn(exitPoint);
 
             enteringCount++;
 
