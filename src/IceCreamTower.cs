@@ -147,7 +147,7 @@ public class IceCreamTower : DecopartsManager {
 			// Indexes routeParam by entry index, so routeParam needs at least as many items as
 			// entryPoints.
 			param.actionType = this.routeParam[ index ].type;
-			param.routeParam = GetRouteParam( this.routeParam[ i ].type );
+			param.routeParam = this.routeParam[ index ];
 
 			if( !m_CharaList.Contains( chara ) ) {
 				m_CharaList.Add( chara );
