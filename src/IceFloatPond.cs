@@ -60,7 +60,7 @@ public class IceFloatPond : DecopartsManager {
 	public void Finish(int index) {
 		// index & 0x1f keeps the shift within 0 to 31.
 		m_used &= ~(1 << (index & 0x1f));
-		if(m_used == 0) {
+		if(m_used == 0 && index < m_floatIce.Length) {
 			// The ice piece is reset only once no entry is in use, so one character leaving does
 			// not snap ice under another.
 			m_floatIce[index].localPosition = new Vector3(0.0f, 0.0f, m_floatIce[index].localPosition.z);
