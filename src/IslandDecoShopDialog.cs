@@ -90,6 +90,8 @@ public class IslandDecoShopDialog : DialogBase
         // Buttons stay hidden until the island info arrives, because the decorating state decides
         // how each slot is drawn.
         m_IsButtonEnable = true;
+        m_PageIndex = 0;
+        m_PageText.text = GameString.GetString("PAGE") + " " + (m_PageIndex + 1);
         AllButtonDisable();
         FetchLatestIslandInfo();
         SetUpPageButton(0);
@@ -191,9 +193,9 @@ public class IslandDecoShopDialog : DialogBase
         }
         else
         {
-            // The number in the button name is used directly as the Param index and compared with
-            // the global decorating ID.
-            int localSelectedIslandIndex = int.Parse(iButton.name.Replace("Button", string.Empty));
+            // The number in the button name plus the page offset is used as the Param index and
+            // compared with the global decorating ID.
+            int localSelectedIslandIndex = int.Parse(iButton.name.Replace("Button", string.Empty)) + m_PageIndex * MAX_BUTTON_COUNT;
             // The item currently being displayed cannot be selected again.
             if (GetMyDecoratingId() != localSelectedIslandIndex)
             {
