@@ -239,7 +239,7 @@ public class ItemIconSprite : MonoBehaviour
 		Type = type;
 		if (Type != ItemList.NONE)
 		{
-			_SetSpriteImage(type);
+			_SetSpriteImage2(type);
 		}
 		_SetSpriteScale(iconScale);
 		if (option != null)
