@@ -1479,7 +1479,7 @@ public class JalrizoChatDialog : MonoBehaviour
 
     private void InitSlotCache()
     {
-        for (int i = 1; i < 14; ++i)
+        for (int i = 0; i < 14; ++i)
         {
             SlotList list = new SlotList();
             m_SlotCache.Add(list);
