@@ -229,6 +229,8 @@ public class JalrizoScrollView : MonoBehaviour {
             if(this.m_ScrollState == ScrollState.WIDTH)
             {
               newXPos = moveDistance.x + m_TouchObjBeganPos.x;
+
+              m_ScrollObj.transform.localPosition = new Vector3(newXPos, m_ScrollObj.transform.localPosition.y, m_ScrollObj.transform.localPosition.z);
             }
             else if(this.m_ScrollState == ScrollState.HEIGHT)
             {
@@ -331,7 +333,7 @@ public class JalrizoScrollView : MonoBehaviour {
     float objLimitMax = 0f;
 
     if(this.m_ScrollState == ScrollState.WIDTH)  {
-      objLimitMax = this.m_Limit;
+      objLimitMax = -this.m_Limit;
 
       // 捲動到左限
       if(m_ScrollObj.transform.localPosition.x > 0.1f) {
