@@ -215,9 +215,11 @@ public class JapaneseCastle : DecopartsManager
 	public void Finish(int useMask)
 	{
 		m_UseMask &= ~useMask;
-		// Decrements even for a ride slot, which IsUsable never counted, so the entering count
-		// only stays exact if Finish is called just for entering slots.
-		m_EnteringCount--;
+		// Decrements only for an entering slot, since IsUsable counts entering slots alone.
+		if ((useMask & ((1 << MAX_ENTERING_COUNT) - 1)) != 0)
+		{
+			m_EnteringCount--;
+		}
 
 		// The light and smoke turn off only when m_EnteringCount reaches zero, so they stay on
 		// while another character is still inside.
@@ -477,14 +479,15 @@ public class JapaneseCastle : DecopartsManager
 			doorAnimationName += DOOR_TURN;
 		}
 
+		// Every caller adds to the count, so each later close is matched; a caller arriving
+		// while the clip is already playing just waits.
+		++m_OpenDoorRequestCount;
+
 		// ドア開けアニメ再生
 		if (m_OpenDoorAnimation.isPlaying == false)
 		{
 			// アニメーションリクエスト回数プラス
 			m_OpenDoorAnimation.Play(doorAnimationName);
-			// Only increments when this call started the clip; a caller arriving while it is
-			// already playing just waits, and does not add to the count.
-			++m_OpenDoorRequestCount;
 			yield return null;
 		}
 
