@@ -151,9 +151,11 @@ public class JapaneseCastle2 : DecopartsManager {
 	/// </summary>
 	public void Finish( int useMask ) {
 		// Clears only the bits this character held, so other users keep their slots. The entering
-		// count is lowered here for ride users too, since Finish does not check the action type.
+		// count is lowered only when the mask holds an entering slot.
 		m_UseMask		&= ~useMask;
-		m_EnteringCount--;
+		if ( ( useMask & ( ( 1 << MAX_ENTERING_COUNT ) - 1 ) ) != 0 ) {
+			m_EnteringCount--;
+		}
 		// 消灯の処理
 		SetLight( false );
 		// 煙止め
