@@ -173,9 +173,10 @@ public class LineMatchingMenuDialog : DialogBase
         }
         Debug.Log("userId_in_game:" + l_UserId);
 
-        // int.Parse throws if the decrypted text is not a plain integer; nothing here catches
-        // that.
-        int l_temp_userid = int.Parse(l_UserId);
+        // If the decrypted text is not a plain integer, the id becomes 0 and the later request
+        // reports GETFAIL.
+        int l_temp_userid;
+        int.TryParse(l_UserId, out l_temp_userid);
         m_UserId = l_temp_userid;
     }
 
