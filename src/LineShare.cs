@@ -5,8 +5,8 @@ using UnityEngine;
 public class LineShare
 {
     /// <summary>
-    /// Placeholders are swapped by plain Replace, so the message goes into the link without
-    /// URL-encoding; spaces, "&amp;" or "#" in it would change the link.
+    /// Placeholders are swapped by plain Replace; the message is URL-encoded first, so spaces,
+    /// "&amp;" or "#" in it do not change the link.
     /// </summary>
     private const string HTTP_URL = "http://line.me/R/msg/<CONTENT_TYPE>/?<CONTENT_KEY>";
     /// <summary>
@@ -19,7 +19,7 @@ public class LineShare
         string link = HTTP_URL;
 
         link = link.Replace("<CONTENT_TYPE>", "text");
-        link = link.Replace("<CONTENT_KEY>", message);
+        link = link.Replace("<CONTENT_KEY>", Uri.EscapeDataString(message));
 
         Debug.Log("SendMessageByHttp: " + link);
 
@@ -31,7 +31,7 @@ public class LineShare
         string link = LINE_URL;
 
         link = link.Replace("<CONTENT_TYPE>", "text");
-        link = link.Replace("<CONTENT_KEY>", message);
+        link = link.Replace("<CONTENT_KEY>", Uri.EscapeDataString(message));
 
         // This log line is labelled "SendImageByLine" even though this method sends text.
         Debug.Log("SendImageByLine: " + link);
