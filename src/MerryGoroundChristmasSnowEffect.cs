@@ -60,6 +60,7 @@ public class MerryGoroundChristmasSnowEffect : MonoBehaviour {
         if (merryGoround.Working && playParticle == false)
         {
             playParticle = true;
+            StopCoroutine("StopParticle");
             StartParticle();
         }
         else if (merryGoround.Working == false && playParticle == true)
