@@ -530,7 +530,7 @@ public class MissionController
     /// </summary>
     public List<MissionModel> GetMissionList()
     {
-        if(!ValidateData() && Load())
+        if(!ValidateData() && !Load())
         { 
             return null;
         }
@@ -566,7 +566,7 @@ public class MissionController
     /// <returns></returns>
     public int GetLevel()
     {
-        if (!ValidateData() && Load())
+        if (!ValidateData() && !Load())
         {
             return 1;
         }
@@ -581,7 +581,7 @@ public class MissionController
     /// </summary>
     public string GetTitle()
     {
-        if (!ValidateData() && Load())
+        if (!ValidateData() && !Load())
         {
             return string.Empty;
         }
@@ -598,7 +598,7 @@ public class MissionController
     /// <returns></returns>
     public int GetNextCount()
     {
-        if (!ValidateData() && Load())
+        if (!ValidateData() && !Load())
         {
             return 0;
         }
@@ -920,9 +920,9 @@ public class MissionController
         }
 
 
-        // The query is lazy: Count and the success callback each evaluate it again, so the
-        // callback clears missions that are flagged at that moment.
-        var updates = from x in m_missionList where x.updated == true select x;
+        // The flagged missions are taken once, so the callback clears only the missions that
+        // were sent.
+        var updates = (from x in m_missionList where x.updated == true select x).ToList();
         if (updates.Count() <= 0)
         {
             return;
