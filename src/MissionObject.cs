@@ -99,8 +99,7 @@ public class MissionObject : MonoBehaviour
     #region MonoBehaviour's Function
 
     /// <summary>
-    /// SetTimer runs every frame in every state, so mission must be set before the object becomes
-    /// active.
+    /// SetTimer runs every frame in every state once mission has been set.
     /// </summary>
     private void Update()
     {
@@ -130,7 +129,8 @@ public class MissionObject : MonoBehaviour
         }
 
         // Refreshes the countdown each frame from the time elapsed since the list was received.
-        SetTimer();
+        if (mission != null)
+            SetTimer();
     }
 
     #endregion MonoBehaviour's Function
@@ -278,9 +278,8 @@ public class MissionObject : MonoBehaviour
     private void SetText()
     {
         var text = mission.description;
-        // Replace returns a new string and its result is not assigned, so text keeps the original
-        // description.
-        text.Replace("¥n", "\n");  //改行表記の追加置換
+        // Replace returns a new string, which is assigned back to text.
+        text = text.Replace("¥n", "\n");  //改行表記の追加置換
 
         if (targetText != null &&
             targetMoreText != null)
@@ -292,13 +291,13 @@ public class MissionObject : MonoBehaviour
             // single-line field is left empty.
             if (0 <= text.IndexOf("\n"))
             {
-                targetMoreText.SetText(mission.description);
+                targetMoreText.SetText(text);
                 targetText.SetText(string.Empty);
             }
             else
             {
                 targetMoreText.SetText(string.Empty);
-                targetText.SetText(mission.description);
+                targetText.SetText(text);
             }
         }
     }
@@ -445,6 +444,7 @@ public class MissionObject : MonoBehaviour
                 }
                 else
                 {
+                    rewardIcons[i].transform.parent.gameObject.SetActive(true);
                     Vector3 vec = rewardIcons[i].transform.parent.localPosition;
 
                     // Icons are spaced DISTANCE_REWARDS apart and centred on 0; with 2 objects
@@ -480,7 +480,7 @@ public class MissionObject : MonoBehaviour
             //reward
             if (mission.rewards != null)
             {
-                for (int i = 0; i < mission.rewards.Count; i++)
+                for (int i = 0; i < Mathf.Min(mission.rewards.Count, rewardIcons.Count); i++)
                 {
                     exSprite icon = rewardIcons[i];
 
@@ -521,6 +521,7 @@ public class MissionObject : MonoBehaviour
                     }
                     else
                     {
+                        rewardTexts[i].gameObject.SetActive(true);
                         rewardTexts[i].SetText(mission.rewards[i].c.ToString());
                     }
                 }
@@ -532,6 +533,7 @@ public class MissionObject : MonoBehaviour
             }
             else
             {
+                pointText.transform.parent.gameObject.SetActive(true);
                 pointText.SetText(mission.point.ToString());
             }
         }
