@@ -145,6 +145,14 @@ public class Moon16Rabbit : DecopartsManager
 		// frame.
 		if (m_PrevState != LEVEL5 && m_NowState == LEVEL5)
 		{
+			if (m_RabbitDangoAnime != null)
+			{
+				m_RabbitDangoAnime.gameObject.SetActive(true);
+			}
+			if (m_RabbitUsuAnime != null)
+			{
+				m_RabbitUsuAnime.gameObject.SetActive(true);
+			}
 			ObjectReset();
 		}
 		
