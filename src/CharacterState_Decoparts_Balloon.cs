@@ -47,12 +47,6 @@ public class CharacterState_Decoparts_Balloon : CharacterState_DecopartsBase
 			actionTimer -= dt;
 			limit -= dt;
 			if (actionTimer < 0f) {
-				if (decoparts.GetGotoDecopartsChara() == 0) {
-					character.GotoFreeCatToDecoparts(objManager, false, 1);
-				}
-				else {
-					limit += actionTimer * 0.5f;
-				}
 				if (actionTimer < 0f) {
 					if (decoparts.GetGotoDecopartsChara() == 0) {
 						character.GotoFreeCatToDecoparts(objManager, false, 1);

@@ -65,15 +65,6 @@ public class  CharacterState_Decoparts_FunassyiBalloon : CharacterState_Decopart
             // down from waitActionInterval.
             if( actionTimer < 0.0f )
             {
-                if (decoparts.GetGotoDecopartsChara() == 0)
-                {
-                	character.GotoFreeCatToDecoparts( objManager, false, 1);
-                }else{	// 誰かが隣で座っている場合それなりに時間をかける
-                	// actionTimer is negative here, so this shortens the remaining limit by half
-                	// the overshoot, e.g. -0.2 takes 0.1 seconds off.
-                	limit += actionTimer*0.5f;
-                }	
-                
                 if( actionTimer < 0.0f )
                 {
 	                if (decoparts.GetGotoDecopartsChara() == 0)
