@@ -236,7 +236,7 @@ public class CharacterState_Decoparts_FunassyiStage : CharacterState_DecopartsBa
 		{
 			0.0f,
 			0.0f,
-			6.0f,
+			-6.0f,
 		};
 
 		float	eps = 0.001f;

@@ -162,7 +162,7 @@ public class CharacterState_Decoparts_Halloween15Stage : CharacterState_Decopart
 		var pw = new []{
 			0f,
 			0f,
-			6f,
+			-6f,
 		};
 		const float eps=0.001f;
 		var pp = new []{

@@ -187,7 +187,7 @@ public class CharacterState_Decoparts_PKidsStage : CharacterState_DecopartsBase
         // Each segment is parameterised by x = dot(d, pos) + t, kept within limit, with y = c0*x +
         // c1. Segment 0 is the line y = 0.5x for x between 0 and 2.5. A visitor at local (1, 1)
         // gets x = 1.5, which gives the point (1.5, 0.75).
-        float[] t = new float[]{0.0f, 0.0f, 6.0f};
+        float[] t = new float[]{0.0f, 0.0f, -6.0f};
         // Slack so that points lying exactly on a segment end are not rejected by float error.
         float eps = 0.001f;
         float[,] limit = new float[,]{

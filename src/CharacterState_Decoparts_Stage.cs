@@ -223,7 +223,7 @@ public class CharacterState_Decoparts_Stage : CharacterState_DecopartsBase
         {
             0.0f,
             0.0f,
-            6.0f
+            -6.0f
         };
 
         //移動時のキャラの有効ライン (detaの  最小 <= dot <= 最大 を満たした地点が移動範囲内になる）
