@@ -178,13 +178,14 @@ public class CharacterState_Decoparts_SnowBallFight : CharacterState_DecopartsBa
 	{
 		float t = 0f;
 		float time = m_Deco.playingTime;
+		float startTime = Time.time;
 		
 		// The turn ends when the opponent is gone or has set its own end flag, which lets the two
 		// sides stop in step.
 		while (!RequestingAbort() && t < time && _GetEnemy() != null && !_GetEnemy().end)
 		{
 			// timeScale speeds up or slows down how fast the fight's playing time runs out.
-			t += Time.deltaTime * m_Deco.timeScale;		
+			t = (Time.time - startTime) * m_Deco.timeScale;
 			
 			// Rolled before the animation, so the callback and the reactions below use the same
 			// result.
