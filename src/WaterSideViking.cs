@@ -582,8 +582,7 @@ public class WaterSideViking : DecopartsManager
 	event Action onStop;
 
 	/// <summary>
-	/// Handlers are added and never removed here, so each call with a callback adds another one on
-	/// later stops.
+	/// Handlers are added, not replaced, and are removed once they have run.
 	/// </summary>
 	public void Deceleate(Action onStop = null)
 	{
@@ -645,7 +644,9 @@ public class WaterSideViking : DecopartsManager
 			deceleate = false;
 			if (onStop != null)
 			{
-				onStop();
+				var callback = onStop;
+				onStop = null;
+				callback();
 			}
 		}
 	}
