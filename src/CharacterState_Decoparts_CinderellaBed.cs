@@ -117,6 +117,10 @@ public class CharacterState_Decoparts_CinderellaBed : CharacterState_DecopartsBa
 			SetLookDirectionLR(fromPosition, false);
 			animeManager.Play(CharaAnime.Tumble2, null, false);
 			yield return null;
+			while (animeManager.IsPlaying())
+			{
+				yield return null;
+			}
 			character.SetFront();
 		}
 		PlayJumpMotionAsync(exitPosition, DEFAULT_JUMP_SPEED, 1.2f, null);
