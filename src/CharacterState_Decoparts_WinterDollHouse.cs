@@ -244,8 +244,8 @@ public class CharacterState_Decoparts_WinterDollHouse : CharacterState_Decoparts
 		m_Decoparts.LightActive(WinterDollHouse.LIGHT.F1_LEFT, true);
 		float sittingTime = 0f;
 		float actionTime = m_ActionTime;
-		// Only Time.deltaTime is added per pass, while each pass waits at least two frames, so the
-		// real stay runs longer than m_ActionTime; an abort request ends it early.
+		float startTime = Time.time;
+		// An abort request ends the stay early.
 		while (sittingTime < actionTime && !RequestingAbort())
 		{
 			// Random.Range(0,10) gives 0 to 9: values 0 to 2 (30%) pick the Sit2 loop, the other
@@ -264,7 +264,7 @@ public class CharacterState_Decoparts_WinterDollHouse : CharacterState_Decoparts
 				yield return null;
 				break;
 			}
-			sittingTime += Time.deltaTime;
+			sittingTime = Time.time - startTime;
 			yield return null;
 		}
 		// The exit sequence starts the house's phenomenon animation and then holds the lock until
@@ -543,6 +543,7 @@ public class CharacterState_Decoparts_WinterDollHouse : CharacterState_Decoparts
 		}
 		float time = 0f;
 		float actionTime = m_ActionTime;
+		float startTime = Time.time;
 		while (time < actionTime && !RequestingAbort())
 		{
 			// Of the values 0 to 9: four pick Sing, two Dance, two Turn, and 8 or 9 plain Wait.
@@ -566,7 +567,7 @@ public class CharacterState_Decoparts_WinterDollHouse : CharacterState_Decoparts
 				animeManager.Play(CharaAnime.Wait);
 				break;
 			}
-			time += Time.deltaTime;
+			time = Time.time - startTime;
 			yield return null;
 		}
 		m_Decoparts.PlayPhenomAnimation();
