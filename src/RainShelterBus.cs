@@ -453,6 +453,7 @@ public class RainShelterBus : DecopartsManager
 			param.sittingParams.sitPoint = this.TransformPoint(param.sittingParams.sitPoint);
 			param.sittingParams.standPoint = this.TransformPoint(param.sittingParams.standPoint);
 			this.m_UseMask |= param.useMask;
+			++this.m_EnteringCount;
 			return this.CreateParam(CharacterState.Decoparts_RainShelterBus, param);
 		}
 		return null;

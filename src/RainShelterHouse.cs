@@ -298,6 +298,7 @@ public class RainShelterHouse : DecopartsManager
                 // The slot is reserved before the param is returned, so a second character cannot
                 // claim the same entry this frame.
                 m_UseMask |= rp.useMask;
+                m_EnteringCount++;
 
                 // 条件が整った
                 return CreateParam(CharacterState.Decoparts_RainShelterHouse, rp);

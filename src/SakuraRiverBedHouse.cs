@@ -338,6 +338,7 @@ public class SakuraRiverBedHouse : DecopartsManager {
 			// The slot is claimed before the param is returned, so the same entry can't be handed
 			// out twice.
 			m_UseMask |= param.useMask;
+			m_EnteringCount++;
 			return CreateParam(CharacterState.Decoparts_SakuraRiverBedHouse, param);
 		}
 		

@@ -280,9 +280,10 @@ public class TallHouse : DecopartsManager
 	public void Finish(int useMask)
 	{
 		m_UseMask &= ~useMask;
-		// Decrements for perch users too, so after a mix of users the light and smoke may never
-		// switch off.
-		m_EnteringCount--;
+		if ((useMask & ((1 << MAX_ENTERING_COUNT) - 1)) != 0)
+		{
+			m_EnteringCount--;
+		}
 
 		SetLight(false);
 		SetSmog(false);

@@ -255,6 +255,7 @@ public class TeaRoom : DecopartsManager
 			}
 
 			m_UseMask |= param.useMask;
+			m_EnteringCount++;
 			return CreateParam(CharacterState.Decoparts_TeaRoom, param);
 		}
 		return null;

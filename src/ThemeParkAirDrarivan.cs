@@ -321,6 +321,7 @@ public class ThemeParkAirDrarivan : DecopartsManager
             // The slot is marked as taken before the param is returned; Finish has to clear the
             // same bit, or the slot stays busy for good.
             m_UseMask |= info.useMask;
+            m_EnteringCount++;
 
 			return CreateParam(changeState, info);            
         }

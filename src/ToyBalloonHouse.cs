@@ -398,6 +398,7 @@ public class ToyBalloonHouse : DecopartsManager
 			// The slot is marked taken here, before the character arrives, so a second character
 			// checking the same frame cannot claim it too.
 			m_UseMask |= returnParam.useMask;
+			m_EnteringCount++;
 			return CreateParam(changeState, returnParam);
 		}
 		

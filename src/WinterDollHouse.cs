@@ -382,6 +382,7 @@ public class WinterDollHouse : DecopartsManager
 		// The bit is claimed only after every rejection check has passed, so a refused character
 		// leaves no stale bit; Finish clears it with the same useMask.
 		m_UseMask |= useMask;
+		m_EnteringCount++;
 
 		param.entryPoint = TransformPoint(param.entryPoint);
 		param.thresholdPoint = TransformPoint(param.thresholdPoint);

@@ -194,6 +194,7 @@ public class Xmas2015DollHouse: DecopartsManager {
 			// reason.
 			var routine = (RoutineParam)paramList[ index ].Clone();
 			m_UseMask |= flag;
+			m_EnteringCount++;
 			routine.entryPoint = TransformPoint( routine.entryPoint );
 			routine.thresholdPoint = TransformPoint( routine.thresholdPoint );
 			routine.exitPoint = TransformPoint ( routine.exitPoint );
