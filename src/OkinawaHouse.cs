@@ -195,12 +195,12 @@ public class OkinawaHouse : DecopartsManager
 		{
 			_animeName += _turn;
 		}
-		// The count only goes up when Play is called, while CloseDoor always decrements it. A
-		// skipped open followed by a close can therefore push the count below zero.
+		// Every call is counted, so each CloseDoor is matched; a call made while a clip is
+		// playing just waits.
+		_doorRequestCount++;
 		if (!_doorAnimation.isPlaying)
 		{
 			_doorAnimation.Play(_animeName);
-			_doorRequestCount++;
 			yield return null;
 		}
 		while (_doorAnimation.IsPlaying(_animeName))

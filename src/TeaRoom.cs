@@ -290,12 +290,12 @@ public class TeaRoom : DecopartsManager
 			doorAnimationName += DOOR_TURN;
 		}
 		
-		// The request is only counted when the clip actually starts; a call made while the door is
-		// animating does not increase the count that CloseDoor decreases.
+		// Every call is counted, so each CloseDoor is matched; a call made while the door is
+		// animating just waits.
+		m_OpenDoorRequestCount++;
 		if( !m_DoorAnimation.isPlaying )
 		{
 			m_DoorAnimation.Play( doorAnimationName );
-			m_OpenDoorRequestCount++;
 			yield return null;
 		}
 		while( m_DoorAnimation.IsPlaying( doorAnimationName ) )
