@@ -83,12 +83,12 @@ public class Picnicseat : DecopartsManager {
 		base.Awake();
 		sleeps	= new bool[sleepPoints.Length];
 		var len	= 0;
-		// allEntries is a flattened, already mirrored copy of the three groups in group order; it
-		// is built once, so a later turn is not reflected.
+		// allEntries is a flattened copy of the three groups in group order; GetEntryPoints mirrors
+		// it.
 		allEntries = new UnityEngine.Vector3[entryPoints1.Length + entryPoints2.Length + entryPoints3.Length];
-		foreach (var e in entryPoints1) { allEntries[len++] = RevisionTurn(e); }
-		foreach (var e in entryPoints2) { allEntries[len++] = RevisionTurn(e); }
-		foreach (var e in entryPoints3) { allEntries[len++] = RevisionTurn(e); }
+		foreach (var e in entryPoints1) { allEntries[len++] = e; }
+		foreach (var e in entryPoints2) { allEntries[len++] = e; }
+		foreach (var e in entryPoints3) { allEntries[len++] = e; }
 	}
 	
 	//--------------------------------------------
