@@ -604,8 +604,9 @@ public class ShopLineManager : MonoBehaviour
 				if (itemParam != null && itemParam.ShopType == ShopType.PUZZLE_PIECE) {
 					PuzzleParam puzzlePieceParams = GameController.sInstance.GetPuzzleParam ();
 					foreach (PuzzleParam.Param p in puzzlePieceParams.Params) {
-						// A puzzle piece the player already holds enough of is counted as an
-						// exchange piece. The display and the grant still use the original item.
+						// A puzzle piece the player already holds enough of is shown as an
+						// exchange piece; the grant uses the original item, which AddItemCount
+						// converts.
 						if (p.pieceID == item && PlayerController.GetItemCount(item) >= p.divCnt) {
 							addItem = ItemList.PUZZLE_EXCHANGE_PIECE;
 							break;
@@ -617,7 +618,7 @@ public class ShopLineManager : MonoBehaviour
 				GameObject specialItem = (GameObject)Instantiate (Resources.Load ("UISpecialItem"));
 				specialItem.transform.parent = UIController.sInstance.GetShopOrderDialog ().transform;
 				specialItem.transform.localPosition = Vector3.zero;
-				specialItem.GetComponent<UISpecialItemManager> ().SetItem (item, itemCount, num, targetCat.m_OrderId);
+				specialItem.GetComponent<UISpecialItemManager> ().SetItem (addItem, itemCount, num, targetCat.m_OrderId);
 				UIController.sInstance.GetShopOrderDialog ().m_SpecialItems.Add (specialItem);
 
 				int eventId = GameController.GetEventId(item);
