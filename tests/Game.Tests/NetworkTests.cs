@@ -216,6 +216,25 @@ public class NetworkTests : IDisposable
 	}
 
 	[Fact]
+	public void TypedRequest_AnUnreadableReply_IsReportedOnce()
+	{
+		// A proxy's page instead of the envelope: the caller hears of it once, as an error.
+		Reply(200, "<html>Service Unavailable</html>");
+		int calls = 0;
+		Error error = null;
+		new Drarivan.Models.Apis.LockTravelerMail(5).Request((e, d) =>
+		{
+			calls++;
+			error = e;
+		});
+		StepUntil(() => error != null);
+		EngineHost.Step();
+
+		Assert.True(error.hasError);
+		Assert.Equal(1, calls);
+	}
+
+	[Fact]
 	public void SaveData_IsKeptAcrossLoads_AndABrokenSaveFallsBackToTheLastGoodOne()
 	{
 		GameObject player = new GameObject("Player");
