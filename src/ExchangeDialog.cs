@@ -229,9 +229,11 @@ public class ExchangeDialog : DialogBase
 		//スクロール座標の設定
 		int totalSize = 0;
 		foreach (ExchangeGroup g in m_exchangeData.groupList) {
-			// The scroll limit is (total lines - 1) * 300; with 4 lines that is 900, and with none
-			// it is 0.
-			totalSize += g.lineList.Count;
+			// The scroll limit is (shelf lines - 1) * 300, counting only the lines with objects that
+			// the scroll makes shelves of; with 4 such lines that is 900, and with none it is 0.
+			foreach (ExchangeLine l in g.lineList) {
+				if (l.objList != null && l.objList.Count > 0) totalSize++;
+			}
 		}
 		SetLimit ( Mathf.Max( 0f , (totalSize - 1) * SHELF_OFFSET_Y) );
 
