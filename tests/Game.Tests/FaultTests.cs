@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Text.Json.Nodes;
 using System.Threading;
 using GameServer;
 using Host;
@@ -219,6 +220,23 @@ public class FaultTests : IDisposable
 		StepUntil(() => UIController.IsDialogOpened("DialogCaution"));
 		Assert.Equal("2 more Egg are needed.", UIController.GetDialog<CautionDialog>("DialogCaution").m_MessageText.text);
 		Assert.Equal(1, PlayerController.GetItemCount(ItemList.EGG));
+	}
+
+	[Fact]
+	public void Exchange_ShortOfTwoKindsOfItems_SaysHowManyMoreOfTheFirstAreNeeded()
+	{
+		// Offer 101 asks two axes as well as its three eggs; the player has none.
+		JsonNode trade = m_Server.Master("trade");
+		trade["exchanges"][0]["groupList"][0]["lineList"][0]["objList"][0]["itemList"]["sourceItems"].AsArray().Add(JsonNode.Parse("{\"itemID\":31,\"count\":2}"));
+		m_Server.SetMaster("trade", trade);
+		ExchangeDialog dialog = OpenExchange();
+		PlayerController.SetItemCount(ItemList.AX, 0);
+		TapUI(Find(dialog, "101"));
+		TapUI(Find(dialog, "ExchangeButton"));
+		StepUntil(() => UIController.IsDialogOpened("DialogCaution"));
+		Assert.Equal("2 more Egg are needed.", UIController.GetDialog<CautionDialog>("DialogCaution").m_MessageText.text);
+		Assert.Equal(1, PlayerController.GetItemCount(ItemList.EGG));
+		Assert.Empty(m_Exceptions);
 	}
 
 	[Fact]
