@@ -21,6 +21,7 @@ public class StartTests : IDisposable
 	private readonly string m_Folder;
 	private readonly Server m_Server;
 	private readonly List<string> m_Exceptions = new List<string>();
+	private readonly List<string> m_OpenedUrls = new List<string>();
 
 	public StartTests()
 	{
@@ -42,7 +43,7 @@ public class StartTests : IDisposable
 
 	/// <summary>
 	/// As a new process: the preferences are saved (as on quit) and the engine starts again, and so do the
-	/// client's user id and server clock (statics), so the server has to say again who this device is.
+	/// client's user id, server clock and invite-page check (statics), so the server has to say again who this device is.
 	/// </summary>
 	private void Launch()
 	{
@@ -53,11 +54,16 @@ public class StartTests : IDisposable
 		{
 			typeof(ServerStatusController).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
 		}
+		typeof(HTTPRequest2).GetField("m_IsOpenedInviteWeb", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 		Application.logMessageReceived += (condition, stackTrace, type) =>
 		{
 			if (type == LogType.Exception)
 			{
 				m_Exceptions.Add(condition + "\n" + stackTrace);
+			}
+			if (condition.StartsWith("[Native] OpenURL "))
+			{
+				m_OpenedUrls.Add(condition.Substring("[Native] OpenURL ".Length));
 			}
 		};
 		EngineHost.LoadScene(Scenes.BOOT);
@@ -191,6 +197,8 @@ public class StartTests : IDisposable
 		// A new player starts at level 1, with the shop still in its box.
 		Assert.Equal(1, PlayerController.GetLevel());
 		Assert.Equal(-1, ShopLevelController.GetShopLevel());
+		// The first launch opens the invite page on the phone, once.
+		Assert.Equal(new[] { "http://localhost:" + Server.DEFAULT_PORT + "/web/sns/c" }, m_OpenedUrls);
 		// After the day's login bonus, the opening speech, tapped through.
 		StepUntil(() => TutorialSaveManager.IsTutorialEnd("Opening"), new Vector2(10f, 10f));
 		EngineHost.Step(60);
