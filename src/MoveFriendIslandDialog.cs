@@ -760,14 +760,14 @@ public class MoveFriendIslandDialog : DialogBase
 			}
 			else
 			{
-				// On invalid data the player is shown an OK dialog, and the success callback still
+				// On invalid data the player is shown an OK dialog, and the failure callback
 				// runs once it is dismissed. favoriteList stays null, so _IsRequestSuccessed
 				// reports failure.
 				UIController.OpenOkDialogStartCoroutine(null,
 				GameString.GetString("FRIEND_ISLAND_DATAFAILED1"), () =>
 				{
-					if (onSuccess != null)
-						onSuccess();
+					if (onFailed != null)
+						onFailed();
 
 					isRequestFinished = true;
 				});
