@@ -201,9 +201,9 @@ public class Newyear17Fukuwarai : DecopartsManager
             float distance = new Vector2(diff.x, diff.y).sqrMagnitude;
             if (distance > 4.0f)
             {
-                // This is break, not continue: the first free entry point that is too far ends the
-                // search, so later entry points are never tried.
-                break;
+                // A free entry point that is too far is skipped, so later entry points are still
+                // tried.
+                continue;
             }
 
             // 使用可能のため、有効処理
