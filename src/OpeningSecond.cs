@@ -460,9 +460,9 @@ public class OpeningSecond : MonoBehaviour
 		this._SetPictureStory(0f, true);
 		yield return base.StartCoroutine(this._StarSay(0));
 		int sceneNo = 0;
-		// One flag per caption after the first: true means the tap also slides to the next
-		// picture, false keeps the picture and only swaps text. Four true entries give four
-		// slides, so five pictures are expected.
+		// One flag per caption, read on the tap that leaves it: true means that tap also slides
+		// to the next picture, false keeps the picture and only swaps text. The four pictures
+		// take the slides at entries 1, 3 and 4; the tap after the last caption ends the story.
 		bool[] sceneTable = new bool[] { false, true, false, true, true, false, true };
 		while (true)
 		{
