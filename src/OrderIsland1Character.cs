@@ -272,7 +272,7 @@ public class OrderIsland1Character : MonoBehaviour
         List<OrderIsland1CatManager> cats = ShopLineManager.sInstance.m_VisitCats;
         if (cats.Count > 0)
         {
-            f_first = cats[0] == gameObject && m_CharaState == State.WAITSHOP;
+            f_first = cats[0] == m_CatManager && m_CharaState == State.WAITSHOP;
         }
 
         //! 右に移動時はフリップで表示
