@@ -82,8 +82,8 @@ public class OtherTravelerDialog : DialogBase
 				ShowLikeLimit();
 				break;
 			}
-			// Closing and the like icon are locked until either the reward delay finishes or the
-			// request fails.
+			// Closing and the like icon are locked until the answer comes, or with a reward until
+			// its delay finishes.
 			m_canClose = false;
 			m_particle.gameObject.SetActive(true);
 			m_likeIconCollider.enabled = false;
@@ -97,13 +97,15 @@ public class OtherTravelerDialog : DialogBase
 					if (data != null && data.Count > 0)
 					{
 						// The first reward is shown after a 1.5 s delay, so the particle effect
-						// can play. With no reward, the icon is re-enabled at once, but m_canClose
-						// stays false.
+						// can play. With no reward, the icon and the dialog are unlocked at
+						// once.
 						StartCoroutine(LateAction(1.5f, data[0]));
 					}
 					else
 					{
 						m_likeIconCollider.enabled = true;
+						m_particle.gameObject.SetActive(false);
+						m_canClose = true;
 					}
 					m_target.SetStateParam(CharacterState_GotoUI.ActionType.Good);
 				}, delegate(Error error)
