@@ -370,6 +370,7 @@ public class Pavilion : DecopartsManager
 			if (act.actionType == ActionType.HOUSE_BACKWARDS    ||
 				act.actionType == ActionType.WALK_UP_FLOOR ||
 				act.actionType == ActionType.WALK_UP_THIRD_FLOOR_TO_ACTION ||
+				act.actionType == ActionType.WALK_AROUND_WATER_PLAY ||
 				act.actionType == ActionType.WALK_AROUND_RIPPLE_PLAY)
 			{
 				// The clone is deep, so converting in place does not add the transform twice on
