@@ -263,8 +263,17 @@ public class PenguinEventReward : DecopartsManager {
 		}
 
 		var randIndex = 0;
-		// Loops again until the result differs from prevActionType. If every slot holds that type,
-		// or the table is empty, this never finishes.
+		bool hasOther = false;
+		foreach (var type in m_CachedActionPer.Values)
+		{
+			if (type != prevActionType) { hasOther = true; break; }
+		}
+		// Loops again until the result differs from prevActionType. If no slot holds another type,
+		// prevActionType is returned.
+		if (!hasOther)
+		{
+			return prevActionType;
+		}
 		do
 		{
 			randIndex = UnityEngine.Random.Range(0, m_CachedActionPer.Count);
