@@ -457,6 +457,9 @@ public class PictureBook : DecopartsManager {
 				m_WaitTime = 0f;
 				m_State    = PictureBook.STATE.OUT;
 			}
+		} else {
+			// Nobody is using the book any more, so reset to READY.
+			Clear();
 		}
 	}
 	//-----------------------
