@@ -311,7 +311,8 @@ public class PlayerController : MonoBehaviour
 		//お金加算
 		money = money + addMoney;
 		// Both branches add the absolute value, so allGetMoney grows by the size of every change
-		// whether it is a gain or a spend. AddMoney passes m_AllUseMoney in this slot.
+		// whether it is a gain or a spend. AddMoney passes m_AllGetMoney for a gain and
+		// m_AllUseMoney for a spend in this slot.
 		if( addMoney > 0 )
 		{
 			allGetMoney = allGetMoney + addMoney;
@@ -391,10 +392,17 @@ public class PlayerController : MonoBehaviour
 			// XorLong values are copied into locals so they can be passed by ref, then written
 			// back, so the stored value changes only through this round trip.
 			long money = sInstance.m_Money;
-			long allMoney = sInstance.m_AllUseMoney;
+			long allMoney = addMoney > 0 ? (long)sInstance.m_AllGetMoney : (long)sInstance.m_AllUseMoney;
 			result = AddMoneyInternal(addMoney, ref money, ref allMoney, tag);
 			sInstance.m_Money = money;
-			sInstance.m_AllUseMoney = allMoney;
+			if( addMoney > 0 )
+			{
+				sInstance.m_AllGetMoney = allMoney;
+			}
+			else
+			{
+				sInstance.m_AllUseMoney = allMoney;
+			}
 			return result;
 		}
 		return FriendIslandController.AddMoneyToMyIsland(addMoney);
