@@ -142,11 +142,11 @@ public class ProdTofuBasket : DecopartsManager
             Vector3 diff = entry - localPosition;
             float mag = new Vector2(diff.x, diff.y).sqrMagnitude;
 
-            // Squared distance 4 means 2 units in x and y; break rather than continue, so a far
-            // spot stops the search and later spots are never tried.
+            // Squared distance 4 means 2 units in x and y; a far spot is skipped and later spots
+            // are still tried.
             if (mag > 4.0f)
             {
-                break;
+                continue;
             }
             m_Used |= useFlag;
 
