@@ -166,11 +166,11 @@ public class ProductRiceCakeMain : DecopartsManager
             Vector3 diff = entry - localPosition;
             float mag = new Vector2(diff.x, diff.y).sqrMagnitude;
 
-            // Squared limit 4, about 2 units in x and y; break means later spots are not checked
-            // once one is too far.
+            // Squared limit 4, about 2 units in x and y; a spot that is too far is skipped
+            // and later spots are still checked.
             if (mag > 4.0f)
             {
-                break;
+                continue;
             }
             m_Used |= useFlag;
 
