@@ -165,11 +165,11 @@ public class ProductSnapperMain : DecopartsManager
             Vector3 diff = entry - localPosition;
             float mag = new Vector2(diff.x, diff.y).sqrMagnitude;
 
-            // Squared limit 4, about 2 units in x and y; break stops the search at the first spot
+            // Squared limit 4, about 2 units in x and y; continue skips a spot
             // that is too far.
             if (mag > 4.0f)
             {
-                break;
+                continue;
             }
             m_Used |= useFlag;
 
