@@ -133,9 +133,8 @@ public class ProductTofuMain : DecopartsManager {
 			float sqrMagnitude = ((Vector2)(entryPoint - characterLocalPosition)).sqrMagnitude;
 			if (sqrMagnitude > 4.0f)
 			{
-				// Break rather than continue: the first free entry point out of range ends the
-				// search, so later free points are never checked.
-				break;
+				// Skip this entry point and keep checking later free points.
+				continue;
 			}
 
 			m_Used |= useFlag;
