@@ -90,6 +90,7 @@ public class PuzzleManager : MonoBehaviour
             // Unlock ids are copied only into a newly created model; an existing model keeps its
             // own unlock list.
             data = new PuzzleDataModel();
+            SaveDataManager.GetSaveData().m_commonData.puzzleData = data;
             foreach (int id in m_unlockPuzzles)
             {
                 data.unlockPuzzle.Add(id);
