@@ -112,6 +112,8 @@ public class RainShelterHouse : DecopartsManager
 
     private float m_LastExitTime;
 
+    private float m_NextRainDropTime;
+
     private int m_UseMask;
 
     [SerializeField]
@@ -190,13 +192,14 @@ public class RainShelterHouse : DecopartsManager
     {
         base.Update();
 
-        // While any entry point is in use, a new CreateRainDrop coroutine starts every frame, and
-        // each one waits m_RainDropInterval before spawning.
-        if (m_UseMask <= 0)
+        // While any entry point is in use, a new CreateRainDrop coroutine starts at most once per
+        // m_RainDropInterval, and each one waits m_RainDropInterval before spawning.
+        if (m_UseMask <= 0 || Time.time < m_NextRainDropTime)
         {
             return;
         }
 
+        m_NextRainDropTime = Time.time + m_RainDropInterval;
         StartCoroutine(CreateRainDrop());
 
         return;
