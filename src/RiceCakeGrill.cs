@@ -162,10 +162,10 @@ public class RiceCakeGrill : DecopartsManager {
 			Vector2 d = (ep - p);
 			float sqr = (d).sqrMagnitude;
 
-			// Break, not continue: once a free entry point is more than 2 units away (squared
-			// distance 4), later entry points are never tried.
+			// A free entry point more than 2 units away (squared distance 4) is skipped, and
+			// later entry points are still tried.
 			if( sqr > 4 )
-				break;
+				continue;
 
 			m_Used |= flag;
 
