@@ -375,7 +375,7 @@ public class Ride : MonoBehaviour
 			for (int i = 0; i < poleSprites.Length; i++)
 			{
 				exSprite exSprite = poleSprites[i];
-				if (string.IsNullOrEmpty(imageDef.imageName[i]))
+				if (string.IsNullOrEmpty(imageDef.poleImageName[i]))
 				{
 					exSprite.GetComponent<Renderer>().enabled = false;
 					// Clearing the cached def means a def with an empty slot is applied again on
