@@ -35,7 +35,7 @@ public class RockingReindeer : DecopartsManager
 
 	[SerializeField] CharacterState		changeState = CharacterState.Decoparts_RockingReindeer;
 	/// <summary>
-	/// Only one character slot exists, so GetOn with an index above 0 would go out of range.
+	/// One character slot per entry point; resized to entryPoints.Length in Awake.
 	/// </summary>
 	CharacterState_Decoparts_RockingReindeer[]	charas = new CharacterState_Decoparts_RockingReindeer[1];
 
@@ -164,6 +164,8 @@ public class RockingReindeer : DecopartsManager
 		base.Awake();
 
 		used	= 0;
+
+		charas	= new CharacterState_Decoparts_RockingReindeer[entryPoints.Length];
 
 		headSprite = head.GetComponent<exSprite>();
 		bodySprite = body.GetComponent<exSprite>();
