@@ -290,6 +290,10 @@ public class RollCakeHouse : DecopartsManager
                 // total running time can go well past the chosen length.
                 yield return new WaitForSeconds(m_AnimationList[count].clip.length);
             }
+            else
+            {
+                yield return null;
+            }
         }
         yield return null;
     }
