@@ -366,6 +366,7 @@ public class RyuguBook : DecopartsManager
 
 		// ChangePage later reads this list to fade the cover out.
 		m_NowSeasonList = m_SeasonSpriteList[(int)m_Season];
+		this.SetSeasonAlpha(m_NowSeasonList, 1.0f);
 	}
 
 	/// <summary>
