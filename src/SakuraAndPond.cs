@@ -132,8 +132,8 @@ public class SakuraAndPond : DecopartsManager {
 				actionPoints.Add(RevisionTurn(actionPos[ii]));
 			}
 			param.actionPoint = actionPoints;
-			// Unlike SakuraBig, the exit point is rotated with the action points so the whole
-			// route follows the decoration's turn.
+			// The exit point is rotated with the action points so the whole route follows the
+			// decoration's turn.
 			param.exitPoint = RevisionTurn(exitPos);
 			
 			return CreateParam (changeState, param);

@@ -124,9 +124,8 @@ public class SakuraBig : DecopartsManager {
 				actionPoints.Add(RevisionTurn(actionPos[ii]));
 			}
 			param.actionPoint = actionPoints;
-			// The exit point is passed unrotated, while the entry and action points follow
-			// RevisionTurn.
-			param.exitPoint = exitPos;
+			// The exit point follows RevisionTurn, like the entry and action points.
+			param.exitPoint = RevisionTurn(exitPos);
 
 			return CreateParam (changeState, param);
 
