@@ -123,10 +123,16 @@ public static class ScoreEventUtil
 
                     // 正常系処理
                     foreach (int itemId in result.itemIdList) {
-                        // Only the counts the server acknowledges are reset, so items collected
-                        // while the request was in flight and not echoed back stay queued for the
+                        // Only the sent amounts of the counts the server acknowledges are removed, so
+                        // items collected while the request was in flight stay queued for the
                         // next send.
+                        int remain = ScoreEventPrefsAccessor.GetItemCount (int.Parse (result.scoreEventId), itemId);
+                        var sent = model.datas.Find (d => d.itemId == itemId);
+                        remain = sent != null ? remain - sent.count : 0;
                         ScoreEventPrefsAccessor.ResetItemCount (int.Parse (result.scoreEventId), itemId);
+                        if (remain > 0) {
+                            ScoreEventPrefsAccessor.AddItemCount (int.Parse (result.scoreEventId), itemId, remain);
+                        }
                     }
 
                     // 総獲得ポイント版
