@@ -61,6 +61,14 @@ public class SearchPathUtil
 		// The start is closed at once so neighbours never route back through it.
 		currentNode.state = ASterState.CLOSE;
 		SearchNode_AStar( nodeMaster , start , end );
+		// An unreachable end gives an empty path at the highest cost, so callers choosing the
+		// cheapest end never pick it.
+		if( nodeMaster[end].state != ASterState.CLOSE )
+		{
+			Result none = new Result();
+			none.cost = float.MaxValue;
+			return none;
+		}
 		Result ret_pack = new Result();
 		ASterNode item = nodeMaster[end];
 		// Walks parent links from the end back to the start, which has no parent.
@@ -129,8 +137,10 @@ public class SearchPathUtil
 				next = item;
 			}
 		}
-		// If no open node is left, for example when the end is unreachable, next is null and this
-		// throws.
+		// If no open node is left, for example when the end is unreachable, next is null and the
+		// search stops.
+		if( next == null )
+			return;
 		next.state = ASterState.CLOSE;
 		if( next.node == _end )
 			return;
