@@ -154,7 +154,7 @@ public class ServerStatusController : MonoBehaviour
 
         if(server_time == 0)
         {
-            sInstance.StartCoroutine(sInstance.WaitForUpdateServerTime());
+            if (request_count < 3) sInstance.StartCoroutine(sInstance.WaitForNextReqeust());
         }
         else
         {
