@@ -43,7 +43,7 @@ public class Shishiodoshi : MonoBehaviour
 			GameObjectExtension.SetParent(ripple, transform);
 			// The ripple is parented first and then positioned, so the offset is in this object's
 			// local space.
-			ripple.transform.localPosition = transform.localPosition + ripplePosition;
+			ripple.transform.localPosition = ripplePosition;
 		}
 	}
 }
