@@ -198,6 +198,9 @@ public class ShopAkindoDialog : DialogBase
 			
 			// 価格
 			m_PriceText.gameObject.SetActive(true);
+			m_PriceIcon.gameObject.SetActive(true);
+			m_subPriceText.gameObject.SetActive(false);
+			m_subPriceIcon.gameObject.SetActive(false);
 			m_Price = GameController.GetCoinPrice( item );
 			m_PriceText.SetText( Util.Number2StringComma(m_Price) );
 
