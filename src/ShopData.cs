@@ -314,7 +314,7 @@ public class ShopData {
 
 					// アイテムレイアウトの順列一覧
 					foreach (var itemKVP in
-						currentLayoutInfo.items.Select(currItemLayoutInfo => new
+						currentLayoutInfo.items.Where(currItemLayoutInfo => currItemLayoutInfo.param != null).Select(currItemLayoutInfo => new
 						{
 							Id = (int) currItemLayoutInfo.param.ObjectName,
 							Info = GameController.GetItemParam(currItemLayoutInfo.param.ObjectName),
