@@ -122,8 +122,7 @@ public class ShopLevelController : MonoBehaviour
 	/// <param name="point"></param>
 	public static void AddShopExperience(int point)
 	{
-		sInstance.totalExperience += point;
-		sInstance._SetExperience(sInstance.totalExperience);
+		sInstance._SetExperience(sInstance.totalExperience + point);
 	}
 
 	private static void _OnDummyLevelUp(int level)
