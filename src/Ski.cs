@@ -296,9 +296,8 @@ public class Ski : DecopartsManager {
 
 			var param = new RoutineParam();
 
-			// entryPoint has already been turned on line 497, so here RevisionTurn is applied to
-			// it a second time.
-			param.entryPoint = this.RevisionTurn(entryPoint);
+			// entryPoint has already been turned at the top of the loop, so it is used as it is.
+			param.entryPoint = entryPoint;
 			param.ridewaitPoint = this.RevisionTurn(ridewaitPoint);
 			param.subridewaitPoint = this.RevisionTurn(subridewaitPoint);
 			param.useFlag = mask;
