@@ -131,6 +131,7 @@ public class SnailHouse : DecopartsManager {
 			}
 
 			isEntry[i] = true;
+			enteringCount++;
 			var p = new RoutineParam();
 			p.entryIndex = i;
 			p.entryPoint = entryPoint;
