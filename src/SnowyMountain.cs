@@ -315,7 +315,7 @@ public class SnowyMountain : DecopartsManager
 		srcparam.Add( paramList[2] );
 		srcparam.Add( paramList[0] );
 
-		for(int i=0;i<paramList.Length;i++) {
+		for(int i=0;i<srcparam.Count;i++) {
 			int useMask = (1 << i);
 			if((useMask & m_Used) != 0) continue;
 			// The bit is claimed before checking for a free sled, so with no free sled every route
