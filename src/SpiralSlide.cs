@@ -208,15 +208,14 @@ public class SpiralSlide : DecopartsManager {
 		// Offsets use m_UseCount before it is incremented, so the first user gets zero extra
 		// offset, the second one baseOffset, the third two times baseOffset.
 		_NormalizePositions(p.goLandingPoints);
-		// The Vector3 overload works on a copy of the value, so this call leaves the stored field
-		// as it was.
-		_NormalizePositions(p.landingPoint   );
+		// Single points are transformed by value, so the result is stored back into the field.
+		p.landingPoint = _NormalizedPosition(p.landingPoint);
 		_NormalizePositions(p.goTop3Points   );
-		_NormalizePositions(p.top3Point      );
+		p.top3Point    = _NormalizedPosition(p.top3Point);
 		_NormalizePositions(p.goTop2Points   );
-		_NormalizePositions(p.top2Point      );
+		p.top2Point    = _NormalizedPosition(p.top2Point);
 		_NormalizePositions(p.goTop1Points   );
-		_NormalizePositions(p.top1Point      );
+		p.top1Point    = _NormalizedPosition(p.top1Point);
 		// The array holds the same Route objects as the list, so the changes made here show up in
 		// p.slidingPoints.
 		_NormalizeRoutes(p.slidingPoints.ToArray());
@@ -243,6 +242,10 @@ public class SpiralSlide : DecopartsManager {
 	private void _NormalizePositions(Vector3 pos)
 	{
 		pos = TransformPoint(pos + baseOffset * m_UseCount);
+	}
+	private Vector3 _NormalizedPosition(Vector3 pos)
+	{
+		return TransformPoint(pos + baseOffset * m_UseCount);
 	}
 	private void _NormalizePositions(List<Vector3> poses)
 	{
