@@ -279,15 +279,14 @@ public class SportsTrack : DecopartsManager {
             param.goTop1Points = AdjustPosList(param.goTop1Points, i);
             param.top1Point = AdjustPos(param.top1Point, i);
             _NormalizePositions(param.goLandingPoints);
-            // Vector3 is a struct, so these single-point calls change only a copy; the stored
-            // points stay in their adjusted local form.
-            _NormalizePositions(param.landingPoint);
+            // Vector3 is a struct, so the single points are assigned back after transforming.
+            param.landingPoint = TransformPoint(param.landingPoint + baseOffset * m_UseCount);
             _NormalizePositions(param.goTop3Points);
-            _NormalizePositions(param.top3Point);
+            param.top3Point = TransformPoint(param.top3Point + baseOffset * m_UseCount);
             _NormalizePositions(param.goTop2Points);
-            _NormalizePositions(param.top2Point);
+            param.top2Point = TransformPoint(param.top2Point + baseOffset * m_UseCount);
             _NormalizePositions(param.goTop1Points);
-            _NormalizePositions(param.top1Point);
+            param.top1Point = TransformPoint(param.top1Point + baseOffset * m_UseCount);
             _NormalizeRoutes(param.runningPoints.ToArray());
             param.exitPoint = TransformPoint(m_ExitPoints[i]);
             // Increments before normalizing so each new cat gets a larger baseOffset, e.g. the
