@@ -132,21 +132,20 @@ public class Spring : DecopartsManager {
 			// reach Finish(useFlag) to free it.
 			used |= useFlag;
 			var param = new RoutineParam();
-			bool flag = true;
+			bool flag = false;
 			bool sitPointNotEmpty = i < sitPoints.Length && sitPoints[i] != Vector3.zero;
 			if (sitPointNotEmpty) {
 				flag = sitPointNotEmpty;
 			}
-			// flag is always true here, so the sit data for slot i is always read, even when
-			// sitPoints[i] is zero or missing.
+			param.entryPoint = entryPoint;
+			param.jumpPoint = jumpPoint;
+			param.exitPoint = exitPoint;
+			// The sit data for slot i is read only when sitPoints[i] is set and non-zero.
 			if (flag) {
 				param.actionStartTiming = sitStartTimings[i];
 				param.actionTime = sitTimes[i];
 				param.situpTime = sitTimes[i];
 				param.actionPoint = RevisionTurn(sitPoints[i]);
-				param.entryPoint = entryPoint;
-				param.jumpPoint = jumpPoint;
-				param.exitPoint = exitPoint;
 				param.actionType = ActionType.Sit;
 			}
 			param.useFlag = useFlag;
