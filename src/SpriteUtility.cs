@@ -123,14 +123,18 @@ public static class SpriteUtility
         }
 
         // Everything after the first "Item" is parsed as the numeric object id, e.g. "Item0042"
-        // gives 42. A suffix that is not all digits makes int.Parse throw.
+        // gives 42. A suffix that is not all digits gives NONE.
         int index = name.IndexOf("Item");
         if (index == -1)
         {
             return ItemList.NONE;
         }
 
-        int itemId = int.Parse(name.Substring(index + 4));
+        int itemId;
+        if (!int.TryParse(name.Substring(index + 4), out itemId))
+        {
+            return ItemList.NONE;
+        }
 
         ItemListParam.InnerClass param = GameController.GetItemParamByObjectId(itemId);
         if (param == null)
@@ -257,6 +261,11 @@ public static class SpriteUtility
     /// <param name="materialType"></param>
     public static void SetItemSprite3(exSprite sprite, ItemList item, ItemMaterialType materialType = ItemMaterialType.Default)
     {
+        if (item == ItemList.NONE)
+        {
+            return;
+        }
+
         SpriteInfo info = GetSpriteInfoWithCache(item);
 
         if (info != null)
@@ -337,13 +346,13 @@ public static class SpriteUtility
                 }
 
                 // The renderer stays hidden until the coroutine sees both the load and the blit
-                // complete. The HashSet keeps a sprite from being queued or loaded twice.
+                // complete. The HashSet keeps a sprite from being queued twice.
                 if (!m_RoutineSprite.Contains(sprite))
                 {
                     m_RoutineSprite.Add(sprite);
-                    renderer.enabled = false;
-                    sprite.LoadDynamicSprite(ResourceLoader.PRIORITY.HIGH);
                 }
+                renderer.enabled = false;
+                sprite.LoadDynamicSprite(ResourceLoader.PRIORITY.HIGH);
             }
         }
 	}
