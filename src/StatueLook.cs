@@ -125,9 +125,8 @@ public class StatueLook : DecopartsManager
             int flag = 1 << index;
 
             if ((flag & m_Used) != 0) continue;
-            // This is a break, not a continue: the first free entry point out of reach ends the
-            // search, so later points are never tried.
-            if (((Vector2)(entryPoint - localPosition)).sqrMagnitude > 4f) break;
+            // A free entry point out of reach is skipped, so later points are still tried.
+            if (((Vector2)(entryPoint - localPosition)).sqrMagnitude > 4f) continue;
 
             m_Used |= flag;
 
