@@ -114,9 +114,9 @@ public class StatueRide : DecopartsManager
             int flag = 1 << index;
 
             if ((flag & m_Used) != 0) continue;
-            // This breaks instead of continuing, so the first free entry point that is out of
-            // reach stops the search.
-            if (((Vector2)(entryPoint - localPosition)).sqrMagnitude > 4f) break;
+            // An entry point that is out of reach is skipped, and the search goes on to the
+            // next one.
+            if (((Vector2)(entryPoint - localPosition)).sqrMagnitude > 4f) continue;
 
             m_Used |= flag;
 
