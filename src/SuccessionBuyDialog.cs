@@ -277,6 +277,7 @@ public class SuccessionBuyDialog : DialogBase
 	private void	SetJalrizoPriceUI(ItemList item_enum)
 	{
 		// 価格関連UIを有効に
+		m_IsRuby = false;
 		m_PriceIcon.gameObject.SetActive(true);
 		m_PriceText.gameObject.SetActive(true);
 
@@ -315,6 +316,7 @@ public class SuccessionBuyDialog : DialogBase
 		{
 			// Rubyはそのままの値段
 			m_Price = rubyPrice;
+			m_IsRuby = true;
 			
 			// ねこコインアイコンの大きさを戻す
 			SpriteUtility.SetSpriteFromName( m_PriceIcon, "IconAtlasRuby", ItemMaterialType.Default );
