@@ -468,7 +468,7 @@ public class SumoPaperring : DecopartsManager
             // This is the squared XY distance, so the reach is √2 ≈ 1.41 units.
             if (dist > 2)
             {
-                break;
+                continue;
             }
 
             // 行動用パラメタを作成
