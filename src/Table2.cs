@@ -174,7 +174,7 @@ public class Table2 : DecopartsManager
 		{
 			if (!m_TeapotAnimationL.IsPlaying("L_Teapot_Begin") || !m_TeapotAnimationL.IsPlaying ("L_Teapot_Begin___turn")) 
 			{
-				if (!objManager.HasTurned) 
+				if (objManager.HasTurned) 
 				{
 					m_TeapotAnimationL.Play ("L_Teapot_Begin___turn");
 				} else 
