@@ -329,17 +329,16 @@ public class ToyFactory : DecopartsManager
             {
                 // When no READY box is free the timer is not reset, so production retries next
                 // frame without losing its place in the count.
-                if ( !CreatePresentBox() )
+                if ( CreatePresentBox() )
                 {
-                    return;
-                }
-                m_ProductionTime = 0f;
-                m_ProductionCount++;
-                // One lever pull produces ProductionCount boxes, one every ProductionTime seconds.
-                if ( m_ProductionCount >= ProductionCount )
-                {
-                    m_ProductionCount = 0;
-                    m_LeverFlag = false;
+                    m_ProductionTime = 0f;
+                    m_ProductionCount++;
+                    // One lever pull produces ProductionCount boxes, one every ProductionTime seconds.
+                    if ( m_ProductionCount >= ProductionCount )
+                    {
+                        m_ProductionCount = 0;
+                        m_LeverFlag = false;
+                    }
                 }
             }
         }
