@@ -200,9 +200,8 @@ public class ToyWorkShop : DecopartsManager
 			float distance = ( (Vector2)( entryPoint - pos ) ).sqrMagnitude;
 			if( distance > 4.0f )
 			{	// 近くにいないねこちゃんはfalse
-				// Break, not continue: the first free entry point that is too far ends the search,
-				// so later points are never tried.
-				break;
+				// A free entry point that is too far is skipped, so later points are still tried.
+				continue;
 			}
 
 			// 配置
@@ -391,7 +390,7 @@ public class ToyWorkShop : DecopartsManager
 				// (6-3)/4 = 0.25.
 				float flo = 1.0f - ( distance + oldDistance - checkDistance ) / oldDistance;
 				// z is interpolated apart, because Vector2.Lerp drops z.
-				float z = ( BeltLineData[i].pos.z - BeltLineData[i + 1].pos.z ) * flo + BeltLineData[i + 1].pos.z;
+				float z = ( BeltLineData[i + 1].pos.z - BeltLineData[i].pos.z ) * flo + BeltLineData[i].pos.z;
 				Vector3 data =  Vector2.Lerp(RevisionTurn(BeltLineData[i].pos), RevisionTurn(BeltLineData[i + 1].pos), flo );
 				data.z = z;
 				return data ;
