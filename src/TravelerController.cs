@@ -739,8 +739,12 @@ public class TravelerController : EL_Singleton<TravelerController>
             // firstIndex 0 keeps the flags as they are.
             m_data.chara.letterTopID = list[0].id;
 
-            // Favorite letters are always counted as read. When firstIndex is -1 and no flags
-            // existed yet, m_letterReadData is still null here.
+            // Favorite letters are always counted as read. When no flags existed yet, an empty
+            // flag set is created first.
+            if (m_letterReadData == null)
+            {
+                m_letterReadData = new Bits(LETTER_MAX);
+            }
             for (int i = 0; i < list.Count; i++)
             {
                 if (list[i].isFavorite) m_letterReadData[i] = true;
