@@ -22,7 +22,7 @@ public class TravelerDialogMailView : TravelerDialogBase
 	{
 		if (button.name == "BackButton")
 		{
-			Close(null);
+			Close(() => GetParentDialog<TravelerMailBoxDialog>().ChangeState(TravelerMailBoxDialog.State.MENU));
 		}
 	}
 }

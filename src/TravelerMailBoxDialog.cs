@@ -136,6 +136,7 @@ public class TravelerMailBoxDialog : DialogBase
 		}
 
 		// メールオブジェクトの表示
+		m_state = State.VIEW;
 		m_viewDialog.gameObject.SetActive(true);
 		m_viewDialog.Initialize();
 
