@@ -240,6 +240,7 @@ public class TutorialBase2<TutorialParts> : TutorialBase
         waitPopupTypeTarget = null;
 
         waitTapToShop = false;
+        m_nextTabName = string.Empty;
         // Only the instance that placed the shared cat-shop arrow clears the static flag. This
         // keeps another tutorial's arrow up.
         if (arrowOnCatShop)
@@ -1039,8 +1040,8 @@ public class TutorialBase2<TutorialParts> : TutorialBase
     }
     public override void OnTapPopupItem(string itemName) {
         if ( waitTapPopupItem == itemName ) {
-            NextTutorial(0.0f);
             waitTapPopupItem = string.Empty;
+            NextTutorial(0.0f);
         }
     }
 
@@ -1324,6 +1325,10 @@ public class TutorialBase2<TutorialParts> : TutorialBase
 
         while ( UIController.IsParticleEmitting() ) {
             yield return null;
+        }
+
+        if ( !cameraTracking ) {
+            yield break;
         }
 
         if (highSpeed) {
