@@ -102,6 +102,7 @@ public class Tutorial_FishingOrderStart : TutorialBase2<Tutorial_FishingOrderSta
         if (m_VisitorCatManager == null)
         {
             // キャラが召喚されなかった
+            TouchController.m_TouchableFlag = true;
             QuitTutorial();
             return;
         }
@@ -153,6 +154,7 @@ public class Tutorial_FishingOrderStart : TutorialBase2<Tutorial_FishingOrderSta
                 // The customer can vanish while walking; quit rather than dereference it.
                 if  (m_VisitorCatManager == null)
                 {
+                    TouchController.m_TouchableFlag = true;
                     QuitTutorial();
                     return;
                 }
