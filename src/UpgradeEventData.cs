@@ -97,7 +97,8 @@ public class UpgradeEventData
 
 	public UpgradeEventItemData GetItem(int itemId,int targetId)
 	{
-		return GetItemsByTarget (targetId).GetItemData (itemId);
+		var items = GetItemsByTarget (targetId);
+		return items != null ? items.GetItemData (itemId) : null;
 	}
 
     /// <summary>
@@ -115,8 +116,8 @@ public class UpgradeEventData
     /// <returns>ターゲットで使用するアイテムデータ</returns>
     public List<UpgradeEventItemData> GetItemsByTarget(int targetId)
     {
-        // FirstOrDefault returns null when no target matches, so an unknown targetId throws here
-        // instead of returning null.
-        return targets.FirstOrDefault(x => x.targetId == targetId).items;
+        // FirstOrDefault returns null when no target matches, so an unknown targetId returns null.
+        var target = targets.FirstOrDefault(x => x.targetId == targetId);
+        return target != null ? target.items : null;
     }
 }
