@@ -78,8 +78,8 @@ public class WaterSideViking : DecopartsManager
 
 		public object Clone()
 		{
-			// The memberwise copy only feeds the fresh object below; speed is not copied, so the
-			// clone keeps its default of 1.
+			// The memberwise copy only feeds the fresh object below, which receives each field
+			// including speed.
 			var newValue = (RoutineParam)MemberwiseClone();
 
 			// Threshouldのコピー
@@ -100,6 +100,7 @@ public class WaterSideViking : DecopartsManager
 			newTh.sitStartPoint = newValue.sitStartPoint;
 			newTh.sitPoint = newValue.sitPoint;
 			newTh.sitTime = newValue.sitTime;
+			newTh.speed = newValue.speed;
 			newTh.useFlag = newValue.useFlag;
 			newTh.characterIndex = newValue.characterIndex;
 
