@@ -2699,10 +2699,13 @@ public class WebRequest : MonoBehaviour
 				alreadyDepositAct();
 				break;
 			default:
-				// failedAct is called without a null check, so callers must always supply one.
+				// failedAct is optional and runs only when supplied.
 				if (errorCode != ErrorCode.NON_ERROR)
 				{
-					failedAct();
+					if (failedAct != null)
+					{
+						failedAct();
+					}
 				}
 				else
 				{
@@ -2712,7 +2715,10 @@ public class WebRequest : MonoBehaviour
 			}
 		}), delegate
 		{
-			failedAct();
+			if (failedAct != null)
+			{
+				failedAct();
+			}
 		}, null, true);
 	}
 
