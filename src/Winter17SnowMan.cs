@@ -110,8 +110,8 @@ public class Winter17SnowMan : DecopartsManager {
 			// Distance is checked in x and y only, against 2 units (4 squared).
 			sqrMagnitude = (new Vector2((entryPoints - diff).x, (entryPoints - diff).y)).sqrMagnitude;
 			if(sqrMagnitude > 4f) {
-				// break, not continue: once an entry is out of reach, later entries are not tried.
-				break;
+				// An entry out of reach is skipped and later entries are still tried.
+				continue;
 			}
             m_Used |= entryMask;
 			RoutineParam routineParam = new RoutineParam();
