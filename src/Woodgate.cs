@@ -29,7 +29,7 @@ public class Woodgate : DecopartsManager
         const int off = 1;
         // The id comes from the coordinate's hash, so a gate placed on the same cell always gets
         // the same pair of ids.
-        int id = coord.GetHashCode();
+        int id = coord.GetHashCode() * 2;
         int id2 = id + off;
 		const int dx = -1;
 		const int dy = 1;
