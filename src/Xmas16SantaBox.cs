@@ -196,7 +196,7 @@ public class Xmas16SantaBox : DecopartsManager
 			//チェックしているキャラとのDistance計算
 			if(((Vector2)(entryPoint - vec)).sqrMagnitude > 4.0f)
 			{
-				break;
+				continue;
 			}
 			m_Used |= use;
 			RoutineParam param = new RoutineParam();
