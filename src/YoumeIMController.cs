@@ -714,7 +714,10 @@ public class YoumeIMController : MonoBehaviour, YIMPlayListener, ChatRoomListen,
         if (errorCode == ErrorCode.Success)
             m_InitState = ProcessState.Success;
         else
+        {
+            m_InitState = ProcessState.Fail;
             Debug.LogError("InitSDK: errorCode=" + errorCode);
+        }
     }
 
     public void UnInitSDK()
@@ -758,6 +761,8 @@ public class YoumeIMController : MonoBehaviour, YIMPlayListener, ChatRoomListen,
             m_isJoinRoom = false;
             JoinPublicRoom();
         }
+        else
+            m_LoginState = ProcessState.Fail;
     }
 
     public void OnLogout()
@@ -940,6 +945,8 @@ public class YoumeIMController : MonoBehaviour, YIMPlayListener, ChatRoomListen,
         bool success = false;
         if (errorCode != ErrorCode.Success)
         {
+            if (m_SendTextMessageCB != null)
+                m_SendTextMessageCB.Invoke(success, iRequestID);
             return;
         }
         success = true;
