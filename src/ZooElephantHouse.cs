@@ -301,8 +301,12 @@ public class ZooElephantHouse : DecopartsManager
                 {
                     m_AnimationList[count].Play();
                     // Waits out the clip that was just started. When the chosen clip is already
-                    // playing, the loop goes on in the same frame and only t moves forward.
+                    // playing, the loop waits for the next frame.
                     yield return new WaitForSeconds(m_AnimationList[count].clip.length);
+                }
+                else
+                {
+                    yield return null;
                 }
                
             }
