@@ -110,6 +110,7 @@ public class PictureBook : DecopartsManager {
 		// list.
 		SetPageActive(true, PictureBook.SEASON.COVER);
 		m_NowSeasonList  = m_SeasonSpriteList[(int)m_Season];
+		SetSeasonAlpha(m_NowSeasonList, 1f);
 	}
 
 	//--------------------------------------
