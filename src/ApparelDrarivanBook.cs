@@ -200,6 +200,7 @@ public class ApparelDrarivanBook : DecopartsManager
 		// Pages are deactivated in the loop above first, so only the cover remains active.
 		SetPageActive( true, SEASON.COVER );
 		m_NowSeasonList = m_SeasonSpriteList[(int)m_Season];
+		SetSeasonAlpha( m_NowSeasonList, 1.0f );
 	}
 	
 	public void NyaskoArmAnim()
