@@ -139,6 +139,8 @@ public class RainShelterBus : DecopartsManager
 	/// </summary>
 	private float m_LastExitTime;
 
+	private float m_NextRainDropTime;
+
 	/// <summary>
 	/// 利用中フラグ.
 	/// </summary>
@@ -345,11 +347,11 @@ public class RainShelterBus : DecopartsManager
 	protected override void Update()
 	{
 		base.Update();
-		if (this.m_UseMask > 0)
+		if (this.m_UseMask > 0 && Time.time >= this.m_NextRainDropTime)
 		{
-			// This runs every frame while any entrance is in use, so a new CreateRainDrop
-			// coroutine starts each frame. Each one waits m_RainDropInterval before spawning, so
-			// drops overlap rather than arriving once per interval.
+			// While any entrance is in use, a new CreateRainDrop coroutine starts at most once per
+			// m_RainDropInterval, and each one waits m_RainDropInterval before spawning.
+			this.m_NextRainDropTime = Time.time + this.m_RainDropInterval;
 			this.StartCoroutine(this.CreateRainDrop());
 		}
 	}
