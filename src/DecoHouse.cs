@@ -358,7 +358,7 @@ public class DecoHouse : DecopartsManager
 		if (m_AnimationList.Length != 0)
 		{
 			// Elapsed time only adds the frame delta of each loop pass, not the time spent waiting
-			// for a clip. A pass that picks a clip that is already playing adds no wait before the
+			// for a clip. A pass that picks a clip that is already playing waits one frame before the
 			// next pass.
 			float time = UnityEngine.Random.Range(m_AnimeMinTime, m_AnimeMaxTime);
 			float t = 0f;
@@ -370,6 +370,10 @@ public class DecoHouse : DecopartsManager
 				{
 					m_AnimationList[count].Play();
 					yield return new WaitForSeconds(m_AnimationList[count].clip.length);
+				}
+				else
+				{
+					yield return null;
 				}
 			}
 		}
