@@ -141,8 +141,8 @@ public class SnailHouse : DecopartsManager {
 				actionList.Add(RevisionTurn(actionPoints[j]));
 			}
 			p.actionPoint = actionList;
-			// The exit point is passed on unturned, unlike the entry and action points.
-			p.exitPoint		= exitPoint;
+			// The exit point is turned, like the entry and action points.
+			p.exitPoint		= RevisionTurn(exitPoint);
 			return CreateParam(changeState, p);
 		}
 		return null;
