@@ -153,6 +153,7 @@ public class DeckHouse : DecopartsManager
 				if (!((vector2 - vector).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR))
 				{
 					isEntry[i] = true;
+					enteringCount++;
 					RoutineParam routineParam = new RoutineParam();
 					routineParam.entryIndex = i;
 					routineParam.entryPoint = vector2;
