@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using GameServer;
 using UnityEngine;
 using Xunit;
@@ -77,5 +78,73 @@ public class IslandDecorationTests : IDisposable
 		{
 			Assert.True(MapController.sInstance.Position2NearCoord(cat.transform.localPosition).y < MapControllerConstant.FIRST_LAND_ROW_MIN[1]);
 		}
+	}
+
+	[Fact]
+	public void WalkingCat_AtTheRockingReindeersSecondEntry_RidesIt_AndGetsOffAndWalksOn()
+	{
+		IslandSwitchScene.NewDevice();
+		SaveDataModel_2 save = IslandSwitchScene.PastTutorials();
+		save.m_firstIslandData.drarivan.total = 1;
+		IslandSwitchScene.StartIsland(save);
+		Character cat = null;
+		IslandSwitchScene.StepUntil(() => (cat = Array.Find(GameController.sInstance.m_Game.GetComponentsInChildren<Character>(), c => CatController.IsFree(c))) != null);
+
+		// A rocking reindeer beside the cats on cell (15, 5), as its prefab is: its head and body pictures under its
+		// rocking part, two entries (the second on the cell in front of its right side), one frame of rocking.
+		Vector3 at = CharacterStateBase.NormalizePosition(MapController.sInstance.GetPositionByCoord(new Vector2Int(15, 5)));
+		Vector3 cell = CharacterStateBase.NormalizePosition(MapController.sInstance.GetPositionByCoord(new Vector2Int(16, 5)));
+		Vector3 far = CharacterStateBase.NormalizePosition(MapController.sInstance.GetPositionByCoord(new Vector2Int(14, 5)));
+		GameObject reindeerObject = new GameObject("RockingReindeer");
+		reindeerObject.SetActive(false);
+		reindeerObject.transform.parent = cat.transform.parent;
+		reindeerObject.transform.localPosition = at;
+		GameObject rocking = new GameObject("Rocking");
+		rocking.transform.parent = reindeerObject.transform;
+		GameObject head = new GameObject("head");
+		head.transform.parent = rocking.transform;
+		head.AddComponent<exSprite>().SetSprite(ScriptableObject.CreateInstance<exAtlas>(), -1);
+		GameObject body = new GameObject("body");
+		body.transform.parent = rocking.transform;
+		body.AddComponent<exSprite>();
+		RockingReindeerManager manager = rocking.AddComponent<RockingReindeerManager>();
+		manager.frames = new RockingReindeerManager.FrameDef[] { new RockingReindeerManager.FrameDef() };
+		manager.rotateDefs = new RockingReindeerManager.RotateDef[] { new RockingReindeerManager.RotateDef() };
+		Set(manager, "charaAnchor", new Vector3[2]);
+		Set(manager, "charaPositions", new Vector3[1]);
+		Set(manager, "charaRotations", new float[1]);
+		RockingReindeer reindeer = reindeerObject.AddComponent<RockingReindeer>();
+		reindeer.entryPoints = new Vector3[] { far - at, cell - at };
+		reindeer.sitPoints = new Vector3[2];
+		reindeer.jumpPoints = new Vector3[2];
+		reindeer.exitPoints = new Vector3[] { far - at, cell - at };
+		Set(reindeer, "head", head);
+		Set(reindeer, "body", body);
+		Set(reindeer, "sitTimes", new float[] { 1f, 1f });
+		Set(reindeer, "sitStartTimings", new float[] { 1f, 1f });
+		Set(reindeer, "minSitTime", 1f);
+		Set(reindeer, "maxSitTime", 1f);
+		reindeerObject.SetActive(true);
+
+		// The cat steps on the second entry and gets on.
+		GameCamera.InstantMove(reindeerObject.transform.position);
+		IslandSwitchScene.StepUntil(() =>
+		{
+			if (cat.State == CharacterState.Walk)
+			{
+				cat.transform.localPosition = cell;
+			}
+			return cat.State == CharacterState.Decoparts_RockingReindeer;
+		});
+		Assert.True(reindeer.IsBusy());
+
+		// It rides, gets off and walks on; the reindeer is free again.
+		IslandSwitchScene.StepUntil(() => cat.State == CharacterState.Walk);
+		IslandSwitchScene.StepUntil(() => !reindeer.IsBusy());
+	}
+
+	private static void Set(object target, string name, object value)
+	{
+		target.GetType().GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
 	}
 }
