@@ -836,6 +836,9 @@ public class RyuguBook : DecopartsManager
 				m_WaitTime = 0.0f;
 				m_State = STATE.OUT;
 			}
+		}else {
+			// Nobody is using the book any more, so reset to READY.
+			this.Clear();
 		}
 	}
 
