@@ -710,6 +710,11 @@ public class ApparelDrarivanBook : DecopartsManager
 				}
 			}
 		}
+		else
+		{
+			// Nobody is using the book any more, so reset to READY.
+			Clear();
+		}
 	}
 	
 	private void ExecStateOut()
