@@ -260,8 +260,17 @@ public class BirdAreaEventReward : DecopartsManager
 			});
 		}
 		int nextActionIndex = 0;
-		// Rerolls until the action differs from prevActionType; if every slot holds that one type,
-		// or the table is empty, this never ends or throws.
+		bool hasOther = false;
+		foreach (var type in m_CachedActionPer.Values)
+		{
+			if (type != prevActionType) { hasOther = true; break; }
+		}
+		// Rerolls until the action differs from prevActionType; if no slot holds another type,
+		// prevActionType is returned.
+		if (!hasOther)
+		{
+			return prevActionType;
+		}
 		do
 		{	
 			nextActionIndex = UnityEngine.Random.Range(0, m_CachedActionPer.Count);
