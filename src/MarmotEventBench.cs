@@ -450,9 +450,18 @@ public partial class MarmotEventBench : DecopartsManager
             });
         }
         int key = 0;
+        bool hasOther = false;
+        foreach (var type in m_CachedActionPer.Values)
+        {
+            if (type != prevActionType) { hasOther = true; break; }
+        }
         // Each call draws a key uniformly across the whole table and redraws while it hits
-        // prevActionType, so the other actions keep their relative weights. If every entry equals
-        // prevActionType, this loop never ends.
+        // prevActionType, so the other actions keep their relative weights. If no entry holds
+        // another type, prevActionType is returned.
+        if (!hasOther)
+        {
+            return prevActionType;
+        }
         do
         {
             // The integer overload of Random.Range excludes its upper bound, so keys run from 0 to
@@ -461,8 +470,6 @@ public partial class MarmotEventBench : DecopartsManager
         }
         while(m_CachedActionPer[key] == prevActionType  );
 
-        // An empty table (no params, or all weights zero) makes Range return 0, and this lookup
-        // then throws KeyNotFoundException.
         return m_CachedActionPer[key];
     }
 }
