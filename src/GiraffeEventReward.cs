@@ -277,8 +277,17 @@ public class GiraffeEventReward : DecopartsManager
 		}
 
 		int rand = 0;
-		// Rerolls until the result differs from prevActionType; this never ends if the table is
-		// empty or holds only that type.
+		bool hasOther = false;
+		foreach( var type in m_CachedActionPer.Values )
+		{
+			if( type != prevActionType ) { hasOther = true; break; }
+		}
+		// Rerolls until the result differs from prevActionType; if the table is empty or holds
+		// only that type, prevActionType is returned.
+		if( !hasOther )
+		{
+			return prevActionType;
+		}
 		do
 		{
 			rand = Random.Range( 0, m_CachedActionPer.Count );
