@@ -356,9 +356,16 @@ public class NamekoEventReward : DecopartsManager {
 		}
 
 		int nextActionIndex = 0;
+		bool hasOther = false;
+		foreach (var type in m_CachedActionPer.Values) {
+			if (type != prevActionType) { hasOther = true; break; }
+		}
 
-		// Redraws until the result differs from prevActionType, so the table needs at least two
-		// different action types or this never ends.
+		// Redraws until the result differs from prevActionType; if no slot holds another type,
+		// prevActionType is returned.
+		if (!hasOther) {
+			return prevActionType;
+		}
 		do {
 			nextActionIndex = UnityEngine.Random.Range(0, m_CachedActionPer.Count);
 		} while (m_CachedActionPer[nextActionIndex] == prevActionType);
