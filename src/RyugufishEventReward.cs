@@ -283,8 +283,17 @@ public class RyugufishEventReward : DecopartsManager
         }
 
         var result = 0;
-        // Redraws until the action differs from the previous one; if every entry has the same type
-        // as prevActionType this never ends, and an empty table throws.
+        bool hasOther = false;
+        foreach (var type in m_CachedActionPer.Values)
+        {
+            if (type != prevActionType) { hasOther = true; break; }
+        }
+        // Redraws until the action differs from the previous one; if no entry holds another type,
+        // prevActionType is returned.
+        if (!hasOther)
+        {
+            return prevActionType;
+        }
         do
         {
             result = UnityEngine.Random.Range(0, m_CachedActionPer.Count);
