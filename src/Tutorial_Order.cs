@@ -80,6 +80,7 @@ public class Tutorial_Order : TutorialBase2<Tutorial_Order>
     {
         if (_IfQuitFromVisitorCat())
         {
+            TouchController.m_TouchableFlag = true;
             return;
         }
 
