@@ -62,6 +62,7 @@ public class Tutorial_OrderBase : TutorialBase2<Tutorial_OrderBase>
     {
         if (_IfQuitFromVisitorCat())
         {
+            TouchController.m_TouchableFlag = true;
             return;
         }
 
