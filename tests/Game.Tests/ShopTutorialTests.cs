@@ -85,6 +85,28 @@ public class ShopTutorialTests : IDisposable
 	}
 
 	[Fact]
+	public void AddCatTutorial_CatBoughtWhileClackersPlay_GoesOnToItsSpeechAndEnd_TheCameraFree()
+	{
+		TutorialSaveManager.SetCurrentTutorialSubState("AddCat", 1);
+		StartIsland(3, "Tutorial_AddCat");
+		PlayerController.SetMoney(GameController.GetCoinPrice(ItemList.DRARIVAN));
+		ShopAkindoDialog dialog = OfferInShop(ItemList.DRARIVAN);
+
+		// Bought while a celebration's clackers play: the tutorial would follow the cat only once they stop, but the cat
+		// has landed by then; its next speech (which waits for a still camera) comes, and the tutorial ends.
+		UIController.sInstance.ShowClackerParticle();
+		IslandSwitchScene.TapUI(dialog.m_BuyButton.transform);
+		Tutorial_AddCat tutorial = UnityEngine.Object.FindObjectOfType<Tutorial_AddCat>();
+		IslandSwitchScene.StepUntil(() => tutorial.Progress > 4);
+		UIController.sInstance.HideClackerParticle();
+		IslandSwitchScene.StepUntil(() => SpeechManager.m_SpeechingFlag);
+		IslandSwitchScene.EndSpeech();
+		IslandSwitchScene.StepUntil(() => TutorialController.IsTutorialEnd("AddCat"));
+		EngineHost.Step(5);
+		Assert.False(GameCamera.IsMoved());
+	}
+
+	[Fact]
 	public void LevelUps_PayForWhatTheirTutorialsBuy_TheCatAtThreeAndTheBakeryAtFive()
 	{
 		StartIsland(3);
