@@ -214,4 +214,51 @@ public class DecorationTests : IDisposable
 		Vector3 offset = cat.transform.localPosition - trampolineObject.transform.localPosition;
 		Assert.Contains(entries, e => ((Vector2)(offset - e)).sqrMagnitude < 0.25f);
 	}
+
+	[Fact]
+	public void CatSentToAStatue_TakesTheNearEntryItRunsTo_WhileAnEarlierEntryIsFreeAndFar()
+	{
+		GameObject camera = new GameObject("GameCamera");
+		camera.AddComponent<Camera>();
+		camera.AddComponent<GameCamera>();
+		GameObject island = new GameObject("Island");
+		MapController map = island.AddComponent<MapController>();
+
+		// A statue to ride on cell (15, 5) with two entries on opposite sides: entry 0 at the back
+		// left (cell (14, 5)), entry 1 at the front right (cell (16, 5)), far apart.
+		GameObject statueObject = new GameObject("StatueRide");
+		statueObject.transform.parent = island.transform;
+		ObjectManager placed = statueObject.AddComponent<ObjectManager>();
+		StatueRide statue = statueObject.AddComponent<StatueRide>();
+		EngineHost.Step();
+		placed.SetOnMap(new Vector2Int(15, 5));
+		placed.SpriteLoad();
+		Vector3 back = CharacterStateBase.NormalizePosition(map.GetPositionByCoord(new Vector2Int(14, 5))) - statueObject.transform.localPosition;
+		Vector3 front = CharacterStateBase.NormalizePosition(map.GetPositionByCoord(new Vector2Int(16, 5))) - statueObject.transform.localPosition;
+		statue.entryPoints = new Vector3[] { back, front };
+		StatueRide.RouteParam route = new StatueRide.RouteParam();
+		route.type = StatueRide.ActionType.IN;
+		route.path = new Vector3[] { front, front + new Vector3(-0.6f, 0.5f, 0f) };
+		statue.routeParam = new StatueRide.RouteParam[] { route };
+
+		// A free cat in front of the statue: entry 1 is the nearer one.
+		Character cat = CreateCat(island.transform, CharacterStateBase.NormalizePosition(map.GetPositionByCoord(new Vector2Int(16, 9))));
+		for (int frame = 0; frame < 30 && !(placed.IsReady() && CatController.IsFree(cat)); frame++)
+		{
+			EngineHost.Step();
+		}
+		Assert.True(CatController.IsFree(cat));
+
+		// Called over, it runs to entry 1 and rides the statue from there.
+		CatController.GotoFreeCatToDecoparts(placed, true, 1);
+		bool reached = false;
+		for (int frame = 0; frame < 20 * 30 && !reached; frame++)
+		{
+			EngineHost.Step();
+			reached = cat.State == CharacterState.Decoparts_StatueRide;
+		}
+		Assert.True(reached);
+		Assert.True(statue.IsActive(1));
+		Assert.False(statue.IsActive(0));
+	}
 }
