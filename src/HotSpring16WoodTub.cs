@@ -154,13 +154,11 @@ public class HotSpring16WoodTub : DecopartsManager
                 continue;
             }
 
-            // 距離が離れているなら終了
+            // 距離が離れているならスキップ
             if (
                 ((Vector2)(entryPoint - distance)).sqrMagnitude > 
                 4.0f) {
-                // Stops at the first free but distant point, so later points in the array are not
-                // tried for this character.
-                break;
+                continue;
             }
 
             m_Used |= useFlag;
