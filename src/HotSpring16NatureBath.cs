@@ -235,13 +235,11 @@ public class HotSpring16NatureBath : DecopartsManager
                 continue;
             }
 
-            // 距離が離れているなら終了
+            // 距離が離れているならスキップ
             if (
                 ((Vector2)(entryPoint - distance)).sqrMagnitude >
                 4.0f) {
-                // Stops at the first free point that is too far instead of trying the rest, so a
-                // nearer free point later in the shuffled order is skipped.
-                break;
+                continue;
             }
 
             m_Used |= useFlag;
