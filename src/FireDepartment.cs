@@ -202,7 +202,7 @@ public class FireDepartment : DecopartsManager
 				float sqrMagnitude = new Vector2(difference.x, difference.y).sqrMagnitude;
 				if (sqrMagnitude > 4f)
 				{
-					break;
+					continue;
 				}
 				m_Used |= num4;
 				RoutineParam routineParam = new RoutineParam();
