@@ -499,12 +499,11 @@ public class ApparelDrarivanBook : DecopartsManager
 			
 			Vector3 _Diff = _Point - charaPos;
 			Vector2 _Diff2D = new Vector2( _Diff.x, _Diff.y );
-			// The check uses x and y distance only, squared, so the limit is about 3.3 units. It
-			// breaks rather than continues, so a far point ends the search even if later points
-			// are closer.
+			// The check uses x and y distance only, squared, so the limit is about 3.3 units. A far
+			// point is skipped and later points are still tried.
 			if( _Diff2D.sqrMagnitude > 11f )
 			{
-				break;
+				continue;
 			}
 			
 			m_Used |= flag;
