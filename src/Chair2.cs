@@ -213,17 +213,16 @@ public class Chair2 : DecopartsManager {
 				continue;
 			}
 
-			// もし、作用点と猫の位置が遠すぎる場合は終了.
+			// もし、作用点と猫の位置が遠すぎる場合はスキップ.
 			Vector2 entryVec = (entryPoint - charaPos);
 			// Distance is checked in X and Y only; Z depth is ignored.
 			float distanceSq = new Vector2(entryVec.x, (entryPoint - charaPos).y).sqrMagnitude;
 
-			// A limit of 4 means within 2 units. This uses break, not continue, so the first free
-			// entry point that is too far ends the search, even when a later one would be close
-			// enough.
+			// A limit of 4 means within 2 units. A free entry point that is too far is skipped, so a
+			// later one that is close enough is still tried.
 			if ( distanceSq > 4.0f)
 			{
-				break;
+				continue;
 			}
 
 			// 開始。
