@@ -277,11 +277,11 @@ public class ToyFactory : DecopartsManager
             // 距離チェックあり
             Vector3 dist = entry - cp;
             Vector2 calc = new Vector2( dist.x, dist.y );
-            // Entry points are tried in order and the scan stops at the first one more than 2
-            // units away (in x and y), so later entries are not checked.
+            // Entry points are tried in order and one more than 2 units away (in x and y) is
+            // skipped, so later entries are still checked.
             if ( calc.sqrMagnitude > ( 2f * 2f ) )
             {
-                break; // ずれが大きすぎ
+                continue; // ずれが大きすぎ
             }
 
             // 予約
