@@ -361,9 +361,8 @@ public class NewYear17DrarivanObject : DecopartsManager {
 	}
 
 	/// <summary>
-	/// Characters are accepted only before the countdown. Only the first entry point that is still
-	/// free is tested. If that point is out of range, the search stops, even when a later point
-	/// might be closer.
+	/// Characters are accepted only before the countdown. A free entry point that is out of range
+	/// is skipped, so a later free point in range is still taken.
 	/// </summary>
 	override protected Param IsUsable( Character chara ) {
 		if( m_State != STATE.READY && m_State != STATE.CAT_WAIT ) {
@@ -382,7 +381,7 @@ public class NewYear17DrarivanObject : DecopartsManager {
 			// ignored.
 			float distance = ( (Vector2)( point - charaPos ) ).sqrMagnitude;
 			if( distance > 2.0f ) {
-				break;
+				continue;
 			}
 			m_Used |= useFlag;
 			RoutineParam param = new RoutineParam();
