@@ -105,8 +105,8 @@ public class Xmas16Block : DecopartsManager {
 	protected override Param IsUsable(Character chara)
 	{
 		Vector3 vec = chara.transform.localPosition - transform.localPosition;
-		// Entries are tried in order; a character more than 2 units from the first free entry,
-		// compared on x and y only, gets nothing, even if a later entry is closer.
+		// Entries are tried in order; a free entry more than 2 units from the character, compared
+		// on x and y only, is skipped, and later entries are still tried.
 		for(int i = 0; i< entryPoints.Length; ++i)
 		{
 			int index = i;
@@ -120,7 +120,7 @@ public class Xmas16Block : DecopartsManager {
 			//チェックしているキャラとのDistance計算
 			if(((Vector2)(entryPoint - vec)).sqrMagnitude > 4.0f)
 			{
-				break;
+				continue;
 			}
 			m_Used |= use;
 			RoutineParam param = new RoutineParam();
