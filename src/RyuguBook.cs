@@ -696,11 +696,10 @@ public class RyuguBook : DecopartsManager
 			int useFlag = 1<<index;
 			if((useFlag&m_Used) == 0) {
 				Vector3 diff = entryPos - pos;
-				// 11 is a squared distance in x and y, so the radius is about 3.32 units. The loop
-				// stops at the first free entry that is too far away, so later entries are never
-				// tried.
+				// 11 is a squared distance in x and y, so the radius is about 3.32 units. A free
+				// entry that is too far away is skipped, so later entries are still tried.
 				if(new Vector2(diff.x, diff.y).sqrMagnitude > 11.0f) {
-					break;
+					continue;
 				}
 
 				// The entry is claimed before the parameters are built, so a second character in
