@@ -189,7 +189,6 @@ public class HotSpring16MilkBath : DecopartsManager
 		Vector3 charaPos = chara.transform.localPosition 
 			- this.transform.localPosition;
 
-		// Only the first free entry point is checked, because of the break below.
 		for(int i=0; i<entryPoints.Length; i++)
 		{
 			int entryPointIndex = i;
@@ -236,8 +235,6 @@ public class HotSpring16MilkBath : DecopartsManager
 				
 				return CreateParam(CharacterState.Decoparts_HotSpring16MilkBath, param);
 			}
-			
-			break;
 		}
 		
 		return null;
