@@ -204,8 +204,6 @@ public class HotSpring16DrumBath : DecopartsManager
 		Vector3 charaPos = chara.transform.localPosition 
 			- this.transform.localPosition;
 
-		// Only the first free entry point is tested for distance: the break below ends the search
-		// after it, so a nearer later point is never chosen.
 		for(int i=0; i<entryPoints.Length; i++)
 		{
 			int entryPointIndex = i;
@@ -255,8 +253,6 @@ public class HotSpring16DrumBath : DecopartsManager
 				
 				return CreateParam(CharacterState.Decoparts_HotSpring16DrumBath, param);
 			}
-			
-			break;
 		}
 
 		return null;
