@@ -127,7 +127,6 @@ public class HotSpring16MassageChair : DecopartsManager
 		Vector3 charaPos = chara.transform.localPosition 
 			- this.transform.localPosition;
 
-		// Only the first free entry point is checked, because of the break below.
 		for(int i=0; i<entryPoints.Length; i++)
 		{
 			int entryPointIndex = i;
@@ -167,8 +166,6 @@ public class HotSpring16MassageChair : DecopartsManager
 				
 				return CreateParam(CharacterState.Decoparts_HotSpring16MassageChair, param);
 			}
-			
-			break;
 		}
 
 		return null;
