@@ -159,8 +159,6 @@ public class HotSpring16HotWater : DecopartsManager
 			return null;
 		}
 
-		// As in the other parts, only the first free entry point is tested, because of the break
-		// below.
 		for(int i=0; i<entryPoints.Length; i++)
 		{
 			int entryPointIndex = i;
@@ -208,8 +206,6 @@ public class HotSpring16HotWater : DecopartsManager
 				
 				return CreateParam(CharacterState.Decoparts_HotSpring16HotWater, param);
 			}
-			
-			break;
 		}
 
 		return null;
