@@ -612,7 +612,7 @@ public class ToyFactory : DecopartsManager
             {
                 float per2 = 1f - ( ( sum + d - val ) / d );
                 // z is interpolated from the untransformed points, since Vector2.Lerp drops z.
-                float l_z = ( BeltLineData[ i ].pos.z - BeltLineData[ i + 1 ].pos.z ) * per2 + BeltLineData[ i + 1 ].pos.z;
+                float l_z = ( BeltLineData[ i + 1 ].pos.z - BeltLineData[ i ].pos.z ) * per2 + BeltLineData[ i ].pos.z;
                 Vector3 pos_l = Vector2.Lerp( RevisionTurn( BeltLineData[ i ].pos ), RevisionTurn( BeltLineData[ i + 1 ].pos ), per2 );
                 pos_l.z = l_z;
                 return pos_l;
