@@ -526,15 +526,13 @@ public class CircusStage : DecopartsManager
 
             // 絶対位置に
             _NormalizePositions(param.goLandingPoints);
-            // This overload gets a copy of the Vector3, so the converted value is not written back
-            // and landingPoint and the topN points stay relative.
-            _NormalizePositions(param.landingPoint);
+            param.landingPoint = TransformPoint(param.landingPoint + (baseOffset * useCount));
             _NormalizePositions(param.goTop3Points);
-            _NormalizePositions(param.top3Point);
+            param.top3Point = TransformPoint(param.top3Point + (baseOffset * useCount));
             _NormalizePositions(param.goTop2Points);
-            _NormalizePositions(param.top2Point);
+            param.top2Point = TransformPoint(param.top2Point + (baseOffset * useCount));
             _NormalizePositions(param.goTop1Points);
-            _NormalizePositions(param.top1Point);
+            param.top1Point = TransformPoint(param.top1Point + (baseOffset * useCount));
 
             // ToArray copies only the list; the Route objects inside are shared, so setting p
             // updates the routes in the param.
