@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -40,6 +41,12 @@ public class CharacterStateTests : IDisposable
 		EngineHost.LoadScene("CharacterStateTests");
 	}
 
+	/// <summary>A serialized field as the prefab sets it.</summary>
+	private static void Set(object target, string name, object value)
+	{
+		target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
+	}
+
 	[Fact]
 	public void GotoUI_WalksToTheAnchorInItsTime_AndEndsWhenTheTalkIsOver()
 	{
@@ -71,5 +78,73 @@ public class CharacterStateTests : IDisposable
 		EngineHost.Step();
 		Assert.True(chara.HasNextState());
 		Assert.Equal(3f, chara.transform.localPosition.x, 3);
+	}
+
+	[Fact]
+	public void Spring_AnEntryWithoutASeat_TakesTheCatAndIsFreeWhenItLeaves()
+	{
+		// The island (its camera and grid) and the cats' controllers, on the server's clock (a cat
+		// waits after a use before it takes a decoration again).
+		LoadIsland();
+		ServerStatusController.SetServerTime(1500000000);
+		GameObject camera = new GameObject("GameCamera");
+		camera.AddComponent<Camera>();
+		camera.AddComponent<GameCamera>();
+		GameObject island = new GameObject("Island");
+		MapController map = island.AddComponent<MapController>();
+
+		// A spring placed on cell (15, 5), two entries, one each side, and a seat only for the first;
+		// its swing plays at full speed to keep the test short.
+		GameObject springObject = new GameObject("Spring");
+		springObject.transform.parent = island.transform;
+		ObjectManager placed = springObject.AddComponent<ObjectManager>();
+		Spring spring = springObject.AddComponent<Spring>();
+		GameObject body = new GameObject("Body");
+		body.transform.parent = springObject.transform;
+		spring.springBody = new GameObject("SpringBody");
+		spring.springBody.transform.parent = body.transform;
+		springObject.AddComponent<SpringView>().body = spring.springBody;
+		spring.entryPoints = new Vector3[] { new Vector3(2f, 0f, 0f), new Vector3(-2f, 0f, 0f) };
+		spring.jumpPoints = new Vector3[] { new Vector3(1f, 0.5f, -0.1f), new Vector3(-1f, 0.5f, -0.1f) };
+		spring.exitPoints = spring.entryPoints;
+		spring.sitPoints = new Vector3[] { new Vector3(0.5f, 0.5f, -0.1f) };
+		Set(spring, "sitTimes", new float[] { 1f });
+		Set(spring, "sitStartTimings", new float[] { 1f });
+		spring.timeScale = 8f;
+		EngineHost.Step();
+		placed.SetOnMap(new Vector2Int(15, 5));
+		placed.SpriteLoad();
+
+		// A free cat with its shadow.
+		GameObject catObject = (GameObject)UnityEngine.Object.Instantiate(CatController.sInstance.characterPrefab);
+		catObject.transform.parent = island.transform;
+		catObject.transform.localPosition = CharacterStateBase.NormalizePosition(map.GetPositionByCoord(new Vector2Int(16, 9)));
+		new GameObject("Shadow").transform.parent = catObject.transform;
+		Character cat = catObject.GetComponent<Character>();
+		for (int frame = 0; frame < 30 && !(placed.IsReady() && CatController.IsFree(cat)); frame++)
+		{
+			EngineHost.Step();
+		}
+		Assert.True(CatController.IsFree(cat));
+
+		// The cat stands on the seatless entry and the spring takes it, as TryUseDecoparts does.
+		cat.transform.localPosition = springObject.transform.localPosition + spring.GetEntryPoints()[1];
+		DecopartsManager.Param param = spring.TryUse(cat);
+		Assert.NotNull(param);
+		Assert.True(spring.IsBusyByEntryPoint(1));
+		cat.ChangeState(param.state, param);
+
+		// It jumps on, swings and jumps off at its own side; the entry is free again.
+		bool played = false;
+		for (int frame = 0; frame < 30 * 60 && !(played && cat.State == CharacterState.Walk); frame++)
+		{
+			EngineHost.Step();
+			played |= cat.State == CharacterState.Decoparts_Spring;
+		}
+		Assert.True(played);
+		Assert.Equal(CharacterState.Walk, cat.State);
+		Assert.False(spring.IsBusyByEntryPoint(1));
+		Vector3 offset = cat.transform.localPosition - springObject.transform.localPosition;
+		Assert.True(((Vector2)(offset - spring.GetEntryPoints()[1])).sqrMagnitude < 0.25f);
 	}
 }
