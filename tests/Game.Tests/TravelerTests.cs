@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Text.Json.Nodes;
 using System.Threading;
 using Drarivan.Models;
 using Drarivan.Networking;
@@ -171,5 +172,44 @@ public class TravelerTests : IDisposable
 		Assert.True(travelers.IsReadMail(0));
 		TextMeshHelper title = mailBox.GetComponentInChildren<TravelerDialogMailView>().GetComponentInChildren<TextMeshHelper>();
 		Assert.Equal(mails[0].title, title.text);
+	}
+
+	[Fact]
+	public void LikingAVisitingTraveler_ThatBringsNoGift_ItsDialogStillCloses()
+	{
+		// Another player's traveler is out on a trip.
+		StartOnOwnIsland();
+		TravelerController travelers = EL_Singleton<TravelerController>.GetInstance();
+		travelers.GetBasePoint().GetComponent<ExtendBuildingObject>().SkipTime();
+		EngineHost.Step(2);
+		Character traveler = MyTraveler();
+		UIController.OpenMyTravelerDialog(traveler, null);
+		UIController.GetDialog<MyTravelerDialog>("DialogMyTraveler").Departure(3600);
+		StepUntil(() => traveler == null);
+
+		// A like brings no gift; on this player's island the traveler visits.
+		JsonNode master = m_Server.Master("traveler");
+		master["niceRewards"] = new JsonArray();
+		m_Server.SetMaster("traveler", master);
+		StartOnOwnIsland();
+		travelers = EL_Singleton<TravelerController>.GetInstance();
+		travelers.GetBasePoint().GetComponent<ExtendBuildingObject>().SkipTime();
+		travelers.UpdateBasePoint(true);
+		Character visitor = null;
+		StepUntil(() => (visitor = Character.GetCharaList().Find(c => c != null && c.IsTraveler() && !c.IsMyTraveler())) != null && !visitor.IsWorking());
+		EngineHost.Step(120);
+		Tap(visitor);
+		EngineHost.Tap(new Vector2(10f, 10f));
+		StepUntil(() => UIController.IsDialogOpened("DialogOtherTraveler"));
+
+		// Its like (the like icon's button) is answered without a gift; the dialog closes.
+		OtherTravelerDialog dialog = UIController.GetDialog<OtherTravelerDialog>("DialogOtherTraveler");
+		ButtonManager like = new GameObject("LikeIcon").AddComponent<ButtonManager>();
+		like.ButtonNo = 1;
+		dialog.ButtonReleased(like);
+		StepUntil(() => !((TravelerParam)visitor.SubParam).CanLike());
+		EngineHost.Step(5);
+		Press(dialog, "CloseButton");
+		StepUntil(() => !UIController.IsDialogOpened("DialogOtherTraveler"));
 	}
 }
