@@ -848,7 +848,7 @@ public class ShopLineManager : MonoBehaviour
 		int cnt = 0;
 
 		OrderIsland1CatManager calcCat = null;
-		foreach ( OrderIsland1CatManager cat in sInstance.m_AllCats) {
+		foreach ( OrderIsland1CatManager cat in GetSearchTargetCats()) {
 			// Idle pooled first-map cats carry stale gift lists and are skipped. Each cat counts
 			// at most once, however many event items it holds.
 			if (PlayerController.sInstance.GetMapType() ==  MAP_TYPE.FIRST_MAP
