@@ -256,9 +256,9 @@ public static class ItemGetCountEventUtil
                     {
                         UnityEngine.Debug.Log("@@@ RecvDetailModel " + temp.eventId + " PresentCount:" + temp.newPresentCount + " IsAchieved: " + temp.hasAchieved);
                     }
-                    // Counts are zeroed only on a successful response; on failure they stay saved
-                    // and are sent again next time.
-                    ResetCount(result);
+                    // Sent counts are taken off only on a successful response; on failure they stay
+                    // saved and are sent again next time.
+                    ResetCount(result, mdl);
                 },
                 () =>
                 {
@@ -271,7 +271,7 @@ public static class ItemGetCountEventUtil
     /// The note is read again here rather than reused from the send, so its saved form is what gets
     /// reset.
     /// </summary>
-    private static void ResetCount(ItemGetCountEventRecvModel serverResult)
+    private static void ResetCount(ItemGetCountEventRecvModel serverResult, ItemGetCountEventSaveModel sentModel)
     {
         string noteStr = PrefsAccessor.GetItemGetCountEventNote();
         if (null == serverResult || null == serverResult.recevedList || 0 == serverResult.recevedList.Count || String.IsNullOrEmpty(noteStr))
@@ -287,9 +287,10 @@ public static class ItemGetCountEventUtil
                 // The server returns the event id as text; int.Parse throws if it is not a number.
                 if (saveCountModel.eid == int.Parse(recvModel.eventId))
                 {
-                    // Counts added between sending and the response are also set to zero, since
-                    // the entry is cleared outright.
-                    saveCountModel.c = 0;
+                    // Only the sent count is taken off, so counts added between sending and the
+                    // response stay saved for the next send.
+                    var sent = sentModel.ItemGetCountEventList.Find(m => m.eid == saveCountModel.eid);
+                    saveCountModel.c = sent != null ? Math.Max(0, saveCountModel.c - sent.c) : 0;
                     break;
                 }
             }
