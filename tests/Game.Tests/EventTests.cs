@@ -382,6 +382,39 @@ public class EventTests : IDisposable
 		Assert.Equal("35", counter.m_PointText.text);
 	}
 
+	[Fact]
+	public void Counts_GotWhileTheirReportIsOnItsWay_AreReportedNext()
+	{
+		// Score event 4 counts corns (5 points each); item count event 1 counts the corns got.
+		JsonObject parameter = Parameter();
+		int corn = Resources.Load<ItemListParam>("ItemListParam.param").Param[(int)ItemList.CORN].ObjectId;
+		parameter["SCORE_EVENT_INFO_LIST"] = JsonNode.Parse("[{\"scoreEventId\":4,\"eventRemaining\":3600,\"playableRemaining\":3600}]");
+		parameter["SCORE_EVENT_INFO_POINT_LIST"] = JsonNode.Parse("[{\"scoreEventId\":4,\"itemId\":" + (int)ItemList.CORN + ",\"point\":5}]");
+		parameter["ITEM_GET_COUNT_EVENT_LIST"] = JsonNode.Parse("[{\"eventId\":1,\"remaining\":3600,\"targetItems\":[" + corn + "]}]");
+		m_Server.SetMaster("parameter", parameter);
+		int userId = StartOnOwnIsland(10);
+		Dictionary<string, int> counted = m_Server.store.Get(userId).eventCounts;
+
+		// Three corns are reported; two more come while the reports are on their way.
+		ScoreEventUtil.AddItemGetCount(ItemList.CORN, 3);
+		ItemGetCountEventUtil.AddItemGetCount(ItemList.CORN, 3);
+		ScoreEventUtil.SendItemGetCountDate();
+		ItemGetCountEventUtil.SendItemGetCountDate();
+		ScoreEventUtil.AddItemGetCount(ItemList.CORN, 2);
+		ItemGetCountEventUtil.AddItemGetCount(ItemList.CORN, 2);
+		Func<int> itemCount = () => JSONSerializer.Deserialize<ItemGetCountEventSaveModel>(PrefsAccessor.GetItemGetCountEventNote()).ItemGetCountEventList[0].c;
+		StepUntil(() => ScoreEventPrefsAccessor.GetTotalPoint(4) == 15 && itemCount() != 5);
+
+		// The server took the three; the two are kept and go with the next reports.
+		Assert.Equal(2, ScoreEventPrefsAccessor.GetItemCount(4, (int)ItemList.CORN));
+		Assert.Equal(2, itemCount());
+		ScoreEventUtil.SendItemGetCountDate();
+		ItemGetCountEventUtil.SendItemGetCountDate();
+		StepUntil(() => ScoreEventPrefsAccessor.GetItemCount(4, (int)ItemList.CORN) == 0 && itemCount() == 0);
+		Assert.Equal(25, m_Server.store.Get(userId).scorePoints["4"]);
+		Assert.Equal(5, counted["item_1"]);
+	}
+
 	private static T Part<T>(GameObject parent, string name) where T : Component
 	{
 		GameObject part = new GameObject(name);
