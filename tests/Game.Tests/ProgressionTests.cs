@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using GameServer;
 using UnityEngine;
 using Xunit;
@@ -8,7 +9,8 @@ using Xunit;
 /// <summary>
 /// A player's way on by level, on the island as the host program builds it against the game-server stand-in on this
 /// machine: the functions the server's note releases at the levels it has heard, the enhancer's list of the player's
-/// facilities, the shop's shelf at level 25, the level-up dialog at a level reached in play.
+/// facilities, the shop's shelf at level 25, a shop category's shelves shown by its button, the level-up dialog at a
+/// level reached in play.
 /// </summary>
 public class ProgressionTests : IDisposable
 {
@@ -120,6 +122,31 @@ public class ProgressionTests : IDisposable
 		Transform price = bed.transform.Find("unlockedObject/InformationText");
 		Assert.True(price.gameObject.activeInHierarchy);
 		Assert.Equal("300", price.GetComponent<TextMesh>().text);
+	}
+
+	[Fact]
+	public void Shop_ACategoryListingAnItemNewerThanTheTable_ShowsItsShelvesByItsButton()
+	{
+		// The server's tool category is shown by its button, and lists an item this client's table does not hold yet.
+		JsonObject parameter = m_Server.Master("parameter").AsObject();
+		JsonObject tools = parameter["shop"].AsArray().First(c => (string)c["categoryType"] == "TOOL").AsObject();
+		tools["partial"] = true;
+		tools["items"].AsArray().Add(JsonNode.Parse("{\"id\":99999}"));
+		m_Server.SetMaster("parameter", parameter);
+		IslandSwitchScene.StartIsland(NewSave(10));
+		IslandSwitchScene.StepUntil(() => ShopLayoutSettings.I.ShopLayoutData.ShopLayoutList != null);
+		Vector3 icon = UIController.sInstance.m_UICamera.WorldToScreenPoint(UIController.sInstance.m_ShopIcon.transform.position);
+		EngineHost.Tap(new Vector2(icon.x, icon.y));
+		EngineHost.Step(8);
+
+		// Its button shows the category alone, the axe on its shelf.
+		ShopShelf shelf = Array.Find(ShopDialog.sInstance.GetComponentsInChildren<ShopShelf>(), s => s.m_shopShelfData.m_category == "TOOL");
+		Assert.NotNull(shelf);
+		shelf.CategoryButtonReleased();
+		EngineHost.Step(2);
+		ShopShelf[] shelves = ShopDialog.sInstance.GetComponentsInChildren<ShopShelf>();
+		Assert.All(shelves, s => Assert.Equal("TOOL", s.m_shopShelfData.m_category));
+		Assert.Contains(ShopDialog.sInstance.GetComponentsInChildren<ShopItem>(), i => i.ItemId == (int)ItemList.AX);
 	}
 
 	[Fact]
