@@ -226,7 +226,7 @@ namespace Host
 			orderLinePlace.Reposition();
 			controller.m_PresentIcon = AddUIButton(controller, "PresentBox", new Vector3(480f, -110f, 0f));
 			controller.m_LikeButton = AddUIButton(controller, "LikeButton", new Vector3(480f, 20f, 0f));
-			// --- Island screen buttons of the ways in (issue 23): settings, the ruby icon (the premium store), the
+			// --- Island screen buttons of the ways in: settings, the ruby icon (the premium store), the
 			// share icon (screenshot) and the exchange button (its tap goes to ExchangeButtonManager.OnTap).
 			controller.m_ConfigButton = AddUIButton(controller, "ConfigButton", new Vector3(-480f, 240f, 0f));
 			controller.m_RubyIcon = AddUIButton(controller, "RubyIcon", new Vector3(-200f, 260f, 0f)).AddComponent<Animation>();
@@ -240,7 +240,7 @@ namespace Host
 			controller.m_NamePlateNameButton = Child(controller.NamePlate, "NameButton", new Vector3(0f, 40f, 0f));
 			controller.m_NamePlateNameButton.AddComponent<BoxCollider>().size = new Vector3(100f, 60f, 1f);
 			controller.m_NamePlateNameButton.AddComponent<ButtonManager>().CallBackClass = ui;
-			// --- end of the issue 23 block
+			// --- end of the island screen buttons
 			JalrizoChatDialog chat = AddChatDialog(ui, prefabs);
 			// The rod box's dialog, under the name the fishing tutorials find it by (no class is named after it).
 			GameObject rodDialog = Child(ui, FishingRodDialog.DIALOG_NAME, Vector3.zero);
@@ -367,12 +367,12 @@ namespace Host
 					field.SetValue(game, Child(game.m_Game, field.Name, Vector3.zero));
 				}
 			}
-			// --- Issue 31 (5, 7): the explorer's house and its popup, the flower beds the butterflies come to (the
+			// --- The explorer's house and its popup, the flower beds the butterflies come to (the
 			// game's own box) and the island's clouds and weathercock.
 			AddExplorerHouse(GetComponent<ExplorerController>(scene), baitPopup, ui);
 			GetComponent<AnimalController>(scene).m_FlowerBedBox = game.m_FlowerBedBox.transform;
 			AddSkyParts();
-			// --- end of the issue 31 block
+			// --- end of the explorer's house, flower beds and sky
 			FishingController fishingController = GetComponent<FishingController>(scene);
 			AddFishingPlace(game.m_Game, prefabs, fishingController, baitPopup);
 			AddIslandPopups(ui, prefabs, GetComponent<TouchController>(scene));

@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The second island's shop in cat coins (issue 44, 1 and 2), on the island as the host program builds it against the
+/// The second island's shop in cat coins, on the island as the host program builds it against the
 /// game-server stand-in: the cruise ship's extension is bought at the price its buy dialog shows, the shown cat coins
 /// drop by it, the ship's level rises (more customers) until it is sold out, and a player short of cat coins is told;
 /// the makeover shop's colour bought on the building shelf repaints the island's cat shop, kept after a restart.

@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The second island's dressmaker (issue 44, 3), on the island as the host program builds it against the game-server
+/// The second island's dressmaker, on the island as the host program builds it against the game-server
 /// stand-in on this machine: its tutorial gives cotton once it stands on the island, its popup lists the clothes it
 /// makes from cotton, and one made and tapped goes to the player's items.
 /// </summary>

@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The second island's extension areas (issue 45), on the island as the host program builds it (its scene builders,
+/// The second island's extension areas, on the island as the host program builds it (its scene builders,
 /// loaded under the island switch) against the game-server stand-in on this machine: their cells closed until
 /// extended, the lit area's offer (refused for too few coins), its time kept over a restart and its end, the ruby skip,
 /// and the celeb's tutorial's step that points at the first area.

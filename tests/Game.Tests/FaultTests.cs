@@ -10,7 +10,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Faults found by use (issue 36, 1-4), on the island as the host program builds it (its scene builders, loaded
+/// Faults found by use, on the island as the host program builds it (its scene builders, loaded
 /// under the island switch) against the game-server stand-in on this machine: the second island's opening
 /// tutorials with its customer book, the exchange's shortage and its second offer, a felled tree's timber with the
 /// explorer open, and the star rock's present dialog.

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The fish book at the fishing place (issue 49.1), on the island as the host program builds it: a tap on the book
+/// The fish book at the fishing place, on the island as the host program builds it: a tap on the book
 /// opens its list of the fish table's fish, the player's catches lit, each a button named by its fish.
 /// </summary>
 public class FishBookTests : IDisposable

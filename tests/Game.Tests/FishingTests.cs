@@ -14,8 +14,8 @@ using Xunit;
 /// (FisheryController.SetSaveDataToBoatInfo) has a free cat repair it aboard until it is mended
 /// (CatController.ResumeBoatRepair, FisheryManager). With no scene or prefab art, the test
 /// builds the objects the scene and the prefabs would hold, with the game's own components. On the island as the
-/// host program builds it: the fishing tutorial's rod and baits (issue 40.1), a rod bought in the shop, and the rod
-/// box beside the broken harbour (issue 41.1).
+/// host program builds it: the fishing tutorial's rod and baits, a rod bought in the shop, and the rod
+/// box beside the broken harbour.
 /// </summary>
 public class FishingTests : IDisposable
 {

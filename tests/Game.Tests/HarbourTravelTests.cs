@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 34, points 3-4, on the island as the host program builds it: the broken harbour's repair offered by a tap
+/// The harbour and the travelers, on the island as the host program builds it: the broken harbour's repair offered by a tap
 /// gives the first boat; the travel base's repair offered by a tap (kept over a restart) brings the player's traveler;
 /// the traveler's menu sends it on a trip from its time page; a visiting traveler tapped speaks, then opens its dialog.
 /// </summary>

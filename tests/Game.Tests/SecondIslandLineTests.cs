@@ -6,10 +6,10 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The second island's tutorial line (issue 36, 1), on the island as the host program builds it (its scene builders,
+/// The second island's tutorial line, on the island as the host program builds it (its scene builders,
 /// loaded under the island switch) against the game-server stand-in on this machine: the second island's shop shows
 /// its building shelf, the ship's extension on it, to the tutorials that send the player there; the tram's tutorial and the second island's opening taken
-/// up again at the next start; the donut step's popup and the tram's map change on the second island (issue 41, 4).
+/// up again at the next start; the donut step's popup and the tram's map change on the second island.
 /// </summary>
 public class SecondIslandLineTests : IDisposable
 {
