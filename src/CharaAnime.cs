@@ -1,7 +1,7 @@
 /// <summary>
 /// The character animations. None (0) is "no animation" (a stopped CharacterAnimeManager holds it).
 /// The next members follow the order in which the static constructor of CharacterAnimeManager
-/// (CharacterAnimeManager.2.cs) registers them; the last ones are named by callers but have no clips
+/// (CharacterAnimeManager.Tables.cs) registers them; the last ones are named by callers but have no clips
 /// in those tables.
 /// </summary>
 public enum CharaAnime
