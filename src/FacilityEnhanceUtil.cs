@@ -7,7 +7,7 @@ using UnityEngine;
 /// kept in the common save's facilityCommonData) works for every facility of that kind:
 /// COINUP raises the coins of first-island orders for its goods, NYANCOINUP the cat coins of
 /// second-island orders, and SPEEDUP gives each queued item the chance to be made at double speed.
-/// The second island's order bonus is in FacilityEnhanceUtil.2.cs.
+/// The second island's order bonus is in FacilityEnhanceUtil.Island2.cs.
 /// </summary>
 public static partial class FacilityEnhanceUtil
 {
