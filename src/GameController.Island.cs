@@ -8,7 +8,7 @@ using UnityEngine;
 /// The rest of GameController: its fields (the master tables, the scene's parent objects ("boxes")
 /// that hold each kind of placed object, cameras and prefabs), the island's clock and item look-ups
 /// that the whole game calls, and the helpers of the start path (GameController.cs Start,
-/// GameController.3.cs MapSet): the grid comes from MapController, objects not yet built wait in
+/// GameController.Map.cs MapSet): the grid comes from MapController, objects not yet built wait in
 /// m_lateAction, and SaveAll writes the island back into the save.
 /// Time is the server's clock (ServerStatusController), in DateTime ticks; differences are in
 /// seconds. Item look-ups hand on to ItemListParam.
