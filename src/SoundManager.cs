@@ -10,7 +10,7 @@ using UnityEngine;
 /// decorations look their loops up by that name), and ends after its clip's length unless it loops.
 /// The background music is one AudioSource whose clip is null while nothing plays. Clips load from
 /// Resources/Sound/{SE,BGM,Jingle}/&lt;name&gt;; missing art gives the engine's blank clip.
-/// SoundManager.2.cs holds the sub index of a placed object's sounds.
+/// SoundManager.SubIndex.cs holds the sub index of a placed object's sounds.
 /// </summary>
 public partial class SoundManager : EL_Singleton<SoundManager>
 {
