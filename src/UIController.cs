@@ -13,7 +13,7 @@ using UnityEngine;
 /// dialog's component is added to it and the objects its serialized fields refer to are made as
 /// blank children (MakePlaceholder); the buttons its code reads are then made (_MakeButtons).
 /// The scene holds DialogManager beside this object (the dialog stack) and BackGroundAnimation.
-/// UIController.2.cs holds the rest: each dialog of its own, and the island screen's displays.
+/// UIController.Screens.cs holds the rest: each dialog of its own, and the island screen's displays.
 /// </summary>
 public partial class UIController : MonoBehaviour
 {
