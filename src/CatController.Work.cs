@@ -49,9 +49,9 @@ public partial class CatController : MonoBehaviour
 		{
 			return;
 		}
-		int num = count.HasValue ? count.Value : decoparts.attractsWhenCall;
+		int attractCount = count.HasValue ? count.Value : decoparts.attractsWhenCall;
 		Character[] exclude = caller != null ? new Character[] { caller } : null;
-		foreach (Character chara in GetNearFreeCat(objManager.transform.localPosition, num, exclude, far))
+		foreach (Character chara in GetNearFreeCat(objManager.transform.localPosition, attractCount, exclude, far))
 		{
 			chara.ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.TargetParam(objManager));
 		}
@@ -129,7 +129,7 @@ public partial class CatController : MonoBehaviour
 	/// </summary>
 	public SpeechManager SpeechNoLabel(Character chara, Action<GameObject> onFinish, float time, string text)
 	{
-		GameObject obj = (GameObject)Instantiate(m_SpeechPrefab);
+		GameObject obj = Instantiate(m_SpeechPrefab);
 		obj.transform.parent = chara.transform;
 		obj.transform.localPosition = Vector3.zero;
 		SpeechManager speech = obj.GetComponent<SpeechManager>();
