@@ -203,9 +203,9 @@ public partial class GameController : MonoBehaviour
 		var fishingParam = fishingRodParam.Where(c => c.ShopType == ShopType.FISHINGROD).ToList();
 		var rodData = fishingRodParam.FirstOrDefault(c => c.ObjectName == rod);
 		for (var i = 0; i < fishingParam.Count; i++) {
-			FishingRodParam.Param list;
-			list = FishingController.GetRodParam(fishingParam[i].ObjectName);
-			if (list != null && list.UnlockFishingLevel <= FishingController.GetLevel()) {
+			FishingRodParam.Param rodParam;
+			rodParam = FishingController.GetRodParam(fishingParam[i].ObjectName);
+			if (rodParam != null && rodParam.UnlockFishingLevel <= FishingController.GetLevel()) {
 				if ((rod != fishingParam[i].ObjectName) && (rodData.WaitTime < fishingParam[i].WaitTime)) {
 					return true;
 				}
@@ -228,9 +228,9 @@ public partial class GameController : MonoBehaviour
 		for (var i = 0; i < fishingParam.Count; i++) {
 			if (FishingController.GetRodBuyStatus(fishingParam[i].ObjectName.ToString())) {
 				if (rod != fishingParam[i].ObjectName) {
-					FishingRodParam.Param list;
-					list = FishingController.GetRodParam(fishingParam[i].ObjectName);
-					if ((list != null) && (rodData.WaitTime < fishingParam[i].WaitTime)) {
+					FishingRodParam.Param rodParam;
+					rodParam = FishingController.GetRodParam(fishingParam[i].ObjectName);
+					if ((rodParam != null) && (rodData.WaitTime < fishingParam[i].WaitTime)) {
 						return true;
 					}
 				}
@@ -353,19 +353,19 @@ public partial class GameController : MonoBehaviour
 		// must match ItemList.
 		ShopType shopType = m_ItemList.Param[(int)item].ShopType;
 
-		GameObject gObil = Instantiate(prefab) as GameObject;
+		GameObject itemObject = Instantiate(prefab);
 		// Strips Unity's "(Clone)" suffix so the object name matches the prefab name.
-		gObil.transform.name = gObil.transform.name.Replace("(Clone)", string.Empty);
+		itemObject.transform.name = itemObject.transform.name.Replace("(Clone)", string.Empty);
 
 		// Component
-		DecoPartConnect connect = gObil.GetComponent<DecoPartConnect>();
-		DecoPartTile tile = gObil.GetComponent<DecoPartTile>();
-		EventBreedManager eventBreed = gObil.GetComponent<EventBreedManager>();
-        UpgradeEventManager upgradeEvent = gObil.GetComponent<UpgradeEventManager>();
+		DecoPartConnect connect = itemObject.GetComponent<DecoPartConnect>();
+		DecoPartTile tile = itemObject.GetComponent<DecoPartTile>();
+		EventBreedManager eventBreed = itemObject.GetComponent<EventBreedManager>();
+        UpgradeEventManager upgradeEvent = itemObject.GetComponent<UpgradeEventManager>();
 
         // 畑
         if (item == ItemList.FIELD) {
-			FieldManager field = gObil.GetComponent<FieldManager>();
+			FieldManager field = itemObject.GetComponent<FieldManager>();
 			if (field != null) {
 				field.m_State = FieldManager.FieldState.NONE;
 				// The id is the child count before this field is attached, so ids run 0, 1, 2 in
@@ -373,36 +373,36 @@ public partial class GameController : MonoBehaviour
 				field.m_FieldId = m_FieldBox.transform.childCount;
 				field.m_GrowItem = ItemList.NONE;
 			}
-			gObil.transform.parent = m_FieldBox.transform;
+			itemObject.transform.parent = m_FieldBox.transform;
 		} else if (item == ItemList.FLOWERBED) {    // ラベンダーの花壇
-			FlowerBedManager flowerbed = gObil.GetComponent<FlowerBedManager>();
+			FlowerBedManager flowerbed = itemObject.GetComponent<FlowerBedManager>();
 			if (flowerbed != null) {
 				flowerbed.m_GrowState = FlowerBedManager.GrowState.NONE;
 				flowerbed.m_FieldId = m_FlowerBedBox.transform.childCount;
 				flowerbed.m_GrowItem = ItemList.NONE;
 			}
-			gObil.transform.parent = m_FlowerBedBox.transform;
+			itemObject.transform.parent = m_FlowerBedBox.transform;
 		} else if (item == ItemList.CHICKENCOOP) {  // 養鶏場
-			DomesticAnimalManager dom = gObil.GetComponent<DomesticAnimalManager>();
+			DomesticAnimalManager dom = itemObject.GetComponent<DomesticAnimalManager>();
 			if (dom != null) {
 				dom.m_DomesticAnimalProperId = m_ChickenCoopBox.transform.childCount;
 				dom.transform.parent = m_ChickenCoopBox.transform;
 				dom.FirstStartSet();
 			}
 		} else if (item == ItemList.APIARY) {   // 養蜂場
-			DomesticAnimalManager dom = gObil.GetComponent<DomesticAnimalManager>();
+			DomesticAnimalManager dom = itemObject.GetComponent<DomesticAnimalManager>();
 			if (dom != null) {
 				dom.m_DomesticAnimalProperId = m_ApiaryBox.transform.childCount;
 				dom.transform.parent = m_ApiaryBox.transform;
 			}
 		} else if (item == ItemList.COWPASTURE) {   // 牧場
-			DomesticAnimalManager dom = gObil.GetComponent<DomesticAnimalManager>();
+			DomesticAnimalManager dom = itemObject.GetComponent<DomesticAnimalManager>();
 			if (dom != null) {
 				dom.m_DomesticAnimalProperId = m_CowPastureBox.transform.childCount;
 				dom.transform.parent = m_CowPastureBox.transform;
 			}
 		} else if (item == ItemList.PIGPEN) {       // 畜舎
-			DomesticAnimalManager dom = gObil.GetComponent<DomesticAnimalManager>();
+			DomesticAnimalManager dom = itemObject.GetComponent<DomesticAnimalManager>();
 			if (dom != null) {
 				dom.m_DomesticAnimalProperId = m_PigPenBox.transform.childCount;
 				dom.transform.parent = m_PigPenBox.transform;
@@ -410,50 +410,50 @@ public partial class GameController : MonoBehaviour
 		}
 		// Tree
 		else if (ItemUtility.IsTreeItem(item)) {
-			gObil.transform.parent = m_ValuableTreeBox.transform;
+			itemObject.transform.parent = m_ValuableTreeBox.transform;
 		}
 		else if (eventBreed != null) {
-            gObil.transform.parent = EventBreedBox.transform;
+            itemObject.transform.parent = EventBreedBox.transform;
 		}
         else if (upgradeEvent != null)
         {
-            gObil.transform.parent = UpgradeEventBox.transform;
+            itemObject.transform.parent = UpgradeEventBox.transform;
         }
 		else if (connect != null) {
 			// Connected parts default to the connect box, then move to the road box or the tile
 			// box when one of those applies.
-			gObil.transform.parent = m_ConnectDecoPart.gameObject.transform;
+			itemObject.transform.parent = m_ConnectDecoPart.gameObject.transform;
 
 			if (MapController.sInstance.IsRoadObject(item)) {
-				gObil.transform.parent = m_UnderConnectDecoPart.gameObject.transform;
+				itemObject.transform.parent = m_UnderConnectDecoPart.gameObject.transform;
 			} else if (tile != null) {
-				gObil.transform.parent = m_TileBox.transform;
+				itemObject.transform.parent = m_TileBox.transform;
 			}
 		} else if (tile != null) {
-			gObil.transform.parent = m_TileBox.transform;
+			itemObject.transform.parent = m_TileBox.transform;
 		}
 		// 紹介所
 		else if (ItemUtility.IsSecondIslandCatShop(item)) {
-			gObil.transform.parent = m_CatShopBox.transform;
+			itemObject.transform.parent = m_CatShopBox.transform;
 		}else if(shopType == ShopType.PRODUCT_MAIN) {
-			FacilityDecoMain facility = gObil.GetComponent<FacilityDecoMain>();
+			FacilityDecoMain facility = itemObject.GetComponent<FacilityDecoMain>();
 			if(facility != null) {
 				facility.PurchaseSet();
                 facility.transform.parent = m_FacilityDecoBox.transform;
 			}
 		} else if (shopType == ShopType.PRODUCT_SUB) {
-			FacilityDecoSub facility = gObil.GetComponent<FacilityDecoSub>();
+			FacilityDecoSub facility = itemObject.GetComponent<FacilityDecoSub>();
 			if (facility != null) {
                 facility.transform.parent = m_FacilityDecoBox.transform;
 			}
 		} else if (shopType == ShopType.EASEL) {
-			gObil.transform.parent = m_easelTrans;
+			itemObject.transform.parent = m_easelTrans;
 		} else if (shopType == ShopType.BUILDING) {
-			var facility = gObil.GetComponent<ProcessingFacilityManager>();
-			var amuseFacility = gObil.GetComponent<AmuseBuildingManager>();
-			var flowerDictionary = gObil.GetComponent<FlowerDictionary>();
-			var missionBoard = gObil.GetComponent<MissionBoard>();
-			var facilityEnhancer = gObil.GetComponent<FacilityEnhancer>();
+			var facility = itemObject.GetComponent<ProcessingFacilityManager>();
+			var amuseFacility = itemObject.GetComponent<AmuseBuildingManager>();
+			var flowerDictionary = itemObject.GetComponent<FlowerDictionary>();
+			var missionBoard = itemObject.GetComponent<MissionBoard>();
+			var facilityEnhancer = itemObject.GetComponent<FacilityEnhancer>();
 			if (facility != null) {
 				facility.PurchaseSet();
 				facility.transform.parent = FacilityBox.gameObject.transform;
@@ -469,14 +469,14 @@ public partial class GameController : MonoBehaviour
 			}
 		}
 		else {
-			gObil.transform.parent = m_Game.transform;
+			itemObject.transform.parent = m_Game.transform;
 		}
-		ObjectManager smObj = gObil.GetComponent<ObjectManager>();
+		ObjectManager smObj = itemObject.GetComponent<ObjectManager>();
 		if (smObj != null) {
 			SetUpObjectManager(smObj, item, initCoord, hasTurned);
 		}
 
-		TouchController.sInstance.ItemDisposition(gObil, true, isRubyPrice);
+		TouchController.sInstance.ItemDisposition(itemObject, true, isRubyPrice);
 
 		return smObj;
 	}
@@ -489,68 +489,68 @@ public partial class GameController : MonoBehaviour
 		}
 		ShopType shopType = m_ItemList.Param[(int)item].ShopType;
 
-		GameObject gObil = Instantiate(prefab) as GameObject;
-		gObil.transform.name = gObil.transform.name.Replace("(Clone)", string.Empty);
+		GameObject itemObject = Instantiate(prefab);
+		itemObject.transform.name = itemObject.transform.name.Replace("(Clone)", string.Empty);
 
 		// Component
-		DecoPartConnect connect = gObil.GetComponent<DecoPartConnect>();
-		DecoPartTile tile = gObil.GetComponent<DecoPartTile>();
+		DecoPartConnect connect = itemObject.GetComponent<DecoPartConnect>();
+		DecoPartTile tile = itemObject.GetComponent<DecoPartTile>();
 
 		// This is the default parent, overridden by the checks below; the connect and tile checks
 		// run afterwards and override any earlier choice.
-		gObil.transform.parent = m_Game.transform;
+		itemObject.transform.parent = m_Game.transform;
 		if (item == ItemList.FIELD) {
-			gObil.transform.parent = m_FieldBox.transform;
+			itemObject.transform.parent = m_FieldBox.transform;
 		} else if (item == ItemList.FLOWERBED) {
-			gObil.transform.parent = m_FlowerBedBox.transform;
+			itemObject.transform.parent = m_FlowerBedBox.transform;
 		} else if (item == ItemList.FACILITYENHANCER) {
-			gObil.transform.parent = FacilityEnhancerBox.transform;
+			itemObject.transform.parent = FacilityEnhancerBox.transform;
 		}else if (TouchController.IsFacility(item.ToString())) {
-            gObil.transform.parent = FacilityBox.gameObject.transform;
+            itemObject.transform.parent = FacilityBox.gameObject.transform;
 		} else if (TouchController.IsFacilityDeco(item.ToString())) {
-			gObil.transform.parent = m_FacilityDecoBox.transform;
+			itemObject.transform.parent = m_FacilityDecoBox.transform;
 		} else if(TouchController.IsEasel(item)) {
-			gObil.transform.parent = m_easelTrans;
+			itemObject.transform.parent = m_easelTrans;
 			SaveDataManager.UpdateEaselID(item);
 		} else if (ItemUtility.IsSecondIslandCatShop(item)) {
-			gObil.transform.parent = m_CatShopBox.transform;
+			itemObject.transform.parent = m_CatShopBox.transform;
 		}else if (shopType == ShopType.EVENTBREED) {
-            gObil.transform.parent = EventBreedBox.transform;
+            itemObject.transform.parent = EventBreedBox.transform;
         }
         else if (shopType == ShopType.UPGRADEEVENT)
         {
-            gObil.transform.parent = UpgradeEventBox.transform;
+            itemObject.transform.parent = UpgradeEventBox.transform;
         }
         if (connect != null) {
-			gObil.transform.parent = m_ConnectDecoPart.gameObject.transform;
+			itemObject.transform.parent = m_ConnectDecoPart.gameObject.transform;
 
 			if (MapController.sInstance.IsRoadObject(item)) {
-				gObil.transform.parent = m_UnderConnectDecoPart.gameObject.transform;
+				itemObject.transform.parent = m_UnderConnectDecoPart.gameObject.transform;
 			} else if (tile != null) {
-				gObil.transform.parent = m_TileBox.transform;
+				itemObject.transform.parent = m_TileBox.transform;
 			}
 		} else if (tile != null) {
-			gObil.transform.parent = m_TileBox.transform;
+			itemObject.transform.parent = m_TileBox.transform;
 		}
 
-		var buil = gObil.GetComponent<ProcessingFacilityManager>();
-		if (buil != null) {
-			buil.m_HadBroken = false;
-			buil.StartSet();
+		var processingFacility = itemObject.GetComponent<ProcessingFacilityManager>();
+		if (processingFacility != null) {
+			processingFacility.m_HadBroken = false;
+			processingFacility.StartSet();
 		}
-		var facility = gObil.GetComponent<FacilityDecoMain>();
+		var facility = itemObject.GetComponent<FacilityDecoMain>();
 		if(facility != null) {
 			facility.DisableFirstApply();
 		}
 
-		ObjectManager smObj = gObil.GetComponent<ObjectManager>();
+		ObjectManager smObj = itemObject.GetComponent<ObjectManager>();
 		if (smObj != null) {
 			smObj.SetBuySelectFlag();
 			SetUpObjectManager(smObj, item, initCoord, hasTurned);
 		}
 
 		if (touch) {
-			TouchController.sInstance.ItemDisposition(gObil, false, false);
+			TouchController.sInstance.ItemDisposition(itemObject, false, false);
 		}
 
 		return smObj;
@@ -587,17 +587,17 @@ public partial class GameController : MonoBehaviour
 		Vector2Int coord = Vector2Int.minValue;
 		m_TouchController.CheckNearPoint(m_MainCamera.transform.position, out coord);
 
-		GameObject gObj = GenerateCDPMain(item, subObjects);
-		if(gObj == null) { return null; }
-		ObjectManager sMObj = gObj.GetComponent<ObjectManager>();
+		GameObject itemObject = GenerateCDPMain(item, subObjects);
+		if(itemObject == null) { return null; }
+		ObjectManager sMObj = itemObject.GetComponent<ObjectManager>();
 		if(sMObj == null) { return null; }
 		sMObj.SetBuySelectFlag();
 		SetUpObjectManager(sMObj, item, coord, hasTurned);
 		// Placement is treated as a purchase when some required parts are missing.
 		if(notEnough.Count == 0) {
-			TouchController.sInstance.ItemDisposition(gObj, false, false);
+			TouchController.sInstance.ItemDisposition(itemObject, false, false);
 		} else {
-			TouchController.sInstance.ItemDisposition(gObj, true, true);
+			TouchController.sInstance.ItemDisposition(itemObject, true, true);
 		}
 		return sMObj;
 	}
@@ -607,16 +607,16 @@ public partial class GameController : MonoBehaviour
 		GameObject prefab = GetItemPrefab(ItemNameCache.ToStringCache(item));
 		if (prefab == null) { return null; }
 
-		GameObject gObil = Instantiate(prefab) as GameObject;
-		gObil.transform.name = gObil.transform.name.Replace("(Clone)", string.Empty);
-		gObil.transform.parent = CDPBox.gameObject.transform;
-		CustomDecoPartsObject cdpObj = gObil.GetComponent<CustomDecoPartsObject>();
+		GameObject itemObject = Instantiate(prefab);
+		itemObject.transform.name = itemObject.transform.name.Replace("(Clone)", string.Empty);
+		itemObject.transform.parent = CDPBox.gameObject.transform;
+		CustomDecoPartsObject cdpObj = itemObject.GetComponent<CustomDecoPartsObject>();
 
 		GenerateCDPSub(cdpObj, item, subObjects);
 
-		CDPDecopartsManager CDPManager = gObil.GetComponent<CDPDecopartsManager>();
+		CDPDecopartsManager CDPManager = itemObject.GetComponent<CDPDecopartsManager>();
 		CDPManager.OnReadySubObjects();
-		return gObil;
+		return itemObject;
 	}
 
 	void GenerateCDPSub(CustomDecoPartsObject cdp, ItemList item, List<ItemList> subObjects)
@@ -627,10 +627,10 @@ public partial class GameController : MonoBehaviour
 		// 基礎用Prefab生成
 		GameObject cdpPrefab = GetItemPrefab(ItemNameCache.ToStringCache(item) + "_BASE");
 		if(cdpPrefab == null) { Debug.LogError("Invalid Custom Base Prefab."); return; }
-		GameObject gObilCDOP = Instantiate(cdpPrefab) as GameObject;
-		gObilCDOP.transform.name = gObilCDOP.transform.name.Replace("(Clone)", string.Empty);
-		gObilCDOP.transform.parent = cdp.gameObject.transform;
-		gObilCDOP.transform.localPosition = Vector3.zero;
+		GameObject cdpBase = Instantiate(cdpPrefab);
+		cdpBase.transform.name = cdpBase.transform.name.Replace("(Clone)", string.Empty);
+		cdpBase.transform.parent = cdp.gameObject.transform;
+		cdpBase.transform.localPosition = Vector3.zero;
 
 		CustomDecoPartsInfo info = CustomDecoPartsUtil.GetCustomDecoPartsInfo(item);
 
@@ -639,11 +639,11 @@ public partial class GameController : MonoBehaviour
 			GameObject subPrefab = GetItemPrefab(ItemNameCache.ToStringCache(subObjects[i]));
 			// A missing sub prefab stops the loop, leaving the sub objects placed so far attached.
 			if(subPrefab == null) { Debug.LogError("Invalid Custom Prefab."); return; }
-			GameObject subGObil = Instantiate(subPrefab) as GameObject;
-			subGObil.transform.name = subGObil.transform.name.Replace("(Clone)", string.Empty);
-			subGObil.transform.parent = cdp.gameObject.transform;
-			subGObil.transform.localPosition = Vector3.zero;
-			cdp.AddSubObjects(i, new KeyValuePair<ItemList, GameObject>(subObjects[i], subGObil));
+			GameObject subObject = Instantiate(subPrefab);
+			subObject.transform.name = subObject.transform.name.Replace("(Clone)", string.Empty);
+			subObject.transform.parent = cdp.gameObject.transform;
+			subObject.transform.localPosition = Vector3.zero;
+			cdp.AddSubObjects(i, new KeyValuePair<ItemList, GameObject>(subObjects[i], subObject));
 		}
 		CDPDecopartsManager CDPManager = cdp.GetComponent<CDPDecopartsManager>();
 		if(CDPManager != null) {
