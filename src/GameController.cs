@@ -46,8 +46,8 @@ public partial class GameController : MonoBehaviour
         if (Application.loadedLevelName == "Decoparts")
         {
             DynamicAtlas.DynamicAtlasManager.IsCompressAtlas = PrefsAccessor.GetSavingDeco();
-            var b = false;
-            if (ResourceManager.I.CheckDownLoadList(out b) == false)
+            var decopartsDownloading = false;
+            if (ResourceManager.I.CheckDownLoadList(out decopartsDownloading) == false)
             {
                 ResourceManager.I.DownloadVersionDicStart();
             }
@@ -152,21 +152,21 @@ public partial class GameController : MonoBehaviour
                     {
                         // 建築
 
-                        var m_timerData = SaveDataManager.GetTimerList(MAP_TYPE.SECOND_MAP);
-                        if (m_timerData != null)
+                        var timers = SaveDataManager.GetTimerList(MAP_TYPE.SECOND_MAP);
+                        if (timers != null)
                         {
-                            if (!m_timerData.isNothing)
+                            if (!timers.isNothing)
                             {
                                 SaveDataModel_2.SecondIslandData secondData = SaveDataManager.GetSaveData().m_secondIslandData;
                                 if (secondData != null)
                                 {
-                                    long r_timer = secondData.map.leaveTime;
+                                    long leaveTime = secondData.map.leaveTime;
 
-                                    m_otherMapBuildTimer = GetWorkRestTime(m_timerData);
+                                    m_otherMapBuildTimer = GetWorkRestTime(timers);
                                     // If the time since the second island was left is shorter than
                                     // the remaining build time, m_isCheckSecondBuild is set so the
                                     // build is checked again later.
-                                    if (GetDiffTime(r_timer) < m_otherMapBuildTimer)
+                                    if (GetDiffTime(leaveTime) < m_otherMapBuildTimer)
                                     {
                                         m_isCheckSecondBuild = true;
                                     }
@@ -500,8 +500,8 @@ public partial class GameController : MonoBehaviour
             }
         }
         // The out value is not used. Only the return value decides whether the download starts.
-        var b1 = false;
-        if (ResourceManager.I.CheckDownLoadList(out b1) == false)
+        var downloading = false;
+        if (ResourceManager.I.CheckDownLoadList(out downloading) == false)
         {
             ResourceManager.I.DownloadVersionDicStart();
         }
@@ -579,8 +579,8 @@ public partial class GameController : MonoBehaviour
             )
             , new APISuccess<RegisterModel>((result) =>
             {
-                var ec = result.GetErrorCode();
-                switch (ec)
+                var errorCode = result.GetErrorCode();
+                switch (errorCode)
                 {
                     case ErrorCode.SUCCESS:
                         onSuccessed();
@@ -614,8 +614,8 @@ public partial class GameController : MonoBehaviour
             )
             , new APISuccess<RegisterModel>((result) =>
             {
-                var ec = result.GetErrorCode();
-                switch (ec)
+                var errorCode = result.GetErrorCode();
+                switch (errorCode)
                 {
                     case ErrorCode.SUCCESS:
                         onSuccessed();
@@ -648,18 +648,18 @@ public partial class GameController : MonoBehaviour
             )
             , new APISuccess<RegisterModel>((result) =>
             {
-                var ec = result.GetErrorCode();
-                switch (ec)
+                var errorCode = result.GetErrorCode();
+                switch (errorCode)
                 {
                     case ErrorCode.SUCCESS:
                         // The new user id must be stored before the login call, so that the login
                         // is made as the authenticated account.
                         PlayerController.SetUserId(result.userId);
                         {
-                            var r = new Drarivan.Models.Apis.Login(true);
-                            r.SetWaitSignal(false);
+                            var login = new Drarivan.Models.Apis.Login(true);
+                            login.SetWaitSignal(false);
 
-                            r.RequestWithRetry((error, data) =>
+                            login.RequestWithRetry((error, data) =>
                             {
                                 if (error.hasError)
                                 {
@@ -736,8 +736,8 @@ public partial class GameController : MonoBehaviour
             )
             , new APISuccess<RegisterModel>((result) =>
             {
-                var ec = result.GetErrorCode();
-                switch (ec)
+                var errorCode = result.GetErrorCode();
+                switch (errorCode)
                 {
                     case ErrorCode.SUCCESS:
                         onSuccessed();
@@ -767,15 +767,15 @@ public partial class GameController : MonoBehaviour
             )
             , new APISuccess<RegisterModel>((result) =>
             {
-                var ec = result.GetErrorCode();
-                switch (ec)
+                var errorCode = result.GetErrorCode();
+                switch (errorCode)
                 {
                     case ErrorCode.SUCCESS:
                         {
-                            var r = new Drarivan.Models.Apis.Login(true);
-                            r.SetWaitSignal(false);
+                            var login = new Drarivan.Models.Apis.Login(true);
+                            login.SetWaitSignal(false);
 
-                            r.RequestWithRetry((error, data) =>
+                            login.RequestWithRetry((error, data) =>
                             {
                                 if (error.hasError)
                                 {
@@ -933,10 +933,10 @@ public partial class GameController : MonoBehaviour
     {
         if (FriendIslandController.In() == true) { return; }
 
-		var k_eventController = EventController.sInstance;
-		if (k_eventController != null)
+		var eventController = EventController.sInstance;
+		if (eventController != null)
 		{
-			k_eventController.ResetCampaignParameter ();
+			eventController.ResetCampaignParameter ();
 		}
 
 		ServerStatusController.sInstance.SetServerStatus ();
