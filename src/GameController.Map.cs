@@ -568,7 +568,7 @@ public partial class GameController : MonoBehaviour
             // 現在のプレイヤーが持っているアイテム一覧
             HashSet<ItemList> hasItems = new HashSet<ItemList>();
 
-            int m_catHouseIdx = 0;
+            int catHouseCount = 0;
             foreach (MapGridController mapGridController in MapController.sInstance.GetAllGrids())
             {
                 int itemIndex = mapGridController.m_ObjectType;
@@ -602,12 +602,12 @@ public partial class GameController : MonoBehaviour
                 {
                     // Only the first second-island cat shop found survives. Any later one has its
                     // object type cleared.
-                    if (m_catHouseIdx > 0)
+                    if (catHouseCount > 0)
                     {
                         mapGridController.m_ObjectType = -1; // ネコハウスは複数同時に配置できない
                         continue;
                     }
-                    m_catHouseIdx += 1; 
+                    catHouseCount += 1; 
                 }
 
                 string itemName = m_ItemList.Param[itemIndex].ObjectName.ToString();
@@ -635,8 +635,8 @@ public partial class GameController : MonoBehaviour
                             argv = coord,
                             func = o =>
                             {
-                                Vector2Int _coord = (Vector2Int)o;
-                                CreateItemObject(itemObj, itemIndex, _coord, itemName);
+                                Vector2Int queuedCoord = (Vector2Int)o;
+                                CreateItemObject(itemObj, itemIndex, queuedCoord, itemName);
                             }
                         });
                         SetTempMapData(itemIndex, coord, itemName);
@@ -704,8 +704,8 @@ public partial class GameController : MonoBehaviour
                         argv = coord,
                         func = o =>
                         {
-                            Vector2Int _coord = (Vector2Int)o;
-                            CreateTileObject(itemObj, itemIndex, _coord);
+                            Vector2Int queuedCoord = (Vector2Int)o;
+                            CreateTileObject(itemObj, itemIndex, queuedCoord);
                         }
                     });
                     SetTempMapData(itemIndex, coord, itemName, true);
