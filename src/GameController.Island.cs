@@ -994,16 +994,16 @@ public partial class GameController : MonoBehaviour
 		int[] columns = { 1, 4, 7, 22, 25, 28 };
 		int[] rows = { 2, 6, 10 };
 		ItemList[] obstacles = { ItemList.TREE1, ItemList.ROCK, ItemList.TREE2, ItemList.TREE3 };
-		int n = 0;
+		int spotIndex = 0;
 		foreach (int y in rows)
 		{
 			foreach (int x in columns)
 			{
 				if (!objects.Any(c => c.x == x && c.y == y))
 				{
-					objects.Add(new SaveDataModel_2.ObjectData { x = x, y = y, item = (int)obstacles[n % obstacles.Length] });
+					objects.Add(new SaveDataModel_2.ObjectData { x = x, y = y, item = (int)obstacles[spotIndex % obstacles.Length] });
 				}
-				n++;
+				spotIndex++;
 			}
 		}
 		// The tree and the rock the ax tutorial has the player cut, on the open land (Tutorial_Ax.TreeCoord, RockCoord).
