@@ -21,15 +21,15 @@ public partial class GameController : MonoBehaviour {
 		if (m_CachedFacilityList.Count != GetFacilityCount() || m_CachedFacilityList.Any(c=>c==null)) {
 			m_CachedFacilityList.Clear();
 			foreach(Transform t in sInstance.FacilityBox.transform) {
-				var fm = t.GetComponent<ProcessingFacilityManager>();
-				if (fm == null) {
+				var facility = t.GetComponent<ProcessingFacilityManager>();
+				if (facility == null) {
 					continue;
 				}
 				// FacilityBox children carrying the same manager are added once.
-				if (m_CachedFacilityList.Contains(fm)) {
+				if (m_CachedFacilityList.Contains(facility)) {
 					continue;
 				}
-				m_CachedFacilityList.Add(fm);
+				m_CachedFacilityList.Add(facility);
 			}
 		}
 		return m_CachedFacilityList;
