@@ -618,10 +618,10 @@ public partial class TouchController : MonoBehaviour {
 				// grows. m_camLimitRightUp.x must not be zero or the slope becomes infinite.
 				if(cameramoveX >= cameraLimitX + GetCameraOffsetX() - m_camLimitRightUp.x && cameramoveY >= cameraLimitY/2 + GetCameraOffsetY() - m_camLimitRightUp.y)
 				{
-					float resultP = -m_camLimitRightUp.y/m_camLimitRightUp.x;
-					float output = cameramoveX - (cameraLimitX + GetCameraOffsetX() - m_camLimitRightUp.x);
-					float output2 = cameraLimitY/2 + GetCameraOffsetY();
-					cameramoveY = Mathf.Clamp(cameramoveY, -cameraLimitY/2 + GetCameraOffsetY(), resultP * output + output2);
+					float slope = -m_camLimitRightUp.y/m_camLimitRightUp.x;
+					float cornerOffsetX = cameramoveX - (cameraLimitX + GetCameraOffsetX() - m_camLimitRightUp.x);
+					float cornerY = cameraLimitY/2 + GetCameraOffsetY();
+					cameramoveY = Mathf.Clamp(cameramoveY, -cameraLimitY/2 + GetCameraOffsetY(), slope * cornerOffsetX + cornerY);
 					cameramoveX = Mathf.Clamp(cameramoveX, -cameraLimitX + m_CameraCenterPos + GetCameraOffsetX(), cameraLimitX + m_CameraCenterPos + GetCameraOffsetX());
 				}
 			}
@@ -693,10 +693,10 @@ public partial class TouchController : MonoBehaviour {
 			cameraLimitY = GetCameraLimitY() - 1.6f * m_GameCamera.orthographicSize;
 			if(PlayerController.sInstance != null && PlayerController.sInstance.GetMapType() == MAP_TYPE.SECOND_MAP && cameramoveX >= cameraLimitX + GetCameraOffsetX() - m_camLimitRightUp.x && cameramoveY >= cameraLimitY/2 + GetCameraOffsetY() - m_camLimitRightUp.y)
 			{
-				float resultP = -m_camLimitRightUp.y/m_camLimitRightUp.x;
-				float output = cameramoveX - (cameraLimitX + GetCameraOffsetX() - m_camLimitRightUp.x);
-				float output2 = cameraLimitY/2 + GetCameraOffsetY();
-				cameramoveY = Mathf.Clamp(cameramoveY, -cameraLimitY/2 + GetCameraOffsetY(), resultP * output + output2);
+				float slope = -m_camLimitRightUp.y/m_camLimitRightUp.x;
+				float cornerOffsetX = cameramoveX - (cameraLimitX + GetCameraOffsetX() - m_camLimitRightUp.x);
+				float cornerY = cameraLimitY/2 + GetCameraOffsetY();
+				cameramoveY = Mathf.Clamp(cameramoveY, -cameraLimitY/2 + GetCameraOffsetY(), slope * cornerOffsetX + cornerY);
 				cameramoveX = Mathf.Clamp(cameramoveX, - cameraLimitX + m_CameraCenterPos + GetCameraOffsetX(), cameraLimitX + m_CameraCenterPos + GetCameraOffsetX());
 			}
 			newCameraPos = new Vector3(cameramoveX, cameramoveY, newCameraPos.z);			
@@ -725,10 +725,10 @@ public partial class TouchController : MonoBehaviour {
 			// which mirrors the right-up cut; m_camLimitLeftDown.x must be non-zero.
 			if(PlayerController.sInstance != null && PlayerController.sInstance.GetMapType() == MAP_TYPE.SECOND_MAP && cameramoveX < -cameraLimitX + m_camLimitLeftDown.x && cameramoveY < -cameraLimitY/2 + m_camLimitLeftDown.y)
 			{
-				float resultP = m_camLimitLeftDown.y/-m_camLimitLeftDown.x;
-				float output = cameramoveX - (-cameraLimitX + m_camLimitLeftDown.x);
-				float output2 = -cameraLimitY/2;
-				cameramoveY = Mathf.Clamp(cameramoveY, resultP * output + output2, cameraLimitY/2);
+				float slope = m_camLimitLeftDown.y/-m_camLimitLeftDown.x;
+				float cornerOffsetX = cameramoveX - (-cameraLimitX + m_camLimitLeftDown.x);
+				float cornerY = -cameraLimitY/2;
+				cameramoveY = Mathf.Clamp(cameramoveY, slope * cornerOffsetX + cornerY, cameraLimitY/2);
 				cameramoveX = Mathf.Clamp(cameramoveX, -cameraLimitX + m_CameraCenterPos, cameraLimitX + m_CameraCenterPos);		
 			}				
 			newCameraPos = new Vector3(cameramoveX, cameramoveY, newCameraPos.z);			
