@@ -21,51 +21,51 @@ public partial class TouchController : MonoBehaviour {
             return;
         }
 
-        var col_m = obj.GetComponent<MeshCollider>();
-        var col_b = obj.GetComponent<BoxCollider>();
+        var meshCollider = obj.GetComponent<MeshCollider>();
+        var boxCollider = obj.GetComponent<BoxCollider>();
         // Unity's Destroy takes effect only at the end of the frame, so a removed collider still
         // exists until then. The box is added only when none is attached, which keeps repeated
         // calls from stacking boxes.
         if (meshTobox)
         {
-            if (col_m != null)
+            if (meshCollider != null)
             {
-                GameObject.Destroy(col_m);
+                GameObject.Destroy(meshCollider);
             }
 
             //移動後にコライダーが付いていなかったら付くようにする
-            if (col_b == null)
+            if (boxCollider == null)
             {
                 obj.gameObject.AddComponent<BoxCollider>();
-                BoxCollider kari = obj.GetComponent<BoxCollider>();
-                if (kari != null)
+                BoxCollider flatBox = obj.GetComponent<BoxCollider>();
+                if (flatBox != null)
                 {
                     // m_SideDiamond is the tile count of the footprint (1, 4, 9, 16, 25 are 1x1 up
                     // to 5x5). Any other value keeps the default size Unity gives a new
                     // BoxCollider.
                     switch (obj.m_SideDiamond)
                     {
-                        case 1:
+                        case DIAMOND_ONE:
                             // The centre z of -500 pushes the flat box toward the camera, so its
                             // touch plane sits in front of other scenery along the ray.
-                            kari.center = new Vector3(0.0f, 2.0f, -500.0f);
-                            kari.size = new Vector3(6.0f, 6.0f, 0.2f);
+                            flatBox.center = new Vector3(0.0f, 2.0f, -500.0f);
+                            flatBox.size = new Vector3(6.0f, 6.0f, 0.2f);
                             break;
-                        case 4:
-                            kari.center = new Vector3(0.0f, 4.0f, -500.0f);
-                            kari.size = new Vector3(8.0f, 8.0f, 0.2f);
+                        case DIAMOND_FOUR:
+                            flatBox.center = new Vector3(0.0f, 4.0f, -500.0f);
+                            flatBox.size = new Vector3(8.0f, 8.0f, 0.2f);
                             break;
-                        case 9:
-                            kari.center = new Vector3(0.0f, 4.0f, -500.0f);
-                            kari.size = new Vector3(12.0f, 8.0f, 0.2f);
+                        case DIAMOND_NINE:
+                            flatBox.center = new Vector3(0.0f, 4.0f, -500.0f);
+                            flatBox.size = new Vector3(12.0f, 8.0f, 0.2f);
                             break;
-                        case 16:
-                            kari.center = new Vector3(0.0f, 4.0f, -500.0f);
-                            kari.size = new Vector3(16.0f, 8.0f, 0.2f);
+                        case DIAMOND_SIXTEEN:
+                            flatBox.center = new Vector3(0.0f, 4.0f, -500.0f);
+                            flatBox.size = new Vector3(16.0f, 8.0f, 0.2f);
                             break;
-                        case 25:
-                            kari.center = new Vector3(0.0f, 12.0f, -500.0f);
-                            kari.size = new Vector3(18.0f, 20.0f, 0.2f);
+                        case DIAMOND_TWENTYFIVE:
+                            flatBox.center = new Vector3(0.0f, 12.0f, -500.0f);
+                            flatBox.size = new Vector3(18.0f, 20.0f, 0.2f);
                             break;
                         default:
                             break;
@@ -77,14 +77,14 @@ public partial class TouchController : MonoBehaviour {
         {
             // Both colliders are removed before a fresh MeshCollider is added, so the new one is
             // built from the current mesh rather than an older one.
-            if (col_b != null)
+            if (boxCollider != null)
             {
-                GameObject.Destroy(col_b);
+                GameObject.Destroy(boxCollider);
             }
 
-            if (col_m != null)
+            if (meshCollider != null)
             {
-                GameObject.Destroy(col_m);
+                GameObject.Destroy(meshCollider);
             }
             var item = GameController.GetItemParam(obj.m_Item);
             // Only shop types listed in m_meshRenableTable may arrive with a hidden renderer and
@@ -138,24 +138,24 @@ public partial class TouchController : MonoBehaviour {
     private void CreateParticle(GameObject moveobject)
     {
         var obj = moveobject.GetComponent<ObjectManager>();
-        var m_List = new List<Vector2Int>();
+        var tileCoords = new List<Vector2Int>();
         if (obj != null)
         {
-            int EdgeLength = obj.EdgeLength();
+            int edgeLength = obj.EdgeLength();
             int size = obj.m_SideDiamond;
             int x = obj.m_Coord.x;
             int z = obj.m_Coord.y;
             for (int i = 0; i < size; ++i)
             {
-                // Walks the footprint row by row from m_Coord. With EdgeLength 2 and size 4, the
+                // Walks the footprint row by row from m_Coord. With edgeLength 2 and size 4, the
                 // offsets are (0,0), (-1,0), (0,1), (-1,1): x steps down and z steps up.
-                m_List.Add(new Vector2Int(x - i % EdgeLength, z + i / EdgeLength));
+                tileCoords.Add(new Vector2Int(x - i % edgeLength, z + i / edgeLength));
             }
 
-            for (int i = 0; i < m_List.Count; i++)
+            for (int i = 0; i < tileCoords.Count; i++)
             {
                 GameObject particle = GameObject.Instantiate(m_PurchaseParticle);
-                Vector3 position = MapController.sInstance.GetPositionByCoord(m_List[i]);
+                Vector3 position = MapController.sInstance.GetPositionByCoord(tileCoords[i]);
                 // Moving z by -5 draws the particle in front of the tile it marks.
                 particle.transform.position = new Vector3(position.x, position.y, position.z - 5f);
                 var oneShot = particle.GetComponent<OneShot>();
@@ -291,24 +291,24 @@ public partial class TouchController : MonoBehaviour {
                 if (ShopDialog.sInstance.HashSuccessionDialogShown)
                 {
                     var color = (Color)new Color32(29, 82, 91, 255);
-                    string _price = string.Empty;
+                    string priceText = string.Empty;
                     if (isRubyItem)
                     {
                         // Prices are negated for the field text. For example, a price of 300 shows
                         // as "-300", the amount spent.
-                        _price = Util.Number2StringComma(ruby * -1);
+                        priceText = Util.Number2StringComma(ruby * -1);
                         GameController.sInstance.CreateFieldText(
                                     m_ObjectMoveAssist.transform,
-                                    _price,
+                                    priceText,
                                     color,
                                     FieldText.IconType.RUBY);
                     }
                     else
                     {
-                        _price = Util.Number2StringComma(coin * -1);
+                        priceText = Util.Number2StringComma(coin * -1);
                         GameController.sInstance.CreateFieldText(
                                     m_ObjectMoveAssist.transform,
-                                    _price,
+                                    priceText,
                                     color,
                                     FieldText.IconType.COIN);
                     }
@@ -322,17 +322,17 @@ public partial class TouchController : MonoBehaviour {
 
                 //次に置く座標を決める.
                 Vector2Int nextCoord = Vector2Int.minValue;
-                int CoordCount = ShopDialog.sInstance.SuccessionInfo.Count;
+                int coordCount = ShopDialog.sInstance.SuccessionInfo.Count;
                 // With two or more points, the line's direction is known and extended. With only
                 // one, the first empty neighbour the dictionary enumerates is used.
-                if (2 <= CoordCount)
+                if (2 <= coordCount)
                 {
                     //既に次に置く座標の予測が出来ている.
-                    nextCoord = MapController.sInstance.GetSuccessionNextCoord(isTile, ShopDialog.sInstance.SuccessionInfo[CoordCount - 1], ShopDialog.sInstance.SuccessionInfo[CoordCount]);
+                    nextCoord = MapController.sInstance.GetSuccessionNextCoord(isTile, ShopDialog.sInstance.SuccessionInfo[coordCount - 1], ShopDialog.sInstance.SuccessionInfo[coordCount]);
                 }
                 else
                 {
-                    Dictionary<MapController.MAP_DIRECTION, Vector2Int> choices = MapController.sInstance.GetNeighborEmptyCoord(isTile, ShopDialog.sInstance.SuccessionInfo[CoordCount]);
+                    Dictionary<MapController.MAP_DIRECTION, Vector2Int> choices = MapController.sInstance.GetNeighborEmptyCoord(isTile, ShopDialog.sInstance.SuccessionInfo[coordCount]);
                     if (choices.Count != 0)
                     {
                         nextCoord = choices.First().Value;
@@ -390,15 +390,15 @@ public partial class TouchController : MonoBehaviour {
 
                         //次に置く座標を決める.
                         Vector2Int nextCoords = Vector2Int.minValue;
-                        int CoordCount = ShopDialog.sInstance.SuccessionInfo.Count;
-                        if (2 <= CoordCount)
+                        int coordCount = ShopDialog.sInstance.SuccessionInfo.Count;
+                        if (2 <= coordCount)
                         {
                             //既に次に置く座標の予測が出来ている.
-                            nextCoords = MapController.sInstance.GetSuccessionNextCoord(isTile, ShopDialog.sInstance.SuccessionInfo[CoordCount - 1], ShopDialog.sInstance.SuccessionInfo[CoordCount]);
+                            nextCoords = MapController.sInstance.GetSuccessionNextCoord(isTile, ShopDialog.sInstance.SuccessionInfo[coordCount - 1], ShopDialog.sInstance.SuccessionInfo[coordCount]);
                         }
                         else
                         {
-                            Dictionary<MapController.MAP_DIRECTION, Vector2Int> choices = MapController.sInstance.GetNeighborEmptyCoord(isTile, ShopDialog.sInstance.SuccessionInfo[CoordCount]);
+                            Dictionary<MapController.MAP_DIRECTION, Vector2Int> choices = MapController.sInstance.GetNeighborEmptyCoord(isTile, ShopDialog.sInstance.SuccessionInfo[coordCount]);
                             if (choices.Count != 0)
                             {
                                 KeyValuePair<MapController.MAP_DIRECTION, Vector2Int> choice = choices.First();
@@ -420,15 +420,15 @@ public partial class TouchController : MonoBehaviour {
 
                     //次に置く座標を決める.
                     Vector2Int nextCoord = Vector2Int.minValue;
-                    int CoordCount = ShopDialog.sInstance.SuccessionInfo.Count;
-                    if (2 <= CoordCount)
+                    int coordCount = ShopDialog.sInstance.SuccessionInfo.Count;
+                    if (2 <= coordCount)
                     {
                         //既に次に置く座標の予測が出来ている.
-                        nextCoord = MapController.sInstance.GetSuccessionNextCoord(isTile, ShopDialog.sInstance.SuccessionInfo[CoordCount - 1], ShopDialog.sInstance.SuccessionInfo[CoordCount]);
+                        nextCoord = MapController.sInstance.GetSuccessionNextCoord(isTile, ShopDialog.sInstance.SuccessionInfo[coordCount - 1], ShopDialog.sInstance.SuccessionInfo[coordCount]);
                     }
                     else
                     {
-                        Dictionary<MapController.MAP_DIRECTION, Vector2Int> choices = MapController.sInstance.GetNeighborEmptyCoord(isTile, ShopDialog.sInstance.SuccessionInfo[CoordCount]);
+                        Dictionary<MapController.MAP_DIRECTION, Vector2Int> choices = MapController.sInstance.GetNeighborEmptyCoord(isTile, ShopDialog.sInstance.SuccessionInfo[coordCount]);
                         if (choices.Count != 0)
                         {
                             nextCoord = choices.First().Value;
@@ -495,7 +495,7 @@ public partial class TouchController : MonoBehaviour {
     {
         // Returns true when the tap was used for a traveler, either by talking to one or by asking
         // for a gift.
-        bool in_fi_map = FriendIslandController.In();
+        bool inFriendIsland = FriendIslandController.In();
 
         //他のトラベラーがいたらしゃべる
         if (!chara.IsWorking() && chara.IsTraveler())
@@ -525,7 +525,7 @@ public partial class TouchController : MonoBehaviour {
         }
 
         //自分のトラベラーがいたら
-        else if (chara.IsMyTraveler() && !in_fi_map)
+        else if (chara.IsMyTraveler() && !inFriendIsland)
         {
             if (chara.State == CharacterState.MyTraveler)
             {
@@ -715,22 +715,22 @@ public partial class TouchController : MonoBehaviour {
         if( !isEventCurrency && ShopDialog.sInstance.HashSuccessionDialogShown )
         {
             var color = (Color)new Color32(29, 82, 91, 255);
-            string _price = string.Empty;
+            string priceText = string.Empty;
             if( isRubyItem )
             {
-                _price = Util.Number2StringComma( ruby * -1 );
+                priceText = Util.Number2StringComma( ruby * -1 );
                 GameController.sInstance.CreateFieldText(
                             m_ObjectMoveAssist.transform,
-                            _price,
+                            priceText,
                             color,
                             FieldText.IconType.RUBY);
             }
             else
             {
-                _price = Util.Number2StringComma( coin * -1 );
+                priceText = Util.Number2StringComma( coin * -1 );
                 GameController.sInstance.CreateFieldText(
                             m_ObjectMoveAssist.transform,
-                            _price,
+                            priceText,
                             color,
                             FieldText.IconType.COIN);
             }
