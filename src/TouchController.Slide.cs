@@ -9,7 +9,7 @@ public partial class TouchController : MonoBehaviour
 
         //タッチ座標取得------------
         Vector3 touchPos = Vector3.zero;
-		Vector3 touchPos_2 = Vector3.zero;
+		Vector3 secondTouchPos = Vector3.zero;
         TouchPhase phase = TouchPhase.Canceled;
 
         //モバイル----
@@ -22,7 +22,7 @@ public partial class TouchController : MonoBehaviour
 			touchPos = t.position;
 			if(Input.touchCount == 2)
 			{
-				touchPos_2 = Input.GetTouch(1).position;
+				secondTouchPos = Input.GetTouch(1).position;
 			}
 		}
         //pc--------
@@ -111,7 +111,7 @@ public partial class TouchController : MonoBehaviour
 
 			if(posX > 0f && PlayerController.sInstance.GetMapType() == MAP_TYPE.SECOND_MAP)
 			{
-				float tempPosX = posX;
+				float originalPosX = posX;
 
 				// On the second map, the right side uses a sloped border. The y-limit grows with
 				// posX, and the x-limit is then worked out from that sloped y-limit.
@@ -138,7 +138,7 @@ public partial class TouchController : MonoBehaviour
 					xBorderSize = (GetCameraLimitX()-1.6f * m_GameCamera.orthographicSize);
 					yBorderSize = (GetCameraLimitY()-1.6f * m_GameCamera.orthographicSize);
 					posX =	
-						 Mathf.Clamp(tempPosX, -xBorderSize + GetCameraOffsetX()+(m_CameraCenterPos), xBorderSize + GetCameraOffsetX()+ m_CameraCenterPos);
+						 Mathf.Clamp(originalPosX, -xBorderSize + GetCameraOffsetX()+(m_CameraCenterPos), xBorderSize + GetCameraOffsetX()+ m_CameraCenterPos);
 					
 					if(posY > GetCameraOffsetY())
 					{
@@ -152,11 +152,11 @@ public partial class TouchController : MonoBehaviour
 						// The upper-right corner is cut by a line through the corner offset
 						// m_camLimitRightUp. posY is held under that line, and the limit falls as
 						// posX moves further right.
-						float gradient = -m_camLimitRightUp.y/m_camLimitRightUp.x;
-						float tDiff = posX - (xBorderSize + GetCameraOffsetX() - m_camLimitRightUp.x);
-						float initialPos = yBorderSize/2f + GetCameraOffsetY();
+						float slope = -m_camLimitRightUp.y/m_camLimitRightUp.x;
+						float cornerOffsetX = posX - (xBorderSize + GetCameraOffsetX() - m_camLimitRightUp.x);
+						float cornerY = yBorderSize/2f + GetCameraOffsetY();
 						
-						posY = Mathf.Clamp(posY, -yBorderSize/2f + GetCameraOffsetY(), gradient * tDiff + initialPos)	;
+						posY = Mathf.Clamp(posY, -yBorderSize/2f + GetCameraOffsetY(), slope * cornerOffsetX + cornerY)	;
 						posX = Mathf.Clamp(posX, -xBorderSize + m_CameraCenterPos + GetCameraOffsetX(), xBorderSize + m_CameraCenterPos+ GetCameraOffsetX());
 					}
 					
@@ -241,11 +241,11 @@ public partial class TouchController : MonoBehaviour
 					posY >= yBorderSize/2f + GetCameraOffsetY() - m_camLimitRightUp.y)
 				{
 					
-					float gradient = -m_camLimitRightUp.y/m_camLimitRightUp.x;
-					float tDiff = posX - (xBorderSize + GetCameraOffsetX() - m_camLimitRightUp.x);
-					float initialPos = yBorderSize/2f + GetCameraOffsetY();
+					float slope = -m_camLimitRightUp.y/m_camLimitRightUp.x;
+					float cornerOffsetX = posX - (xBorderSize + GetCameraOffsetX() - m_camLimitRightUp.x);
+					float cornerY = yBorderSize/2f + GetCameraOffsetY();
 					
-					posY = Mathf.Clamp(posY, -yBorderSize/2f + GetCameraOffsetY(), gradient * tDiff + initialPos)	;
+					posY = Mathf.Clamp(posY, -yBorderSize/2f + GetCameraOffsetY(), slope * cornerOffsetX + cornerY)	;
 					posX = Mathf.Clamp(posX, -xBorderSize + m_CameraCenterPos + GetCameraOffsetX(), xBorderSize + m_CameraCenterPos+ GetCameraOffsetX());
 				}
 			
@@ -258,11 +258,11 @@ public partial class TouchController : MonoBehaviour
 					{
 						// The lower-left corner uses a line through m_camLimitLeftDown. posY must
 						// stay above it, and the limit rises toward the corner's inner edge.
-						float gradient = m_camLimitLeftDown.y/-m_camLimitLeftDown.x;
-						float tDiff = posX - (-xBorderSize + m_camLimitLeftDown.x);
-						float initialPos = -yBorderSize/2f;
+						float slope = m_camLimitLeftDown.y/-m_camLimitLeftDown.x;
+						float cornerOffsetX = posX - (-xBorderSize + m_camLimitLeftDown.x);
+						float cornerY = -yBorderSize/2f;
 						
-						posY = Mathf.Clamp(posY, gradient * tDiff + initialPos, yBorderSize/2f)	;
+						posY = Mathf.Clamp(posY, slope * cornerOffsetX + cornerY, yBorderSize/2f)	;
 						posX = Mathf.Clamp(posX, -xBorderSize + m_CameraCenterPos, xBorderSize + m_CameraCenterPos);
 					}
 					else{
@@ -355,61 +355,61 @@ public partial class TouchController : MonoBehaviour
 	/// </summary>
 	public void UpdateReverb()
 	{
-		float tReverb_X = 0;
-		float tReverb_Y = 0;
+		float reverbX = 0;
+		float reverbY = 0;
 		float xBorderSize = 0;
 		float yBorderSize = 0;
 
 		// The start point is read from localPosition, but the result is written to position. These
 		// match only while the camera has no offset parent.
-		tReverb_X = m_GameCamera.transform.localPosition.x + m_Reverb_X ;
-		tReverb_Y = m_GameCamera.transform.localPosition.y + m_Reverb_Y ;
+		reverbX = m_GameCamera.transform.localPosition.x + m_Reverb_X ;
+		reverbY = m_GameCamera.transform.localPosition.y + m_Reverb_Y ;
 
 		xBorderSize = (GetCameraLimitX()-1.6f * m_GameCamera.orthographicSize);
 		yBorderSize = (GetCameraLimitY()-1.6f * m_GameCamera.orthographicSize);
 
 
-		if(tReverb_X > 0 && PlayerController.sInstance.GetMapType() == MAP_TYPE.SECOND_MAP)
+		if(reverbX > 0 && PlayerController.sInstance.GetMapType() == MAP_TYPE.SECOND_MAP)
 		{
-			float tempPosX = tReverb_X;
+			float originalPosX = reverbX;
 			// This uses the same sloped right-side border as dragging on the second map, so
 			// gliding and dragging stop at the same edges.
-			yBorderSize = (yBorderSize / (xBorderSize + GetCameraOffsetX()) + START_LIFTUP_TIME_SEC)* tReverb_X - yBorderSize;
-			xBorderSize = ((xBorderSize + GetCameraOffsetX())/yBorderSize) * (tReverb_Y + yBorderSize);
+			yBorderSize = (yBorderSize / (xBorderSize + GetCameraOffsetX()) + START_LIFTUP_TIME_SEC)* reverbX - yBorderSize;
+			xBorderSize = ((xBorderSize + GetCameraOffsetX())/yBorderSize) * (reverbY + yBorderSize);
 			
-			if(tReverb_X > xBorderSize + m_CameraCenterPos)
+			if(reverbX > xBorderSize + m_CameraCenterPos)
 			{
-	    		tReverb_X = 	xBorderSize + m_CameraCenterPos;
+	    		reverbX = 	xBorderSize + m_CameraCenterPos;
 			}
-			if(tReverb_Y < yBorderSize/2f)
+			if(reverbY < yBorderSize/2f)
 			{
-				tReverb_Y = yBorderSize/2f;
+				reverbY = yBorderSize/2f;
 			}
-			if(tReverb_Y >= 0f)
+			if(reverbY >= 0f)
 			{
 				xBorderSize = (GetCameraLimitX()-1.6f * m_GameCamera.orthographicSize);
 				yBorderSize = (GetCameraLimitY()-1.6f * m_GameCamera.orthographicSize);
 				
-				tReverb_X =
+				reverbX =
 					
-					Mathf.Clamp(tempPosX, -xBorderSize + GetCameraOffsetX()+ (m_CameraCenterPos), xBorderSize + GetCameraOffsetX()+ m_CameraCenterPos);
+					Mathf.Clamp(originalPosX, -xBorderSize + GetCameraOffsetX()+ (m_CameraCenterPos), xBorderSize + GetCameraOffsetX()+ m_CameraCenterPos);
 				
-				if(tReverb_Y > GetCameraOffsetY())
+				if(reverbY > GetCameraOffsetY())
 				{
-					tReverb_Y = 	Mathf.Clamp(tReverb_Y, -yBorderSize/2f + GetCameraOffsetY(), yBorderSize/2f  + GetCameraOffsetY());
+					reverbY = 	Mathf.Clamp(reverbY, -yBorderSize/2f + GetCameraOffsetY(), yBorderSize/2f  + GetCameraOffsetY());
 				}
 				
 				
-				if(tReverb_X >= xBorderSize + GetCameraOffsetX()- m_camLimitRightUp.x && 
-							tReverb_Y >= yBorderSize/2f + GetCameraOffsetY() - m_camLimitRightUp.y)
+				if(reverbX >= xBorderSize + GetCameraOffsetX()- m_camLimitRightUp.x && 
+							reverbY >= yBorderSize/2f + GetCameraOffsetY() - m_camLimitRightUp.y)
 				{
 					
-					float gradient = -m_camLimitRightUp.y/m_camLimitRightUp.x;
-					float tDiff = tReverb_X - (xBorderSize + GetCameraOffsetX() - m_camLimitRightUp.x);
-					float initialPos = yBorderSize/2f + GetCameraOffsetY();
+					float slope = -m_camLimitRightUp.y/m_camLimitRightUp.x;
+					float cornerOffsetX = reverbX - (xBorderSize + GetCameraOffsetX() - m_camLimitRightUp.x);
+					float cornerY = yBorderSize/2f + GetCameraOffsetY();
 					
-					tReverb_Y = Mathf.Clamp(tReverb_Y, -yBorderSize/2f + GetCameraOffsetY(), gradient * tDiff + initialPos)	;
-					tReverb_X = Mathf.Clamp(tReverb_X, -xBorderSize + m_CameraCenterPos + GetCameraOffsetX() , xBorderSize + m_CameraCenterPos+ GetCameraOffsetX() );
+					reverbY = Mathf.Clamp(reverbY, -yBorderSize/2f + GetCameraOffsetY(), slope * cornerOffsetX + cornerY)	;
+					reverbX = Mathf.Clamp(reverbX, -xBorderSize + m_CameraCenterPos + GetCameraOffsetX() , xBorderSize + m_CameraCenterPos+ GetCameraOffsetX() );
 					
 
 				}
@@ -417,117 +417,117 @@ public partial class TouchController : MonoBehaviour
 			}
 			
 			// z is kept from the drag start so the camera's depth never changes while panning.
-			m_GameCamera.transform.position = new Vector3(tReverb_X, tReverb_Y, m_CameraTouchBeganPos.z);
+			m_GameCamera.transform.position = new Vector3(reverbX, reverbY, m_CameraTouchBeganPos.z);
 		}
-		else if(tReverb_X > 0 && tReverb_Y < 0)//可動範囲
+		else if(reverbX > 0 && reverbY < 0)//可動範囲
 		{
-			yBorderSize = (yBorderSize / (xBorderSize + GetCameraOffsetX()))* tReverb_X - yBorderSize;
-			xBorderSize = ((xBorderSize + GetCameraOffsetX())/yBorderSize) * (tReverb_Y + yBorderSize);
+			yBorderSize = (yBorderSize / (xBorderSize + GetCameraOffsetX()))* reverbX - yBorderSize;
+			xBorderSize = ((xBorderSize + GetCameraOffsetX())/yBorderSize) * (reverbY + yBorderSize);
 			
-			if(tReverb_X > xBorderSize   + m_CameraCenterPos)
+			if(reverbX > xBorderSize   + m_CameraCenterPos)
 			{
-				tReverb_X = 	xBorderSize + m_CameraCenterPos;
+				reverbX = 	xBorderSize + m_CameraCenterPos;
 				
 			}
-			if(tReverb_Y < yBorderSize/2f)
+			if(reverbY < yBorderSize/2f)
 			{
-				tReverb_Y = yBorderSize/2f;
+				reverbY = yBorderSize/2f;
 			}
 			
-			if(tReverb_Y >= 0f)
+			if(reverbY >= 0f)
 			{
 				// Like the drag path, a glide frame that would cross into another quadrant leaves
 				// the camera where it is. The speed still decays below.
 				return;
 			}
 			
-			m_GameCamera.transform.position = new Vector3(tReverb_X, tReverb_Y, m_CameraTouchBeganPos.z);
+			m_GameCamera.transform.position = new Vector3(reverbX, reverbY, m_CameraTouchBeganPos.z);
 		}
-		else if(tReverb_X < 0 && tReverb_Y > 0)//可動範囲
+		else if(reverbX < 0 && reverbY > 0)//可動範囲
 		{
 			
-			// This is the left-upper sloped border. The y-limit shrinks linearly as tReverb_X goes
+			// This is the left-upper sloped border. The y-limit shrinks linearly as reverbX goes
 			// more negative.
-			yBorderSize = ((yBorderSize + GetCameraOffsetY()) / xBorderSize) * tReverb_X + (yBorderSize + GetCameraOffsetY());
+			yBorderSize = ((yBorderSize + GetCameraOffsetY()) / xBorderSize) * reverbX + (yBorderSize + GetCameraOffsetY());
 			// The same zero-divisor guard as in the drag path.
-			if(1f - (tReverb_Y+GetCameraOffsetY())/(yBorderSize+GetCameraOffsetY()) <= 0f)
+			if(1f - (reverbY+GetCameraOffsetY())/(yBorderSize+GetCameraOffsetY()) <= 0f)
 			{
 				xBorderSize = -(GetCameraLimitX()-1.6f * m_GameCamera.orthographicSize);
 			}
 			else{
-				xBorderSize = tReverb_X / (1f - (tReverb_Y+GetCameraOffsetY())/(yBorderSize+GetCameraOffsetY()));
+				xBorderSize = reverbX / (1f - (reverbY+GetCameraOffsetY())/(yBorderSize+GetCameraOffsetY()));
 			}
 			
 			
-			if(tReverb_X < xBorderSize + m_CameraCenterPos)
+			if(reverbX < xBorderSize + m_CameraCenterPos)
 			{
-				tReverb_X = 	xBorderSize + m_CameraCenterPos;
+				reverbX = 	xBorderSize + m_CameraCenterPos;
 				
 			}
-			if(tReverb_Y > (yBorderSize+GetCameraOffsetY())/2f)
+			if(reverbY > (yBorderSize+GetCameraOffsetY())/2f)
 			{
-				tReverb_Y = (yBorderSize + GetCameraOffsetY())/2f;
+				reverbY = (yBorderSize + GetCameraOffsetY())/2f;
 			}
 			
 			
-			if(tReverb_Y <= 0f)
+			if(reverbY <= 0f)
 			{
 				return;
 			}
 			
-			m_GameCamera.transform.position = new Vector3(tReverb_X, tReverb_Y, m_CameraTouchBeganPos.z);
+			m_GameCamera.transform.position = new Vector3(reverbX, reverbY, m_CameraTouchBeganPos.z);
 		}
-		else if(tReverb_X > 0 && tReverb_Y > 0)
+		else if(reverbX > 0 && reverbY > 0)
 		{
-			tReverb_X = Mathf.Clamp(tReverb_X, -xBorderSize + GetCameraOffsetX()+(m_CameraCenterPos), 
+			reverbX = Mathf.Clamp(reverbX, -xBorderSize + GetCameraOffsetX()+(m_CameraCenterPos), 
 				xBorderSize + GetCameraOffsetX()+ m_CameraCenterPos);
 			
-			if(tReverb_Y > GetCameraOffsetY())
+			if(reverbY > GetCameraOffsetY())
 			{
-				tReverb_Y = Mathf.Clamp(tReverb_Y, -yBorderSize/2f + GetCameraOffsetY(), yBorderSize/2f + GetCameraOffsetY());
+				reverbY = Mathf.Clamp(reverbY, -yBorderSize/2f + GetCameraOffsetY(), yBorderSize/2f + GetCameraOffsetY());
 			}
 			
 			if(PlayerController.sInstance != null && PlayerController.sInstance.GetMapType() == MAP_TYPE.SECOND_MAP &&
-							tReverb_X >= xBorderSize + GetCameraOffsetX() - m_camLimitRightUp.x && 
-							tReverb_Y >= yBorderSize/2f + GetCameraOffsetY() - m_camLimitRightUp.y)
+							reverbX >= xBorderSize + GetCameraOffsetX() - m_camLimitRightUp.x && 
+							reverbY >= yBorderSize/2f + GetCameraOffsetY() - m_camLimitRightUp.y)
 			{
 				
-				float gradient = -m_camLimitRightUp.y/m_camLimitRightUp.x;
-				float tDiff = tReverb_X - (xBorderSize + GetCameraOffsetX()- m_camLimitRightUp.x);
-				float initialPos = yBorderSize/2f + GetCameraOffsetY();
+				float slope = -m_camLimitRightUp.y/m_camLimitRightUp.x;
+				float cornerOffsetX = reverbX - (xBorderSize + GetCameraOffsetX()- m_camLimitRightUp.x);
+				float cornerY = yBorderSize/2f + GetCameraOffsetY();
 				
-				tReverb_Y = Mathf.Clamp(tReverb_Y, -yBorderSize/2f + GetCameraOffsetY(), gradient * tDiff + initialPos)	;
-				tReverb_X = Mathf.Clamp(tReverb_X, -xBorderSize + m_CameraCenterPos + GetCameraOffsetX(), xBorderSize + m_CameraCenterPos+ GetCameraOffsetX());
+				reverbY = Mathf.Clamp(reverbY, -yBorderSize/2f + GetCameraOffsetY(), slope * cornerOffsetX + cornerY)	;
+				reverbX = Mathf.Clamp(reverbX, -xBorderSize + m_CameraCenterPos + GetCameraOffsetX(), xBorderSize + m_CameraCenterPos+ GetCameraOffsetX());
 			}
 			
-			m_GameCamera.transform.position = new Vector3(tReverb_X, tReverb_Y, m_CameraTouchBeganPos.z);
+			m_GameCamera.transform.position = new Vector3(reverbX, reverbY, m_CameraTouchBeganPos.z);
 		}
 		else{
     		
 			if(PlayerController.sInstance != null && PlayerController.sInstance.GetMapType() == MAP_TYPE.SECOND_MAP)
 			{
 				// The lower-left slanted corner on the second map, matching the drag path.
-				if(tReverb_X < -xBorderSize + m_camLimitLeftDown.x && tReverb_Y < -yBorderSize/2f + m_camLimitLeftDown.y)
+				if(reverbX < -xBorderSize + m_camLimitLeftDown.x && reverbY < -yBorderSize/2f + m_camLimitLeftDown.y)
 				{
-					float gradient = m_camLimitLeftDown.y/-m_camLimitLeftDown.x;
-					float tDiff = tReverb_X - (-xBorderSize + m_camLimitLeftDown.x);
-					float initialPos = -yBorderSize/2f;
-					tReverb_Y = Mathf.Clamp(tReverb_Y, gradient * tDiff + initialPos, yBorderSize/2f);
-					tReverb_X = Mathf.Clamp(tReverb_X, -xBorderSize + m_CameraCenterPos, xBorderSize + m_CameraCenterPos);
+					float slope = m_camLimitLeftDown.y/-m_camLimitLeftDown.x;
+					float cornerOffsetX = reverbX - (-xBorderSize + m_camLimitLeftDown.x);
+					float cornerY = -yBorderSize/2f;
+					reverbY = Mathf.Clamp(reverbY, slope * cornerOffsetX + cornerY, yBorderSize/2f);
+					reverbX = Mathf.Clamp(reverbX, -xBorderSize + m_CameraCenterPos, xBorderSize + m_CameraCenterPos);
 				}
 				else{
-					tReverb_X = Mathf.Clamp(tReverb_X, -xBorderSize + m_CameraCenterPos , xBorderSize + m_CameraCenterPos);
+					reverbX = Mathf.Clamp(reverbX, -xBorderSize + m_CameraCenterPos , xBorderSize + m_CameraCenterPos);
 		
-					tReverb_Y = Mathf.Clamp(tReverb_Y, -yBorderSize/2f, yBorderSize/2f);
+					reverbY = Mathf.Clamp(reverbY, -yBorderSize/2f, yBorderSize/2f);
 				}
 				
 			}else{
-				tReverb_X = Mathf.Clamp(tReverb_X, -xBorderSize + m_CameraCenterPos , xBorderSize + m_CameraCenterPos);
+				reverbX = Mathf.Clamp(reverbX, -xBorderSize + m_CameraCenterPos , xBorderSize + m_CameraCenterPos);
 	
-				tReverb_Y = Mathf.Clamp(tReverb_Y, -yBorderSize/2f, yBorderSize/2f);
+				reverbY = Mathf.Clamp(reverbY, -yBorderSize/2f, yBorderSize/2f);
 			}
 			
-			m_GameCamera.transform.position = new Vector3(tReverb_X, tReverb_Y, m_CameraTouchBeganPos.z);
+			m_GameCamera.transform.position = new Vector3(reverbX, reverbY, m_CameraTouchBeganPos.z);
 		}
 		
 		if(m_MovingObjInfo != null)
