@@ -162,12 +162,12 @@ public partial class CharacterAnimeManager : MonoBehaviour {
 			result.Add(item.Key);
 		}
 
-		var array = result.ToArray();
+		var charaAnimes = result.ToArray();
 
 		// 列挙値の順に並べる
-		Array.Sort(array);
+		Array.Sort(charaAnimes);
 
-		return array;
+		return charaAnimes;
 	}
 
 	/**
@@ -399,8 +399,8 @@ public partial class CharacterAnimeManager : MonoBehaviour {
 	{
 		// Picks one of the first five SE values at random; the upper bound of Range(int,int) is
 		// exclusive.
-		int randomrange = UnityEngine.Random.Range(0, 5);
-		PlaySE((SoundManager.SE)randomrange);
+		int gladSE = UnityEngine.Random.Range(GLAD_SE_BEGIN, GLAD_SE_END);
+		PlaySE((SoundManager.SE)gladSE);
 	}
 
 		#region SE関連
