@@ -789,8 +789,8 @@ void _SetOtherAnimeLR()
 {
 	for (int i = 0, cnt = playingToolAnime.Count; i < cnt; ++i)
 	{
-		var acc = playingToolAnime[i];
-		_SetSpriteLR(acc.GetComponent<exSprite>());
+		var toolAnime = playingToolAnime[i];
+		_SetSpriteLR(toolAnime.GetComponent<exSprite>());
 	}
 
 	foreach(var obj in obj2optionAnime.Keys)
