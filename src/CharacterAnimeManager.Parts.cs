@@ -975,7 +975,7 @@ public partial class CharacterAnimeManager : MonoBehaviour {
 					return newObject;
 				}
 			}
-			newObject = GameObject.Instantiate(m_RootObject) as GameObject;
+			newObject = GameObject.Instantiate(m_RootObject);
 			// Strips the "(Clone)" suffix so the name matches the prefab child name used as the
 			// pool key on release.
 			newObject.name = newObject.name.Replace("(Clone)", String.Empty);
