@@ -31,7 +31,7 @@ public partial class EventFishDictionaryDialog
 			ItemList fish = fishes[i].Name;
 			FishingModel.FishRecord record = EventFishDictionaryController.I.GetFishRecord(fish);
 
-			GameObject photo = (GameObject)Instantiate(m_PhotoObject);
+			GameObject photo = Instantiate(m_PhotoObject);
 			photo.name = fish.ToString();
 			photo.transform.parent = m_ScrollObj.transform;
 			photo.transform.localPosition = new Vector3(PHOTO_WIDTH * (i % COLUMN_COUNT - (COLUMN_COUNT - 1) * 0.5f), -PHOTO_HEIGHT * (i / COLUMN_COUNT), 0f);
