@@ -193,8 +193,8 @@ public partial class EventFishDictionaryDialog : DialogBase
     {
         exSprite sprite = target.GetComponent<exSprite>();
         // The atlas must contain both "achieve_on" and "achieve_off" sprites.
-        int idx = sprite.atlas.GetIndexByName(view ? "achieve_on" : "achieve_off");
-        sprite.SetSprite(sprite.atlas, idx, false);
+        int spriteIndex = sprite.atlas.GetIndexByName(view ? "achieve_on" : "achieve_off");
+        sprite.SetSprite(sprite.atlas, spriteIndex, false);
 
         target.FindChild("Light").gameObject.SetActive(view);
     }
