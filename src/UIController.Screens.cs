@@ -753,7 +753,7 @@ public partial class UIController
 	/// <summary>Plays a particle prefab on target (at offset), destroyed after lifeTime seconds.</summary>
 	public static GameObject InstantiateParticle(GameObject prefab, Transform target, Vector3 offset, float lifeTime)
 	{
-		GameObject particle = (GameObject)Instantiate(prefab);
+		GameObject particle = Instantiate(prefab);
 		particle.transform.parent = target;
 		particle.transform.localPosition = offset;
 		Destroy(particle, lifeTime);
