@@ -124,7 +124,7 @@ public partial class UIController : MonoBehaviour
 			}
 		}
 		GameObject prefab = Resources.Load(DIALOG_PREFAB_PATH + name) as GameObject;
-		GameObject obj = (prefab != null) ? (GameObject)Instantiate(prefab) : new GameObject();
+		GameObject obj = (prefab != null) ? Instantiate(prefab) : new GameObject();
 		obj.name = name;
 		obj.transform.parent = root;
 		obj.transform.localPosition = Vector3.zero;
