@@ -579,8 +579,7 @@ public partial class GameController : MonoBehaviour
             )
             , new APISuccess<RegisterModel>((result) =>
             {
-                var errorCode = result.GetErrorCode();
-                switch (errorCode)
+                switch (result.GetErrorCode())
                 {
                     case ErrorCode.SUCCESS:
                         onSuccessed();
@@ -614,8 +613,7 @@ public partial class GameController : MonoBehaviour
             )
             , new APISuccess<RegisterModel>((result) =>
             {
-                var errorCode = result.GetErrorCode();
-                switch (errorCode)
+                switch (result.GetErrorCode())
                 {
                     case ErrorCode.SUCCESS:
                         onSuccessed();
@@ -648,8 +646,7 @@ public partial class GameController : MonoBehaviour
             )
             , new APISuccess<RegisterModel>((result) =>
             {
-                var errorCode = result.GetErrorCode();
-                switch (errorCode)
+                switch (result.GetErrorCode())
                 {
                     case ErrorCode.SUCCESS:
                         // The new user id must be stored before the login call, so that the login
@@ -736,8 +733,7 @@ public partial class GameController : MonoBehaviour
             )
             , new APISuccess<RegisterModel>((result) =>
             {
-                var errorCode = result.GetErrorCode();
-                switch (errorCode)
+                switch (result.GetErrorCode())
                 {
                     case ErrorCode.SUCCESS:
                         onSuccessed();
@@ -767,8 +763,7 @@ public partial class GameController : MonoBehaviour
             )
             , new APISuccess<RegisterModel>((result) =>
             {
-                var errorCode = result.GetErrorCode();
-                switch (errorCode)
+                switch (result.GetErrorCode())
                 {
                     case ErrorCode.SUCCESS:
                         {
