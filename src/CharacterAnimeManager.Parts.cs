@@ -468,15 +468,15 @@ public partial class CharacterAnimeManager : MonoBehaviour {
 		{
 			// s_SearchKey is a struct, so this is a copy and filling it leaves the shared value
 			// untouched.
-			var tempKey = s_SearchKey;
-			tempKey.spriteAnimeName = accessoryAnimeState.clip.name;
-			tempKey.partType = partType;
+			var searchKey = s_SearchKey;
+			searchKey.spriteAnimeName = accessoryAnimeState.clip.name;
+			searchKey.partType = partType;
 
 			string syncSpesificPart_ObjectName;
-			if(m_SyncSpecificPartsTable.TryGetValue(tempKey, out syncSpesificPart_ObjectName))
+			if(m_SyncSpecificPartsTable.TryGetValue(searchKey, out syncSpesificPart_ObjectName))
 			{
 				// 対象オブジェクトのキャッシュがあるなら
-				if(m_CacheSyncSpecificSprite.TryGetValue(tempKey, out sprite))
+				if(m_CacheSyncSpecificSprite.TryGetValue(searchKey, out sprite))
 				{
 				}else
 				{
@@ -486,13 +486,13 @@ public partial class CharacterAnimeManager : MonoBehaviour {
 						sprite = childObject.sprite;
 					}
 
-					m_CacheSyncSpecificSprite.Add(tempKey, sprite);
+					m_CacheSyncSpecificSprite.Add(searchKey, sprite);
 				}
 
 				if(sprite == null)
 				{
 					// 見つからない時は自分のスプライトを利用する
-					Debug.LogError("親スプライトの指定が入ってるのに、対象のスプライトが見つかりません." + sprite + " " + partType + " " + tempKey.spriteAnimeName);
+					Debug.LogError("親スプライトの指定が入ってるのに、対象のスプライトが見つかりません." + sprite + " " + partType + " " + searchKey.spriteAnimeName);
 					sprite = this.sprite;
 				}
 			}
