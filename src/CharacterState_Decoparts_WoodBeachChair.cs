@@ -22,7 +22,7 @@ public class CharacterState_Decoparts_WoodBeachChair : CharacterState_DecopartsB
     base.OnFinished();
     // Finish is only sent when the routine has started, because routineParam is set on the
     // routine's first step.
-    if (!((UnityEngine.Object) this.decoparts != (UnityEngine.Object) null) || this.routineParam == null)
+    if (!(this.decoparts != null) || this.routineParam == null)
       return;
     ((Bench) this.decoparts).Finish(this.routineParam.useFlag);
   }
@@ -52,8 +52,8 @@ public class CharacterState_Decoparts_WoodBeachChair : CharacterState_DecopartsB
       {
         // Facing is chosen from which side of the seat the character came from: value 1 when entry
         // x is at or right of the seat, 0 otherwise.
-        int num = (double) fromPosition.x >= (double) toPosition.x ? 1 : 0;
-        Character.DIRECTION dir = (Character.DIRECTION) (((num != 0 ? 1 : 0) == 0 ? 0 : 1) | 0);
+        int entryOnRight = (double) fromPosition.x >= (double) toPosition.x ? 1 : 0;
+        Character.DIRECTION dir = (Character.DIRECTION) (((entryOnRight != 0 ? 1 : 0) == 0 ? 0 : 1) | 0);
         this.character.Direction = dir;
         this.animeManager.Play(CharaAnime.Sitdown, (Action) null, false);
         float time = 0.0f;
@@ -70,8 +70,8 @@ public class CharacterState_Decoparts_WoodBeachChair : CharacterState_DecopartsB
       }
       else
       {
-        int num = (double) fromPosition.x >= (double) sleepPosition.x ? 1 : 0;
-        Character.DIRECTION dir = (Character.DIRECTION) (((num != 0 ? 1 : 0) == 0 ? 0 : 1) | 0);
+        int entryOnRight = (double) fromPosition.x >= (double) sleepPosition.x ? 1 : 0;
+        Character.DIRECTION dir = (Character.DIRECTION) (((entryOnRight != 0 ? 1 : 0) == 0 ? 0 : 1) | 0);
         this.character.Direction = dir;
         this.animeManager.Play(CharaAnime.SleepChairBegin, (Action) null, false);
         float time = 0.0f;
@@ -102,16 +102,16 @@ public class CharacterState_Decoparts_WoodBeachChair : CharacterState_DecopartsB
         time += Time.deltaTime;
         // Clamp01 keeps the curve parameter at 1 or below when the last frame's deltaTime
         // overshoots.
-        float num = Mathf.Clamp01(time / actionTime);
-        if (!changeAnime && (double) num > (double) this.routineParam.action2StartTiming)
+        float progress = Mathf.Clamp01(time / actionTime);
+        if (!changeAnime && (double) progress > (double) this.routineParam.action2StartTiming)
         {
           this.animeManager.Play(CharaAnime.Dive, (Action) null, false);
           changeAnime = true;
         }
-        this.SetPosition(bezier.GetPointAtTime(num));
+        this.SetPosition(bezier.GetPointAtTime(progress));
         yield return (object) null;
       }
-      if ((UnityEngine.Object) bench != (UnityEngine.Object) null)
+      if (bench != null)
         bench.EmmitDustParticle();
       // After a dive the get-up target becomes the landing offset from the entry point, not the
       // earlier midpoint.
