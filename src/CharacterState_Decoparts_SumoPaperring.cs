@@ -24,9 +24,9 @@ public class CharacterState_Decoparts_SumoPaperring : CharacterState_DecopartsBa
         RestoreShadow();
         // The routine param may be unset if the routine never started, so Finish is only called
         // once it is known.
-        if ((Object)(object)decoparts != (Object)null && routineParam != null)
+        if (decoparts != null && routineParam != null)
         {
-            ((SumoPaperring)(object)decoparts).Finish(routineParam.useFlag, character, routineParam.index);
+            ((SumoPaperring)decoparts).Finish(routineParam.useFlag, character, routineParam.index);
         }
         base.OnFinished();
     }
@@ -34,10 +34,10 @@ public class CharacterState_Decoparts_SumoPaperring : CharacterState_DecopartsBa
     protected override IEnumerator OnDecopartsMoving()
     {
         RestoreShadow();
-        if ((Object)(object)decoparts != (Object)null)
+        if (decoparts != null)
         {
-            ((Component)(object)decoparts).transform.localScale = Vector3.one;
-            ((Component)(object)decoparts).transform.localRotation = Quaternion.Euler(Vector3.zero);
+            decoparts.transform.localScale = Vector3.one;
+            decoparts.transform.localRotation = Quaternion.Euler(Vector3.zero);
         }
         RunAsyncAndBlockedResume(base.OnDecopartsMoving());
         yield return null;
@@ -46,7 +46,7 @@ public class CharacterState_Decoparts_SumoPaperring : CharacterState_DecopartsBa
     protected override IEnumerator DecopartsRoutine(object param_, bool resumed)
     {
         routineParam = (SumoPaperring.RoutineParam)param_;
-        drarivanStatue = ((Component)(object)decoparts).GetComponent<SumoPaperring>();
+        drarivanStatue = decoparts.GetComponent<SumoPaperring>();
         switch (routineParam.actionType)
         {
             case SumoPaperring.ActionType.PLAYER1:
@@ -81,14 +81,14 @@ public class CharacterState_Decoparts_SumoPaperring : CharacterState_DecopartsBa
         yield return null;
         PlayLoop(CharaAnime.Wait);
         yield return null;
-        if ((Object)(object)drarivanStatue != (Object)null)
+        if (drarivanStatue != null)
         {
             // Each cat releases one lock reference on arrival; play proceeds only once CheckLock
             // clears.
             drarivanStatue.DecLockRefCount();
         }
         // Unlike Player2, Player1 can abort while waiting for play to start or for the lock.
-        while (!((SumoPaperring)(object)drarivanStatue).IsState(SumoPaperring.STATE.PLAY))
+        while (!drarivanStatue.IsState(SumoPaperring.STATE.PLAY))
         {
             if (RequestingAbort())
             {
@@ -121,7 +121,7 @@ public class CharacterState_Decoparts_SumoPaperring : CharacterState_DecopartsBa
         yield return null;
         while (true)
         {
-            if (!((SumoPaperring)(object)drarivanStatue).IsState(SumoPaperring.STATE.PLAY))
+            if (!drarivanStatue.IsState(SumoPaperring.STATE.PLAY))
             {
                 PlayLoop(CharaAnime.Wait);
                 break;
@@ -144,10 +144,10 @@ public class CharacterState_Decoparts_SumoPaperring : CharacterState_DecopartsBa
         yield return null;
         // Polls during RESULT until the red side's reaction is ready; loseFlag picks anger over
         // gladness.
-        while (((SumoPaperring)(object)drarivanStatue).IsState(SumoPaperring.STATE.RESULT))
+        while (drarivanStatue.IsState(SumoPaperring.STATE.RESULT))
         {
             bool loseFlag = false;
-            if (((SumoPaperring)(object)drarivanStatue).CheckSumouRedAction(ref loseFlag))
+            if (drarivanStatue.CheckSumouRedAction(ref loseFlag))
             {
                 if (!loseFlag)
                 {
@@ -182,11 +182,11 @@ public class CharacterState_Decoparts_SumoPaperring : CharacterState_DecopartsBa
         yield return null;
         PlayLoop(CharaAnime.Wait);
         yield return null;
-        if ((Object)(object)drarivanStatue != (Object)null)
+        if (drarivanStatue != null)
         {
             drarivanStatue.DecLockRefCount();
         }
-        while (!((SumoPaperring)(object)drarivanStatue).IsState(SumoPaperring.STATE.PLAY))
+        while (!drarivanStatue.IsState(SumoPaperring.STATE.PLAY))
         {
             yield return null;
         }
@@ -203,7 +203,7 @@ public class CharacterState_Decoparts_SumoPaperring : CharacterState_DecopartsBa
         yield return null;
         while (true)
         {
-            if (!((SumoPaperring)(object)drarivanStatue).IsState(SumoPaperring.STATE.PLAY))
+            if (!drarivanStatue.IsState(SumoPaperring.STATE.PLAY))
             {
                 PlayLoop(CharaAnime.Wait);
                 break;
@@ -214,10 +214,10 @@ public class CharacterState_Decoparts_SumoPaperring : CharacterState_DecopartsBa
         PlayLoop(CharaAnime.Wait);
         yield return null;
 
-        while (((SumoPaperring)(object)drarivanStatue).IsState(SumoPaperring.STATE.RESULT))
+        while (drarivanStatue.IsState(SumoPaperring.STATE.RESULT))
         {
             bool loseFlag = false;
-            if (((SumoPaperring)(object)drarivanStatue).CheckSumouBlueAction(ref loseFlag))
+            if (drarivanStatue.CheckSumouBlueAction(ref loseFlag))
             {
                 if (!loseFlag)
                 {
