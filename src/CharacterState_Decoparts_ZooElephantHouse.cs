@@ -34,16 +34,16 @@ public class CharacterState_Decoparts_ZooElephantHouse : CharacterState_Decopart
 				DecoHouseWithChimney.RoutineParam routineParam = (DecoHouseWithChimney.RoutineParam)m_Param;
 				if (routineParam != null)
 				{
-					((DecoHouseWithChimney)(object)decoparts).Finish(routineParam.sitIndex);
+					((DecoHouseWithChimney)decoparts).Finish(routineParam.sitIndex);
 				}
 			}
-			else if ((object)decoparts is Halloween15ClockTower)
+			else if (decoparts is Halloween15ClockTower)
 			{
-				((Halloween15ClockTower)(object)decoparts).Finish();
+				((Halloween15ClockTower)decoparts).Finish();
 			}
 			else
 			{
-				((ZooElephantHouse)(object)decoparts).Finish();
+				((ZooElephantHouse)decoparts).Finish();
 			}
 		}
 		// The chimney stay hides the shadow by zeroing its alpha, so it is made opaque again here
@@ -70,22 +70,22 @@ public class CharacterState_Decoparts_ZooElephantHouse : CharacterState_Decopart
 		}
 		if (decoparts != null)
 		{
-			if ((object)decoparts is DecoHouseWithChimney)
+			if (decoparts is DecoHouseWithChimney)
 			{
-				((DecoHouseWithChimney)(object)decoparts).ResetDoor();
+				((DecoHouseWithChimney)decoparts).ResetDoor();
 				if (m_Param != null && m_Param is DecoHouseWithChimney.RoutineParam)
 				{
 					Vector3 basePosition = decoparts.transform.localPosition;
 					SetPosition(basePosition + ((DecoHouseWithChimney.RoutineParam)m_Param).entryPoint);
 				}
 			}
-			else if ((object)decoparts is Halloween15ClockTower)
+			else if (decoparts is Halloween15ClockTower)
 			{
-				((Halloween15ClockTower)(object)decoparts).DecoPartsMove();
+				((Halloween15ClockTower)decoparts).DecoPartsMove();
 			}
 			else
 			{
-				((ZooElephantHouse)(object)decoparts).ResetDoor();
+				((ZooElephantHouse)decoparts).ResetDoor();
 			}
 		}
 		RunAsyncAndBlockedResume(base.OnDecopartsMoving());
@@ -107,7 +107,7 @@ public class CharacterState_Decoparts_ZooElephantHouse : CharacterState_Decopart
 		else
 		{
 			ZooElephantHouse.RoutineParam routineParam = (ZooElephantHouse.RoutineParam)param_;
-			ZooElephantHouse decoHouse = (ZooElephantHouse)(object)decoparts;
+			ZooElephantHouse decoHouse = (ZooElephantHouse)decoparts;
 			defaultPosition = GetPosition();
 			// All waypoints are offsets from the decoration's local position, so moving the
 			// decoration moves the whole path.
@@ -242,7 +242,7 @@ public class CharacterState_Decoparts_ZooElephantHouse : CharacterState_Decopart
 
 	protected IEnumerator _FirstStayAnimation(float animTime)
 	{
-		ZooElephantHouse decoHouse = (ZooElephantHouse)(object)decoparts;
+		ZooElephantHouse decoHouse = (ZooElephantHouse)decoparts;
 		float now = 0f;
 		float limit = animTime;
 		decoHouse.PlayTapAnimation();
@@ -258,7 +258,7 @@ public class CharacterState_Decoparts_ZooElephantHouse : CharacterState_Decopart
 
 	protected IEnumerator _StayAnimation(float animTime)
 	{
-		ZooElephantHouse decoHouse = (ZooElephantHouse)(object)decoparts;
+		ZooElephantHouse decoHouse = (ZooElephantHouse)decoparts;
 		float now = 0f;
 		float limit = animTime;
 		decoHouse.PlayAnimation();
@@ -306,16 +306,16 @@ public class CharacterState_Decoparts_ZooElephantHouse : CharacterState_Decopart
 	{
 		// Range(0, 80) yields 0 to 79, so the buckets are uneven: CatVoice1 covers 21 values,
 		// CatVoice2 and CatVoice3 20 each, CatVoice4 19.
-		int num = UnityEngine.Random.Range(0, 80);
-		if (num <= 20)
+		int voiceRoll = UnityEngine.Random.Range(0, 80);
+		if (voiceRoll <= 20)
 		{
 			EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.CatVoice1);
 		}
-		else if (num <= 40)
+		else if (voiceRoll <= 40)
 		{
 			EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.CatVoice2);
 		}
-		else if (num <= 60)
+		else if (voiceRoll <= 60)
 		{
 			EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.CatVoice3);
 		}
@@ -325,13 +325,13 @@ public class CharacterState_Decoparts_ZooElephantHouse : CharacterState_Decopart
 		}
 	}
 
-	private IEnumerator _WithChimneyStayAnimation(DecoHouseWithChimney.RoutineParam m_Param)
+	private IEnumerator _WithChimneyStayAnimation(DecoHouseWithChimney.RoutineParam stayParam)
 	{
 		Vector3 basePosition = decoparts.transform.localPosition;
-		Vector3 entryPosition = basePosition + m_Param.entryPoint;
-		Vector3 sitLandPosition = basePosition + m_Param.sitLandPoint;
-		Vector3 sitRotatePosition = basePosition + m_Param.sitRotatePoint;
-		Vector3 sitPosition = basePosition + m_Param.sitPoint;
+		Vector3 entryPosition = basePosition + stayParam.entryPoint;
+		Vector3 sitLandPosition = basePosition + stayParam.sitLandPoint;
+		Vector3 sitRotatePosition = basePosition + stayParam.sitRotatePoint;
+		Vector3 sitPosition = basePosition + stayParam.sitPoint;
 		// The jump arc's control point is the midpoint lifted by twice Character.JumpVector,
 		// giving a symmetric hop between entry and landing.
 		Bezier2 firstJumpBezier = new Bezier2(entryPosition, (entryPosition + sitLandPosition) * 0.5f + Character.JumpVector * 2f, sitLandPosition);
@@ -369,7 +369,7 @@ public class CharacterState_Decoparts_ZooElephantHouse : CharacterState_Decopart
 		PlayAnimeAndMoveAsync(CharaAnime.Sitdown, sitPosition, animeManager.GetAnimeLength(CharaAnime.Sitdown));
 		yield return null;
 		animeManager.PlayLoop(CharaAnime.Sit);
-		WaitForSecondWithRequestingAbort(UnityEngine.Random.Range(m_Param.minSitTime, m_Param.maxSitTime));
+		WaitForSecondWithRequestingAbort(UnityEngine.Random.Range(stayParam.minSitTime, stayParam.maxSitTime));
 		yield return null;
 		PlayAnimeAndMoveAsync(CharaAnime.Situp, sitLandPosition, animeManager.GetAnimeLength(CharaAnime.Situp));
 		yield return null;
