@@ -440,13 +440,13 @@ public class CustomerManager : MonoBehaviour
 	}
 
 	//--- 事前に猫情報を追加 ---//
-	public void ForceUpdateVisitor(bool flag = true){
-		// With flag true, this stops after the first arrival that is due. With flag false, it
+	public void ForceUpdateVisitor(bool stopAtFirst = true){
+		// With stopAtFirst true, this stops after the first arrival that is due. With stopAtFirst false, it
 		// generates an order for every due entry.
 		for(int ii=0; ii<m_CustomerWaitTimeList.Count; ii++){
 			if(GameController.GetDiffTime(m_CustomerWaitTimeList[ii])>0){
 				GenerateCustomer();
-				if(flag){
+				if(stopAtFirst){
 					return;
 				}
 			}
@@ -462,22 +462,22 @@ public class CustomerManager : MonoBehaviour
 		// slot.
 		if(customerData.Count<GetCustomerMaxCount()){
 			// エリア予定空き数と、予定人数が一致した場合
-			int	num = GetCustomerMaxCount() - customerData.Count;
+			int	freeSlots = GetCustomerMaxCount() - customerData.Count;
 			// When the list already matches the free slots, arrivals whose time has passed are
 			// turned into orders, at most one per tick.
-			if(num == m_CustomerWaitTimeList.Count){
+			if(freeSlots == m_CustomerWaitTimeList.Count){
 				ForceUpdateVisitor();
-			}else if(num > m_CustomerWaitTimeList.Count) {
-				for(int ii=m_CustomerWaitTimeList.Count ; ii < num; ii++ ){
+			}else if(freeSlots > m_CustomerWaitTimeList.Count) {
+				for(int ii=m_CustomerWaitTimeList.Count ; ii < freeSlots; ii++ ){
 					// Each missing slot is staggered three time units apart, counted from its
-					// index. For example, with two entries already queued and num = 4, the new
+					// index. For example, with two entries already queued and freeSlots = 4, the new
 					// ones are due at GetAfterTime(6) and GetAfterTime(9).
 					m_CustomerWaitTimeList.Add(GameController.GetAfterTime(3 * ii));
 				}
 			}else{
-				//num値が増減するのはないので、ここはスルー
+				//freeSlots値が増減するのはないので、ここはスルー
 				int sleeper = 0;
-				while(num < m_CustomerWaitTimeList.Count){
+				while(freeSlots < m_CustomerWaitTimeList.Count){
 					m_CustomerWaitTimeList.RemoveAt(m_CustomerWaitTimeList.Count-1);
 					sleeper ++;
 					if(sleeper > customerData.Count){
@@ -670,10 +670,10 @@ public class CustomerManager : MonoBehaviour
 
 		customerData.Remove(manager);
 
-		int num = customerData.Count;
+		int waitingCount = customerData.Count;
 		// A delivered order refills its slot after 3 time units and a cancelled order after 300.
 		// No refill is queued when the line is still at capacity.
-		if(num < GetCustomerMaxCount()){
+		if(waitingCount < GetCustomerMaxCount()){
 			if ( isSuccess ) {
 				m_CustomerWaitTimeList.Add (GameController.GetAfterTime (3));
 			} else {
@@ -985,8 +985,8 @@ public class CustomerManager : MonoBehaviour
 		Resources.UnloadUnusedAssets();
 	}
 
-	public void SetLock(bool flag){
-		this.m_Lock = flag;
+	public void SetLock(bool isLocked){
+		this.m_Lock = isLocked;
 	}
 
 	//はじめて着モード
