@@ -116,8 +116,8 @@ public class CharacterState_Decoparts_DecoHouse : CharacterState_DecopartsBase
 			{
 				// Faces toward the threshold. Example: entry x 2 and threshold x -1 give -3, so
 				// the character faces left.
-				float num = thresholdPosition.x - entryPosition.x;
-				if (num < 0f)
+				float entryToThresholdX = thresholdPosition.x - entryPosition.x;
+				if (entryToThresholdX < 0f)
 				{
 					character.SetLeft();
 				}
@@ -198,8 +198,8 @@ public class CharacterState_Decoparts_DecoHouse : CharacterState_DecopartsBase
 			{
 				// On the way out, faces from the stay point toward the threshold, the reverse of
 				// the way in.
-				float num2 = thresholdPosition.x - stayPosition.x;
-				if (num2 < 0f)
+				float stayToThresholdX = thresholdPosition.x - stayPosition.x;
+				if (stayToThresholdX < 0f)
 				{
 					character.SetLeft();
 				}
@@ -336,14 +336,14 @@ public class CharacterState_Decoparts_DecoHouse : CharacterState_DecopartsBase
 		yield return null;
 		character.Direction = ((entryPosition.x < sitLandPosition.x) ? Character.DIRECTION.RIGHT : Character.DIRECTION.LEFT) | Character.DIRECTION.FRONT;
 		animeManager.Play(CharaAnime.Jump2);
-		float num = animeManager.GetAnimeLength(CharaAnime.Jump2);
-		float limit = num;
+		float jumpLength = animeManager.GetAnimeLength(CharaAnime.Jump2);
+		float limit = jumpLength;
 		float t = 0f;
 		// t is divided by the clip length, so the arc lasts one Jump2 clip. The last frame can
 		// stop short of 1, so the end point is set explicitly after the loop.
 		while (t < limit)
 		{
-			SetPosition(bezier.GetPointAtTime(t / num));
+			SetPosition(bezier.GetPointAtTime(t / jumpLength));
 			t += Time.deltaTime;
 			yield return null;
 		}
@@ -403,12 +403,12 @@ public class CharacterState_Decoparts_DecoHouse : CharacterState_DecopartsBase
 		// fall.
 		character.SetFront();
 		animeManager.Play(CharaAnime.Jump2);
-		num = animeManager.GetAnimeLength(CharaAnime.Jump2);
-		limit = num;
+		jumpLength = animeManager.GetAnimeLength(CharaAnime.Jump2);
+		limit = jumpLength;
 		t = 0f;
 		while (t < limit)
 		{
-			SetPosition(bezier2.GetPointAtTime(t / num));
+			SetPosition(bezier2.GetPointAtTime(t / jumpLength));
 			t += Time.deltaTime;
 			yield return null;
 		}
