@@ -343,7 +343,7 @@ public class ApparelDrarivanBook : DecopartsManager
 	/// <summary>
 	/// Depth-first collection of every exSprite below trans, excluding trans itself.
 	/// </summary>
-	private void  GetSprite( List<exSprite> list, Transform trans )
+	private void  GetSprite( List<exSprite> sprites, Transform trans )
 	{
 		Transform childTrans = null;
 		exSprite sprite = null;
@@ -358,9 +358,9 @@ public class ApparelDrarivanBook : DecopartsManager
 			}
 			if (sprite != null)
 			{
-				list.Add(sprite);
+				sprites.Add(sprite);
 			}
-			GetSprite(list, childTrans);
+			GetSprite(sprites, childTrans);
 		}
 	}
 	
@@ -400,30 +400,30 @@ public class ApparelDrarivanBook : DecopartsManager
 		SeasonParticleActive(season, act);	
 	}
 	
-	private void SetSeasonAlpha(List<exSprite> list, float val)
+	private void SetSeasonAlpha(List<exSprite> sprites, float alpha)
 	{
-		if (list == null)
+		if (sprites == null)
 		{
 			return;
 		}
 		
 		Color col = Color.white;
 		
-		if( val > 1.0f )
+		if( alpha > 1.0f )
 		{
-			val = 1.0f;
+			alpha = 1.0f;
 		}
 		
-		if( val < 0.0f )
+		if( alpha < 0.0f )
 		{
-			val = 0.0f;
+			alpha = 0.0f;
 		}
 		
-		for( int i = 0 ; i < list.Count ; ++i )
+		for( int i = 0 ; i < sprites.Count ; ++i )
 		{
-			col = list[i].color;
-			col.a = val;
-			list[i].color = col;
+			col = sprites[i].color;
+			col.a = alpha;
+			sprites[i].color = col;
 		}
 	}
 	
@@ -490,9 +490,9 @@ public class ApparelDrarivanBook : DecopartsManager
 
 			Vector3	_Point = RevisionTurn(entryPoints[_ApparelDrarivanBookIndex]);
 			
-			int flag = 1 << _ApparelDrarivanBookIndex;
+			int useBit = 1 << _ApparelDrarivanBookIndex;
 
-			if( ( flag & m_Used ) != 0 )
+			if( ( useBit & m_Used ) != 0 )
 			{
 				continue;
 			}
@@ -506,14 +506,14 @@ public class ApparelDrarivanBook : DecopartsManager
 				continue;
 			}
 			
-			m_Used |= flag;
+			m_Used |= useBit;
 			
 			RoutineParam param = new RoutineParam();
 			param.season = SEASON.COVER;
 			
 			param.index = _ApparelDrarivanBookIndex;
 			
-			param.useFlag = flag;
+			param.useFlag = useBit;
 			
 			// Unlike AliceBottle, the entry point is passed through TransformPoint rather than
 			// RevisionTurn.
