@@ -139,27 +139,27 @@ public class DecoFloat : DecopartsManager
 		{
 			return null;
 		}
-		Vector3 vector = chara.transform.localPosition - base.transform.localPosition;
+		Vector3 charaPos = chara.transform.localPosition - base.transform.localPosition;
 		for (int i = 0; i < entryPoints.Length; i++)
 		{
-			Vector3 vector2 = RevisionTurn(entryPoints[i]);
-			int num = 1 << i;
-			if ((num & used) != 0)
+			Vector3 entryPos = RevisionTurn(entryPoints[i]);
+			int useBit = 1 << i;
+			if ((useBit & used) != 0)
 			{
 				continue;
 			}
-			if (!((vector2 - vector).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR))
+			if (!((entryPos - charaPos).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR))
 			{
-				used |= num;
+				used |= useBit;
 				RoutineParam routineParam = new RoutineParam();
 				routineParam.actionPoint = RevisionTurn(actionPoints[i]);
-				routineParam.entryPoint = vector2;
+				routineParam.entryPoint = entryPos;
 				routineParam.actionType = actionTypes[i];
 				routineParam.minActionTime = minActionTimes[i];
 				routineParam.maxActionTime = maxActionTimes[i];
 				routineParam.minActionCount = minActionCounts[i];
 				routineParam.maxActionCount = maxActionCounts[i];
-				routineParam.useFlag = num;
+				routineParam.useFlag = useBit;
 				return CreateParam(changeState, routineParam);
 			}
 		}
