@@ -26,7 +26,7 @@ public class CharacterState_Decoparts_SakuraAndPond : CharacterState_DecopartsBa
 		base.OnFinished();
 		if (decoparts != null && routineParam != null)
 		{
-			((SakuraAndPond)(object)decoparts).Finish(routineParam.entryIndex);
+			((SakuraAndPond)decoparts).Finish(routineParam.entryIndex);
 		}
 		RestoreShadow();
 	}
@@ -37,15 +37,15 @@ public class CharacterState_Decoparts_SakuraAndPond : CharacterState_DecopartsBa
 		// decoration is reset and moved.
 		if (decoparts != null && routineParam != null)
 		{
-			SetPosition(((Component)decoparts).transform.localPosition + routineParam.entryPoint);
+			SetPosition(decoparts.transform.localPosition + routineParam.entryPoint);
 		}
 		if (decoparts != null)
 		{
-			((Component)decoparts).transform.localScale = Vector3.one;
-			((Component)decoparts).transform.localRotation = Quaternion.Euler(Vector3.zero);
+			decoparts.transform.localScale = Vector3.one;
+			decoparts.transform.localRotation = Quaternion.Euler(Vector3.zero);
 			if (routineParam != null)
 			{
-				((SakuraAndPond)(object)decoparts).Finish(routineParam.entryIndex);
+				((SakuraAndPond)decoparts).Finish(routineParam.entryIndex);
 			}
 		}
 		RestoreShadow();
@@ -57,16 +57,16 @@ public class CharacterState_Decoparts_SakuraAndPond : CharacterState_DecopartsBa
 	{
 		routineParam = (SakuraAndPond.RoutineParam)param_;
 		defaultPosition = GetPosition();
-		Vector3 entryPosition = ((Component)decoparts).transform.localPosition + routineParam.entryPoint;
+		Vector3 entryPosition = decoparts.transform.localPosition + routineParam.entryPoint;
 		List<Vector3> actionPosition = routineParam.actionPoint;
 		// The action points are rewritten in place from decoration-relative to local positions, so
 		// the list held by the routine parameter is changed too.
 		int actionNum = actionPosition.Count;
 		for (int i = 0; i < actionNum; i++)
 		{
-			actionPosition[i] = ((Component)decoparts).transform.localPosition + actionPosition[i];
+			actionPosition[i] = decoparts.transform.localPosition + actionPosition[i];
 		}
-		Vector3 exitPosition = ((Component)decoparts).transform.localPosition + routineParam.exitPoint;
+		Vector3 exitPosition = decoparts.transform.localPosition + routineParam.exitPoint;
 		// Any other entry index leaves actionType at its previous or default value, and the loop
 		// below only stops once END is set.
 		switch (routineParam.entryIndex)
