@@ -1553,18 +1553,18 @@ public class CharacterState_Decoparts_PictureBook : CharacterState_DecopartsBase
 		}
 
 		pos.z -= 0.1f;
-		GameObject obj1 = Object.Instantiate( drarivanStatue.rippleEffect) as GameObject;
-		GameObject obj2 = Object.Instantiate( drarivanStatue.rippleEffect) as GameObject;
+		GameObject firstRipple = Object.Instantiate( drarivanStatue.rippleEffect) as GameObject;
+		GameObject secondRipple = Object.Instantiate( drarivanStatue.rippleEffect) as GameObject;
 
-		if( obj1 != null)
+		if( firstRipple != null)
 		{
-			obj1.SetParent( drarivanStatue.transform);
-			obj1.transform.localPosition = pos;
+			firstRipple.SetParent( drarivanStatue.transform);
+			firstRipple.transform.localPosition = pos;
 		}
-		if( obj2 != null)
+		if( secondRipple != null)
 		{
-			obj2.SetParent( drarivanStatue.transform);
-			obj2.transform.localPosition = pos;
+			secondRipple.SetParent( drarivanStatue.transform);
+			secondRipple.transform.localPosition = pos;
 		}
 
 		EL_Singleton<SoundManager>.GetInstance().Play( SoundManager.SE.Ripple, -1);
