@@ -142,10 +142,10 @@ public class BigLotus : DecopartsManager
 
             // Bit for this entry point; index i must stay below 31 for the shift to give a
             // distinct positive flag.
-            int flag = 1 << i;
+            int useBit = 1 << i;
 
             // 使用中かどうか
-            if ((flag & used) != 0)
+            if ((useBit & used) != 0)
             {
                 continue;
             }
@@ -159,7 +159,7 @@ public class BigLotus : DecopartsManager
 
             // The spot is claimed before the parameters are built, so a second character checked
             // in the same frame cannot take it.
-            used |= flag;
+            used |= useBit;
 
             RoutineParam param = new RoutineParam();
             bool sit = true;
@@ -220,7 +220,7 @@ public class BigLotus : DecopartsManager
                 break;
             }
             // The caller passes this flag back to Finish to release the spot.
-            param.useFlag = flag;
+            param.useFlag = useBit;
             param.minSitTime = minSitTime;
             param.maxSitTime = maxSitTime;
             return CreateParam(this.changeState, param);
