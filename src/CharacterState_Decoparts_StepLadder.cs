@@ -43,9 +43,9 @@ public class CharacterState_Decoparts_StepLadder : CharacterState_DecopartsBase
 	{
 		// Entry, step and sit points are offsets from the ladder's local position, so moving the
 		// ladder moves all three.
-		m_Deco = (StepLadder)(object)decoparts;
+		m_Deco = (StepLadder)decoparts;
 		m_Param = (StepLadder.RoutineParam)param_;
-		m_BasePos = ((Component)(object)decoparts).transform.localPosition;
+		m_BasePos = decoparts.transform.localPosition;
 		m_EntryPos = m_BasePos + m_Param.entryPoint;
 		m_ActionPos = m_BasePos + m_Param.stepPoint;
 		m_SitPos = m_BasePos + m_Param.sitPoint;
@@ -92,8 +92,7 @@ public class CharacterState_Decoparts_StepLadder : CharacterState_DecopartsBase
 		}
 		else
 		{
-			float num = UnityEngine.Random.Range(m_Param.lookAroundMinTime, m_Param.lookAroundMaxTime);
-			LookAround(num, true);
+			LookAround(UnityEngine.Random.Range(m_Param.lookAroundMinTime, m_Param.lookAroundMaxTime), true);
 			yield return null;
 			PlayLoop(CharaAnime.Wait);
 			yield return null;
