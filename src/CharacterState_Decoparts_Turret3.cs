@@ -36,7 +36,7 @@ public class CharacterState_Decoparts_Turret3 : CharacterState_DecopartsBase
 		if (decoparts != null && m_Param != null)
 		{
 			m_Param.used = false;
-			((Turret3)(object)decoparts).Finish(m_Param.index);
+			((Turret3)decoparts).Finish(m_Param.index);
 		}
 	}
 
@@ -49,14 +49,14 @@ public class CharacterState_Decoparts_Turret3 : CharacterState_DecopartsBase
 		RestoreShadow();
 		if (decoparts != null && m_Param != null)
 		{
-			((Turret3)(object)decoparts).KillPlay();
+			((Turret3)decoparts).KillPlay();
 		}
 		yield return null;
 	}
 
 	protected override IEnumerator DecopartsRoutine(object param_, bool resumed)
 	{
-		m_Decoparts = (Turret3)(object)decoparts;
+		m_Decoparts = (Turret3)decoparts;
 		m_Param = (Turret3.RoutineParam)param_;
 		playing = true;
 		// _GoRoutes sets goAction, actionSuccess or exit, and the steps below branch on those
