@@ -55,9 +55,9 @@ public class CharacterState_Decoparts_WaterMelonBust : CharacterState_DecopartsB
 		// comes first.
 		while (_GetPartner() == null && !RequestingAbort() && limit > 0f)
 		{
-			float num = Time.deltaTime;
-			actionTimer -= num;
-			limit -= num;
+			float frameTime = Time.deltaTime;
+			actionTimer -= frameTime;
+			limit -= frameTime;
 			if (actionTimer < 0f)
 			{
 				// When nobody is heading here, another free character is called over. Otherwise
@@ -96,10 +96,10 @@ public class CharacterState_Decoparts_WaterMelonBust : CharacterState_DecopartsB
 		Vector3 position = GetPosition();
 		// Keeps the character in front of the decoration by at least the object manager's edge
 		// length, plus 0.1.
-		float num = decoparts.transform.localPosition.z - objManager.EdgeLength();
-		if (position.z > num)
+		float limitZ = decoparts.transform.localPosition.z - objManager.EdgeLength();
+		if (position.z > limitZ)
 		{
-			position.z = num - 0.1f;
+			position.z = limitZ - 0.1f;
 			SetPosition(position);
 		}
 	}
