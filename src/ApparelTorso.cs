@@ -55,20 +55,20 @@ public class ApparelTorso : MonoBehaviour {
 	public bool Result()
 	{
 		Clear();
-		// Range with ints excludes the upper bound, so val is 0 to 3: three success panels and one
+		// Range with ints excludes the upper bound, so roll is 0 to 3: three success panels and one
 		// failure, each with a one in four chance.
-		int val = Random.Range(0, 4);
-		if(val == 0)
+		int roll = Random.Range(0, 4);
+		if(roll == 0)
 		{
 			if(m_SccessA != null)
 				m_SccessA.SetActive(true);
 		}
-		else if(val == 1)
+		else if(roll == 1)
 		{
 			if(m_SccessB != null)
 				m_SccessB.SetActive(true);
 		}
-		else if(val == 2)
+		else if(roll == 2)
 		{
 			if(m_SccessC != null)
 				m_SccessC.SetActive(true);
