@@ -127,8 +127,8 @@ public class AcornHouse : DecopartsManager
 
 	public override bool IsBusyByEntryPoint(int entryPointIndex)
 	{
-		int num = 1 << entryPointIndex;
-		return (m_useBit & num) == num;
+		int entryBit = 1 << entryPointIndex;
+		return (m_useBit & entryBit) == entryBit;
 	}
 
 	public void PrepareDeco()
@@ -235,9 +235,9 @@ public class AcornHouse : DecopartsManager
 		{
 			return null;
 		}
-		Vector3 a = chara.transform.localPosition - base.transform.localPosition;
-		Vector3 vector = RevisionTurn(m_EntryPoint);
-		if ((vector - a).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR)
+		Vector3 charaPos = chara.transform.localPosition - base.transform.localPosition;
+		Vector3 entryPos = RevisionTurn(m_EntryPoint);
+		if ((entryPos - charaPos).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR)
 		{
 			return null;
 		}
@@ -249,7 +249,7 @@ public class AcornHouse : DecopartsManager
 		m_useBit |= 1 << (int)freeAction;
 		m_enteringCount++;
 		RoutineParam routineParam = new RoutineParam();
-		routineParam.entryPoint = vector;
+		routineParam.entryPoint = entryPos;
 		routineParam.standPoint = RevisionTurn(m_StandPoint);
 		routineParam.sitPoint = RevisionTurn(m_SitPoint);
 		routineParam.restPoint = RevisionTurn(m_RestPoint);
@@ -284,8 +284,8 @@ public class AcornHouse : DecopartsManager
 			}
 		};
 		// Random GUID ordering picks a free slot at random rather than lowest first.
-		List<ActionType> list = candidate_dic.Keys.OrderBy((ActionType key) => Guid.NewGuid()).ToList();
-		foreach (ActionType item in list)
+		List<ActionType> shuffledTypes = candidate_dic.Keys.OrderBy((ActionType key) => Guid.NewGuid()).ToList();
+		foreach (ActionType item in shuffledTypes)
 		{
 			if (IsFreeAction(item))
 			{
