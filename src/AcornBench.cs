@@ -93,8 +93,8 @@ public class AcornBench : DecopartsManager
 	public override bool IsBusyByEntryPoint(int entryPointIndex)
 	{
 		// Entry point index is used as a bit index into m_useBit.
-		int num = 1 << entryPointIndex;
-		return (m_useBit & num) == num;
+		int entryBit = 1 << entryPointIndex;
+		return (m_useBit & entryBit) == entryBit;
 	}
 
 	private string GetAnimationName(string fileName)
@@ -217,9 +217,9 @@ public class AcornBench : DecopartsManager
 		{
 			return null;
 		}
-		Vector3 a = chara.transform.localPosition - base.transform.localPosition;
-		Vector3 vector = RevisionTurn(m_EntryPoint);
-		if ((vector - a).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR)
+		Vector3 charaPos = chara.transform.localPosition - base.transform.localPosition;
+		Vector3 entryPos = RevisionTurn(m_EntryPoint);
+		if ((entryPos - charaPos).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR)
 		{
 			return null;
 		}
@@ -230,7 +230,7 @@ public class AcornBench : DecopartsManager
 		}
 		m_useBit |= 1 << (int)freeAction;
 		RoutineParam routineParam = new RoutineParam();
-		routineParam.entryPoint = vector;
+		routineParam.entryPoint = entryPos;
 		routineParam.standPoint = RevisionTurn(m_StandPoint);
 		routineParam.sitPoint = RevisionTurn(m_SitPoint);
 		routineParam.type = freeAction;
@@ -251,8 +251,8 @@ public class AcornBench : DecopartsManager
 			}
 		};
 		// Shuffles candidates by random GUID order; with one entry the order is fixed.
-		List<ActionType> list = candidate_dic.Keys.OrderBy((ActionType key) => Guid.NewGuid()).ToList();
-		foreach (ActionType item in list)
+		List<ActionType> shuffledTypes = candidate_dic.Keys.OrderBy((ActionType key) => Guid.NewGuid()).ToList();
+		foreach (ActionType item in shuffledTypes)
 		{
 			if (IsFreeAction(item))
 			{
