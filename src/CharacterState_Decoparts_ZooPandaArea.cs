@@ -48,7 +48,7 @@ public class CharacterState_Decoparts_ZooPandaArea : CharacterState_DecopartsBas
 
 	protected override IEnumerator DecopartsRoutine(object param_, bool resumed)
 	{
-		m_Decoparts = (ZooPandaArea)(object)decoparts;
+		m_Decoparts = (ZooPandaArea)decoparts;
 		m_Param = (ZooPandaArea.RoutineParam)param_;
 		// Facing in the turned layout is shifted one step (BackRight instead of Back) so the cat
 		// faces the area from either orientation.
@@ -393,16 +393,16 @@ public class CharacterState_Decoparts_ZooPandaArea : CharacterState_DecopartsBas
 	/// </summary>
 	private void CatVoice()
 	{
-		int num = UnityEngine.Random.Range(0, 80);
-		if (num <= 20)
+		int voiceRoll = UnityEngine.Random.Range(0, 80);
+		if (voiceRoll <= 20)
 		{
 			EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.CatVoice1);
 		}
-		else if (num <= 40)
+		else if (voiceRoll <= 40)
 		{
 			EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.CatVoice2);
 		}
-		else if (num <= 60)
+		else if (voiceRoll <= 60)
 		{
 			EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.CatVoice3);
 		}
