@@ -407,11 +407,11 @@ public class CinderellaBed : DecopartsManager
 					continue;
 				}
 
-			Vector3 vector = this.RevisionTurn (this.m_EntryPoint [j]);
-			Vector3 vector2 = vector - localPosition;
+			Vector3 entryPos = this.RevisionTurn (this.m_EntryPoint [j]);
+			Vector3 entryOffset = entryPos - localPosition;
 			// The first free point that is too far ends the search with null instead of trying the
 			// next free point.
-			if (vector2.sqrMagnitude > DecopartsManager.ENTRY_DISTANCE_LIMIT_SQR) {
+			if (entryOffset.sqrMagnitude > DecopartsManager.ENTRY_DISTANCE_LIMIT_SQR) {
 				return null;
 			}
 			//Sleepで行くか、Diveで行くかランダムを指定する
@@ -436,7 +436,7 @@ public class CinderellaBed : DecopartsManager
 
 
 			RoutineParam routineParam = new RoutineParam ();
-			routineParam.entryPoint = vector;
+			routineParam.entryPoint = entryPos;
 
 			// ここから共通部分定義
 			routineParam.jumpPoint = this.RevisionTurn (this.m_JumpPoint [j]);
