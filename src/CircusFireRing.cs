@@ -122,21 +122,21 @@ public class CircusFireRing : DecopartsManager
 		// entryPoint values can be compared directly.
 		Vector3 localPosition = this.RevisionTurn (chara.transform.localPosition - this.transform.localPosition);
 		for (var i = 0; i < entryPoint.Length; i++) {
-			Vector3 vector = entryPoint[i];
+			Vector3 entryPos = entryPoint[i];
 			// exitPoint needs an element for each entry point.
-			Vector3 vector2 = exitPoint[i];
+			Vector3 exitPos = exitPoint[i];
 			// 距離が遠くならはじく
-			if ((vector - localPosition).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR) {
+			if ((entryPos - localPosition).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR) {
 				continue;
 			}
 			RoutineParam param = new RoutineParam();
-			param.entryPoint = this.TransformPoint (vector);
+			param.entryPoint = this.TransformPoint (entryPos);
 			param.movePath = this.TransformPoint (movePoint);
 			// Entering from the second point runs the shared path backwards, so there are only two
 			// sides.
 			if (i == 1)
 				Array.Reverse (param.movePath);
-			param.endPoint = this.TransformPoint (vector2);
+			param.endPoint = this.TransformPoint (exitPos);
 			param.anime = movingAnime;
 			param.speed = moveSpeed;
 			// One ring takes one character at a time; busy stays set until Finish.
