@@ -196,10 +196,10 @@ public class CircusHouseWindow : DecopartsManager
 
             // The bit for this entry point; IsUsable sets it and Finish clears it with the same
             // value.
-            int flag = 1 << en_index;
+            int useBit = 1 << en_index;
 
             // 他のキャラクターが使用してたらダメ
-            if ((flag & used) != 0)
+            if ((useBit & used) != 0)
             {
                 continue;
             }
@@ -212,7 +212,7 @@ public class CircusHouseWindow : DecopartsManager
 
             // The seat is reserved here, before the parameters are built, so the next IsUsable
             // call in the same frame skips this entry.
-            used |= flag;
+            used |= useBit;
 
             // パラメーター構築
             RoutineParam newRoutineParam = new RoutineParam();
@@ -225,7 +225,7 @@ public class CircusHouseWindow : DecopartsManager
             newRoutineParam.sleepPoint = RevisionTurn(m_SleepPoint[en_index]);
             newRoutineParam.actionType = m_ActionType[en_index];
             newRoutineParam.index = en_index;
-            newRoutineParam.useFlag = flag;
+            newRoutineParam.useFlag = useBit;
             newRoutineParam.thresholdPointReachTime = m_ThresholdPointReachTime[en_index];
             newRoutineParam.stayPointReachTime = m_StayPointReachTime[en_index];
 
