@@ -72,14 +72,14 @@ public class DeckHouse : DecopartsManager
 
 	public override Vector3[] GetEntryPoints()
 	{
-		List<Vector3> list = new List<Vector3>();
+		List<Vector3> points = new List<Vector3>();
 		foreach (ActionRoute item in actionRoute)
 		{
-			list.Add(item.entryPoint);
+			points.Add(item.entryPoint);
 		}
 		// Only the entry points are turned here; the action points are turned per claim in
 		// IsUsable, and the exit point is returned unturned.
-		return RevisionTurn(list.ToArray());
+		return RevisionTurn(points.ToArray());
 	}
 
 	public override bool IsBusy()
@@ -142,27 +142,27 @@ public class DeckHouse : DecopartsManager
 		{
 			return null;
 		}
-		Vector3 vector = chara.transform.localPosition - base.transform.localPosition;
+		Vector3 charaPos = chara.transform.localPosition - base.transform.localPosition;
 		for (int i = 0; i < actionRoute.Count; i++)
 		{
 			if (!isEntry[i])
 			{
-				Vector3 vector2 = GetEntryPoints()[i];
+				Vector3 entryPos = GetEntryPoints()[i];
 				List<Vector3> actionPoint = actionRoute[i].actionPoint;
 				Vector3 exitPoint = actionRoute[i].exitPoint;
-				if (!((vector2 - vector).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR))
+				if (!((entryPos - charaPos).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR))
 				{
 					isEntry[i] = true;
 					enteringCount++;
 					RoutineParam routineParam = new RoutineParam();
 					routineParam.entryIndex = i;
-					routineParam.entryPoint = vector2;
-					List<Vector3> list = new List<Vector3>();
+					routineParam.entryPoint = entryPos;
+					List<Vector3> turnedActionPoints = new List<Vector3>();
 					for (int j = 0; j < actionPoint.Count; j++)
 					{
-						list.Add(RevisionTurn(actionPoint[j]));
+						turnedActionPoints.Add(RevisionTurn(actionPoint[j]));
 					}
-					routineParam.actionPoint = list;
+					routineParam.actionPoint = turnedActionPoints;
 					routineParam.exitPoint = exitPoint;
 					return CreateParam(changeState, routineParam);
 				}
