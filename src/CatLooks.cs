@@ -91,10 +91,10 @@ public class CatLooks
         List<CatOptionManager> optionManagers = new List<CatOptionManager>();
         foreach (Transform child in option_list)
         {
-            var component = child.GetComponent<CatOptionManager>();
-            if (component != null)
+            var optionManager = child.GetComponent<CatOptionManager>();
+            if (optionManager != null)
             {
-                optionManagers.Add(component);
+                optionManagers.Add(optionManager);
             }
         }
 
@@ -247,26 +247,26 @@ public class CatLooks
 
         foreach (Transform child in option)
         {
-            var component = child.GetComponent<CatOptionManager>();
-            if (component != null)
+            var optionManager = child.GetComponent<CatOptionManager>();
+            if (optionManager != null)
             {
                 // MABUTA is always switched off here, whether or not it is in the list.
-                if (component.name == "MABUTA")
+                if (optionManager.name == "MABUTA")
                 {
                     child.gameObject.SetActive(false);
-                    component.m_ViewSpecialFlag = false;
+                    optionManager.m_ViewSpecialFlag = false;
                     continue;
                 }
 
-                if (m_OptionList.Contains(component.name)) { component.gameObject.SetActive(true); }
-                else { component.gameObject.SetActive(false); }
+                if (m_OptionList.Contains(optionManager.name)) { optionManager.gameObject.SetActive(true); }
+                else { optionManager.gameObject.SetActive(false); }
 
 
                 // The flower is re-tinted on each apply, because the same option objects are
                 // shared between customers.
-                if (component.name == "FLOWER_BASE")
+                if (optionManager.name == "FLOWER_BASE")
                 {
-                    component.GetComponent<exSprite>().color = m_FlowerColor;
+                    optionManager.GetComponent<exSprite>().color = m_FlowerColor;
                 }
             }
         }
@@ -285,28 +285,28 @@ public class CatLooks
 
         foreach (Transform child in option)
         {
-            var component = child.GetComponent<CatOptionManager>();
-            if (component != null)
+            var optionManager = child.GetComponent<CatOptionManager>();
+            if (optionManager != null)
             {
-                if (component.name == "MABUTA")
+                if (optionManager.name == "MABUTA")
                 {
                     child.gameObject.SetActive(false);
-                    component.m_ViewSpecialFlag = false;
+                    optionManager.m_ViewSpecialFlag = false;
                     // MABUTA is reported as active even though it was just hidden.
-                    activeOptions.Add(component);
+                    activeOptions.Add(optionManager);
                     continue;
                 }
 
-                if (m_OptionList.Contains(component.name)) {
-                    component.gameObject.SetActive(true);
-                    activeOptions.Add(component);
+                if (m_OptionList.Contains(optionManager.name)) {
+                    optionManager.gameObject.SetActive(true);
+                    activeOptions.Add(optionManager);
                 }
-                else { component.gameObject.SetActive(false); }
+                else { optionManager.gameObject.SetActive(false); }
 
 
-                if (component.name == "FLOWER_BASE")
+                if (optionManager.name == "FLOWER_BASE")
                 {
-                    component.GetComponent<exSprite>().color = m_FlowerColor;
+                    optionManager.GetComponent<exSprite>().color = m_FlowerColor;
                 }
             }
         }
@@ -332,10 +332,10 @@ public class CatLooks
         List<CatOptionManager> optionManagers = new List<CatOptionManager>();
         foreach (Transform child in option_list)
         {
-            var component = child.GetComponent<CatOptionManager>();
-            if (component != null)
+            var optionManager = child.GetComponent<CatOptionManager>();
+            if (optionManager != null)
             {
-                optionManagers.Add(component);
+                optionManagers.Add(optionManager);
             }
         }
 
@@ -379,8 +379,8 @@ public class CatLooks
 
         foreach (Transform child in option)
         {
-            var component = child.GetComponent<CatOptionManager>();
-            if (component != null)
+            var optionManager = child.GetComponent<CatOptionManager>();
+            if (optionManager != null)
             {
                 child.gameObject.SetActive(false);
             }
