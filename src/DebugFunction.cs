@@ -163,50 +163,50 @@ public class DebugFunction : MonoBehaviour
 	public static List<AssetBundleModel> DebugAssetList()
 	{
 		// Every entry has version 0.
-		List<AssetBundleModel> list = new List<AssetBundleModel>();
+		List<AssetBundleModel> bundles = new List<AssetBundleModel>();
 		AssetBundleModel model = null;
 		model = new AssetBundleModel();
 		model.name = "MDL_SecondMap_DL";
 		model.version = 0;
-		list.Add(model);
+		bundles.Add(model);
 		model = new AssetBundleModel();
 		model.name = "TEX_SecondMap_Field_DL";
 		model.version = 0;
-		list.Add(model);
+		bundles.Add(model);
 		model = new AssetBundleModel();
 		model.name = "TEX_SecondMap_Park_DL";
 		model.version = 0;
-		list.Add(model);
-		return list;
+		bundles.Add(model);
+		return bundles;
 	}
 
 
 	// 最初にDLするリストを取得
 	public static List<AssetBundleModel> DebugOpeningList()
 	{
-		List<AssetBundleModel> list = new List<AssetBundleModel>();
+		List<AssetBundleModel> bundles = new List<AssetBundleModel>();
 		AssetBundleModel model = null;
 		model = new AssetBundleModel();
 		model.name = "TEX_SecondStory_1_DL";
 		model.version = 0;
-		list.Add(model);
+		bundles.Add(model);
 		model = new AssetBundleModel();
 		model.name = "TEX_SecondStory_2_DL";
 		model.version = 0;
-		list.Add(model);
+		bundles.Add(model);
 		model = new AssetBundleModel();
 		model.name = "TEX_SecondStory_3_DL";
 		model.version = 0;
-		list.Add(model);
+		bundles.Add(model);
 		model = new AssetBundleModel();
 		model.name = "TEX_SecondStory_4_DL";
 		model.version = 0;
-		list.Add(model);
+		bundles.Add(model);
 		model = new AssetBundleModel();
 		model.name = "TEX_SecondStory_op_bg_DL";
 		model.version = 0;
-		list.Add(model);
-		return list;
+		bundles.Add(model);
+		return bundles;
 	}
 
 
