@@ -171,7 +171,7 @@ public class ConfigDialog : DialogBase
 
 	public override void ButtonReleased(ButtonManager iButton)
 	{
-		switch (((UnityEngine.Object)iButton).name)
+		switch (iButton.name)
 		{
 		case "BackButton":
 			BackButtonLogic();
