@@ -113,10 +113,10 @@ public class BigPond : DecopartsManager
              // 出口
              Vector3 exitPoint = RevisionTurn(this.exitPoint[i]);
 
-             int flag = 1 << i;
+             int useBit = 1 << i;
 
              // 使用中かどうか
-             if ((used & flag) != 0)
+             if ((used & useBit) != 0)
              {
                  continue;
              }
@@ -129,7 +129,7 @@ public class BigPond : DecopartsManager
              }
 
              // Claimed before returning so the same spot is not handed out twice.
-             used |= flag;
+             used |= useBit;
 
              RoutineParam param = new RoutineParam();
              param.entryPoint = entryPoint;
@@ -156,7 +156,7 @@ public class BigPond : DecopartsManager
                  param.isSit = true;
              }
              // Returned to Finish to release this entry point.
-             param.useFlag = flag;
+             param.useFlag = useBit;
              return CreateParam(this.changeState, param);
          }
          return null;
@@ -197,9 +197,9 @@ public class BigPond : DecopartsManager
         // One ripple copy per edited position, each parented here so it follows the pond's turn.
         for (int i = 0; i < ripplePosition.Length; i++)
         {
-            GameObject obj = Instantiate(ripple) as GameObject;
-            obj.transform.parent = transform;
-            obj.transform.localPosition = RevisionTurn(ripplePosition[i]);
+            GameObject rippleObject = Instantiate(ripple) as GameObject;
+            rippleObject.transform.parent = transform;
+            rippleObject.transform.localPosition = RevisionTurn(ripplePosition[i]);
         }
         // The sound plays once per call, however many ripples are made.
         SoundManager.GetInstance().Play(SoundManager.SE.Ripple);
