@@ -23,7 +23,7 @@ public class CharacterState_Decoparts_Customer_EatCrepeShop : CharacterState_Dec
 
 		// Hands back the seat slot this customer held, by the mask given in the routine parameter.
 		if ( decoparts != null && routineParam != null ) {
-			((CrepeShop)(object)decoparts).Finish( routineParam.useMask );
+			((CrepeShop)decoparts).Finish( routineParam.useMask );
 		}
 	}
 
@@ -57,7 +57,7 @@ public class CharacterState_Decoparts_Customer_EatCrepeShop : CharacterState_Dec
 	{
 		// Stored in fields so OnFinished can release the seat even after an abort.
 		routineParam = (CrepeShop.RoutineParam)param_;
-		shop = (CrepeShop)(object)decoparts;
+		shop = (CrepeShop)decoparts;
 
 		Vector3	basePosition = decoparts.transform.localPosition;
 
