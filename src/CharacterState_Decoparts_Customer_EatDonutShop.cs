@@ -21,7 +21,7 @@ public class CharacterState_Decoparts_Customer_EatDonutShop : CharacterState_Dec
 		// Releases the seat slot held through useMask; skipped when the routine never stored its
 		// parameter.
 		if ( decoparts != null && routineParam != null ) {
-			((DonutShop)(object)decoparts).Finish( routineParam.useMask );
+			((DonutShop)decoparts).Finish( routineParam.useMask );
 		}
 	}
 
@@ -53,7 +53,7 @@ public class CharacterState_Decoparts_Customer_EatDonutShop : CharacterState_Dec
 	{
 		// Kept in fields so OnFinished can free the seat after an early exit.
 		routineParam = (DonutShop.RoutineParam)param_;
-		donutShop = (DonutShop)(object)decoparts;
+		donutShop = (DonutShop)decoparts;
 
 		Vector3	basePosition = decoparts.transform.localPosition;
 
