@@ -22,7 +22,7 @@ public class CharacterState_Decoparts_Customer_EatRamenShop : CharacterState_Dec
 		base.OnFinished();
 
 		if ( decoparts != null && routineParam != null ) {
-			((RamenShop)(object)decoparts).Finish( routineParam.useMask );
+			((RamenShop)decoparts).Finish( routineParam.useMask );
 		}
 	}
 
@@ -55,7 +55,7 @@ public class CharacterState_Decoparts_Customer_EatRamenShop : CharacterState_Dec
 	{
 		// Held in fields so OnFinished can still free the seat after an abort.
 		routineParam = (RamenShop.RoutineParam)param_;
-		shop = (RamenShop)(object)decoparts;
+		shop = (RamenShop)decoparts;
 
 		Vector3	basePosition = decoparts.transform.localPosition;
 
