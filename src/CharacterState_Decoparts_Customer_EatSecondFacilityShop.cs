@@ -20,7 +20,7 @@ public class CharacterState_Decoparts_Customer_EatSecondFacilityShop : Character
 		base.OnFinished();
 
 		if ( decoparts != null && m_RoutineParam != null ) {
-			((SecondFacilityShop)(object)decoparts).Finish( m_RoutineParam.useMask );
+			((SecondFacilityShop)decoparts).Finish( m_RoutineParam.useMask );
 		}
 	}
 
@@ -51,7 +51,7 @@ public class CharacterState_Decoparts_Customer_EatSecondFacilityShop : Character
 	{
 		// Kept in fields; GetHosei also reads both of them.
 		m_RoutineParam = (SecondFacilityShop.RoutineParam)param_;
-		m_Shop = (SecondFacilityShop)(object)decoparts;
+		m_Shop = (SecondFacilityShop)decoparts;
 
 		Vector3	basePosition = decoparts.transform.localPosition;
 
