@@ -21,7 +21,7 @@ public class CharacterState_Decoparts_Customer_EatSoupShop : CharacterState_Deco
 		base.OnFinished();
 
 		if ( decoparts != null && routineParam != null ) {
-			((SoupShop)(object)decoparts).Finish( routineParam.useMask );
+			((SoupShop)decoparts).Finish( routineParam.useMask );
 		}
 	}
 
@@ -53,7 +53,7 @@ public class CharacterState_Decoparts_Customer_EatSoupShop : CharacterState_Deco
 	{
 		// Stored in fields so OnFinished can free the seat after an abort.
 		routineParam = (SoupShop.RoutineParam)param_;
-		shop = (SoupShop)(object)decoparts;
+		shop = (SoupShop)decoparts;
 
 		Vector3	basePosition = decoparts.transform.localPosition;
 
