@@ -30,7 +30,7 @@ public class CharacterState_Decoparts_Customer_WaitBench : CharacterState_Decopa
 
 		// Frees the bench slot in useFlag; skipped when the routine never stored the parameter.
 		if ( decoparts != null && routineParam != null ) {
-			((Bench)(object)decoparts).Finish( routineParam.useFlag );
+			((Bench)decoparts).Finish( routineParam.useFlag );
 		}
 	}
 
