@@ -38,9 +38,9 @@ public class CharacterState_Decoparts_FarmWhackAMole : CharacterState_DecopartsB
 	/// </summary>
 	protected override IEnumerator DecopartsRoutine( object param_, bool resumed )
 	{
-		m_deco = ((Component)decoparts).GetComponent<FarmWhackAMole>();
+		m_deco = decoparts.GetComponent<FarmWhackAMole>();
 		FarmWhackAMole.RoutineParam param = (FarmWhackAMole.RoutineParam)param_;
-		Vector3 basePos = ((Component)this.m_deco).transform.localPosition;
+		Vector3 basePos = this.m_deco.transform.localPosition;
 		m_entryPos = basePos + param.entryPoint;
 
 		character.SetFront();
@@ -74,7 +74,7 @@ public class CharacterState_Decoparts_FarmWhackAMole : CharacterState_DecopartsB
 					float distance = 0f;
 					for( int i = 0; i < targets.Count; ++i )
 					{
-						float temp = Vector3.Distance( ((Component)targets[i]).transform.position, GetGlobalPos() );
+						float temp = Vector3.Distance( targets[i].transform.position, GetGlobalPos() );
 						// The first iteration seeds distance, so any later mole strictly closer
 						// replaces it; ties keep the earlier index.
 						if( ( idx == 0 && i == 0 ) || temp < distance )
