@@ -30,7 +30,7 @@ public class CharacterState_Decoparts_Halloween16DollHouse : CharacterState_Deco
 	{
 		base.OnFinished();
 		RestoreShadow();
-		if ((UnityEngine.Object)m_Decoparts != (UnityEngine.Object)null && m_Param != null)
+		if (m_Decoparts != null && m_Param != null)
 		{
 			ResetAnimation();
 			m_Decoparts.Finish(m_Param.useMask);
@@ -45,7 +45,7 @@ public class CharacterState_Decoparts_Halloween16DollHouse : CharacterState_Deco
 	{
 		RestoreShadow();
 		ResetAnimation();
-		if ((UnityEngine.Object)m_Decoparts != (UnityEngine.Object)null)
+		if (m_Decoparts != null)
 		{
 			m_Decoparts.transform.localScale = Vector3.one;
 			m_Decoparts.transform.localRotation = Quaternion.Euler(Vector3.zero);
