@@ -18,7 +18,7 @@ public class CharacterState_Decoparts_Halloween16PumpkinHouse : CharacterState_D
 	{
 		base.OnFinished();
 		RestoreShadow();
-		if ((Object)m_Deco != (Object)null)
+		if (m_Deco != null)
 		{
 			m_Deco.Finish(m_Param.useMask);
 		}
@@ -31,7 +31,7 @@ public class CharacterState_Decoparts_Halloween16PumpkinHouse : CharacterState_D
 	protected override IEnumerator OnDecopartsMoving()
 	{
 		SetPosition(m_DefaultPosition);
-		if ((Object)decoparts != (Object)null)
+		if (decoparts != null)
 		{
 			decoparts.transform.localScale = Vector3.one;
 			decoparts.transform.localRotation = Quaternion.Euler(Vector3.zero);
