@@ -54,7 +54,7 @@ public class CharacterState_Decoparts_HalloweenCastle : CharacterState_Decoparts
 	/// </summary>
 	public override void OnFinished()
 	{
-		if ((Object)castle != (Object)null)
+		if (castle != null)
 		{
 			castle.Release();
 		}
