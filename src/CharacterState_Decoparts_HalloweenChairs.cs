@@ -16,7 +16,7 @@ public class CharacterState_Decoparts_HalloweenChairs : CharacterState_Decoparts
 	{
 		RestoreShadow();
 		base.OnFinished();
-		if ((Object)decoparts != (Object)null && m_Param != null)
+		if (decoparts != null && m_Param != null)
 		{
 			((HalloweenChairs)decoparts).Finish(m_Param.useFlag);
 		}
@@ -25,7 +25,7 @@ public class CharacterState_Decoparts_HalloweenChairs : CharacterState_Decoparts
 	protected override IEnumerator OnDecopartsMoving()
 	{
 		RestoreShadow();
-		if ((Object)decoparts != (Object)null)
+		if (decoparts != null)
 		{
 			decoparts.transform.localScale = Vector3.one;
 			decoparts.transform.localRotation = Quaternion.Euler(Vector3.zero);
@@ -41,7 +41,7 @@ public class CharacterState_Decoparts_HalloweenChairs : CharacterState_Decoparts
 	/// </summary>
 	private void Reset()
 	{
-		if ((Object)m_Decoparts != (Object)null && m_Param != null)
+		if (m_Decoparts != null && m_Param != null)
 		{
 			m_Decoparts.MoveDeco(true);
 			m_Decoparts.TweenKill();
