@@ -26,7 +26,7 @@ public class CharacterState_Decoparts_RyuguSeatreasureBox : CharacterState_Decop
 		RestoreShadow();
 		if (decoparts != null && routineParam != null)
 		{
-			((RyuguSeatreasureBox)(object)decoparts).Finish(routineParam.useFlag, character, routineParam.index);
+			((RyuguSeatreasureBox)decoparts).Finish(routineParam.useFlag, character, routineParam.index);
 		}
 		base.OnFinished();
 	}
@@ -38,8 +38,8 @@ public class CharacterState_Decoparts_RyuguSeatreasureBox : CharacterState_Decop
 		// decoration is moved in its neutral pose.
 		if (decoparts != null)
 		{
-			((Component)decoparts).transform.localScale = Vector3.one;
-			((Component)decoparts).transform.localRotation = Quaternion.Euler(Vector3.zero);
+			decoparts.transform.localScale = Vector3.one;
+			decoparts.transform.localRotation = Quaternion.Euler(Vector3.zero);
 		}
 		RunAsyncAndBlockedResume(base.OnDecopartsMoving(), null, null);
 		yield return null;
@@ -48,7 +48,7 @@ public class CharacterState_Decoparts_RyuguSeatreasureBox : CharacterState_Decop
 	protected override IEnumerator DecopartsRoutine(object param_, bool resumed)
 	{
 		routineParam = (RyuguSeatreasureBox.RoutineParam)param_;
-		drarivanStatue = ((Component)decoparts).GetComponent<RyuguSeatreasureBox>();
+		drarivanStatue = decoparts.GetComponent<RyuguSeatreasureBox>();
 		GotoRunningLinerNoNormalize(routineParam.entryPoint, false, 1f, false);
 		yield return null;
 		// A turned decoration is faced straight on with Back; otherwise the character faces
