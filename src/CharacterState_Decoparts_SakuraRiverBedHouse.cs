@@ -38,8 +38,8 @@ public class CharacterState_Decoparts_SakuraRiverBedHouse : CharacterState_Decop
 		SetPosition(m_EntryPos);
 		if (m_Decoparts != null)
 		{
-			((Component)m_Decoparts).transform.localScale = Vector3.one;
-			((Component)m_Decoparts).transform.localRotation = Quaternion.Euler(Vector3.zero);
+			m_Decoparts.transform.localScale = Vector3.one;
+			m_Decoparts.transform.localRotation = Quaternion.Euler(Vector3.zero);
 			m_Decoparts.ResetDoor();
 			m_Decoparts.CloseWindow();
 		}
@@ -49,7 +49,7 @@ public class CharacterState_Decoparts_SakuraRiverBedHouse : CharacterState_Decop
 
 	protected override IEnumerator DecopartsRoutine(object param_, bool resumed)
 	{
-		m_Decoparts = (SakuraRiverBedHouse)(object)decoparts;
+		m_Decoparts = (SakuraRiverBedHouse)decoparts;
 		m_Param = (SakuraRiverBedHouse.RoutineParam)param_;
 		m_EntryPos = m_Param.entryPoint;
 		switch (m_Param.actionType)
