@@ -13,9 +13,9 @@ public class CharacterState_Decoparts_SteppingStone : CharacterState_DecopartsBa
 	public override void OnFinished()
 	{
 		base.OnFinished();
-		if ((Object)(object)decoparts != (Object)null)
+		if (decoparts != null)
 		{
-			((SteppingStone)(object)decoparts).Finish();
+			((SteppingStone)decoparts).Finish();
 		}
 
 		RestoreShadow();
