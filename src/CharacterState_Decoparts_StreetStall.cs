@@ -29,7 +29,7 @@ public class CharacterState_Decoparts_StreetStall : CharacterState_DecopartsBase
 		base.OnFinished();
 		// Both checks are needed because OnFinished can run before DecopartsRoutine has set these
 		// fields.
-		if ((Object)(object)m_Decoparts != (Object)null && m_Params != null)
+		if (m_Decoparts != null && m_Params != null)
 		{
 			m_Decoparts.SetActiveFood(false);
 			m_Decoparts.Release(this, m_Params);
@@ -87,7 +87,7 @@ public class CharacterState_Decoparts_StreetStall : CharacterState_DecopartsBase
 	private void _RevisionZ()
 	{
 		Vector3 currentPosition = GetPosition();
-		float limitZ = ((Component)(object)decoparts).transform.localPosition.z - objManager.EdgeLength();
+		float limitZ = decoparts.transform.localPosition.z - objManager.EdgeLength();
 		if (currentPosition.z > limitZ)
 		{
 			currentPosition.z = limitZ - 0.1f;
@@ -98,7 +98,7 @@ public class CharacterState_Decoparts_StreetStall : CharacterState_DecopartsBase
 	protected override IEnumerator DecopartsRoutine(object _param, bool resumed)
 	{
 		m_Params = (StreetStall.RoutineParam)_param;
-		m_Decoparts = (StreetStall)(object)decoparts;
+		m_Decoparts = (StreetStall)decoparts;
 		playing = true;
 		// Assign and Release bracket the stay so the stall can match partners; OnFinished releases
 		// again if the routine is cut short.
