@@ -22,7 +22,7 @@ public class CharacterState_Decoparts_ValentineDrarivanStatue : CharacterState_D
 		base.OnFinished();
 		if (decoparts != null && routineParam != null)
 		{
-			((ValentineDrarivanStatue)(object)decoparts).Finish(routineParam.useFlag);
+			((ValentineDrarivanStatue)decoparts).Finish(routineParam.useFlag);
 			// Clears this character's use point so another sitter can take it and the pair checks
 			// stay correct.
 			drarivanStatue.usePointsFlag[routineParam.index] = false;
