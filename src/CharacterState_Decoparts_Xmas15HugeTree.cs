@@ -26,7 +26,7 @@ public class CharacterState_Decoparts_Xmas15HugeTree : CharacterState_DecopartsB
     this.SetRotate(0.0f);
     this.animeManager.SetActiveShadow(true);
     // The slot index is passed so the tree frees only this character's place.
-    if (!((UnityEngine.Object) this.decoparts != (UnityEngine.Object) null) || this.m_Param == null)
+    if (!(this.decoparts != null) || this.m_Param == null)
       return;
     ((Xmas15HugeTree) this.decoparts).Finish(this.m_Param.useFlag, this.m_Param.index);
   }
@@ -40,7 +40,7 @@ public class CharacterState_Decoparts_Xmas15HugeTree : CharacterState_DecopartsB
     this.RestoreShadow();
     this.SetRotate(0.0f);
     this.animeManager.SetActiveShadow(true);
-    if ((UnityEngine.Object) this.decoparts != (UnityEngine.Object) null)
+    if (this.decoparts != null)
     {
       this.decoparts.transform.localScale = Vector3.one;
       this.decoparts.transform.localRotation = Quaternion.Euler(Vector3.zero);
