@@ -22,7 +22,7 @@ public class CharacterState_Decoparts_Xmas16Block : CharacterState_DecopartsBase
   {
     this.RestoreShadow();
     // Finish is given the character and slot index so the block frees only this character's slot.
-    if ((UnityEngine.Object) this.decoparts != (UnityEngine.Object) null && this.routineParam != null)
+    if (this.decoparts != null && this.routineParam != null)
     {
       ((Xmas16Block) this.decoparts).Finish(this.routineParam.useFlag, this.character, this.routineParam.index);
     }
@@ -32,7 +32,7 @@ public class CharacterState_Decoparts_Xmas16Block : CharacterState_DecopartsBase
   protected override IEnumerator OnDecopartsMoving()
   {
     RestoreShadow();
-    if ((UnityEngine.Object) this.decoparts != (UnityEngine.Object) null)
+    if (this.decoparts != null)
     {
       this.decoparts.transform.localScale = Vector3.one;
       this.decoparts.transform.localRotation = Quaternion.Euler(Vector3.zero);
