@@ -21,7 +21,7 @@ public class CharacterState_Decoparts_Xmas16SantaBox : CharacterState_DecopartsB
   public override void OnFinished()
   {
     this.RestoreShadow();
-    if ((UnityEngine.Object) this.decoparts != (UnityEngine.Object) null && this.routineParam != null)
+    if (this.decoparts != null && this.routineParam != null)
     {
       ((Xmas16SantaBox) this.decoparts).Finish(this.routineParam.useFlag, this.character, this.routineParam.index);
     }
@@ -31,7 +31,7 @@ public class CharacterState_Decoparts_Xmas16SantaBox : CharacterState_DecopartsB
   protected override IEnumerator OnDecopartsMoving()
   {
     RestoreShadow();
-    if ((UnityEngine.Object) this.decoparts != (UnityEngine.Object) null)
+    if (this.decoparts != null)
     {
       this.decoparts.transform.localScale = Vector3.one;
       this.decoparts.transform.localRotation = Quaternion.Euler(Vector3.zero);
