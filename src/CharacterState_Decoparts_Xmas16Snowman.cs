@@ -23,7 +23,7 @@ public class CharacterState_Decoparts_Xmas16Snowman : CharacterState_DecopartsBa
     // playing is cleared and the slot is freed right away, without waiting for the base move
     // handling.
     this.playing = false;
-    if ((UnityEngine.Object) this.m_deco != (UnityEngine.Object) null)
+    if (this.m_deco != null)
       this.m_deco.Finish(this.m_param.index);
     yield return (object) null;
   }
@@ -31,7 +31,7 @@ public class CharacterState_Decoparts_Xmas16Snowman : CharacterState_DecopartsBa
   public override void OnFinished()
   {
     base.OnFinished();
-    if (!((UnityEngine.Object) this.m_deco != (UnityEngine.Object) null))
+    if (!(this.m_deco != null))
       return;
     this.m_deco.Finish(this.m_param.index);
   }
