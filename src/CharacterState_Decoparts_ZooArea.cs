@@ -50,7 +50,7 @@ public class CharacterState_Decoparts_ZooArea : CharacterState_DecopartsBase
 	{
 		// The double cast goes through object, so a decoration of another type throws here instead
 		// of being filtered out.
-		m_Decoparts = (ZooArea)(object)decoparts;
+		m_Decoparts = (ZooArea)decoparts;
 		m_Param = (ZooArea.RoutineParam)param_;
 		// A turned decoration is mirrored, so BackRight and Back swap roles.
 		if (m_Decoparts.IsTurned())
