@@ -44,7 +44,7 @@ public class CharacterState_Decoparts_ZooElephantArea : CharacterState_Decoparts
 	protected override IEnumerator DecopartsRoutine(object param_, bool resumed)
 	{
 		// The double cast goes through object, so a decoration of another type throws here.
-		m_Decoparts = (ZooElephantArea)(object)decoparts;
+		m_Decoparts = (ZooElephantArea)decoparts;
 		m_Param = (ZooElephantArea.RoutineParam)param_;
 		if (m_Decoparts.IsTurned())
 		{
