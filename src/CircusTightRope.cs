@@ -407,12 +407,12 @@ public class CircusTightRope : DecopartsManager {
         for (int entryPointIndex = 0; entryPointIndex < m_EntryPoints.Length; entryPointIndex += 1) {
             Vector3 entryPoint = RevisionTurn(m_EntryPoints[entryPointIndex]);
 
-            int flag = 1 << entryPointIndex;
+            int useBit = 1 << entryPointIndex;
             // Skips entries already claimed; the first free entry within reach wins.
-            if ((flag & used) != 0) continue;
+            if ((useBit & used) != 0) continue;
             if ((entryPoint - delta).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR) continue;
 
-            used |= flag;
+            used |= useBit;
             // A new value is drawn on every claim, replacing the one from the previous rider.
             m_PlayingTime = UnityEngine.Random.Range(minTumbleTime, maxTumbleTime); //	アニメーションの再生時間
 
@@ -422,7 +422,7 @@ public class CircusTightRope : DecopartsManager {
 			param.tumblePoint = RevisionTurn(m_TumblePoints[entryPointIndex]);
 			param.visitPoint = RevisionTurn(m_VisitPoints[entryPointIndex]);
 			param.Ctype = m_Ctype[entryPointIndex];
-			param.useFlag = flag;
+			param.useFlag = useBit;
 			param.index = entryPointIndex;
 
 			if (param.Ctype == CharacterType.ACTOR) {
