@@ -205,10 +205,10 @@ public class Chair2 : DecopartsManager {
 		{
 			int index = i;
 			Vector3 entryPoint = RevisionTurn(entryPoints[index]);
-			int flag = (1 << index);
+			int useBit = (1 << index);
 
 			// 指定された作用点が使用中なら処理をスキップ.
-			if ((flag & m_Used) != 0)
+			if ((useBit & m_Used) != 0)
 			{
 				continue;
 			}
@@ -226,14 +226,14 @@ public class Chair2 : DecopartsManager {
 			}
 
 			// 開始。
-			m_Used |= flag;
+			m_Used |= useBit;
 
 			// パラメータ生成.
 			RoutineParam param = new RoutineParam();
 			
 			param.actionType = ActionType.IN;
 			param.index = index;
-			param.useFlag = flag;
+			param.useFlag = useBit;
 			param.timeMin = timeMin;
 			param.timeMax = timeMax;
 
