@@ -125,10 +125,10 @@ public class BigUmbrella : DecopartsManager
         {
             Vector3 entryPoint = RevisionTurn(this.entryPoints[i]);
 
-            int flag = 1 << i;
+            int useBit = 1 << i;
 
             // 使用中かどうか
-            if ((sits & flag) != 0)
+            if ((sits & useBit) != 0)
             {
                 continue;
             }
@@ -143,7 +143,7 @@ public class BigUmbrella : DecopartsManager
             RoutineParam param = new RoutineParam();
             param.entryPoint = entryPoint;
             param.sitPoint = RevisionTurn(this.sitPoints[i]);
-            param.useMask = flag;
+            param.useMask = useBit;
             param.minActionTime = minSitTime;
             param.maxActionTime = maxSitTime;
             param.sleepPro = sleepPro;
