@@ -109,8 +109,8 @@ public class BigPuddle : DecopartsManager
 
         for (int i = 0; i < m_EntryPoint.Length; ++i)
         {
-            int flag = (1 << i);
-            if ((flag & used) != 0)
+            int useBit = (1 << i);
+            if ((useBit & used) != 0)
             {
                 continue;
             }
@@ -125,12 +125,12 @@ public class BigPuddle : DecopartsManager
             }
 
             // Claimed before the parameters are built so no second character takes the same spot.
-            used |= flag;
+            used |= useBit;
 
             RoutineParam param = new RoutineParam();
             // index is passed on so the caller can play that entry's own ripple animation.
             param.index = i;
-            param.useFlag = flag;
+            param.useFlag = useBit;
             param.entryPoint = entryPoint;
             param.middlePoint = RevisionTurn(m_MiddlePoint[i]);
             param.actionPoint = RevisionTurn(m_ActionPoint[i]);
