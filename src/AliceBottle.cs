@@ -324,8 +324,8 @@ public class AliceBottle : DecopartsManager
 		{
 			Vector3 _Point = RevisionTurn( m_EntryPoints[i] );
 
-			int flag = 1 << i;
-			if( (flag & used) != 0 )
+			int useBit = 1 << i;
+			if( (useBit & used) != 0 )
 			{
 				continue;
 			}
@@ -337,7 +337,7 @@ public class AliceBottle : DecopartsManager
 			
 			// The slot is claimed before the param is built, so a second character checked in the
 			// same frame cannot take it.
-			used |= flag;
+			used |= useBit;
 			
 			RoutineParam data = new RoutineParam();
 			// The entry, middle and action arrays are read with the same index, so all must be at
@@ -346,7 +346,7 @@ public class AliceBottle : DecopartsManager
 			data.middlePoint = RevisionTurn( m_MiddlePoints[i] );
 			data.actionPoint = RevisionTurn( m_ActionPoints[i] );
 			data.State = m_States[i];
-			data.useFlag = flag;
+			data.useFlag = useBit;
 			data.index = i;
 			
 			return CreateParam(changeState, data);
