@@ -188,16 +188,16 @@ public class Bentotoaster : DecopartsManager
     
 
 
-    public void SetAlpha( Animation anim, float val )
+    public void SetAlpha( Animation anim, float alpha )
     {
         if( anim != null ){
             exSprite sp = anim.GetComponent<exSprite>();
             if( sp != null ){
                 // Only the upper end is clamped. Values at or above 1 become fully opaque.
-                if( val >= 1f ){
-                    val = 1f;
+                if( alpha >= 1f ){
+                    alpha = 1f;
                 }
-                sp.color = new Color( 1f, 1f, 1f, val );
+                sp.color = new Color( 1f, 1f, 1f, alpha );
             }
         }
     }
