@@ -277,9 +277,9 @@ public class CruiseShip : MonoBehaviour
 	/// エフェクト...
 	/// </summary>
 	//=========================================================
-	public void SetEffect(GameObject obj)
+	public void SetEffect(GameObject effect)
 	{
-		m_EffectObj = obj;
+		m_EffectObj = effect;
 	}
 
 	//=========================================================
