@@ -273,15 +273,15 @@ public class ChurchHouse : DecopartsManager
 	/// <summary>
 	/// 家の光を変更
 	/// </summary>
-	public void SetLight(bool flag)
+	public void SetLight(bool lightOn)
 	{
 		// 部屋からでる時にfalseが入ったら電気を消す
-		if (flag)
+		if (lightOn)
 		{
 			m_LightOnObject.SetActive(true);
 			m_LightOffObject.SetActive(false);
 		}
-		else if(!flag && m_EnteringCount == 0)
+		else if(!lightOn && m_EnteringCount == 0)
 		{
 			m_LightOnObject.SetActive(false);
 			m_LightOffObject.SetActive(true);
