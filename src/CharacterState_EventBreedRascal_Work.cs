@@ -156,10 +156,10 @@ public class CharacterState_EventBreedRascal_Work : CharacterStateBase
 		}
 	}
 
-	private System.Collections.IEnumerator _WaitAction(bool flag = false)
+	private System.Collections.IEnumerator _WaitAction(bool runToSideFirst = false)
 	{
 		Vector2Int hosei = default(Vector2Int);
-		if (flag)
+		if (runToSideFirst)
 		{
 			if (m_Decoparts.IsTurned())
 			{
