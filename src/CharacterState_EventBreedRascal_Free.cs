@@ -108,13 +108,13 @@ public class CharacterState_EventBreedRascal_Free : CharacterState_DecopartsBase
 	}
 
 	/// <summary>
-	/// With flag set the cat first runs to the side cell, then walks to the wait position and faces
+	/// With runToSideFirst set the cat first runs to the side cell, then walks to the wait position and faces
 	/// the house before idling.
 	/// </summary>
-	private System.Collections.IEnumerator _WaitAction(bool flag = false)
+	private System.Collections.IEnumerator _WaitAction(bool runToSideFirst = false)
 	{
 		Vector2Int hosei = default(Vector2Int);
-		if (flag)
+		if (runToSideFirst)
 		{
 			if (m_Decoparts.IsTurned())
 			{
