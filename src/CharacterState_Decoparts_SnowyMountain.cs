@@ -226,8 +226,8 @@ public class CharacterState_Decoparts_SnowyMountain : CharacterState_DecopartsBa
 				float toBoatRotate = (!this.mountain.IsTurned()) ? point.boatRotate : (-point.boatRotate);
 				this.mountain.SetSnowSled(this.routineParam, point);
 				float t = 0f;
-				Vector2 vector = topos - frompos;
-				float time = vector.magnitude / point.slideSpeed;
+				Vector2 slide = topos - frompos;
+				float time = slide.magnitude / point.slideSpeed;
 				while (t < time)
 				{
 					t += Time.deltaTime;
@@ -267,8 +267,8 @@ public class CharacterState_Decoparts_SnowyMountain : CharacterState_DecopartsBa
 					this.animeManager.PlayLoop(point.animes[animenum], false);
 				}
 				float t = 0f;
-				Vector2 vector = topos - frompos;
-				float time = vector.magnitude / point.slideSpeed;
+				Vector2 slide = topos - frompos;
+				float time = slide.magnitude / point.slideSpeed;
 				while (t < time)
 				{
 					t += Time.deltaTime;
