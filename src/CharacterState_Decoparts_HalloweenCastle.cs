@@ -94,9 +94,9 @@ public class CharacterState_Decoparts_HalloweenCastle : CharacterState_Decoparts
 				{
 					// The random offset lies in a circle; z follows a tenth of the y offset so
 					// depth ordering tracks the vertical shift.
-					Vector3 vector = (Vector3)(UnityEngine.Random.insideUnitCircle * action.randomPosition);
-					vector.z = vector.y * 0.1f;
-					p += vector;
+					Vector3 randomOffset = (Vector3)(UnityEngine.Random.insideUnitCircle * action.randomPosition);
+					randomOffset.z = randomOffset.y * 0.1f;
+					p += randomOffset;
 				}
 				if ((type & HalloweenCastle.ActionType.OpenDoor) != 0)
 				{
