@@ -145,12 +145,12 @@ public class CharacterState_Decoparts_ValentineDrarivanStatue : CharacterState_D
 					{
 						// Visits the points from last to first; for a length of 4 that is 3, 2, 1,
 						// 0.
-						int index2 = routineParam.runningPoints.Length - (j + 1);
-						if (index2 < 0)
+						int reverseIndex = routineParam.runningPoints.Length - (j + 1);
+						if (reverseIndex < 0)
 						{
-							index2 = routineParam.runningPoints.Length + index2;
+							reverseIndex = routineParam.runningPoints.Length + reverseIndex;
 						}
-						GotoRunningLiner(routineParam.runningPoints[index2]);
+						GotoRunningLiner(routineParam.runningPoints[reverseIndex]);
 						yield return null;
 					}
 				}
