@@ -137,17 +137,17 @@ public class CharacterState_Decoparts_ProdCookieTower : CharacterState_Decoparts
 		}
 		else
 		{
-			Character character3 = base.character;
-			int num;
+			Character standingCharacter = base.character;
+			int direction;
 			if (m_param.index == 0)
 			{
-				num = 0;
+				direction = 0;
 			}
 			else
 			{
-				num = 1;
+				direction = 1;
 			}
-			character3.Direction = (Character.DIRECTION)num;
+			standingCharacter.Direction = (Character.DIRECTION)direction;
 		}
 		PlayAnimeAndMoveAsync(CharaAnime.Situp, GetPosition() + sitOffset, -1f);
 		yield return null;
