@@ -180,8 +180,7 @@ public class CharacterState_Decoparts_ToyTrampolinBig : CharacterState_Decoparts
         yield return null;
 
         // Range(0, 4) gives 0 to 3. For 3 no reaction plays, so one exit in four is plain.
-        int num = UnityEngine.Random.Range(0, 4);
-        switch (num)
+        switch (UnityEngine.Random.Range(0, 4))
         {
             case 0:
                 PlayAnimeAsync(CharaAnime.Surprise);
