@@ -167,7 +167,7 @@ public class CharacterState_Decoparts_Mikoshi
 
 
 				var time = animeManager.GetAnimeLength(animeType);
-				var num = m_Decoparts.m_PlayTime;
+				var playTime = m_Decoparts.m_PlayTime;
 
 				var delta_main = 0.0f;
 				var delta_sub = 0.0f;
@@ -201,7 +201,7 @@ public class CharacterState_Decoparts_Mikoshi
 				yield return null;
 				// Runs for m_PlayTime seconds; the BGM retriggers roughly once per Mikoshi anime
 				// length.
-				while (delta_main < num) {
+				while (delta_main < playTime) {
 
 					if (delta_action == 0.0f) {
 						animeManager.PlayLoop(animeType);
