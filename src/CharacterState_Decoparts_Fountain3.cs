@@ -185,12 +185,12 @@ public class CharacterState_Decoparts_Fountain3 : CharacterState_DecopartsBase
 	/// </summary>
 	private void InstantiateRippleBesideDrarivan(GameObject rippleeffect, Vector3 drarivanPosition)
 	{
-		GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(rippleeffect);
-		GameObject gameObject2 = UnityEngine.Object.Instantiate<GameObject>(rippleeffect);
-		GameObjectExtension.SetParent(gameObject, base.decoparts.transform);
-		GameObjectExtension.SetParent(gameObject2, base.decoparts.transform);
-		gameObject.transform.position = drarivanPosition + new Vector3(-0.5f, 0f, 0f);
-		gameObject2.transform.position = drarivanPosition + new Vector3(0.5f, 0f, 0f);
+		GameObject leftRipple = UnityEngine.Object.Instantiate<GameObject>(rippleeffect);
+		GameObject rightRipple = UnityEngine.Object.Instantiate<GameObject>(rippleeffect);
+		GameObjectExtension.SetParent(leftRipple, base.decoparts.transform);
+		GameObjectExtension.SetParent(rightRipple, base.decoparts.transform);
+		leftRipple.transform.position = drarivanPosition + new Vector3(-0.5f, 0f, 0f);
+		rightRipple.transform.position = drarivanPosition + new Vector3(0.5f, 0f, 0f);
 		EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Ripple, -1);
 	}
 }
