@@ -133,11 +133,11 @@ public class CharacterState_Decoparts_BearPool : CharacterState_DecopartsBase
 
 		while ( timer > 0.0f )
 		{
-			int val = UnityEngine.Random.Range( 0, 100 );
+			int roll = UnityEngine.Random.Range( 0, 100 );
 
 			// 30 percent glad animation, otherwise a 3.33 second idle; separately a 30 percent
 			// chance of the kuma animation.
-			if ( val < 30 )
+			if ( roll < 30 )
 			{
 				PlayAnimeAsync( CharaAnime.GladMute2, 2 );
 			}
