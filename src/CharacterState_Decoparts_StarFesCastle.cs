@@ -392,9 +392,9 @@ public class CharacterState_Decoparts_StarFesCastle : CharacterState_DecopartsBa
 	}
 
 	// Convert -1, 1
-	private int GetSign(float val)
+	private int GetSign(float value)
 	{
 		// Returns -1, 0 or 1, with 0 only for exactly zero.
-		return (Convert.ToInt32(val > 0) - Convert.ToInt32(val < 0));
+		return (Convert.ToInt32(value > 0) - Convert.ToInt32(value < 0));
 	}
 }
