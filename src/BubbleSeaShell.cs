@@ -128,8 +128,8 @@ public class BubbleSeaShell : DecopartsManager
 	/// </summary>
 	public override bool IsBusyByEntryPoint(int entryPointIndex)
 	{
-		int flag = 1 << entryPointIndex;
-		return ((m_useBit & flag) == flag);
+		int entryBit = 1 << entryPointIndex;
+		return ((m_useBit & entryBit) == entryBit);
 	}
 
 	public void PrepareDeco()
