@@ -57,8 +57,8 @@ public class CampFireDance : DecopartsManager {
 	{
 		// Mask with one bit per entry point; with 3 points (1 << 3) - 1 = 7 (binary 111), so all
 		// are busy only when bits 0 to 2 are all set.
-		int flag = (1 << m_EntryPoints.Length) - 1;
-		return (m_PlayingBit & flag) == flag;
+		int allEntryBits = (1 << m_EntryPoints.Length) - 1;
+		return (m_PlayingBit & allEntryBits) == allEntryBits;
 	}
 	public override bool IsBusyByEntryPoint( int entryPointIndex )
 	{
