@@ -203,10 +203,10 @@ public class Canvas : DecopartsManager {
 		for (int i = 0; i < entryPoints.Length; ++i)
 		{
 			Vector3 entryPoint = RevisionTurn(entryPoints[i]);
-			int flag = (1 << i);
+			int useBit = (1 << i);
 
 			// 指定された作用点が使用中なら処理をスキップ.
-			if ((flag & used) != 0)
+			if ((useBit & used) != 0)
 			{
 				continue;
 			}
@@ -218,7 +218,7 @@ public class Canvas : DecopartsManager {
 			}
 
 			// 使用開始.
-			used |= flag;
+			used |= useBit;
 
 			// パラメータ生成.
 			RoutineParam param = new RoutineParam();
