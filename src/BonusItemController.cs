@@ -181,7 +181,7 @@ public class BonusItemController : EL_Singleton<BonusItemController>
 			// check.
 			return null;
 		}
-		List<ResultData> list = new List<ResultData>();
+		List<ResultData> results = new List<ResultData>();
 
 		if(count == -1)
 		{
@@ -192,7 +192,7 @@ public class BonusItemController : EL_Singleton<BonusItemController>
 		{
 			// count caps the number of hits, not entries examined; -1 means no cap beyond the
 			// table size.
-			if(list.Count >= count)
+			if(results.Count >= count)
 			{
 				break;
 			}
@@ -219,11 +219,11 @@ public class BonusItemController : EL_Singleton<BonusItemController>
 				rd.item = r.m_item;
 				rd.count = r.m_count;
 				
-				list.Add(rd);
+				results.Add(rd);
 			}
 		}
 		
-		return list;
+		return results;
 	}
 	
 	/// <summary>
