@@ -132,14 +132,14 @@ public abstract class BeanPopupBase : MonoBehaviour
 		{
 			if (m_PageTransform.Count <= i)
 			{
-				GameObject obj		= new GameObject();
+				GameObject page		= new GameObject();
 
-				obj.transform.parent		= m_BeanPopupItemBox;
-				obj.transform.localPosition	= Vector3.zero;
-				obj.transform.localScale	= Vector3.one;
-				obj.name					= i.ToString();
+				page.transform.parent		= m_BeanPopupItemBox;
+				page.transform.localPosition	= Vector3.zero;
+				page.transform.localScale	= Vector3.one;
+				page.name					= i.ToString();
 
-				m_PageTransform.Add(obj.transform);
+				m_PageTransform.Add(page.transform);
 			}
 		}
 
