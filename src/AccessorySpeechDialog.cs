@@ -316,8 +316,8 @@ public class AccessorySpeechDialog : DialogBase
 
     private void PurchaseParticleUI()
     {
-        GameObject obj = Instantiate(m_PurchaseParticleUIPrefab) as GameObject;
-        Transform t = obj.transform;
+        GameObject particle = Instantiate(m_PurchaseParticleUIPrefab) as GameObject;
+        Transform t = particle.transform;
         // Parented to the dialog so the local scale and position are relative to it.
         t.parent = transform;
         t.localScale = Vector3.one;
