@@ -29,8 +29,8 @@ public class AchievementController : MonoBehaviour {
 			if (m_CachedCSVDataList == null) 
 			{
 				m_CachedCSVDataList = new Dictionary<string, AchievementList.InnerClass>();
-				var list = Resources.Load<AchievementList>("AchievementList.param");
-				foreach(var data in list.Param)
+				var achievementList = Resources.Load<AchievementList>("AchievementList.param");
+				foreach(var data in achievementList.Param)
 				{
 					m_CachedCSVDataList.Add(data.AchievementName, data);
 				}
