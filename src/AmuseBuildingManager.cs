@@ -68,7 +68,7 @@ public class AmuseBuildingManager : MonoBehaviour
 	{
 		AccessoryManager manager = EL_Singleton<AccessoryManager>.GetInstance();
 		AccessoryManager.SalesList sales = manager.m_SalesList;
-		List<WearAccessoryInfo> list = new List<WearAccessoryInfo>();
+		List<WearAccessoryInfo> accessoryInfos = new List<WearAccessoryInfo>();
 		foreach (List<string> names in new List<string>[] { sales.Head, sales.Eye, sales.Mouth, sales.BodyUp, sales.BodyDown })
 		{
 			foreach (string name in names)
@@ -76,15 +76,15 @@ public class AmuseBuildingManager : MonoBehaviour
 				ResourceRequest request = manager.GetWearAccessoryInfo(GameController.GetItemNameByName(name));
 				if (request != null && request.asset is WearAccessoryInfo)
 				{
-					list.Add((WearAccessoryInfo)request.asset);
+					accessoryInfos.Add((WearAccessoryInfo)request.asset);
 				}
 			}
 		}
-		if (list.Count == 0)
+		if (accessoryInfos.Count == 0)
 		{
 			return;
 		}
-		UIController.GetDialog<AccessorySpeechDialog>(dialogName).SetUp(list, delegate { }, delegate { }, delegate { });
+		UIController.GetDialog<AccessorySpeechDialog>(dialogName).SetUp(accessoryInfos, delegate { }, delegate { }, delegate { });
 		UIController.OpenDialog(dialogName);
 	}
 }
