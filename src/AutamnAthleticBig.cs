@@ -230,8 +230,8 @@ public class AutamnAthleticBig : DecopartsManager
 	{
 		// The int overload gives 0 to 99, so tumblePercent 50 gives exactly 50 hits out of 100; 0
 		// never tumbles and 100 or more always does.
-		var num = UnityEngine.Random.Range ( 0 , 100 );
-		return num < (float)tumblePercent;
+		var roll = UnityEngine.Random.Range ( 0 , 100 );
+		return roll < (float)tumblePercent;
 	}
 	
 	protected override void Awake()
