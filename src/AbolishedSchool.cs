@@ -394,8 +394,7 @@ public class AbolishedSchool : DecopartsManager
 			StartCoroutine(_PlaySE(hour % 12));
 		}
 		beforeMinute = minute;
-		Clock[] array = clocks;
-		foreach (Clock clock in array)
+		foreach (Clock clock in clocks)
 		{
 			_UpdateClock(hAngle, mAngle, clock);
 		}
