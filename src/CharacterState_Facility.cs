@@ -85,17 +85,17 @@ public class CharacterState_Facility : CharacterStateBase
 
     public override IEnumerator Routine(object param, bool resumed)
     {
-        GameObject obj = (GameObject)param;
+        GameObject facilityObject = (GameObject)param;
 
-        m_Facility = obj.GetComponent<ProcessingFacilityManager>();
+        m_Facility = facilityObject.GetComponent<ProcessingFacilityManager>();
         facilityTransform = m_Facility.transform;
-        objManager = obj.GetComponent<ObjectManager>();
+        objManager = facilityObject.GetComponent<ObjectManager>();
 
         // For these two facilities the nested parent's local position is added to every
         // facility-relative position, and a resumed cat is placed right at its work spot.
-        if (obj.name == "FISHBAITFACTORY" || obj.name == "SCOOPFACTORY")
+        if (facilityObject.name == "FISHBAITFACTORY" || facilityObject.name == "SCOOPFACTORY")
         {
-            facilityOffset = obj.transform.parent.parent.localPosition;
+            facilityOffset = facilityObject.transform.parent.parent.localPosition;
             if (resumed)
             {
                 SetPosition(_GetWorkPosition());
