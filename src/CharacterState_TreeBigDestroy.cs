@@ -16,10 +16,10 @@ public class CharacterState_TreeBigDestroy : CharacterStateBase
 
     public override IEnumerator Routine(object param, bool resumed)
     {
-        GameObject obj = (GameObject)param;
+        GameObject treeObject = (GameObject)param;
 
-        ObstacleTreeManager tree = obj.GetComponent<ObstacleTreeManager>();
-        ObjectManager objManager = obj.GetComponent<ObjectManager>();
+        ObstacleTreeManager tree = treeObject.GetComponent<ObstacleTreeManager>();
+        ObjectManager objManager = treeObject.GetComponent<ObjectManager>();
 
         // Reserved first so no other character targets this tree while this one is walking to it.
         tree.DestroyReserve();
@@ -30,11 +30,11 @@ public class CharacterState_TreeBigDestroy : CharacterStateBase
         // Saved after arriving at the tree's cell, so the character walks back here when done.
         Vector3 resumePosition = GetPosition();
 
-        Vector3 hoge = obj.transform.localPosition;
+        Vector3 treePosition = treeObject.transform.localPosition;
 
         // Stands 1.2 on the side of the tree the character is already on, so it never crosses the
         // tree.
-        Vector3 pos = new Vector3(hoge.x < GetPosition().x ? 1.2f : -1.2f, 1, 1);
+        Vector3 pos = new Vector3(treePosition.x < GetPosition().x ? 1.2f : -1.2f, 1, 1);
         pos = NormalizePosition(pos);
 
         GotoRunningLiner(objManager.transform.localPosition + pos);
