@@ -16,10 +16,10 @@ public class CharacterState_TreeDestroy : CharacterStateBase
 
     public override IEnumerator Routine(object param, bool resumed)
     {
-        GameObject obj = (GameObject)param;
+        GameObject treeObject = (GameObject)param;
 
-        ObstacleTreeManager tree = obj.GetComponent<ObstacleTreeManager>();
-        ObjectManager objManager = obj.GetComponent<ObjectManager>();
+        ObstacleTreeManager tree = treeObject.GetComponent<ObstacleTreeManager>();
+        ObjectManager objManager = treeObject.GetComponent<ObjectManager>();
 
         // Reserved before moving so the tree is not claimed twice.
         tree.DestroyReserve();
@@ -29,10 +29,10 @@ public class CharacterState_TreeDestroy : CharacterStateBase
 
         Vector3 resumePosition = GetPosition();
 
-        Vector3 hoge = obj.transform.localPosition;
+        Vector3 treePosition = treeObject.transform.localPosition;
 
         // Picks the side of the tree nearer the character, 1.2 to its left or right.
-        Vector3 pos = new Vector3(hoge.x < GetPosition().x ? 1.2f : -1.2f, 1, 1);
+        Vector3 pos = new Vector3(treePosition.x < GetPosition().x ? 1.2f : -1.2f, 1, 1);
         pos = NormalizePosition(pos);
 
         GotoRunningLiner(objManager.transform.localPosition + pos);
