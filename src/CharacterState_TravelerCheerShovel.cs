@@ -43,10 +43,10 @@ public class CharacterState_TravelerCheerShovel : CharacterStateBase
 		ProcessingFacilityManager facility = param.shovelFactory.GetComponent<ProcessingFacilityManager>();
 		if (facility != null && facility.IsCreating)
 		{
-			List<FacilityWaitItem> list = facility.GetWaitItemList();
-			if (list != null && list.Count > 0)
+			List<FacilityWaitItem> waitItems = facility.GetWaitItemList();
+			if (waitItems != null && waitItems.Count > 0)
 			{
-				list[0].timeCoefficient = CHEER_TIME_COEFFICIENT;
+				waitItems[0].timeCoefficient = CHEER_TIME_COEFFICIENT;
 			}
 		}
 	}
