@@ -488,10 +488,10 @@ public class CircusHouseLoud : DecopartsManager {
 			// are made, placed at m_ConfettiParticlePosition[i]. That list needs at least as many
 			// entries as there are emitters.
 			for (var i = 0; i < m_ConfettiParticles.Count; ++i) {
-				var obj = Object.Instantiate(confetti.gameObject) as GameObject;
-				obj.SetParent(this.transform);
-				obj.transform.localPosition = RevisionTurn(m_ConfettiParticlePosition[i]);
-				obj.SetActive(true);
+				var confettiObject = Object.Instantiate(confetti.gameObject) as GameObject;
+				confettiObject.SetParent(this.transform);
+				confettiObject.transform.localPosition = RevisionTurn(m_ConfettiParticlePosition[i]);
+				confettiObject.SetActive(true);
 
 				if (isEnable) {
 					confetti.emit = true;
