@@ -332,9 +332,9 @@ public class CircusTightRope : DecopartsManager {
 
 	///<sump>滑車を初期化する</sump>
 	private void _InitCycleList() {
-		foreach(var list in CycleList) {
-			list.color = transparent;
-			list.enabled = false;
+		foreach(var cycleSprite in CycleList) {
+			cycleSprite.color = transparent;
+			cycleSprite.enabled = false;
 		}
 
 		CycleTransform.localPosition = RevisionTurn(CycleInitPosition);
