@@ -58,15 +58,15 @@ public class CommonShelf : MonoBehaviour
 		float left = (layout == Layout.CENTER) ? -(items.Count - 1) * ICON_DISTANCE / 2f : LEFT_POSITION;
 		for (int i = 0; i < items.Count; i++)
 		{
-			GameObject obj = (m_IconPrefab != null) ? (GameObject)Instantiate(m_IconPrefab) : new GameObject();
-			obj.name = items[i].id.ToString();
-			obj.transform.parent = transform;
-			obj.transform.localPosition = new Vector3(left + i * ICON_DISTANCE, 0f, -1f);
-			obj.transform.localScale = Vector3.one;
-			CommonIcon icon = obj.GetComponent<CommonIcon>();
+			GameObject iconObject = (m_IconPrefab != null) ? (GameObject)Instantiate(m_IconPrefab) : new GameObject();
+			iconObject.name = items[i].id.ToString();
+			iconObject.transform.parent = transform;
+			iconObject.transform.localPosition = new Vector3(left + i * ICON_DISTANCE, 0f, -1f);
+			iconObject.transform.localScale = Vector3.one;
+			CommonIcon icon = iconObject.GetComponent<CommonIcon>();
 			if (icon == null)
 			{
-				icon = obj.AddComponent<CommonIcon>();
+				icon = iconObject.AddComponent<CommonIcon>();
 			}
 			icon.SetData(items[i], onTapped);
 			m_IconList.Add(icon);
