@@ -813,11 +813,11 @@ public class CustomerManager : MonoBehaviour
 			}
 			int getNum = present.ItemCount;
 
-			var obj = (GameObject)GameObject.Instantiate(Resources.Load("UISpecialItem"));
-			obj.transform.parent = UIController.sInstance.GetShopOrderIsland2Dialog().transform;
-			obj.transform.localPosition = Vector3.zero;
-			obj.GetComponent<UISpecialItemManager>().SetItem(getItem, getNum, itemCount, cat.OrderId);
-			UIController.sInstance.GetShopOrderIsland2Dialog().m_SpecialItems.Add(obj);
+			var specialItem = (GameObject)GameObject.Instantiate(Resources.Load("UISpecialItem"));
+			specialItem.transform.parent = UIController.sInstance.GetShopOrderIsland2Dialog().transform;
+			specialItem.transform.localPosition = Vector3.zero;
+			specialItem.GetComponent<UISpecialItemManager>().SetItem(getItem, getNum, itemCount, cat.OrderId);
+			UIController.sInstance.GetShopOrderIsland2Dialog().m_SpecialItems.Add(specialItem);
 			
 			ItemUtility.AddItem (itemListRef, getNum);
 			getItemList.Add (new Pair<ItemList, int>(itemListRef, getNum));
