@@ -287,76 +287,76 @@ public class BushGenerator : MonoBehaviour
 
             for (int i = 0; i < m_Height; i++)
             {
-                GameObject obj = null;
+                GameObject fieldObject = null;
 
                 // Left row j reads grid column 9 - 2j for the first line and 8 - 2j for the
                 // second, so rows 0 to 4 cover columns 9 down to 0.
                 Vector2Int vec = new Vector2Int(9 + (j * -2), 32 + i);
                 if(ROCK.Contains(vec)) {
-                    obj = _GenerateFieldRock(j);
+                    fieldObject = _GenerateFieldRock(j);
                 }
                 else if (TREE1.Contains(vec))
                 {
-                    obj = _GenerateFieldTree1(j);
+                    fieldObject = _GenerateFieldTree1(j);
                 }
                 else if (TREE2.Contains(vec))
                 {
-                    obj = _GenerateFieldTree2(j);
+                    fieldObject = _GenerateFieldTree2(j);
                 }
                 else if (TREE3.Contains(vec))
                 {
-                    obj = _GenerateFieldTree3(j);
+                    fieldObject = _GenerateFieldTree3(j);
                 }
                 else
                 {
-                    obj = _GenerateBush(j);
+                    fieldObject = _GenerateBush(j);
                 }
 
-                obj.transform.parent = bush_list.transform;
+                fieldObject.transform.parent = bush_list.transform;
                 // Each step in i moves an object by +2 in x and +1 in y. z equals y + 1, so
                 // objects higher on screen sit further back. For j = 1 and i = 3: x = start.x + 2,
                 // y = start.y + 5.
                 float x = m_StartPosLeft.x + ((j * -2) - 0) * WIDTH_OFFSET + i * WIDTH_OFFSET;
                 float y = m_StartPosLeft.y + ((j * 2) - 0) * HEIGHT_OFFSET + i * HEIGHT_OFFSET;
                 float z = y + 1.0f;
-                obj.transform.localPosition = new Vector3(x, y, z);
-                obj.name = obj.name.Replace("(Clone)", string.Empty);
+                fieldObject.transform.localPosition = new Vector3(x, y, z);
+                fieldObject.name = fieldObject.name.Replace("(Clone)", string.Empty);
 
             }
             for (int i = 0; i < m_Height; i++)
             {
-                GameObject obj = null;
+                GameObject fieldObject = null;
 
                 Vector2Int vec = new Vector2Int(8 + (j * -2), 32 + i);
                 if (ROCK.Contains(vec))
                 {
-                    obj = _GenerateFieldRock(j);
+                    fieldObject = _GenerateFieldRock(j);
                 }
                 else if (TREE1.Contains(vec))
                 {
-                    obj = _GenerateFieldTree1(j);
+                    fieldObject = _GenerateFieldTree1(j);
                 }
                 else if (TREE2.Contains(vec))
                 {
-                    obj = _GenerateFieldTree2(j);
+                    fieldObject = _GenerateFieldTree2(j);
                 }
                 else if (TREE3.Contains(vec))
                 {
-                    obj = _GenerateFieldTree3(j);
+                    fieldObject = _GenerateFieldTree3(j);
                 }
                 else
                 {
-                    obj = _GenerateBush(j);
+                    fieldObject = _GenerateBush(j);
                 }
 
-                obj.transform.parent = bush_list.transform;
+                fieldObject.transform.parent = bush_list.transform;
                 // The second line is shifted by one cell, -2 in x and +1 in y, which interleaves
                 // it with the first line.
                 float x = m_StartPosLeft.x + ((j * -2) - 1) * WIDTH_OFFSET + i * WIDTH_OFFSET;
                 float y = m_StartPosLeft.y + ((j * 2) + 1) * HEIGHT_OFFSET + i * HEIGHT_OFFSET;
                 float z = y + 1.0f;
-                obj.transform.localPosition = new Vector3(x, y, z);
-                obj.name = obj.name.Replace("(Clone)", string.Empty);
+                fieldObject.transform.localPosition = new Vector3(x, y, z);
+                fieldObject.name = fieldObject.name.Replace("(Clone)", string.Empty);
             }
 
             GameObject collider = Instantiate(m_Collider);
@@ -408,72 +408,72 @@ public class BushGenerator : MonoBehaviour
 
             for (int i = 0; i < m_Height; i++)
             {
-                GameObject obj = null;
+                GameObject fieldObject = null;
 
                 // Right row j reads columns 21 + 2j and 22 + 2j, so rows 0 to 3 cover columns 21
                 // to 28. Their rows go down in y as j grows.
                 Vector2Int vec = new Vector2Int(21 + (j * 2), 32 + i);
                 if (ROCK.Contains(vec))
                 {
-                    obj = _GenerateFieldRock(j);
+                    fieldObject = _GenerateFieldRock(j);
                 }
                 else if (TREE1.Contains(vec))
                 {
-                    obj = _GenerateFieldTree1(j);
+                    fieldObject = _GenerateFieldTree1(j);
                 }
                 else if (TREE2.Contains(vec))
                 {
-                    obj = _GenerateFieldTree2(j);
+                    fieldObject = _GenerateFieldTree2(j);
                 }
                 else if (TREE3.Contains(vec))
                 {
-                    obj = _GenerateFieldTree3(j);
+                    fieldObject = _GenerateFieldTree3(j);
                 }
                 else
                 {
-                    obj = _GenerateBush(j);
+                    fieldObject = _GenerateBush(j);
                 }
                 
-                obj.transform.parent = bush_list.transform;
+                fieldObject.transform.parent = bush_list.transform;
                 float x = m_StartPosRight.x + ((j * 2) - 0) * WIDTH_OFFSET + i * WIDTH_OFFSET;
                 float y = m_StartPosRight.y + ((j * -2) - 0) * HEIGHT_OFFSET + i * HEIGHT_OFFSET;
                 float z = y + 1.0f;
-                obj.transform.localPosition = new Vector3(x, y, z);
-                obj.name = obj.name.Replace("(Clone)", string.Empty);
+                fieldObject.transform.localPosition = new Vector3(x, y, z);
+                fieldObject.name = fieldObject.name.Replace("(Clone)", string.Empty);
             }
             for (int i = 0; i < m_Height; i++)
             {
-                GameObject obj = null;
+                GameObject fieldObject = null;
 
                 Vector2Int vec = new Vector2Int(22 + (j * 2), 32 + i);
                 if (ROCK.Contains(vec))
                 {
-                    obj = _GenerateFieldRock(j);
+                    fieldObject = _GenerateFieldRock(j);
                 }
                 else if (TREE1.Contains(vec))
                 {
-                    obj = _GenerateFieldTree1(j);
+                    fieldObject = _GenerateFieldTree1(j);
                 }
                 else if (TREE2.Contains(vec))
                 {
-                    obj = _GenerateFieldTree2(j);
+                    fieldObject = _GenerateFieldTree2(j);
                 }
                 else if (TREE3.Contains(vec))
                 {
-                    obj = _GenerateFieldTree3(j);
+                    fieldObject = _GenerateFieldTree3(j);
                 }
                 else
                 {
-                    obj = _GenerateBush(j);
+                    fieldObject = _GenerateBush(j);
                 }
 
-                obj.transform.parent = bush_list.transform;
+                fieldObject.transform.parent = bush_list.transform;
                 float x = m_StartPosRight.x + ((j * 2) + 1) * WIDTH_OFFSET + i * WIDTH_OFFSET;
                 float y = m_StartPosRight.y + ((j * -2) - 1) * HEIGHT_OFFSET + i * HEIGHT_OFFSET;
                 float z = y + 1.0f;
                 Debug.Log(x + " " + y);
-                obj.transform.localPosition = new Vector3(x, y, z);
-                obj.name = obj.name.Replace("(Clone)", string.Empty);
+                fieldObject.transform.localPosition = new Vector3(x, y, z);
+                fieldObject.name = fieldObject.name.Replace("(Clone)", string.Empty);
             }
 
             GameObject collider = Instantiate(m_Collider);
