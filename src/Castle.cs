@@ -366,38 +366,38 @@ public class Castle : DecopartsManager {
 
 		if (TapParticle.Length > 0)//通常エフェクト
 		{
-			foreach (GameObject obj in TapParticle)
+			foreach (GameObject tapParticle in TapParticle)
 			{
-				if (obj != null)
+				if (tapParticle != null)
 				{
 					if (!IsTurned())//反転していない
 					{
 						// Particle prefabs are chosen by exact object name, so renaming a prefab
 						// silently turns off its effect.
-						if (obj.name == "TapParticle2_L")
+						if (tapParticle.name == "TapParticle2_L")
 						{
-							GameObject newObj = Object.Instantiate(obj) as GameObject;
+							GameObject newObj = Object.Instantiate(tapParticle) as GameObject;
 							newObj.transform.parent = transform;
 								newObj.transform.localPosition = new Vector3(0f, 3.5f, 1f);
 						}
-						if (obj.name == "TapParticle2_R")
+						if (tapParticle.name == "TapParticle2_R")
 						{
-							GameObject newObj = Object.Instantiate(obj) as GameObject;
+							GameObject newObj = Object.Instantiate(tapParticle) as GameObject;
 							newObj.transform.parent = transform;
 							newObj.transform.localPosition = new Vector3(0f, 3.5f, -1f);
 						}
 					}
 					else//反転している
 					{
-						if (obj.name == "TapParticle2_L___turn")
+						if (tapParticle.name == "TapParticle2_L___turn")
 						{
-							GameObject newObj = Object.Instantiate(obj) as GameObject;
+							GameObject newObj = Object.Instantiate(tapParticle) as GameObject;
 							newObj.transform.parent = transform;
 							newObj.transform.localPosition = new Vector3(0f, 3.5f, 1f);
 						}
-						if (obj.name == "TapParticle2_R___turn")
+						if (tapParticle.name == "TapParticle2_R___turn")
 						{
-							GameObject newObj = Object.Instantiate(obj) as GameObject;
+							GameObject newObj = Object.Instantiate(tapParticle) as GameObject;
 							newObj.transform.parent = transform;
 							newObj.transform.localPosition = new Vector3(0f, 3.5f, -1f);
 						}
@@ -405,11 +405,11 @@ public class Castle : DecopartsManager {
 				}
 			}
 
-			foreach (GameObject obj in TapParticle)
+			foreach (GameObject tapParticle in TapParticle)
 			{
 				// Emitters on the source objects are turned on, not on the clones, and
 				// ParticleWait turns them off after 3 seconds.
-				ParticleEmitter emit = obj.GetComponent<ParticleEmitter>();
+				ParticleEmitter emit = tapParticle.GetComponent<ParticleEmitter>();
 				if (emit != null)
 				{
 					emit.emit = true;
@@ -472,24 +472,24 @@ public class Castle : DecopartsManager {
 			//ドアのエフェクト表示
 			if (openDoorParticle.Length > 0)
 			{
-				foreach (GameObject obj in openDoorParticle)
+				foreach (GameObject doorParticle in openDoorParticle)
 				{
-					if (obj != null)
+					if (doorParticle != null)
 					{
 						if (!IsTurned())//反転していない
 						{
-							if (obj.name == "OpenDoorParticle")
+							if (doorParticle.name == "OpenDoorParticle")
 							{
-								GameObject newObj = Object.Instantiate(obj) as GameObject;
+								GameObject newObj = Object.Instantiate(doorParticle) as GameObject;
 								newObj.SetParent(transform);
 								newObj.transform.localPosition = new Vector3(-3f, 3.5f, -0.1f);
 							}
 						}
 						else//反転している
 						{
-							if (obj.name == "OpenDoorParticle___turn")
+							if (doorParticle.name == "OpenDoorParticle___turn")
 							{
-								GameObject newObj = Object.Instantiate(obj) as GameObject;
+								GameObject newObj = Object.Instantiate(doorParticle) as GameObject;
 								newObj.SetParent(transform);
 								newObj.transform.localPosition = new Vector3(3f, 3.5f, -0.1f);
 							}
