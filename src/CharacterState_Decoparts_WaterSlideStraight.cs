@@ -429,13 +429,13 @@ public class CharacterState_Decoparts_WaterSlideStraight : CharacterState_Decopa
     {
         if (go != null)
         {
-            var obj = (GameObject)Object.Instantiate(go);
-            obj.transform.position = point;
-            obj.transform.rotation = Quaternion.identity;
+            var ripple = (GameObject)Object.Instantiate(go);
+            ripple.transform.position = point;
+            ripple.transform.rotation = Quaternion.identity;
             // Ripples are parented to effectRoot so they follow the deco part rather than the
             // character.
-            obj.SetParent(m_Decoparts.effectRoot);
-            obj.SetActive(true);
+            ripple.SetParent(m_Decoparts.effectRoot);
+            ripple.SetActive(true);
         }
     }
 }
