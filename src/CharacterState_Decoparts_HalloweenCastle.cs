@@ -39,13 +39,12 @@ public class CharacterState_Decoparts_HalloweenCastle : CharacterState_Decoparts
 		// Scratch buffer shared by all instances; it holds at most 32 route indices, one for each
 		// mask bit.
 		candidate = new int[32];
-		HalloweenCastle.ActionType actionType = (HalloweenCastle.ActionType)0;
-		HalloweenCastle.ActionType[] randomActionTargets = RandomActionTargets;
-		foreach (HalloweenCastle.ActionType target in randomActionTargets)
+		HalloweenCastle.ActionType mask = (HalloweenCastle.ActionType)0;
+		foreach (HalloweenCastle.ActionType target in RandomActionTargets)
 		{
-			actionType |= target;
+			mask |= target;
 		}
-		randomActionTargetMask = actionType;
+		randomActionTargetMask = mask;
 	}
 
 	/// <summary>
