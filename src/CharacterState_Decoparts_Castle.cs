@@ -357,10 +357,10 @@ public class CharacterState_Decoparts_Castle : CharacterState_DecopartsBase {
     /// random part.
     /// </summary>
     static CharacterState_Decoparts_Castle(){
-        Castle.ActionType a = (Castle.ActionType)0;
-        foreach( Castle.ActionType b in RandomActionTargets ) {
-            a |= b;
+        Castle.ActionType mask = (Castle.ActionType)0;
+        foreach( Castle.ActionType target in RandomActionTargets ) {
+            mask |= target;
         }
-        randomActionTargetMask = a;
+        randomActionTargetMask = mask;
     }
 }
