@@ -31,14 +31,14 @@ public class EventBoardOrderLottery
 
 	public List<EventBoardOrderLottery.Order> Lot(int _level, int _num, List<ItemList> _blackList)
 	{
-		List<EventBoardOrderLottery.Order> list = new List<EventBoardOrderLottery.Order>();
+		List<EventBoardOrderLottery.Order> orders = new List<EventBoardOrderLottery.Order>();
 		this.UpdateLotItems(_level);
-		List<ItemList> list2 = new List<ItemList>(this.m_lotList);
+		List<ItemList> pool = new List<ItemList>(this.m_lotList);
 		if (_blackList != null)
 		{
-			foreach (ItemList current in _blackList)
+			foreach (ItemList blocked in _blackList)
 			{
-				list2.Remove(current);
+				pool.Remove(blocked);
 			}
 		}
 		// Draws without replacement, so one batch never holds the same item twice.
@@ -46,67 +46,67 @@ public class EventBoardOrderLottery
 		{
 			// The batch stops early when the pool runs out, so it may hold fewer orders than
 			// requested.
-			if (list2.Count == 0)
+			if (pool.Count == 0)
 			{
 				break;
 			}
-			int index = UnityEngine.Random.Range(0, list2.Count);
+			int index = UnityEngine.Random.Range(0, pool.Count);
 			EventBoardOrderLottery.Order order = new EventBoardOrderLottery.Order();
-			order.itemID = list2[index];
+			order.itemID = pool[index];
 			// The int Range excludes the top value, so adding 1 makes maxCount reachable.
 			order.count = UnityEngine.Random.Range(this.m_itemParams.paramList[(int)order.itemID].minCount, this.m_itemParams.paramList[(int)order.itemID].maxCount + 1);
-			list.Add(order);
-			list2.RemoveAt(index);
+			orders.Add(order);
+			pool.RemoveAt(index);
 		}
-		return list;
+		return orders;
 	}
 
 	public List<BoardOrderCompleteModel.ItemData> LotBonus()
 	{
 		// Range(1,101) yields 1..100, so itemRate works as a percent chance.
-		int num = UnityEngine.Random.Range(1, 101);
-		if (num <= this.m_bonusParams.itemRate)
+		int roll = UnityEngine.Random.Range(1, 101);
+		if (roll <= this.m_bonusParams.itemRate)
 		{
-			int num2 = -1;
-			int num3 = 0;
-			foreach (KeyValuePair<int, BoardOrderCompleteModel.GroupData> current in this.m_bonusParams.groupList)
+			int groupKey = -1;
+			int totalWeight = 0;
+			foreach (KeyValuePair<int, BoardOrderCompleteModel.GroupData> groupEntry in this.m_bonusParams.groupList)
 			{
-				num3 += current.Value.weight;
+				totalWeight += groupEntry.Value.weight;
 			}
-			if (num3 > 0)
+			if (totalWeight > 0)
 			{
 				// Draws 1..total and subtracts weights in order; with weights 3 and 1, draws 1-3
 				// pick the first entry and 4 picks the second.
-				int num4 = UnityEngine.Random.Range(1, num3 + 1);
-				foreach (KeyValuePair<int, BoardOrderCompleteModel.GroupData> current2 in this.m_bonusParams.groupList)
+				int groupDraw = UnityEngine.Random.Range(1, totalWeight + 1);
+				foreach (KeyValuePair<int, BoardOrderCompleteModel.GroupData> groupEntry in this.m_bonusParams.groupList)
 				{
-					num4 -= current2.Value.weight;
-					if (num4 <= 0)
+					groupDraw -= groupEntry.Value.weight;
+					if (groupDraw <= 0)
 					{
-						num2 = current2.Key;
+						groupKey = groupEntry.Key;
 						break;
 					}
 				}
 			}
 			// Group keys must be non-negative; a negative key cannot be told apart from "no
 			// group".
-			if (num2 >= 0)
+			if (groupKey >= 0)
 			{
-				BoardOrderCompleteModel.GroupData groupData = this.m_bonusParams.groupList[num2];
-				int num5 = 0;
-				foreach (BoardOrderCompleteModel.BonusData current3 in groupData.bonusList)
+				BoardOrderCompleteModel.GroupData groupData = this.m_bonusParams.groupList[groupKey];
+				int bonusTotalWeight = 0;
+				foreach (BoardOrderCompleteModel.BonusData bonus in groupData.bonusList)
 				{
-					num5 += current3.weight;
+					bonusTotalWeight += bonus.weight;
 				}
-				if (num5 > 0)
+				if (bonusTotalWeight > 0)
 				{
-					int num6 = UnityEngine.Random.Range(1, num5 + 1);
-					foreach (BoardOrderCompleteModel.BonusData current4 in groupData.bonusList)
+					int bonusDraw = UnityEngine.Random.Range(1, bonusTotalWeight + 1);
+					foreach (BoardOrderCompleteModel.BonusData bonus in groupData.bonusList)
 					{
-						num6 -= current4.weight;
-						if (num6 <= 0)
+						bonusDraw -= bonus.weight;
+						if (bonusDraw <= 0)
 						{
-							return current4.itemList;
+							return bonus.itemList;
 						}
 					}
 				}
@@ -124,13 +124,13 @@ public class EventBoardOrderLottery
 		}
 		this.m_lotLevel = _level;
 		this.m_lotList.Clear();
-		foreach (KeyValuePair<int, BoardOrderItemModel.Item> current in this.m_itemParams.paramList)
+		foreach (KeyValuePair<int, BoardOrderItemModel.Item> entry in this.m_itemParams.paramList)
 		{
-			ItemListParam.InnerClass itemParam = GameController.GetItemParam((ItemList)current.Key);
+			ItemListParam.InnerClass itemParam = GameController.GetItemParam((ItemList)entry.Key);
 			// An item qualifies from its unlock level up to and including its event maxLevel.
-			if (this.m_lotLevel >= (int)itemParam.UnLockLevel && this.m_lotLevel <= current.Value.maxLevel)
+			if (this.m_lotLevel >= (int)itemParam.UnLockLevel && this.m_lotLevel <= entry.Value.maxLevel)
 			{
-				this.m_lotList.Add((ItemList)current.Key);
+				this.m_lotList.Add((ItemList)entry.Key);
 			}
 		}
 	}
