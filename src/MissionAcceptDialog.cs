@@ -68,11 +68,11 @@ public class MissionAcceptDialog : DialogBase
 	/// </summary>
 	private void FixedUpdate()
 	{
-		foreach (exSprite current in this.rewardIcons)
+		foreach (exSprite icon in this.rewardIcons)
 		{
-			if (current.IsLoadComplete())
+			if (icon.IsLoadComplete())
 			{
-				DynamicSpriteManager.NotifyBlitComplete(current);
+				DynamicSpriteManager.NotifyBlitComplete(icon);
 			}
 		}
 	}
@@ -109,7 +109,7 @@ public class MissionAcceptDialog : DialogBase
 
 	public override void ButtonReleased(ButtonManager iButton)
 	{
-		string name = ((UnityEngine.Object)iButton).name;
+		string name = iButton.name;
 		if (name != null && name == "CloseButton")
 		{
 			UIController.CloseDialog(base.name, this.m_AfterFunction);
@@ -148,15 +148,15 @@ public class MissionAcceptDialog : DialogBase
 				int count = mission.rewards.Count;
 				// Hide and stop every pooled icon first so icons left over from an earlier, larger
 				// reward list do not stay on screen.
-				foreach (exSprite current in this.rewardIcons)
+				foreach (exSprite pooledIcon in this.rewardIcons)
 				{
-					current.CancelLoad();
-					current.transform.parent.gameObject.SetActive(false);
+					pooledIcon.CancelLoad();
+					pooledIcon.transform.parent.gameObject.SetActive(false);
 				}
 				for (int i = 0; i < count; i++)
 				{
 					ItemList itemList = GameController.GetItemParamByObjectId(mission.rewards[i].id).ObjectName;
-					exSprite component;
+					exSprite icon;
 					if (this.rewardIcons.Count > i)
 					{
 						Transform parent = this.rewardIcons[i].transform.parent;
@@ -175,57 +175,57 @@ public class MissionAcceptDialog : DialogBase
 							// count 3 gives -250, 50, 350.
 							parent.localPosition = new Vector3(-300f * (float)((count - 1) / 2) + 300f * (float)i + 50f, 42f, -1f);
 						}
-						component = this.rewardIcons[i];
-						this.SetRewardIcon(component, itemList);
-						((exSpriteBase)component).color = Color.white;
-						GameController.ColorVariationDeco(itemList, component);
+						icon = this.rewardIcons[i];
+						this.SetRewardIcon(icon, itemList);
+						icon.color = Color.white;
+						GameController.ColorVariationDeco(itemList, icon);
 					}
 					else
 					{
-						GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(this.m_rewardIconPrefab);
-						gameObject.transform.parent = this.m_AcceptObject.transform;
+						GameObject iconHolder = (GameObject)UnityEngine.Object.Instantiate(this.m_rewardIconPrefab);
+						iconHolder.transform.parent = this.m_AcceptObject.transform;
 						if (count == 1)
 						{
-							gameObject.transform.localPosition = new Vector3(0f, 42f, -1f);
+							iconHolder.transform.localPosition = new Vector3(0f, 42f, -1f);
 						}
 						else
 						{
-							gameObject.transform.localPosition = new Vector3(-300f * (float)((count - 1) / 2) + 300f * (float)i + 50f, 42f, -1f);
+							iconHolder.transform.localPosition = new Vector3(-300f * (float)((count - 1) / 2) + 300f * (float)i + 50f, 42f, -1f);
 						}
-						gameObject.SetActive(true);
-						gameObject.GetComponent<Renderer>().enabled = false;
-						component = gameObject.transform.FindChild("item").gameObject.GetComponent<exSprite>();
-						this.SetRewardIcon(component, itemList);
-						((exSpriteBase)component).color = Color.white;
-						GameController.ColorVariationDeco(itemList, component);
-						this.rewardIcons.Add(component);
+						iconHolder.SetActive(true);
+						iconHolder.GetComponent<Renderer>().enabled = false;
+						icon = iconHolder.transform.FindChild("item").gameObject.GetComponent<exSprite>();
+						this.SetRewardIcon(icon, itemList);
+						icon.color = Color.white;
+						GameController.ColorVariationDeco(itemList, icon);
+						this.rewardIcons.Add(icon);
 					}
 					// Ruby and coin icons are scaled so their longer side becomes 145 units. For
 					// example, a 58-wide sprite gets scale 2.5. A zero size is treated as 1 to
 					// avoid dividing by zero.
 					if (itemList == ItemList.RUBY || itemList == ItemList.COIN)
 					{
-						((exPlane)component).offset = Vector2.zero;
-						component.useTextureOffset = true;
-						float num;
-						if (component.width - component.height < 0f)
+						icon.offset = Vector2.zero;
+						icon.useTextureOffset = true;
+						float longSide;
+						if (icon.width - icon.height < 0f)
 						{
-							num = component.height;
+							longSide = icon.height;
 						}
 						else
 						{
-							num = component.width;
+							longSide = icon.width;
 						}
-						if (num == 0f)
+						if (longSide == 0f)
 						{
-							num = 1f;
+							longSide = 1f;
 						}
-						float num2 = 145f / num;
-						((exSpriteBase)component).scale = new Vector2(num2, num2);
+						float iconScale = 145f / longSide;
+						icon.scale = new Vector2(iconScale, iconScale);
 					}
 					else
 					{
-						((exSpriteBase)component).scale = new Vector2(2.2f, 2.2f);
+						icon.scale = new Vector2(2.2f, 2.2f);
 					}
 				}
 				// Called only after every icon has been assigned. It cancels the loads just
@@ -264,9 +264,9 @@ public class MissionAcceptDialog : DialogBase
 	{
 		if (this.rewardIcons != null)
 		{
-			foreach (exSprite current in this.rewardIcons)
+			foreach (exSprite icon in this.rewardIcons)
 			{
-				current.CancelLoad();
+				icon.CancelLoad();
 			}
 		}
 	}
@@ -275,10 +275,10 @@ public class MissionAcceptDialog : DialogBase
 	{
 		if (this.rewardIcons != null)
 		{
-			foreach (exSprite current in this.rewardIcons)
+			foreach (exSprite icon in this.rewardIcons)
 			{
-				current.loadAsync = true;
-				current.dynamicAtlasAutoLoad = false;
+				icon.loadAsync = true;
+				icon.dynamicAtlasAutoLoad = false;
 			}
 		}
 	}
@@ -287,9 +287,9 @@ public class MissionAcceptDialog : DialogBase
 	{
 		if (this.rewardIcons != null)
 		{
-			foreach (exSprite current in this.rewardIcons)
+			foreach (exSprite icon in this.rewardIcons)
 			{
-				current.LoadDynamicSprite(ResourceLoader.PRIORITY.MEDIUM);
+				icon.LoadDynamicSprite(ResourceLoader.PRIORITY.MEDIUM);
 			}
 		}
 	}
@@ -298,9 +298,9 @@ public class MissionAcceptDialog : DialogBase
 	{
 		if (this.rewardIcons != null)
 		{
-			foreach (exSprite current in this.rewardIcons)
+			foreach (exSprite icon in this.rewardIcons)
 			{
-				current.UpdateDynamicAtlasMesh();
+				icon.UpdateDynamicAtlasMesh();
 			}
 		}
 	}
@@ -309,9 +309,9 @@ public class MissionAcceptDialog : DialogBase
 	{
 		if (this.rewardIcons != null)
 		{
-			foreach (exSprite current in this.rewardIcons)
+			foreach (exSprite icon in this.rewardIcons)
 			{
-				current.GetComponent<Renderer>().enabled = visible;
+				icon.GetComponent<Renderer>().enabled = visible;
 			}
 		}
 	}
@@ -325,11 +325,11 @@ public class MissionAcceptDialog : DialogBase
 		bool result = true;
 		if (this.rewardIcons != null)
 		{
-			foreach (exSprite current in this.rewardIcons)
+			foreach (exSprite icon in this.rewardIcons)
 			{
-				if (!current.IsLoadComplete())
+				if (!icon.IsLoadComplete())
 				{
-					current.SetDynamicSpritePriority(ResourceLoader.PRIORITY.HIGH);
+					icon.SetDynamicSpritePriority(ResourceLoader.PRIORITY.HIGH);
 					result = false;
 				}
 			}
@@ -345,9 +345,9 @@ public class MissionAcceptDialog : DialogBase
 	{
 		if (this.rewardIcons != null)
 		{
-			foreach (exSprite current in this.rewardIcons)
+			foreach (exSprite icon in this.rewardIcons)
 			{
-				if (!DynamicSpriteManager.NotifyBlitComplete(current))
+				if (!DynamicSpriteManager.NotifyBlitComplete(icon))
 				{
 					return false;
 				}
