@@ -55,11 +55,11 @@ public class EventBoardOrder : MonoBehaviour
 		{
 			return false;
 		}
-		foreach (BoardOrderEventModel current in boardOrderEvent)
+		foreach (BoardOrderEventModel eventModel in boardOrderEvent)
 		{
-			if (current.eventType == _eventType)
+			if (eventModel.eventType == _eventType)
 			{
-				this.m_eventData = current;
+				this.m_eventData = eventModel;
 				break;
 			}
 		}
@@ -73,11 +73,11 @@ public class EventBoardOrder : MonoBehaviour
 			{
 				if (_saveData != null && _saveData.Count > 0)
 				{
-					foreach (BoardOrderEventSaveData current2 in _saveData)
+					foreach (BoardOrderEventSaveData savedBoard in _saveData)
 					{
-						if (current2.eventID == this.m_eventData.eventID)
+						if (savedBoard.eventID == this.m_eventData.eventID)
 						{
-							this.m_saveData = current2;
+							this.m_saveData = savedBoard;
 							break;
 						}
 					}
@@ -103,8 +103,8 @@ public class EventBoardOrder : MonoBehaviour
 				this.m_saveData.boardList[i].itemID = -1;
 			}
 		}
-		List<int> list = new List<int>();
-		List<ItemList> list2 = new List<ItemList>();
+		List<int> emptySlots = new List<int>();
+		List<ItemList> filledItems = new List<ItemList>();
 		// Only unlocked slots are considered; filled ones go on the blacklist so a new draw cannot
 		// repeat an item already on the board.
 		for (int j = 0; j < this.m_saveData.unlockLevel; j++)
@@ -113,26 +113,26 @@ public class EventBoardOrder : MonoBehaviour
 			{
 				if (this.m_saveData.boardList[j].itemID == -1)
 				{
-					list.Add(j);
+					emptySlots.Add(j);
 				}
 				else
 				{
-					list2.Add((ItemList)this.m_saveData.boardList[j].itemID);
+					filledItems.Add((ItemList)this.m_saveData.boardList[j].itemID);
 				}
 			}
 		}
-		List<EventBoardOrderLottery.Order> list3 = this.m_lottery.Lot((int)PlayerController.GetLevel(), list.Count, list2);
+		List<EventBoardOrderLottery.Order> orders = this.m_lottery.Lot((int)PlayerController.GetLevel(), emptySlots.Count, filledItems);
 		// The lottery returns fewer orders when too few items remain; the slots left over stay
 		// empty.
-		if (list3.Count != list.Count)
+		if (orders.Count != emptySlots.Count)
 		{
 			Debug.LogError("Error!");
 		}
-		for (int k = 0; k < list.Count && k < list3.Count; k++)
+		for (int k = 0; k < emptySlots.Count && k < orders.Count; k++)
 		{
-			int num = list[k];
-			ItemList itemList = list3[k].itemID;
-			int count = list3[k].count;
+			int slot = emptySlots[k];
+			ItemList itemList = orders[k].itemID;
+			int count = orders[k].count;
 			ItemListParam.InnerClass itemParam = GameController.GetItemParam(itemList);
 			BoardOrderItemModel.Item item = this.m_eventData.item.paramList[(int)itemList];
 			// Rounds the per-item reward down before multiplying, e.g. sell 15 at rate 1.5 gives
@@ -140,12 +140,12 @@ public class EventBoardOrder : MonoBehaviour
 			int coin = (int)((float)itemParam.SellMoney * item.coinRate) * count;
 			int exp = (int)((float)itemParam.ExperiencePoint * item.expRate) * count;
 			int eventCoin = (int)((float)itemParam.SellMoney * this.m_eventData.coinToEventRate * item.evCoinRate) * count;
-			this.m_saveData.boardList[num].itemID = (int)itemList;
-			this.m_saveData.boardList[num].itemCount = count;
-			this.m_saveData.boardList[num].coin = coin;
-			this.m_saveData.boardList[num].exp = exp;
-			this.m_saveData.boardList[num].eventCoin = eventCoin;
-			this.m_saveData.boardList[num].isComplete = false;
+			this.m_saveData.boardList[slot].itemID = (int)itemList;
+			this.m_saveData.boardList[slot].itemCount = count;
+			this.m_saveData.boardList[slot].coin = coin;
+			this.m_saveData.boardList[slot].exp = exp;
+			this.m_saveData.boardList[slot].eventCoin = eventCoin;
+			this.m_saveData.boardList[slot].isComplete = false;
 		}
 		// Bonuses are drawn only for a full new order; extending a board keeps its item bonus
 		// list.
@@ -162,20 +162,20 @@ public class EventBoardOrder : MonoBehaviour
 	/// </summary>
 	public List<int> CheckPresent(List<int> _noList)
 	{
-		List<int> list = null;
-		foreach (int current in _noList)
+		List<int> shortSlots = null;
+		foreach (int slotNo in _noList)
 		{
-			BoardOrderEventSaveData.BoardInfo boardInfo = this.m_saveData.boardList[current];
+			BoardOrderEventSaveData.BoardInfo boardInfo = this.m_saveData.boardList[slotNo];
 			if (PlayerController.GetItemCount((ItemList)boardInfo.itemID) < boardInfo.itemCount)
 			{
-				if (list == null)
+				if (shortSlots == null)
 				{
-					list = new List<int>();
+					shortSlots = new List<int>();
 				}
-				list.Add(current);
+				shortSlots.Add(slotNo);
 			}
 		}
-		return list;
+		return shortSlots;
 	}
 
 	public bool GivePresent(int no)
@@ -246,9 +246,9 @@ public class EventBoardOrder : MonoBehaviour
 	{
 		// Starts at one slot plus one for each free (count 0) extension.
 		this.m_saveData.unlockLevel = 1;
-		foreach (BoardOrderEventModel.OrderExtend current in this.m_eventData.extendList)
+		foreach (BoardOrderEventModel.OrderExtend extend in this.m_eventData.extendList)
 		{
-			if (current.count == 0)
+			if (extend.count == 0)
 			{
 				this.m_saveData.unlockLevel++;
 			}
@@ -271,15 +271,15 @@ public class EventBoardOrder : MonoBehaviour
 
 	private void UpdateCompleteBonus()
 	{
-		List<BoardOrderCompleteModel.ItemData> list = this.m_lottery.LotBonus();
-		if (list != null)
+		List<BoardOrderCompleteModel.ItemData> bonusItems = this.m_lottery.LotBonus();
+		if (bonusItems != null)
 		{
-			foreach (BoardOrderCompleteModel.ItemData current in list)
+			foreach (BoardOrderCompleteModel.ItemData bonusItem in bonusItems)
 			{
 				this.m_saveData.bonusList.Add(new BoardOrderEventSaveData.CompleteBonus
 				{
-					itemID = current.itemID,
-					itemCount = current.itemCount
+					itemID = bonusItem.itemID,
+					itemCount = bonusItem.itemCount
 				});
 			}
 		}
@@ -289,25 +289,25 @@ public class EventBoardOrder : MonoBehaviour
 	{
 		// The rate table is indexed by unlockLevel - 1, so it needs an entry for each possible
 		// level.
-		float num = this.m_eventData.bonus.evCoinRateList.totalRate[this.m_saveData.unlockLevel - 1];
-		if (num > 0f)
+		float bonusRate = this.m_eventData.bonus.evCoinRateList.totalRate[this.m_saveData.unlockLevel - 1];
+		if (bonusRate > 0f)
 		{
-			int num2 = 0;
+			int bonusCoin = 0;
 			// Type 0 pays a share of the unlocked slots' event coins, e.g. 40+60 at 0.5 gives 50;
 			// any other type pays the rate as a flat amount.
 			if (this.m_eventData.bonus.evCoinRateList.type == 0)
 			{
 				for (int i = 0; i < this.m_saveData.unlockLevel; i++)
 				{
-					num2 += this.m_saveData.boardList[i].eventCoin;
+					bonusCoin += this.m_saveData.boardList[i].eventCoin;
 				}
-				num2 = (int)((float)num2 * num);
+				bonusCoin = (int)((float)bonusCoin * bonusRate);
 			}
 			else
 			{
-				num2 = (int)num;
+				bonusCoin = (int)bonusRate;
 			}
-			this.m_saveData.bonusEventCoin = num2;
+			this.m_saveData.bonusEventCoin = bonusCoin;
 		}
 	}
 }
