@@ -174,29 +174,29 @@ public class FireDepartment : DecopartsManager
 
 	protected override DecopartsManager.Param IsUsable(Character chara)
 	{
-		Vector3 vector = chara.transform.localPosition - base.transform.localPosition;
-		int[] array = new int[entryPoints.Length];
+		Vector3 charaOffset = chara.transform.localPosition - base.transform.localPosition;
+		int[] order = new int[entryPoints.Length];
 		for (int i = 0; i < entryPoints.Length; i++)
 		{
-			array[i] = i;
+			order[i] = i;
 		}
 		for (int j = 0; j < entryPoints.Length; j++)
 		{
-			int num = Random.Range(0, entryPoints.Length);
-			int num2 = array[j];
-			array[num] = j;
-			array[j] = num2;
+			int swapIndex = Random.Range(0, entryPoints.Length);
+			int swapped = order[j];
+			order[swapIndex] = j;
+			order[j] = swapped;
 		}
 		for (int k = 0; k < entryPoints.Length; k++)
 		{
-			int num3 = k;
+			int spot = k;
 			// Entry points are stored unturned, so they are turned before being compared with the
 			// character's offset.
-			Vector3 entryPoint = RevisionTurn(entryPoints[num3]);
-			int num4 = 1 << num3;
-			if ((num4 & m_Used) == 0)
+			Vector3 entryPoint = RevisionTurn(entryPoints[spot]);
+			int useBit = 1 << spot;
+			if ((useBit & m_Used) == 0)
 			{
-				Vector3 difference = entryPoint - vector;
+				Vector3 difference = entryPoint - charaOffset;
 				// Only x and y count toward reach, and z is ignored. The limit of 4 is squared, so
 				// a spot is in reach within 2 units.
 				float sqrMagnitude = new Vector2(difference.x, difference.y).sqrMagnitude;
@@ -204,15 +204,15 @@ public class FireDepartment : DecopartsManager
 				{
 					continue;
 				}
-				m_Used |= num4;
+				m_Used |= useBit;
 				RoutineParam routineParam = new RoutineParam();
-				routineParam.actionType = routeParam[num3].type;
-				routineParam.index = num3;
-				routineParam.useFlag = num4;
+				routineParam.actionType = routeParam[spot].type;
+				routineParam.index = spot;
+				routineParam.useFlag = useBit;
 				// The spot is claimed before returning, so a second character asking in the same
 				// frame cannot get it.
-				routineParam.entryPoint = TransformPoint(entryPoints[num3]);
-				routineParam.param = routeParam[num3];
+				routineParam.entryPoint = TransformPoint(entryPoints[spot]);
+				routineParam.param = routeParam[spot];
 				if (!m_CharaList.Contains(chara))
 				{
 					m_CharaList.Add(chara);
