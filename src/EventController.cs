@@ -109,15 +109,15 @@ public class EventController : EL_Singleton<EventController>
 
 	/// <summary>
 	/// When the key is missing, count is stored directly. GetEventCurrency returned 0 for it, so
-	/// this equals val. Only spending (a negative count) requests a save on the next frame.
+	/// this equals total. Only spending (a negative count) requests a save on the next frame.
 	/// </summary>
 	public static void AddEventCurrency(int id, int count)
 	{
 		var key = id.ToString();
-		var val = count + GetEventCurrency(id);
+		var total = count + GetEventCurrency(id);
 		if (sInstance.m_NewCurrencyData.ContainsKey(key))
 		{
-			sInstance.m_NewCurrencyData[key] = val;
+			sInstance.m_NewCurrencyData[key] = total;
 		}
 		else
 		{
@@ -308,9 +308,9 @@ public class EventController : EL_Singleton<EventController>
 		// The score events stay loaded, but their boost is switched off.
 		if(SCORE_EVENT_INFO_LIST != null)
 		{
-			foreach(var val in SCORE_EVENT_INFO_LIST.Values)
+			foreach(var scoreEvent in SCORE_EVENT_INFO_LIST.Values)
 			{
-				val.isBoostEnable = false;
+				scoreEvent.isBoostEnable = false;
 			}
 		}
 
@@ -375,13 +375,13 @@ public class EventController : EL_Singleton<EventController>
 		}
 		else
 		{
-			Transform signBoard2 = FishingController.GetSignBoard();
-			if (signBoard2 != null)
+			Transform signBoard = FishingController.GetSignBoard();
+			if (signBoard != null)
 			{
-				SignboardController signboardController2 = signBoard2.GetComponent<SignboardController>();
-				if (signboardController2 != null)
+				SignboardController signboardController = signBoard.GetComponent<SignboardController>();
+				if (signboardController != null)
 				{
-					signboardController2.SetEnabledAllChildren(false);
+					signboardController.SetEnabledAllChildren(false);
 				}
 			}
 		}
@@ -422,14 +422,14 @@ public class EventController : EL_Singleton<EventController>
 		ITEM_GET_COUNT_EVENT_LIST = new Dictionary<int, ItemGetCountEventMasterServerModel>();
 		if (parameters.ITEM_GET_COUNT_EVENT_LIST != null && parameters.ITEM_GET_COUNT_EVENT_LIST.Count != 0)
 		{
-			foreach (ItemGetCountEventMasterServerModel item in parameters.ITEM_GET_COUNT_EVENT_LIST)
+			foreach (ItemGetCountEventMasterServerModel countEvent in parameters.ITEM_GET_COUNT_EVENT_LIST)
 			{
-				foreach (int targetItem in item.targetItems)
+				foreach (int targetItem in countEvent.targetItems)
 				{
 					if (!ITEM_GET_COUNT_EVENT_LIST.ContainsKey(targetItem))
 					{
-						Debug.Log("@@@ [" + item.eventId + "]" + targetItem);
-						ITEM_GET_COUNT_EVENT_LIST.Add(targetItem, item);
+						Debug.Log("@@@ [" + countEvent.eventId + "]" + targetItem);
+						ITEM_GET_COUNT_EVENT_LIST.Add(targetItem, countEvent);
 					}
 				}
 			}
@@ -438,12 +438,12 @@ public class EventController : EL_Singleton<EventController>
 		SCORE_EVENT_INFO_LIST = new Dictionary<int, ScoreEventMasterServerModel>();
 		if (parameters.SCORE_EVENT_INFO_LIST != null && parameters.SCORE_EVENT_INFO_LIST.Count != 0)
 		{
-			foreach (ScoreEventMasterServerModel item2 in parameters.SCORE_EVENT_INFO_LIST)
+			foreach (ScoreEventMasterServerModel scoreEvent in parameters.SCORE_EVENT_INFO_LIST)
 			{
-				if (!SCORE_EVENT_INFO_LIST.ContainsKey(item2.scoreEventId))
+				if (!SCORE_EVENT_INFO_LIST.ContainsKey(scoreEvent.scoreEventId))
 				{
-					SCORE_EVENT_INFO_LIST.Add(item2.scoreEventId, item2);
-					ScoreEventPrefsAccessor.SetScoreEventMasterServerModel(item2);
+					SCORE_EVENT_INFO_LIST.Add(scoreEvent.scoreEventId, scoreEvent);
+					ScoreEventPrefsAccessor.SetScoreEventMasterServerModel(scoreEvent);
 				}
 			}
 		}
@@ -455,28 +455,28 @@ public class EventController : EL_Singleton<EventController>
 		FACILITY_SHORT_BUILDING_EVENT_INFO_LIST = new Dictionary<ItemList, FacilityShortBuildingEventServerModel>();
 		if (parameters.FACILITY_SHORT_BUILDING_EVENT_INFO_LIST != null)
 		{
-			foreach (FacilityShortBuildingEventServerModel item3 in parameters.FACILITY_SHORT_BUILDING_EVENT_INFO_LIST)
+			foreach (FacilityShortBuildingEventServerModel buildingEvent in parameters.FACILITY_SHORT_BUILDING_EVENT_INFO_LIST)
 			{
 				// Only ids below 6280 are cast to ItemList. Add throws on a repeated item id.
-				if (item3.itemId < 6280)
+				if (buildingEvent.itemId < 6280)
 				{
-					ItemList key = (ItemList)item3.itemId;
-					FACILITY_SHORT_BUILDING_EVENT_INFO_LIST.Add(key, item3);
+					ItemList key = (ItemList)buildingEvent.itemId;
+					FACILITY_SHORT_BUILDING_EVENT_INFO_LIST.Add(key, buildingEvent);
 				}
 			}
 		}
 		List<ShopDecoPartsModel> shopDecoParts = parameters.SHOP_DECOPARTS;
-		List<string> list = new List<string>();
+		List<string> shopDecoPartsJson = new List<string>();
 		if (shopDecoParts != null)
 		{
-			foreach (ShopDecoPartsModel item4 in shopDecoParts)
+			foreach (ShopDecoPartsModel shopDecoPart in shopDecoParts)
 			{
-				CampaignDecoPartsController.ShopDecoPartsUpdate(item4.id, item4.isSeason);
-				list.Add(JSONSerializer.Serialize(item4));
+				CampaignDecoPartsController.ShopDecoPartsUpdate(shopDecoPart.id, shopDecoPart.isSeason);
+				shopDecoPartsJson.Add(JSONSerializer.Serialize(shopDecoPart));
 			}
 		}
 		// Written even when the server list is null, in which case the stored list becomes empty.
-		PrefsAccessor.SetShopDecoPartsList(string.Join(",", list.ToArray()));
+		PrefsAccessor.SetShopDecoPartsList(string.Join(",", shopDecoPartsJson.ToArray()));
 		sInstance.ORDER_LISTPARTS = parameters.ORDER_LISTPARTS;
 		if (sInstance.ORDER_LISTPARTS != null)
 		{
@@ -486,9 +486,9 @@ public class EventController : EL_Singleton<EventController>
 		// Add throws if two accessories share an id.
 		SHOP_ACCESSORY = parameters.SHOP_ACCESSORY;
 		SHOP_ACCESSORY_DICTIONARY.Clear();
-		foreach (BuyableAccessoryListModel item5 in SHOP_ACCESSORY)
+		foreach (BuyableAccessoryListModel accessory in SHOP_ACCESSORY)
 		{
-			SHOP_ACCESSORY_DICTIONARY.Add(item5.id, item5);
+			SHOP_ACCESSORY_DICTIONARY.Add(accessory.id, accessory);
 		}
 		UpdateShopAccessory(SHOP_ACCESSORY);
 		List<AccessoryCoordinateShelfModel> aCS = parameters.ACCESSORY_COORDINATE_SPACE;
@@ -633,12 +633,12 @@ public class EventController : EL_Singleton<EventController>
 
 	public void ShopDecoPartsUpdateForOffline()
 	{
-		List<ShopDecoPartsModel> list2 = JSONSerializer.Deserialize<List<ShopDecoPartsModel>>("[" + PrefsAccessor.GetShopDecoPartsList() + "]");
-		if (list2 != null)
+		List<ShopDecoPartsModel> shopDecoParts = JSONSerializer.Deserialize<List<ShopDecoPartsModel>>("[" + PrefsAccessor.GetShopDecoPartsList() + "]");
+		if (shopDecoParts != null)
 		{
-			foreach (ShopDecoPartsModel item2 in list2)
+			foreach (ShopDecoPartsModel shopDecoPart in shopDecoParts)
 			{
-				CampaignDecoPartsController.ShopDecoPartsUpdate(item2.id, item2.isSeason);
+				CampaignDecoPartsController.ShopDecoPartsUpdate(shopDecoPart.id, shopDecoPart.isSeason);
 			}
 		}
 	}
@@ -879,11 +879,11 @@ public class EventController : EL_Singleton<EventController>
 	/// </summary>
 	public void CheckOrderPresentEventFlag()
 	{
-		bool flag = IsOrderPresentEvent();
-		if (flag != beforeOrderLineButtonEventEnable)
+		bool isEventOn = IsOrderPresentEvent();
+		if (isEventOn != beforeOrderLineButtonEventEnable)
 		{
-			UIController.sInstance.SetOrderLineButtonEventEnable(flag);
-			beforeOrderLineButtonEventEnable = flag;
+			UIController.sInstance.SetOrderLineButtonEventEnable(isEventOn);
+			beforeOrderLineButtonEventEnable = isEventOn;
 		}
 	}
 
