@@ -64,26 +64,26 @@ public class FlowerClock : DecopartsManager
 	{
 		// The hour hand is smallest at 0:00, largest at 6:00, and shrinks again toward 12:00. Past
 		// 12:00, the same cycle repeats.
-		int num = hour % 12 * 60 + minute;
-		if (num == 0)
+		int faceMinute = hour % 12 * 60 + minute;
+		if (faceMinute == 0)
 		{
 			clock.hourHand.scale = new Vector2(m_MinScale, m_MinScale);
 		}
-		else if (num == 360)
+		else if (faceMinute == 360)
 		{
 			clock.hourHand.scale = new Vector2(m_MaxScale, m_MaxScale);
 		}
-		else if (num < 360)
+		else if (faceMinute < 360)
 		{
-			float t = (360f - (float)num) / 360f;
-			float num2 = Mathf.Lerp(m_MaxScale, m_MinScale, t);
-			clock.hourHand.scale = new Vector2(num2, num2);
+			float t = (360f - (float)faceMinute) / 360f;
+			float handScale = Mathf.Lerp(m_MaxScale, m_MinScale, t);
+			clock.hourHand.scale = new Vector2(handScale, handScale);
 		}
 		else
 		{
-			float t2 = ((float)num - 360f) / 360f;
-			float num3 = Mathf.Lerp(m_MaxScale, m_MinScale, t2);
-			clock.hourHand.scale = new Vector2(num3, num3);
+			float t = ((float)faceMinute - 360f) / 360f;
+			float handScale = Mathf.Lerp(m_MaxScale, m_MinScale, t);
+			clock.hourHand.scale = new Vector2(handScale, handScale);
 		}
 		if (minute == 0)
 		{
@@ -96,15 +96,15 @@ public class FlowerClock : DecopartsManager
 		else if (minute < 30)
 		{
 			// Example: minute 15 gives t = 0.5, halfway between max and min size.
-			float t3 = (30f - (float)minute) / 30f;
-			float num4 = Mathf.Lerp(m_MaxScale, m_MinScale, t3);
-			clock.minuteHand.scale = new Vector2(num4, num4);
+			float t = (30f - (float)minute) / 30f;
+			float handScale = Mathf.Lerp(m_MaxScale, m_MinScale, t);
+			clock.minuteHand.scale = new Vector2(handScale, handScale);
 		}
 		else
 		{
-			float t4 = ((float)minute - 30f) / 30f;
-			float num5 = Mathf.Lerp(m_MaxScale, m_MinScale, t4);
-			clock.minuteHand.scale = new Vector2(num5, num5);
+			float t = ((float)minute - 30f) / 30f;
+			float handScale = Mathf.Lerp(m_MaxScale, m_MinScale, t);
+			clock.minuteHand.scale = new Vector2(handScale, handScale);
 		}
 	}
 
@@ -140,8 +140,7 @@ public class FlowerClock : DecopartsManager
 			StartCoroutine(_PlaySE(hour % 12));
 		}
 		beforeMinute = minute;
-		Clock[] array = clocks;
-		foreach (Clock clock in array)
+		foreach (Clock clock in clocks)
 		{
 			_UpdateClockAngle(hAngle, mAngle, clock);
 			_UpdateClockScale(hour, minute, clock);
