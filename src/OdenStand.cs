@@ -75,8 +75,8 @@ public class OdenStand : DecopartsManager
 
 	public override bool IsAllBusy()
 	{
-		int num = (1 << sitPoints.Length) - 1;
-		return (sits & num) == num;
+		int allSeatsMask = (1 << sitPoints.Length) - 1;
+		return (sits & allSeatsMask) == allSeatsMask;
 	}
 
 	public override bool IsBusyByEntryPoint(int entryPointIndex)
@@ -114,32 +114,32 @@ public class OdenStand : DecopartsManager
 	/// </summary>
 	protected override Param IsUsable(Character chara)
 	{
-		Vector3 vector = chara.transform.localPosition - base.transform.localPosition;
+		Vector3 charaOffset = chara.transform.localPosition - base.transform.localPosition;
 		for (int i = 0; i < entryPoints.Length; i++)
 		{
-			Vector3 vector2 = RevisionTurn(entryPoints[i]);
-			int num = 1 << i;
-			if ((sits & num) != 0 || (vector2 - vector).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR)
+			Vector3 entryPoint = RevisionTurn(entryPoints[i]);
+			int seatBit = 1 << i;
+			if ((sits & seatBit) != 0 || (entryPoint - charaOffset).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR)
 			{
 				continue;
 			}
-			ProcessingFacilityManager component = GetComponent<ProcessingFacilityManager>();
+			ProcessingFacilityManager facility = GetComponent<ProcessingFacilityManager>();
 			// closeOdenStand is only ever set to true here and is never cleared in this class.
-			if (component != null && component.IsWrapping())
+			if (facility != null && facility.IsWrapping())
 			{
 				closeOdenStand = true;
 			}
-			ProcessingFacilityManager component2 = GetComponent<ProcessingFacilityManager>();
-			if (component2 != null && component2.m_CookingStartTime == 0L && component2.GetWaitItemList().Count == 0)
+			ProcessingFacilityManager cookingFacility = GetComponent<ProcessingFacilityManager>();
+			if (cookingFacility != null && cookingFacility.m_CookingStartTime == 0L && cookingFacility.GetWaitItemList().Count == 0)
 			{
 				closeOdenStand = true;
 			}
 			RoutineParam routineParam = new RoutineParam();
-			routineParam.entryPoint = vector2;
+			routineParam.entryPoint = entryPoint;
 			routineParam.sitStartTiming = sitStartTimiing;
 			routineParam.sitTime = sitTime;
 			routineParam.sitPoint = RevisionTurn(sitPoints[i]);
-			routineParam.useMask = num;
+			routineParam.useMask = seatBit;
 			routineParam.sleep = false;
 			routineParam.minActionTime = minSitTime;
 			routineParam.maxActionTime = maxSitTime;
@@ -154,12 +154,12 @@ public class OdenStand : DecopartsManager
 
 	public bool IsOdenStandClose()
 	{
-		ProcessingFacilityManager component = GetComponent<ProcessingFacilityManager>();
-		if (component != null && component.IsWrapping())
+		ProcessingFacilityManager facility = GetComponent<ProcessingFacilityManager>();
+		if (facility != null && facility.IsWrapping())
 		{
 			return true;
 		}
-		if (component != null && component.m_CookingStartTime == 0L && component.GetWaitItemList().Count == 0)
+		if (facility != null && facility.m_CookingStartTime == 0L && facility.GetWaitItemList().Count == 0)
 		{
 			return true;
 		}
