@@ -52,7 +52,7 @@ public class LogBoat : MonoBehaviour
 		{
 			// sitCount only reaches 1 through Assign, which refuses once Full, so each boat seats
 			// one cat.
-			return sitCount == 1;
+			return sitCount == sitLimitCount;
 		}
 	}
 
@@ -86,55 +86,55 @@ public class LogBoat : MonoBehaviour
 	{
 		Vector2 scale = logSprites[0].scale;
 		// Each true flag flips the facing, and two flips cancel out.
-		bool flag = route.isRight ^ coaster.IsTurned() ^ route.isTurn;
-		scale.x = (flag ? (0f - Mathf.Abs(scale.x)) : Mathf.Abs(scale.x));
+		bool isFlipped = route.isRight ^ coaster.IsTurned() ^ route.isTurn;
+		scale.x = (isFlipped ? (0f - Mathf.Abs(scale.x)) : Mathf.Abs(scale.x));
 		exAtlas atlas = logSprites[0].atlas;
 		for (int i = 0; i < logSprites.Length; i++)
 		{
-			exSprite exSprite2 = logSprites[i];
-			string name = spritePrefix + ((!m_isSplitSprite) ? string.Empty : exSprite2.name) + "_" + route.spriteIndex;
+			exSprite logSprite = logSprites[i];
+			string spriteName = spritePrefix + ((!m_isSplitSprite) ? string.Empty : logSprite.name) + "_" + route.spriteIndex;
 			// A negative index means no sprite by that name, and the renderer is then hidden
 			// below.
-			int num = atlas.GetIndexByName(name);
-			if (exSprite2.name == "safetybar")
+			int atlasIndex = atlas.GetIndexByName(spriteName);
+			if (logSprite.name == "safetybar")
 			{
 				if (route.isBarEnable)
 				{
-					name = spritePrefix + exSprite2.name + "_" + route.barSpriteIndex;
-					num = exSprite2.atlas.GetIndexByName(name);
-					scale = exSprite2.scale;
-					scale.x = (flag ? (0f - Mathf.Abs(scale.x)) : Mathf.Abs(scale.x));
+					spriteName = spritePrefix + logSprite.name + "_" + route.barSpriteIndex;
+					atlasIndex = logSprite.atlas.GetIndexByName(spriteName);
+					scale = logSprite.scale;
+					scale.x = (isFlipped ? (0f - Mathf.Abs(scale.x)) : Mathf.Abs(scale.x));
 					// Sprite index 4 needs the safety bar mirrored again, on top of the facing
 					// flip.
 					if (route.spriteIndex == 4)
 					{
 						scale.x = 0f - scale.x;
 					}
-					exSprite2.scale = scale;
-					exSprite2.GetComponent<Renderer>().enabled = true;
+					logSprite.scale = scale;
+					logSprite.GetComponent<Renderer>().enabled = true;
 				}
 				else
 				{
-					exSprite2.GetComponent<Renderer>().enabled = false;
+					logSprite.GetComponent<Renderer>().enabled = false;
 					continue;
 				}
 			}
 			// A sprite is reloaded only when its atlas index changes. Repeated route points keep
 			// the loaded sprite.
-			if (currentIndexes[i] != num)
+			if (currentIndexes[i] != atlasIndex)
 			{
-				currentIndexes[i] = num;
-				if (num < 0)
+				currentIndexes[i] = atlasIndex;
+				if (atlasIndex < 0)
 				{
-					exSprite2.GetComponent<Renderer>().enabled = false;
+					logSprite.GetComponent<Renderer>().enabled = false;
 					continue;
 				}
-				exSprite2.GetComponent<Renderer>().enabled = true;
-				exSprite2.scale = scale;
-				exSprite2.CancelLoad();
-				SpriteUtility.SetSpriteFromName(exSprite2, name, ItemMaterialType.Default);
-				exSprite2.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.LOW);
-				DynamicSpriteManager.NotifyBlitComplete(exSprite2);
+				logSprite.GetComponent<Renderer>().enabled = true;
+				logSprite.scale = scale;
+				logSprite.CancelLoad();
+				SpriteUtility.SetSpriteFromName(logSprite, spriteName, ItemMaterialType.Default);
+				logSprite.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.LOW);
+				DynamicSpriteManager.NotifyBlitComplete(logSprite);
 			}
 		}
 	}
@@ -156,25 +156,23 @@ public class LogBoat : MonoBehaviour
 
 	public void PlayLogAnimations()
 	{
-		exSpriteAnimation[] array = logAnimations;
-		foreach (exSpriteAnimation exSpriteAnimation2 in array)
+		foreach (exSpriteAnimation logAnimation in logAnimations)
 		{
-			exSpriteAnimation2.Play(exSpriteAnimation2.defaultAnimation.name);
+			logAnimation.Play(logAnimation.defaultAnimation.name);
 		}
 	}
 
 	public void ResetBoatParams()
 	{
-		exSprite[] array = logSprites;
-		foreach (exSprite exSprite2 in array)
+		foreach (exSprite logSprite in logSprites)
 		{
 			// The default sprite name always includes the sprite name, even when m_isSplitSprite
 			// is false.
-			string name = spritePrefix + exSprite2.name + "_" + coaster.defaultSpriteNum;
-			exSprite2.CancelLoad();
-			SpriteUtility.SetSpriteFromName(exSprite2, name, ItemMaterialType.Default);
-			exSprite2.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.LOW);
-			DynamicSpriteManager.NotifyBlitComplete(exSprite2);
+			string spriteName = spritePrefix + logSprite.name + "_" + coaster.defaultSpriteNum;
+			logSprite.CancelLoad();
+			SpriteUtility.SetSpriteFromName(logSprite, spriteName, ItemMaterialType.Default);
+			logSprite.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.LOW);
+			DynamicSpriteManager.NotifyBlitComplete(logSprite);
 		}
 	}
 }
