@@ -124,29 +124,29 @@ public class Fountain2 : DecopartsManager
 
 	public void CreateFrolicRipple(Character chara)
 	{
-		GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(frolicRipple);
-		gameObject.transform.parent = base.transform;
-		gameObject.transform.position = chara.transform.position + frolicRippleOffset;
+		GameObject ripple = (GameObject)UnityEngine.Object.Instantiate(frolicRipple);
+		ripple.transform.parent = base.transform;
+		ripple.transform.position = chara.transform.position + frolicRippleOffset;
 		EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Ripple);
 	}
 
 	public void CreateTouchRipple(Character chara)
 	{
-		GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(touchRipple);
-		gameObject.transform.parent = base.transform;
-		Vector3 vector = chara.transform.position;
+		GameObject ripple = (GameObject)UnityEngine.Object.Instantiate(touchRipple);
+		ripple.transform.parent = base.transform;
+		Vector3 ripplePosition = chara.transform.position;
 		Vector3 localPosition = chara.transform.localPosition;
 		// A character to the left of the fountain gets the offset as it is. A character on the
 		// right gets the offset mirrored in x.
 		if (localPosition.x < base.transform.localPosition.x)
 		{
-			vector += touchRippleOffset;
+			ripplePosition += touchRippleOffset;
 		}
 		else
 		{
-			vector += Vector3.Scale(new Vector3(-1f, 1f, 1f), touchRippleOffset);
+			ripplePosition += Vector3.Scale(new Vector3(-1f, 1f, 1f), touchRippleOffset);
 		}
-		gameObject.transform.position = vector;
+		ripple.transform.position = ripplePosition;
 		EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Ripple);
 	}
 
@@ -173,16 +173,16 @@ public class Fountain2 : DecopartsManager
 		}
 		// The character's offset is turned into the fountain's unturned frame, so the raw entry
 		// points can be compared directly.
-		Vector3 vector = RevisionTurn(chara.transform.localPosition - base.transform.localPosition);
+		Vector3 charaOffset = RevisionTurn(chara.transform.localPosition - base.transform.localPosition);
 		for (int i = 0; i < entryPoints.Length; i++)
 		{
-			Vector3 vector2 = entryPoints[i];
-			int num = 1 << i;
-			if ((useBit & num) == 0 && !((vector2 - vector).sqrMagnitude > DecopartsManager.ENTRY_DISTANCE_LIMIT_SQR))
+			Vector3 entryPoint = entryPoints[i];
+			int entryBit = 1 << i;
+			if ((useBit & entryBit) == 0 && !((entryPoint - charaOffset).sqrMagnitude > DecopartsManager.ENTRY_DISTANCE_LIMIT_SQR))
 			{
 				RoutineParam routineParam = new RoutineParam();
-				routineParam.entryPoint = TransformPoint(vector2);
-				routineParam.useMask = num;
+				routineParam.entryPoint = TransformPoint(entryPoint);
+				routineParam.useMask = entryBit;
 				// firstMovePoint is indexed in parallel with entryPoints.
 				routineParam.movePointIndex = firstMovePoint[i];
 				useBit |= 1 << (i & 0x1F);
