@@ -62,8 +62,8 @@ public class FirePlace : DecopartsManager
 	/// </summary>
 	public override bool IsAllBusy()
 	{
-		int num = (1 << sitPoints.Length) - 1;
-		return (sits & num) == num;
+		int allSeatsMask = (1 << sitPoints.Length) - 1;
+		return (sits & allSeatsMask) == allSeatsMask;
 	}
 
 	public override bool IsBusyByEntryPoint(int entryPointIndex)
@@ -92,19 +92,19 @@ public class FirePlace : DecopartsManager
 
 	protected override DecopartsManager.Param IsUsable(Character chara)
 	{
-		Vector3 vector = chara.transform.localPosition - base.transform.localPosition;
+		Vector3 charaOffset = chara.transform.localPosition - base.transform.localPosition;
 		// The first free entry in array order that is within reach wins, so lower indices fill
 		// first.
 		for (int i = 0; i < entryPoints.Length; i++)
 		{
-			Vector3 vector2 = RevisionTurn(entryPoints[i]);
-			int num = 1 << i;
-			if ((sits & num) == 0 && !((vector2 - vector).sqrMagnitude > DecopartsManager.ENTRY_DISTANCE_LIMIT_SQR))
+			Vector3 entryPoint = RevisionTurn(entryPoints[i]);
+			int seatBit = 1 << i;
+			if ((sits & seatBit) == 0 && !((entryPoint - charaOffset).sqrMagnitude > DecopartsManager.ENTRY_DISTANCE_LIMIT_SQR))
 			{
 				RoutineParam routineParam = new RoutineParam();
-				routineParam.entryPoint = vector2;
+				routineParam.entryPoint = entryPoint;
 				routineParam.sitPoint = RevisionTurn(sitPoints[i]);
-				routineParam.useMask = num;
+				routineParam.useMask = seatBit;
 				routineParam.minActionTime = minSitTime;
 				routineParam.maxActionTime = maxSitTime;
 				routineParam.sleepPro = sleepPro;
