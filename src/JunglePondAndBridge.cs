@@ -192,8 +192,8 @@ public class JunglePondAndBridge : DecopartsManager {
         for (int i = 0; i < entryPoints.Length; ++i) {
             int j = inds[i];
             Vector3 entry = RevisionTurn(entryPoints[j]);
-            int flag = 1 << j;
-            if ((flag & m_Used) != 0) {
+            int useBit = 1 << j;
+            if ((useBit & m_Used) != 0) {
                 continue;
             }
 
@@ -222,11 +222,11 @@ public class JunglePondAndBridge : DecopartsManager {
             }
 
             else {
-                m_Used |= flag;
+                m_Used |= useBit;
 
                 RoutineParam param = new RoutineParam();
                 param.index = j;
-                param.useFlag = flag;
+                param.useFlag = useBit;
                 param.entryPoint = TransformPoint(entryPoints[j]);
                 // routeParam must run parallel to entryPoints, since the same index j reads both.
                 param.actionType = routeParam[j].type;
