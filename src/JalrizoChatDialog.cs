@@ -1189,14 +1189,14 @@ public class JalrizoChatDialog : MonoBehaviour
         }
 
         // replease newline fake char
-        string text2 = ReplaceNewLine(text);
+        string msgText = ReplaceNewLine(text);
 
         if (m_isUseLocalData)
         {
             YoumeIMController.PlayerMsgData data = new YoumeIMController.PlayerMsgData();
             data.m_Lv = YoumeIMController.GetPlayerLevel();
             data.m_Nickname = YoumeIMController.GetPlayerNickname();
-            data.m_Content = text2;
+            data.m_Content = msgText;
             string sData = string.Empty;
             if (!data.Serialize(out sData))
             {
@@ -1223,13 +1223,13 @@ public class JalrizoChatDialog : MonoBehaviour
         }
 
         // filter words
-        string text3 = YoumeIMController.I.GetFilterText(text2);
+        string filteredText = YoumeIMController.I.GetFilterText(msgText);
 
         // make data
         YoumeIMController.PlayerMsgData msgData = new YoumeIMController.PlayerMsgData();
         msgData.m_Lv = YoumeIMController.GetPlayerLevel();
         msgData.m_Nickname = YoumeIMController.GetPlayerNickname();
-        msgData.m_Content = text3;
+        msgData.m_Content = filteredText;
         string sMsgData = string.Empty;
         if (!msgData.Serialize(out sMsgData))
         {
