@@ -1011,15 +1011,15 @@ public class FishingController : MonoBehaviour {
 	/// Checks the fishing event number.
 	/// </summary>
 	/// <returns><c>true</c>, if fishing event number was checked, <c>false</c> otherwise.</returns>
-	/// <param name="num">Number.</param>
-	public static bool CheckFishingEventNumber(int num)
+	/// <param name="eventNumber">Number.</param>
+	public static bool CheckFishingEventNumber(int eventNumber)
 	{
 		FishingModel.Event model = FishingController.GetFishingEventModel();
 		
 		// GetFishingEventModel never returns null, so this branch is always taken.
 		if(model != null)
 		{
-			if(num == model.number)
+			if(eventNumber == model.number)
 			{
 				return true;
 			}
@@ -1028,7 +1028,7 @@ public class FishingController : MonoBehaviour {
 				Debug.Log ("New FishingEvent");
 				// A different number means a new event, so the counters are cleared here as a side
 				// effect of the check.
-				FishingController.ResetEventCountAndLength(num);
+				FishingController.ResetEventCountAndLength(eventNumber);
 				return false;
 			}
 		}
