@@ -92,7 +92,7 @@ public class ModelChangeDialog : DialogBase
 	/// </summary>
 	public override void ButtonReleased(ButtonManager iButton)
 	{
-		string name = ((UnityEngine.Object)iButton).name;
+		string name = iButton.name;
 		if (name != null)
 		{
 			if (!(name == "CloseButton"))
@@ -276,24 +276,24 @@ public class ModelChangeDialog : DialogBase
 	/// </summary>
 	public void LoginCheck()
 	{
-		string text = this.m_MailInputButton.GetText();
-		string text2 = this.m_PassWordInputButton.GetText();
-		if (string.IsNullOrEmpty(text))
+		string mailAddress = this.m_MailInputButton.GetText();
+		string password = this.m_PassWordInputButton.GetText();
+		if (string.IsNullOrEmpty(mailAddress))
 		{
 			base.StartCoroutine(UIController.OpenOkDialog(string.Empty, GameString.GetString("ADVANCED_ERROR_MAIL", false, true), null, null, false, false));
 			return;
 		}
-		if (string.IsNullOrEmpty(text2))
+		if (string.IsNullOrEmpty(password))
 		{
 			base.StartCoroutine(UIController.OpenOkDialog(string.Empty, GameString.GetString("ADVANCED_ERROR_PASSWORD_0001", false, true), null, null, false, false));
 			return;
 		}
-		if (text2.Length < 6)
+		if (password.Length < 6)
 		{
 			base.StartCoroutine(UIController.OpenOkDialog(string.Empty, GameString.GetString("ADVANCED_ERROR_PASSWORD", false, true), null, null, false, false));
 			return;
 		}
-		GameController.AuthJalriZoAccount("YOUR_APP_ID", text, text2, Util.GetIP(), delegate
+		GameController.AuthJalriZoAccount("YOUR_APP_ID", mailAddress, password, Util.GetIP(), delegate
 		{
 			this.SuccessdAction();
 		}, delegate
@@ -351,36 +351,36 @@ public class ModelChangeDialog : DialogBase
 	/// </summary>
 	public void SendMail()
 	{
-		string text = this.m_ForgetMailInputButton.GetText();
-		string value = this.m_QuestionsNum.ToString();
-		string text2 = this.m_ForgetQuestionAnswerInputButton.GetText();
-		if (string.IsNullOrEmpty(text))
+		string mailAddress = this.m_ForgetMailInputButton.GetText();
+		string questionIndex = this.m_QuestionsNum.ToString();
+		string answer = this.m_ForgetQuestionAnswerInputButton.GetText();
+		if (string.IsNullOrEmpty(mailAddress))
 		{
 			base.StartCoroutine(UIController.OpenOkDialog(string.Empty, GameString.GetString("ADVANCED_LOGIN_PASSWORD_FORGET_ERROR", false, true), null, null, false, false));
 			return;
 		}
-		if (!GameController.isAtMarkCheck(text))
+		if (!GameController.isAtMarkCheck(mailAddress))
 		{
 			base.StartCoroutine(UIController.OpenOkDialog(string.Empty, GameString.GetString("ADVANCED_LOGIN_PASSWORD_FORGET_ERROR", false, true), null, null, false, false));
 			return;
 		}
-		if (value == "-1")
+		if (questionIndex == "-1")
 		{
 			base.StartCoroutine(UIController.OpenOkDialog(string.Empty, GameString.GetString("ADVANCED_LOGIN_PASSWORD_FORGET_ERROR", false, true), null, null, false, false));
 			return;
 		}
-		if (string.IsNullOrEmpty(text2))
+		if (string.IsNullOrEmpty(answer))
 		{
 			base.StartCoroutine(UIController.OpenOkDialog(string.Empty, GameString.GetString("ADVANCED_LOGIN_PASSWORD_FORGET_ERROR", false, true), null, null, false, false));
 			return;
 		}
-		Debug.Log("email:" + text);
-		Debug.Log("secretQuestionType:" + value);
+		Debug.Log("email:" + mailAddress);
+		Debug.Log("secretQuestionType:" + questionIndex);
 		// The localized body template takes {0} as the e-mail and {1} as the answer. The chosen
 		// question index goes only to the log, not into the mail.
-		string @string = GameString.GetString("ADVANCED_LOGIN_PASSWORD_FORGET_MAIL_BODY", false, true);
-		@string = string.Format(@string, text, text2);
-		Native.OpenMail(GameString.GetString("MAIL_ADVANCED_SUBJECT", false, true), @string, GameString.GetString("MAIL_ADDRESS", false, true));
+		string mailBody = GameString.GetString("ADVANCED_LOGIN_PASSWORD_FORGET_MAIL_BODY", false, true);
+		mailBody = string.Format(mailBody, mailAddress, answer);
+		Native.OpenMail(GameString.GetString("MAIL_ADVANCED_SUBJECT", false, true), mailBody, GameString.GetString("MAIL_ADDRESS", false, true));
 	}
 
 	public override bool IsMoneyEnable()
