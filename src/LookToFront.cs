@@ -48,33 +48,33 @@ public class LookToFront : MonoBehaviour
 	{
 		Vector3 position = base.transform.position;
 		Vector2 direction = position - beforePosition;
-		Quaternion quaternion = _GetRotate(direction);
-		if (beforePosition != position && base.transform.localRotation != quaternion)
+		Quaternion lookRotation = _GetRotate(direction);
+		if (beforePosition != position && base.transform.localRotation != lookRotation)
 		{
 			Quaternion localRotation = base.transform.localRotation;
-			Quaternion quaternion2 = _GetRotate(direction);
+			Quaternion targetRotation = _GetRotate(direction);
 			float z = localRotation.eulerAngles.z;
-			float num = quaternion2.eulerAngles.z;
+			float targetZ = targetRotation.eulerAngles.z;
 			// Unwraps the angle so the turn goes the short way. For example, going from 350 to 10
 			// sets the target to 370, a 20 degree turn.
-			if (Mathf.Abs(num - z) > 180f)
+			if (Mathf.Abs(targetZ - z) > 180f)
 			{
-				num = Mathf.Sign(num - z) * -360f + num;
+				targetZ = Mathf.Sign(targetZ - z) * -360f + targetZ;
 			}
-			float z2;
+			float newZ;
 			if (limitRotate)
 			{
 				// Turning is capped at maxRotateDegree per second.
-				float num2 = maxRotateDegree * Time.deltaTime;
-				z2 = Mathf.Clamp(num, z - num2, z + num2);
+				float maxStep = maxRotateDegree * Time.deltaTime;
+				newZ = Mathf.Clamp(targetZ, z - maxStep, z + maxStep);
 			}
 			else
 			{
-				z2 = num;
+				newZ = targetZ;
 			}
 			// Holds the part of the turn not yet reached this frame.
-			AngleGap = num - z2;
-			base.transform.localRotation = Quaternion.Euler(0f, 0f, z2);
+			AngleGap = targetZ - newZ;
+			base.transform.localRotation = Quaternion.Euler(0f, 0f, newZ);
 			// beforePosition updates only while turning, so the next movement is measured from the
 			// last turn point.
 			beforePosition = position;
