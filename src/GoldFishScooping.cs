@@ -171,9 +171,9 @@ public class GoldFishScooping : DecopartsManager {
 		for (int i = 0; i < entryPoints.Length; ++i)
 		{
 			Vector3 entryPoint = RevisionTurn(entryPoints[i]);
-			int flag = (1 << i);
+			int useBit = (1 << i);
 
-			if ((flag & used) != 0)
+			if ((useBit & used) != 0)
 			{
 				continue;
 			}
@@ -185,7 +185,7 @@ public class GoldFishScooping : DecopartsManager {
 
 			// The bit is claimed before the routine params are built, so a second call in the same
 			// frame skips this entry point.
-			used |= flag;
+			used |= useBit;
 			var param = new RoutineParam();
 			bool useSitting = true;
 
@@ -196,7 +196,7 @@ public class GoldFishScooping : DecopartsManager {
 			bool divingPointExists = (i < divePoints.Length && divePoints[i] != Vector3.zero);
 
 			if ( !sittingPointExists && i >= divePoints.Length ) {
-				used &= ~flag;
+				used &= ~useBit;
 				continue;
 			}
 
@@ -230,7 +230,7 @@ public class GoldFishScooping : DecopartsManager {
 				param.actionType = ActionType.Dive;
 			}
 
-			param.useFlag = flag;
+			param.useFlag = useBit;
 			param.minSitTime = minSitTime;
 			param.maxSitTime = maxSitTime;
 			
