@@ -138,16 +138,16 @@ public class Fountain3 : DecopartsManager
 		{
 			return null;
 		}
-		Vector3 vector = chara.transform.localPosition - base.transform.localPosition;
+		Vector3 charaOffset = chara.transform.localPosition - base.transform.localPosition;
 		for (int i = 0; i < entryPoints.Length; i++)
 		{
-			Vector3 vector2 = RevisionTurn(entryPoints[i]);
-			int num = 1 << i;
-			if ((num & used) == 0 && !((vector2 - vector).sqrMagnitude > DecopartsManager.ENTRY_DISTANCE_LIMIT_SQR))
+			Vector3 entryPoint = RevisionTurn(entryPoints[i]);
+			int useBit = 1 << i;
+			if ((useBit & used) == 0 && !((entryPoint - charaOffset).sqrMagnitude > DecopartsManager.ENTRY_DISTANCE_LIMIT_SQR))
 			{
 				// The spot is claimed before the state change is built, so two characters in one
 				// frame cannot share it.
-				used |= num;
+				used |= useBit;
 				RoutineParam routineParam = new RoutineParam();
 				routineParam.entryPoint = TransformPoint(entryPoints[i]);
 				routineParam.middlePoint = TransformPoint(middlePoints[i]);
@@ -156,7 +156,7 @@ public class Fountain3 : DecopartsManager
 				routineParam.actionTime = sitTimes[i];
 				routineParam.actionStartTiming = sitStartTimings[i];
 				routineParam.ripple = m_Ripple;
-				routineParam.useFlag = num;
+				routineParam.useFlag = useBit;
 				routineParam.minSitTime = minSitTime;
 				routineParam.maxSitTime = maxSitTime;
 				if (i < lookPositions.Length)
