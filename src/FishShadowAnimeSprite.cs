@@ -160,22 +160,22 @@ public class FishShadowAnimeSprite : MonoBehaviour{
 				normal[vertexIndex] = Vector3.back;
 				colors[vertexIndex] = Color.white;
 				uv[vertexIndex] = new Vector2(Mathf.Lerp(rect.xMin, rect.xMax, w + 0.5f), Mathf.Lerp(rect.yMax, rect.yMin, h));
-				var w0 = new BoneWeight();
+				var boneWeight = new BoneWeight();
 				// Each row is weighted between its two nearest bones. With 5 bones and h = 0.3,
-				// val is 1.2, giving bone 1 weight 0.8 and bone 2 weight 0.2.
-				var val = h * (float)(this.boneCount - 1);
-				var me = Mathf.FloorToInt(val);
-				var power = Mathf.CeilToInt(val);
-				w0.boneIndex0 = me;
-				w0.boneIndex1 = power;
-				if(me != power){
-					w0.weight0 = power - val;
-					w0.weight1 = val - me;
+				// bonePos is 1.2, giving bone 1 weight 0.8 and bone 2 weight 0.2.
+				var bonePos = h * (float)(this.boneCount - 1);
+				var lowerBone = Mathf.FloorToInt(bonePos);
+				var upperBone = Mathf.CeilToInt(bonePos);
+				boneWeight.boneIndex0 = lowerBone;
+				boneWeight.boneIndex1 = upperBone;
+				if(lowerBone != upperBone){
+					boneWeight.weight0 = upperBone - bonePos;
+					boneWeight.weight1 = bonePos - lowerBone;
 				} else {
-					w0.weight0 = 1f;
-					w0.weight1 = 0f;
+					boneWeight.weight0 = 1f;
+					boneWeight.weight1 = 0f;
 				}
-				boneWeights[vertexIndex] = w0;
+				boneWeights[vertexIndex] = boneWeight;
 				vertexIndex += 1;
 			}
 		}
