@@ -142,8 +142,8 @@ public class MiniStage : DecopartsManager
 	{
 		if (straightSEList != null && straightSEList.Length > 0)
 		{
-			int num = UnityEngine.Random.Range(0, straightSEList.Length);
-			_PlayStraightSE(num);
+			int seIndex = UnityEngine.Random.Range(0, straightSEList.Length);
+			_PlayStraightSE(seIndex);
 		}
 	}
 
@@ -153,18 +153,18 @@ public class MiniStage : DecopartsManager
 		// like entryPoints.
 		for( int i = 0; i < entryPoints.Length; ++i )
 		{
-			int flag = 1 << i;
-			if( (flag & used) != 0 )
+			int useBit = 1 << i;
+			if( (useBit & used) != 0 )
 			{
 				continue;
 			}
-			used |= flag;
-			var current = new RoutineParam();
-			current.entryPoint = TransformPoint(entryPoints[i]);
-			current.actionPoint = TransformPoint(actionPoints[i]);
-			current.characterIndex = i;
-			current.type = types[i];
-			return CreateParam(CharacterState.Decoparts_MiniStage, current);
+			used |= useBit;
+			var routineParam = new RoutineParam();
+			routineParam.entryPoint = TransformPoint(entryPoints[i]);
+			routineParam.actionPoint = TransformPoint(actionPoints[i]);
+			routineParam.characterIndex = i;
+			routineParam.type = types[i];
+			return CreateParam(CharacterState.Decoparts_MiniStage, routineParam);
 		}
 		return null;
 	}
