@@ -145,20 +145,20 @@ public class FunassyiMoleAnimationManager : TransientObjectManager
                 AnimalController.sInstance.DecrementFunassyiMoleCount();
 
                 // タッチ数に応じてもらえるフナッシーの数が変わる
-                var num = Mathf.Clamp(m_TouchCount / FunassyiSettings.FUNASSYIBIGMOLE_PEARFUNASSYI_RATIO, 0, FunassyiSettings.FUNASSYIBIGMOLE_MAX_COUNT);
-                var list = new List<Pair<ItemList, int>>();
-                for (int j = 0; j < num; j++)
+                var pearCount = Mathf.Clamp(m_TouchCount / FunassyiSettings.FUNASSYIBIGMOLE_PEARFUNASSYI_RATIO, 0, FunassyiSettings.FUNASSYIBIGMOLE_MAX_COUNT);
+                var pears = new List<Pair<ItemList, int>>();
+                for (int j = 0; j < pearCount; j++)
                 {
                     // でもらえるフナッシーの種類をランダムで決定
-                    list.Add(FunassyiSettings.I.LotFunassyiBigMoleDropPearFunassyi());
+                    pears.Add(FunassyiSettings.I.LotFunassyiBigMoleDropPearFunassyi());
                 }
-                if (num > 0)
+                if (pearCount > 0)
                 {
-                    StartCoroutine(_AnyPears(list));
+                    StartCoroutine(_AnyPears(pears));
                     // 最初に出たスポーンから+1個として処理する(起動時刻から+1日後にはスポーンする)
                     FunassyiSettings.I.SetFunassyiMoleTermCount(FunassyiSettings.I.GetFunassyiMoleDayCount() + 1);
-                    PlayerController.AddItemCount (ItemList.PEARFUNASSYI, num);
-					PlayerController.AddItemCount (ItemList.PEARFUNASSYITOTAL, num);
+                    PlayerController.AddItemCount (ItemList.PEARFUNASSYI, pearCount);
+					PlayerController.AddItemCount (ItemList.PEARFUNASSYITOTAL, pearCount);
                 }
             }
             else
