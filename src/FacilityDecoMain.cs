@@ -430,7 +430,7 @@ public class FacilityDecoMain : MonoBehaviour {
 				{
 					// Each result is expanded into data.count separate entries so ShowDropItem
 					// gets one entry per dropped piece.
-					for (int num = 0; num < data.count; num++)
+					for (int piece = 0; piece < data.count; piece++)
 					{
 						dropList.Add(data.item);
 					}
@@ -526,8 +526,8 @@ public class FacilityDecoMain : MonoBehaviour {
 		return m_WaitTime;
 	}
 
-	public void SetCookingStartTime( long val ) {
-		m_CookingStartTime = val;
+	public void SetCookingStartTime( long startTime ) {
+		m_CookingStartTime = startTime;
 	}
 
 	public long GetCookingStartTime() {
