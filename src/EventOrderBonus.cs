@@ -35,29 +35,29 @@ public class EventOrderBonus : MonoBehaviour
 		}
 		for (int j = 0; j < _bonusList.Count; j++)
 		{
-			GameObject gameObject = null;
+			GameObject bonusObject = null;
 			if (j < m_bonusItems.Count)
 			{
-				gameObject = m_bonusItems[j].gameObject;
-				gameObject.SetActive(true);
+				bonusObject = m_bonusItems[j].gameObject;
+				bonusObject.SetActive(true);
 			}
 			else
 			{
-				gameObject = (GameObject)Object.Instantiate(m_itemPrefab);
+				bonusObject = (GameObject)Object.Instantiate(m_itemPrefab);
 			}
-			SpecialItem component = gameObject.GetComponent<SpecialItem>();
+			SpecialItem bonusItem = bonusObject.GetComponent<SpecialItem>();
 			Color color = ((!m_itemColor.ContainsKey(_bonusList[j].item)) ? m_defaultColorBG : m_itemColor[_bonusList[j].item]);
-			gameObject.transform.parent = m_itemRoot;
-			component.SetItem(_bonusList[j].item, color, _bonusList[j].count);
+			bonusObject.transform.parent = m_itemRoot;
+			bonusItem.SetItem(_bonusList[j].item, color, _bonusList[j].count);
 			if (j >= m_bonusItems.Count)
 			{
-				m_bonusItems.Add(component);
+				m_bonusItems.Add(bonusItem);
 			}
 		}
 		for (int k = 0; k < m_bonusItems.Count; k++)
 		{
-			float num = (float)(m_bonusItems.Count - 1) * -57.5f;
-			m_bonusItems[k].transform.localPosition = new Vector3(num + (float)k * 115f, 0f, -1f);
+			float firstX = (float)(m_bonusItems.Count - 1) * -57.5f;
+			m_bonusItems[k].transform.localPosition = new Vector3(firstX + (float)k * 115f, 0f, -1f);
 		}
 	}
 }
