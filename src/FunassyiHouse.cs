@@ -378,9 +378,9 @@ public class FunassyiHouse : DecopartsManager
 
         // Int Random.Range excludes its upper bound, so with 4 clips num is 0 to 2; clips must be
         // named DecoHouse0, DecoHouse1 and so on.
-        int num = UnityEngine.Random.Range(0, GetComponent<Animation>().GetClipCount() - 1);
+        int clipIndex = UnityEngine.Random.Range(0, GetComponent<Animation>().GetClipCount() - 1);
 
-        GetComponent<Animation>().Play("DecoHouse" + num);
+        GetComponent<Animation>().Play("DecoHouse" + clipIndex);
     }
 
     /// アニメーションをしているかどうか
