@@ -72,7 +72,7 @@ public class Flower : DecopartsManager
 
 	protected override DecopartsManager.Param IsUsable(Character chara)
 	{
-		Vector3 vector = chara.transform.localPosition - base.transform.localPosition;
+		Vector3 charaOffset = chara.transform.localPosition - base.transform.localPosition;
 		if (used)
 		{
 			return null;
@@ -83,13 +83,13 @@ public class Flower : DecopartsManager
 		}
 		for (int i = 0; i < entryPoints.Length; i++)
 		{
-			Vector3 vector2 = RevisionTurn(entryPoints[i]);
-			if (!((vector2 - vector).sqrMagnitude > DecopartsManager.ENTRY_DISTANCE_LIMIT_SQR))
+			Vector3 entryPoint = RevisionTurn(entryPoints[i]);
+			if (!((entryPoint - charaOffset).sqrMagnitude > DecopartsManager.ENTRY_DISTANCE_LIMIT_SQR))
 			{
 				used = true;
 				RoutineParam routineParam = new RoutineParam();
 				routineParam.wateringPoint = RevisionTurn(wateringPoints[i]);
-				routineParam.entryPoint = vector2;
+				routineParam.entryPoint = entryPoint;
 				return CreateParam(CharacterState.Decoparts_Flower, routineParam);
 			}
 		}
