@@ -114,13 +114,13 @@ public class ExtendedPicnicseat : DecopartsManager {
         // IsUsable's _GetOffsets(i).
         sleeps = new bool[sleepPoints.Length];
         // 入口位置数を数える
-        int num = 0;
+        int entryCount = 0;
         for (int i = 0; i < entryPointArray.Length; i++) {
-            num += entryPointArray[i].entryPoints.Length;
+            entryCount += entryPointArray[i].entryPoints.Length;
         }
 
         // 入口位置をコピー
-        allEntries = new UnityEngine.Vector3[num];
+        allEntries = new UnityEngine.Vector3[entryCount];
         int iAll = 0;
         for (int i = 0; i < entryPointArray.Length; i++) {
             for (int j = 0; j < entryPointArray[i].entryPoints.Length; j++) {
