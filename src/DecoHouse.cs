@@ -197,14 +197,14 @@ public class DecoHouse : DecopartsManager
 		{
 			return null;
 		}
-		Vector3 vector = chara.transform.localPosition - base.transform.localPosition;
-		Vector3 vector2 = RevisionTurn(m_EntryPoint);
+		Vector3 charaOffset = chara.transform.localPosition - base.transform.localPosition;
+		Vector3 entryPoint = RevisionTurn(m_EntryPoint);
 		// A capacity of zero or less makes the house never usable.
 		if (0 >= m_MaxEnteringCount)
 		{
 			return null;
 		}
-		if ((vector2 - vector).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR)
+		if ((entryPoint - charaOffset).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR)
 		{
 			return null;
 		}
@@ -218,7 +218,7 @@ public class DecoHouse : DecopartsManager
 		}
 		m_EnteringCount++;
 		RoutineParam routineParam = new RoutineParam();
-		routineParam.entryPoint = vector2;
+		routineParam.entryPoint = entryPoint;
 		routineParam.thresholdPoint = RevisionTurn(m_ThresholdPoint);
 		routineParam.stayPoint = RevisionTurn(m_StayPoint);
 		routineParam.thresholdPointReachTime = m_ThresholdPointReachTime;
