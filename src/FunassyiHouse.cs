@@ -376,7 +376,7 @@ public class FunassyiHouse : DecopartsManager
         }
 
 
-        // Int Random.Range excludes its upper bound, so with 4 clips num is 0 to 2; clips must be
+        // Int Random.Range excludes its upper bound, so with 4 clips clipIndex is 0 to 2; clips must be
         // named DecoHouse0, DecoHouse1 and so on.
         int clipIndex = UnityEngine.Random.Range(0, GetComponent<Animation>().GetClipCount() - 1);
 
