@@ -121,8 +121,8 @@ public class ItemIconSprite : MonoBehaviour
 		{
 			// The smaller ratio keeps the aspect and fits the whole picture. For example, a 50x200
 			// picture in a 100x100 box gets 0.5 on both axes.
-			float num = Mathf.Min(IconWidth / (float)sprite.width, IconHeight / (float)sprite.height);
-			sprite.scale = new Vector2(num, num);
+			float fitScale = Mathf.Min(IconWidth / (float)sprite.width, IconHeight / (float)sprite.height);
+			sprite.scale = new Vector2(fitScale, fitScale);
 			if (Type == ItemList.FISHFISHCLAM && !ClamSizeIgnore)
 			{
 				sprite.scale *= 0.55f;
@@ -417,12 +417,12 @@ public class ItemIconSprite : MonoBehaviour
 			Debug.LogError("out of range. idx=" + idx);
 			return;
 		}
-		exSprite exSprite2 = spriteLoad[idx];
+		exSprite loadedSprite = spriteLoad[idx];
 		// Runs when a load completes. For items UIAdjustFunction lists as non-scaling, it replaces
 		// the fitted scale with 1.
 		if (UIAdjustFunction.IsNonScaleItem(Type))
 		{
-			exSprite2.scale = Vector2.one;
+			loadedSprite.scale = Vector2.one;
 		}
 	}
 }
