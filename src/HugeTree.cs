@@ -204,8 +204,8 @@ public class HugeTree : DecopartsManager
         if(m_LeafParticleLists != null && m_LeafParticleLists.Length > 0){
             // Picks one emitter at random; if it is already emitting the tap does nothing, so taps
             // never stack or extend a burst.
-            int num = Random.Range(0, m_LeafParticleLists.Length);
-            ParticleEmitter particle = m_LeafParticleLists [num];
+            int particleIndex = Random.Range(0, m_LeafParticleLists.Length);
+            ParticleEmitter particle = m_LeafParticleLists [particleIndex];
             if (!particle.emit) {
                 particle.emit = true;
                 // Int overload of Random.Range, so the burst lasts 1, 2 or 3 seconds, never 4.
