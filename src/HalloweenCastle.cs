@@ -105,14 +105,14 @@ public class HalloweenCastle : DecopartsManager
 		}
 
 		Vector3 diff = chara.transform.localPosition;
-		Vector3 point1 = TransformPoint( entryPoint );
-		if ((point1 - diff).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR)
+		Vector3 entry = TransformPoint( entryPoint );
+		if ((entry - diff).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR)
 		{
 			return null;
 		}
 
 		RoutineParam param = new RoutineParam();
-		param.entryPoint = point1;
+		param.entryPoint = entry;
 		return CreateParam( CharacterState.Decoparts_HalloweenCastle, param );
 	}
 
@@ -185,11 +185,11 @@ public class HalloweenCastle : DecopartsManager
 		// Picks one gimmick at random each interval and skips it if its animation is still
 		// playing; defaultAnime must line up with gimikObject by index.
 		autoGimikAnimeInterval = UnityEngine.Random.Range( minAutoGimikAnimeInterval, maxAutoGimikAnimeInterval );
-		var num = UnityEngine.Random.Range( 0, gimikObject.Length );
-		var anime = gimikObject[num].GetComponent<Animation>();
+		var gimikIndex = UnityEngine.Random.Range( 0, gimikObject.Length );
+		var anime = gimikObject[gimikIndex].GetComponent<Animation>();
 		if (anime != null && !anime.isPlaying)
 		{
-			anime.Play( defaultAnime[num].name );
+			anime.Play( defaultAnime[gimikIndex].name );
 		}
 	}
 
