@@ -67,13 +67,13 @@ public class EventOrderItemList : MonoBehaviour
 		int nextUnlockIndex = GetNextUnlockIndex();
 		if (nextUnlockIndex >= 0)
 		{
-			int num = 0;
+			int extendCost = 0;
 			m_itemList[nextUnlockIndex].SetNextUnlock();
 			BoardOrderEventModel eventData = m_parent.GetEventData();
 			if (nextUnlockIndex - 1 < eventData.extendList.Count)
 			{
-				num = eventData.extendList[nextUnlockIndex - 1].count;
-				m_nextUnlockText.SetText(num.ToString());
+				extendCost = eventData.extendList[nextUnlockIndex - 1].count;
+				m_nextUnlockText.SetText(extendCost.ToString());
 			}
 			else
 			{
@@ -128,19 +128,19 @@ public class EventOrderItemList : MonoBehaviour
 
 	public List<int> GetSelectIndex()
 	{
-		List<int> list = null;
+		List<int> selected = null;
 		for (int i = 0; i < m_itemList.Count; i++)
 		{
 			if (m_itemList[i].IsSelected())
 			{
-				if (list == null)
+				if (selected == null)
 				{
-					list = new List<int>();
+					selected = new List<int>();
 				}
-				list.Add(i);
+				selected.Add(i);
 			}
 		}
-		return list;
+		return selected;
 	}
 
 	public bool GivePresents()
