@@ -210,8 +210,8 @@ public class ExchangeDialog : DialogBase
 
 		float t = 0f;
 		while (t < timer) {
-			float val = t / timer;
-			m_detailView.localScale = Vector3.one * ((_isOpen)? val : 1f - val);
+			float progress = t / timer;
+			m_detailView.localScale = Vector3.one * ((_isOpen)? progress : 1f - progress);
 
 			t += Time.deltaTime;
 			yield return null;
