@@ -18,9 +18,9 @@ public class ObjectMoveAssistButtons : MonoBehaviour
 	/// Centres the buttons in a row 100 units apart at y = -50. For example, with max = 3 the x
 	/// positions are -100, 0 and 100.
 	/// </summary>
-	private Vector3 GetPosition(int max, int num)
+	private Vector3 GetPosition(int max, int index)
 	{
-		return new Vector3((float)((max - 1) * -50 + num * 100), -50f, 0f);
+		return new Vector3((float)((max - 1) * -50 + index * 100), -50f, 0f);
 	}
 
 	private void Awake()
