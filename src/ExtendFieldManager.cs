@@ -458,13 +458,13 @@ public class ExtendFieldManager : MonoBehaviour {
 	/// </summary>
 	/// <returns>The gatenyan walk point list.</returns>
 	public List<Vector2Int> GetGatenyanWalkPointList() {
-		List<Vector2Int> list = new List<Vector2Int>();
+		List<Vector2Int> walkPoints = new List<Vector2Int>();
 		// Example: field 0 starts at (8,0) with height 12, giving (8,1)..(8,12). A height of 0
 		// yields an empty list.
 		for(int i = 1 ; i <= GetLandHeight() ; ++i) {
-			list.Add(m_WalkStartPointList[GetNextExtendId()]+new Vector2Int(0,i));
+			walkPoints.Add(m_WalkStartPointList[GetNextExtendId()]+new Vector2Int(0,i));
 		}
-		return list;
+		return walkPoints;
 	}
 	
     // 陸の高さを取得する処理	
@@ -532,8 +532,8 @@ public class ExtendFieldManager : MonoBehaviour {
 	/// 指定番号が拡張数リストに入ってるかどうか
 	/// </summary>
 	/// <returns><c>true</c>, if extend num was ised, <c>false</c> otherwise.</returns>
-	public static bool IsExtendNum(int num){
-		return m_ExtendedFieldIds.Any( c => c == num );
+	public static bool IsExtendNum(int extendId){
+		return m_ExtendedFieldIds.Any( c => c == extendId );
 	}
 
 	/// <summary>
@@ -783,19 +783,19 @@ public class ExtendFieldManager : MonoBehaviour {
 	/// 完成演出で出すパーティクル表示リクエスト
 	/// </summary>
 	private void ShowFinishParticle(){
-		List<Vector2Int> list = null;
+		List<Vector2Int> particleCoords = null;
 
 		if(IsBridge()){
-			list = m_BridgeParticleCoords;
+			particleCoords = m_BridgeParticleCoords;
 		}else if(IsStaircase()){
-			list = m_StaircaseParticleCoords;
+			particleCoords = m_StaircaseParticleCoords;
 		}else if(IsSandyBeach()){
-			list = m_SandyBeachParticleCoords;
+			particleCoords = m_SandyBeachParticleCoords;
 		}else{
-			list = GetGatenyanWalkPointList();
+			particleCoords = GetGatenyanWalkPointList();
 		}
 
-		foreach(Vector2Int position in list){
+		foreach(Vector2Int position in particleCoords){
 			GameObject extendParticle = GameObject.Instantiate(m_ExtendParticle) as GameObject;
 			extendParticle.transform.position = MapController.sInstance.GetPositionByCoord(position);
 
