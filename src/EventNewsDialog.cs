@@ -143,23 +143,23 @@ public class EventNewsDialog : DialogBase
 	private void OnEvent(string msg)
 	{
 		Debug.Log("*** EventNewsDialog WebView OnEvent : " + msg);
-		string[] array = msg.Split(new string[1] { "::" }, StringSplitOptions.None);
-		if (array.Length == 0)
+		string[] parts = msg.Split(new string[1] { "::" }, StringSplitOptions.None);
+		if (parts.Length == 0)
 		{
 			return;
 		}
-		string text = array[0];
-		if (text == null)
+		string command = parts[0];
+		if (command == null)
 		{
 			return;
 		}
-		switch (text)
+		switch (command)
 		{
 		case "MoveOfficialIsland":
-			if (array.Length >= 2)
+			if (parts.Length >= 2)
 			{
 				UIController.CloseDialog("DialogEventNews");
-				WebRequest.sInstance.GetFriendIslandData(int.Parse(array[1]), delegate(FriendIslandFromUserIdModel result)
+				WebRequest.sInstance.GetFriendIslandData(int.Parse(parts[1]), delegate(FriendIslandFromUserIdModel result)
 				{
 					FriendListDetailModel friendListDetailModel = new FriendListDetailModel();
 					friendListDetailModel.userId = result.friendIsland.friendDetail.userId;
@@ -180,21 +180,21 @@ public class EventNewsDialog : DialogBase
 			}
 			break;
 		case "OpenURL":
-			Debug.Log("OpenURL:" + array[1]);
-			Application.OpenURL(array[1]);
+			Debug.Log("OpenURL:" + parts[1]);
+			Application.OpenURL(parts[1]);
 			break;
 		case "OpenUnityDialog":
 			if (UIController.sInstance != null && GameController.sInstance != null)
 			{
-				if (array[1] == DialogName.AccessoryShopDialog.ToString())
+				if (parts[1] == DialogName.AccessoryShopDialog.ToString())
 				{
 					UIController.sInstance.OpenAccessoryShopDialogAfterClose(base.name);
 				}
-				else if (array[1] == DialogName.ShopDialog.ToString())
+				else if (parts[1] == DialogName.ShopDialog.ToString())
 				{
-					if (array.Length > 2 && !string.IsNullOrEmpty(array[2]))
+					if (parts.Length > 2 && !string.IsNullOrEmpty(parts[2]))
 					{
-						UIController.sInstance.OpenShopDialogAfterClose(base.name, true, array[2]);
+						UIController.sInstance.OpenShopDialogAfterClose(base.name, true, parts[2]);
 					}
 					else
 					{
@@ -203,7 +203,7 @@ public class EventNewsDialog : DialogBase
 				}
 				else
 				{
-					Debug.LogError("@@@ WebViewDialog wasn't supported method of " + array[1]);
+					Debug.LogError("@@@ WebViewDialog wasn't supported method of " + parts[1]);
 				}
 			}
 			break;
