@@ -123,8 +123,8 @@ public class MiniIslandStarIsland : DecopartsManager
 			int i = indices[j];
 			Vector3 entryPoint = RevisionTurn(entryPoints[i]);
 
-			int flag = 1 << i;
-			if ((flag & m_Used) != 0)
+			int useBit = 1 << i;
+			if ((useBit & m_Used) != 0)
 			{
 				continue;
 			}
@@ -136,20 +136,20 @@ public class MiniIslandStarIsland : DecopartsManager
 			}
 
 			// つかってますよ
-			m_Used |= flag;
-			var current = new RoutineParam();
-			current.index = i;
-			current.useFlag = flag;
-			current.entryPoint = TransformPoint(entryPoints[i]);
+			m_Used |= useBit;
+			var routineParam = new RoutineParam();
+			routineParam.index = i;
+			routineParam.useFlag = useBit;
+			routineParam.entryPoint = TransformPoint(entryPoints[i]);
 			// routeParam is read at the entry index, so it needs as many elements as entryPoints.
-			current.actionType = routeParam[i].type;
-			current.routeParam = routeParam[i];
+			routineParam.actionType = routeParam[i].type;
+			routineParam.routeParam = routeParam[i];
 			if (!m_CharaList.Contains(chara))
 			{
 				m_CharaList.Add(chara);
 			}
 
-			return CreateParam(CharacterState.Decoparts_MiniIslandStarIsland, current);
+			return CreateParam(CharacterState.Decoparts_MiniIslandStarIsland, routineParam);
 		}
 		return null;
 	}
