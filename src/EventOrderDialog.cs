@@ -314,16 +314,16 @@ public class EventOrderDialog : DialogBase
 		List<EventOrderBonus.BonusItem> itemList = new List<EventOrderBonus.BonusItem>();
 		// Coins go first and only when positive; item bonuses follow in the manager's order.
 		if (bonusEventCoin > 0) {
-			EventOrderBonus.BonusItem item1 = new EventOrderBonus.BonusItem();
-			item1.item = ItemList.COIN;
-			item1.count = bonusEventCoin;
-			itemList.Add (item1);
+			EventOrderBonus.BonusItem coinBonus = new EventOrderBonus.BonusItem();
+			coinBonus.item = ItemList.COIN;
+			coinBonus.count = bonusEventCoin;
+			itemList.Add (coinBonus);
 		}
 		foreach (BoardOrderEventSaveData.CompleteBonus bonus in bonusItemList) {
-			EventOrderBonus.BonusItem item2 = new EventOrderBonus.BonusItem();
-			item2.item = (ItemList)bonus.itemID;
-			item2.count = bonus.itemCount;
-			itemList.Add(item2);
+			EventOrderBonus.BonusItem itemBonus = new EventOrderBonus.BonusItem();
+			itemBonus.item = (ItemList)bonus.itemID;
+			itemBonus.count = bonus.itemCount;
+			itemList.Add(itemBonus);
 		}
 		
 		m_bonus.SetBonus (itemList);
