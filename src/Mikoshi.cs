@@ -360,15 +360,15 @@ public class Mikoshi : DecopartsManager
 				}
 				m_PlayTime = UnityEngine.Random.Range(minActionTime, maxActionTime);
 
-				var current = (RoutineParam)m_param[m_EnteringCount].Clone();
-				_NormalizeRoutes(current.route);
-				_NormalizeRoutes(current.action);
-				current.entryPoint = TransformPoint(m_EntryPoint);
-				current.index = m_EnteringCount;
-				current.used = true;
+				var routineParam = (RoutineParam)m_param[m_EnteringCount].Clone();
+				_NormalizeRoutes(routineParam.route);
+				_NormalizeRoutes(routineParam.action);
+				routineParam.entryPoint = TransformPoint(m_EntryPoint);
+				routineParam.index = m_EnteringCount;
+				routineParam.used = true;
 				m_EnteringCount++;
 
-				return CreateParam(currentState, current);
+				return CreateParam(currentState, routineParam);
 			}
 		}
 		return null;
