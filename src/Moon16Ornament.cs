@@ -106,8 +106,8 @@ public class Moon16Ornament : DecopartsManager
 		{
 			Vector3 entryPoint = RevisionTurn(entryPoints[i]);
 
-			int flag = 1 << i;
-			if( (flag & m_Used) != 0 )
+			int useBit = 1 << i;
+			if( (useBit & m_Used) != 0 )
 			{
 				continue;
 			}
@@ -119,18 +119,18 @@ public class Moon16Ornament : DecopartsManager
 			}
 
 			// つかってますよ
-			m_Used |= flag;
-			var current = new RoutineParam();
-			current.index = i;
-			current.useFlag = flag;
-			current.entryPoint = TransformPoint(entryPoints[i]);
+			m_Used |= useBit;
+			var routineParam = new RoutineParam();
+			routineParam.index = i;
+			routineParam.useFlag = useBit;
+			routineParam.entryPoint = TransformPoint(entryPoints[i]);
 			// Every entry point shares one sit point, turned and then converted to world space.
-			current.sitPoint = TransformPoint(RevisionTurn(sitPoint));
+			routineParam.sitPoint = TransformPoint(RevisionTurn(sitPoint));
 			if (!m_CharaList.Contains(chara))
 			{
 				m_CharaList.Add(chara);
 			}
-			return CreateParam(CharacterState.Decoparts_Moon16Ornament, current);
+			return CreateParam(CharacterState.Decoparts_Moon16Ornament, routineParam);
 		}
 		return null;
 	}
