@@ -911,12 +911,12 @@ public class LvUpDialog : DialogBase
 				
 				if (item.name == "ItemIconBox")
 				{
-					foreach (Transform item2 in item) 
+					foreach (Transform iconPart in item) 
 					{
-						animationName = item2.name + "_" + type + "Animation";
-						if (item2.GetComponent<Animation>() != null && item2.gameObject.activeSelf && item2.GetComponent<Animation>() [ animationName ] != null) 
+						animationName = iconPart.name + "_" + type + "Animation";
+						if (iconPart.GetComponent<Animation>() != null && iconPart.gameObject.activeSelf && iconPart.GetComponent<Animation>() [ animationName ] != null) 
 						{
-							item2.GetComponent<Animation>().Play(animationName);
+							iconPart.GetComponent<Animation>().Play(animationName);
 						}
 					}
 				}
@@ -938,12 +938,12 @@ public class LvUpDialog : DialogBase
 				
 				if (item.name == "ItemIconBox")
 				{
-					foreach (Transform item2 in item) 
+					foreach (Transform iconPart in item) 
 					{
-						animationName = item2.name + "_" + type + "Animation";
-						if (item2.GetComponent<Animation>() != null && item2.gameObject.activeSelf && item2.GetComponent<Animation>() [ animationName ] != null) 
+						animationName = iconPart.name + "_" + type + "Animation";
+						if (iconPart.GetComponent<Animation>() != null && iconPart.gameObject.activeSelf && iconPart.GetComponent<Animation>() [ animationName ] != null) 
 						{
-							item2.GetComponent<Animation>().Play(animationName);
+							iconPart.GetComponent<Animation>().Play(animationName);
 						}
 					}
 				}
