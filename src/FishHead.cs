@@ -11,12 +11,12 @@ public class FishHead : MonoBehaviour
 	/// <summary>Puts a FishHead on the head object for the fish.</summary>
 	public static FishHead Create(Fish fish, GameObject head)
 	{
-		FishHead component = head.GetComponent<FishHead>();
-		if (component == null)
+		FishHead fishHead = head.GetComponent<FishHead>();
+		if (fishHead == null)
 		{
-			component = head.AddComponent<FishHead>();
+			fishHead = head.AddComponent<FishHead>();
 		}
-		component.fish = fish;
-		return component;
+		fishHead.fish = fish;
+		return fishHead;
 	}
 }
