@@ -38,10 +38,10 @@ public class DeptFerrisGondola : MonoBehaviour {
 		set { angle = value % 360f; }
 	}
 	public Seat AcquireSeat() {
-		Vector3[] array = deptFerris.pointsOnGondora;
-		int[] availableSits = new int[array.Length];
+		Vector3[] seatPoints = deptFerris.pointsOnGondora;
+		int[] availableSits = new int[seatPoints.Length];
 		int numAvailableSit = 0;
-		for (int i = 0; i < array.Length; i++) {
+		for (int i = 0; i < seatPoints.Length; i++) {
 			// Bit i of useSeat marks seat i as taken, so only the first 32 seats can be tracked.
 			if ((useSeat & (1 << i)) == 0) {
 				availableSits [numAvailableSit++] = i; 
@@ -53,7 +53,7 @@ public class DeptFerrisGondola : MonoBehaviour {
 		int index = availableSits [UnityEngine.Random.Range (0, numAvailableSit)];
 		useSeat |= 1 << (index&0x1f);
 		Seat seat = new Seat ();
-		seat.offset = deptFerris.RevisionTurn (array [index]);
+		seat.offset = deptFerris.RevisionTurn (seatPoints [index]);
 		seat.index = index;
 		seat.front = Character.IsFront (deptFerris.sitDirection [index]);
 	    seat.left = Character.IsLeft(deptFerris.sitDirection [index]) ^ deptFerris.IsTurned ();
