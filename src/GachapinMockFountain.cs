@@ -136,8 +136,8 @@ public class GachapinMockFountain : DecopartsManager {
     Vector3 charaPos = chara.transform.localPosition - transform.localPosition;
     for (int i = 0; i < entryPoints.Length; i++) {
       Vector3 entPos = RevisionTurn(entryPoints[i]);
-      int flag = 1 << i;
-      if ((flag & used) != 0) {
+      int useBit = 1 << i;
+      if ((useBit & used) != 0) {
         continue;
       }
       if ((entPos - charaPos).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR) {
@@ -145,7 +145,7 @@ public class GachapinMockFountain : DecopartsManager {
       }
       // The bit is set before the parameter is built so a second character checked in the same
       // frame cannot take the same point.
-      used |= flag;
+      used |= useBit;
       RoutineParam p = new RoutineParam();
       p.entryPoint = TransformPoint(entryPoints[i]);
       p.middlePoint = TransformPoint(middlePoints[i]);
@@ -154,7 +154,7 @@ public class GachapinMockFountain : DecopartsManager {
       p.actionTime = sitTimes[i];
       p.actionStartTiming = sitStartTimings[i];
       p.ripple = m_Ripple;
-      p.useFlag = flag;
+      p.useFlag = useBit;
       p.minActionTime = minActionTime;
       p.maxActionTime = maxActionTime;
       p.minPlayTime = minPlayTime;
