@@ -201,20 +201,20 @@ public class GhostPond : DecopartsManager {
     Vector3 charaPos = chara.transform.localPosition - transform.localPosition;
     for (int i = 0; i < entryPoints.Length; i++) {
       Vector3 entPos = RevisionTurn(entryPoints[i]);
-      int flag = 1 << i;
-      if ((flag & used) != 0) {
+      int useBit = 1 << i;
+      if ((useBit & used) != 0) {
         continue;
       }
       if ((entPos - charaPos).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR) {
         continue;
       }
-      used |= flag;
+      used |= useBit;
       RoutineParam p = new RoutineParam();
       // These points are local and turned, unlike the fountain, which passes world points.
       p.entryPoint = entPos;
       p.actionPoint = RevisionTurn(actionPoints[i]);
       p.waitTime = waitTime;
-      p.useFlag = flag;
+      p.useFlag = useBit;
       return CreateParam(changeState, p);
     }
     return null;
