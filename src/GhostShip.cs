@@ -39,8 +39,8 @@ public class GhostShip : ParadeBase {
 
     for (int i = 0; i < entryPoints.Length; i++) {
       Vector3 entPos = RevisionTurn(entryPoints[i]);
-      int flag = 1 << i;
-      if ((flag & used) != 0) {
+      int useBit = 1 << i;
+      if ((useBit & used) != 0) {
         continue;
       }
       Vector3 pos = entPos - charaPos;
@@ -51,10 +51,10 @@ public class GhostShip : ParadeBase {
       if (length > 0.05f) {
         continue;
       }
-      used |= flag;
+      used |= useBit;
       CharacterState_Decoparts_GhostShip.RoutineParam p = new CharacterState_Decoparts_GhostShip.RoutineParam();
       p.index = i;
-      p.useFlag = flag;
+      p.useFlag = useBit;
       p.entryPoint = TransformPoint(entryPoints[i]);
       // Entry points from index 3 upward use the top deck path, lower ones the floor path.
       p.movePoints = TransformPoint(i >= 3 ? m_topMovePoints : m_floorMovePoints);
