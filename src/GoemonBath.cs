@@ -178,10 +178,10 @@ public class GoemonBath : DecopartsManager
 			Vector3 entryPoint = RevisionTurn(m_EntryPoints[i]);
 			Vector3 exitPoint = RevisionTurn(m_ExitPoints[i]);
 
-			int flag = 1 << i;
+			int useBit = 1 << i;
 			
 			//他の猫が入場していないか
-			if((this.sits & flag) != 0)
+			if((this.sits & useBit) != 0)
 			{
 				continue;
 			}
@@ -242,7 +242,7 @@ public class GoemonBath : DecopartsManager
 				// Not passed through RevisionTurn, unlike the other points.
 				param.particlePoint = m_ParticlePoint;
 				
-				param.useMask = flag;
+				param.useMask = useBit;
 				param.lonely = false;
 				param.bath = m_IsBath;
 				
