@@ -99,10 +99,10 @@ public class GoldFishBowl : DecopartsManager
 			Vector3 entryPoint = RevisionTurn(entryPoints[i]);
 			
 			// One bit per index, so only about 31 seats can be tracked in an int.
-			int flag = 1 << i;
+			int useBit = 1 << i;
 			
 			//他の猫が入場していないか
-			if((sits & flag) != 0)
+			if((sits & useBit) != 0)
 			{
 				continue;
 			}
@@ -121,7 +121,7 @@ public class GoldFishBowl : DecopartsManager
 			param.entryPoint = entryPoint;
 			param.sitPoint   = RevisionTurn(sitPoints[i]);
 
-			param.useMask      = flag;
+			param.useMask      = useBit;
 			param.minActionTime = minSitTime;
 			param.maxActionTime = maxSitTime;
 			// Passed through unchanged for the animal's routine to read.
