@@ -123,9 +123,9 @@ public class GramoPhone : DecopartsManager {
 		Vector3 localPos = chara.transform.localPosition - this.transform.localPosition;
 		for ( int i = 0; i < m_EntryPoints.Length; ++i ) {
 			Vector3 entryPoint = RevisionTurn( m_EntryPoints[ i ] );
-			int flag = ( 1 << i );
+			int useBit = ( 1 << i );
 			
-			if ( ( flag & used ) != 0 ) {
+			if ( ( useBit & used ) != 0 ) {
 				continue;
 			}
 			
@@ -133,7 +133,7 @@ public class GramoPhone : DecopartsManager {
 				continue;
 			}
 			
-			used |= flag;
+			used |= useBit;
 
 			RoutineParam param = new RoutineParam();
 			
@@ -145,7 +145,7 @@ public class GramoPhone : DecopartsManager {
 			param.crouchRate	= m_CrouchRate;
 			param.listenRate	= m_ListenRate;
 			param.localListenning = localListenning;
-			param.useFlag = flag;
+			param.useFlag = useBit;
 
 			
 			// Point choice is left to the routine through the three rates, which default to 30, 30
