@@ -280,8 +280,8 @@ public class JungleExpedition : DecopartsManager {
             // Every route is measured against the same origin point, so distance alone never
             // prefers one route over another.
             Vector3 entry = RevisionTurn(Vector3.zero);
-            int flag = 1 << j;
-            if ((flag & m_Used) != 0) {
+            int useBit = 1 << j;
+            if ((useBit & m_Used) != 0) {
                 continue;
             }
 
@@ -298,11 +298,11 @@ public class JungleExpedition : DecopartsManager {
                 if (m_Used == 0) {
                     PlayBGM(true);
                 }
-                m_Used |= flag;
+                m_Used |= useBit;
 
                 RoutineParam param = new RoutineParam();
                 param.index = j;
-                param.useFlag = flag;
+                param.useFlag = useBit;
                 param.entryPoint = TransformPoint(m_EntryPoints[j]);
                 param.actionType = routeParam[j].type;
                 param.routeParam = GetRouteParam(routeParam[j].type);
