@@ -121,8 +121,8 @@ public class MikeStand : DecopartsManager
 		{
 			Vector3 entryPoint = RevisionTurn(entryPoints[i]);
 
-			int flag = 1 << i;
-			if ((flag & used) != 0)
+			int useBit = 1 << i;
+			if ((useBit & used) != 0)
 			{
 				continue;
 			}
@@ -134,7 +134,7 @@ public class MikeStand : DecopartsManager
 
 			// Reserved before building the param, so a second character cannot claim the same
 			// spot.
-			used |= flag;
+			used |= useBit;
 
 			RoutineParam param = new RoutineParam();
 
@@ -146,7 +146,7 @@ public class MikeStand : DecopartsManager
 			param.actionPoint = RevisionTurn(singPoints[i]);
 			param.entryPoint = entryPoint;
 
-			param.useFlag = flag;
+			param.useFlag = useBit;
 
 			param.minSingTime = minSingTime;
 			param.maxSingTime = maxSingTime;
