@@ -177,10 +177,10 @@ public class Easel : DecopartsManager
 			Vector3 entry_point = this.RevisionTurn(this.m_entryPoints[i]);
 
 			// i番目のマスク値。
-			var flag = (1 << i);
+			var useBit = (1 << i);
 
 			// iは使用済みか？
-			if((flag & m_used) != 0)
+			if((useBit & m_used) != 0)
 			{
 				// 次へ
 				continue;
@@ -196,7 +196,7 @@ public class Easel : DecopartsManager
 			}
 
 			// ビットマスクのORを行って今回使用する場所としてマーキング.
-			this.m_used |= flag;
+			this.m_used |= useBit;
 
 			var param = new RoutineParam();
 			param.entryPoint = entry_point;
@@ -205,7 +205,7 @@ public class Easel : DecopartsManager
 			param.minSitTime = this.m_minSitTime;
 			param.maxSitTime = this.m_maxSitTime;
 			// index holds the bit mask, not the loop index, and Finish expects that mask.
-			param.index = flag;
+			param.index = useBit;
 
 			return this.CreateParam(this.m_changeState, param);
 		}
