@@ -338,9 +338,9 @@ public class Halloween15House3 : DecopartsManager
 			var vpos = RevisionTurn(entryPoints[i]);
 			// Entry point i is paired with m_param[i], so m_param must not be longer than
 			// entryPoints and both need at most 31 entries to fit the int mask.
-			var flag = 1 << i;
+			var useBit = 1 << i;
 
-			if ((flag & used) != 0)
+			if ((useBit & used) != 0)
 				continue;
 
 			// check length
@@ -348,12 +348,12 @@ public class Halloween15House3 : DecopartsManager
 				continue;
 			
 			// create param
-			used |= flag;
+			used |= useBit;
 
 			var param = (RoutineParam)m_param[i].Clone();
 			param.entryPoint = TransformPoint(entryPoints[i]);
 			param.decopartsType = m_HouseType;
-			param.useFlag = flag;
+			param.useFlag = useBit;
 			param.used = true;
 
 			// reflect transform
