@@ -650,10 +650,10 @@ public class LvUpDialog : DialogBase
 
 		// Non-close buttons are matched to icons by name, and the tap animation is restarted from
 		// the beginning.
-		Transform list = this.transform.FindChild("ItemIconBox");
-		if (list != null)
+		Transform iconBox = this.transform.FindChild("ItemIconBox");
+		if (iconBox != null)
 		{			
-			foreach (Transform item in list) 
+			foreach (Transform item in iconBox) 
 			{
 				if(item.name == iButton.name)
 				{
