@@ -83,7 +83,7 @@ public class Keyboard : MonoBehaviour
 		text = text.Trim();
 		text = ReplaceSurrogateChar(text, string.Empty);
 		text = text.Substring(0, Mathf.Min(text.Length, info.text_length_max));
-		RESULT obj = RESULT.SUCCESS;
+		RESULT result = RESULT.SUCCESS;
 		InputText = text;
 		if (m_cachedTextMesh != null)
 		{
@@ -99,7 +99,7 @@ public class Keyboard : MonoBehaviour
 		// The handler is cleared after use, so it fires once per Open.
 		if (m_OnCompleteHandle != null)
 		{
-			m_OnCompleteHandle(obj, text);
+			m_OnCompleteHandle(result, text);
 			m_OnCompleteHandle = null;
 		}
 	}
