@@ -526,7 +526,7 @@ public class FacilityCharaManager : MonoBehaviour
         }
 
         {
-            exSpriteAnimation[] list = {
+            exSpriteAnimation[] materialAnimations = {
                 m_Material_00,
                 m_Material_01,
                 m_Material_02,
@@ -534,7 +534,7 @@ public class FacilityCharaManager : MonoBehaviour
                 m_Material_04
             };
             float time = m_ThisAnimation.GetCurrentAnimation ().time;
-            foreach (exSpriteAnimation anm in list) {
+            foreach (exSpriteAnimation anm in materialAnimations) {
                 // Inactive parts and parts with no clip are skipped, so hidden parts keep their
                 // own time until shown again.
                 if (null != anm && anm.gameObject.activeSelf == true && anm.GetCurrentAnimation () != null) {
