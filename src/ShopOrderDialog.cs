@@ -456,45 +456,44 @@ public class ShopOrderDialog : DialogBase
 		}
 		this.m_SpecialItemList = cat.m_SpecialItemList;
 		int orderId = cat.m_OrderId;
-		int num = 0;
-		// Each SetOrderItemSprite adds 1 when its slot has an item, so num is the number of filled
+		int filledRows = 0;
+		// Each SetOrderItemSprite adds 1 when its slot has an item, so filledRows is the number of filled
 		// order rows, 0 to 3. Slot 3 is always given NONE, so it is always hidden here.
-		num += ((!this.SetOrderItemSprite(0, this.m_OrderList.Param[orderId].Order_0, this.m_OrderList.Param[orderId].OrderCount_0)) ? 0 : 1);
-		num += ((!this.SetOrderItemSprite(1, this.m_OrderList.Param[orderId].Order_1, this.m_OrderList.Param[orderId].OrderCount_1)) ? 0 : 1);
-		num += ((!this.SetOrderItemSprite(2, this.m_OrderList.Param[orderId].Order_2, this.m_OrderList.Param[orderId].OrderCount_2)) ? 0 : 1);
-		num += ((!this.SetOrderItemSprite(3, ItemList.NONE, 0)) ? 0 : 1);
-		int num2 = 0;
+		filledRows += ((!this.SetOrderItemSprite(0, this.m_OrderList.Param[orderId].Order_0, this.m_OrderList.Param[orderId].OrderCount_0)) ? 0 : 1);
+		filledRows += ((!this.SetOrderItemSprite(1, this.m_OrderList.Param[orderId].Order_1, this.m_OrderList.Param[orderId].OrderCount_1)) ? 0 : 1);
+		filledRows += ((!this.SetOrderItemSprite(2, this.m_OrderList.Param[orderId].Order_2, this.m_OrderList.Param[orderId].OrderCount_2)) ? 0 : 1);
+		filledRows += ((!this.SetOrderItemSprite(3, ItemList.NONE, 0)) ? 0 : 1);
+		int presentCount = 0;
 		// Counts only entries whose ItemId is not -1; two or more real presents make the memo
 		// border 40 units taller.
 		foreach (OrderShopModel.SpecialPresent specialPresent in cat.m_SpecialItemList)
 		{
 			if (specialPresent.ItemId != -1)
 			{
-				num2++;
+				presentCount++;
 			}
 		}
-		int num3 = num;
 		// Lays out the rows by how many are filled; fewer rows are spread farther apart. With 0
 		// rows no case matches and the previous positions remain.
-		switch (num3)
+		switch (filledRows)
 		{
 		case 1:
 			this.m_OrderSpriteBase[0].localPosition = new Vector3(-100f, -180f, -2f);
 			this.m_UnderLine.localPosition = new Vector3(0f, -300f, -0.1f);
-			this.m_OrderMemoBorder.height = ((num2 < 2) ? 300f : 340f);
+			this.m_OrderMemoBorder.height = ((presentCount < 2) ? 300f : 340f);
 			break;
 		case 2:
 			this.m_OrderSpriteBase[0].localPosition = new Vector3(-100f, -130f, -2f);
 			this.m_OrderSpriteBase[1].localPosition = new Vector3(-100f, -230f, -2f);
 			this.m_UnderLine.localPosition = new Vector3(0f, -300f, -0.1f);
-			this.m_OrderMemoBorder.height = ((num2 < 2) ? 300f : 340f);
+			this.m_OrderMemoBorder.height = ((presentCount < 2) ? 300f : 340f);
 			break;
 		case 3:
 			this.m_OrderSpriteBase[0].localPosition = new Vector3(-100f, -130f, -2f);
 			this.m_OrderSpriteBase[1].localPosition = new Vector3(-100f, -210f, -2f);
 			this.m_OrderSpriteBase[2].localPosition = new Vector3(-100f, -290f, -2f);
 			this.m_UnderLine.localPosition = new Vector3(0f, -375f, -0.1f);
-			this.m_OrderMemoBorder.height = ((num2 < 2) ? 350f : 390f);
+			this.m_OrderMemoBorder.height = ((presentCount < 2) ? 350f : 390f);
 			break;
 		case 4:
 			this.m_OrderSpriteBase[0].localPosition = new Vector3(-100f, -110f, -2f);
@@ -502,7 +501,7 @@ public class ShopOrderDialog : DialogBase
 			this.m_OrderSpriteBase[2].localPosition = new Vector3(-100f, -250f, -2f);
 			this.m_OrderSpriteBase[3].localPosition = new Vector3(-100f, -320f, -2f);
 			this.m_UnderLine.localPosition = new Vector3(0f, -375f, -0.1f);
-			this.m_OrderMemoBorder.height = ((num2 < 2) ? 350f : 390f);
+			this.m_OrderMemoBorder.height = ((presentCount < 2) ? 350f : 390f);
 			break;
 		}
 		// The per-slot progress counts start at zero for each new order.
