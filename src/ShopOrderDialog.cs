@@ -522,31 +522,31 @@ public class ShopOrderDialog : DialogBase
 	
 	private void SetOrderSpecialItemSprite(OrderIsland1CharaManager cat)
 	{
-		int num = 0;
-		int num2 = 0;
-		// num walks the special item list and num2 walks the icon slots. A hidden Xmas 2015 item
-		// while that event is off advances only num, so the next item moves up into the same slot
+		int listIndex = 0;
+		int slotIndex = 0;
+		// listIndex walks the special item list and slotIndex walks the icon slots. A hidden Xmas 2015 item
+		// while that event is off advances only listIndex, so the next item moves up into the same slot
 		// without leaving a gap.
-		while (num2 < this.m_SpecialItemIcon.Length)
+		while (slotIndex < this.m_SpecialItemIcon.Length)
 		{
-			if (num < cat.m_SpecialItemList.Count && ItemGetCountEventUtil.IsXmas2015Item(cat.m_SpecialItemList[num].ItemId) && !ItemGetCountEventUtil.IsXmas2015EventEnable())
+			if (listIndex < cat.m_SpecialItemList.Count && ItemGetCountEventUtil.IsXmas2015Item(cat.m_SpecialItemList[listIndex].ItemId) && !ItemGetCountEventUtil.IsXmas2015EventEnable())
 			{
-				num++;
+				listIndex++;
 			}
 			else
 			{
 				// Once the list runs out, or an entry has ItemId -1, or certain-get mode is on,
-				// the slot's icon is hidden; num and num2 still advance together in that branch.
-				if (num < cat.m_SpecialItemList.Count && !OrderIsland1CharaManager.m_CertainlyGetSpecialItem && cat.m_SpecialItemList[num].ItemId != -1)
+				// the slot's icon is hidden; listIndex and slotIndex still advance together in that branch.
+				if (listIndex < cat.m_SpecialItemList.Count && !OrderIsland1CharaManager.m_CertainlyGetSpecialItem && cat.m_SpecialItemList[listIndex].ItemId != -1)
 				{
-					OrderShopModel.SpecialPresent specialPresent = cat.m_SpecialItemList[num];
+					OrderShopModel.SpecialPresent specialPresent = cat.m_SpecialItemList[listIndex];
 					ItemList itemList = GameController.sInstance.m_ItemList.Param[specialPresent.ItemId].ObjectName;
-					this.m_SpecialItemIcon[num2].gameObject.SetActive(true);
-					Transform transform = this.m_SpecialItemIcon[num2].transform.FindChild("Item");
-					Transform transform2 = this.m_SpecialItemIcon[num2].transform.FindChild("Item_Coin");
-					transform2.gameObject.SetActive(false);
-					ItemIconSprite component = transform.GetComponent<ItemIconSprite>();
-					exSprite component2 = transform.GetComponent<exSprite>();
+					this.m_SpecialItemIcon[slotIndex].gameObject.SetActive(true);
+					Transform itemTransform = this.m_SpecialItemIcon[slotIndex].transform.FindChild("Item");
+					Transform coinTransform = this.m_SpecialItemIcon[slotIndex].transform.FindChild("Item_Coin");
+					coinTransform.gameObject.SetActive(false);
+					ItemIconSprite itemIcon = itemTransform.GetComponent<ItemIconSprite>();
+					exSprite itemSprite = itemTransform.GetComponent<exSprite>();
 					if (!specialPresent.HideIcon)
 					{
 						ItemListParam.InnerClass itemParam = GameController.GetItemParam(itemList);
@@ -565,29 +565,29 @@ public class ShopOrderDialog : DialogBase
 								}
 							}
 						}
-						component.SetSprite(itemList, null);
-						component2.CancelLoad();
-						if (component2 != null)
+						itemIcon.SetSprite(itemList, null);
+						itemSprite.CancelLoad();
+						if (itemSprite != null)
 						{
-							SpriteUtility.SetItemSprite3(component2, itemList, ItemMaterialType.Default);
+							SpriteUtility.SetItemSprite3(itemSprite, itemList, ItemMaterialType.Default);
 						}
 					}
 					else
 					{
-						component.SetImage("PresentBoxRed", null);
-						component2.CancelLoad();
-						if (component2 != null)
+						itemIcon.SetImage("PresentBoxRed", null);
+						itemSprite.CancelLoad();
+						if (itemSprite != null)
 						{
-							SpriteUtility.SetSpriteFromName(component2, "PresentBoxRed", ItemMaterialType.Default);
+							SpriteUtility.SetSpriteFromName(itemSprite, "PresentBoxRed", ItemMaterialType.Default);
 						}
 					}
-					if (component2 != null)
+					if (itemSprite != null)
 					{
-						component2.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.HIGH);
-						component2.GetComponent<Renderer>().enabled = false;
-						if (!this.m_LoadSprite.Contains(component2))
+						itemSprite.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.HIGH);
+						itemSprite.GetComponent<Renderer>().enabled = false;
+						if (!this.m_LoadSprite.Contains(itemSprite))
 						{
-							this.m_LoadSprite.Add(component2);
+							this.m_LoadSprite.Add(itemSprite);
 						}
 					}
 					// The lookup uses itemList after any puzzle substitution, so EventId comes
@@ -599,74 +599,73 @@ public class ShopOrderDialog : DialogBase
 					// colour is blue in slot 0 and red in later slots.
 					if (eventId > 0)
 					{
-						this.m_SpecialItemIcon[num2].GetComponent<exSprite>().color = EVENT_SHOP_LABEL_COLOR;
-						component.SetScale(new Vector2(57f, 57f));
-						this.m_GetSpecialItemCounts[num2].SetActive(true);
-						this.m_GetSpecialItemCounts[num2].transform.FindChild("Count").GetComponent<TextMeshHelper>().SetText(Util.Number2StringComma(specialPresent.ItemCount));
+						this.m_SpecialItemIcon[slotIndex].GetComponent<exSprite>().color = EVENT_SHOP_LABEL_COLOR;
+						itemIcon.SetScale(new Vector2(57f, 57f));
+						this.m_GetSpecialItemCounts[slotIndex].SetActive(true);
+						this.m_GetSpecialItemCounts[slotIndex].transform.FindChild("Count").GetComponent<TextMeshHelper>().SetText(Util.Number2StringComma(specialPresent.ItemCount));
 					}
 					else if (FlowerBedSettingsUtil.I.FlowerSeedList.Contains(itemList))
 					{
-						this.m_GetSpecialItemCounts[num2].SetActive(true);
-						this.m_GetSpecialItemCounts[num2].transform.FindChild("Count").GetComponent<TextMeshHelper>().SetText(Util.Number2StringComma(specialPresent.ItemCount));
+						this.m_GetSpecialItemCounts[slotIndex].SetActive(true);
+						this.m_GetSpecialItemCounts[slotIndex].transform.FindChild("Count").GetComponent<TextMeshHelper>().SetText(Util.Number2StringComma(specialPresent.ItemCount));
 					}
 					else
 					{
 						if (specialPresent.ItemCount > 1)
 						{
-							this.m_GetSpecialItemCounts[num2].SetActive(true);
-							this.m_GetSpecialItemCounts[num2].transform.FindChild("Count").GetComponent<TextMeshHelper>().SetText(Util.Number2StringComma(specialPresent.ItemCount));
+							this.m_GetSpecialItemCounts[slotIndex].SetActive(true);
+							this.m_GetSpecialItemCounts[slotIndex].transform.FindChild("Count").GetComponent<TextMeshHelper>().SetText(Util.Number2StringComma(specialPresent.ItemCount));
 						}
 						else
 						{
-							this.m_GetSpecialItemCounts[num2].SetActive(false);
+							this.m_GetSpecialItemCounts[slotIndex].SetActive(false);
 						}
-						this.m_SpecialItemIcon[num2].GetComponent<exSprite>().color = ((num2 != 0) ? DEFAULT_SHOP_LABEL_COLOR_RED : DEFAULT_SHOP_LABEL_COLOR_BLUE);
+						this.m_SpecialItemIcon[slotIndex].GetComponent<exSprite>().color = ((slotIndex != 0) ? DEFAULT_SHOP_LABEL_COLOR_RED : DEFAULT_SHOP_LABEL_COLOR_BLUE);
 					}
-					transform.gameObject.SetActive(true);
+					itemTransform.gameObject.SetActive(true);
 					// The info popup is refilled for every visible slot, so each pass overwrites
 					// Item_0 and Item_1 with the current present; the last visible slot's present
 					// is what remains.
-					foreach (object obj in this.m_SpecialItemInfo.transform)
+					foreach (Transform infoChild in this.m_SpecialItemInfo.transform)
 					{
-						Transform transform3 = (Transform)obj;
-						string name = transform3.name;
-						if (name != null)
+						string childName = infoChild.name;
+						if (childName != null)
 						{
-							if (name == "Hurt")
+							if (childName == "Hurt")
 							{
 								// Shows the shop level plus one; for example level 4 is shown as
 								// 5.
-								transform3.FindChild("Count").GetComponent<TextMeshHelper>().SetText(Util.Number2StringComma(ShopLevelController.GetShopLevel() + 1));
+								infoChild.FindChild("Count").GetComponent<TextMeshHelper>().SetText(Util.Number2StringComma(ShopLevelController.GetShopLevel() + 1));
 								continue;
 							}
-							if (name == "Item_0")
+							if (childName == "Item_0")
 							{
 								// A single-present list puts Item_0 at x 60; otherwise it moves to
 								// x -30 so Item_1 fits at x 140.
-								transform3.localPosition = ((this.m_SpecialItemList.Count != 1) ? new Vector3(-30f, 0f, -1f) : new Vector3(60f, 0f, -1f));
-								transform3.gameObject.SetActive(true);
-								transform3.FindChild("ItemIcon").GetComponent<ItemIconSprite>().SetSprite(itemList, null);
-								transform3.FindChild("ItemCount").GetComponent<TextMeshHelper>().SetText(Util.Number2StringComma(specialPresent.ItemCount));
+								infoChild.localPosition = ((this.m_SpecialItemList.Count != 1) ? new Vector3(-30f, 0f, -1f) : new Vector3(60f, 0f, -1f));
+								infoChild.gameObject.SetActive(true);
+								infoChild.FindChild("ItemIcon").GetComponent<ItemIconSprite>().SetSprite(itemList, null);
+								infoChild.FindChild("ItemCount").GetComponent<TextMeshHelper>().SetText(Util.Number2StringComma(specialPresent.ItemCount));
 								continue;
 							}
-							if (name == "Item_1")
+							if (childName == "Item_1")
 							{
 								if (this.m_SpecialItemList.Count >= 2)
 								{
-									transform3.localPosition = new Vector3(140f, 0f, -1f);
-									transform3.gameObject.SetActive(true);
-									transform3.FindChild("ItemIcon").GetComponent<ItemIconSprite>().SetSprite(itemList, null);
-									transform3.FindChild("ItemCount").GetComponent<TextMeshHelper>().SetText(Util.Number2StringComma(specialPresent.ItemCount));
+									infoChild.localPosition = new Vector3(140f, 0f, -1f);
+									infoChild.gameObject.SetActive(true);
+									infoChild.FindChild("ItemIcon").GetComponent<ItemIconSprite>().SetSprite(itemList, null);
+									infoChild.FindChild("ItemCount").GetComponent<TextMeshHelper>().SetText(Util.Number2StringComma(specialPresent.ItemCount));
 								}
 								else
 								{
-									transform3.gameObject.SetActive(false);
+									infoChild.gameObject.SetActive(false);
 								}
 								continue;
 							}
-							if (name == "Title")
+							if (childName == "Title")
 							{
-								transform3.GetComponent<TextMeshHelper>().SetTextByKeyString("SPECIAL_PRESENT_BONUS", true, string.Empty);
+								infoChild.GetComponent<TextMeshHelper>().SetTextByKeyString("SPECIAL_PRESENT_BONUS", true, string.Empty);
 								continue;
 							}
 						}
@@ -674,10 +673,10 @@ public class ShopOrderDialog : DialogBase
 				}
 				else
 				{
-					this.m_SpecialItemIcon[num2].gameObject.SetActive(false);
+					this.m_SpecialItemIcon[slotIndex].gameObject.SetActive(false);
 				}
-				num++;
-				num2++;
+				listIndex++;
+				slotIndex++;
 			}
 		}
 	}
