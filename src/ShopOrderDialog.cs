@@ -149,9 +149,8 @@ public class ShopOrderDialog : DialogBase
 		// it.
 		orderListButton.localPosition = new Vector3(orderListButton.localPosition.x, orderListButton.localPosition.y, base.transform.localPosition.z - 5f);
 		this.m_MemoTitle.SetTextByKeyString("NORMAL_MEMO_TITLE", true, string.Empty);
-		Transform transform = this.m_KagoCollider;
 		// Basket children left from an earlier order are destroyed before the dialog opens.
-		foreach (Transform child in transform)
+		foreach (Transform child in this.m_KagoCollider)
 		{
 			UnityEngine.Object.Destroy(child.gameObject);
 		}
@@ -213,12 +212,11 @@ public class ShopOrderDialog : DialogBase
 	protected override void FinishClose()
 	{
 		this.StopClearAnimation();
-		foreach (GameObject gameObject in this.m_UseItemObjList)
+		foreach (GameObject usedItem in this.m_UseItemObjList)
 		{
-			UnityEngine.Object.Destroy(gameObject);
+			UnityEngine.Object.Destroy(usedItem);
 		}
-		Transform transform = this.m_KagoCollider;
-		foreach (Transform child in transform)
+		foreach (Transform child in this.m_KagoCollider)
 		{
 			UnityEngine.Object.Destroy(child.gameObject);
 		}
@@ -687,19 +685,19 @@ public class ShopOrderDialog : DialogBase
 		int enhanceBonusMoney = ShopLineManager.sInstance.GetEnhanceBonusMoney(orderId);
 		int experiencePoint = this.m_OrderList.Param[orderId].ExperiencePoint;
 		this.m_MemoUI.m_MoneyUpArrow.SetActive(enhanceBonusMoney != 0);
-		bool flag = EventController.IsCoinEventEnable(cat.m_OrderId);
+		bool isCoinEvent = EventController.IsCoinEventEnable(cat.m_OrderId);
 		// With no enhance bonus the money is shown as plain text. Otherwise the text blinks
 		// between the base money and "(+bonus)", with the bonus in a smaller size.
 		if (enhanceBonusMoney == 0)
 		{
-			this.m_MemoUI.m_MoneyCount.SetColor(flag ? ColorTable.ORDER.INCREASE_MONEY : Color.black);
+			this.m_MemoUI.m_MoneyCount.SetColor(isCoinEvent ? ColorTable.ORDER.INCREASE_MONEY : Color.black);
 			this.m_MemoUI.m_MoneyCount.SetText(Util.Number2StringComma(orderMoney));
 			this.m_MemoUI.m_MoneyCount.SetCharacterSize(this.MONEY_TEXT_SIZE);
 		}
 		else
 		{
 			List<TextMeshHelper.BlinkParam> list = new List<TextMeshHelper.BlinkParam>();
-			list.Add(new TextMeshHelper.BlinkParam(Util.Number2StringComma(orderMoney), (!flag) ? ColorTable.ORDER.BONUS_MONEY : ColorTable.ORDER.INCREASE_MONEY, this.MONEY_TEXT_SIZE));
+			list.Add(new TextMeshHelper.BlinkParam(Util.Number2StringComma(orderMoney), (!isCoinEvent) ? ColorTable.ORDER.BONUS_MONEY : ColorTable.ORDER.INCREASE_MONEY, this.MONEY_TEXT_SIZE));
 			list.Add(new TextMeshHelper.BlinkParam("(＋" + Util.Number2StringComma(enhanceBonusMoney) + ")", ColorTable.ORDER.BONUS_MONEY, this.BONUS_TEXT_SIZE));
 			this.m_MemoUI.m_MoneyCount.StartBlink(list);
 		}
@@ -723,45 +721,42 @@ public class ShopOrderDialog : DialogBase
 		if (this.SetCynolorCatLooks(cat)) return;
 		this.ResetVisitorLooks();
 		this.m_VisitorCat.gameObject.SetActive(true);
-		foreach (object obj in this.m_VisitorCat)
+		foreach (Transform part in this.m_VisitorCat)
 		{
-			Transform transform = (Transform)obj;
-			if (transform.name == "Options")
+			if (part.name == "Options")
 			{
-				foreach (object obj2 in transform)
+				foreach (Transform option in part)
 				{
-					Transform transform2 = (Transform)obj2;
-					if (cat.m_CatLooks.m_OptionList.Contains(transform2.name))
+					if (cat.m_CatLooks.m_OptionList.Contains(option.name))
 					{
-						transform2.gameObject.SetActive(true);
-						if (transform2.name == "MABUTA")
+						option.gameObject.SetActive(true);
+						if (option.name == "MABUTA")
 						{
-							transform2.GetComponent<exSprite>().color = cat.m_CatLooks.m_Color;
+							option.GetComponent<exSprite>().color = cat.m_CatLooks.m_Color;
 						}
-						else if (transform2.name == "FLOWER_BASE")
+						else if (option.name == "FLOWER_BASE")
 						{
-							transform2.GetComponent<exSprite>().color = cat.m_CatLooks.m_FlowerColor;
+							option.GetComponent<exSprite>().color = cat.m_CatLooks.m_FlowerColor;
 						}
 					}
 					else
 					{
-						transform2.gameObject.SetActive(false);
+						option.gameObject.SetActive(false);
 					}
 				}
 			}
-			else if (transform.name == "Head")
+			else if (part.name == "Head")
 			{
-				foreach (object obj3 in transform)
+				foreach (Transform headPart in part)
 				{
-					Transform transform3 = (Transform)obj3;
-					if (transform3.name == "Eye")
+					if (headPart.name == "Eye")
 					{
 						this.m_CuteEyeFlag = cat.m_CatLooks.m_OptionList.Contains("CUTEEYE");
-						exSprite component = transform3.GetComponent<exSprite>();
+						exSprite eyeSprite = headPart.GetComponent<exSprite>();
 						// The CUTEEYE option selects the CatE variant of the face sprites; this
 						// flag also decides the face chosen later in SetVisitorCatFace.
-						int indexByName = (!this.m_CuteEyeFlag) ? component.atlas.GetIndexByName("order_catFaceNormal") : component.atlas.GetIndexByName("order_catFaceNormalCatE");
-						component.SetSprite(component.atlas, indexByName, false);
+						int indexByName = (!this.m_CuteEyeFlag) ? eyeSprite.atlas.GetIndexByName("order_catFaceNormal") : eyeSprite.atlas.GetIndexByName("order_catFaceNormalCatE");
+						eyeSprite.SetSprite(eyeSprite.atlas, indexByName, false);
 						break;
 					}
 				}
@@ -801,36 +796,35 @@ public class ShopOrderDialog : DialogBase
 	{
 		if (parentanimation && parent.GetComponent<Animation>() != null)
 		{
-			string text = parent.name + "_" + type + "Animation";
-			if (text != null && parent.GetComponent<Animation>()[text] != null && parent.gameObject.activeSelf)
+			string parentAnimName = parent.name + "_" + type + "Animation";
+			if (parentAnimName != null && parent.GetComponent<Animation>()[parentAnimName] != null && parent.gameObject.activeSelf)
 			{
-				parent.GetComponent<Animation>().Play(text);
+				parent.GetComponent<Animation>().Play(parentAnimName);
 			}
 		}
-		foreach (object obj in parent)
+		foreach (Transform child in parent)
 		{
-			Transform transform = (Transform)obj;
-			if (transform.GetComponent<Animation>() != null)
+			if (child.GetComponent<Animation>() != null)
 			{
-				string text2 = transform.name + "_" + type + "Animation";
-				if (text2 != null && transform.GetComponent<Animation>()[text2] != null && transform.gameObject.activeSelf)
+				string childAnimName = child.name + "_" + type + "Animation";
+				if (childAnimName != null && child.GetComponent<Animation>()[childAnimName] != null && child.gameObject.activeSelf)
 				{
-					transform.GetComponent<Animation>().Play(text2);
+					child.GetComponent<Animation>().Play(childAnimName);
 				}
 				else if (type == ShopOrderDialog.AnimationType.stop.ToString())
 				{
-					transform.GetComponent<Animation>().Stop();
-					if (transform.GetComponent<Animation>()[transform.name + "_clearAnimation"] != null)
+					child.GetComponent<Animation>().Stop();
+					if (child.GetComponent<Animation>()[child.name + "_clearAnimation"] != null)
 					{
-						transform.GetComponent<Animation>()[transform.name + "_clearAnimation"].time = 0f;
+						child.GetComponent<Animation>()[child.name + "_clearAnimation"].time = 0f;
 					}
-					else if (transform.GetComponent<Animation>()[transform.name + "_clearCampaignAnimation"] != null)
+					else if (child.GetComponent<Animation>()[child.name + "_clearCampaignAnimation"] != null)
 					{
-						transform.GetComponent<Animation>()[transform.name + "_clearCampaignAnimation"].time = 0f;
+						child.GetComponent<Animation>()[child.name + "_clearCampaignAnimation"].time = 0f;
 					}
 				}
 			}
-			this.UIAnimation(type, transform, false);
+			this.UIAnimation(type, child, false);
 		}
 	}
 	
@@ -906,17 +900,17 @@ public class ShopOrderDialog : DialogBase
 	
 	public void SetVisitorCatFace(string type)
 	{
-		int num = 0;
+		int faceIndex = 0;
 		string text = type;
 		if (text != null && text == "clear")
 		{
-			num = this.m_CatEye.atlas.GetIndexByName((!this.m_CuteEyeFlag) ? "order_catFaceHappy" : "order_catFaceHappyCatE");
+			faceIndex = this.m_CatEye.atlas.GetIndexByName((!this.m_CuteEyeFlag) ? "order_catFaceHappy" : "order_catFaceHappyCatE");
 		}
 		else
 		{
-			num = this.m_CatEye.atlas.GetIndexByName((!this.m_CuteEyeFlag) ? "order_catFaceNormal" : "order_catFaceNormalCatE");
+			faceIndex = this.m_CatEye.atlas.GetIndexByName((!this.m_CuteEyeFlag) ? "order_catFaceNormal" : "order_catFaceNormalCatE");
 		}
-		this.m_CatEye.SetSprite(this.m_CatEye.atlas, num, false);
+		this.m_CatEye.SetSprite(this.m_CatEye.atlas, faceIndex, false);
 	}
 
 	public void SetGachapinFace(string type)
@@ -1069,11 +1063,11 @@ public class ShopOrderDialog : DialogBase
 		this.ResetVisitorLooks();
 		this.m_VisitorCynolorEvent.gameObject.SetActive(true);
 		
-		exSprite component = this.m_VisitorCynolorEvent.GetComponent<exSprite>();
-		if (component != null)
+		exSprite bodySprite = this.m_VisitorCynolorEvent.GetComponent<exSprite>();
+		if (bodySprite != null)
 		{
-			string name = EventArgument.CustomerPartString.GetName(cat.m_CustomerType, EventArgument.ECustomerPartType.ECPT_FullBody);
-			int indexByName = component.atlas.GetIndexByName(name);
+			string bodySpriteName = EventArgument.CustomerPartString.GetName(cat.m_CustomerType, EventArgument.ECustomerPartType.ECPT_FullBody);
+			int indexByName = bodySprite.atlas.GetIndexByName(bodySpriteName);
 			if (this.m_IsFirstSetBody)
 			{
 				this.m_IsFirstSetBody = false;
@@ -1082,36 +1076,33 @@ public class ShopOrderDialog : DialogBase
 				// SetSprite call is a real change from the previous index; with target 0 the
 				// placeholder is 1, otherwise 0.
 				int dummySpriteName = (indexByName != 0) ? (0) : (1);
-				component.SetSprite(component.atlas, dummySpriteName, false);
+				bodySprite.SetSprite(bodySprite.atlas, dummySpriteName, false);
 			}
 			// Always runs, so the final sprite is the customer's full body whether or not the
 			// placeholder step happened.
-			component.SetSprite(component.atlas, indexByName, false);
+			bodySprite.SetSprite(bodySprite.atlas, indexByName, false);
 		}
 
-		foreach (object obj in this.m_VisitorCynolorEvent)
+		foreach (Transform part in this.m_VisitorCynolorEvent)
 		{
-			Transform transform = (Transform)obj;
-			if (transform.name == "Options")
+			if (part.name == "Options")
 			{
-				foreach (object obj2 in transform)
+				foreach (Transform option in part)
 				{
-					Transform transform2 = (Transform)obj2;
-					transform2.gameObject.SetActive(false);
+					option.gameObject.SetActive(false);
 				}
 			}
-			else if (transform.name == "Head")
+			else if (part.name == "Head")
 			{
-				foreach (object obj3 in transform)
+				foreach (Transform headPart in part)
 				{
-					Transform transform3 = (Transform)obj3;
-					if (transform3.name == "Eye")
+					if (headPart.name == "Eye")
 					{
-						exSprite component2 = transform3.GetComponent<exSprite>();
-						string name = EventArgument.CustomerPartString.GetName(cat.m_CustomerType, EventArgument.ECustomerPartType.ECPT_NormalEye);
-						int indexByName = component2.atlas.GetIndexByName(name);
+						exSprite eyeSprite = headPart.GetComponent<exSprite>();
+						string eyeSpriteName = EventArgument.CustomerPartString.GetName(cat.m_CustomerType, EventArgument.ECustomerPartType.ECPT_NormalEye);
+						int indexByName = eyeSprite.atlas.GetIndexByName(eyeSpriteName);
 						
-						component2.SetSprite(component2.atlas, indexByName, false);
+						eyeSprite.SetSprite(eyeSprite.atlas, indexByName, false);
 						break;
 					}
 				}
