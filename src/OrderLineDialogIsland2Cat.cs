@@ -148,27 +148,27 @@ public class OrderLineDialogIsland2Cat : OrderLineDialogBase
 	/// </summary>
 	public override void SendSkipTimeActionLog(bool isSkipAll, string useRuby)
 	{
-		int num = 0;
+		int skipCount = 0;
 		if (isSkipAll)
 		{
-			Transform transform = UIController.GetDialog<OrderLineDialog>("DialogOrderLine").transform.FindChild("StartPoint/ScrollObj");
-			if (transform != null)
+			Transform scrollObj = UIController.GetDialog<OrderLineDialog>("DialogOrderLine").transform.FindChild("StartPoint/ScrollObj");
+			if (scrollObj != null)
 			{
-				foreach (Transform item in transform)
+				foreach (Transform item in scrollObj)
 				{
-					OrderLineDialogBase component = item.GetComponent<OrderLineDialogBase>();
-					if (component != null && component.m_IsCountingTime && 0 < component.m_RevisitMaxTime)
+					OrderLineDialogBase row = item.GetComponent<OrderLineDialogBase>();
+					if (row != null && row.m_IsCountingTime && 0 < row.m_RevisitMaxTime)
 					{
-						num++;
+						skipCount++;
 					}
 				}
 			}
 		}
 		else
 		{
-			num = 1;
+			skipCount = 1;
 		}
-		WebRequest.sInstance.sendSkiptimeActionLog(UseRubyType.skiptime_visitor.ToString(), string.Empty, string.Empty, num, useRuby);
+		WebRequest.sInstance.sendSkiptimeActionLog(UseRubyType.skiptime_visitor.ToString(), string.Empty, string.Empty, skipCount, useRuby);
 	}
 
 	/// <summary>
@@ -218,12 +218,12 @@ public class OrderLineDialogIsland2Cat : OrderLineDialogBase
 		// Unwelcomed customers show only the hidden layout and skip every per-child setup below.
 		if (CustomerManager.sInstance.IsCustomerWaitingWelcome(order.CustomerId))
 		{
-			((Component)m_HideObjects).gameObject.SetActive(true);
-			((Component)m_NormalObjects).gameObject.SetActive(false);
+			m_HideObjects.gameObject.SetActive(true);
+			m_NormalObjects.gameObject.SetActive(false);
 			return;
 		}
-		((Component)m_HideObjects).gameObject.SetActive(false);
-		((Component)m_NormalObjects).gameObject.SetActive(true);
+		m_HideObjects.gameObject.SetActive(false);
+		m_NormalObjects.gameObject.SetActive(true);
 		foreach (Transform item in m_NormalObjects)
 		{
 			switch (item.name)
@@ -231,24 +231,24 @@ public class OrderLineDialogIsland2Cat : OrderLineDialogBase
 			case "ButtonByeBye":
 				if (CustomerManager.sInstance.IsCustomerWaitingWelcome(order.CustomerId))
 				{
-					((Component)item).gameObject.SetActive(false);
+					item.gameObject.SetActive(false);
 				}
 				else
 				{
-					((Component)item).gameObject.SetActive(true);
+					item.gameObject.SetActive(true);
 				}
 				break;
 			case "ButtonOK":
-				((Component)item).gameObject.SetActive(true);
+				item.gameObject.SetActive(true);
 				break;
 			case "Exp":
-				((Component)item).gameObject.SetActive(true);
+				item.gameObject.SetActive(true);
 				m_UI.m_Exp.OutlineColor = NORMAL_OUTLINE_COLOR;
 				m_UI.m_Exp.SetColor(ColorTable.ORDER.NORMAL_EXP);
 				m_UI.m_Exp.SetText(Util.Number2StringComma(orderListIsland.Param[m_OrderId].ExperiencePoint));
 				break;
 			case "NyanCoin":
-				((Component)item).gameObject.SetActive(true);
+				item.gameObject.SetActive(true);
 				SetUpNyanCoin(m_Island2CharaManager.NyanCoinCount);
 				break;
 			case "Item_0":
@@ -262,32 +262,32 @@ public class OrderLineDialogIsland2Cat : OrderLineDialogBase
 				}
 				else
 				{
-					((Component)item).gameObject.SetActive(false);
+					item.gameObject.SetActive(false);
 				}
 				break;
 			case "Timer":
-				((Component)item).gameObject.SetActive(false);
+				item.gameObject.SetActive(false);
 				break;
 			case "Title":
 			{
-				((Component)item).gameObject.SetActive(true);
-				TextMeshHelper component = ((Component)item).GetComponent<TextMeshHelper>();
+				item.gameObject.SetActive(true);
+				TextMeshHelper titleText = item.GetComponent<TextMeshHelper>();
 				// An empty serif key falls back to a fixed text key.
 				if (string.IsNullOrEmpty(order.SerifKey))
 				{
-					component.SetTextByKeyString("SAMPLE_SERIOUS");
+					titleText.SetTextByKeyString("SAMPLE_SERIOUS");
 				}
 				else
 				{
-					component.SetTextByKeyString(order.SerifKey);
+					titleText.SetTextByKeyString(order.SerifKey);
 				}
 				switch (m_Rarity)
 				{
 				case Customer.RARITY.CELEB:
-					component.SetColor(new Color32(192, 129, 66, byte.MaxValue));
+					titleText.SetColor(new Color32(192, 129, 66, byte.MaxValue));
 					break;
 				default:
-					component.SetColor(new Color32(213, 156, 100, byte.MaxValue));
+					titleText.SetColor(new Color32(213, 156, 100, byte.MaxValue));
 					break;
 				}
 				break;
@@ -296,10 +296,10 @@ public class OrderLineDialogIsland2Cat : OrderLineDialogBase
 				switch (m_Rarity)
 				{
 				case Customer.RARITY.CELEB:
-					((Component)item).gameObject.SetActive(true);
+					item.gameObject.SetActive(true);
 					break;
 				default:
-					((Component)item).gameObject.SetActive(false);
+					item.gameObject.SetActive(false);
 					break;
 				}
 				break;
@@ -326,7 +326,7 @@ public class OrderLineDialogIsland2Cat : OrderLineDialogBase
 					m_Customer.transform.localPosition = new Vector3(0f, 0f, 0f);
 					// Negative X scale mirrors the cat horizontally.
 					m_Customer.transform.localScale = new Vector3(-85f, 85f, 1f);
-					((Component)item).gameObject.SetActive(true);
+					item.gameObject.SetActive(true);
 				}
 				break;
 			case "New":
@@ -334,11 +334,11 @@ public class OrderLineDialogIsland2Cat : OrderLineDialogBase
 				// shown.
 				if (CustomerBookManager.sInstance.HasWelcomeMessaged(order.CustomerId) || string.IsNullOrEmpty(GameController.sInstance.CustomerCatSetting.GetParam(order.CustomerId).WelcomeMessageKey))
 				{
-					((Component)item).gameObject.SetActive(false);
+					item.gameObject.SetActive(false);
 				}
 				else
 				{
-					((Component)item).gameObject.SetActive(true);
+					item.gameObject.SetActive(true);
 				}
 				break;
 			}
@@ -354,21 +354,21 @@ public class OrderLineDialogIsland2Cat : OrderLineDialogBase
 	/// </summary>
 	private void SetUpNyanCoin(int nyanCoinCount)
 	{
-		int num = Mathf.CeilToInt(FacilityEnhanceUtil.GetIsland2OrderMagnification(m_OrderId) * (float)nyanCoinCount);
-		int num2 = nyanCoinCount + num;
-		m_UI.m_MoneyUpArrow.SetActive(num != 0);
+		int bonusCoin = Mathf.CeilToInt(FacilityEnhanceUtil.GetIsland2OrderMagnification(m_OrderId) * (float)nyanCoinCount);
+		int totalCoin = nyanCoinCount + bonusCoin;
+		m_UI.m_MoneyUpArrow.SetActive(bonusCoin != 0);
 		m_UI.m_NyanCoin.OutlineColor = NORMAL_OUTLINE_COLOR;
 		// With no bonus the text is static and the up arrow is hidden.
-		if (num == 0)
+		if (bonusCoin == 0)
 		{
 			m_UI.m_NyanCoin.SetColor(ColorTable.ORDER.NORMAL_MONEY);
-			m_UI.m_NyanCoin.SetText(Util.Number2StringComma(num2));
+			m_UI.m_NyanCoin.SetText(Util.Number2StringComma(totalCoin));
 			m_UI.m_NyanCoin.SetCharacterSize(MONEY_TEXT_SIZE);
 			return;
 		}
 		List<TextMeshHelper.BlinkParam> list = new List<TextMeshHelper.BlinkParam>();
-		list.Add(new TextMeshHelper.BlinkParam(Util.Number2StringComma(num2), ColorTable.ORDER.BONUS_MONEY, MONEY_TEXT_SIZE));
-		list.Add(new TextMeshHelper.BlinkParam("(＋" + Util.Number2StringComma(num) + ")", ColorTable.ORDER.BONUS_MONEY, BONUS_TEXT_SIZE));
+		list.Add(new TextMeshHelper.BlinkParam(Util.Number2StringComma(totalCoin), ColorTable.ORDER.BONUS_MONEY, MONEY_TEXT_SIZE));
+		list.Add(new TextMeshHelper.BlinkParam("(＋" + Util.Number2StringComma(bonusCoin) + ")", ColorTable.ORDER.BONUS_MONEY, BONUS_TEXT_SIZE));
 		m_UI.m_NyanCoin.StartBlink(list);
 	}
 
@@ -406,14 +406,14 @@ public class OrderLineDialogIsland2Cat : OrderLineDialogBase
 
 	private void SetUpBackgroundColor()
 	{
-		exSpriteBorder component = base.transform.GetComponent<exSpriteBorder>();
+		exSpriteBorder background = base.transform.GetComponent<exSpriteBorder>();
 		switch (m_Rarity)
 		{
 		case Customer.RARITY.CELEB:
-			component.color = new Color32(byte.MaxValue, 226, 31, byte.MaxValue);
+			background.color = new Color32(byte.MaxValue, 226, 31, byte.MaxValue);
 			break;
 		default:
-			component.color = new Color32(byte.MaxValue, 251, 227, byte.MaxValue);
+			background.color = new Color32(byte.MaxValue, 251, 227, byte.MaxValue);
 			break;
 		}
 	}
@@ -424,13 +424,13 @@ public class OrderLineDialogIsland2Cat : OrderLineDialogBase
 	/// </summary>
 	private void SetOrderLineMenuSpecialItem()
 	{
-		((Component)m_UIParts.SpecialBase).gameObject.SetActive(true);
+		m_UIParts.SpecialBase.gameObject.SetActive(true);
 		ItemListParam itemParm = GameController.sInstance.m_ItemList;
 		int orderOption = 0;
-		int num = 0;
-		while (num < m_UIParts.SpecialItems.Count)
+		int slotIndex = 0;
+		while (slotIndex < m_UIParts.SpecialItems.Count)
 		{
-			Transform transform = m_UIParts.SpecialItems[num];
+			Transform slot = m_UIParts.SpecialItems[slotIndex];
 			if (orderOption < m_Island2CharaManager.SpecialItems.Count && ItemGetCountEventUtil.IsHalloween2015Item(m_Island2CharaManager.SpecialItems[orderOption].ItemId) && !ItemGetCountEventUtil.IsHalloween2015EventEnable())
 			{
 				orderOption++;
@@ -439,52 +439,52 @@ public class OrderLineDialogIsland2Cat : OrderLineDialogBase
 			// Slots past the end of the list or holding ItemId -1 are hidden.
 			if (m_Island2CharaManager.SpecialItems.Count <= orderOption || m_Island2CharaManager.SpecialItems[orderOption].ItemId == -1)
 			{
-				((Component)transform).gameObject.SetActive(false);
+				slot.gameObject.SetActive(false);
 			}
 			else
 			{
-				((Component)transform).gameObject.SetActive(true);
+				slot.gameObject.SetActive(true);
 				OrderShopModel.SpecialPresent sp = m_Island2CharaManager.SpecialItems[orderOption];
 				ItemList param = itemParm.Param[sp.ItemId].ObjectName;
-				Transform transform2 = transform.FindChild("Item");
-				ItemIconSprite component = ((Component)transform2).GetComponent<ItemIconSprite>();
+				Transform itemTransform = slot.FindChild("Item");
+				ItemIconSprite itemIcon = itemTransform.GetComponent<ItemIconSprite>();
 				if (!sp.HideIcon)
 				{
-					component.SetSprite(param, new Vector2(60f, 60f));
+					itemIcon.SetSprite(param, new Vector2(60f, 60f));
 				}
 				else
 				{
 					// Hidden gifts show a present box in place of their real icon.
-					component.SetImage("PresentBoxRed", new Vector2(50f, 50f));
+					itemIcon.SetImage("PresentBoxRed", new Vector2(50f, 50f));
 				}
 				switch (param)
 				{
 				case ItemList.HALLOWEENCANDY:
-					component.SetOffset(new Vector2(0f, -2f));
+					itemIcon.SetOffset(new Vector2(0f, -2f));
 					break;
 				default:
-					component.SetOffset(Vector2.zero);
+					itemIcon.SetOffset(Vector2.zero);
 					break;
 				}
-				((Component)transform.FindChild("Item_Coin")).gameObject.SetActive(false);
+				slot.FindChild("Item_Coin").gameObject.SetActive(false);
 				int eventId = GameController.sInstance.m_ItemList.Param[(int)param].EventId;
 				// Event items take their slot styling from the first-island row; otherwise the
 				// first slot is blue and the rest red.
 				if (0 < eventId)
 				{
-					OrderLineDialogIsland1Cat.SetOrderLineMenuSpecialItem(param, transform);
+					OrderLineDialogIsland1Cat.SetOrderLineMenuSpecialItem(param, slot);
 				}
-				else if (num == 0)
+				else if (slotIndex == 0)
 				{
-					((Component)transform).GetComponent<exSprite>().color = DEFAULT_SHOP_LABEL_COLOR_BLUE;
+					slot.GetComponent<exSprite>().color = DEFAULT_SHOP_LABEL_COLOR_BLUE;
 				}
 				else
 				{
-					((Component)transform).GetComponent<exSprite>().color = DEFAULT_SHOP_LABEL_COLOR_RED;
+					slot.GetComponent<exSprite>().color = DEFAULT_SHOP_LABEL_COLOR_RED;
 				}
 			}
 			orderOption++;
-			num++;
+			slotIndex++;
 		}
 	}
 
@@ -495,10 +495,10 @@ public class OrderLineDialogIsland2Cat : OrderLineDialogBase
 	{
 		foreach (Transform item in base.transform.parent)
 		{
-			OrderLineDialogIsland2Cat component = item.GetComponent<OrderLineDialogIsland2Cat>();
-			if (component != null && item.gameObject.activeSelf)
+			OrderLineDialogIsland2Cat row = item.GetComponent<OrderLineDialogIsland2Cat>();
+			if (row != null && item.gameObject.activeSelf)
 			{
-				component.SkipTime();
+				row.SkipTime();
 			}
 		}
 	}
@@ -527,8 +527,8 @@ public class OrderLineDialogIsland2Cat : OrderLineDialogBase
 	protected override void ShowTimerUI()
 	{
 		SetUpBackgroundColor();
-		((Component)m_HideObjects).gameObject.SetActive(false);
-		((Component)m_NormalObjects).gameObject.SetActive(true);
+		m_HideObjects.gameObject.SetActive(false);
+		m_NormalObjects.gameObject.SetActive(true);
 		foreach (Transform item in m_NormalObjects)
 		{
 			switch (item.name)
@@ -536,10 +536,10 @@ public class OrderLineDialogIsland2Cat : OrderLineDialogBase
 			case "Lines":
 			case "MemoTitle":
 			case "Timer":
-				((Component)item).gameObject.SetActive(true);
+				item.gameObject.SetActive(true);
 				break;
 			default:
-				((Component)item).gameObject.SetActive(false);
+				item.gameObject.SetActive(false);
 				break;
 			}
 		}
