@@ -41,10 +41,10 @@ public class OrderLineDialogIsland1Cat : OrderLineDialogBase
 	/// </summary>
 	private int GetCharacterSize(string moneyText, string expText)
 	{
-		int num = Mathf.Max(moneyText.Length, expText.Length);
-		if (num > 5)
+		int longestLength = Mathf.Max(moneyText.Length, expText.Length);
+		if (longestLength > 5)
 		{
-			if (num <= 7)
+			if (longestLength <= 7)
 			{
 				return 8;
 			}
@@ -216,16 +216,16 @@ public class OrderLineDialogIsland1Cat : OrderLineDialogBase
 		// single skip always logs one.
 		if (isSkipAll)
 		{
-			Transform transform = UIController.GetDialog<OrderLineDialog>("DialogOrderLine").transform.FindChild("StartPoint/ScrollObj");
-			if (transform != null)
+			Transform scrollObj = UIController.GetDialog<OrderLineDialog>("DialogOrderLine").transform.FindChild("StartPoint/ScrollObj");
+			if (scrollObj != null)
 			{
-				foreach (UnityEngine.Object @object in transform)
+				foreach (UnityEngine.Object @object in scrollObj)
 				{
-					Transform transform2 = (Transform)@object;
-					OrderLineDialogBase component = transform2.GetComponent<OrderLineDialogBase>();
-					if (component != null)
+					Transform rowTransform = (Transform)@object;
+					OrderLineDialogBase row = rowTransform.GetComponent<OrderLineDialogBase>();
+					if (row != null)
 					{
-						if (component.m_IsCountingTime && component.m_RevisitMaxTime > 0L)
+						if (row.m_IsCountingTime && row.m_RevisitMaxTime > 0L)
 						{
 							count++;
 						}
@@ -265,67 +265,67 @@ public class OrderLineDialogIsland1Cat : OrderLineDialogBase
 			this.m_OrderItem.Add(this.m_Param[this.m_OrderId].Order_2);
 			this.m_OrderItemCount.Add((int)this.m_Param[this.m_OrderId].OrderCount_2);
 		}
-		OrderIsland1CatManager component = order.GetComponent<OrderIsland1CatManager>();
+		OrderIsland1CatManager catManager = order.GetComponent<OrderIsland1CatManager>();
 		string moneyText = Util.Number2StringComma(ShopLineManager.sInstance.GetOrderMoney(this.m_OrderId));
 		string bonusText = Util.Number2StringComma(ShopLineManager.sInstance.GetEnhanceBonusMoney(this.m_OrderId));
 		string expText = Util.Number2StringComma(this.m_Param[this.m_OrderId].ExperiencePoint);
 		// One fish item among the three slots is enough to give the card the fish paper and title
 		// colours.
-		bool flag = this.IsFishOrder(this.m_Param[this.m_OrderId].Order_0) || this.IsFishOrder(this.m_Param[this.m_OrderId].Order_1) || this.IsFishOrder(this.m_Param[this.m_OrderId].Order_2);
-		this.SetUpBackgroundColor(flag);
+		bool isFishOrder = this.IsFishOrder(this.m_Param[this.m_OrderId].Order_0) || this.IsFishOrder(this.m_Param[this.m_OrderId].Order_1) || this.IsFishOrder(this.m_Param[this.m_OrderId].Order_2);
+		this.SetUpBackgroundColor(isFishOrder);
 		foreach (UnityEngine.Object @object in base.transform)
 		{
-			Transform transform = (Transform)@object;
-			string name = transform.name;
-			if (name != null)
+			Transform child = (Transform)@object;
+			string childName = child.name;
+			if (childName != null)
 			{
 				TextMeshHelper textMeshHelper;
-				switch (name)
+				switch (childName)
 				{
 				case "ButtonByeBye":
 				case "ButtonOK":
 				case "Lines":
-					transform.gameObject.SetActive(true);
+					child.gameObject.SetActive(true);
 					break;
 				case "Money":
-					transform.gameObject.SetActive(true);
+					child.gameObject.SetActive(true);
 					this.SetUpMoney(moneyText, bonusText, expText);
 					break;
 				case "Exp":
-					transform.gameObject.SetActive(true);
+					child.gameObject.SetActive(true);
 					this.SetUpExp(moneyText, bonusText, expText);
 					break;
 				// Item_0 is always set up, so every order is expected to have at least one item.
 				case "Item_0":
-					this.SetUpItem(transform, 0);
+					this.SetUpItem(child, 0);
 					break;
 				case "Item_1":
 					if (1 < this.m_OrderItem.Count)
 					{
-						this.SetUpItem(transform, 1);
+						this.SetUpItem(child, 1);
 					}
 					else
 					{
-						transform.gameObject.SetActive(false);
+						child.gameObject.SetActive(false);
 					}
 					break;
 				case "Item_2":
 					if (2 < this.m_OrderItem.Count)
 					{
-						this.SetUpItem(transform, 2);
+						this.SetUpItem(child, 2);
 					}
 					else
 					{
-						transform.gameObject.SetActive(false);
+						child.gameObject.SetActive(false);
 					}
 					break;
 				case "Timer":
-					transform.gameObject.SetActive(false);
+					child.gameObject.SetActive(false);
 					break;
 				case "Title":
-					transform.gameObject.SetActive(true);
-					textMeshHelper = transform.GetComponent<TextMeshHelper>();
-					if (flag)
+					child.gameObject.SetActive(true);
+					textMeshHelper = child.GetComponent<TextMeshHelper>();
+					if (isFishOrder)
 					{
 						textMeshHelper.Color = this.FISH_TITLE_COLOR;
 					}
@@ -339,7 +339,7 @@ public class OrderLineDialogIsland1Cat : OrderLineDialogBase
 					this.SetOrderLineMenuSpecialItem();
 					break;
 				case "CatParent":
-					transform.gameObject.SetActive(true);
+					child.gameObject.SetActive(true);
 					this.m_CatAnimation.GetComponent<exSprite>().color = order.m_CatLooks.m_Color;
 					Transform optionList = this.m_CatAnimation.transform.FindChild("Option");
 					// When the event look applies, all options are already hidden and the loop is
@@ -348,22 +348,22 @@ public class OrderLineDialogIsland1Cat : OrderLineDialogBase
 					{
 						foreach (UnityEngine.Object object2 in optionList)
 						{
-							Transform transform2 = (Transform)object2;
-							if (order.m_CatLooks.m_OptionList.Contains(transform2.name))
+							Transform option = (Transform)object2;
+							if (order.m_CatLooks.m_OptionList.Contains(option.name))
 							{
-								transform2.gameObject.SetActive(true);
-								if (transform2.name == "MABUTA")
+								option.gameObject.SetActive(true);
+								if (option.name == "MABUTA")
 								{
-									transform2.GetComponent<exSprite>().color = order.m_CatLooks.m_Color;
+									option.GetComponent<exSprite>().color = order.m_CatLooks.m_Color;
 								}
-								else if (transform2.name == "FLOWER_BASE")
+								else if (option.name == "FLOWER_BASE")
 								{
-									transform2.GetComponent<exSprite>().color = order.m_CatLooks.m_FlowerColor;
+									option.GetComponent<exSprite>().color = order.m_CatLooks.m_FlowerColor;
 								}
 							}
 							else
 							{
-								transform2.gameObject.SetActive(false);
+								option.gameObject.SetActive(false);
 							}
 						}
 					}
@@ -375,14 +375,14 @@ public class OrderLineDialogIsland1Cat : OrderLineDialogBase
 	
 	private void SetUpBackgroundColor(bool isFishOrder)
 	{
-		exSpriteBorder component = base.transform.GetComponent<exSpriteBorder>();
+		exSpriteBorder paper = base.transform.GetComponent<exSpriteBorder>();
 		if (isFishOrder)
 		{
-			component.color = this.FISH_PAPER_COLOR;
+			paper.color = this.FISH_PAPER_COLOR;
 		}
 		else
 		{
-			component.color = this.NORMAL_PAPER_COLOR;
+			paper.color = this.NORMAL_PAPER_COLOR;
 		}
 	}
 	
@@ -403,25 +403,25 @@ public class OrderLineDialogIsland1Cat : OrderLineDialogBase
 	{
 		// Compares against the formatted text, so a bonus of zero is detected as "0" after comma
 		// formatting.
-		bool flag = bonusText != "0";
-		bool flag2 = EventController.IsCoinEventEnable(this.m_OrderId);
-		if (flag)
+		bool hasBonus = bonusText != "0";
+		bool isCoinEvent = EventController.IsCoinEventEnable(this.m_OrderId);
+		if (hasBonus)
 		{
 			List<TextMeshHelper.BlinkParam> list = new List<TextMeshHelper.BlinkParam>();
 			// With a bonus the money blinks between the base amount and "(＋bonus)"; the base
 			// amount uses the coin-event colour while a coin event applies to this order.
-			list.Add(new TextMeshHelper.BlinkParam(moneyText, (!flag2) ? ColorTable.ORDER.BONUS_MONEY : ColorTable.ORDER.INCREASE_MONEY, this.GetCharacterSize(moneyText, expText)));
+			list.Add(new TextMeshHelper.BlinkParam(moneyText, (!isCoinEvent) ? ColorTable.ORDER.BONUS_MONEY : ColorTable.ORDER.INCREASE_MONEY, this.GetCharacterSize(moneyText, expText)));
 			list.Add(new TextMeshHelper.BlinkParam("(＋" + bonusText + ")", ColorTable.ORDER.BONUS_MONEY, this.GetBonusCharacterSize(bonusText)));
 			this.m_UI.m_Money.StartBlink(list);
 		}
 		else
 		{
-			this.m_UI.m_Money.SetColor((!flag2) ? ColorTable.ORDER.NORMAL_MONEY : ColorTable.ORDER.INCREASE_MONEY);
+			this.m_UI.m_Money.SetColor((!isCoinEvent) ? ColorTable.ORDER.NORMAL_MONEY : ColorTable.ORDER.INCREASE_MONEY);
 			this.m_UI.m_Money.SetCharacterSize(this.GetCharacterSize(moneyText, expText));
 			this.m_UI.m_Money.SetText(moneyText);
 		}
 		this.m_UI.m_Money.OutlineColor = this.NORMAL_OUTLINE_COLOR;
-		this.m_UI.m_MoneyUpArrow.SetActive(flag);
+		this.m_UI.m_MoneyUpArrow.SetActive(hasBonus);
 	}
 	
 	public override void SetOrderLineWait(int id, long revisitTime, long maxRevisitTime)
@@ -450,34 +450,34 @@ public class OrderLineDialogIsland1Cat : OrderLineDialogBase
 	{
 		this.m_UIParts.SpecialBase.gameObject.SetActive(true);
 		ItemListParam sItemList = GameController.sInstance.m_ItemList;
-		int num = 0;
+		int giftIndex = 0;
 		// The index advances only when a slot is filled or hidden; a skipped out-of-season special
 		// item consumes an entry of m_SpecialItemList but not a UI slot, so later gifts shift left
 		// into the free slot.
 		for (int i = 0; i < this.m_UIParts.SpecialItems.Count; )
 		{
-			Transform transform = this.m_UIParts.SpecialItems[i];
+			Transform slot = this.m_UIParts.SpecialItems[i];
 			// Hides Xmas 2015 gifts while that event is off by stepping past them in the gift list
 			// without touching the current slot.
-			if (num < this.m_Island1CharaManager.m_SpecialItemList.Count && ItemGetCountEventUtil.IsXmas2015Item(this.m_Island1CharaManager.m_SpecialItemList[num].ItemId) && !ItemGetCountEventUtil.IsXmas2015EventEnable())
+			if (giftIndex < this.m_Island1CharaManager.m_SpecialItemList.Count && ItemGetCountEventUtil.IsXmas2015Item(this.m_Island1CharaManager.m_SpecialItemList[giftIndex].ItemId) && !ItemGetCountEventUtil.IsXmas2015EventEnable())
 			{
-				num++;
+				giftIndex++;
 			}
 			else
 			{
 				// Slots beyond the gift list, or holding ItemId -1, are hidden, so a customer with
 				// fewer gifts than slots shows only the filled ones.
-				if (this.m_Island1CharaManager.m_SpecialItemList.Count <= num || this.m_Island1CharaManager.m_SpecialItemList[num].ItemId == -1)
+				if (this.m_Island1CharaManager.m_SpecialItemList.Count <= giftIndex || this.m_Island1CharaManager.m_SpecialItemList[giftIndex].ItemId == -1)
 				{
-					transform.gameObject.SetActive(false);
+					slot.gameObject.SetActive(false);
 				}
 				else
 				{
-					transform.gameObject.SetActive(true);
-					OrderShopModel.SpecialPresent specialPresent = this.m_Island1CharaManager.m_SpecialItemList[num];
+					slot.gameObject.SetActive(true);
+					OrderShopModel.SpecialPresent specialPresent = this.m_Island1CharaManager.m_SpecialItemList[giftIndex];
 					ItemList objectName = sItemList.Param[specialPresent.ItemId].ObjectName;
-					Transform transform2 = transform.FindChild("Item");
-					ItemIconSprite component = transform2.GetComponent<ItemIconSprite>();
+					Transform itemTransform = slot.FindChild("Item");
+					ItemIconSprite itemIcon = itemTransform.GetComponent<ItemIconSprite>();
 					if (!specialPresent.HideIcon)
 					{
 						ItemListParam.InnerClass itemParam = GameController.GetItemParam(objectName);
@@ -496,38 +496,38 @@ public class OrderLineDialogIsland1Cat : OrderLineDialogBase
 								}
 							}
 						}
-						component.SetSprite(objectName, new Vector2?(new Vector2(60f, 60f)));
+						itemIcon.SetSprite(objectName, new Vector2(60f, 60f));
 					}
 					else
 					{
-						component.SetImage("PresentBoxRed", new Vector2?(new Vector2(50f, 50f)));
+						itemIcon.SetImage("PresentBoxRed", new Vector2(50f, 50f));
 					}
 					if (objectName != ItemList.HALLOWEENCANDY)
 					{
-						component.SetOffset(Vector2.zero);
+						itemIcon.SetOffset(Vector2.zero);
 					}
 					else
 					{
-						component.SetOffset(new Vector2(0f, -2f));
+						itemIcon.SetOffset(new Vector2(0f, -2f));
 					}
-					transform.FindChild("Item_Coin").gameObject.SetActive(false);
+					slot.FindChild("Item_Coin").gameObject.SetActive(false);
 					int eventId = GameController.sInstance.m_ItemList.Param[(int)objectName].EventId;
 					// Event items take their label styling from the static overload; otherwise the
 					// first slot is blue and every later slot red.
 					if (0 < eventId)
 					{
-						OrderLineDialogIsland1Cat.SetOrderLineMenuSpecialItem(objectName, transform);
+						OrderLineDialogIsland1Cat.SetOrderLineMenuSpecialItem(objectName, slot);
 					}
 					else if (i == 0)
 					{
-						transform.GetComponent<exSprite>().color = this.DEFAULT_SHOP_LABEL_COLOR_BLUE;
+						slot.GetComponent<exSprite>().color = this.DEFAULT_SHOP_LABEL_COLOR_BLUE;
 					}
 					else
 					{
-						transform.GetComponent<exSprite>().color = this.DEFAULT_SHOP_LABEL_COLOR_RED;
+						slot.GetComponent<exSprite>().color = this.DEFAULT_SHOP_LABEL_COLOR_RED;
 					}
 				}
-				num++;
+				giftIndex++;
 				i++;
 			}
 		}
@@ -543,13 +543,13 @@ public class OrderLineDialogIsland1Cat : OrderLineDialogBase
 	{
 		foreach (UnityEngine.Object @object in base.transform.parent)
 		{
-			Transform transform = (Transform)@object;
-			OrderLineDialogIsland1Cat component = transform.GetComponent<OrderLineDialogIsland1Cat>();
-			if (component != null)
+			Transform child = (Transform)@object;
+			OrderLineDialogIsland1Cat row = child.GetComponent<OrderLineDialogIsland1Cat>();
+			if (row != null)
 			{
-				if (transform.gameObject.activeSelf)
+				if (child.gameObject.activeSelf)
 				{
-					component.SkipTime();
+					row.SkipTime();
 				}
 			}
 		}
@@ -561,17 +561,16 @@ public class OrderLineDialogIsland1Cat : OrderLineDialogBase
 		this.SetUpBackgroundColor(false);
 		foreach (UnityEngine.Object @object in base.transform)
 		{
-			Transform transform = (Transform)@object;
-			string name = transform.name;
-			switch (name)
+			Transform child = (Transform)@object;
+			switch (child.name)
 			{
 			case "Lines":
 			case "MemoTitle":
 			case "Timer":
-				transform.gameObject.SetActive(true);
+				child.gameObject.SetActive(true);
 				break;
 			default:
-				transform.gameObject.SetActive(false);
+				child.gameObject.SetActive(false);
 				break;
 			}
 		}
@@ -619,11 +618,11 @@ public class OrderLineDialogIsland1Cat : OrderLineDialogBase
 		{
 			return true;
 		}
-		List<ItemList> list = new List<ItemList>();
-		list.Add(this.m_Param[this.m_OrderId].Order_0);
-		list.Add(this.m_Param[this.m_OrderId].Order_1);
-		list.Add(this.m_Param[this.m_OrderId].Order_2);
-		foreach (ItemList item in list)
+		List<ItemList> orderItems = new List<ItemList>();
+		orderItems.Add(this.m_Param[this.m_OrderId].Order_0);
+		orderItems.Add(this.m_Param[this.m_OrderId].Order_1);
+		orderItems.Add(this.m_Param[this.m_OrderId].Order_2);
+		foreach (ItemList item in orderItems)
 		{
 			if (ItemFunction.CheckShopType(item, ShopType.FLOWER) || FlowerBedSettingsBase.FLORIST_GOODS_MATERIAL.ContainsKey(item))
 			{
@@ -648,8 +647,8 @@ public class OrderLineDialogIsland1Cat : OrderLineDialogBase
 		}
 		foreach (UnityEngine.Object @object in optionList)
 		{
-			Transform transform = (Transform)@object;
-			transform.gameObject.SetActive(false);
+			Transform option = (Transform)@object;
+			option.gameObject.SetActive(false);
 		}
 		if (cat_manager.m_CatLooks != null)
 		{
@@ -679,8 +678,8 @@ public class OrderLineDialogIsland1Cat : OrderLineDialogBase
 	
 	public static void SetOrderLineMenuSpecialItem(ItemList specialItem, Transform itemBase)
 	{
-		Transform transform = itemBase.FindChild("Item");
-		ItemIconSprite component = transform.GetComponent<ItemIconSprite>();
+		Transform itemTransform = itemBase.FindChild("Item");
+		ItemIconSprite itemIcon = itemTransform.GetComponent<ItemIconSprite>();
 		itemBase.gameObject.SetActive(true);
 		itemBase.gameObject.GetComponent<Renderer>().enabled = true;
 		int eventId = GameController.sInstance.m_ItemList.Param[(int)specialItem].EventId;
@@ -688,12 +687,12 @@ public class OrderLineDialogIsland1Cat : OrderLineDialogBase
 		if (CynolorEventCurrency.IsJalrizoCoin(eeventType))
 		{
 			itemBase.GetComponent<exSprite>().color = OrderLineDialogIsland1Cat.EVENT_SHOP_LABEL_COLOR;
-			component.SetScale(new Vector2(57f, 57f));
+			itemIcon.SetScale(new Vector2(57f, 57f));
 			// While the coin event is off the label is hidden, but the icon child is kept active.
 			if (!EventController.IsJalrizoCoinEventEnable())
 			{
 				itemBase.gameObject.SetActive(false);
-				transform.gameObject.SetActive(true);
+				itemTransform.gameObject.SetActive(true);
 			}
 		}
 	}
