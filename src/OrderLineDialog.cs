@@ -25,8 +25,7 @@ public class OrderLineDialog : DialogBase
 	private const int ISLAND2_MAX_CAT_COUNT = 17;
 
 	/// <summary>
-	/// Number of cards that fit in the visible area. The update methods use the literal 3 rather
-	/// than this constant, so change both together.
+	/// Number of cards that fit in the visible area.
 	/// </summary>
 	private const int ORDER_MENU_IN = 3;
 
@@ -160,18 +159,18 @@ public class OrderLineDialog : DialogBase
 		// without skipping entries. On a null card or manager it returns early, which leaves the
 		// dialog open with earlier removals already applied.
 		int count = m_Island1List.Count;
-		for (int num = count - 1; num >= 0; num--)
+		for (int i = count - 1; i >= 0; i--)
 		{
-			OrderLineDialogIsland1Cat orderLineDialogIsland1Cat = m_Island1List[num];
+			OrderLineDialogIsland1Cat orderLineDialogIsland1Cat = m_Island1List[i];
 			if (orderLineDialogIsland1Cat == null)
 			{
-				Debug.LogError("orderCat is null. i=" + num);
+				Debug.LogError("orderCat is null. i=" + i);
 				return;
 			}
 			OrderIsland1CatManager island1CharaManager = orderLineDialogIsland1Cat.Island1CharaManager;
 			if (island1CharaManager == null)
 			{
-				Debug.LogError("catManager is null. i=" + num);
+				Debug.LogError("catManager is null. i=" + i);
 				return;
 			}
 			if (orderLineDialogIsland1Cat.SelectFlag)
@@ -189,18 +188,18 @@ public class OrderLineDialog : DialogBase
 	private void ClickDeleteFlowerButton()
 	{
 		int count = m_Island1List.Count;
-		for (int num = count - 1; num >= 0; num--)
+		for (int i = count - 1; i >= 0; i--)
 		{
-			OrderLineDialogIsland1Cat orderLineDialogIsland1Cat = m_Island1List[num];
+			OrderLineDialogIsland1Cat orderLineDialogIsland1Cat = m_Island1List[i];
 			if (orderLineDialogIsland1Cat == null)
 			{
-				Debug.LogError("orderCat is null. i=" + num);
+				Debug.LogError("orderCat is null. i=" + i);
 				return;
 			}
 			OrderIsland1CatManager island1CharaManager = orderLineDialogIsland1Cat.Island1CharaManager;
 			if (island1CharaManager == null)
 			{
-				Debug.LogError("catManager is null. i=" + num);
+				Debug.LogError("catManager is null. i=" + i);
 				return;
 			}
 			if (orderLineDialogIsland1Cat.IsNeedFlowerItem())
@@ -217,18 +216,18 @@ public class OrderLineDialog : DialogBase
 	private void ClickDeleteFruitButton()
 	{
 		int count = m_Island1List.Count;
-		for (int num = count - 1; num >= 0; num--)
+		for (int i = count - 1; i >= 0; i--)
 		{
-			OrderLineDialogIsland1Cat orderLineDialogIsland1Cat = m_Island1List[num];
+			OrderLineDialogIsland1Cat orderLineDialogIsland1Cat = m_Island1List[i];
 			if (orderLineDialogIsland1Cat == null)
 			{
-				Debug.LogError("orderCat is null. i=" + num);
+				Debug.LogError("orderCat is null. i=" + i);
 				return;
 			}
 			OrderIsland1CatManager island1CharaManager = orderLineDialogIsland1Cat.Island1CharaManager;
 			if (island1CharaManager == null)
 			{
-				Debug.LogError("catManager is null. i=" + num);
+				Debug.LogError("catManager is null. i=" + i);
 				return;
 			}
 			if (orderLineDialogIsland1Cat.IsNeedFruitItem())
@@ -245,18 +244,18 @@ public class OrderLineDialog : DialogBase
 	private void ClickDeleteFishButton()
 	{
 		int count = m_Island1List.Count;
-		for (int num = count - 1; num >= 0; num--)
+		for (int i = count - 1; i >= 0; i--)
 		{
-			OrderLineDialogIsland1Cat orderLineDialogIsland1Cat = m_Island1List[num];
+			OrderLineDialogIsland1Cat orderLineDialogIsland1Cat = m_Island1List[i];
 			if (orderLineDialogIsland1Cat == null)
 			{
-				Debug.LogError("orderCat is null. i=" + num);
+				Debug.LogError("orderCat is null. i=" + i);
 				return;
 			}
 			OrderIsland1CatManager island1CharaManager = orderLineDialogIsland1Cat.Island1CharaManager;
 			if (island1CharaManager == null)
 			{
-				Debug.LogError("catManager is null. i=" + num);
+				Debug.LogError("catManager is null. i=" + i);
 				return;
 			}
 			if (orderLineDialogIsland1Cat.IsNeedFishItem())
@@ -439,23 +438,23 @@ public class OrderLineDialog : DialogBase
 		{
 			return;
 		}
-		int count = visitorCatList.Count;
-		int count2 = waitCatTimeList.Count;
-		int num = count + count2;
+		int visitorCount = visitorCatList.Count;
+		int waitCount = waitCatTimeList.Count;
+		int cardCount = visitorCount + waitCount;
 		// Iterates over the larger of the needed count and the pool size, so that leftover cards
 		// get deactivated.
-		int num2 = Mathf.Max(num, m_Island1List.Count);
-		for (int i = 0; i < num2; i++)
+		int loopCount = Mathf.Max(cardCount, m_Island1List.Count);
+		for (int i = 0; i < loopCount; i++)
 		{
 			if (m_Island1List.Count < i + 1)
 			{
 				m_Island1List.Add(GenerateIsland1Cat());
 			}
-			if (i < count2 + count)
+			if (i < waitCount + visitorCount)
 			{
 				m_Island1List[i].gameObject.SetActive(true);
 				m_Island1List[i].transform.localScale = Vector3.one;
-				if (i < count)
+				if (i < visitorCount)
 				{
 					m_Island1List[i].transform.localPosition = new Vector3((float)i * 380f, 0f, 0f);
 					OrderIsland1CatManager orderIsland1CatManager = visitorCatList[i];
@@ -486,13 +485,13 @@ public class OrderLineDialog : DialogBase
 					m_Island1List[i].transform.localPosition = new Vector3((float)i * 380f, 0f, 0f);
 					// The index into the wait list is i minus the visitor count. For example, with
 					// 2 visitors and i = 3, the index is 1. The check allows an index equal to
-					// Count, but that cannot occur because i is less than count + count2.
-					int num3 = i - visitorCatList.Count;
-					if (num3 <= waitCatTimeList.Count)
+					// Count, but that cannot occur because i is less than visitorCount + waitCount.
+					int waitIndex = i - visitorCatList.Count;
+					if (waitIndex <= waitCatTimeList.Count)
 					{
-						long cactualInterval = waitCatTimeList[num3];
+						long revisitTime = waitCatTimeList[waitIndex];
 						// 300 is passed as the wait duration for every timer card.
-						m_Island1List[i].SetOrderLineWait(num3, cactualInterval, 300L);
+						m_Island1List[i].SetOrderLineWait(waitIndex, revisitTime, 300L);
 					}
 				}
 			}
@@ -503,7 +502,7 @@ public class OrderLineDialog : DialogBase
 		}
 		// The number of cards beyond the three visible ones. It may be negative, and
 		// ShowIsland1List treats any value of zero or less as no scroll.
-		m_Island1OverCount = num - 3;
+		m_Island1OverCount = cardCount - ORDER_MENU_IN;
 	}
 
 	/// <summary>
@@ -516,21 +515,21 @@ public class OrderLineDialog : DialogBase
 		{
 			return;
 		}
-		int count = visitorCatList.Count;
-		int count2 = waitCatTimeList.Count;
-		int num = count + count2;
-		int num2 = Mathf.Max(num, m_Island2List.Count);
-		for (int i = 0; i < num2; i++)
+		int visitorCount = visitorCatList.Count;
+		int waitCount = waitCatTimeList.Count;
+		int cardCount = visitorCount + waitCount;
+		int loopCount = Mathf.Max(cardCount, m_Island2List.Count);
+		for (int i = 0; i < loopCount; i++)
 		{
 			if (m_Island2List.Count < i + 1)
 			{
 				m_Island2List.Add(GenerateIsland2Cat());
 			}
-			if (i < count2 + count)
+			if (i < waitCount + visitorCount)
 			{
 				m_Island2List[i].gameObject.SetActive(true);
 				m_Island2List[i].transform.localScale = Vector3.one;
-				if (i < count)
+				if (i < visitorCount)
 				{
 					m_Island2List[i].transform.localPosition = new Vector3((float)i * 380f, 0f, 0f);
 					Customer customerID = CustomerManager.sInstance.GetCustomerID(visitorCatList[i].CustomerId);
@@ -557,11 +556,11 @@ public class OrderLineDialog : DialogBase
 				else
 				{
 					m_Island2List[i].transform.localPosition = new Vector3((float)i * 380f, 0f, 0f);
-					int num3 = i - visitorCatList.Count;
-					if (num3 <= waitCatTimeList.Count)
+					int waitIndex = i - visitorCatList.Count;
+					if (waitIndex <= waitCatTimeList.Count)
 					{
-						long cactualInterval = waitCatTimeList[num3];
-						m_Island2List[i].SetOrderLineWait(num3, cactualInterval, 300L);
+						long revisitTime = waitCatTimeList[waitIndex];
+						m_Island2List[i].SetOrderLineWait(waitIndex, revisitTime, 300L);
 					}
 				}
 			}
@@ -570,30 +569,30 @@ public class OrderLineDialog : DialogBase
 				m_Island2List[i].gameObject.SetActive(false);
 			}
 		}
-		m_Island2OverCount = num - 3;
+		m_Island2OverCount = cardCount - ORDER_MENU_IN;
 	}
 
 	private OrderLineDialogIsland1Cat GenerateIsland1Cat()
 	{
-		GameObject gameObject = Object.Instantiate(m_OrderLineDialogCat1Prefab.gameObject);
-		Transform transform = gameObject.transform;
-		transform.parent = m_Island1ListPanel.transform;
-		transform.localPosition = Vector3.zero;
-		transform.localScale = Vector3.one;
+		GameObject card = Object.Instantiate(m_OrderLineDialogCat1Prefab.gameObject);
+		Transform cardTransform = card.transform;
+		cardTransform.parent = m_Island1ListPanel.transform;
+		cardTransform.localPosition = Vector3.zero;
+		cardTransform.localScale = Vector3.one;
 		// The "(Clone)" suffix is stripped so the instance name matches the prefab name.
-		transform.name = transform.name.Replace("(Clone)", string.Empty);
-		return transform.GetComponent<OrderLineDialogIsland1Cat>();
+		cardTransform.name = cardTransform.name.Replace("(Clone)", string.Empty);
+		return cardTransform.GetComponent<OrderLineDialogIsland1Cat>();
 	}
 
 	private OrderLineDialogIsland2Cat GenerateIsland2Cat()
 	{
-		GameObject gameObject = Object.Instantiate(m_OrderLineDialogCat2Prefab.gameObject);
-		Transform transform = gameObject.transform;
-		transform.parent = m_Island2ListPanel.transform;
-		transform.localPosition = Vector3.zero;
-		transform.localScale = Vector3.one;
-		transform.name = transform.name.Replace("(Clone)", string.Empty);
-		return transform.GetComponent<OrderLineDialogIsland2Cat>();
+		GameObject card = Object.Instantiate(m_OrderLineDialogCat2Prefab.gameObject);
+		Transform cardTransform = card.transform;
+		cardTransform.parent = m_Island2ListPanel.transform;
+		cardTransform.localPosition = Vector3.zero;
+		cardTransform.localScale = Vector3.one;
+		cardTransform.name = cardTransform.name.Replace("(Clone)", string.Empty);
+		return cardTransform.GetComponent<OrderLineDialogIsland2Cat>();
 	}
 
 	public void EnableInformationBadge()
