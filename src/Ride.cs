@@ -129,11 +129,11 @@ public class Ride : MonoBehaviour
 		}
 		// tmp is never empty here, because Full was checked first and every bit outside Limits
 		// stays clear.
-		int num = ArrayUtility_.RandomElement(tmp);
+		int seatIndex = ArrayUtility_.RandomElement(tmp);
 		// The index is masked to 31 so the shift stays inside an int; with Limits of at most 31
 		// the mask never changes it.
-		sitBits |= 1 << (num & 31);
-		param.sitIndex = num;
+		sitBits |= 1 << (seatIndex & 31);
+		param.sitIndex = seatIndex;
 		param.sitAngleOffset = 0f;
 		return true;
 	}
@@ -242,38 +242,38 @@ public class Ride : MonoBehaviour
 	/// </summary>
 	private DrarivanRide.ImageDef _GetImageDef(float angle)
 	{
-		int num = 0;
+		int defIndex = 0;
 		DrarivanRide.ImageDef[] defs = nyankoride.defs;
 		if (angle < defs[0].angle)
 		{
-			return defs[num];
+			return defs[defIndex];
 		}
 		if (defs[defs.Length - 1].angle < angle)
 		{
-			num = defs.Length - 1;
-			return defs[num];
+			defIndex = defs.Length - 1;
+			return defs[defIndex];
 		}
 		for (int i = 1; i < defs.Length; i++)
 		{
-			float angle2 = defs[i - 1].angle;
-			float angle3 = defs[i].angle;
-			if (angle < angle2 || angle3 < angle)
+			float prevAngle = defs[i - 1].angle;
+			float nextAngle = defs[i].angle;
+			if (angle < prevAngle || nextAngle < angle)
 			{
 				continue;
 			}
 			// This compares against the midpoint without dividing. With defs at 0 and 90, an angle
 			// of 50 gives 90 < 100, so the def at 90 is chosen.
-			if (angle2 + angle3 < angle + angle)
+			if (prevAngle + nextAngle < angle + angle)
 			{
-				num = i;
+				defIndex = i;
 			}
 			else
 			{
-				num = i - 1;
+				defIndex = i - 1;
 			}
 			break;
 		}
-		return defs[num];
+		return defs[defIndex];
 	}
 
 	public Vector3 GetrideCenter()
@@ -284,9 +284,9 @@ public class Ride : MonoBehaviour
 	public CharaInfo GetCharaInfo(DrarivanRide.RoutineParam param)
 	{
 		CharaInfo charaInfo = new CharaInfo();
-		float num = rideAngle;
-		DrarivanRide.ImageDef imageDef = _GetImageDef(num);
-		Quaternion quaternion = nyankoride.eyeRotate * Quaternion.AngleAxis(num, Vector3.up);
+		float angle = rideAngle;
+		DrarivanRide.ImageDef imageDef = _GetImageDef(angle);
+		Quaternion quaternion = nyankoride.eyeRotate * Quaternion.AngleAxis(angle, Vector3.up);
 		Vector3 position = Vector3.Scale(quaternion * nyankoride.charaSitOffset, nyankoride.charaPositionScale) + base.transform.localPosition + nyankoride.charaPositonOffset + nyankoride.transform.localPosition + imageDef.charaOffset + anchor.localPosition;
 		charaInfo.anime = imageDef.charaAnime;
 		charaInfo.position = position;
@@ -297,11 +297,11 @@ public class Ride : MonoBehaviour
 
 	public Vector3 GetSitPoint(DrarivanRide.RoutineParam param)
 	{
-		Vector3 vector = rotate * offset;
+		Vector3 rotatedOffset = rotate * offset;
 		// The modulo keeps the angle below 360 for positive sums; a negative sum stays negative.
 		Quaternion quaternion = nyankoride.eyeRotate * Quaternion.AngleAxis((rideAngle + param.sitAngleOffset) % 360f, Vector3.up);
-		Vector3 vector2 = quaternion * nyankoride.charaSitOffset;
-		return Vector3.Scale(vector2 + vector, nyankoride.ridePositionScale) + nyankoride.rotateCenter;
+		Vector3 sitOffset = quaternion * nyankoride.charaSitOffset;
+		return Vector3.Scale(sitOffset + rotatedOffset, nyankoride.ridePositionScale) + nyankoride.rotateCenter;
 	}
 
 	public void UpdateTransform(float angle)
@@ -371,7 +371,7 @@ public class Ride : MonoBehaviour
 		if (!object.ReferenceEquals(poleBeforeDef, imageDef))
 		{
 			poleBeforeDef = imageDef;
-			Vector2 vector = (!imageDef.poleTuned) ? new Vector2(1f, 1f) : new Vector2(-1f, 1f);
+			Vector2 flipScale = (!imageDef.poleTuned) ? new Vector2(1f, 1f) : new Vector2(-1f, 1f);
 			for (int i = 0; i < poleSprites.Length; i++)
 			{
 				exSprite exSprite = poleSprites[i];
@@ -384,7 +384,7 @@ public class Ride : MonoBehaviour
 					continue;
 				}
 				exSprite.GetComponent<Renderer>().enabled = true;
-				exSprite.scale = Vector2.Scale(vector, defaultPoleScales[i]);
+				exSprite.scale = Vector2.Scale(flipScale, defaultPoleScales[i]);
 				exSprite.transform.localPosition = imageDef.polePosition[i];
 				exSprite.CancelLoad();
 				SpriteUtility.SetSpriteFromName(exSprite, imageDef.poleImageName[i]);
@@ -400,7 +400,7 @@ public class Ride : MonoBehaviour
 		if (!object.ReferenceEquals(beforeDef, imageDef))
 		{
 			beforeDef = imageDef;
-			Vector2 vector = (!imageDef.turned) ? new Vector2(1f, 1f) : new Vector2(-1f, 1f);
+			Vector2 flipScale = (!imageDef.turned) ? new Vector2(1f, 1f) : new Vector2(-1f, 1f);
 			for (int i = 0; i < sprites.Length; i++)
 			{
 				exSprite exSprite = sprites[i];
@@ -411,7 +411,7 @@ public class Ride : MonoBehaviour
 					continue;
 				}
 				exSprite.GetComponent<Renderer>().enabled = true;
-				exSprite.scale = Vector2.Scale(vector, defaultScales[i]);
+				exSprite.scale = Vector2.Scale(flipScale, defaultScales[i]);
 				exSprite.transform.localPosition = imageDef.position[i];
 				exSprite.CancelLoad();
 				SpriteUtility.SetSpriteFromName(exSprite, imageDef.imageName[i]);
