@@ -900,9 +900,9 @@ public class PlayerController : MonoBehaviour
 		return sInstance.m_MaxSiloCount;
 	}
 
-	public static void SetLvUpFlag(bool flag)
+	public static void SetLvUpFlag(bool lvUpFlag)
 	{
-		sInstance.m_LvUpFlag = flag;
+		sInstance.m_LvUpFlag = lvUpFlag;
 	}
 
 	public static bool GetLvUpFlag()
@@ -976,10 +976,10 @@ public class PlayerController : MonoBehaviour
 	public static void AddBoxItemList(ItemList item, int n = 1)
 	{
         Dictionary<ItemList, int> boxItemList = sInstance.m_BoxItemList2;
-        int num;
-        if (boxItemList.TryGetValue(item, out num))
+        int boxCount;
+        if (boxItemList.TryGetValue(item, out boxCount))
         {
-            boxItemList[item] = num + n;
+            boxItemList[item] = boxCount + n;
 		}
 		else
 		{
@@ -991,18 +991,18 @@ public class PlayerController : MonoBehaviour
 	public static void RemoveBoxItemList(ItemList item)
 	{
         Dictionary<ItemList, int> boxItemList = sInstance.m_BoxItemList2;
-        int num;
-        if (boxItemList.TryGetValue(item, out num))
+        int boxCount;
+        if (boxItemList.TryGetValue(item, out boxCount))
         {
             // Decrements one reservation, and removes the key once it reaches zero so that InBox
             // turns false.
-            if (--num <= 0)
+            if (--boxCount <= 0)
             {
                 boxItemList.Remove(item);
             }
             else
             {
-                boxItemList[item] = num;
+                boxItemList[item] = boxCount;
             }
         }
     }
@@ -1100,14 +1100,14 @@ public class PlayerController : MonoBehaviour
 	//config情報のチェック　checkBoxのEnableの状態を取る
 	public static bool CheckShopLineItem(ItemList item)
 	{
-		bool flag = false;
+		bool isUnlocked = false;
 		
 		if(sInstance.m_UnlockedShopItemList.Contains(item))
 		{
-			flag = true;
+			isUnlocked = true;
 		}
 		
-		return flag;
+		return isUnlocked;
 	}
 
 
