@@ -118,17 +118,17 @@ public class OrderShopPositionManager : MonoBehaviour
 
 	public void SetShop(bool start = false)
 	{
-		int num;
+		int shopLevel;
 		if (start)
 		{
 			// At start, any opened shop uses the max level; a boxed shop stays at -1.
-			num = ((ShopLevelController.GetShopLevel() != -1) ? ShopLevelController.GetMaxShopLevel() : ShopLevelController.GetShopLevel());
+			shopLevel = ((ShopLevelController.GetShopLevel() != -1) ? ShopLevelController.GetMaxShopLevel() : ShopLevelController.GetShopLevel());
 		}
 		else
 		{
-			num = ShopLevelController.GetShopLevel();
+			shopLevel = ShopLevelController.GetShopLevel();
 		}
-		if (num != -1)
+		if (shopLevel != -1)
 		{
 			m_TutorialCover.SetActive(false);
 			m_ThisSprite.enabled = true;
@@ -168,24 +168,24 @@ public class OrderShopPositionManager : MonoBehaviour
 				_SetWaitShopCat();
 			}
 		}
-		if (num == -1)
+		if (shopLevel == -1)
 		{
 			return;
 		}
 		// Only levels above 6 are rejected here, while the arrays hold six entries, so level 6
 		// itself indexes past their end.
-		if (num > 6)
+		if (shopLevel > 6)
 		{
-			Debug.LogWarning("Invalid shop level. " + num);
+			Debug.LogWarning("Invalid shop level. " + shopLevel);
 			return;
 		}
-		m_Bg.transform.localPosition = m_ShopBgPosition[num];
-		m_Cat.transform.localPosition = m_ShopCatPosition[num];
-		m_Mat.transform.localPosition = m_ShopMatPosition[num];
-		m_Mat.color = m_ShopMatColor[num];
-		m_OptionParts[num].gameObject.SetActive(true);
+		m_Bg.transform.localPosition = m_ShopBgPosition[shopLevel];
+		m_Cat.transform.localPosition = m_ShopCatPosition[shopLevel];
+		m_Mat.transform.localPosition = m_ShopMatPosition[shopLevel];
+		m_Mat.color = m_ShopMatColor[shopLevel];
+		m_OptionParts[shopLevel].gameObject.SetActive(true);
 		ShopLineManager.sInstance.UpformLine();
-		m_ThisSprite.SetSprite(m_ThisSprite.atlas, m_ThisSprite.atlas.GetIndexByName(m_TextureName[num]));
+		m_ThisSprite.SetSprite(m_ThisSprite.atlas, m_ThisSprite.atlas.GetIndexByName(m_TextureName[shopLevel]));
 		m_CollisionHelper.autoResizeCollision = true;
 		m_CollisionHelper.autoLength = true;
 	}
