@@ -389,12 +389,12 @@ public class Opening : MonoBehaviour
 		int lastPictureIndex = colorTable.Length / 2 - 1;
 		progress = Mathf.Clamp(progress, -1, lastPictureIndex);
 		// The integer part picks the picture and the fraction c blends toward the next one.
-		int num = Mathf.FloorToInt(progress);
-		float c = progress - num;
+		int pictureIndex = Mathf.FloorToInt(progress);
+		float c = progress - pictureIndex;
 		float cc = Tween.linear(0, 1, c);
 		// Negative progress is the intro: storyBox slides in from its start position while the
 		// first picture fades in.
-		if( num < 0 )
+		if( pictureIndex < 0 )
 		{
 			_SetBgColor(colorTable[0], colorTable[1]);
 			Vector3 a = Tween.easeInOutQuint(storyBoxStartPosition.localPosition, stories[0].localPosition, c);
@@ -403,26 +403,26 @@ public class Opening : MonoBehaviour
 			storyBox.localPosition = vec;
 			storySprites[0].color = Color.Lerp(pictureFadeInColor, Color.white, cc);
 		}
-		else if( num <= 0 && c <= 0 || lastPictureIndex <= num )
+		else if( pictureIndex <= 0 && c <= 0 || lastPictureIndex <= pictureIndex )
 		{
-			_SetBgColor(colorTable[num*2], colorTable[num*2+1]);
-			Vector3 a = stories[num].localPosition;
+			_SetBgColor(colorTable[pictureIndex*2], colorTable[pictureIndex*2+1]);
+			Vector3 a = stories[pictureIndex].localPosition;
 			Vector3 vec = storyBox.localPosition;
 			vec.x = -a.x;
 			storyBox.localPosition = vec;
-			storySprites[num].color = Color.Lerp(Color.white, pictureFadeInColor, cc);
+			storySprites[pictureIndex].color = Color.Lerp(Color.white, pictureFadeInColor, cc);
 		}
 		else
 		{
 			// Between pictures both the colors and the storyBox position are interpolated, and the
 			// two sprites cross-fade.
-			_SetBgColor(Color32.Lerp(colorTable[num*2], colorTable[num*2+2], c), Color32.Lerp(colorTable[num*2+1], colorTable[num*2+3], c));
-			Vector3 vecTmp = Tween.easeInOutQuint(stories[num].localPosition, stories[num+1].localPosition, c);
+			_SetBgColor(Color32.Lerp(colorTable[pictureIndex*2], colorTable[pictureIndex*2+2], c), Color32.Lerp(colorTable[pictureIndex*2+1], colorTable[pictureIndex*2+3], c));
+			Vector3 vecTmp = Tween.easeInOutQuint(stories[pictureIndex].localPosition, stories[pictureIndex+1].localPosition, c);
 			Vector3 vec = storyBox.localPosition;
 			vec.x = -vecTmp.x;
 			storyBox.localPosition = vec;
-			storySprites[num].color = Color.Lerp(Color.white, pictureFadeInColor, cc);
-			storySprites[num+1].color = Color.Lerp(pictureFadeInColor, Color.white, cc);
+			storySprites[pictureIndex].color = Color.Lerp(Color.white, pictureFadeInColor, cc);
+			storySprites[pictureIndex+1].color = Color.Lerp(pictureFadeInColor, Color.white, cc);
 		}
 	}
 
