@@ -555,11 +555,11 @@ public class RyuguBook : DecopartsManager
 		this.SeasonParticleActive(season, act);
 	}
 
-	public void Beach1OpeningInit(bool flag)
+	public void Beach1OpeningInit(bool turtle)
 	{
 		RyuguBeach beach = seasonObjs[(int)SEASON.BEACH1].GetComponent<RyuguBeach>();
 		if(beach != null) {
-			beach.OpeningInit(flag);
+			beach.OpeningInit(turtle);
 		}
 	}
 
@@ -583,8 +583,8 @@ public class RyuguBook : DecopartsManager
 	/// シーズンスプライトのアルファ
 	/// </summary>
 	/// <param name="list"></param>
-	/// <param name="val"></param>
-	private void SetSeasonAlpha(List<exSprite> list, float val)
+	/// <param name="alpha"></param>
+	private void SetSeasonAlpha(List<exSprite> list, float alpha)
 	{
 		if(list == null) {
 			return;
@@ -592,18 +592,18 @@ public class RyuguBook : DecopartsManager
 		
 		Color col = Color.white;
 
-		if(val > 1.0f) {
-			val = 1.0f;
+		if(alpha > 1.0f) {
+			alpha = 1.0f;
 		}
 
-		if(val < 0.0f) {
-			val = 0.0f;
+		if(alpha < 0.0f) {
+			alpha = 0.0f;
 		}
 
 		// 指定したページスプライトのアルファ適応.
 		for(int i = 0; i < list.Count; i++) {
 			col = list[i].color;
-			col.a = val;
+			col.a = alpha;
 			list[i].color = col;
 		}
 	}
