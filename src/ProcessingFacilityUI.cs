@@ -823,7 +823,7 @@ public class ProcessingFacilityUI : MonoBehaviour
     /// ターゲットアイテムの選択(リスト表示時)
     /// </summary>
     /// <param name="item">アイテムのID</param>
-	public void SetTargetItem( ItemList item, int num, int facilityId ) {
+	public void SetTargetItem( ItemList item, int buttonIndex, int facilityId ) {
         m_TargetItem = item;
         ItemListParam ipl = GameController.sInstance.m_ItemList;
 		// Needed counts are reset so that a material slot left from the previous item never
@@ -836,9 +836,9 @@ public class ProcessingFacilityUI : MonoBehaviour
 
         // Tapping the selected button again deselects it. This closes the goods panel and the
         // shutter, and returns without showing materials.
-        if (m_SelectButton != null && m_SelectButton == m_MenuItemButton[num])
+        if (m_SelectButton != null && m_SelectButton == m_MenuItemButton[buttonIndex])
         {
-			m_MenuItemButton[num].GetComponent<FacilityButton>().ButtonUnSelect();
+			m_MenuItemButton[buttonIndex].GetComponent<FacilityButton>().ButtonUnSelect();
 			if (m_FacilityManager.m_ProcessingFacilityId == (int)FACILITY_ID.FLORIST) {
 				m_Infos [(int)CREATE_BUTTON_ID.FLORIST].m_GoodsInfromation.GetComponent<Animation> ().Play ("CloseDialog");
 			}else if(m_FacilityManager.m_ProcessingFacilityId == (int)FACILITY_ID.JEWELRYSTUDIO){
@@ -855,8 +855,8 @@ public class ProcessingFacilityUI : MonoBehaviour
             return;
         }
 
-        m_MenuItemButton[num].GetComponent<FacilityButton>().ButtonSelect();
-        m_SelectButton = m_MenuItemButton[num];
+        m_MenuItemButton[buttonIndex].GetComponent<FacilityButton>().ButtonSelect();
+        m_SelectButton = m_MenuItemButton[buttonIndex];
 		int inventoryCount = ipl.Param [(int)m_TargetItem].FacilityItemCount;
 		// All four info panels get the name and time, whichever one is shown.
 		for (int i = 0; i < 4; i++) {
@@ -1392,13 +1392,13 @@ public class ProcessingFacilityUI : MonoBehaviour
         return returnstr;
     }
 
-    private string ZeroCheck(int num)
+    private string ZeroCheck(int value)
     {
-        if (num < 10)
+        if (value < 10)
         {
-            return ("0" + num.ToString());
+            return ("0" + value.ToString());
         }
-        return num.ToString();
+        return value.ToString();
     }
 
     private string GetMinutesType(int m)
