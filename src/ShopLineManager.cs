@@ -455,14 +455,14 @@ public class ShopLineManager : MonoBehaviour
 		}
 	}
 
-	private void CreateExp(int num, Transform cat)
+	private void CreateExp(int expPoint, Transform cat)
 	{
 		GameObject obj = Instantiate (this.m_ExpObj);
 		obj.transform.parent = UIController.sInstance.m_ExperienceGauge.transform;
 		Vector3 pos = GameController.sInstance.m_MainCamera.WorldToScreenPoint (cat.position);
 		obj.transform.position = UIController.sInstance.m_UICamera.ScreenToWorldPoint(new Vector3(pos.x,pos.y,0.0f));
 		obj.transform.localPosition = new Vector3 (obj.transform.localPosition.x, obj.transform.localPosition.y, -6.0f);
-		obj.GetComponent<UIExpStarAnimation>().m_AddExpPoint = num;
+		obj.GetComponent<UIExpStarAnimation>().m_AddExpPoint = expPoint;
 		obj.GetComponent<UIExpStarAnimation>().m_OrderFlag = true;
 		obj.GetComponent<UIExpStarAnimation>().m_OrderId = m_ClearOrderId;
 	}
@@ -571,7 +571,7 @@ public class ShopLineManager : MonoBehaviour
 
 	private float AddPresent()
 	{
-		int num = 0;
+		int presentIndex = 0;
 		float delay = 4.0f;
 		List<Pair<ItemList,int>> eventPresentLog = new List<Pair<ItemList, int>>();
 		OrderIsland1CharaManager targetCat = m_SelectCat.GetComponent<OrderIsland1CharaManager>();
@@ -618,21 +618,21 @@ public class ShopLineManager : MonoBehaviour
 				GameObject specialItem = (GameObject)Instantiate (Resources.Load ("UISpecialItem"));
 				specialItem.transform.parent = UIController.sInstance.GetShopOrderDialog ().transform;
 				specialItem.transform.localPosition = Vector3.zero;
-				specialItem.GetComponent<UISpecialItemManager> ().SetItem (addItem, itemCount, num, targetCat.m_OrderId);
+				specialItem.GetComponent<UISpecialItemManager> ().SetItem (addItem, itemCount, presentIndex, targetCat.m_OrderId);
 				UIController.sInstance.GetShopOrderDialog ().m_SpecialItems.Add (specialItem);
 
 				int eventId = GameController.GetEventId(item);
 				switch(eventId){
 				// Event currencies 2 and 3 add to both the item and its running total, then
 				// refresh the counter if it is present.
-				case 2:
+				case (int)EventArgument.EEventType.EET_Funassyi:
 					PlayerController.AddItemCount (item, itemCount);//個別
 					PlayerController.AddItemCount (ItemList.PEARFUNASSYITOTAL, itemCount); //総量
 					if (EventCurrencyCounterManager.sInstance != null) {
 						EventCurrencyCounterManager.sInstance.SetEventCurrencyText (PlayerController.GetItemCount (ItemList.PEARFUNASSYI));
 					}
 					break;
-				case 3:
+				case (int)EventArgument.EEventType.EET_PKids:
 					PlayerController.AddItemCount (item, itemCount);
 					PlayerController.AddItemCount (ItemList.PKIDSCOINTOTAL, itemCount);
 					if (EventCurrencyCounterManager.sInstance != null) {
@@ -647,7 +647,7 @@ public class ShopLineManager : MonoBehaviour
 				eventPresentLog.Add(new Pair<ItemList, int>(item, itemCount));
 
 				delay = 8.0f;
-				num++;
+				presentIndex++;
 			}
 		}
 		if (0 < eventPresentLog.Count) {
