@@ -60,14 +60,14 @@ public class ShopLevelController : MonoBehaviour
 	{
 		var yets = sInstance.yetCountItems;
 
-		int num;
-		if (false == yets.TryGetValue(key, out num))
+		int count;
+		if (false == yets.TryGetValue(key, out count))
 		{
 			yets.Add(key, n);
 		}
 		else
 		{
-			yets[key] = num + n;
+			yets[key] = count + n;
 		}
 	}
 
@@ -84,20 +84,20 @@ public class ShopLevelController : MonoBehaviour
 	{
 		var yets = sInstance.yetCountItems;
 
-		int num;
-		if (false == yets.TryGetValue(key, out num))
+		int count;
+		if (false == yets.TryGetValue(key, out count))
 		{
 			return false;
 		}
 		else
 		{
-			if (--num <= 0)
+			if (--count <= 0)
 			{
 				yets.Remove(key);
 			}
 			else
 			{
-				yets[key] = num;
+				yets[key] = count;
 			}
 			return true;
 		}
