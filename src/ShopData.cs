@@ -1073,29 +1073,29 @@ public class ShopData {
 	// レベルアップで解放される商品を取得する
 	private Dictionary<ItemList, int> GenerateUnlockItem(int level) {
 		// 解放数
-		Dictionary<ItemList, int> num = new Dictionary<ItemList, int>();
+		Dictionary<ItemList, int> unlockItems = new Dictionary<ItemList, int>();
 
 		LevelController levelingconf = GameController.sInstance.m_LevelController;
 		ItemListParam itemconf = GameController.sInstance.m_ItemList;
 		if(levelingconf.Param[level].LevelUnLockItem_0 != ItemList.NONE && FunctionController.I.IsFunctionUnlocked(itemconf.Param[(int)levelingconf.Param[level].LevelUnLockItem_0].FunctionType)) {
-			num.Add(levelingconf.Param[level].LevelUnLockItem_0, levelingconf.Param[level].LevelUnLockItemCount_0);
+			unlockItems.Add(levelingconf.Param[level].LevelUnLockItem_0, levelingconf.Param[level].LevelUnLockItemCount_0);
 		}
 		if(levelingconf.Param[level].LevelUnLockItem_1 != ItemList.NONE && FunctionController.I.IsFunctionUnlocked(itemconf.Param[(int)levelingconf.Param[level].LevelUnLockItem_1].FunctionType)) {
-			num.Add(levelingconf.Param[level].LevelUnLockItem_1, levelingconf.Param[level].LevelUnLockItemCount_1);
+			unlockItems.Add(levelingconf.Param[level].LevelUnLockItem_1, levelingconf.Param[level].LevelUnLockItemCount_1);
 		}
 		if(levelingconf.Param[level].LevelUnLockItem_2 != ItemList.NONE && FunctionController.I.IsFunctionUnlocked(itemconf.Param[(int)levelingconf.Param[level].LevelUnLockItem_2].FunctionType)) {
-			num.Add(levelingconf.Param[level].LevelUnLockItem_2, levelingconf.Param[level].LevelUnLockItemCount_2);
+			unlockItems.Add(levelingconf.Param[level].LevelUnLockItem_2, levelingconf.Param[level].LevelUnLockItemCount_2);
 		}
 		if(levelingconf.Param[level].LevelUnLockItem_3 != ItemList.NONE && FunctionController.I.IsFunctionUnlocked(itemconf.Param[(int)levelingconf.Param[level].LevelUnLockItem_3].FunctionType)) {
-			num.Add(levelingconf.Param[level].LevelUnLockItem_3, levelingconf.Param[level].LevelUnLockItemCount_3);
+			unlockItems.Add(levelingconf.Param[level].LevelUnLockItem_3, levelingconf.Param[level].LevelUnLockItemCount_3);
 		}
 		if(levelingconf.Param[level].LevelUnLockItem_4 != ItemList.NONE && FunctionController.I.IsFunctionUnlocked(itemconf.Param[(int)levelingconf.Param[level].LevelUnLockItem_4].FunctionType)) {
-			num.Add(levelingconf.Param[level].LevelUnLockItem_4, levelingconf.Param[level].LevelUnLockItemCount_4);
+			unlockItems.Add(levelingconf.Param[level].LevelUnLockItem_4, levelingconf.Param[level].LevelUnLockItemCount_4);
 		}
 		if(levelingconf.Param[level].LevelUnLockItem_5 != ItemList.NONE && FunctionController.I.IsFunctionUnlocked(itemconf.Param[(int)levelingconf.Param[level].LevelUnLockItem_5].FunctionType)) {
-			num.Add(levelingconf.Param[level].LevelUnLockItem_5, levelingconf.Param[level].LevelUnLockItemCount_5);
+			unlockItems.Add(levelingconf.Param[level].LevelUnLockItem_5, levelingconf.Param[level].LevelUnLockItemCount_5);
 		}
-		return num;
+		return unlockItems;
 	}
 
 	// 該当のアニマルが完売状態であるかどうかチェック
