@@ -243,16 +243,16 @@ public class OkinawaHouse : DecopartsManager
 		{
 			return null;
 		}
-		Vector3 vector = chara.transform.localPosition - base.transform.localPosition;
+		Vector3 charaOffset = chara.transform.localPosition - base.transform.localPosition;
 		for (int i = 0; i < entryPoints.Length; i++)
 		{
-			Vector3 vector2 = RevisionTurn(entryPoints[i]);
-			int num = 1 << i;
-			if ((num & used) != 0 || (vector2 - vector).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR)
+			Vector3 entryOffset = RevisionTurn(entryPoints[i]);
+			int bit = 1 << i;
+			if ((bit & used) != 0 || (entryOffset - charaOffset).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR)
 			{
 				continue;
 			}
-			used |= num;
+			used |= bit;
 			RoutineParam routineParam = new RoutineParam();
 			// The distance test uses the RevisionTurn offsets, but the stored points are converted
 			// with TransformPoint for the routine.
@@ -262,7 +262,7 @@ public class OkinawaHouse : DecopartsManager
 			routineParam.actionType = ActionTypes[i];
 			routineParam.actionTime = sitTimes;
 			routineParam.actionStartTiming = sitStartTimings;
-			routineParam.useFlag = num;
+			routineParam.useFlag = bit;
 			routineParam.minActionTime = minActionTime;
 			routineParam.maxActionTime = maxActionTime;
 			routineParam.minPlayTime = minPlayTime;
