@@ -278,10 +278,10 @@ public class ShopAkindoDialog : DialogBase
 		// n picks m_PricePosition[n - 1]. For example, "1,234,567" has 9 characters, so it uses
 		// index 8 (x = 20), and "980" uses index 2 (x = 60). Lengths outside 1..11 leave the icon
 		// where it was.
-		int num = Util.Number2StringComma(m_Price).Length;
-		if (num >= 1 && num <= 11)
+		int priceLength = Util.Number2StringComma(m_Price).Length;
+		if (priceLength >= 1 && priceLength <= 11)
 		{
-			m_PriceIcon.transform.localPosition = m_PricePosition[num - 1];
+			m_PriceIcon.transform.localPosition = m_PricePosition[priceLength - 1];
 			// The sub price (cat coin) icon always sits 64 units below the main price icon, so it
 			// has to be placed after the main icon's final position is known.
 			m_subPriceIcon.transform.localPosition = m_PriceIcon.transform.localPosition + Vector3.down * 64;
