@@ -296,8 +296,8 @@ public class ServerStatusController : MonoBehaviour
         }, null, true);
     }
 
-    void SetConnectionIcon(bool flag)
+    void SetConnectionIcon(bool visible)
     {
-        WebRequest.sInstance.m_VisibleConnectingPanel = flag;
+        WebRequest.sInstance.m_VisibleConnectingPanel = visible;
     }
 }
