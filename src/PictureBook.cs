@@ -237,14 +237,14 @@ public class PictureBook : DecopartsManager {
 	/// 季節スプライトリストのアルファ設定
 	/// </summary>
 	//---------------------------------------------------
-	private void SetSeasonAlpha(System.Collections.Generic.List<exSprite> list, float val) {
+	private void SetSeasonAlpha(System.Collections.Generic.List<exSprite> list, float alpha) {
 		if (list == null) { return; }
 		// The initial colour is overwritten per sprite; only alpha changes, keeping each sprite's
 		// tint.
 		UnityEngine.Color col = new UnityEngine.Color(1f, 1f, 1f, 1f);
 		for (var i = 0; i < list.Count; i++) {
 			col   = list[i].color;
-			col.a = val;
+			col.a = alpha;
 			list[i].color = col;
 		}
 	}
