@@ -193,7 +193,7 @@ public class OpeningSecond : MonoBehaviour
 		this.m_talkTextList.Add(GameString.GetString("ISLAND2_OPENING5", false, true));
 		this.m_talkTextList.Add(GameString.GetString("ISLAND2_OPENING6", false, true));
 		this.m_talkTextList.Add(GameString.GetString("ISLAND2_OPENING7", false, true));
-		this.m_bgRenderer.sharedMaterial.mainTexture = (Texture)(object)_bgTex.Resource;
+		this.m_bgRenderer.sharedMaterial.mainTexture = (Texture)_bgTex.Resource;
 		this.m_bgRenderer.sharedMaterial.color = Color.white;
 		int textureIndex = 0;
 		using (List<Renderer>.Enumerator enumerator = this.m_storyPictureList.GetEnumerator())
@@ -207,7 +207,7 @@ public class OpeningSecond : MonoBehaviour
 				{
 					break;
 				}
-				picture.material.mainTexture = (Texture)(object)_texList[textureIndex].Resource;
+				picture.material.mainTexture = (Texture)_texList[textureIndex].Resource;
 				textureIndex++;
 			}
 		}
