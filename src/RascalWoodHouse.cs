@@ -113,12 +113,12 @@ public class RascalWoodHouse : DecopartsManager
 
 		private static Route[] RoutesClone(Route[] routes)
 		{
-			Route[] array = new Route[routes.Length];
-			for (int i = 0; i < array.Length; i++)
+			Route[] clones = new Route[routes.Length];
+			for (int i = 0; i < clones.Length; i++)
 			{
-				array[i] = (Route)routes[i].Clone();
+				clones[i] = (Route)routes[i].Clone();
 			}
-			return array;
+			return clones;
 		}
 
 		public object Clone()
@@ -493,8 +493,8 @@ public class RascalWoodHouse : DecopartsManager
 			// Stops every coroutine on this behaviour, including the box effect, not just the
 			// fruit ones, so it must run before the fruit state is reset.
 			StopAllCoroutines();
-			exSprite component = tips[i].Tips.GetComponent<exSprite>();
-			component.color = new Color(1f, 1f, 1f, 1f);
+			exSprite tipSprite = tips[i].Tips.GetComponent<exSprite>();
+			tipSprite.color = new Color(1f, 1f, 1f, 1f);
 			tips[i].Tips.transform.rotation = Quaternion.Euler(0f, 0f, 0f);
 			tips[i].Tips.transform.localScale = ((!IsTurned()) ? Vector3.one : new Vector3(-1f, 1f, 1f));
 			tips[i].Tips.transform.localPosition = ((!IsTurned()) ? tips[i].DefaultPosition : tips[i].TurnDefaultPosition);
@@ -601,13 +601,13 @@ public class RascalWoodHouse : DecopartsManager
 		}
 		// Entries can be destroyed objects still in the static list, so the Unity null comparison
 		// filters them before any member is used.
-		RascalWoodHouse[] array = decoHouses.Where(delegate(RascalWoodHouse house)
+		RascalWoodHouse[] freeHouses = decoHouses.Where(delegate(RascalWoodHouse house)
 		{
-			if ((UnityEngine.Object)house == (UnityEngine.Object)null)
+			if (house == null)
 			{
 				return false;
 			}
-			if ((UnityEngine.Object)house.objManager == (UnityEngine.Object)null)
+			if (house.objManager == null)
 			{
 				return false;
 			}
@@ -617,11 +617,11 @@ public class RascalWoodHouse : DecopartsManager
 			}
 			return !house.IsAllBusy();
 		}).ToArray();
-		if (array.Length == 0)
+		if (freeHouses.Length == 0)
 		{
 			return null;
 		}
-		return array[UnityEngine.Random.Range(0, array.Length)];
+		return freeHouses[UnityEngine.Random.Range(0, freeHouses.Length)];
 	}
 
 	protected override Param IsUsable(Character chara)
@@ -686,9 +686,9 @@ public class RascalWoodHouse : DecopartsManager
 
 	private bool HasDoorObject()
 	{
-		if ((UnityEngine.Object)m_CloseDoorObject != (UnityEngine.Object)null)
+		if (m_CloseDoorObject != null)
 		{
-			return (UnityEngine.Object)m_OpenDoorObject != (UnityEngine.Object)null;
+			return m_OpenDoorObject != null;
 		}
 		return false;
 	}
@@ -808,9 +808,9 @@ public class RascalWoodHouse : DecopartsManager
 		if (CanInaboxEvent())
 		{
 			string imgName = "3111_RASCALINABOX_1";
-			exSprite component = m_InaboxOpenObject.gameObject.GetComponent<exSprite>();
-			SpriteUtility.SetSpriteFromName(component, imgName);
-			DynamicAtlas.DynamicSpriteManager.NotifyBlitComplete(component, imgName);
+			exSprite boxSprite = m_InaboxOpenObject.gameObject.GetComponent<exSprite>();
+			SpriteUtility.SetSpriteFromName(boxSprite, imgName);
+			DynamicAtlas.DynamicSpriteManager.NotifyBlitComplete(boxSprite, imgName);
 			m_InaboxOpenObject.SetFrame(base.gameObject.name + "_box", -1);
 			m_InaboxOpenObject.enabled = pEnable;
 			m_InaboxOpenObject.playAutomatically = pEnable;
