@@ -102,10 +102,10 @@ public class ShootingStarManager : MonoBehaviour
 	private void Start()
 	{
 		this._ResetInterval();
-		ScreenPlacement component = base.GetComponent<ScreenPlacement>();
+		ScreenPlacement placement = base.GetComponent<ScreenPlacement>();
 		// Requires a ScreenPlacement on this object; its camera is used for rendering and tap
 		// rays.
-		this.targetCamera = component.m_Camera;
+		this.targetCamera = placement.m_Camera;
 	}
 
 	private void Update()
@@ -164,10 +164,10 @@ public class ShootingStarManager : MonoBehaviour
 				{
 					continue;
 				}
-				ShootingStar component = raycastHit.collider.gameObject.GetComponent<ShootingStar>();
-				if (component != null)
+				ShootingStar star = raycastHit.collider.gameObject.GetComponent<ShootingStar>();
+				if (star != null)
 				{
-					component.Tap();
+					star.Tap();
 				}
 			}
 		}
