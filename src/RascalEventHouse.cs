@@ -70,9 +70,9 @@ public class RascalEventHouse : DecopartsManager
             return null;
         }
 
-        var array = new[]{ drarivanWaitPosition };
+        var positions = new[]{ drarivanWaitPosition };
 
-        return RevisionTurn(array);
+        return RevisionTurn(positions);
     }
 
     /// <summary>
