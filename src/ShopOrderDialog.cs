@@ -234,13 +234,13 @@ public class ShopOrderDialog : DialogBase
 		// A special item that still holds money whose dummy add has not run gets it added once
 		// here, and its flag is set so the money is not added twice, before the object is
 		// destroyed.
-		foreach (GameObject gameObject in this.m_SpecialItems)
+		foreach (GameObject specialItem in this.m_SpecialItems)
 		{
-			if(gameObject != null && gameObject.GetComponent<UISpecialItemManager>().m_MoneyCount > 0 && !gameObject.GetComponent<UISpecialItemManager>().m_AddDummyMoneyFlag) {
-				gameObject.GetComponent<UISpecialItemManager>().m_AddDummyMoneyFlag = true;
-				PlayerController.AddDummyMoney(gameObject.GetComponent<UISpecialItemManager>().m_MoneyCount, true);
+			if(specialItem != null && specialItem.GetComponent<UISpecialItemManager>().m_MoneyCount > 0 && !specialItem.GetComponent<UISpecialItemManager>().m_AddDummyMoneyFlag) {
+				specialItem.GetComponent<UISpecialItemManager>().m_AddDummyMoneyFlag = true;
+				PlayerController.AddDummyMoney(specialItem.GetComponent<UISpecialItemManager>().m_MoneyCount, true);
 			}
-			UnityEngine.Object.Destroy(gameObject);
+			UnityEngine.Object.Destroy(specialItem);
 		}
 		this.m_OrderListButton.GetComponent<exSprite>().color = Color.white;
 		this.m_OrderListButton.FindChild("Icon").GetComponent<exSprite>().color = Color.white;
@@ -264,8 +264,8 @@ public class ShopOrderDialog : DialogBase
 	
 	public void ButtonPressed(ButtonManager iButton)
 	{
-		string name = iButton.name;
-		if (name != null && name == "SpecialItemCollider")
+		string buttonName = iButton.name;
+		if (buttonName != null && buttonName == "SpecialItemCollider")
 		{
 			this.m_SpecialItemInfo.SetActive(true);
 			this.m_SpecialItemInfo.GetComponent<Animation>().Play("PopSpecialPresentInformation");
@@ -292,15 +292,15 @@ public class ShopOrderDialog : DialogBase
 	public override void ButtonReleased(ButtonManager iButton)
 	{
 		this.CynolorButtonReleased(iButton);
-		string name = iButton.name;
-		if (name != null)
+		string buttonName = iButton.name;
+		if (buttonName != null)
 		{
-			if (name == "SpecialItemCollider")
+			if (buttonName == "SpecialItemCollider")
 			{
 				this.m_SpecialItemInfo.SetActive(false);
 				return;
 			}
-			if (name == "CloseButton")
+			if (buttonName == "CloseButton")
 			{
 				// The close button does nothing while the order tutorial plays.
 				if (!TutorialController.PlayingOrderTutorial())
@@ -309,55 +309,55 @@ public class ShopOrderDialog : DialogBase
 				}
 				return;
 			}
-			if (name == "Casher")
+			if (buttonName == "Casher")
 			{
 				iButton.GetComponent<Animation>().Play("Casher_tapAnimation");
 				SoundManager.SE sendId = SoundManager.SE.Casher;
 				EL_Singleton<SoundManager>.GetInstance().Play(sendId, -1);
 				return;
 			}
-			if (name == "KagoCollider")
+			if (buttonName == "KagoCollider")
 			{
 				this.m_KagoAnimation.Play("Kago_tapAnimation");
 				SoundManager.SE sendId2 = SoundManager.SE.BasketTap;
 				EL_Singleton<SoundManager>.GetInstance().Play(sendId2, -1);
 				return;
 			}
-			if (name == "ClerkCat")
+			if (buttonName == "ClerkCat")
 			{
 				this.UIAnimation(ShopOrderDialog.AnimationType.tap.ToString(), iButton.transform, true);
 				SoundManager.SE sendId3 = SoundManager.SE.CatVoice4;
 				EL_Singleton<SoundManager>.GetInstance().Play(sendId3, -1);
 				return;
 			}
-			if (name == "Cat")
+			if (buttonName == "Cat")
 			{
 				this.UIAnimation(ShopOrderDialog.AnimationType.tap.ToString(), iButton.transform, true);
 				EL_Singleton<SoundManager>.GetInstance().Play(this.m_LastSetOrderCat.m_VoidId, -1);
 				return;
 			}
-			if (name == "Funassyi")
+			if (buttonName == "Funassyi")
 			{
 				this.UIAnimation(ShopOrderDialog.AnimationType.tap.ToString(), iButton.transform, true);
 				SoundManager.SE sendId4 = FunassyiSettings.I.GetSEOpenOrderDialog();
 				EL_Singleton<SoundManager>.GetInstance().Play(sendId4, -1);
 				return;
 			}
-			if (name == "Gachapin")
+			if (buttonName == "Gachapin")
 			{
 				this.UIAnimation(ShopOrderDialog.AnimationType.tap.ToString(), iButton.transform, true);
 				SoundManager.SE sendId5 = GachapinSettings.I.GetTapSEInOrderDialog();
 				EL_Singleton<SoundManager>.GetInstance().Play(sendId5, -1);
 				return;
 			}
-			if (name == "Mukku")
+			if (buttonName == "Mukku")
 			{
 				this.UIAnimation(ShopOrderDialog.AnimationType.tap.ToString(), iButton.transform, true);
 				SoundManager.SE sendId6 = MukkuSettings.I.GetTapSEInOrderDialog();
 				EL_Singleton<SoundManager>.GetInstance().Play(sendId6, -1);
 				return;
 			}
-			if (name == "HurtButton")
+			if (buttonName == "HurtButton")
 			{
 				UIController.OpenDialog("DialogShopLevel", null);
 				return;
@@ -1114,18 +1114,18 @@ public class ShopOrderDialog : DialogBase
 
 	public void SetCynolorVisitorCatFace(EventArgument.ECustomerType CustomerType, string type)
 	{
-		string name = "";
+		string eyeSpriteName = "";
 		int spriteIndex = 0;
 		string text = type;
 		if (text != null && text == "Normal")
 		{
-			name = EventArgument.CustomerPartString.GetName(CustomerType, EventArgument.ECustomerPartType.ECPT_NormalEye);
-			spriteIndex = this.m_CynolorEventCatEye.atlas.GetIndexByName(name);
+			eyeSpriteName = EventArgument.CustomerPartString.GetName(CustomerType, EventArgument.ECustomerPartType.ECPT_NormalEye);
+			spriteIndex = this.m_CynolorEventCatEye.atlas.GetIndexByName(eyeSpriteName);
 		}
 		else if (text != null && text == "clear")
 		{
-			name = EventArgument.CustomerPartString.GetName(CustomerType, EventArgument.ECustomerPartType.ECPT_HappyEye);
-			spriteIndex = this.m_CynolorEventCatEye.atlas.GetIndexByName(name);
+			eyeSpriteName = EventArgument.CustomerPartString.GetName(CustomerType, EventArgument.ECustomerPartType.ECPT_HappyEye);
+			spriteIndex = this.m_CynolorEventCatEye.atlas.GetIndexByName(eyeSpriteName);
 		}
 		else
 		{
@@ -1157,10 +1157,10 @@ public class ShopOrderDialog : DialogBase
 
 	private void CynolorButtonReleased(ButtonManager iButton)
 	{
-		string name = iButton.name;
-		if (name != null)
+		string buttonName = iButton.name;
+		if (buttonName != null)
 		{
-			if (name == "CynolorEventCat")
+			if (buttonName == "CynolorEventCat")
 			{
 				this.UIAnimation(ShopOrderDialog.AnimationType.tap.ToString(), iButton.transform, true);
 				SoundManager.SE sendId = this.m_LastSetOrderCat.m_VoidId;
