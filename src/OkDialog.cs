@@ -20,8 +20,8 @@ public class OkDialog : DialogBase
 
 	public override void ButtonReleased(ButtonManager iButton)
 	{
-		string name = iButton.name;
-		switch(name)
+		string buttonName = iButton.name;
+		switch(buttonName)
 		{
 		case "CloseButton":
 			{
