@@ -95,9 +95,9 @@ public class OrderLineDialogIsland1Cat : OrderLineDialogBase
 				return;
 			}
 			this.m_CatAnimation.Play(animationName);
-			foreach (Transform transform in this.m_CatOptionList)
+			foreach (Transform option in this.m_CatOptionList)
 			{
-				transform.GetComponent<CatOptionAnimationManager>().SetAnimation();
+				option.GetComponent<CatOptionAnimationManager>().SetAnimation();
 			}
 		}
 	}
