@@ -280,10 +280,10 @@ public class ParadeAnimal : ParadeCarBase
 		{
 			// Every exSpriteAnimation must have a clip at this index, where 0 is moving and 1 is
 			// idle or arrived.
-			string name = spriteAnim[j].animations[index].name; 
-			if(spriteAnim[j].IsPlaying(name) == false)
+			string clipName = spriteAnim[j].animations[index].name; 
+			if(spriteAnim[j].IsPlaying(clipName) == false)
 			{
-				spriteAnim[j].Play(name);
+				spriteAnim[j].Play(clipName);
 			}
 		}
 	}
