@@ -86,12 +86,12 @@ public class WebRequest : MonoBehaviour
 	/// </summary>
 	public bool IsNetwork(string type)
 	{
-		bool flag = Application.internetReachability != NetworkReachability.NotReachable;
-		if (!flag)
+		bool isReachable = Application.internetReachability != NetworkReachability.NotReachable;
+		if (!isReachable)
 		{
 			base.StartCoroutine(this.SetErrorDialog(type));
 		}
-		return flag;
+		return isReachable;
 	}
 
 	public void ShowNoNetworkDialog()
@@ -147,12 +147,12 @@ public class WebRequest : MonoBehaviour
 		// Coroutines are stopped before the objects are destroyed, because this object is
 		// destroyed by the loop below as well.
 		base.StopAllCoroutines();
-		GameObject[] array = UnityEngine.Object.FindObjectsOfType<GameObject>();
-		foreach (GameObject obj in array)
+		GameObject[] sceneObjects = UnityEngine.Object.FindObjectsOfType<GameObject>();
+		foreach (GameObject sceneObject in sceneObjects)
 		{
 			// DestroyImmediate is used so that nothing from the old scene survives into the
 			// freshly loaded boot scene.
-			UnityEngine.Object.DestroyImmediate(obj);
+			UnityEngine.Object.DestroyImmediate(sceneObject);
 		}
 		Resources.UnloadUnusedAssets();
 		Application.LoadLevel("boot");
@@ -201,14 +201,14 @@ public class WebRequest : MonoBehaviour
 		this.m_VisibleConnectingPanel = true;
 		this.deviceId = NetworkNative.getUniqueDeviceId();
 		UserFromAttributeData installReferrer = Native.GetInstallReferrer();
-		string text = string.Empty;
-		string text2 = string.Empty;
-		string text3 = string.Empty;
+		string affiliate = string.Empty;
+		string referrerParam = string.Empty;
+		string referrerCode = string.Empty;
 		if (installReferrer != null)
 		{
-			text = ((installReferrer.fromAffiliate != null) ? installReferrer.fromAffiliate : string.Empty);
-			text3 = ((installReferrer.fromCode != null) ? installReferrer.fromCode : string.Empty);
-			text2 = ((installReferrer.fromParam != null) ? installReferrer.fromParam : string.Empty);
+			affiliate = ((installReferrer.fromAffiliate != null) ? installReferrer.fromAffiliate : string.Empty);
+			referrerCode = ((installReferrer.fromCode != null) ? installReferrer.fromCode : string.Empty);
+			referrerParam = ((installReferrer.fromParam != null) ? installReferrer.fromParam : string.Empty);
 		}
 		Singleton<HTTPRequest2>.I.RequestAPI<UserMyModel>("/user/create", HTTP.MakePostParams2(new string[]
 		{
@@ -217,11 +217,11 @@ public class WebRequest : MonoBehaviour
 			"d",
 			this.deviceId,
 			"a",
-			text,
+			affiliate,
 			"c",
-			text3,
+			referrerCode,
 			"p",
-			text2
+			referrerParam
 		}), new APISuccess<UserMyModel>(delegate(UserMyModel result)
 		{
 			switch (result.GetErrorCode())
@@ -266,14 +266,14 @@ public class WebRequest : MonoBehaviour
 	{
 		this.deviceId = NetworkNative.getUniqueDeviceId();
 		UserFromAttributeData installReferrer = Native.GetInstallReferrer();
-		string text = string.Empty;
-		string text2 = string.Empty;
-		string text3 = string.Empty;
+		string affiliate = string.Empty;
+		string referrerParam = string.Empty;
+		string referrerCode = string.Empty;
 		if (installReferrer != null)
 		{
-			text = ((installReferrer.fromAffiliate != null) ? installReferrer.fromAffiliate : string.Empty);
-			text3 = ((installReferrer.fromCode != null) ? installReferrer.fromCode : string.Empty);
-			text2 = ((installReferrer.fromParam != null) ? installReferrer.fromParam : string.Empty);
+			affiliate = ((installReferrer.fromAffiliate != null) ? installReferrer.fromAffiliate : string.Empty);
+			referrerCode = ((installReferrer.fromCode != null) ? installReferrer.fromCode : string.Empty);
+			referrerParam = ((installReferrer.fromParam != null) ? installReferrer.fromParam : string.Empty);
 		}
 		Singleton<HTTPRequest2>.I.RequestAPI<UserMyModel>("/user/create", HTTP.MakePostParams2(new string[]
 		{
@@ -282,11 +282,11 @@ public class WebRequest : MonoBehaviour
 			"d",
 			this.deviceId,
 			"a",
-			text,
+			affiliate,
 			"c",
-			text3,
+			referrerCode,
 			"p",
-			text2
+			referrerParam
 		}), new APISuccess<UserMyModel>(delegate(UserMyModel result)
 		{
 			switch (result.GetErrorCode())
@@ -979,31 +979,31 @@ public class WebRequest : MonoBehaviour
 				// The must list is cached before the opening entries are appended. The cache
 				// therefore holds only the must list, and the opening list is stored separately
 				// under its own key. LoadIsland2MustDataFromPrefs merges the two again.
-				Island2MustAssetModel island2MustAssetModel = new Island2MustAssetModel();
-				island2MustAssetModel.assetList = userAssetList.assetList;
-				string value = Drarivan.JSONSerializer.Serialize<Island2MustAssetModel>(island2MustAssetModel);
-				PlayerPrefs.SetString(this.ISLAND2_MUST_DATA_LIST, value);
+				Island2MustAssetModel mustAssets = new Island2MustAssetModel();
+				mustAssets.assetList = userAssetList.assetList;
+				string mustJson = Drarivan.JSONSerializer.Serialize<Island2MustAssetModel>(mustAssets);
+				PlayerPrefs.SetString(this.ISLAND2_MUST_DATA_LIST, mustJson);
 				if (isLoadOpening)
 				{
-					Island2MustAssetModel island2MustAssetModel2 = new Island2MustAssetModel();
-					island2MustAssetModel2.openingList = userAssetList.openingList;
-					string value2 = Drarivan.JSONSerializer.Serialize<Island2MustAssetModel>(island2MustAssetModel2);
-					PlayerPrefs.SetString(this.ISLAND2_OPENING_DATA_LIST, value2);
+					Island2MustAssetModel openingAssets = new Island2MustAssetModel();
+					openingAssets.openingList = userAssetList.openingList;
+					string openingJson = Drarivan.JSONSerializer.Serialize<Island2MustAssetModel>(openingAssets);
+					PlayerPrefs.SetString(this.ISLAND2_OPENING_DATA_LIST, openingJson);
 					// Appends the opening assets to the same list that was just serialized.
 					// Serialization has already happened, so the appended entries are not in the
 					// must-data cache.
-					island2MustAssetModel.assetList.AddRange(userAssetList.openingList);
+					mustAssets.assetList.AddRange(userAssetList.openingList);
 				}
-				_onSucceed(island2MustAssetModel);
+				_onSucceed(mustAssets);
 			}
 			else
 			{
 				// A server-side error falls back to the cache, the same way a transport failure
 				// does. _onFailed runs only when no usable cache exists.
-				Island2MustAssetModel island2MustAssetModel3 = this.LoadIsland2MustDataFromPrefs(isLoadOpening);
-				if (island2MustAssetModel3 != null)
+				Island2MustAssetModel cachedAssets = this.LoadIsland2MustDataFromPrefs(isLoadOpening);
+				if (cachedAssets != null)
 				{
-					_onSucceed(island2MustAssetModel3);
+					_onSucceed(cachedAssets);
 				}
 				else
 				{
@@ -1012,10 +1012,10 @@ public class WebRequest : MonoBehaviour
 			}
 		}), delegate
 		{
-			Island2MustAssetModel island2MustAssetModel = this.LoadIsland2MustDataFromPrefs(isLoadOpening);
-			if (island2MustAssetModel != null)
+			Island2MustAssetModel cachedAssets = this.LoadIsland2MustDataFromPrefs(isLoadOpening);
+			if (cachedAssets != null)
 			{
-				_onSucceed(island2MustAssetModel);
+				_onSucceed(cachedAssets);
 			}
 			else
 			{
@@ -1031,24 +1031,24 @@ public class WebRequest : MonoBehaviour
 	/// </summary>
 	private Island2MustAssetModel LoadIsland2MustDataFromPrefs(bool _isOpening)
 	{
-		string @string = PlayerPrefs.GetString(this.ISLAND2_MUST_DATA_LIST);
-		if (!string.IsNullOrEmpty(@string))
+		string mustJson = PlayerPrefs.GetString(this.ISLAND2_MUST_DATA_LIST);
+		if (!string.IsNullOrEmpty(mustJson))
 		{
-			Island2MustAssetModel island2MustAssetModel = Drarivan.JSONSerializer.Deserialize<Island2MustAssetModel>(@string);
+			Island2MustAssetModel mustAssets = Drarivan.JSONSerializer.Deserialize<Island2MustAssetModel>(mustJson);
 			if (_isOpening)
 			{
-				string string2 = PlayerPrefs.GetString(this.ISLAND2_OPENING_DATA_LIST);
-				if (!string.IsNullOrEmpty(string2))
+				string openingJson = PlayerPrefs.GetString(this.ISLAND2_OPENING_DATA_LIST);
+				if (!string.IsNullOrEmpty(openingJson))
 				{
-					Island2MustAssetModel island2MustAssetModel2 = Drarivan.JSONSerializer.Deserialize<Island2MustAssetModel>(string2);
-					island2MustAssetModel.assetList.AddRange(island2MustAssetModel2.openingList);
+					Island2MustAssetModel openingAssets = Drarivan.JSONSerializer.Deserialize<Island2MustAssetModel>(openingJson);
+					mustAssets.assetList.AddRange(openingAssets.openingList);
 				}
 				else
 				{
-					island2MustAssetModel = null;
+					mustAssets = null;
 				}
 			}
-			return island2MustAssetModel;
+			return mustAssets;
 		}
 		return null;
 	}
@@ -1200,8 +1200,7 @@ public class WebRequest : MonoBehaviour
 	public void sendLogData(string logData)
 	{
 		int userId = PlayerController.GetUserId();
-		int num = userId % 100;
-		if (num != 2)
+		if (userId % 100 != 2)
 		{
 			return;
 		}
@@ -1324,20 +1323,20 @@ public class WebRequest : MonoBehaviour
 			return;
 		}
 		this.m_VisibleConnectingPanel = true;
-		string empty = string.Empty;
-		foreach (long num in PlayerController.GetPresentIds())
+		string acceptedIds = string.Empty;
+		foreach (long presentId in PlayerController.GetPresentIds())
 		{
-			empty = empty + num + ",";
+			acceptedIds = acceptedIds + presentId + ",";
 		}
 		// Removes the trailing comma left by the loop above.
-		empty = empty.TrimEnd(new char[]
+		acceptedIds = acceptedIds.TrimEnd(new char[]
 		{
 			','
 		});
 		Singleton<HTTPRequest2>.I.RequestAPI<PresentListModel>("/present/list", HTTP.MakePostParams2(new string[]
 		{
 			"acceptedIds",
-			empty
+			acceptedIds
 		}), new APISuccess<PresentListModel>(delegate(PresentListModel result)
 		{
 			ErrorCode errorCode = result.GetErrorCode();
@@ -1901,20 +1900,20 @@ public class WebRequest : MonoBehaviour
 	/// </summary>
 	public void SaveFriendInviteData()
 	{
-		string @string = PlayerPrefs.GetString("lt", string.Empty);
-		string string2 = PlayerPrefs.GetString("pf", string.Empty);
-		if (string.IsNullOrEmpty(@string) || string.IsNullOrEmpty(string2))
+		string lineToken = PlayerPrefs.GetString("lt", string.Empty);
+		string platform = PlayerPrefs.GetString("pf", string.Empty);
+		if (string.IsNullOrEmpty(lineToken) || string.IsNullOrEmpty(platform))
 		{
 			Debug.Log("SaveFriendInviteData: token or platform is null");
 			return;
 		}
-		string text = LINEMatching.GetPartnerLineToken();
-		string userId = "0";
-		string userId2 = "0";
+		string partnerToken = LINEMatching.GetPartnerLineToken();
+		string friendId = "0";
+		string myUserId = "0";
 		try
 		{
-			userId = Encryption.DecryptRJ256(text);
-			userId2 = PlayerController.GetUserId().ToString();
+			friendId = Encryption.DecryptRJ256(partnerToken);
+			myUserId = PlayerController.GetUserId().ToString();
 		}
 		catch (Exception ex)
 		{
@@ -1926,11 +1925,11 @@ public class WebRequest : MonoBehaviour
 			"userDeviceId",
 			NetworkNative.getUniqueDeviceId(),
 			"friendId",
-			userId,
+			friendId,
 			"myUserId",
-			userId2,
+			myUserId,
 			"platform",
-			string2
+			platform
 		}), new APISuccess<FriendInviteDataModel>(delegate(FriendInviteDataModel result)
 		{
 			ErrorCode errorCode = result.GetErrorCode();
@@ -2154,7 +2153,7 @@ public class WebRequest : MonoBehaviour
 			userId
 		}), new APISuccess<FriendIslandGetIslandModel>(delegate(FriendIslandGetIslandModel result)
 		{
-			bool flag = false;
+			bool isSaved = false;
 			if (result.GetErrorCode() == ErrorCode.NON_ERROR)
 			{
 				try
@@ -2170,13 +2169,13 @@ public class WebRequest : MonoBehaviour
 					PlayerPrefs.SetString("savedata_backup", result.saveData);
 					PrefsAccessor.SetFirstActive(true);
 					PlayerPrefs.Save();
-					flag = true;
+					isSaved = true;
 				}
 				catch (Exception)
 				{
 				}
 			}
-			if (flag)
+			if (isSaved)
 			{
 				if (onSuccess != null)
 				{
@@ -2251,13 +2250,13 @@ public class WebRequest : MonoBehaviour
 	/// </summary>
 	public void SetCustomerAchievement(Customer.CUSTOMER_ID customerId, CustomerCatBookSetting.RANK rank, Action<CustomerAchievementModel> onSuccess, Action onFailed)
 	{
-		int num = (int)rank + 1;
+		int serverRank = (int)rank + 1;
 		Singleton<HTTPRequest2>.I.RequestAPI<CustomerAchievementModel>("/customer/getachieve", HTTP.MakePostParams2(new string[]
 		{
 			"customerId",
 			((int)customerId).ToString(),
 			"rank",
-			num.ToString()
+			serverRank.ToString()
 		}), new APISuccess<CustomerAchievementModel>(delegate(CustomerAchievementModel result)
 		{
 			ErrorCode errorCode = result.GetErrorCode();
@@ -2842,12 +2841,12 @@ public class WebRequest : MonoBehaviour
 	{
 		if (TutorialController.IsTutorialEnd("SearchSeed"))
 		{
-			List<Pair<ItemList, int>> list = new List<Pair<ItemList, int>>();
+			List<Pair<ItemList, int>> seedCounts = new List<Pair<ItemList, int>>();
 			foreach (ItemList item in FlowerBedSettingsUtil.I.FlowerSeedList)
 			{
-				list.Add(new Pair<ItemList, int>(item, PlayerController.GetItemCount(item)));
+				seedCounts.Add(new Pair<ItemList, int>(item, PlayerController.GetItemCount(item)));
 			}
-			sInstance.SendSeedCountsActionLog(list);
+			sInstance.SendSeedCountsActionLog(seedCounts);
 		}
 	}
 
@@ -2897,15 +2896,15 @@ public class WebRequest : MonoBehaviour
 	{
 		try
 		{
-			string text = string.Empty;
+			string allSaveData = string.Empty;
 			foreach (KeyValuePair<string, string> keyValuePair in SaveDataManager.GetAllSaveData())
 			{
-				text += keyValuePair;
+				allSaveData += keyValuePair;
 			}
 			Singleton<HTTPRequest2>.I.RequestAPI<EmptyModel>("/save/errorbackuplog", HTTP.MakePostParams2(new string[]
 			{
 				"data",
-				text,
+				allSaveData,
 				"msg",
 				message
 			}), new APISuccess<EmptyModel>(delegate(EmptyModel result)
@@ -3347,30 +3346,29 @@ public class WebRequest : MonoBehaviour
 	/// </summary>
 	public void sendExplorerActionLog(Dictionary<ItemList, int> getItems, ItemList useItem, int amount, int rubyCount)
 	{
-		ItemList[] array = new ItemList[getItems.Keys.Count];
-		getItems.Keys.CopyTo(array, 0);
-		string text = string.Empty;
-		for (int i = 0; i < array.Count<ItemList>(); i++)
+		ItemList[] itemKeys = new ItemList[getItems.Keys.Count];
+		getItems.Keys.CopyTo(itemKeys, 0);
+		string itemsText = string.Empty;
+		for (int i = 0; i < itemKeys.Count<ItemList>(); i++)
 		{
-			string text2 = text;
-			text = string.Concat(new string[]
+			itemsText = string.Concat(new string[]
 			{
-				text2,
+				itemsText,
 				"(",
-				array[i].ToString(),
+				itemKeys[i].ToString(),
 				",",
-				getItems[array[i]].ToString(),
+				getItems[itemKeys[i]].ToString(),
 				")"
 			});
-			if (i != array.Count<ItemList>() - 1)
+			if (i != itemKeys.Count<ItemList>() - 1)
 			{
-				text += ",";
+				itemsText += ",";
 			}
 		}
 		Singleton<HTTPRequest2>.I.RequestAPI<LogModel>("/actionlog/playexploring", HTTP.MakePostParams2(new string[]
 		{
 			"getItems",
-			text,
+			itemsText,
 			"useTool",
 			useItem.ToString(),
 			"toolAmount",
@@ -3388,24 +3386,23 @@ public class WebRequest : MonoBehaviour
 
 	public void sendExplorerPointEventActionLog(Dictionary<ItemList, int> getItems, int point)
 	{
-		ItemList[] array = new ItemList[getItems.Keys.Count];
-		getItems.Keys.CopyTo(array, 0);
-		string text = string.Empty;
-		for (int i = 0; i < array.Count<ItemList>(); i++)
+		ItemList[] itemKeys = new ItemList[getItems.Keys.Count];
+		getItems.Keys.CopyTo(itemKeys, 0);
+		string itemsText = string.Empty;
+		for (int i = 0; i < itemKeys.Count<ItemList>(); i++)
 		{
-			string text2 = text;
-			text = string.Concat(new string[]
+			itemsText = string.Concat(new string[]
 			{
-				text2,
+				itemsText,
 				"(",
-				array[i].ToString(),
+				itemKeys[i].ToString(),
 				",",
-				getItems[array[i]].ToString(),
+				getItems[itemKeys[i]].ToString(),
 				")"
 			});
-			if (i != array.Count<ItemList>() - 1)
+			if (i != itemKeys.Count<ItemList>() - 1)
 			{
-				text += ",";
+				itemsText += ",";
 			}
 		}
 		Singleton<HTTPRequest2>.I.RequestAPI<LogModel>("/actionlog/explorerpointevent", HTTP.MakePostParams2(new string[]
@@ -3413,7 +3410,7 @@ public class WebRequest : MonoBehaviour
 			"point",
 			point.ToString(),
 			"getItems",
-			text
+			itemsText
 		}), new APISuccess<LogModel>(delegate(LogModel result)
 		{
 			this.m_VisibleConnectingPanel = true;
@@ -3425,24 +3422,23 @@ public class WebRequest : MonoBehaviour
 
 	public void sendFisheryActionLog(int fishingLevel, ItemList useBoat, ItemList useRoute, Dictionary<ItemList, int> getItems)
 	{
-		ItemList[] array = new ItemList[getItems.Keys.Count];
-		getItems.Keys.CopyTo(array, 0);
-		string text = string.Empty;
-		for (int i = 0; i < array.Count<ItemList>(); i++)
+		ItemList[] itemKeys = new ItemList[getItems.Keys.Count];
+		getItems.Keys.CopyTo(itemKeys, 0);
+		string itemsText = string.Empty;
+		for (int i = 0; i < itemKeys.Count<ItemList>(); i++)
 		{
-			string text2 = text;
-			text = string.Concat(new string[]
+			itemsText = string.Concat(new string[]
 			{
-				text2,
+				itemsText,
 				"(",
-				array[i].ToString(),
+				itemKeys[i].ToString(),
 				",",
-				getItems[array[i]].ToString(),
+				getItems[itemKeys[i]].ToString(),
 				")"
 			});
-			if (i != array.Count<ItemList>() - 1)
+			if (i != itemKeys.Count<ItemList>() - 1)
 			{
-				text += ",";
+				itemsText += ",";
 			}
 		}
 		Singleton<HTTPRequest2>.I.RequestAPI<LogModel>("/actionlog/playfishery", HTTP.MakePostParams2(new string[]
@@ -3454,7 +3450,7 @@ public class WebRequest : MonoBehaviour
 			"useRoute",
 			useRoute.ToString(),
 			"getItems",
-			text
+			itemsText
 		}), new APISuccess<LogModel>(delegate(LogModel result)
 		{
 			this.m_VisibleConnectingPanel = true;
@@ -4003,8 +3999,8 @@ public class WebRequest : MonoBehaviour
 		WebRequest.s_BeforeSendLog = _condition;
 		StringBuilder stringBuilder = new StringBuilder(_condition);
 		stringBuilder.Append(Environment.NewLine).Append(_stackTrace);
-		string text = stringBuilder.ToString();
-		WebRequest.sInstance.sendReport(text);
+		string report = stringBuilder.ToString();
+		WebRequest.sInstance.sendReport(report);
 	}
 
 	private static string s_BeforeSendLog;
@@ -4083,14 +4079,14 @@ public class WebRequest : MonoBehaviour
 		{
 			return false;
 		}
-		int num = 0;
+		int lastShownDay = 0;
 		if (PlayerPrefs.HasKey(WebRequest.LAST_SHOW_NEWS_DATE))
 		{
-			num = PlayerPrefs.GetInt(WebRequest.LAST_SHOW_NEWS_DATE);
+			lastShownDay = PlayerPrefs.GetInt(WebRequest.LAST_SHOW_NEWS_DATE);
 		}
 		DateTime today = DateTime.Today;
 		int dayOfYear = today.DayOfYear;
-		if (num == dayOfYear)
+		if (lastShownDay == dayOfYear)
 		{
 			return false;
 		}
@@ -4175,7 +4171,7 @@ public class WebRequest : MonoBehaviour
 		}
 		byte[] bytes = Encoding.UTF8.GetBytes(_cmmData);
 		int length = _cmmData.Length;
-		bool flag = true;
+		bool isImmediate = true;
 		Dictionary<string, string> postParams = HTTP.MakePostParams2(new string[]
 		{
 			"common",
@@ -4187,26 +4183,26 @@ public class WebRequest : MonoBehaviour
 			"isEnableOnlyAdvanced",
 			_isAdvancedBackup.ToString(),
 			"Immediate",
-			CommonFunction.BoolToNumber(flag)
+			CommonFunction.BoolToNumber(isImmediate)
 		});
 		Singleton<HTTPRequest2>.I.RequestAPI<BackupModel>("/save/backupdivided", postParams, new APISuccess<BackupModel>(delegate(BackupModel result)
 		{
 			if (result.IsError())
 			{
-				string text = result.GetErrorCode().ToString();
-				string text2 = GameString.GetString("ImmediateSave_Error", false, true) + "(" + text + ")";
-				UIController.OpenErrorDialog(text2, null);
+				string errorCodeText = result.GetErrorCode().ToString();
+				string errorMessage = GameString.GetString("ImmediateSave_Error", false, true) + "(" + errorCodeText + ")";
+				UIController.OpenErrorDialog(errorMessage, null);
 			}
 			else
 			{
-				string text3 = GameString.GetString("ImmediateSave_Success", false, true);
-				UIController.OpenErrorDialog(text3, null);
+				string successMessage = GameString.GetString("ImmediateSave_Success", false, true);
+				UIController.OpenErrorDialog(successMessage, null);
 			}
 			this.m_VisibleConnectingPanel = true;
 		}), delegate
 		{
-			string text = GameString.GetString("ImmediateSave_Error", false, true) + "(B)";
-			UIController.OpenErrorDialog(text, null);
+			string errorMessage = GameString.GetString("ImmediateSave_Error", false, true) + "(B)";
+			UIController.OpenErrorDialog(errorMessage, null);
 			this.m_VisibleConnectingPanel = true;
 		}, null, true);
 	}
