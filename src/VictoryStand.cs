@@ -134,40 +134,40 @@ public class VictoryStand : DecopartsManager
 
 	public Vector3[] getRoute(RoutineParam param)
 	{
-		Vector3[] array = new Vector3[2]
+		Vector3[] evenRoute = new Vector3[2]
 		{
 			new Vector3(1f, 0.5f, -1.51f),
 			new Vector3(4f, 2f, -0.01f)
 		};
-		Vector3[] array2 = new Vector3[2]
+		Vector3[] oddRoute = new Vector3[2]
 		{
 			new Vector3(-3f, 2.5f, 0.49f),
 			new Vector3(0f, 4f, 1.99f)
 		};
 		// Even indexes take the first two-point route and odd indexes take the second. Both arrays
 		// are rebuilt on every call, so transforming them in place leaves later calls unaffected.
-		Vector3[] array3 = ((param.characterIndex % 2 == 0) ? array : array2);
-		for (int i = 0; i < array3.Length; i++)
+		Vector3[] route = ((param.characterIndex % 2 == 0) ? evenRoute : oddRoute);
+		for (int i = 0; i < route.Length; i++)
 		{
-			array3[i] = TransformPoint(array3[i]);
+			route[i] = TransformPoint(route[i]);
 		}
-		return array3;
+		return route;
 	}
 
-	public void isGetReady(RoutineParam param, bool flag)
+	public void isGetReady(RoutineParam param, bool ready)
 	{
-		getReady[param.characterIndex] = flag;
+		getReady[param.characterIndex] = ready;
 	}
 
 	public bool IsAllGetReadyAction()
 	{
-		bool flag = true;
+		bool allReady = true;
 		// Only slots 0 to 2 are checked, which are the three podium places.
-		for (int i = 0; i < 3; i++)
+		for (int i = 0; i < MAX_PLAYER_NUMBER; i++)
 		{
-			flag &= getReady[i];
+			allReady &= getReady[i];
 		}
-		return flag;
+		return allReady;
 	}
 
 	public Vector3 getFirstPersonPosition()
@@ -178,23 +178,23 @@ public class VictoryStand : DecopartsManager
 	public int getCurrentAudienceNum()
 	{
 		CharacterState_Decoparts_VictoryStand[] audience = GetAudience();
-		int num = 0;
+		int audienceCount = 0;
 		for (int i = 0; i < audience.Length; i++)
 		{
 			// Audience slots start at index 3, after the three podium places.
-			if (charas[3 + i] != null)
+			if (charas[MAX_PLAYER_NUMBER + i] != null)
 			{
-				num++;
+				audienceCount++;
 			}
 		}
-		return num;
+		return audienceCount;
 	}
 
 	public bool IsSufficientAudienceNum()
 	{
 		// With 5 audience slots, Ceil(2.5) is 3, so at least 4 audience members are needed.
-		int num = entryPoints.Length - 3;
-		if ((float)getCurrentAudienceNum() > Mathf.Ceil((float)num / 2f))
+		int audienceSlots = entryPoints.Length - MAX_PLAYER_NUMBER;
+		if ((float)getCurrentAudienceNum() > Mathf.Ceil((float)audienceSlots / 2f))
 		{
 			return true;
 		}
@@ -203,30 +203,30 @@ public class VictoryStand : DecopartsManager
 
 	public CharacterState_Decoparts_VictoryStand[] GetAudience()
 	{
-		CharacterState_Decoparts_VictoryStand[] array = new CharacterState_Decoparts_VictoryStand[entryPoints.Length - 3];
-		for (int i = 0; i < array.Length; i++)
+		CharacterState_Decoparts_VictoryStand[] audience = new CharacterState_Decoparts_VictoryStand[entryPoints.Length - MAX_PLAYER_NUMBER];
+		for (int i = 0; i < audience.Length; i++)
 		{
-			array[i] = charas[3 + i];
+			audience[i] = charas[MAX_PLAYER_NUMBER + i];
 		}
-		return array;
+		return audience;
 	}
 
 	public Vector3 getTossPosition()
 	{
-		Vector3 vector = new Vector3(0f, 0f, -0.05f);
+		Vector3 tossPosition = new Vector3(0f, 0f, -0.05f);
 		CharacterState_Decoparts_VictoryStand[] audience = GetAudience();
 		for (int i = 0; i < audience.Length; i++)
 		{
-			if (charas[3 + i] != null)
+			if (charas[MAX_PLAYER_NUMBER + i] != null)
 			{
-				vector += actionPoints[3 + i];
+				tossPosition += actionPoints[MAX_PLAYER_NUMBER + i];
 			}
 		}
 		// The offset (0, 0, -0.05) is added before dividing, and z is then overwritten, so only x
 		// and y come from the average.
-		vector /= (float)getCurrentAudienceNum();
-		vector.z = -0.001f;
-		return TransformPoint(vector);
+		tossPosition /= (float)getCurrentAudienceNum();
+		tossPosition.z = -0.001f;
+		return TransformPoint(tossPosition);
 	}
 
 	public Vector3 getEndPosition(int index)
@@ -247,12 +247,12 @@ public class VictoryStand : DecopartsManager
 		Vector3 pos = RevisionTurn(chara.transform.localPosition - base.transform.localPosition);
 		for (int i = 0; i < entryPoints.Length; i++)
 		{
-			int num = 1 << i;
-			if ((num & used) != 0 || !((entryPoints[i] - pos).sqrMagnitude <= ENTRY_DISTANCE_LIMIT_SQR))
+			int bit = 1 << i;
+			if ((bit & used) != 0 || !((entryPoints[i] - pos).sqrMagnitude <= ENTRY_DISTANCE_LIMIT_SQR))
 			{
 				continue;
 			}
-			used |= num;
+			used |= bit;
 			RoutineParam routineParam = new RoutineParam();
 			routineParam.entryPoint = TransformPoint(entryPoints[i]);
 			routineParam.actionPoint = TransformPoint(actionPoints[i]);
