@@ -67,12 +67,12 @@ public class WaterCoaster : DecopartsManager
 
 		private static Route[] RoutesClone(Route[] routes)
 		{
-			Route[] array = new Route[routes.Length];
-			for (int i = 0; i < array.Length; i++)
+			Route[] clones = new Route[routes.Length];
+			for (int i = 0; i < clones.Length; i++)
 			{
-				array[i] = (Route)routes[i].Clone();
+				clones[i] = (Route)routes[i].Clone();
 			}
-			return array;
+			return clones;
 		}
 
 		private static Vector3 PosClone(Vector3 pos)
@@ -265,8 +265,7 @@ public class WaterCoaster : DecopartsManager
 
 	private bool _FreeBoat()
 	{
-		LogBoat[] array = logBoats.Where((LogBoat tmp) => !tmp.Full).ToArray();
-		return array.Length != 0;
+		return logBoats.Where((LogBoat tmp) => !tmp.Full).ToArray().Length != 0;
 	}
 
 	protected override void Awake()
@@ -287,31 +286,31 @@ public class WaterCoaster : DecopartsManager
 	{
 		for (int i = 0; i < m_EntryPoints.Length; i++)
 		{
-			Vector3 vector = m_EntryPoints[i];
-			Vector3 vector2 = m_RidePoints[i];
-			Vector3 vector3 = m_ExitPoints[i];
-			int num = 1 << i;
+			Vector3 entryPoint = m_EntryPoints[i];
+			Vector3 ridePoint = m_RidePoints[i];
+			Vector3 exitPoint = m_ExitPoints[i];
+			int bit = 1 << i;
 			// The bit is set before the free-boat check. If no boat is free, the loop moves on to
 			// the next entry, and this bit stays set.
-			m_Used |= num;
-			LogBoat[] array = logBoats.Where((LogBoat tmp) => !tmp.Full).ToArray();
-			if (array.Length == 0)
+			m_Used |= bit;
+			LogBoat[] freeBoats = logBoats.Where((LogBoat tmp) => !tmp.Full).ToArray();
+			if (freeBoats.Length == 0)
 			{
 				continue;
 			}
 			RoutineParam routineParam = (RoutineParam)param.Clone();
-			LogBoat logBoat = ArrayUtility_.RandomElement(array);
+			LogBoat logBoat = ArrayUtility_.RandomElement(freeBoats);
 			// The template param is passed to Assign, so the boat writes itself onto the template,
 			// and routineParam.boat is set just after.
 			logBoat.Assign(param);
-			routineParam.entryPoint = TransformPoint(vector);
-			routineParam.ridePoint = TransformPoint(vector2);
-			routineParam.exitPoint = TransformPoint(vector3);
+			routineParam.entryPoint = TransformPoint(entryPoint);
+			routineParam.ridePoint = TransformPoint(ridePoint);
+			routineParam.exitPoint = TransformPoint(exitPoint);
 			// The clone's route positions become world-space points, and the Route objects are
 			// shared with the list.
 			_NormalizeRoutes(routineParam.slidingPoints.ToArray());
 			routineParam.boat = logBoat;
-			routineParam.useMask = num;
+			routineParam.useMask = bit;
 			return routineParam;
 		}
 		return null;
