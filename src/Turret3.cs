@@ -97,12 +97,12 @@ public class Turret3 : DecopartsManager
 		
 		private static Turret3.Route[] RoutesClone(Turret3.Route[] routes)
 		{
-			Turret3.Route[] array = new Turret3.Route[routes.Length];
-			for (int i = 0; i < array.Length; i++)
+			Turret3.Route[] clones = new Turret3.Route[routes.Length];
+			for (int i = 0; i < clones.Length; i++)
 			{
-				array[i] = (Turret3.Route)routes[i].Clone();
+				clones[i] = (Turret3.Route)routes[i].Clone();
 			}
-			return array;
+			return clones;
 		}
 		
 		public object Clone()
@@ -259,16 +259,16 @@ public class Turret3 : DecopartsManager
 	public void SummonVisitor(Character player)
 	{
 		this.Playing = true;
-		int[] array = new int[this.m_VisitorStartPoints.Length];
-		Character[] nearFreeCat = CatController.GetNearFreeCat(base.transform.localPosition, array.Length, new Character[]
+		int[] visitorOrder = new int[this.m_VisitorStartPoints.Length];
+		Character[] nearFreeCat = CatController.GetNearFreeCat(base.transform.localPosition, visitorOrder.Length, new Character[]
 		{
 			player
 		}, false);
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < visitorOrder.Length; i++)
 		{
-			array[i] = i;
+			visitorOrder[i] = i;
 		}
-		ArrayUtility_.Shuffle<int>(array);
+		ArrayUtility_.Shuffle<int>(visitorOrder);
 		for (int j = 0; j < nearFreeCat.Length; j++)
 		{
 			Turret3.VisitorParam visitorParam = new Turret3.VisitorParam();
@@ -299,13 +299,13 @@ public class Turret3 : DecopartsManager
 		if(!canPlaySe){
 			return null;
 		}
-		Vector3 vector = chara.transform.localPosition - base.transform.localPosition;
-		Vector3 vector2 = this.RevisionTurn(this.m_EntryPoint);
+		Vector3 offset = chara.transform.localPosition - base.transform.localPosition;
+		Vector3 entryPoint = this.RevisionTurn(this.m_EntryPoint);
 		if (0 >= this.m_param.Length)
 		{
 			return null;
 		}
-		if ((vector2 - vector).sqrMagnitude > DecopartsManager.ENTRY_DISTANCE_LIMIT_SQR)
+		if ((entryPoint - offset).sqrMagnitude > DecopartsManager.ENTRY_DISTANCE_LIMIT_SQR)
 		{
 			return null;
 		}
