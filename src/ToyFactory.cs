@@ -217,13 +217,13 @@ public class ToyFactory : DecopartsManager
         for ( int i = 0 ; i < 10 ; i++ )
         {
             ToyFactory_PresentBox box = null;
-            GameObject obj = GameObject.Instantiate( ToyFactoryPresent ) as GameObject;
-            if ( obj != null )
+            GameObject boxObject = GameObject.Instantiate( ToyFactoryPresent ) as GameObject;
+            if ( boxObject != null )
             {
-                obj.transform.parent = BaseTrans;
-                obj.transform.localPosition = Vector3.zero;
-                obj.SetActive( true );
-                box = obj.GetComponent<ToyFactory_PresentBox>();
+                boxObject.transform.parent = BaseTrans;
+                boxObject.transform.localPosition = Vector3.zero;
+                boxObject.SetActive( true );
+                box = boxObject.GetComponent<ToyFactory_PresentBox>();
             }
 
             if ( box != null )
@@ -268,8 +268,8 @@ public class ToyFactory : DecopartsManager
         {
             int index = i;
             Vector3 entry = this.RevisionTurn( entryPoints[ index ] );
-            int flag = 1 << index;
-            if ( ( flag & m_Used ) != 0 )
+            int bit = 1 << index;
+            if ( ( bit & m_Used ) != 0 )
             {
                 continue;	// 使用中
             }
@@ -285,12 +285,12 @@ public class ToyFactory : DecopartsManager
             }
 
             // 予約
-            m_Used |= flag;
+            m_Used |= bit;
 
             RoutineParam param = new RoutineParam();
             param.actionType = routeParam[ index ].type;
             param.index = index;
-            param.useFlag = flag;
+            param.useFlag = bit;
             // Unlike the other houses this passes TransformPoint instead of the turned local
             // point.
             param.entryPoint = this.TransformPoint( entryPoints[ index ] ); ;
@@ -599,7 +599,7 @@ public class ToyFactory : DecopartsManager
         float d = 0f;
 
         // 距離から補間座標を算出
-        float val = m_BeltLineDistance * per;
+        float targetDistance = m_BeltLineDistance * per;
         prm = null;
 
         for ( int i = 0 ; i < BeltLineData.Length - 1 ; i++ )
@@ -608,9 +608,9 @@ public class ToyFactory : DecopartsManager
             Vector2 l = new Vector2( RevisionTurn( BeltLineData[ i ].pos ).x, RevisionTurn( BeltLineData[ i ].pos ).y );
             Vector2 r = new Vector2( RevisionTurn( BeltLineData[ i + 1 ].pos ).x, RevisionTurn( BeltLineData[ i + 1 ].pos ).y );
             d = Vector2.Distance( l, r );
-            if ( val <= sum + d )
+            if ( targetDistance <= sum + d )
             {
-                float per2 = 1f - ( ( sum + d - val ) / d );
+                float per2 = 1f - ( ( sum + d - targetDistance ) / d );
                 // z is interpolated from the untransformed points, since Vector2.Lerp drops z.
                 float l_z = ( BeltLineData[ i + 1 ].pos.z - BeltLineData[ i ].pos.z ) * per2 + BeltLineData[ i ].pos.z;
                 Vector3 pos_l = Vector2.Lerp( RevisionTurn( BeltLineData[ i ].pos ), RevisionTurn( BeltLineData[ i + 1 ].pos ), per2 );
