@@ -179,10 +179,10 @@ public class TutorialBase2<TutorialParts> : TutorialBase
 	}
 
 	/// <summary>
-	/// Runs step num directly. Every pending wait from the previous step is cleared first, so a
+	/// Runs the given step directly. Every pending wait from the previous step is cleared first, so a
 	/// step only reacts to waits it sets itself.
 	/// </summary>
-	void _SetTutorial(int num) {
+	void _SetTutorial(int step) {
         // Delayed moves arrive through a coroutine after the state may have changed; this drops
         // them.
         if ( !Running() ) {
@@ -191,7 +191,7 @@ public class TutorialBase2<TutorialParts> : TutorialBase
 
         _Clear();
 
-        Progress = num;
+        Progress = step;
 
 		// Stepping past the last method ends the whole tutorial.
 		if (Progress >= tutorials.Length) {
@@ -265,31 +265,31 @@ public class TutorialBase2<TutorialParts> : TutorialBase
 	}
 
 
-	IEnumerator _MoveTutorial(int num, float delay) {
+	IEnumerator _MoveTutorial(int step, float delay) {
         if (delay > 0) {
 			yield return new WaitForSeconds (delay);
         }
 
 		___delay = false;
-		_SetTutorial (num);
+		_SetTutorial (step);
 	}
 
 	/// <summary>
 	/// After quit, late callbacks and delayed moves are ignored so a destroyed tutorial does not
 	/// step again.
 	/// </summary>
-	protected void MoveTutorial(int num, float nextTutorialDelay = 0.0f) {
+	protected void MoveTutorial(int step, float nextTutorialDelay = 0.0f) {
         if (quit) {
             return;
         }
 		if (nextTutorialDelay <= 0.0f) {
             TutorialController.sInstance.UpdateResource(Name);
-			_SetTutorial(num);
+			_SetTutorial(step);
         } else {
             TutorialController.sInstance.UpdateResource(Name);
 			// ___delay is raised while a delayed move is pending and lowered just before it runs.
 			___delay = true;
-			StartCoroutine(_MoveTutorial(num, nextTutorialDelay));
+			StartCoroutine(_MoveTutorial(step, nextTutorialDelay));
         }
 	}
 
@@ -917,9 +917,9 @@ public class TutorialBase2<TutorialParts> : TutorialBase
         }
         alreadyDialog.Add(keyString);
 
-        var obj = Resources.Load<GameObject>(prefabName);
+        var prefab = Resources.Load<GameObject>(prefabName);
 
-        StartCoroutine(_OpenDialogInternal(title, text, obj, anime, waitAnotherDialog));
+        StartCoroutine(_OpenDialogInternal(title, text, prefab, anime, waitAnotherDialog));
     }
 
     /// <summary>
@@ -954,7 +954,7 @@ public class TutorialBase2<TutorialParts> : TutorialBase
         }
     }
 
-    IEnumerator _OpenDialogInternal(string title, string text, GameObject obj, string anime, bool waitAnotherDialog) {
+    IEnumerator _OpenDialogInternal(string title, string text, GameObject prefab, string anime, bool waitAnotherDialog) {
 
         if ( waitAnotherDialog ) {
             // close dialog.
@@ -966,9 +966,9 @@ public class TutorialBase2<TutorialParts> : TutorialBase
 
         openedDialog = true;
 
-        if ( obj != null ) {
+        if ( prefab != null ) {
             Transform parent = line.Controller.m_BgPaper.transform;
-            dialogObject = Instantiate(obj);
+            dialogObject = Instantiate(prefab);
             dialogObject.transform.parent = parent;
             dialogObject.transform.localPosition = new Vector3(0, 0, -1);
             dialogObject.transform.localScale = Vector3.one;
@@ -1363,9 +1363,9 @@ public class TutorialBase2<TutorialParts> : TutorialBase
 
     public void MoveCameraOnCatHouse() {
         if ( PlayerController.sInstance.GetMapType() == MAP_TYPE.SECOND_MAP ) {
-            GameObject obj = GameObject.Find("Game/CATHOUSE");
-            if ( obj != null ) {
-                Vector3 pos = obj.transform.position;
+            GameObject catHouse = GameObject.Find("Game/CATHOUSE");
+            if ( catHouse != null ) {
+                Vector3 pos = catHouse.transform.position;
                 MoveCamera(pos + new Vector3(0,3.5f,0.0f),8.0f);
             }
         }
