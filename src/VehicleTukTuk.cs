@@ -31,13 +31,13 @@ public class VehicleTukTuk : ParadeBase
 		SetGridSize(2);
 		SetAnimeTime(1f);
 		SetCharacterState(CharacterState.Decoparts_VehicleTukTuk);
-		int num = 0;
+		int seatIndex = 0;
 		for (int i = 0; i < paradeCars.Length; i++)
 		{
 			for (int j = 0; j < paradeCars[i].drarivanPos.Length; j++)
 			{
-				paradeCars[i].SetRideCharaList(null, num, j);
-				num++;
+				paradeCars[i].SetRideCharaList(null, seatIndex, j);
+				seatIndex++;
 			}
 		}
 	}
@@ -52,28 +52,28 @@ public class VehicleTukTuk : ParadeBase
 		{
 			return null;
 		}
-		Vector3 vector = chara.transform.localPosition - base.transform.localPosition;
+		Vector3 offset = chara.transform.localPosition - base.transform.localPosition;
 		for (int i = 0; i < entryPoints.Length; i++)
 		{
-			Vector3 vector2 = RevisionTurn(entryPoints[i]);
+			Vector3 entryPoint = RevisionTurn(entryPoints[i]);
 			// Each entry point owns one bit of the used mask, so entry 2 maps to 4.
-			int num = 1 << i;
-			if ((num & used) != 0)
+			int bit = 1 << i;
+			if ((bit & used) != 0)
 			{
 				continue;
 			}
 			// Sqr distance limit 0.05 means the cat must be within about 0.22 units of the entry
 			// point.
-			float num2 = new Vector2((vector2 - vector).x, (vector2 - vector).y).sqrMagnitude;
-			if (num2 > 0.05f)
+			float sqrDistance = new Vector2((entryPoint - offset).x, (entryPoint - offset).y).sqrMagnitude;
+			if (sqrDistance > 0.05f)
 			{
 				continue;
 			}
-			used |= num;
+			used |= bit;
 			TukTukParam tukTukParam = new TukTukParam();
 			tukTukParam.catObj = chara.gameObject;
 			tukTukParam.index = i;
-			tukTukParam.useFlag = num;
+			tukTukParam.useFlag = bit;
 			// The entry and action points are converted with TransformPoint, while the move and
 			// jump points stay in turn-corrected local space.
 			tukTukParam.entryPoint = TransformPoint(entryPoints[i]);
