@@ -204,9 +204,9 @@ public class StarCake : DecopartsManager {
 		for ( i = 0; i < entryPoints.Length; ++ i ) {
 			int index = idxs[i];
 			Vector3 entryPoint = RevisionTurn(entryPoints[index]);
-			int flag = 1 << index;
+			int bit = 1 << index;
 
-			if ( (flag & m_Used) != 0 ) {
+			if ( (bit & m_Used) != 0 ) {
 				continue;
 			}
 
@@ -223,12 +223,12 @@ public class StarCake : DecopartsManager {
 			}
 
 			// エントリ成功。
-			m_Used |= flag;
+			m_Used |= bit;
 
 			// The bit is already set here, so a second call before Finish skips this point.
 			RoutineParam rp = new RoutineParam();
 			rp.index			= index;
-			rp.useFlag			= flag;
+			rp.useFlag			= bit;
 			rp.entryPoint		= TransformPoint(entryPoints[index]);
 			// routeParam is indexed by entry point index, so it needs at least as many items as
 			// entryPoints.
