@@ -140,9 +140,9 @@ public class Xmas16TreeHouse : DecopartsManager
         return fadeOutFlag;
     }
 
-    public void SetReadyFlag(int index, Kind flag)
+    public void SetReadyFlag(int index, Kind kind)
     {
-        readyFlag[index] = flag;
+        readyFlag[index] = kind;
     }
 
     public Kind IsReadyFlag(int index)
@@ -804,7 +804,7 @@ public class Xmas16TreeHouse : DecopartsManager
     /// </summary>
     private bool UpdateRoof(bool open, float speed = 1.5f)
     {
-        bool flag = false;
+        bool isDone = false;
         if (RoofClose != null)
         {
             Color col = RoofClose.color;
@@ -813,7 +813,7 @@ public class Xmas16TreeHouse : DecopartsManager
                 col.a += Time.deltaTime * speed;
                 if (col.a >= 1.0f)
                 {
-                    flag = true;
+                    isDone = true;
                 }
             }
             else
@@ -821,13 +821,13 @@ public class Xmas16TreeHouse : DecopartsManager
                 col.a -= Time.deltaTime * speed;
                 if (col.a <= 0.0f)
                 {
-                    flag = true;
+                    isDone = true;
                 }
             }
             RoofClose.color = col;
         }
 
-        if (flag)
+        if (isDone)
         {
             if (!open)
             {
