@@ -87,16 +87,16 @@ public class WaitWithAnimation : DecopartsManager
 		{
 			return null;
 		}
-		Vector3 vector = chara.transform.localPosition - base.transform.localPosition;
-		Vector3 vector2 = RevisionTurn(m_EntryPoint);
+		Vector3 offset = chara.transform.localPosition - base.transform.localPosition;
+		Vector3 entryPoint = RevisionTurn(m_EntryPoint);
 		// Unlike the traffic light, this check uses full 3D distance, including z.
-		if ((vector2 - vector).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR)
+		if ((entryPoint - offset).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR)
 		{
 			return null;
 		}
 		RoutineParam routineParam = new RoutineParam();
 		// lookPoint is left unset, so it keeps its default value.
-		routineParam.entryPoint = vector2;
+		routineParam.entryPoint = entryPoint;
 		routineParam.waitPoint = RevisionTurn(m_WaitPoint);
 		routineParam.minWaitTime = minWaitTime;
 		routineParam.maxWaitTime = maxWaitTime;
