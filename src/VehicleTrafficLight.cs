@@ -70,23 +70,23 @@ public class VehicleTrafficLight : DecopartsManager
 
 	protected override Param IsUsable(Character chara)
 	{
-		Vector3 vector = chara.transform.localPosition - base.transform.localPosition;
+		Vector3 offset = chara.transform.localPosition - base.transform.localPosition;
 		if (IsAllBusy())
 		{
 			return null;
 		}
 		for (int i = 0; i < m_entryPoints.Length; i++)
 		{
-			Vector3 vector2 = RevisionTurn(m_entryPoints[i]);
-			Vector2 vector3 = new Vector2(vector2.x, vector2.y) - new Vector2(vector.x, vector.y);
+			Vector3 entryPoint = RevisionTurn(m_entryPoints[i]);
+			Vector2 delta = new Vector2(entryPoint.x, entryPoint.y) - new Vector2(offset.x, offset.y);
 			// Distance is measured in the XY plane only, so depth differences between the cat and
 			// the entry point are ignored.
-			if (!(vector3.sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR))
+			if (!(delta.sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR))
 			{
 				// A single Finish call resets the count to zero, not one decrement per user.
 				m_useCnt++;
 				RoutineParam routineParam = new RoutineParam();
-				routineParam.entryPoint = vector2;
+				routineParam.entryPoint = entryPoint;
 				routineParam.endPoint = RevisionTurn(m_endPoints[i]);
 				return CreateParam(CharacterState.Decoparts_VehicleTrafficLight, routineParam);
 			}
