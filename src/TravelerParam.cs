@@ -198,21 +198,21 @@ public class TravelerParam : OtherParamBase
 			s_cacheNumber = Time.frameCount;
 			s_treeCache = GameController.sInstance.m_ValuableTreeBox.GetComponentsInChildren<TreeManager>();
 		}
-		var list = new List<TreeManager>();
+		var ripeTrees = new List<TreeManager>();
 		foreach (var d in s_treeCache)
 		{
 			//! 実った状態で再生成していない
 			if (d.m_isSign && d.m_isRegrow == false && d.IsRegistRegrow() == false)
 			{
-				list.Add(d);
+				ripeTrees.Add(d);
 			}
 		}
 
 		//! 10%で果物再生成 エフェクト準備
-		if (list.Count > 0 && UnityEngine.Random.Range(0, 100) < 10)
+		if (ripeTrees.Count > 0 && UnityEngine.Random.Range(0, 100) < 10)
 		{
 			var param = new CharacterState_TravelerRecoverFruit.Parameter();
-			param.target = list[UnityEngine.Random.Range(0, list.Count)];
+			param.target = ripeTrees[UnityEngine.Random.Range(0, ripeTrees.Count)];
 			p = param;
 
 			// The tree is marked now, so it fails the filter above and no second traveller picks
@@ -232,14 +232,14 @@ public class TravelerParam : OtherParamBase
 			ProcessingFacilityManager processingFacilityManager = pickAxe.GetComponent<ProcessingFacilityManager>();
 			if (processingFacilityManager.IsCreating == true)
 			{
-				int num = 0;
-				List<FacilityWaitItem> list = processingFacilityManager.GetWaitItemList();
+				int helpableCount = 0;
+				List<FacilityWaitItem> waitItems = processingFacilityManager.GetWaitItemList();
 				//! 先頭アイテムが有効でスコップ作成が高速化されていない
-				if (list != null && list.Count > 0 && list[0].item != ItemList.NONE && list[0].timeCoefficient < 2)
+				if (waitItems != null && waitItems.Count > 0 && waitItems[0].item != ItemList.NONE && waitItems[0].timeCoefficient < 2)
 				{
-					num++;
+					helpableCount++;
 				}
-				if (num > 0 && UnityEngine.Random.Range(0, 100) < 10)
+				if (helpableCount > 0 && UnityEngine.Random.Range(0, 100) < 10)
 				{
 					var param = new CharacterState_TravelerCheerShovel.Parameter();
 					param.shovelFactory = pickAxe.GetComponent<ObjectManager>();
@@ -260,14 +260,14 @@ public class TravelerParam : OtherParamBase
 			ProcessingFacilityManager processingFacilityManager = lureWorkbench.GetComponent<ProcessingFacilityManager>();
 			if (processingFacilityManager.IsCreating == true)
 			{
-				int num = 0;
-				List<FacilityWaitItem> list = processingFacilityManager.GetWaitItemList();
+				int helpableCount = 0;
+				List<FacilityWaitItem> waitItems = processingFacilityManager.GetWaitItemList();
 				//! 先頭アイテムが有効でルアー作成が高速化されていない
-				if (list != null && list.Count > 0 && list[0].item != ItemList.NONE && list[0].timeCoefficient < 2)
+				if (waitItems != null && waitItems.Count > 0 && waitItems[0].item != ItemList.NONE && waitItems[0].timeCoefficient < 2)
 				{
-					num++;
+					helpableCount++;
 				}
-				if (num > 0 && UnityEngine.Random.Range(0, 100) < 10)
+				if (helpableCount > 0 && UnityEngine.Random.Range(0, 100) < 10)
 				{
 					var param = new CharacterState_TravelerCheerLure.Parameter();
 					param.factory = lureWorkbench.GetComponent<ObjectManager>();
