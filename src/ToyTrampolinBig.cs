@@ -236,11 +236,11 @@ public class ToyTrampolinBig : DecopartsManager
         {
             //--- 登場座標取出...
             Vector3	pickup = RevisionTurn(m_EntryPoints[i]);
-            int flag = (1 << i);
+            int bit = (1 << i);
 
             //---
             // 使用チェック
-            if ((flag & used) != 0)
+            if ((bit & used) != 0)
             {
                 //---
                 // 使用済み
@@ -259,7 +259,7 @@ public class ToyTrampolinBig : DecopartsManager
 
             //---
             // 使用中
-            used |= flag;
+            used |= bit;
 
             //--- 成功したら、パラメータの作成...
             RoutineParam p = (RoutineParam)m_Param[i].Clone();
@@ -272,7 +272,7 @@ public class ToyTrampolinBig : DecopartsManager
                 p.jumpPoint = RevisionTurn(m_JumpPosition[i]);
 
                 p.index = i;
-                p.useFlag = flag;
+                p.useFlag = bit;
 
                 _NormalizeRoutes(p.route);
             }
