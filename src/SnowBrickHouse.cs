@@ -301,16 +301,16 @@ public class SnowBrickHouse : DecopartsManager {
 	}
 
 	//	ライト点消灯処理
-	public void SetLight(bool flag, bool ForceToTurnOff=false)
+	public void SetLight(bool isOn, bool ForceToTurnOff=false)
 	{
 		//	ライトONで呼ばれたらライトをつける
-		if(flag)
+		if(isOn)
 		{
 			m_LightOnObject.SetActive(true);
 			m_LightOffObject.SetActive(false);
 		}
 		//	ライトOFFでよばれて、ネコが滞在中じゃなかったら消す
-		if(flag == false && m_EnteringCount == 0)
+		if(isOn == false && m_EnteringCount == 0)
 		{
 			m_LightOnObject.SetActive(false);
 			m_LightOffObject.SetActive(true);
@@ -413,11 +413,11 @@ public class SnowBrickHouse : DecopartsManager {
 
 	//	滑り台を降りるときのみ使うフラグ管理、2人同時に地面に設置するのを回避する為。
 	//	坂の途中で衝突、坂の途中でスタックしたり、ねこが沈む現象を見たので修正対応
-	public bool SemaphoreForSlide(bool flag)
+	public bool SemaphoreForSlide(bool acquire)
 	{
 		// A false argument always releases the slot; a true argument takes it only when it is
 		// free, so just one cat reaches the ground at a time.
-		if (!flag)
+		if (!acquire)
 		{
 			WaitForOtherSlideEnd = false;
 			return true;
