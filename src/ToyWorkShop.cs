@@ -127,20 +127,20 @@ public class ToyWorkShop : DecopartsManager
 		// Pool of ten trains; at most ten can be on the belt at once.
 		for( int i = 0; i < 10; i++ )
 		{
-			ToyWorkShop_Train prefab = null;
-			GameObject obj = (GameObject)Instantiate(ToyTrain);
-			if(obj != null)
+			ToyWorkShop_Train train = null;
+			GameObject trainObject = Instantiate(ToyTrain);
+			if(trainObject != null)
 			{
-				obj.transform.parent = BaseTrans;
-				obj.transform.localPosition = Vector3.zero;
-				obj.SetActive(true);
-				prefab = obj.GetComponent<ToyWorkShop_Train>();
+				trainObject.transform.parent = BaseTrans;
+				trainObject.transform.localPosition = Vector3.zero;
+				trainObject.SetActive(true);
+				train = trainObject.GetComponent<ToyWorkShop_Train>();
 			}
-			if(prefab != null)
+			if(train != null)
 			{
 
-				prefab.Init(this);
-				m_PresentBoxList.Add(prefab);
+				train.Init(this);
+				m_PresentBoxList.Add(train);
 			}
 		}
 	}
