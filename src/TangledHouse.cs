@@ -58,10 +58,10 @@ public class TangledHouse : DecopartsManager {
 			// every other field at its default, so callers must fill every point.
 			RoutineParam clone = (RoutineParam)this.MemberwiseClone();
 			
-			RoutineParam val = new RoutineParam ();
-			val.flipStartTime = clone.flipStartTime;
+			RoutineParam copy = new RoutineParam ();
+			copy.flipStartTime = clone.flipStartTime;
 
-			return val;
+			return copy;
 		}
 
 	}
