@@ -132,16 +132,16 @@ public class Spring : DecopartsManager {
 			// reach Finish(useFlag) to free it.
 			used |= useFlag;
 			var param = new RoutineParam();
-			bool flag = false;
+			bool hasSitPoint = false;
 			bool sitPointNotEmpty = i < sitPoints.Length && sitPoints[i] != Vector3.zero;
 			if (sitPointNotEmpty) {
-				flag = sitPointNotEmpty;
+				hasSitPoint = sitPointNotEmpty;
 			}
 			param.entryPoint = entryPoint;
 			param.jumpPoint = jumpPoint;
 			param.exitPoint = exitPoint;
 			// The sit data for slot i is read only when sitPoints[i] is set and non-zero.
-			if (flag) {
+			if (hasSitPoint) {
 				param.actionStartTiming = sitStartTimings[i];
 				param.actionTime = sitTimes[i];
 				param.situpTime = sitTimes[i];
