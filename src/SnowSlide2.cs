@@ -175,9 +175,9 @@ public class SnowSlide2 : DecopartsManager {
 		return CreateParam(CharacterState.Decoparts_SnowSlide2, par);
 	}
 
-    public bool TrySetSemaphore(bool flag = true)
+    public bool TrySetSemaphore(bool acquire = true)
     {
-        if (!flag)
+        if (!acquire)
         {
             // The release is delayed 2 seconds, so the next rider cannot take the semaphore
             // straight away.
