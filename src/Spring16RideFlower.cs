@@ -70,12 +70,12 @@ public class Spring16RideFlower : DecopartsManager {
 		if (this.IsAllBusy()) {
 			return null;
 		}
-		Vector3 vector = chara.transform.localPosition - base.transform.localPosition;
-        Vector3 vector2 = this.RevisionTurn(this.m_EntryPoint);
+		Vector3 offset = chara.transform.localPosition - base.transform.localPosition;
+        Vector3 entryPoint = this.RevisionTurn(this.m_EntryPoint);
         // With m_MaxEnteringCount set to zero the ride never accepts a cat.
         if (0 < m_MaxEnteringCount)
         {
-            if ((vector2 - vector).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR)
+            if ((entryPoint - offset).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR)
             {
                 return null;
             }
@@ -83,7 +83,7 @@ public class Spring16RideFlower : DecopartsManager {
             // Finish.
             this.m_EnteringCount++;
             var routineParam = new RoutineParam();
-            routineParam.entryPoint = vector2;
+            routineParam.entryPoint = entryPoint;
             routineParam.jumpPoint = this.RevisionTurn(this.m_JumpPoint);
             routineParam.exitPoint = this.RevisionTurn(this.m_ExitPoint);
             routineParam.swingAnimation = this.LideAnimation;
