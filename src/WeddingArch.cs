@@ -322,8 +322,8 @@ public class WeddingCake2 : DecopartsManager
     public override bool IsAllBusy() {
         // Uses actionPoints.Length while IsUsable scans entryPoints; the two arrays are expected
         // to be the same length.
-        int num = (1 << this.actionPoints.Length) - 1;
-        return (this.sits & num) == num;
+        int allSeatsMask = (1 << this.actionPoints.Length) - 1;
+        return (this.sits & allSeatsMask) == allSeatsMask;
     }
     
     public override bool IsBusyByEntryPoint(int entryPointIndex) {
