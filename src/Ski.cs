@@ -443,9 +443,9 @@ public class Ski : DecopartsManager {
 	}
 
 	// 誰もいないかを調べる
-	public bool IsWaitPointCharacterNon(int num)
+	public bool IsWaitPointCharacterNon(int index)
 	{
-		return waitInfo[num].chara == null;
+		return waitInfo[index].chara == null;
 	}
 
 
