@@ -102,14 +102,14 @@ public class SnowBallFight : DecopartsManager {
 	public override bool IsAllBusy()
 	{
 		// Full when every route's bit is set, for example 4 routes give mask (1 << 4) - 1 = 15.
-		int flag = (1 << paramList.Count) - 1;
-		return (used & flag) == flag;
+		int allMask = (1 << paramList.Count) - 1;
+		return (used & allMask) == allMask;
 	}
 	
 	public override bool IsBusyByEntryPoint(int entryPointIndex)
 	{
-		var flag = 1 << entryPointIndex;
-		return (used & flag) != 0;
+		var bit = 1 << entryPointIndex;
+		return (used & bit) != 0;
 	}
 	
 	public override bool IsPlayingAnimation() {
@@ -208,8 +208,8 @@ public class SnowBallFight : DecopartsManager {
 		var charaPos = chara.transform.localPosition - transform.localPosition;
 		for(int i = 0; i < paramList.Count; i++)
 		{
-			var flag = 1 << i;
-			if((used & flag) != 0)
+			var bit = 1 << i;
+			if((used & bit) != 0)
 			{
 				continue;
 			}
@@ -229,8 +229,8 @@ public class SnowBallFight : DecopartsManager {
 			p.turnPoints	= TransformPointList(p.turnPoints);
 			p.exitPoint		= TransformPoint(p.exitPoint);
 			
-			p.useMask		= flag;
-			used |= flag;
+			p.useMask		= bit;
+			used |= bit;
 			
 			return CreateParam(CharacterState.Decoparts_SnowBallFight, p);
 		}
