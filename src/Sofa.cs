@@ -121,14 +121,14 @@ public class Sofa : DecopartsManager
 		var tpos = chara.transform.localPosition - this.transform.localPosition;
 		for(int i=0;i<entryPoints.Length;i++) {
 			var entryPoint = RevisionTurn(entryPoints[i]);
-			int flag = (1 << i);
-			if((used & flag) != 0) continue;
+			int bit = (1 << i);
+			if((used & bit) != 0) continue;
 			// Only a free slot within range of the character's current position is offered;
 			// nothing is pathfound from afar.
 			if((entryPoint - tpos).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR) continue;
 			// The slot is reserved at once, before CreateParam, and freed only by Finish with this
-			// flag.
-			used |= flag;
+			// bit.
+			used |= bit;
 			var param = new RoutineParam();
 			param.actionStartTiming = sitStartTimings[i];
 			param.actionTime = sitTimes[i];
@@ -137,7 +137,7 @@ public class Sofa : DecopartsManager
 			param.actionPoint = RevisionTurn(sitPoints[i]);
 			param.entryPoint = entryPoint;
 			param.actionType = ActionType.Sit;
-			param.useFlag = flag;
+			param.useFlag = bit;
 			param.minSitTime = this.minSitTime;
 			param.maxSitTime = this.maxSitTime;
 			return CreateParam(this.changeState, param);
