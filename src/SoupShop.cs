@@ -52,8 +52,8 @@ public class SoupShop : DecopartsManager
 	public override bool IsAllBusy()
 	{
 		// All busy only when every seat bit is set; with 3 sitPoints the mask is 7.
-		int flag = (1 << sitPoints.Length) - 1;
-		return (sits & flag) == flag;
+		int allSeatsMask = (1 << sitPoints.Length) - 1;
+		return (sits & allSeatsMask) == allSeatsMask;
 	}
 
 	public override bool IsBusyByEntryPoint(int entryPointIndex)
