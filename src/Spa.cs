@@ -191,11 +191,11 @@ public class Spa : DecopartsManager
 		var tpos = chara.transform.localPosition - this.transform.localPosition;
 		for(int i=0;i<entryPoints.Length;i++) {
 			var entryPoint = RevisionTurn(entryPoints[i]);
-			int flag = (1 << i);
-			if((used & flag) != 0) continue;
+			int bit = (1 << i);
+			if((used & bit) != 0) continue;
 			// Uses the same entry distance limit as Sofa, based on local positions.
 			if((entryPoint - tpos).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR) continue;
-			used |= flag;
+			used |= bit;
 			var param = new RoutineParam();
 			param.actionPoint = RevisionTurn(actionPoints[i]);
 			param.preactionPoint = RevisionTurn(preactionPoints[i]);
@@ -219,7 +219,7 @@ public class Spa : DecopartsManager
 			}
 			// The bit is already set in used above; Finish(useFlag) must be called to free the
 			// slot.
-			param.useFlag = flag;
+			param.useFlag = bit;
 			param.minSitTime = minSitTime;
 			param.maxSitTime = maxSitTime;
 			param.minSleepTime = minSleepTime;
