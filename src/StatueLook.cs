@@ -122,19 +122,19 @@ public class StatueLook : DecopartsManager
         {
             int index = i;
             Vector3 entryPoint = RevisionTurn(entryPoints[index]);
-            int flag = 1 << index;
+            int bit = 1 << index;
 
-            if ((flag & m_Used) != 0) continue;
+            if ((bit & m_Used) != 0) continue;
             // A free entry point out of reach is skipped, so later points are still tried.
             if (((Vector2)(entryPoint - localPosition)).sqrMagnitude > 4f) continue;
 
-            m_Used |= flag;
+            m_Used |= bit;
 
             RoutineParam param;
             param = new RoutineParam();
             param.actionType = ActionType.IN;
             param.index = index;
-            param.useFlag = flag;
+            param.useFlag = bit;
             param.timeMin = timeMin;
             param.timeMax = timeMax;
             // The distance test uses the turned point, but the cat is sent to the unturned point
