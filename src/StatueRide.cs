@@ -111,20 +111,20 @@ public class StatueRide : DecopartsManager
         {
             int index = i;
             Vector3 entryPoint = RevisionTurn(entryPoints[index]);
-            int flag = 1 << index;
+            int bit = 1 << index;
 
-            if ((flag & m_Used) != 0) continue;
+            if ((bit & m_Used) != 0) continue;
             // An entry point that is out of reach is skipped, and the search goes on to the
             // next one.
             if (((Vector2)(entryPoint - localPosition)).sqrMagnitude > 4f) continue;
 
-            m_Used |= flag;
+            m_Used |= bit;
 
             RoutineParam param;
             param = new RoutineParam();
             param.actionType = ActionType.IN;
             param.index = index;
-            param.useFlag = flag;
+            param.useFlag = bit;
             param.entryPoint = TransformPoint(entryPoints[index]);
             param.param = GetRouteParam(param.actionType);
             if (!m_CharaList.Contains(chara)) m_CharaList.Add(chara);
