@@ -194,9 +194,9 @@ public class SunFlowerShower : DecopartsManager {
 		Vector3	charaPos = chara.transform.localPosition - transform.localPosition;
 		for ( int i = 0; i < m_EntryPoints.Length; i++ ) {
 			Vector3 entryPoint = RevisionTurn( m_EntryPoints[i] );
-			int flag = 1 << i;
+			int bit = 1 << i;
 			// 使用中
-			if ( ( m_PourPointFlag & flag ) != 0 ) {
+			if ( ( m_PourPointFlag & bit ) != 0 ) {
 				continue;
 			}
 
@@ -208,7 +208,7 @@ public class SunFlowerShower : DecopartsManager {
 			RoutineParam retParam = new RoutineParam();
 			retParam.entryPoint = entryPoint;
 			retParam.pourPoint = RevisionTurn( m_PourPoints[i] );
-			retParam.useMask = flag;
+			retParam.useMask = bit;
 			retParam.minActionTime = m_MinActionTime;
 			retParam.maxActionTime = m_MaxActionTime;
 			retParam.surprisePercent = m_SurprisePercent;
