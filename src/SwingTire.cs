@@ -190,14 +190,14 @@ public class SwingTire : DecopartsManager {
 		for(int i = 0;i < entryPoints.Length;++i) {
 			Vector3	entry = RevisionTurn(entryPoints[i]);
 			{
-				int flag = 1 << i;
-				if ((flag & used) != 0) {
+				int bit = 1 << i;
+				if ((bit & used) != 0) {
 					continue;
 				}
 				if ((entry - vec).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR) {
 					continue;
 				}
-				used |= flag;
+				used |= bit;
 				
 				// Works on a clone because the points below are converted in place. Converting
 				// m_Param itself would stack the conversions on every use.
@@ -211,7 +211,7 @@ public class SwingTire : DecopartsManager {
 				param.tireThresholdPoint = TransformPoint (param.tireThresholdPoint);
 				param.tireToPoint = TransformPoint (param.tireToPoint);
 				// Handed back through Finish to release exactly this entry's bit.
-				param.useFlag = flag;
+				param.useFlag = bit;
 				param.minSitTime = minSwingTime;
 				param.maxSitTime = maxSwingTime;
 				return CreateParam( changeState, param );
