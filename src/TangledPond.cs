@@ -106,10 +106,10 @@ public class TangledPond : DecopartsManager
 			Vector3 finPos = RevisionTurn(jumpFinishPoint[i]);
 			Vector3 exiPos = RevisionTurn(exitPoint[i]);
 
-			int flag = 1 << i;
+			int bit = 1 << i;
 
 			// 使用中か
-			if((flag & used) != 0) {
+			if((bit & used) != 0) {
 				continue;
 			}
 
@@ -121,7 +121,7 @@ public class TangledPond : DecopartsManager
 
 			// Reserves before the route is filled in; the bit is released only by Finish with
 			// param.useFlag.
-			used |= flag;
+			used |= bit;
 
 			TangledPond.RoutineParam param = new TangledPond.RoutineParam();
 
@@ -146,7 +146,7 @@ public class TangledPond : DecopartsManager
 			else {
 				param.isSit = true;
 			}
-			param.useFlag = flag;
+			param.useFlag = bit;
 
 			return CreateParam(changeState, param);
 		}
