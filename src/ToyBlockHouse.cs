@@ -198,8 +198,8 @@ public class ToyBlockHouse : DecopartsManager
         for (int i = 0; i < m_EntryPoint.Length; ++i)
         {
             Vector3 entry = RevisionTurn(m_EntryPoint[i]);
-            int flag = 1 << i;
-            if ((flag & used) != 0)
+            int bit = 1 << i;
+            if ((bit & used) != 0)
             {
                 continue;	// 使用中
             }
@@ -210,7 +210,7 @@ public class ToyBlockHouse : DecopartsManager
             }
 
             // 予約
-            used |= flag;
+            used |= bit;
 
             RoutineParam param = new RoutineParam();
             param.entryPoint = RevisionTurn(m_EntryPoint[i]);
@@ -223,7 +223,7 @@ public class ToyBlockHouse : DecopartsManager
             param.maxStayCount = m_MaxStayCount;
 
             param.index = i;
-            param.useFlag = flag;
+            param.useFlag = bit;
             // The per-entry arrays for threshold and stay times must be at least as long as
             // m_EntryPoint or this indexing throws.
             param.thresholdPointReachTime = m_ThresholdPointReachTime[i];
