@@ -471,9 +471,9 @@ public class WaterSideViking : DecopartsManager
 		for (int index = 0; index < EntryPoints.Length; ++index)
 		{
 			var entryPoint = RevisionTurn(EntryPoints[index]);
-			int flag = 1 << index;
+			int bit = 1 << index;
 
-			if ((flag & used) != 0)
+			if ((bit & used) != 0)
 			{
 				continue;
 			}
@@ -485,7 +485,7 @@ public class WaterSideViking : DecopartsManager
 
 			// The seat bit is claimed before the state starts so another character cannot take the
 			// same seat this frame.
-			used |= flag;
+			used |= bit;
 
 			// Seat points are stored in local space and moved into place on a clone, keeping the
 			// serialized data untouched for the next rider.
@@ -501,7 +501,7 @@ public class WaterSideViking : DecopartsManager
 			}
 			
 			theParam.characterIndex = index;
-			theParam.useFlag = flag;
+			theParam.useFlag = bit;
 
 
 			return CreateParam(m_CurrentState, theParam);
