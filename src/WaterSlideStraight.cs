@@ -330,9 +330,9 @@ public class WaterSlideStraight : DecopartsManager
 		for (int index = 0; index < entryPoints.Length; ++index)
 		{
 			var entryPoint = RevisionTurn(entryPoints[index]);
-			int flag = 1 << index;
+			int bit = 1 << index;
 
-			if ((flag & used) != 0)
+			if ((bit & used) != 0)
 			{
 				continue;
 			}
@@ -342,7 +342,7 @@ public class WaterSlideStraight : DecopartsManager
 				continue;
 			}
 
-			used |= flag;
+			used |= bit;
 
 			var theParam = (RoutineParam)m_param[index].Clone();
 			_NormalizeRoutes(theParam.routes);
@@ -351,7 +351,7 @@ public class WaterSlideStraight : DecopartsManager
 			_NormalizeGo(theParam.routes);
 			_NormalizeGo(theParam.slide);
 
-			theParam.useFlag = flag;
+			theParam.useFlag = bit;
 			// Unlike the route points, the entry point skips RevisionTurn and goes only through
 			// TransformPoint.
 			theParam.entryPoint = TransformPoint(entryPoints[index]);
