@@ -202,9 +202,9 @@ public class Xmas2015SkatingRink : DecopartsManager {
 		// returns null if none is close enough, even while others are free.
 		for (int i = 0; i < m_EntryPoint.Count; ++i) {
 			
-			int flag = 1 << i;
+			int bit = 1 << i;
 			
-			if ((flag & m_Used) != 0) {
+			if ((bit & m_Used) != 0) {
 				continue;
 			}
 
@@ -215,11 +215,11 @@ public class Xmas2015SkatingRink : DecopartsManager {
 				continue;
 			}
 
-			m_Used |= flag;
+			m_Used |= bit;
 
 			RoutineParam routine = new RoutineParam();
 			routine.index = i;
-			routine.useFlag = flag;
+			routine.useFlag = bit;
 			// The entry-point index doubles as the ActionType, so m_EntryPoint and m_ExitPoint
 			// must follow the enum order SKATE1 to AUDIENCE4, and m_ExitPoint needs at least as
 			// many entries as m_EntryPoint.
