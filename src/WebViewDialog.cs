@@ -62,40 +62,40 @@ public class WebViewDialog : DialogBase
 		Debug.Log("*** WebViewDialog WebView OnEvent : " + msg);
 		// Messages have the form "command::arg1::arg2"; Split with a non-empty separator always
 		// returns at least one element.
-		string[] array = msg.Split(new string[]
+		string[] parts = msg.Split(new string[]
 		{
 			"::"
 		}, StringSplitOptions.None);
-		if (array.Length == 0)
+		if (parts.Length == 0)
 		{
 			return;
 		}
-		string text = array[0];
-		if (text != null)
+		string command = parts[0];
+		if (command != null)
 		{
-			switch (text)
+			switch (command)
 			{
 			case "OpenURL":
-				// Expects an argument after "OpenURL"; a bare "OpenURL" message makes array[1]
+				// Expects an argument after "OpenURL"; a bare "OpenURL" message makes parts[1]
 				// throw.
-				Debug.Log("OpenURL:" + array[1]);
-				Application.OpenURL(array[1]);
+				Debug.Log("OpenURL:" + parts[1]);
+				Application.OpenURL(parts[1]);
 				break;
 			case "OpenUnityDialog":
 				// Page requests are ignored while the UI or game controller is not yet up.
 				if (UIController.sInstance != null && GameController.sInstance != null)
 				{
-					if (array[1] == DialogName.AccessoryShopDialog.ToString())
+					if (parts[1] == DialogName.AccessoryShopDialog.ToString())
 					{
 						UIController.sInstance.OpenAccessoryShopDialogAfterClose(base.name);
 					}
-					else if (array[1] == DialogName.ShopDialog.ToString())
+					else if (parts[1] == DialogName.ShopDialog.ToString())
 					{
 						// The third field is optional; without it the shop opens with an empty
 						// selection.
-						if (array.Length > 2 && !string.IsNullOrEmpty(array[2]))
+						if (parts.Length > 2 && !string.IsNullOrEmpty(parts[2]))
 						{
-							UIController.sInstance.OpenShopDialogAfterClose(base.name, true, array[2]);
+							UIController.sInstance.OpenShopDialogAfterClose(base.name, true, parts[2]);
 						}
 						else
 						{
@@ -104,18 +104,18 @@ public class WebViewDialog : DialogBase
 					}
 					else
 					{
-						Debug.LogError("@@@ WebViewDialog wasn't supported method of " + array[1]);
+						Debug.LogError("@@@ WebViewDialog wasn't supported method of " + parts[1]);
 					}
 				}
 				break;
 			case "MoveOfficialIsland":
-				if (array.Length >= 2)
+				if (parts.Length >= 2)
 				{
 					// Closes the web view before the island data request, so the page is gone
 					// whether the request succeeds or fails.
 					UIController.CloseDialog("DialogWebView", null);
 					// The first argument must parse as an integer user id, or int.Parse throws.
-					WebRequest.sInstance.GetFriendIslandData(int.Parse(array[1]), delegate(FriendIslandFromUserIdModel result)
+					WebRequest.sInstance.GetFriendIslandData(int.Parse(parts[1]), delegate(FriendIslandFromUserIdModel result)
 					{
 						FriendListDetailModel friend = new FriendListDetailModel
 						{
