@@ -116,8 +116,8 @@ namespace Drarivan.Networking
             // This is a substring test rather than a port parse: any "443" after the first
             // character makes the URL secure. For example, "api.example:443" gives index 12, which
             // selects https.
-            int num = domain.IndexOf("443");
-            if (num > 0)
+            int portIndex = domain.IndexOf("443");
+            if (portIndex > 0)
             {
                 m_isUrlSecure = true;
             }
