@@ -86,9 +86,9 @@ public class UISpecialItemManager : MonoBehaviour
         {
             m_CounterBase.gameObject.SetActive(true);
             // Frame widens 20 per digit beyond three: 12345 has 5 digits, giving 120 + 40 = 160.
-            int b = (itemCount.ToString().Length) - 3;
-            int d = (b <= 0) ? 0 : b * 20;
-            m_CounterBase.width = 120 + d;
+            int extraDigits = (itemCount.ToString().Length) - 3;
+            int extraWidth = (extraDigits <= 0) ? 0 : extraDigits * 20;
+            m_CounterBase.width = 120 + extraWidth;
             m_ItemCountText.SetText(itemCount.ToString());
         }
         else
