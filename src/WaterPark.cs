@@ -164,8 +164,7 @@ public class WaterPark : DecopartsManager
 
 	private Vector3[]  GetEntryPointArray()
 	{
-		var array = action.Select(x=>x.entryPoint).ToArray();
-		return array;
+		return action.Select(x=>x.entryPoint).ToArray();
 		
 	}
 	//================================================================
