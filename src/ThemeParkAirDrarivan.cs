@@ -396,12 +396,12 @@ public class ThemeParkAirDrarivan : DecopartsManager
     /// </summary>
     /// <param name="array"></param>
     /// <param name="index"></param>
-    private Vector3[] AdjustPosArray(Vector3[] array, int index)
+    private Vector3[] AdjustPosArray(Vector3[] positions, int index)
     {
-        var newArray = new Vector3[array.Length];
-        for (int i = 0; i < array.Length; i++)
+        var newArray = new Vector3[positions.Length];
+        for (int i = 0; i < positions.Length; i++)
         {
-            newArray[i] = AdjustPos(array[i], index);
+            newArray[i] = AdjustPos(positions[i], index);
         }
         return newArray;
     }
