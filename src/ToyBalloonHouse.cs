@@ -464,11 +464,11 @@ public class ToyBalloonHouse : DecopartsManager
 	/// <returns>The position array.</returns>
 	/// <param name="array">Position array.</param>
 	/// <param name="index">Index.</param>
-	private Vector3[] AdjustPosArray(Vector3[] array, int index)
+	private Vector3[] AdjustPosArray(Vector3[] positions, int index)
 	{
-		Vector3[] returnPosArray = new Vector3[array.Length];
-		for (int i = 0; i < array.Length; i++) {
-			returnPosArray [i] = AdjustPos(array [i], index);
+		Vector3[] returnPosArray = new Vector3[positions.Length];
+		for (int i = 0; i < positions.Length; i++) {
+			returnPosArray [i] = AdjustPos(positions [i], index);
 		}
 		
 		return returnPosArray;
