@@ -504,12 +504,12 @@ public class WinterDollHouse : DecopartsManager
 		return resValue;
 	}
 
-	private Vector3[] AdjustPosArray(Vector3[] array, int index)
+	private Vector3[] AdjustPosArray(Vector3[] positions, int index)
 	{
-		var resValue = new Vector3[array.Length];
-		for (int i = 0; i < array.Length; i++)
+		var resValue = new Vector3[positions.Length];
+		for (int i = 0; i < positions.Length; i++)
 		{
-			resValue[i] = AdjustPos(array[i], index);
+			resValue[i] = AdjustPos(positions[i], index);
 		}
 
 		return resValue;
