@@ -315,10 +315,10 @@ public class Xmas2015DollHouse: DecopartsManager {
 		return adjusted;
 	}
 
-	private Vector3[] AdjustPosArray(Vector3[] array, int index){
-		Vector3[] adjusted = new Vector3[array.Length];
-		for( int i = 0; i < array.Length; i++){
-			adjusted[i] = AdjustPos(array[i], index);
+	private Vector3[] AdjustPosArray(Vector3[] positions, int index){
+		Vector3[] adjusted = new Vector3[positions.Length];
+		for( int i = 0; i < positions.Length; i++){
+			adjusted[i] = AdjustPos(positions[i], index);
 		}
 		return adjusted;
 	}
