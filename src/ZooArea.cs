@@ -296,13 +296,13 @@ public class ZooArea : DecopartsManager
 		AnimeUpdate( m_SpriteAnime );
 	}
 
-	private void AnimeUpdate( AnimationParam[] array )
+	private void AnimeUpdate( AnimationParam[] anims )
 	{
-		for( int i = 0; i < array.Length; i++ ) array[i].Update();
+		for( int i = 0; i < anims.Length; i++ ) anims[i].Update();
 	}
 
-	private void AnimeClear( AnimationParam[] array )
+	private void AnimeClear( AnimationParam[] anims )
 	{
-		for( int i = 0; i < array.Length; i++ ) array[i].Clear();
+		for( int i = 0; i < anims.Length; i++ ) anims[i].Clear();
 	}
 }
