@@ -61,12 +61,12 @@ public class Tutorial_CreateBread : TutorialBase2<Tutorial_CreateBread>
             //できているものがある
             var hasCompletedItem = manager.HasCompletedItem;
             //パンを持っている
-            var itemCount = PlayerController.GetItemCount(ItemList.BREAD);
-            var itemCount2 = PlayerController.GetItemCount(ItemList.HONEYTOAST);
+            var breadCount = PlayerController.GetItemCount(ItemList.BREAD);
+            var honeyToastCount = PlayerController.GetItemCount(ItemList.HONEYTOAST);
 
             // Any bread already being made, finished, or held means the player already knows how
             // to bake, so the tutorial ends.
-            if (isCreating || hasCompletedItem || itemCount > 0 || itemCount2 > 0)
+            if (isCreating || hasCompletedItem || breadCount > 0 || honeyToastCount > 0)
             {
                 QuitTutorial();
             }
