@@ -110,7 +110,7 @@ namespace Drarivan
             // amount afterwards.
             deco.localPosition += new Vector3(0, 0, -300);
 
-			GameObject effect = (GameObject)GameObject.Instantiate(GameController.sInstance.m_OpenEffectsPrefab);
+			GameObject effect = GameObject.Instantiate(GameController.sInstance.m_OpenEffectsPrefab);
 			effect.transform.parent = deco;
 			effect.transform.position = deco.position + new Vector3(0, 3f, 0.1f);
 			EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.DRUMROLL, -1);
