@@ -111,7 +111,7 @@ public class ShopShelf : MonoBehaviour
 				}
 				else
 				{
-					obj = (GameObject) GameObject.Instantiate(m_shopItemPrefab);
+					obj = GameObject.Instantiate(m_shopItemPrefab);
 					item = obj.GetComponent<ShopItem>();
 					m_shopItemList.Add(item);
 				}
