@@ -48,7 +48,7 @@ public class SnowBall : MonoBehaviour {
 
 	private void EmitHitParticle(Vector3 pos)
 	{
-		var particleObj = Instantiate(_HitParticle) as GameObject;
+		var particleObj = Instantiate(_HitParticle);
 		// The particle is parented to the ball, so it is destroyed along with the ball.
 		particleObj.transform.parent = transform;
 		particleObj.transform.localPosition = pos;
