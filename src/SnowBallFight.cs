@@ -170,7 +170,7 @@ public class SnowBallFight : DecopartsManager {
 	
 	public GameObject GenerateSuccessBall()
 	{
-		var ballObj = GameObject.Instantiate(_Ball) as GameObject;
+		var ballObj = GameObject.Instantiate(_Ball);
 		ballObj.gameObject.layer = LAYER_ID;
 		// The "(Clone)" suffix Instantiate adds is removed so the ball keeps the prefab's name.
 		ballObj.transform.name = ballObj.transform.name.Replace("(Clone)", string.Empty);
@@ -182,7 +182,7 @@ public class SnowBallFight : DecopartsManager {
 
 	public GameObject GenerateFailedBall()
 	{
-		var ballObj = GameObject.Instantiate(_Ball) as GameObject;
+		var ballObj = GameObject.Instantiate(_Ball);
 		ballObj.gameObject.layer = LAYER_ID;
 		ballObj.transform.name = ballObj.transform.name.Replace("(Clone)", string.Empty);
 		ballObj.transform.parent = _FailedBallPool.transform;
