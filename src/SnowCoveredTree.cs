@@ -79,7 +79,7 @@ public class SnowCoveredTree : DecopartsManager {
 	{
 		SoundManager.GetInstance().Play(SoundManager.SE.BallPool);
 
-		GameObject effect = GameObject.Instantiate(fallParticle) as GameObject;
+		GameObject effect = GameObject.Instantiate(fallParticle);
 		effect.SetParent(transform);
 		effect.transform.localPosition = p;
 	}
@@ -87,7 +87,7 @@ public class SnowCoveredTree : DecopartsManager {
 	//サンドパーティクル生成
 	public void InstantiateSandParticle(Vector3 p)
 	{
-		GameObject effect = GameObject.Instantiate(sandParticle) as GameObject;
+		GameObject effect = GameObject.Instantiate(sandParticle);
 		effect.SetParent(transform);
 		effect.transform.localPosition = p;
 	}
