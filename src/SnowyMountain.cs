@@ -243,7 +243,7 @@ public class SnowyMountain : DecopartsManager
 		}
 
 		// ここで親の座標に対してローカルで発生させていく.
-		GameObject go = (GameObject)Instantiate(m_SnowParticle);
+		GameObject go = Instantiate(m_SnowParticle);
 		go.transform.parent = this.gameObject.transform;
 		go.transform.localPosition = RevisionTurn( pos );
 	}
