@@ -319,7 +319,7 @@ public class SpiralSlide : DecopartsManager {
 	public void CreateParticle(GameObject particle, Vector3 pos)
 	{	//画面が見えていなかったらパーティクルは生成しない
 		if(!renderer.isVisible) return;
-		var obj = (GameObject)Instantiate(particle);
+		var obj = Instantiate(particle);
 		obj.SetParent(transform);
 		obj.transform.position = pos;	
 		var baseLocalPos = obj.transform.localPosition;
