@@ -153,7 +153,7 @@ public class StarFesPond : DecopartsManager {
 		foreach ( Vector3 pos in m_splashPosition ) {
 			// One splash per position, parented to the pond and adjusted for turning; nothing here
 			// destroys them.
-			GameObject sObj = GameObject.Instantiate(m_splashPrefab) as GameObject;
+			GameObject sObj = GameObject.Instantiate(m_splashPrefab);
 			sObj.transform.parent = transform;
 			sObj.transform.localPosition = RevisionTurn(pos);
 		}
