@@ -184,7 +184,7 @@ public class TangledPond : DecopartsManager
 		for(int i = 0; i < ripplePosition.Length; ++i) {
 			// Spawns one copy per position as a child and never destroys it here; each copy must
 			// remove itself.
-			GameObject ripples = (GameObject)Instantiate(ripple);
+			GameObject ripples = Instantiate(ripple);
 			ripples.transform.parent = this.transform;
 			ripples.transform.localPosition = RevisionTurn(ripplePosition[i]);
 		}
