@@ -217,7 +217,7 @@ public class ToyFactory : DecopartsManager
         for ( int i = 0 ; i < 10 ; i++ )
         {
             ToyFactory_PresentBox box = null;
-            GameObject boxObject = GameObject.Instantiate( ToyFactoryPresent ) as GameObject;
+            GameObject boxObject = GameObject.Instantiate( ToyFactoryPresent );
             if ( boxObject != null )
             {
                 boxObject.transform.parent = BaseTrans;
