@@ -42,7 +42,7 @@ public class TravelerDialogMailMenu : TravelerDialogBase
 		TravelerController controller = EL_Singleton<TravelerController>.GetInstance();
 		for (int i = 0; i < mails.Count; i++)
 		{
-			GameObject row = (GameObject)Instantiate(m_MailPrefab);
+			GameObject row = Instantiate(m_MailPrefab);
 			row.name = ROW_NAME + i;
 			row.transform.parent = m_ScrollRoot;
 			row.transform.localPosition = new Vector3(0.0f, -ROW_HEIGHT * i, 0.0f);
