@@ -1143,7 +1143,7 @@ public class Xmas2015BigChurch : DecopartsManager
 			{
 				for(int i = 0; i < ConfettiParticle.Count; i++)
 				{
-					GameObject pObj = Instantiate(confetti) as GameObject;
+					GameObject pObj = Instantiate(confetti);
 					pObj.SetParent(transform);
 					pObj.transform.localPosition = RevisionTurn(ParticlePosition[i]);
 					pObj.SetActive(true);
