@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class CharacterState_Decoparts_ApparelDrarivanBook : CharacterState_DecopartsBase
 {
-	private ApparelDrarivanBook drarivanStatue;
+	private ApparelDrarivanBook m_Decoparts;
 	private ApparelDrarivanBook.RoutineParam routineParam;      // 初期パラメータ
 	private ApparelDrarivanBook.RouteParam routeParam;          // 行動用パラメータ
 	private ApparelDrarivanBook.RoutineParam changeRoutine;     // 再生成時パラメータ
@@ -236,7 +236,7 @@ public class CharacterState_Decoparts_ApparelDrarivanBook : CharacterState_Decop
 		// routineParam must already be set by DecopartsRoutine, so this must not be called before
 		// the routine starts. The slot index and useFlag are carried over unchanged; only season,
 		// action and route change.
-		changeRoute = drarivanStatue.GetRouteParam(changeAction, routineParam.index);
+		changeRoute = m_Decoparts.GetRouteParam(changeAction, routineParam.index);
 
 		rParam.season = season;
 		rParam.index = routineParam.index;
@@ -244,7 +244,7 @@ public class CharacterState_Decoparts_ApparelDrarivanBook : CharacterState_Decop
 		// The entry point is stored in the parent's local space by adding the decoration's
 		// localPosition to the slot's offset. The index must be within the range of
 		// GetEntryPoints().
-		rParam.entryPoint = drarivanStatue.GetEntryPoints()[rParam.index] + drarivanStatue.transform.localPosition;
+		rParam.entryPoint = m_Decoparts.GetEntryPoints()[rParam.index] + m_Decoparts.transform.localPosition;
 		rParam.actionType = changeAction;
 		rParam.param = changeRoute;
 		// Assigned after changeAction was set above, so for a moment changeAction can be non-NUM
@@ -255,13 +255,13 @@ public class CharacterState_Decoparts_ApparelDrarivanBook : CharacterState_Decop
 
 	/// <summary>
 	/// param_ must be a RoutineParam, and decoparts must carry an ApparelDrarivanBook component; each
-	/// action routine relies on drarivanStatue being set here.
+	/// action routine relies on m_Decoparts being set here.
 	/// </summary>
 	protected override IEnumerator DecopartsRoutine(object param_, bool resumed)
 	{
 		// 初期パラメータ
 		routineParam = (ApparelDrarivanBook.RoutineParam)param_;
-		drarivanStatue = decoparts.GetComponent<ApparelDrarivanBook>();
+		m_Decoparts = decoparts.GetComponent<ApparelDrarivanBook>();
 
 		ApparelDrarivanBook.ActionType type = routineParam.actionType;
 		// The loop runs one action per pass; after each pass a pending change, if any, replaces
@@ -440,12 +440,12 @@ public class CharacterState_Decoparts_ApparelDrarivanBook : CharacterState_Decop
 		yield return null;
 
 		// 移動完了したためタップ解放
-		if (drarivanStatue != null)
+		if (m_Decoparts != null)
 		{
 			// Every action routine releases the decoration's tap lock exactly once, after its
 			// movement or timed part ends. Removing a release leaves the decoration locked; a
 			// routine cut short before this point never releases it.
-			drarivanStatue.DecLockRefCount();
+			m_Decoparts.DecLockRefCount();
 		}
 
 		// Holds the character idle until a new action is requested, so the outer loop does not
@@ -484,15 +484,15 @@ public class CharacterState_Decoparts_ApparelDrarivanBook : CharacterState_Decop
 
 		// Waits for the decoration's effect to finish before releasing the tap lock, so taps are
 		// not accepted during the effect.
-		while (drarivanStatue.IsEffectWaitFlag())
+		while (m_Decoparts.IsEffectWaitFlag())
 		{
 			yield return null;
 		}
 
 		// 移動完了したためタップ解放
-		if (drarivanStatue != null)
+		if (m_Decoparts != null)
 		{
-			drarivanStatue.DecLockRefCount();
+			m_Decoparts.DecLockRefCount();
 		}
 
 		while (true)
@@ -514,9 +514,9 @@ public class CharacterState_Decoparts_ApparelDrarivanBook : CharacterState_Decop
 	private IEnumerator OutRoutine(ApparelDrarivanBook.RoutineParam param, bool resumed)
 	{
 		// 移動完了したためタップ解放
-		if (drarivanStatue != null)
+		if (m_Decoparts != null)
 		{
-			drarivanStatue.DecLockRefCount();
+			m_Decoparts.DecLockRefCount();
 		}
 
 		while (true)
@@ -548,15 +548,15 @@ public class CharacterState_Decoparts_ApparelDrarivanBook : CharacterState_Decop
 
 		PlayLoop(CharaAnime.Wait);
 
-		while (drarivanStatue.IsEffectWaitFlag())
+		while (m_Decoparts.IsEffectWaitFlag())
 		{
 			yield return null;
 		}
 
 		// 移動完了したためタップ解放
-		if (drarivanStatue != null)
+		if (m_Decoparts != null)
 		{
-			drarivanStatue.DecLockRefCount();
+			m_Decoparts.DecLockRefCount();
 		}
 
 		while (true)
@@ -603,9 +603,9 @@ public class CharacterState_Decoparts_ApparelDrarivanBook : CharacterState_Decop
 		}
 
 		// 移動完了したためタップ解放
-		if (drarivanStatue != null)
+		if (m_Decoparts != null)
 		{
-			drarivanStatue.DecLockRefCount();
+			m_Decoparts.DecLockRefCount();
 		}
 
 		while (true)
@@ -649,9 +649,9 @@ public class CharacterState_Decoparts_ApparelDrarivanBook : CharacterState_Decop
 		}
 
 		// 移動完了したためタップ解放
-		if (drarivanStatue != null)
+		if (m_Decoparts != null)
 		{
-			drarivanStatue.DecLockRefCount();
+			m_Decoparts.DecLockRefCount();
 		}
 
 		while (true)
@@ -691,9 +691,9 @@ public class CharacterState_Decoparts_ApparelDrarivanBook : CharacterState_Decop
 		}
 
 		// 移動完了したためタップ解放
-		if (drarivanStatue != null)
+		if (m_Decoparts != null)
 		{
-			drarivanStatue.DecLockRefCount();
+			m_Decoparts.DecLockRefCount();
 		}
 
 		while (true)
@@ -731,9 +731,9 @@ public class CharacterState_Decoparts_ApparelDrarivanBook : CharacterState_Decop
 		}
 
 		// 移動完了したためタップ解放
-		if (drarivanStatue != null)
+		if (m_Decoparts != null)
 		{
-			drarivanStatue.DecLockRefCount();
+			m_Decoparts.DecLockRefCount();
 		}
 
 		while (true)
@@ -785,9 +785,9 @@ public class CharacterState_Decoparts_ApparelDrarivanBook : CharacterState_Decop
 		}
 
 		// 移動完了したためタップ解放
-		if (drarivanStatue != null)
+		if (m_Decoparts != null)
 		{
-			drarivanStatue.DecLockRefCount();
+			m_Decoparts.DecLockRefCount();
 		}
 
 		while (true)
@@ -828,9 +828,9 @@ public class CharacterState_Decoparts_ApparelDrarivanBook : CharacterState_Decop
 		}
 
 		// 移動完了したためタップ解放
-		if (drarivanStatue != null)
+		if (m_Decoparts != null)
 		{
-			drarivanStatue.DecLockRefCount();
+			m_Decoparts.DecLockRefCount();
 		}
 
 		while (true)
@@ -873,9 +873,9 @@ public class CharacterState_Decoparts_ApparelDrarivanBook : CharacterState_Decop
 		}
 
 		// 移動完了したためタップ解放
-		if (drarivanStatue != null)
+		if (m_Decoparts != null)
 		{
-			drarivanStatue.DecLockRefCount();
+			m_Decoparts.DecLockRefCount();
 		}
 
 		while (true)
@@ -915,9 +915,9 @@ public class CharacterState_Decoparts_ApparelDrarivanBook : CharacterState_Decop
 		}
 
 		// 移動完了したためタップ解放
-		if (drarivanStatue != null)
+		if (m_Decoparts != null)
 		{
-			drarivanStatue.DecLockRefCount();
+			m_Decoparts.DecLockRefCount();
 		}
 
 		while (true)
@@ -957,9 +957,9 @@ public class CharacterState_Decoparts_ApparelDrarivanBook : CharacterState_Decop
 		}
 
 		// 移動完了したためタップ解放
-		if (drarivanStatue != null)
+		if (m_Decoparts != null)
 		{
-			drarivanStatue.DecLockRefCount();
+			m_Decoparts.DecLockRefCount();
 		}
 
 		while (true)
@@ -997,7 +997,7 @@ public class CharacterState_Decoparts_ApparelDrarivanBook : CharacterState_Decop
 			// taking 1 second off the 6 second timer.
 			if (UnityEngine.Random.Range(0, 100) <= 10)
 			{
-				drarivanStatue.EmitButtonParticle();
+				m_Decoparts.EmitButtonParticle();
 
 				// The target is the current position, so the character jumps up and lands on the
 				// same spot.
@@ -1012,9 +1012,9 @@ public class CharacterState_Decoparts_ApparelDrarivanBook : CharacterState_Decop
 		}
 
 		// 移動完了したためタップ解放
-		if (drarivanStatue != null)
+		if (m_Decoparts != null)
 		{
-			drarivanStatue.DecLockRefCount();
+			m_Decoparts.DecLockRefCount();
 		}
 
 		while (true)
@@ -1032,7 +1032,7 @@ public class CharacterState_Decoparts_ApparelDrarivanBook : CharacterState_Decop
 	private IEnumerator ChestRoutine(ApparelDrarivanBook.RoutineParam param, bool resumed)
 	{
 		// まずは入口まで移動させる
-		SetPosition(TransformPoint(drarivanStatue.chestPoints[0]));
+		SetPosition(TransformPoint(m_Decoparts.chestPoints[0]));
 		if (decoparts.IsTurned())
 		{
 			character.Direction = Character.DIRECTION.Back;
@@ -1053,8 +1053,8 @@ public class CharacterState_Decoparts_ApparelDrarivanBook : CharacterState_Decop
 			float time = 1.0f;
 			// Range(0,4) with ints excludes 4, so the variant is 0, 1, 2 or 3.
 			int rand = UnityEngine.Random.Range(0, 4);
-			drarivanStatue.SetActiveChestBox(false);
-			GotoRunningLinerNoNormalize(TransformPoint(drarivanStatue.chestPoints[i]), true);
+			m_Decoparts.SetActiveChestBox(false);
+			GotoRunningLinerNoNormalize(TransformPoint(m_Decoparts.chestPoints[i]), true);
 			yield return null;
 
 			if (decoparts.IsTurned())
@@ -1070,7 +1070,7 @@ public class CharacterState_Decoparts_ApparelDrarivanBook : CharacterState_Decop
 
 			yield return null;
 
-			drarivanStatue.SetActiveChestBox(i, rand, true);
+			m_Decoparts.SetActiveChestBox(i, rand, true);
 
 			PlayLoop(CharaAnime.Wait);
 			yield return null;
@@ -1085,9 +1085,9 @@ public class CharacterState_Decoparts_ApparelDrarivanBook : CharacterState_Decop
 		PlayLoop(CharaAnime.Wait);
 		yield return null;
 		// 移動完了したためタップ解放
-		if (drarivanStatue != null)
+		if (m_Decoparts != null)
 		{
-			drarivanStatue.DecLockRefCount();
+			m_Decoparts.DecLockRefCount();
 		}
 
 		while (true)
@@ -1129,9 +1129,9 @@ public class CharacterState_Decoparts_ApparelDrarivanBook : CharacterState_Decop
 		}
 
 		// 移動完了したためタップ解放
-		if (drarivanStatue != null)
+		if (m_Decoparts != null)
 		{
-			drarivanStatue.DecLockRefCount();
+			m_Decoparts.DecLockRefCount();
 		}
 
 		while (true)
@@ -1161,7 +1161,7 @@ public class CharacterState_Decoparts_ApparelDrarivanBook : CharacterState_Decop
 
 		// Success keeps the normal wait pose and failure plays Heartbroken; only on success do the
 		// random Glad gestures play during the 3 second timer.
-		if (drarivanStatue.CheckSuccessFlag())
+		if (m_Decoparts.CheckSuccessFlag())
 		{
 			PlayLoop(CharaAnime.Wait);
 			yield return null;
@@ -1179,7 +1179,7 @@ public class CharacterState_Decoparts_ApparelDrarivanBook : CharacterState_Decop
 			// phase always lasts about 3 seconds.
 			if (UnityEngine.Random.Range(0, 100) <= 2)
 			{
-				if (drarivanStatue.CheckSuccessFlag())
+				if (m_Decoparts.CheckSuccessFlag())
 				{
 					PlayAnimeAsync(CharaAnime.Glad, 1, false);
 					yield return null;
@@ -1191,9 +1191,9 @@ public class CharacterState_Decoparts_ApparelDrarivanBook : CharacterState_Decop
 		}
 
 		// 移動完了したためタップ解放
-		if (drarivanStatue != null)
+		if (m_Decoparts != null)
 		{
-			drarivanStatue.DecLockRefCount();
+			m_Decoparts.DecLockRefCount();
 		}
 
 		while (true)
@@ -1221,7 +1221,7 @@ public class CharacterState_Decoparts_ApparelDrarivanBook : CharacterState_Decop
 			character.Direction = Character.DIRECTION.Right;
 		}
 
-		if (drarivanStatue.CheckSuccessFlag())
+		if (m_Decoparts.CheckSuccessFlag())
 		{
 			PlayLoop(CharaAnime.Wait);
 			yield return null;
@@ -1237,7 +1237,7 @@ public class CharacterState_Decoparts_ApparelDrarivanBook : CharacterState_Decop
 		{
 			if (UnityEngine.Random.Range(0, 100) <= 2)
 			{
-				if (drarivanStatue.CheckSuccessFlag())
+				if (m_Decoparts.CheckSuccessFlag())
 				{
 					PlayAnimeAsync(CharaAnime.Glad, 1, false);
 					yield return null;
@@ -1249,9 +1249,9 @@ public class CharacterState_Decoparts_ApparelDrarivanBook : CharacterState_Decop
 		}
 
 		// 移動完了したためタップ解放
-		if (drarivanStatue != null)
+		if (m_Decoparts != null)
 		{
-			drarivanStatue.DecLockRefCount();
+			m_Decoparts.DecLockRefCount();
 		}
 
 		while (true)

@@ -10,7 +10,7 @@ using System.Collections;
 public class CharacterState_Decoparts_BreadCornet : CharacterState_DecopartsBase
 {
     /** コロネ  */
-    private BreadCornet drarivanStatue = null;
+    private BreadCornet m_Decoparts = null;
 
     /** デコパーツルーチンパラメータ */
     private BreadCornet.RoutineParam routineParam = null;
@@ -67,7 +67,7 @@ public class CharacterState_Decoparts_BreadCornet : CharacterState_DecopartsBase
     protected override IEnumerator DecopartsRoutine(object param_, bool resumed)
     {
         routineParam = (BreadCornet.RoutineParam)param_;
-        drarivanStatue = decoparts.GetComponent<BreadCornet>();
+        m_Decoparts = decoparts.GetComponent<BreadCornet>();
         routeParam = routineParam.routeParam;
 
         GotoRunningLinerNoNormalize(routineParam.entryPoint);

@@ -39,14 +39,14 @@ public class CharacterState_Decoparts_Chair2 : CharacterState_DecopartsBase{
     //--------------------------------------------------------------------------
     //--------------------------------------------------------------------------
     // My
-    private Chair2 drarivanStatue;
+    private Chair2 m_Decoparts;
     private Chair2.RoutineParam routineParam;
     private Chair2.RouteParam routeParam;
     private Chair2.ActionType actionType = Chair2.ActionType.NUM;
 
     protected override IEnumerator DecopartsRoutine( object param_, bool resumed ) {
         routineParam = (Chair2.RoutineParam)param_;
-        drarivanStatue = decoparts.GetComponent<Chair2>();
+        m_Decoparts = decoparts.GetComponent<Chair2>();
 
         var actionType = routineParam.actionType;
         switch(actionType){
@@ -66,7 +66,7 @@ public class CharacterState_Decoparts_Chair2 : CharacterState_DecopartsBase{
         GotoRunningLinerNoNormalize( TransformPoint( param.param.path[1]), true );
         yield return null;
         // The cat faces left on an unturned chair and right on a mirrored one.
-        if( drarivanStatue.IsTurned() == false ){
+        if( m_Decoparts.IsTurned() == false ){
             character.Direction = Character.DIRECTION.Left;
         } else {
             character.Direction = Character.DIRECTION.Right;

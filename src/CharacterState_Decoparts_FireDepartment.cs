@@ -8,7 +8,7 @@ using UnityEngine;
 /// </summary>
 public class CharacterState_Decoparts_FireDepartment : CharacterState_DecopartsBase
 {
-	private FireDepartment drarivanStatue;
+	private FireDepartment m_Decoparts;
 
 	private FireDepartment.RoutineParam routineParam;
 
@@ -53,7 +53,7 @@ public class CharacterState_Decoparts_FireDepartment : CharacterState_DecopartsB
 	protected override IEnumerator DecopartsRoutine(object param_, bool resumed)
 	{
 		this.routineParam = (FireDepartment.RoutineParam)param_;
-		this.drarivanStatue = base.decoparts.GetComponent<FireDepartment>();
+		this.m_Decoparts = base.decoparts.GetComponent<FireDepartment>();
 		// An action type outside BELL, POLE and GUEST falls through and the routine ends at once.
 		switch (this.routineParam.actionType)
 		{
@@ -85,7 +85,7 @@ public class CharacterState_Decoparts_FireDepartment : CharacterState_DecopartsB
 		}
 		// Every facing choice here is mirrored when the statue is turned, so left and right swap
 		// as pairs.
-		if (!this.drarivanStatue.IsTurned())
+		if (!this.m_Decoparts.IsTurned())
 		{
 			base.character.Direction = Character.DIRECTION.Left;
 		}
@@ -97,7 +97,7 @@ public class CharacterState_Decoparts_FireDepartment : CharacterState_DecopartsB
 		yield return null;
 		this.PlayAnimeAndMoveAsync(CharaAnime.RopeClimbing, base.TransformPoint(param.param.path[4]), -1f);
 		yield return null;
-		if (!this.drarivanStatue.IsTurned())
+		if (!this.m_Decoparts.IsTurned())
 		{
 			base.character.Direction = Character.DIRECTION.BackRight;
 		}
@@ -112,7 +112,7 @@ public class CharacterState_Decoparts_FireDepartment : CharacterState_DecopartsB
 			this.GotoRunningLinerNoNormalize(base.TransformPoint(param.param.path[i]), true, 1f, false);
 			yield return null;
 		}
-		if (!this.drarivanStatue.IsTurned())
+		if (!this.m_Decoparts.IsTurned())
 		{
 			base.character.Direction = Character.DIRECTION.Back;
 		}
@@ -122,8 +122,8 @@ public class CharacterState_Decoparts_FireDepartment : CharacterState_DecopartsB
 		}
 		// The jingle flag stays false until the first ring completes; the pole routine waits on
 		// this flag.
-		this.drarivanStatue.BellAnim(true);
-		this.drarivanStatue.SetCatJingle(false);
+		this.m_Decoparts.BellAnim(true);
+		this.m_Decoparts.SetCatJingle(false);
 		int loop = 4;
 		float waitTime = 0.2f;
 		// Four rings, each after a 0.2 second idle, so at least 0.8 seconds of waiting in all.
@@ -138,7 +138,7 @@ public class CharacterState_Decoparts_FireDepartment : CharacterState_DecopartsB
 			}
 			this.PlayAnimeAsync(CharaAnime.PaintNonBlush, false);
 			yield return null;
-			this.drarivanStatue.SetCatJingle(true);
+			this.m_Decoparts.SetCatJingle(true);
 			loop--;
 		}
 		for (int i = 11; i < 13; i++)
@@ -152,7 +152,7 @@ public class CharacterState_Decoparts_FireDepartment : CharacterState_DecopartsB
 		base.HideShadow();
 		yield return null;
 		base.RestoreShadow();
-		if (!this.drarivanStatue.IsTurned())
+		if (!this.m_Decoparts.IsTurned())
 		{
 			base.character.Direction = Character.DIRECTION.Left;
 		}
@@ -164,16 +164,16 @@ public class CharacterState_Decoparts_FireDepartment : CharacterState_DecopartsB
 		yield return null;
 		// The pole is used by one character at a time; waiting here has no timeout, unlike the
 		// pole routine.
-		while (this.drarivanStatue.CheckPoolUse())
+		while (this.m_Decoparts.CheckPoolUse())
 		{
 			yield return null;
 		}
-		this.drarivanStatue.SetPoolUse(true);
+		this.m_Decoparts.SetPoolUse(true);
 		this.PlayLoop(CharaAnime.RopeClimbing);
 		yield return null;
 		this.PlayAnimeAndMoveAsync(CharaAnime.RopeClimbing, base.TransformPoint(param.param.path[13]), -1f);
 		yield return null;
-		if (!this.drarivanStatue.IsTurned())
+		if (!this.m_Decoparts.IsTurned())
 		{
 			base.character.Direction = Character.DIRECTION.Right;
 		}
@@ -187,16 +187,16 @@ public class CharacterState_Decoparts_FireDepartment : CharacterState_DecopartsB
 			yield return null;
 		}
 		// The pole is released only after the last pole segment, before walking away.
-		this.drarivanStatue.SetPoolUse(false);
+		this.m_Decoparts.SetPoolUse(false);
 		this.GotoRunningLinerNoNormalize(base.TransformPoint(param.param.path[17]), true, 1f, false);
 		yield return null;
 		this.PlayLoop(CharaAnime.Wait);
 		yield return null;
-		this.drarivanStatue.SetFinish(param.index);
+		this.m_Decoparts.SetFinish(param.index);
 		waitTime = 0f;
 		// Waits for all visitors to report finished, but gives up after 15 seconds so one stuck
 		// character cannot hold the others.
-		while (!this.drarivanStatue.CheckFinish() && waitTime < 15f)
+		while (!this.m_Decoparts.CheckFinish() && waitTime < 15f)
 		{
 			waitTime += Time.deltaTime;
 			yield return null;
@@ -217,7 +217,7 @@ public class CharacterState_Decoparts_FireDepartment : CharacterState_DecopartsB
 			this.GotoRunningLinerNoNormalize(base.TransformPoint(param.param.path[i]), true, 1f, false);
 			yield return null;
 		}
-		if (!this.drarivanStatue.IsTurned())
+		if (!this.m_Decoparts.IsTurned())
 		{
 			base.character.Direction = Character.DIRECTION.Left;
 		}
@@ -230,7 +230,7 @@ public class CharacterState_Decoparts_FireDepartment : CharacterState_DecopartsB
 		float waitTime = 0f;
 		// Waits for a free pole and for the bell to have rung, but after 15 seconds takes the pole
 		// anyway, even if another character holds it.
-		while (this.drarivanStatue.CheckPoolUse() || !this.drarivanStatue.CheckCatJingle())
+		while (this.m_Decoparts.CheckPoolUse() || !this.m_Decoparts.CheckCatJingle())
 		{
 			waitTime += Time.deltaTime;
 			if (waitTime >= 15f)
@@ -239,12 +239,12 @@ public class CharacterState_Decoparts_FireDepartment : CharacterState_DecopartsB
 			}
 			yield return null;
 		}
-		this.drarivanStatue.SetPoolUse(true);
+		this.m_Decoparts.SetPoolUse(true);
 		this.PlayLoop(CharaAnime.RopeClimbing);
 		yield return null;
 		this.PlayAnimeAndMoveAsync(CharaAnime.RopeClimbing, base.TransformPoint(param.param.path[5]), -1f);
 		yield return null;
-		if (!this.drarivanStatue.IsTurned())
+		if (!this.m_Decoparts.IsTurned())
 		{
 			base.character.Direction = Character.DIRECTION.Right;
 		}
@@ -257,8 +257,8 @@ public class CharacterState_Decoparts_FireDepartment : CharacterState_DecopartsB
 			this.PlayAnimeAndMoveAsync(CharaAnime.RopeClimbing, base.TransformPoint(param.param.path[i]), -1f);
 			yield return null;
 		}
-		this.drarivanStatue.SetPoolUse(false);
-		if (!this.drarivanStatue.IsTurned())
+		this.m_Decoparts.SetPoolUse(false);
+		if (!this.m_Decoparts.IsTurned())
 		{
 			base.character.Direction = Character.DIRECTION.Right;
 		}
@@ -270,9 +270,9 @@ public class CharacterState_Decoparts_FireDepartment : CharacterState_DecopartsB
 		yield return null;
 		this.PlayLoop(CharaAnime.Wait);
 		yield return null;
-		this.drarivanStatue.SetFinish(param.index);
+		this.m_Decoparts.SetFinish(param.index);
 		waitTime = 0f;
-		while (!this.drarivanStatue.CheckFinish() && waitTime < 15f)
+		while (!this.m_Decoparts.CheckFinish() && waitTime < 15f)
 		{
 			waitTime += Time.deltaTime;
 			yield return null;

@@ -7,7 +7,7 @@ using System.Collections;
 /// </summary>
 public class CharacterState_Decoparts_Hinadan2 : CharacterState_DecopartsBase
 {
- private Hinadan2 drarivanStatue;
+ private Hinadan2 m_Decoparts;
  private Hinadan2.RoutineParam routineParam;
 
  public CharacterState_Decoparts_Hinadan2(Character chara, CharacterAnimeManager anime, object param, bool resume)
@@ -54,7 +54,7 @@ public class CharacterState_Decoparts_Hinadan2 : CharacterState_DecopartsBase
   // The cast throws if the caller passes anything other than a Hinadan2.RoutineParam. Every
   // routine below reads the stored field rather than its own param argument.
   routineParam = (Hinadan2.RoutineParam)param_;
-  drarivanStatue = decoparts.GetComponent<Hinadan2>();
+  m_Decoparts = decoparts.GetComponent<Hinadan2>();
   Vector3 fromPosition = routineParam.entryPoint;
 
   playing = true;
@@ -119,7 +119,7 @@ public class CharacterState_Decoparts_Hinadan2 : CharacterState_DecopartsBase
 
   // The stage hides its own drawn cat at this index while a real cat occupies the slot, and shows
   // it again only after the cat has jumped back off.
-  drarivanStatue.SetHideCat(routineParam.index, true);
+  m_Decoparts.SetHideCat(routineParam.index, true);
 
   PlayJumpMotionAsync(toPosition, DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT);
   yield return null;
@@ -151,11 +151,11 @@ public class CharacterState_Decoparts_Hinadan2 : CharacterState_DecopartsBase
   // frame.
   SetPosition(sitPosition);
 
-  drarivanStatue.SetSitDown(routineParam.index, true);
+  m_Decoparts.SetSitDown(routineParam.index, true);
   // Holds the sitting loop until the stage's show state becomes FINISH. There is no timeout.
   while (true)
   {
-   if (drarivanStatue.IsState(Hinadan2.State.FINISH) == true)
+   if (m_Decoparts.IsState(Hinadan2.State.FINISH) == true)
    {
     break;
    }
@@ -164,7 +164,7 @@ public class CharacterState_Decoparts_Hinadan2 : CharacterState_DecopartsBase
    yield return null;
   }
   // Clears the sit flag before the cat leaves, so the stage stops treating the slot as occupied.
-  drarivanStatue.SetSitDown(routineParam.index, false);
+  m_Decoparts.SetSitDown(routineParam.index, false);
 
   SetLookDirection(fromPosition);
   animeManager.Play(CharaAnime.Situp2);
@@ -180,7 +180,7 @@ public class CharacterState_Decoparts_Hinadan2 : CharacterState_DecopartsBase
 
   PlayJumpMotionAsync(fromPosition, DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT);
   yield return null;
-  drarivanStatue.SetHideCat(routineParam.index, false);
+  m_Decoparts.SetHideCat(routineParam.index, false);
 
   yield return null;
  }
@@ -204,15 +204,15 @@ public class CharacterState_Decoparts_Hinadan2 : CharacterState_DecopartsBase
   character.SetBack();
   yield return null;
 
-  drarivanStatue.SetSitDown(routineParam.index, true);
+  m_Decoparts.SetSitDown(routineParam.index, true);
   while (true)
   {
-   if (drarivanStatue.IsState(Hinadan2.State.FINISH) == true)
+   if (m_Decoparts.IsState(Hinadan2.State.FINISH) == true)
    {
     break;
    }
 
-   if (drarivanStatue.IsState(Hinadan2.State.BGMPLAYING) == true)
+   if (m_Decoparts.IsState(Hinadan2.State.BGMPLAYING) == true)
    {
     // Range(0, 100) yields 0 to 99, so values 0 to 10 give roughly an 11 % chance per loop pass of
     // a cheer while music plays.
@@ -234,7 +234,7 @@ public class CharacterState_Decoparts_Hinadan2 : CharacterState_DecopartsBase
    }
   }
 
-  drarivanStatue.SetSitDown(routineParam.index, false);
+  m_Decoparts.SetSitDown(routineParam.index, false);
 
   GotoWalkLinerNoNormalize(fromPosition);
   yield return null;
@@ -254,12 +254,12 @@ public class CharacterState_Decoparts_Hinadan2 : CharacterState_DecopartsBase
    character.Direction = Character.DIRECTION.BackRight;
   }
 
-  drarivanStatue.SetHideCat(routineParam.index, true);
+  m_Decoparts.SetHideCat(routineParam.index, true);
 
   PlayJumpMotionAsync(toPosition, DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT);
   yield return null;
 
-  drarivanStatue.SetSitDown(routineParam.index, true);
+  m_Decoparts.SetSitDown(routineParam.index, true);
 
   if (decoparts.IsTurned() == true)
   {
@@ -275,13 +275,13 @@ public class CharacterState_Decoparts_Hinadan2 : CharacterState_DecopartsBase
 
   while (true)
   {
-   if (drarivanStatue.IsState(Hinadan2.State.FINISH) == true)
+   if (m_Decoparts.IsState(Hinadan2.State.FINISH) == true)
    {
     break;
    }
 
    // The cat sings only while the stage reports BGMPLAYING. Between songs it idles.
-   if (drarivanStatue.IsState(Hinadan2.State.BGMPLAYING) == true)
+   if (m_Decoparts.IsState(Hinadan2.State.BGMPLAYING) == true)
    {
     PlayLoop(CharaAnime.Sing);
     yield return null;
@@ -293,12 +293,12 @@ public class CharacterState_Decoparts_Hinadan2 : CharacterState_DecopartsBase
    }
   }
 
-  drarivanStatue.SetSitDown(routineParam.index, false);
+  m_Decoparts.SetSitDown(routineParam.index, false);
 
   PlayJumpMotionAsync(fromPosition, DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT);
   yield return null;
 
-  drarivanStatue.SetHideCat(routineParam.index, false);
+  m_Decoparts.SetHideCat(routineParam.index, false);
 
   yield return null;
  }
@@ -316,12 +316,12 @@ public class CharacterState_Decoparts_Hinadan2 : CharacterState_DecopartsBase
    character.Direction = Character.DIRECTION.BackRight;
   }
 
-  drarivanStatue.SetHideCat(routineParam.index, true);
+  m_Decoparts.SetHideCat(routineParam.index, true);
 
   PlayJumpMotionAsync(toPosition, DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT);
   yield return null;
 
-  drarivanStatue.SetSitDown(routineParam.index, true);
+  m_Decoparts.SetSitDown(routineParam.index, true);
 
   if (decoparts.IsTurned() == true)
   {
@@ -341,12 +341,12 @@ public class CharacterState_Decoparts_Hinadan2 : CharacterState_DecopartsBase
 
   while (true)
   {
-   if (drarivanStatue.IsState(Hinadan2.State.FINISH) == true)
+   if (m_Decoparts.IsState(Hinadan2.State.FINISH) == true)
    {
     break;
    }
 
-   if (drarivanStatue.IsState(Hinadan2.State.BGMPLAYING) == true)
+   if (m_Decoparts.IsState(Hinadan2.State.BGMPLAYING) == true)
    {
     if (count % 3 == 0)
     {
@@ -373,11 +373,11 @@ public class CharacterState_Decoparts_Hinadan2 : CharacterState_DecopartsBase
   }
 
 
-  drarivanStatue.SetSitDown(routineParam.index, false);
+  m_Decoparts.SetSitDown(routineParam.index, false);
   PlayJumpMotionAsync(fromPosition, DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT);
   yield return null;
 
-  drarivanStatue.SetHideCat(routineParam.index, false);
+  m_Decoparts.SetHideCat(routineParam.index, false);
 
   yield return null;
  }
@@ -395,12 +395,12 @@ public class CharacterState_Decoparts_Hinadan2 : CharacterState_DecopartsBase
    character.Direction = Character.DIRECTION.BackRight;
   }
 
-  drarivanStatue.SetHideCat(routineParam.index, true);
+  m_Decoparts.SetHideCat(routineParam.index, true);
 
   PlayJumpMotionAsync(toPosition, DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT);
   yield return null;
 
-  drarivanStatue.SetSitDown(routineParam.index, true);
+  m_Decoparts.SetSitDown(routineParam.index, true);
 
   if (decoparts.IsTurned() == true)
   {
@@ -419,12 +419,12 @@ public class CharacterState_Decoparts_Hinadan2 : CharacterState_DecopartsBase
 
   while (true)
   {
-   if (drarivanStatue.IsState(Hinadan2.State.FINISH) == true)
+   if (m_Decoparts.IsState(Hinadan2.State.FINISH) == true)
    {
     break;
    }
 
-   if (drarivanStatue.IsState(Hinadan2.State.BGMPLAYING) == true)
+   if (m_Decoparts.IsState(Hinadan2.State.BGMPLAYING) == true)
    {
     // The frame value staggers the five backing slots into a wave. In steps 0 and 2 the order is
     // 9, 7, 5, 6, 8, and in steps 1 and 3 it is reversed. For example, slot 5 gets frame 2, so it
@@ -571,10 +571,10 @@ public class CharacterState_Decoparts_Hinadan2 : CharacterState_DecopartsBase
   }
 
 
-  drarivanStatue.SetSitDown(routineParam.index, false);
+  m_Decoparts.SetSitDown(routineParam.index, false);
   PlayJumpMotionAsync(fromPosition, DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT);
   yield return null;
-  drarivanStatue.SetHideCat(routineParam.index, false);
+  m_Decoparts.SetHideCat(routineParam.index, false);
 
   yield return null;
  }
@@ -594,16 +594,16 @@ public class CharacterState_Decoparts_Hinadan2 : CharacterState_DecopartsBase
 
   // Sleep uses the whole tier, so all five drawn cats at indices 5 to 9 are hidden, not only this
   // one.
-  drarivanStatue.SetHideCat(5, true);
-  drarivanStatue.SetHideCat(6, true);
-  drarivanStatue.SetHideCat(7, true);
-  drarivanStatue.SetHideCat(8, true);
-  drarivanStatue.SetHideCat(9, true);
+  m_Decoparts.SetHideCat(5, true);
+  m_Decoparts.SetHideCat(6, true);
+  m_Decoparts.SetHideCat(7, true);
+  m_Decoparts.SetHideCat(8, true);
+  m_Decoparts.SetHideCat(9, true);
 
   PlayJumpMotionAsync(toPosition, DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT);
   yield return null;
 
-  drarivanStatue.SetSitDown(routineParam.index, true);
+  m_Decoparts.SetSitDown(routineParam.index, true);
 
   yield return null;
   float t = 0.0f;
@@ -662,17 +662,17 @@ public class CharacterState_Decoparts_Hinadan2 : CharacterState_DecopartsBase
    character.Direction = Character.DIRECTION.Left;
   }
 
-  drarivanStatue.SetSitDown(routineParam.index, false);
+  m_Decoparts.SetSitDown(routineParam.index, false);
 
   PlayJumpMotionAsync(fromPosition, DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT);
   yield return null;
 
   // All five drawn cats are shown again only after the jump off the tier.
-  drarivanStatue.SetHideCat(5, false);
-  drarivanStatue.SetHideCat(6, false);
-  drarivanStatue.SetHideCat(7, false);
-  drarivanStatue.SetHideCat(8, false);
-  drarivanStatue.SetHideCat(9, false);
+  m_Decoparts.SetHideCat(5, false);
+  m_Decoparts.SetHideCat(6, false);
+  m_Decoparts.SetHideCat(7, false);
+  m_Decoparts.SetHideCat(8, false);
+  m_Decoparts.SetHideCat(9, false);
 
   yield return null;
  }

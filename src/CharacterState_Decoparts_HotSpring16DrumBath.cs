@@ -6,7 +6,7 @@ using UnityEngine;
 // Character state DecoPart HotSpring16DrumBath
 public class CharacterState_Decoparts_HotSpring16DrumBath : CharacterState_DecopartsBase
 {
-    HotSpring16DrumBath drarivanStatue;
+    HotSpring16DrumBath m_Decoparts;
     HotSpring16DrumBath.RoutineParam routineParam;
     HotSpring16DrumBath.RouteParam routeParam;
     HotSpring16DrumBath.ActionType actionType = HotSpring16DrumBath.ActionType.NUM;
@@ -58,7 +58,7 @@ public class CharacterState_Decoparts_HotSpring16DrumBath : CharacterState_Decop
     protected override IEnumerator DecopartsRoutine(object param_, bool resumed)
     {
         routineParam = (HotSpring16DrumBath.RoutineParam)param_;
-        drarivanStatue = decoparts.GetComponent<HotSpring16DrumBath>();
+        m_Decoparts = decoparts.GetComponent<HotSpring16DrumBath>();
 
         // Only IN and OUT are handled; any other action type ends the routine at once without
         // moving the cat.
@@ -94,13 +94,13 @@ public class CharacterState_Decoparts_HotSpring16DrumBath : CharacterState_Decop
             character.Direction = Character.DIRECTION.Back;
         }
 
-        drarivanStatue.StartSplashParticle();
+        m_Decoparts.StartSplashParticle();
 
         // 道中「ドラム缶ごしに」
         PlayJumpMotionAsync(TransformPoint(param.param.path[0]));
         yield return null;
 
-        drarivanStatue.SetSteamParticle(true);
+        m_Decoparts.SetSteamParticle(true);
 
         animeManager.PlayLoop(CharaAnime.Wait);
         yield return null;
@@ -128,7 +128,7 @@ public class CharacterState_Decoparts_HotSpring16DrumBath : CharacterState_Decop
         yield return null;
 
         // Steam is turned off only after the jump out, so it shows for the whole stay in the drum.
-        drarivanStatue.SetSteamParticle(false);
+        m_Decoparts.SetSteamParticle(false);
 
         yield return null;
     }
@@ -151,18 +151,18 @@ public class CharacterState_Decoparts_HotSpring16DrumBath : CharacterState_Decop
         animeManager.PlayLoop(CharaAnime.StarCake_Low_Back_02);
         yield return null;
 
-        drarivanStatue.SetSmokeParticle(true);
+        m_Decoparts.SetSmokeParticle(true);
 
         float time = UnityEngine.Random.Range(10.0f, 20.0f);
         // Unlike IN, this wait also ends early once the item stops reporting active, so the smoke
         // is never left on after that.
-        while (time > 0.0f && drarivanStatue.IsActive(routineParam.index))
+        while (time > 0.0f && m_Decoparts.IsActive(routineParam.index))
         {
             time -= Time.deltaTime;
             yield return null;
         }
 
-        drarivanStatue.SetSmokeParticle(false);
+        m_Decoparts.SetSmokeParticle(false);
 
         // ここまで
         GotoRunningLiner(param.entryPoint, true);

@@ -6,7 +6,7 @@ using UnityEngine;
 // Character state DecoPart HotSpring16HotWater
 public class CharacterState_Decoparts_HotSpring16HotWater : CharacterState_DecopartsBase
 {
-    HotSpring16HotWater drarivanStatue;
+    HotSpring16HotWater m_Decoparts;
     HotSpring16HotWater.RoutineParam routineParam;
     HotSpring16HotWater.RouteParam routeParam;
     HotSpring16HotWater.ActionType actionType = HotSpring16HotWater.ActionType.NUM;
@@ -55,7 +55,7 @@ public class CharacterState_Decoparts_HotSpring16HotWater : CharacterState_Decop
     protected override IEnumerator DecopartsRoutine(object param_, bool resumed)
     {
         routineParam = (HotSpring16HotWater.RoutineParam)param_;
-        drarivanStatue = decoparts.GetComponent<HotSpring16HotWater>();
+        m_Decoparts = decoparts.GetComponent<HotSpring16HotWater>();
 
         switch (routineParam.actionType)
         {
@@ -103,13 +103,13 @@ public class CharacterState_Decoparts_HotSpring16HotWater : CharacterState_Decop
         animeManager.PlayLoop(CharaAnime.Wait);
         // Tells the item this slot is ready, then waits until the item itself switches to PLAY;
         // the cat never starts the play on its own.
-        drarivanStatue.SetReady(param.index);
+        m_Decoparts.SetReady(param.index);
 
         // If the item never reaches PLAY this loop waits forever, so the item must move every
         // ready slot into PLAY.
         while (true)
         {
-            if (drarivanStatue.IsState(HotSpring16HotWater.STATE.PLAY))
+            if (m_Decoparts.IsState(HotSpring16HotWater.STATE.PLAY))
             {
                 break;
             }
@@ -134,7 +134,7 @@ public class CharacterState_Decoparts_HotSpring16HotWater : CharacterState_Decop
                 {
                     if (count % 5 == 0)
                     {
-                        drarivanStatue.CreateRipple(character.transform.position, param.index);
+                        m_Decoparts.CreateRipple(character.transform.position, param.index);
                     }
 
                     count++;
@@ -142,14 +142,14 @@ public class CharacterState_Decoparts_HotSpring16HotWater : CharacterState_Decop
 
                 // Moves the ITAFront child each frame to a point the item computes from the
                 // current animation frame.
-                trans.localPosition = drarivanStatue.GetPoint(character, anim.GetCurFrameIndex());
+                trans.localPosition = m_Decoparts.GetPoint(character, anim.GetCurFrameIndex());
             }
 
             // Yields before checking the state, so the PLAY body runs at least once even if PLAY
             // ends at once.
             yield return null;
 
-            if (!drarivanStatue.IsState(HotSpring16HotWater.STATE.PLAY))
+            if (!m_Decoparts.IsState(HotSpring16HotWater.STATE.PLAY))
             {
                 break;
             }
@@ -195,11 +195,11 @@ public class CharacterState_Decoparts_HotSpring16HotWater : CharacterState_Decop
         yield return null;
 
         animeManager.PlayLoop(CharaAnime.Wait);
-        drarivanStatue.SetReady(param.index);
+        m_Decoparts.SetReady(param.index);
 
         while (true)
         {
-            if (drarivanStatue.IsState(HotSpring16HotWater.STATE.PLAY))
+            if (m_Decoparts.IsState(HotSpring16HotWater.STATE.PLAY))
             {
                 break;
             }
@@ -222,18 +222,18 @@ public class CharacterState_Decoparts_HotSpring16HotWater : CharacterState_Decop
                 {
                     if (count % 5 == 0)
                     {
-                        drarivanStatue.CreateRipple(character.transform.position, param.index);
+                        m_Decoparts.CreateRipple(character.transform.position, param.index);
                     }
 
                     count++;
                 }
 
-                trans.localPosition = drarivanStatue.GetPoint(character, anim.GetCurFrameIndex());
+                trans.localPosition = m_Decoparts.GetPoint(character, anim.GetCurFrameIndex());
             }
 
             yield return null;
 
-            if (!drarivanStatue.IsState(HotSpring16HotWater.STATE.PLAY))
+            if (!m_Decoparts.IsState(HotSpring16HotWater.STATE.PLAY))
             {
                 break;
             }

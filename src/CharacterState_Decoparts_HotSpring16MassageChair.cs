@@ -6,7 +6,7 @@ using UnityEngine;
 // Character state DecoPart HotSpring16MassageChair
 public class CharacterState_Decoparts_HotSpring16MassageChair : CharacterState_DecopartsBase
 {
-    HotSpring16MassageChair drarivanStatue;
+    HotSpring16MassageChair m_Decoparts;
     HotSpring16MassageChair.RoutineParam routineParam;
     HotSpring16MassageChair.RouteParam routeParam;
     HotSpring16MassageChair.ActionType actionType = HotSpring16MassageChair.ActionType.NUM;
@@ -52,7 +52,7 @@ public class CharacterState_Decoparts_HotSpring16MassageChair : CharacterState_D
     protected override IEnumerator DecopartsRoutine(object param_, bool resumed)
     {
         routineParam = (HotSpring16MassageChair.RoutineParam)param_;
-        drarivanStatue = decoparts.GetComponent<HotSpring16MassageChair>();
+        m_Decoparts = decoparts.GetComponent<HotSpring16MassageChair>();
 
         switch (routineParam.actionType)
         {

@@ -6,7 +6,7 @@ using UnityEngine;
 // Character state DecoPart HotSpring16MilkBath
 public class CharacterState_Decoparts_HotSpring16MilkBath : CharacterState_DecopartsBase
 {
-    HotSpring16MilkBath drarivanStatue;
+    HotSpring16MilkBath m_Decoparts;
     HotSpring16MilkBath.RoutineParam routineParam;
     HotSpring16MilkBath.RouteParam routeParam;
     HotSpring16MilkBath.ActionType actionType = HotSpring16MilkBath.ActionType.NUM;
@@ -56,7 +56,7 @@ public class CharacterState_Decoparts_HotSpring16MilkBath : CharacterState_Decop
     protected override IEnumerator DecopartsRoutine(object param_, bool resumed)
     {
         routineParam = (HotSpring16MilkBath.RoutineParam)param_;
-        drarivanStatue = decoparts.GetComponent<HotSpring16MilkBath>();
+        m_Decoparts = decoparts.GetComponent<HotSpring16MilkBath>();
 
         switch (routineParam.actionType)
         {

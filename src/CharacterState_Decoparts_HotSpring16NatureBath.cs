@@ -6,7 +6,7 @@ using UnityEngine;
 // Character state DecoPart HotSpring16NatureBath
 public class CharacterState_Decoparts_HotSpring16NatureBath : CharacterState_DecopartsBase
 {
-    HotSpring16NatureBath drarivanStatue;
+    HotSpring16NatureBath m_Decoparts;
     HotSpring16NatureBath.RoutineParam routineParam;
     HotSpring16NatureBath.RouteParam routeParam;
     HotSpring16NatureBath.ActionType actionType = HotSpring16NatureBath.ActionType.NUM;
@@ -56,7 +56,7 @@ public class CharacterState_Decoparts_HotSpring16NatureBath : CharacterState_Dec
     protected override IEnumerator DecopartsRoutine(object param_, bool resumed)
     {
         routineParam = (HotSpring16NatureBath.RoutineParam)param_;
-        drarivanStatue = decoparts.GetComponent<HotSpring16NatureBath>();
+        m_Decoparts = decoparts.GetComponent<HotSpring16NatureBath>();
 
         switch (routineParam.actionType)
         {
@@ -112,9 +112,9 @@ public class CharacterState_Decoparts_HotSpring16NatureBath : CharacterState_Dec
         }
 
         // 葉フラグON
-        drarivanStatue.SetLeafFlag(true);
+        m_Decoparts.SetLeafFlag(true);
         // 波紋を呼び出す
-        drarivanStatue.CreateRipple(TransformPoint(param.param.path[1]));
+        m_Decoparts.CreateRipple(TransformPoint(param.param.path[1]));
 
         PlayJumpMotionAsync(TransformPoint(param.param.path[1]));
         HideShadow();
@@ -190,7 +190,7 @@ public class CharacterState_Decoparts_HotSpring16NatureBath : CharacterState_Dec
         yield return null;
 
         // 葉フラグOFF
-        drarivanStatue.SetLeafFlag(false);
+        m_Decoparts.SetLeafFlag(false);
 
         RestoreShadow();
     }

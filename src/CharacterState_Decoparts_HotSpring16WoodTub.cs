@@ -6,7 +6,7 @@ using UnityEngine;
 // Character state DecoPart HotSpring16WoodTub
 public class CharacterState_Decoparts_HotSpring16WoodTub : CharacterState_DecopartsBase
 {
-    HotSpring16WoodTub drarivanStatue;
+    HotSpring16WoodTub m_Decoparts;
     HotSpring16WoodTub.RoutineParam routineParam;
     HotSpring16WoodTub.RouteParam routeParam;
     HotSpring16WoodTub.ActionType actionType = HotSpring16WoodTub.ActionType.NUM;
@@ -52,7 +52,7 @@ public class CharacterState_Decoparts_HotSpring16WoodTub : CharacterState_Decopa
     protected override IEnumerator DecopartsRoutine(object param_, bool resumed)
     {
         routineParam = (HotSpring16WoodTub.RoutineParam)param_;
-        drarivanStatue = decoparts.GetComponent<HotSpring16WoodTub>();
+        m_Decoparts = decoparts.GetComponent<HotSpring16WoodTub>();
 
         switch (routineParam.actionType)
         {

@@ -5,7 +5,7 @@ using Random = UnityEngine.Random;
 
 public class CharacterState_Decoparts_JungleExpedition : CharacterState_DecopartsBase
 {
-	private JungleExpedition drarivanStatue;
+	private JungleExpedition m_Decoparts;
 
 	private JungleExpedition.RoutineParam routineParam;
 
@@ -52,7 +52,7 @@ public class CharacterState_Decoparts_JungleExpedition : CharacterState_Decopart
 		// param_ must be a JungleExpedition.RoutineParam, or this cast throws. routeParam is taken
 		// from it, so every routine below reads path points from the same route.
 		this.routineParam = (JungleExpedition.RoutineParam)param_;
-		this.drarivanStatue = this.decoparts.GetComponent<JungleExpedition>();
+		this.m_Decoparts = this.decoparts.GetComponent<JungleExpedition>();
 		this.routeParam = this.routineParam.routeParam;
 		// An actionType not listed here runs no routine, and the coroutine simply ends.
 		switch (this.routineParam.actionType)
@@ -124,7 +124,7 @@ public class CharacterState_Decoparts_JungleExpedition : CharacterState_Decopart
 	{
 		Transform item = null;
 		Vector3 pos = Vector3.zero;
-		this.GotoRunningLiner(base.TransformPoint(this.drarivanStatue.left), false, true);
+		this.GotoRunningLiner(base.TransformPoint(this.m_Decoparts.left), false, true);
 		yield return null;
 		this.GotoRunningLiner(base.TransformPoint(this.routeParam.entryPoint), false, true);
 		yield return null;
@@ -238,27 +238,27 @@ public class CharacterState_Decoparts_JungleExpedition : CharacterState_Decopart
 		Vector3 temp = Vector3.zero;
 		// trans is passed by ref, so SetRopeUse can supply the rope transform that the loop
 		// follows. The null from the caller is not used afterwards.
-		this.drarivanStatue.SetRopeUse(param.actionType, true, ref trans);
+		this.m_Decoparts.SetRopeUse(param.actionType, true, ref trans);
 		this.HideShadow();
 		this.PlayLoop(CharaAnime.RopeHangOnBack);
 		while (true)
 		{
 			if (this.decoparts.IsTurned())
 			{
-				if (this.drarivanStatue.CheckRopeThrowRight(param.index))
+				if (this.m_Decoparts.CheckRopeThrowRight(param.index))
 				{
 					break;
 				}
 			}
-			else if (this.drarivanStatue.CheckRopeThrowLeft(param.index))
+			else if (this.m_Decoparts.CheckRopeThrowLeft(param.index))
 			{
 				break;
 			}
 			// The hang point is offset from the rope's local position along the rope's z rotation,
 			// with the rotation's z component scaled by width.
 			qua = Quaternion.AngleAxis(trans.localRotation.eulerAngles.z, Vector3.forward);
-			qua.z *= this.drarivanStatue.width;
-			pos = trans.localPosition + qua * (-Vector3.up * this.drarivanStatue.backHeight);
+			qua.z *= this.m_Decoparts.width;
+			pos = trans.localPosition + qua * (-Vector3.up * this.m_Decoparts.backHeight);
 			temp = this.decoparts.transform.localPosition;
 			// z is set from the prop and the path point, and temp.z is cleared on the next line.
 			// This way the prop's z is not added twice when pos + temp is applied.
@@ -268,7 +268,7 @@ public class CharacterState_Decoparts_JungleExpedition : CharacterState_Decopart
 			base.SetRotate(trans.localEulerAngles.z);
 			yield return null;
 		}
-		this.drarivanStatue.SetRopeUse(param.actionType, false, ref trans);
+		this.m_Decoparts.SetRopeUse(param.actionType, false, ref trans);
 		if (this.decoparts.IsTurned())
 		{
 			this.character.Direction = Character.DIRECTION.BackRight;
@@ -277,7 +277,7 @@ public class CharacterState_Decoparts_JungleExpedition : CharacterState_Decopart
 		{
 			this.character.Direction = Character.DIRECTION.Back;
 		}
-		this.AdjustmentHeight(trans, index, this.drarivanStatue.backHeight2);
+		this.AdjustmentHeight(trans, index, this.m_Decoparts.backHeight2);
 		this.PlayLoop(CharaAnime.Jump2);
 		yield return null;
 		yield break;
@@ -292,25 +292,25 @@ public class CharacterState_Decoparts_JungleExpedition : CharacterState_Decopart
 		Quaternion qua = Quaternion.identity;
 		Vector3 pos = Vector3.zero;
 		Vector3 temp = Vector3.zero;
-		this.drarivanStatue.SetRopeUse(param.actionType, true, ref trans);
+		this.m_Decoparts.SetRopeUse(param.actionType, true, ref trans);
 		this.HideShadow();
 		this.PlayLoop(CharaAnime.RopeHangOnFront);
 		while (true)
 		{
 			if (this.decoparts.IsTurned())
 			{
-				if (this.drarivanStatue.CheckRopeThrowLeft(param.index))
+				if (this.m_Decoparts.CheckRopeThrowLeft(param.index))
 				{
 					break;
 				}
 			}
-			else if (this.drarivanStatue.CheckRopeThrowRight(param.index))
+			else if (this.m_Decoparts.CheckRopeThrowRight(param.index))
 			{
 				break;
 			}
 			qua = Quaternion.AngleAxis(trans.localRotation.eulerAngles.z, Vector3.forward);
-			qua.z *= this.drarivanStatue.width;
-			pos = trans.localPosition + qua * (-Vector3.up * this.drarivanStatue.height);
+			qua.z *= this.m_Decoparts.width;
+			pos = trans.localPosition + qua * (-Vector3.up * this.m_Decoparts.height);
 			temp = this.decoparts.transform.localPosition;
 			pos.z = temp.z + this.routeParam.path[index].z;
 			temp.z = 0f;
@@ -318,7 +318,7 @@ public class CharacterState_Decoparts_JungleExpedition : CharacterState_Decopart
 			base.SetRotate(trans.localEulerAngles.z);
 			yield return null;
 		}
-		this.drarivanStatue.SetRopeUse(param.actionType, false, ref trans);
+		this.m_Decoparts.SetRopeUse(param.actionType, false, ref trans);
 		if (this.decoparts.IsTurned())
 		{
 			this.character.Direction = Character.DIRECTION.Left;
@@ -327,7 +327,7 @@ public class CharacterState_Decoparts_JungleExpedition : CharacterState_Decopart
 		{
 			this.character.Direction = Character.DIRECTION.Right;
 		}
-		this.AdjustmentHeight(trans, index, this.drarivanStatue.height2);
+		this.AdjustmentHeight(trans, index, this.m_Decoparts.height2);
 		this.PlayLoop(CharaAnime.Jump2);
 		yield return null;
 		yield break;
@@ -401,7 +401,7 @@ public class CharacterState_Decoparts_JungleExpedition : CharacterState_Decopart
 		Vector3 temp = Vector3.zero;
 		Quaternion qua = Quaternion.identity;
 		qua = Quaternion.AngleAxis(base.GetRotate(), Vector3.forward);
-		qua.z *= this.drarivanStatue.width;
+		qua.z *= this.m_Decoparts.width;
 		pos = trans.localPosition + qua * (-Vector3.up * height);
 		temp = this.decoparts.transform.localPosition;
 		pos.z = temp.z + this.routeParam.path[index].z;

@@ -10,7 +10,7 @@ public class CharacterState_Decoparts_JunglePondAndBridge : CharacterState_Decop
 { 
 	
 
-	JunglePondAndBridge drarivanStatue;
+	JunglePondAndBridge m_Decoparts;
 	JunglePondAndBridge.RoutineParam routineParam;
 	JunglePondAndBridge.RouteParam routeParam;
 
@@ -56,7 +56,7 @@ public class CharacterState_Decoparts_JunglePondAndBridge : CharacterState_Decop
 	{
 		
 		routineParam = (JunglePondAndBridge.RoutineParam)param_;
-		drarivanStatue =  decoparts.GetComponent<JunglePondAndBridge>();
+		m_Decoparts =  decoparts.GetComponent<JunglePondAndBridge>();
 		routeParam = routineParam.routeParam;
 
 		// Every action begins by running to the entry point; each route's path points are then
@@ -162,7 +162,7 @@ public class CharacterState_Decoparts_JunglePondAndBridge : CharacterState_Decop
 
 		// Waits while the first alligator's clip plays at normal speed or faster, so the jump
 		// starts only when that alligator is idle or slowed.
-		while( drarivanStatue.allligator1Anim.isPlaying && drarivanStatue.allligator1Anim["JunglePond"].speed >= 1.0f)
+		while( m_Decoparts.allligator1Anim.isPlaying && m_Decoparts.allligator1Anim["JunglePond"].speed >= 1.0f)
 		{
 			PlayAnimeAsync( CharaAnime.Wait );
 			yield return null;
@@ -176,17 +176,17 @@ public class CharacterState_Decoparts_JunglePondAndBridge : CharacterState_Decop
 		
 		// The flag is set for the duration of the hop and cleared afterwards, marking that the
 		// alligator is occupied.
-		drarivanStatue.SetAlligator1Flag(true);
+		m_Decoparts.SetAlligator1Flag(true);
 		PlayJumpMotionAsync( TransformPoint(routeParam.path[0])  , DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT );
 		yield return null;
 
-		while( drarivanStatue.allligator2Anim.isPlaying && drarivanStatue.allligator2Anim["JunglePond"].speed >= 1.0f)
+		while( m_Decoparts.allligator2Anim.isPlaying && m_Decoparts.allligator2Anim["JunglePond"].speed >= 1.0f)
 		{
 			PlayAnimeAsync( CharaAnime.Wait );
 			yield return null;
 		}
 
-		drarivanStatue.SetAlligator1Flag(false);
+		m_Decoparts.SetAlligator1Flag(false);
 		
 
 		if( decoparts.IsTurned() )
@@ -199,10 +199,10 @@ public class CharacterState_Decoparts_JunglePondAndBridge : CharacterState_Decop
 
 		yield return null;
 		
-		drarivanStatue.SetAlligator2Flag(true);
+		m_Decoparts.SetAlligator2Flag(true);
 		PlayJumpMotionAsync( TransformPoint(routeParam.path[1])  , DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT );
 		yield return null;
-		drarivanStatue.SetAlligator2Flag(false);
+		m_Decoparts.SetAlligator2Flag(false);
 		
 		if( decoparts.IsTurned() )
 		{
@@ -264,23 +264,23 @@ public class CharacterState_Decoparts_JunglePondAndBridge : CharacterState_Decop
 
 		yield return null;
 
-		while( drarivanStatue.allligator2Anim.isPlaying  && drarivanStatue.allligator2Anim["JunglePond"].speed >= 1.0f)
+		while( m_Decoparts.allligator2Anim.isPlaying  && m_Decoparts.allligator2Anim["JunglePond"].speed >= 1.0f)
 		{
 			PlayAnimeAsync( CharaAnime.Wait );
 			yield return null;
 		}
 		
-		drarivanStatue.SetAlligator2Flag(true);
+		m_Decoparts.SetAlligator2Flag(true);
 		PlayJumpMotionAsync( TransformPoint(routeParam.path[0])  , DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT );
 		yield return null;
 
-		while( drarivanStatue.allligator1Anim.isPlaying && drarivanStatue.allligator1Anim["JunglePond"].speed >= 1.0f)
+		while( m_Decoparts.allligator1Anim.isPlaying && m_Decoparts.allligator1Anim["JunglePond"].speed >= 1.0f)
 		{
 			PlayAnimeAsync( CharaAnime.Wait );
 			yield return null;
 		}
 
-		drarivanStatue.SetAlligator2Flag(false);
+		m_Decoparts.SetAlligator2Flag(false);
 		
 		if( decoparts.IsTurned() )
 		{
@@ -292,10 +292,10 @@ public class CharacterState_Decoparts_JunglePondAndBridge : CharacterState_Decop
 		yield return null;
 		
 		
-		drarivanStatue.SetAlligator1Flag(true);
+		m_Decoparts.SetAlligator1Flag(true);
 		PlayJumpMotionAsync( TransformPoint(routeParam.path[1])  , DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT );
 		yield return null;
-		drarivanStatue.SetAlligator1Flag(false);
+		m_Decoparts.SetAlligator1Flag(false);
 		
 		if( decoparts.IsTurned() )
 		{

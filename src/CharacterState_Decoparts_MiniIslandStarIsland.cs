@@ -8,7 +8,7 @@ using ex2D;
 public class CharacterState_Decoparts_MiniIslandStarIsland
 : CharacterState_DecopartsBase
 {
-	private MiniIslandStarIsland			drarivanStatue;
+	private MiniIslandStarIsland			m_Decoparts;
 	private MiniIslandStarIsland.RoutineParam		routineParam;
 	private MiniIslandStarIsland.RouteParam		routeParam;
 
@@ -48,7 +48,7 @@ public class CharacterState_Decoparts_MiniIslandStarIsland
 	protected override IEnumerator DecopartsRoutine(object param_, bool resumed)
 	{
 		routineParam = (MiniIslandStarIsland.RoutineParam)param_;
-		drarivanStatue = (decoparts).GetComponent<MiniIslandStarIsland>();
+		m_Decoparts = (decoparts).GetComponent<MiniIslandStarIsland>();
 		routeParam = routineParam.routeParam;
 
 		switch (routineParam.actionType) {
@@ -128,7 +128,7 @@ public class CharacterState_Decoparts_MiniIslandStarIsland
 		var basePos = TransformPoint(routeParam.path[0]);
 		Vector3 zPos = character.transform.localPosition;
 		// Takes the statue's depth so the character draws at the same depth as the ripples.
-		zPos.z = drarivanStatue.transform.localPosition.z;
+		zPos.z = m_Decoparts.transform.localPosition.z;
 		character.transform.localPosition = zPos;
 
 		GotoRunningLinerNoNormalize(basePos, true);
@@ -145,8 +145,8 @@ public class CharacterState_Decoparts_MiniIslandStarIsland
 					// The ripple pair spawns once per Glad play, on frame 6; lastRippleCount
 					// guards against repeats while that frame holds.
 					if (anime.GetCurFrameIndex() == 6 && lastRippleCount != count) {
-						var ripple = UnityEngine.Object.Instantiate(drarivanStatue.ripple);
-						var ripple1 = UnityEngine.Object.Instantiate(drarivanStatue.ripple);
+						var ripple = UnityEngine.Object.Instantiate(m_Decoparts.ripple);
+						var ripple1 = UnityEngine.Object.Instantiate(m_Decoparts.ripple);
 						ripple.SetParent(decoparts.transform);
 						ripple1.SetParent(decoparts.transform);
 						ripple.transform.position = basePos;

@@ -9,7 +9,7 @@ using ex2D;
 public class CharacterState_Decoparts_Moon16Ornament
 	: CharacterState_DecopartsBase
 {
-	private Moon16Ornament			drarivanStatue;
+	private Moon16Ornament			m_Decoparts;
 	private Moon16Ornament.RoutineParam		routineParam;
 
 	//------------------------------
@@ -48,7 +48,7 @@ public class CharacterState_Decoparts_Moon16Ornament
 	protected override IEnumerator DecopartsRoutine(object param_, bool resumed)
 	{
 		routineParam = (Moon16Ornament.RoutineParam)param_;
-		drarivanStatue = (decoparts).GetComponent<Moon16Ornament>();
+		m_Decoparts = (decoparts).GetComponent<Moon16Ornament>();
 
 		// イスの上に向かって難破状態で歩行
 		GotoRunningLinerNoNormalize(routineParam.entryPoint, false);
@@ -63,7 +63,7 @@ public class CharacterState_Decoparts_Moon16Ornament
 		}
 		yield return null;
 		// Set before the jump and cleared just before jumping off, so it covers the whole stay.
-		drarivanStatue.SetFlag(true);
+		m_Decoparts.SetFlag(true);
 		PlayAnimeAsync(CharaAnime.Wait);
 		yield return null;
 		HideShadow();
@@ -101,7 +101,7 @@ public class CharacterState_Decoparts_Moon16Ornament
 		// Its result is not yielded, so it adds no wait here.
 		WaitForSecond(1f);
 		yield return null;	
-		drarivanStatue.SetFlag(false);
+		m_Decoparts.SetFlag(false);
 		PlayJumpMotionAsync(routineParam.entryPoint,
 			DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT);
 		yield return null;

@@ -45,7 +45,7 @@ public class CharacterState_Decoparts_NewYear17DrarivanObject : CharacterState_D
 	protected override IEnumerator DecopartsRoutine(object param_, bool resumed)
 	{
 		this.routineParam = (NewYear17DrarivanObject.RoutineParam)param_;
-		this.drarivanStatue = this.decoparts.GetComponent<NewYear17DrarivanObject>();
+		this.m_Decoparts = this.decoparts.GetComponent<NewYear17DrarivanObject>();
 		NewYear17DrarivanObject.ActionType a = this.routineParam.actionType;
 		// Only the IN action does anything; other action types end the routine at once.
 		if (a == NewYear17DrarivanObject.ActionType.IN)
@@ -66,7 +66,7 @@ public class CharacterState_Decoparts_NewYear17DrarivanObject : CharacterState_D
 		// turned; other indexes keep their current facing.
 		if (param.index == 0 || param.index == 1 || param.index == 2)
 		{
-			if (!this.drarivanStatue.IsTurned())
+			if (!this.m_Decoparts.IsTurned())
 			{
 				this.character.Direction = Character.DIRECTION.BackRight;
 			}
@@ -77,7 +77,7 @@ public class CharacterState_Decoparts_NewYear17DrarivanObject : CharacterState_D
 		}
 		if (param.index == 3 || param.index == 4)
 		{
-			if (!this.drarivanStatue.IsTurned())
+			if (!this.m_Decoparts.IsTurned())
 			{
 				this.character.Direction = Character.DIRECTION.Back;
 			}
@@ -88,7 +88,7 @@ public class CharacterState_Decoparts_NewYear17DrarivanObject : CharacterState_D
 		}
 		if (param.index == 5)
 		{
-			if (!this.drarivanStatue.IsTurned())
+			if (!this.m_Decoparts.IsTurned())
 			{
 				this.character.Direction = Character.DIRECTION.Right;
 			}
@@ -99,7 +99,7 @@ public class CharacterState_Decoparts_NewYear17DrarivanObject : CharacterState_D
 		}
 		this.PlayJumpMotionAsync(this.TransformPoint(param.param.path[0]), DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT, null);
 		yield return null;
-		if (!this.drarivanStatue.IsTurned())
+		if (!this.m_Decoparts.IsTurned())
 		{
 			this.character.Direction = Character.DIRECTION.Left;
 		}
@@ -111,14 +111,14 @@ public class CharacterState_Decoparts_NewYear17DrarivanObject : CharacterState_D
 		yield return null;
 		// Registers this pet as waiting; the show proceeds while pets count in, and the count is
 		// decremented after the show.
-		this.drarivanStatue.AddWaitCount();
+		this.m_Decoparts.AddWaitCount();
 		// While waiting or counting down, the pet cheers only if the statue reports its slot in
 		// the jump list.
-		while (this.drarivanStatue.IsState(NewYear17DrarivanObject.STATE.CAT_WAIT) || this.drarivanStatue.IsState(NewYear17DrarivanObject.STATE.COUNT_DOWN))
+		while (this.m_Decoparts.IsState(NewYear17DrarivanObject.STATE.CAT_WAIT) || this.m_Decoparts.IsState(NewYear17DrarivanObject.STATE.COUNT_DOWN))
 		{
-			if (this.drarivanStatue.IsState(NewYear17DrarivanObject.STATE.COUNT_DOWN))
+			if (this.m_Decoparts.IsState(NewYear17DrarivanObject.STATE.COUNT_DOWN))
 			{
-				if (this.drarivanStatue.CheckCatJumpArray(param.index))
+				if (this.m_Decoparts.CheckCatJumpArray(param.index))
 				{
 					this.PlayAnimeAsync(CharaAnime.Glad, false);
 					yield return null;
@@ -127,7 +127,7 @@ public class CharacterState_Decoparts_NewYear17DrarivanObject : CharacterState_D
 			}
 			yield return null;
 		}
-		while (this.drarivanStatue.IsState(NewYear17DrarivanObject.STATE.START))
+		while (this.m_Decoparts.IsState(NewYear17DrarivanObject.STATE.START))
 		{
 			this.PlayAnimeAsync(CharaAnime.FastTurn, false);
 			yield return null;
@@ -137,14 +137,14 @@ public class CharacterState_Decoparts_NewYear17DrarivanObject : CharacterState_D
 		{
 			// The statue picks one cat at a time; only the pet whose slot matches reacts with its
 			// glad or hip dance animation.
-			if (this.drarivanStatue.GetCatIndex() == param.index)
+			if (this.m_Decoparts.GetCatIndex() == param.index)
 			{
-				if (this.drarivanStatue.IsCatState(NewYear17DrarivanObject.CAT_STATE.GLAD) || this.drarivanStatue.IsCatState(NewYear17DrarivanObject.CAT_STATE.GLAD_WAIT))
+				if (this.m_Decoparts.IsCatState(NewYear17DrarivanObject.CAT_STATE.GLAD) || this.m_Decoparts.IsCatState(NewYear17DrarivanObject.CAT_STATE.GLAD_WAIT))
 				{
 					this.PlayAnimeAsync(CharaAnime.Glad, false);
 				}
 				yield return null;
-				if (this.drarivanStatue.IsCatState(NewYear17DrarivanObject.CAT_STATE.HIPDANCE) || this.drarivanStatue.IsCatState(NewYear17DrarivanObject.CAT_STATE.HIPDANCE_WAIT))
+				if (this.m_Decoparts.IsCatState(NewYear17DrarivanObject.CAT_STATE.HIPDANCE) || this.m_Decoparts.IsCatState(NewYear17DrarivanObject.CAT_STATE.HIPDANCE_WAIT))
 				{
 					this.PlayAnimeAsync(CharaAnime.HipDance, false);
 				}
@@ -152,15 +152,15 @@ public class CharacterState_Decoparts_NewYear17DrarivanObject : CharacterState_D
 				this.animeManager.PlayLoop(CharaAnime.Wait, false);
 			}
 			yield return null;
-			if (this.drarivanStatue.IsState(NewYear17DrarivanObject.STATE.END_WAIT))
+			if (this.m_Decoparts.IsState(NewYear17DrarivanObject.STATE.END_WAIT))
 			{
 				break;
 			}
 		}
 		// All pets wait until every participant has decremented the count, so they jump off
 		// together.
-		this.drarivanStatue.DecWaitCount();
-		while (this.drarivanStatue.GetWaitCount() > 0)
+		this.m_Decoparts.DecWaitCount();
+		while (this.m_Decoparts.GetWaitCount() > 0)
 		{
 			yield return null;
 		}
@@ -170,7 +170,7 @@ public class CharacterState_Decoparts_NewYear17DrarivanObject : CharacterState_D
 		yield break;
 	}
 
-	private NewYear17DrarivanObject drarivanStatue;
+	private NewYear17DrarivanObject m_Decoparts;
 
 	private NewYear17DrarivanObject.RoutineParam routineParam;
 

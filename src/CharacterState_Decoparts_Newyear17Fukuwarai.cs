@@ -7,7 +7,7 @@ using System.Collections;
 /// </summary>
 public class CharacterState_Decoparts_Newyear17Fukuwarai : CharacterState_DecopartsBase
 {
-	private Newyear17Fukuwarai drarivanStatue;
+	private Newyear17Fukuwarai m_Decoparts;
 	private Newyear17Fukuwarai.RoutineParam routineParam = null;
 	private Newyear17Fukuwarai.RouteParam routeParam = null;
 	private Newyear17Fukuwarai.ActionType actionType = Newyear17Fukuwarai.ActionType.NUM;
@@ -60,7 +60,7 @@ public class CharacterState_Decoparts_Newyear17Fukuwarai : CharacterState_Decopa
     {
 		routineParam = (Newyear17Fukuwarai.RoutineParam)param_;
 
-		drarivanStatue = decoparts.GetComponent<Newyear17Fukuwarai>();
+		m_Decoparts = decoparts.GetComponent<Newyear17Fukuwarai>();
 
 		switch(routineParam.actionType)
 		{
@@ -85,12 +85,12 @@ public class CharacterState_Decoparts_Newyear17Fukuwarai : CharacterState_Decopa
 		GotoRunningLiner(param.entryPoint, true, true);
 		yield return null;
 
-		for (int i = 0; i < drarivanStatue.partsObject.Length; ++i)
+		for (int i = 0; i < m_Decoparts.partsObject.Length; ++i)
 		{
-			GotoRunningLinerNoNormalize(drarivanStatue.partsObject[i].transform.localPosition + TransformPoint(pos) ,true,1f, false);
+			GotoRunningLinerNoNormalize(m_Decoparts.partsObject[i].transform.localPosition + TransformPoint(pos) ,true,1f, false);
 			yield return null;
 
-			if (!drarivanStatue.IsTurned()) {
+			if (!m_Decoparts.IsTurned()) {
 				character.Direction = Character.DIRECTION.Back;
 			} else {
 				character.Direction = Character.DIRECTION.BackRight;
@@ -99,14 +99,14 @@ public class CharacterState_Decoparts_Newyear17Fukuwarai : CharacterState_Decopa
 			PlayAnimeAsync(CharaAnime.HalfSittingStrokeBack, false);
 			yield return null;
 
-			drarivanStatue.SetActivePartsObject(i, false, drarivanStatue.partsObject[i].transform.localPosition + TransformPoint(pos));
+			m_Decoparts.SetActivePartsObject(i, false, m_Decoparts.partsObject[i].transform.localPosition + TransformPoint(pos));
 		}
 
-		drarivanStatue.rollingPosition.z = -0.3f;
-		GotoRunningLinerNoNormalize(TransformPoint(drarivanStatue.rollingPosition) ,true,1f, false);
+		m_Decoparts.rollingPosition.z = -0.3f;
+		GotoRunningLinerNoNormalize(TransformPoint(m_Decoparts.rollingPosition) ,true,1f, false);
 		yield return null;
 
-		if (!drarivanStatue.IsTurned()) {
+		if (!m_Decoparts.IsTurned()) {
 			character.Direction = Character.DIRECTION.Left;
 		} else {
 			character.Direction = Character.DIRECTION.Right;
@@ -148,7 +148,7 @@ public class CharacterState_Decoparts_Newyear17Fukuwarai : CharacterState_Decopa
 		tempPos.z = tempPos.z + pos.z;
 		SetPosition(tempPos);
 
-		for(int i = 0; i < drarivanStatue.partsObject.Length; ++i)
+		for(int i = 0; i < m_Decoparts.partsObject.Length; ++i)
 		{
 			// Fixed order in which parts are put back; it holds four entries, so partsObject must
 			// not have more than four elements.
@@ -174,10 +174,10 @@ public class CharacterState_Decoparts_Newyear17Fukuwarai : CharacterState_Decopa
 			}
 
 
-			GotoWalkLinerNoNormalize(TransformPoint(drarivanStatue.partsSuccessPosition[index] + pos + offset) ,null,1f);
+			GotoWalkLinerNoNormalize(TransformPoint(m_Decoparts.partsSuccessPosition[index] + pos + offset) ,null,1f);
 			yield return null;
 
-			if (!drarivanStatue.IsTurned()) {
+			if (!m_Decoparts.IsTurned()) {
 				character.Direction = Character.DIRECTION.Back;
 			} else {
 				character.Direction = Character.DIRECTION.BackRight;
@@ -186,12 +186,12 @@ public class CharacterState_Decoparts_Newyear17Fukuwarai : CharacterState_Decopa
 			PlayAnimeAsync(CharaAnime.HalfSittingStrokeBack, false);
 			yield return null;
 
-			drarivanStatue.SetActivePartsObject(index, true ,drarivanStatue.RevisionTurn(drarivanStatue.partsSuccessPosition[index] + offset));
+			m_Decoparts.SetActivePartsObject(index, true ,m_Decoparts.RevisionTurn(m_Decoparts.partsSuccessPosition[index] + offset));
 		}
 
-		GotoRunningLinerNoNormalize(TransformPoint(drarivanStatue.rollingPosition) ,true,1f, false);
+		GotoRunningLinerNoNormalize(TransformPoint(m_Decoparts.rollingPosition) ,true,1f, false);
 		yield return null;
-		if (!drarivanStatue.IsTurned()) {
+		if (!m_Decoparts.IsTurned()) {
 			character.Direction = Character.DIRECTION.BackRight;
 		} else {
 			character.Direction = Character.DIRECTION.Back;
@@ -209,18 +209,18 @@ public class CharacterState_Decoparts_Newyear17Fukuwarai : CharacterState_Decopa
 		// Score bands: up to 0.1 cheers twice, up to 0.3 cheers once, anything higher sulks facing
 		// sideways.
 		if (score <= 0.1f) {
-			drarivanStatue.SetSucccess(true);
+			m_Decoparts.SetSucccess(true);
 
 			PlayAnimeAsync(CharaAnime.GladMute2, 2, false);
 			yield return null;
 		} else if (score <= 0.3f) {
-			drarivanStatue.SetSucccess(true);
+			m_Decoparts.SetSucccess(true);
 
 			PlayAnimeAsync(CharaAnime.GladMute2, 1, false);
 			yield return null;
 		} else {
-			drarivanStatue.SetSucccess(false);
-			if (!drarivanStatue.IsTurned()) {
+			m_Decoparts.SetSucccess(false);
+			if (!m_Decoparts.IsTurned()) {
 				character.Direction = Character.DIRECTION.Left;
 			} else {
 				character.Direction = Character.DIRECTION.Right;
@@ -232,7 +232,7 @@ public class CharacterState_Decoparts_Newyear17Fukuwarai : CharacterState_Decopa
 
 		// Setting finish is what releases GUEST cats from their watching loop, so it must come
 		// after the success flag is set.
-		drarivanStatue.SetFinish(true);
+		m_Decoparts.SetFinish(true);
 		yield break;
 	}
 
@@ -243,7 +243,7 @@ public class CharacterState_Decoparts_Newyear17Fukuwarai : CharacterState_Decopa
 
 		GotoRunningLinerNoNormalize(TransformPoint(param.param.path) ,true,1f, false);
 		yield return null;
-		if (!drarivanStatue.IsTurned()) {
+		if (!m_Decoparts.IsTurned()) {
 			character.Direction = Character.DIRECTION.Right;
 		} else {
 			character.Direction = Character.DIRECTION.Left;
@@ -253,16 +253,16 @@ public class CharacterState_Decoparts_Newyear17Fukuwarai : CharacterState_Decopa
 
 		// Guests wait here until the IN cat calls SetFinish; until a result exists they
 		// occasionally glance away for up to 0.5 s.
-		while(!drarivanStatue.CheckFinish())
+		while(!m_Decoparts.CheckFinish())
 		{
-			if(drarivanStatue.CheckResult())
+			if(m_Decoparts.CheckResult())
 			{
-				if (!drarivanStatue.IsTurned()) {
+				if (!m_Decoparts.IsTurned()) {
 					character.Direction = Character.DIRECTION.Right;
 				} else {
 					character.Direction = Character.DIRECTION.Left;
 				}
-				if(drarivanStatue.CheckSucccess())
+				if(m_Decoparts.CheckSucccess())
 				{
 					PlayAnimeAsync(CharaAnime.Glad, false);
 					yield return null;
@@ -275,7 +275,7 @@ public class CharacterState_Decoparts_Newyear17Fukuwarai : CharacterState_Decopa
 			}
 			else
 			{
-				if (!drarivanStatue.IsTurned()) {
+				if (!m_Decoparts.IsTurned()) {
 					// Random.Range(0, 100) <= 10 gives roughly an 11% chance per pass of looking
 					// the other way.
 					if (Random.Range(0, 100) <= 10) {
@@ -287,12 +287,12 @@ public class CharacterState_Decoparts_Newyear17Fukuwarai : CharacterState_Decopa
 					}
 				}
 				float time = 0.5f;
-				while( time > 0.0f && !drarivanStatue.CheckResult() )
+				while( time > 0.0f && !m_Decoparts.CheckResult() )
 				{
 					time -= Time.deltaTime;
 					yield return null;
 				}
-				if (!drarivanStatue.IsTurned()) {
+				if (!m_Decoparts.IsTurned()) {
 					character.Direction = Character.DIRECTION.Right;
 				} else {
 					character.Direction = Character.DIRECTION.Left;

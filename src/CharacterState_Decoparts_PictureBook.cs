@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class CharacterState_Decoparts_PictureBook : CharacterState_DecopartsBase {
 	#region variables
-	private PictureBook drarivanStatue;
+	private PictureBook m_Decoparts;
 
 	private PictureBook.RoutineParam routineParam;
 	private PictureBook.RouteParam routeParam;
@@ -197,10 +197,10 @@ public class CharacterState_Decoparts_PictureBook : CharacterState_DecopartsBase
 		param.season = season;
 		param.index = routineParam.index;
 		param.useFlag = routineParam.useFlag;
-		param.entryPoint = drarivanStatue.GetEntryPoints()[param.index] + drarivanStatue.transform.localPosition;
+		param.entryPoint = m_Decoparts.GetEntryPoints()[param.index] + m_Decoparts.transform.localPosition;
 		param.actionType = changeAction;
 		changeRoutine = param;
-		changeRoute = drarivanStatue.GetRouteParam(changeAction);
+		changeRoute = m_Decoparts.GetRouteParam(changeAction);
 	}
 	#endregion
 
@@ -209,7 +209,7 @@ public class CharacterState_Decoparts_PictureBook : CharacterState_DecopartsBase
 	protected override IEnumerator DecopartsRoutine( object param_, bool resumed)
 	{
 		routineParam = (PictureBook.RoutineParam)param_;
-		drarivanStatue  = decoparts.GetComponent<PictureBook>();
+		m_Decoparts  = decoparts.GetComponent<PictureBook>();
 
 		PictureBook.ActionType t = routineParam.actionType;
 
@@ -328,8 +328,8 @@ public class CharacterState_Decoparts_PictureBook : CharacterState_DecopartsBase
 		}
 		yield return null;
 
-		if(  drarivanStatue != null)
-			drarivanStatue.DecLockRefCount();
+		if(  m_Decoparts != null)
+			m_Decoparts.DecLockRefCount();
 
 		while(true)
 		{
@@ -363,8 +363,8 @@ public class CharacterState_Decoparts_PictureBook : CharacterState_DecopartsBase
 		}
 		yield return null;
 
-		if(  drarivanStatue != null)
-			drarivanStatue.DecLockRefCount();
+		if(  m_Decoparts != null)
+			m_Decoparts.DecLockRefCount();
 
 		while(true)
 		{
@@ -398,8 +398,8 @@ public class CharacterState_Decoparts_PictureBook : CharacterState_DecopartsBase
 		}
 		yield return null;
 
-		if(  drarivanStatue != null)
-			drarivanStatue.DecLockRefCount();
+		if(  m_Decoparts != null)
+			m_Decoparts.DecLockRefCount();
 
 		while(true)
 		{
@@ -450,8 +450,8 @@ public class CharacterState_Decoparts_PictureBook : CharacterState_DecopartsBase
 			yield return null;
 		}
 
-		if(  drarivanStatue != null)
-			drarivanStatue.DecLockRefCount();
+		if(  m_Decoparts != null)
+			m_Decoparts.DecLockRefCount();
 
 		while(true)
 		{
@@ -568,8 +568,8 @@ public class CharacterState_Decoparts_PictureBook : CharacterState_DecopartsBase
 			}
 		}
 
-		if(  drarivanStatue != null)
-			drarivanStatue.DecLockRefCount();
+		if(  m_Decoparts != null)
+			m_Decoparts.DecLockRefCount();
 
 		while(true)
 		{
@@ -945,8 +945,8 @@ public class CharacterState_Decoparts_PictureBook : CharacterState_DecopartsBase
 		yield return null;
 
 
-		if(  drarivanStatue != null)
-			drarivanStatue.DecLockRefCount();
+		if(  m_Decoparts != null)
+			m_Decoparts.DecLockRefCount();
 
 		while(true)
 		{
@@ -1051,8 +1051,8 @@ public class CharacterState_Decoparts_PictureBook : CharacterState_DecopartsBase
 			}
 		}
 
-		if(  drarivanStatue != null)
-			drarivanStatue.DecLockRefCount();
+		if(  m_Decoparts != null)
+			m_Decoparts.DecLockRefCount();
 
 		while(true)
 		{
@@ -1164,8 +1164,8 @@ public class CharacterState_Decoparts_PictureBook : CharacterState_DecopartsBase
 			}
 		}
 
-		if(  drarivanStatue != null)
-			drarivanStatue.DecLockRefCount();
+		if(  m_Decoparts != null)
+			m_Decoparts.DecLockRefCount();
 
 		while(true)
 		{
@@ -1250,8 +1250,8 @@ public class CharacterState_Decoparts_PictureBook : CharacterState_DecopartsBase
 			}
 			yield return null;
 
-			if(  drarivanStatue != null)
-				drarivanStatue.DecLockRefCount();
+			if(  m_Decoparts != null)
+				m_Decoparts.DecLockRefCount();
 
 			int count = 0;
 			int oldCount = -1;
@@ -1319,12 +1319,12 @@ public class CharacterState_Decoparts_PictureBook : CharacterState_DecopartsBase
 		animeManager.PlayLoop( CharaAnime.LegSwing);
 		yield return null;
 
-		if(  drarivanStatue != null)
-			drarivanStatue.DecLockRefCount();
+		if(  m_Decoparts != null)
+			m_Decoparts.DecLockRefCount();
 
-		if( drarivanStatue.leafParticleLeft != null)
+		if( m_Decoparts.leafParticleLeft != null)
 		{
-			drarivanStatue.leafParticleLeft.emit = true;
+			m_Decoparts.leafParticleLeft.emit = true;
 		}
 
 		while(true)
@@ -1340,9 +1340,9 @@ public class CharacterState_Decoparts_PictureBook : CharacterState_DecopartsBase
 		//アニメーション：立ち座り
 		animeManager.Play( CharaAnime.Situp);
 
-		if( drarivanStatue.leafParticleLeft != null)
+		if( m_Decoparts.leafParticleLeft != null)
 		{
-			drarivanStatue.leafParticleLeft.emit = false;
+			m_Decoparts.leafParticleLeft.emit = false;
 		}
 		yield return null;
 
@@ -1380,12 +1380,12 @@ public class CharacterState_Decoparts_PictureBook : CharacterState_DecopartsBase
 		animeManager.PlayLoop( CharaAnime.LegSwing);
 		yield return null;
 
-		if(  drarivanStatue != null)
-			drarivanStatue.DecLockRefCount();
+		if(  m_Decoparts != null)
+			m_Decoparts.DecLockRefCount();
 
-		if( drarivanStatue.leafParticleRight != null)
+		if( m_Decoparts.leafParticleRight != null)
 		{
-			drarivanStatue.leafParticleRight.emit = true;
+			m_Decoparts.leafParticleRight.emit = true;
 		}
 
 		while(true)
@@ -1401,9 +1401,9 @@ public class CharacterState_Decoparts_PictureBook : CharacterState_DecopartsBase
 		//アニメーション：立ち座り
 		animeManager.Play( CharaAnime.Situp);
 
-		if( drarivanStatue.leafParticleRight != null)
+		if( m_Decoparts.leafParticleRight != null)
 		{
-			drarivanStatue.leafParticleRight.emit = false;
+			m_Decoparts.leafParticleRight.emit = false;
 		}
 		yield return null;
 
@@ -1429,8 +1429,8 @@ public class CharacterState_Decoparts_PictureBook : CharacterState_DecopartsBase
 
 		if( routeParam == null)
 		{
-			if(  drarivanStatue != null)
-				drarivanStatue.DecLockRefCount();
+			if(  m_Decoparts != null)
+				m_Decoparts.DecLockRefCount();
 
 			while( changeAction == PictureBook.ActionType.NUM)
 				yield return null;
@@ -1483,8 +1483,8 @@ public class CharacterState_Decoparts_PictureBook : CharacterState_DecopartsBase
 
 		SetPosition( TransformPoint( routeParam.path[2]));
 
-		if(  drarivanStatue != null)
-			drarivanStatue.DecLockRefCount();
+		if(  m_Decoparts != null)
+			m_Decoparts.DecLockRefCount();
 
 		while(true)
 		{
@@ -1525,8 +1525,8 @@ public class CharacterState_Decoparts_PictureBook : CharacterState_DecopartsBase
 		PlayJumpMotionAsync( TransformPoint( param.actionPoint));
 		yield return null;
 
-		if(  drarivanStatue != null)
-			drarivanStatue.DecLockRefCount();
+		if(  m_Decoparts != null)
+			m_Decoparts.DecLockRefCount();
 
 		while(true)
 		{
@@ -1547,23 +1547,23 @@ public class CharacterState_Decoparts_PictureBook : CharacterState_DecopartsBase
 
 	private void CreateRippleEffect( Vector3 pos)
 	{
-		if( drarivanStatue.rippleEffect == null)
+		if( m_Decoparts.rippleEffect == null)
 		{
 			return;
 		}
 
 		pos.z -= 0.1f;
-		GameObject firstRipple = Object.Instantiate( drarivanStatue.rippleEffect) as GameObject;
-		GameObject secondRipple = Object.Instantiate( drarivanStatue.rippleEffect) as GameObject;
+		GameObject firstRipple = Object.Instantiate( m_Decoparts.rippleEffect) as GameObject;
+		GameObject secondRipple = Object.Instantiate( m_Decoparts.rippleEffect) as GameObject;
 
 		if( firstRipple != null)
 		{
-			firstRipple.SetParent( drarivanStatue.transform);
+			firstRipple.SetParent( m_Decoparts.transform);
 			firstRipple.transform.localPosition = pos;
 		}
 		if( secondRipple != null)
 		{
-			secondRipple.SetParent( drarivanStatue.transform);
+			secondRipple.SetParent( m_Decoparts.transform);
 			secondRipple.transform.localPosition = pos;
 		}
 

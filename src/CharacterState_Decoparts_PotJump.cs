@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class CharacterState_Decoparts_PotJump : CharacterState_DecopartsBase
 {
-	private PotJump drarivanStatue;
+	private PotJump m_Decoparts;
 
 	private PotJump.RoutineParam routineParam;
 
@@ -43,7 +43,7 @@ public class CharacterState_Decoparts_PotJump : CharacterState_DecopartsBase
 	protected override IEnumerator DecopartsRoutine(object param_, bool resumed)
 	{
 		routineParam = (PotJump.RoutineParam)param_;
-		drarivanStatue = decoparts.GetComponent<PotJump>();
+		m_Decoparts = decoparts.GetComponent<PotJump>();
 		GotoRunningLinerNoNormalize(routineParam.entryPoint, false, 1f);
 		yield return null;
 		if (decoparts.IsTurned())

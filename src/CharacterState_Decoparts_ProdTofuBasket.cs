@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class CharacterState_Decoparts_ProdTofuBasket : CharacterState_DecopartsBase
 {
-	private ProdTofuBasket drarivanStatue;
+	private ProdTofuBasket m_Decoparts;
 
 	private ProdTofuBasket.RoutineParam routineParam;
 
@@ -49,7 +49,7 @@ public class CharacterState_Decoparts_ProdTofuBasket : CharacterState_DecopartsB
 	protected override IEnumerator DecopartsRoutine(object param_, bool resumed)
 	{
 		routineParam = (ProdTofuBasket.RoutineParam)param_;
-		drarivanStatue = decoparts.GetComponent<ProdTofuBasket>();
+		m_Decoparts = decoparts.GetComponent<ProdTofuBasket>();
 		ProdTofuBasket.ActionType type = routineParam.actionType;
 		// Only action type 0 has a scene; any other type ends the state without moving the cat.
 		if (type != 0)
@@ -66,7 +66,7 @@ public class CharacterState_Decoparts_ProdTofuBasket : CharacterState_DecopartsB
 		yield return null;
 		GotoRunningLinerNoNormalize(TransformPoint(param.param.path[0]), true, 1f, false);
 		yield return null;
-		if (!drarivanStatue.IsTurned())
+		if (!m_Decoparts.IsTurned())
 		{
 			base.character.Direction = Character.DIRECTION.BackRight;
 		}
@@ -78,7 +78,7 @@ public class CharacterState_Decoparts_ProdTofuBasket : CharacterState_DecopartsB
 		yield return null;
 		PlayJumpMotionAsync(TransformPoint(param.param.path[1]), DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT, null);
 		yield return null;
-		if (!drarivanStatue.IsTurned())
+		if (!m_Decoparts.IsTurned())
 		{
 			base.character.Direction = Character.DIRECTION.Left;
 		}

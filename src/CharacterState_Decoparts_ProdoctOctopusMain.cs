@@ -7,7 +7,7 @@ using UnityEngine;
 /// </summary>
 public class CharacterState_Decoparts_ProdoctOctopusMain : CharacterState_DecopartsBase
 {
-	private ProdoctOctopusMain drarivanStatue;
+	private ProdoctOctopusMain m_Decoparts;
 
 	private ProdoctOctopusMain.RoutineParam routineParam;
 
@@ -59,7 +59,7 @@ public class CharacterState_Decoparts_ProdoctOctopusMain : CharacterState_Decopa
 	protected override IEnumerator DecopartsRoutine(object param_, bool resumed)
 	{
 		routineParam = (ProdoctOctopusMain.RoutineParam)param_;
-		drarivanStatue = decoparts.GetComponent<ProdoctOctopusMain>();
+		m_Decoparts = decoparts.GetComponent<ProdoctOctopusMain>();
 		routeParam = routineParam.routeParam;
 		GotoRunningLinerNoNormalize(routineParam.entryPoint, false, 1f, false);
 		yield return null;
@@ -89,7 +89,7 @@ public class CharacterState_Decoparts_ProdoctOctopusMain : CharacterState_Decopa
 
 	private IEnumerator CrimeRoutine(ProdoctOctopusMain.RoutineParam param, bool resumed)
 	{
-		routeParam = drarivanStatue.GetRouteParam(ProdoctOctopusMain.ActionType.CRIME);
+		routeParam = m_Decoparts.GetRouteParam(ProdoctOctopusMain.ActionType.CRIME);
 		GotoRunningLinerNoNormalize(TransformPoint(routeParam.path), true, 1f, false);
 		yield return null;
 		nextType = ProdoctOctopusMain.ActionType.WAIT;
@@ -98,7 +98,7 @@ public class CharacterState_Decoparts_ProdoctOctopusMain : CharacterState_Decopa
 	private IEnumerator WaitRoutine(ProdoctOctopusMain.RoutineParam param, bool resumed)
 	{
 		// Uses the SLIDE route because the cat settles at that route's first point.
-		routeParam = drarivanStatue.GetRouteParam(ProdoctOctopusMain.ActionType.SLIDE);
+		routeParam = m_Decoparts.GetRouteParam(ProdoctOctopusMain.ActionType.SLIDE);
 		float total = 0.5f;
 		float totalTime = 0f;
 		Vector3 pos = TransformPoint(routeParam.path[0]);
@@ -129,7 +129,7 @@ public class CharacterState_Decoparts_ProdoctOctopusMain : CharacterState_Decopa
 
 	private IEnumerator SlideRoutine(ProdoctOctopusMain.RoutineParam param, bool resumed)
 	{
-		routeParam = drarivanStatue.GetRouteParam(ProdoctOctopusMain.ActionType.SLIDE);
+		routeParam = m_Decoparts.GetRouteParam(ProdoctOctopusMain.ActionType.SLIDE);
 		// Starts at segment 1, so path needs at least two points; otherwise the loop is skipped
 		// and path[index-1] is path[0].
 		int index = 1;

@@ -8,7 +8,7 @@ using UnityEngine;
 /// </summary>
 public class CharacterState_Decoparts_ProductRiceCakeMain : CharacterState_DecopartsBase
 {
-	private ProductRiceCakeMain drarivanStatue;
+	private ProductRiceCakeMain m_Decoparts;
 
 	private ProductRiceCakeMain.RoutineParam routineParam;
 
@@ -48,7 +48,7 @@ public class CharacterState_Decoparts_ProductRiceCakeMain : CharacterState_Decop
 	protected override IEnumerator DecopartsRoutine(object param_, bool resumed)
 	{
 		routineParam = (ProductRiceCakeMain.RoutineParam)param_;
-		drarivanStatue = decoparts.GetComponent<ProductRiceCakeMain>();
+		m_Decoparts = decoparts.GetComponent<ProductRiceCakeMain>();
 		// Action types other than SLEEP and SIT fall through and the state ends at once.
 		switch (routineParam.actionType)
 		{
@@ -72,7 +72,7 @@ public class CharacterState_Decoparts_ProductRiceCakeMain : CharacterState_Decop
 		yield return null;
 		GotoRunningLinerNoNormalize(TransformPoint(param.param.path[1]), true, 1f, false);
 		yield return null;
-		if (!drarivanStatue.IsTurned())
+		if (!m_Decoparts.IsTurned())
 		{
 			base.character.Direction = Character.DIRECTION.Left;
 		}
@@ -94,7 +94,7 @@ public class CharacterState_Decoparts_ProductRiceCakeMain : CharacterState_Decop
 		}
 		PlayAnimeAndMoveAsync(CharaAnime.Sleeping, TransformPoint(param.param.path[1]), 0.3f);
 		yield return null;
-		if (!drarivanStatue.IsTurned())
+		if (!m_Decoparts.IsTurned())
 		{
 			base.character.Direction = Character.DIRECTION.Left;
 		}
@@ -118,7 +118,7 @@ public class CharacterState_Decoparts_ProductRiceCakeMain : CharacterState_Decop
 		HideShadow();
 		PlayAnimeAndMoveAsync(CharaAnime.Sitdown, TransformPoint(param.param.path[2] - Vector3.up * 0.2f), 0.1f);
 		yield return null;
-		if (!drarivanStatue.IsTurned())
+		if (!m_Decoparts.IsTurned())
 		{
 			base.character.Direction = Character.DIRECTION.Left;
 		}
@@ -150,7 +150,7 @@ public class CharacterState_Decoparts_ProductRiceCakeMain : CharacterState_Decop
 		PlayAnimeAndMoveAsync(CharaAnime.Situp, TransformPoint(param.param.path[2]), 0.1f);
 		yield return null;
 		RestoreShadow();
-		if (!drarivanStatue.IsTurned())
+		if (!m_Decoparts.IsTurned())
 		{
 			base.character.Direction = Character.DIRECTION.Right;
 		}

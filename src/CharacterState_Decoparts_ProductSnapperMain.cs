@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class CharacterState_Decoparts_ProductSnapperMain : CharacterState_DecopartsBase
 {
-	private ProductSnapperMain drarivanStatue;
+	private ProductSnapperMain m_Decoparts;
 
 	private ProductSnapperMain.RoutineParam routineParam;
 
@@ -44,7 +44,7 @@ public class CharacterState_Decoparts_ProductSnapperMain : CharacterState_Decopa
 	protected override IEnumerator DecopartsRoutine(object param_, bool resumed)
 	{
 		routineParam = (ProductSnapperMain.RoutineParam)param_;
-		drarivanStatue = decoparts.GetComponent<ProductSnapperMain>();
+		m_Decoparts = decoparts.GetComponent<ProductSnapperMain>();
 		ProductSnapperMain.ActionType type = routineParam.actionType;
 		// Only action type 0 plays; other types end the state immediately.
 		if (type != 0)
@@ -61,7 +61,7 @@ public class CharacterState_Decoparts_ProductSnapperMain : CharacterState_Decopa
 		yield return null;
 		GotoRunningLinerNoNormalize(TransformPoint(param.param.path[0]), true, 1f, false);
 		yield return null;
-		if (!drarivanStatue.IsTurned())
+		if (!m_Decoparts.IsTurned())
 		{
 			base.character.Direction = Character.DIRECTION.BackRight;
 		}
@@ -71,7 +71,7 @@ public class CharacterState_Decoparts_ProductSnapperMain : CharacterState_Decopa
 		}
 		PlayJumpMotionAsync(TransformPoint(param.param.path[1]), DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT, null);
 		yield return null;
-		if (!drarivanStatue.IsTurned())
+		if (!m_Decoparts.IsTurned())
 		{
 			base.character.Direction = Character.DIRECTION.Right;
 		}
@@ -107,7 +107,7 @@ public class CharacterState_Decoparts_ProductSnapperMain : CharacterState_Decopa
 			animeManager.PlayLoop(CharaAnime.Wait, false);
 			yield return null;
 		}
-		if (!drarivanStatue.IsTurned())
+		if (!m_Decoparts.IsTurned())
 		{
 			base.character.Direction = Character.DIRECTION.Left;
 		}

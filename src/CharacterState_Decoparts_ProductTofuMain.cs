@@ -49,7 +49,7 @@ public class CharacterState_Decoparts_ProductTofuMain : CharacterState_Decoparts
 	{
 		// The parameter must be a ProductTofuMain.RoutineParam; any other type throws here.
 		routineParam = (ProductTofuMain.RoutineParam)param_;
-		drarivanStatue = decoparts.GetComponent<ProductTofuMain>();
+		m_Decoparts = decoparts.GetComponent<ProductTofuMain>();
 
 		switch(routineParam.actionType) {
 		case ProductTofuMain.ActionType.SLEEP:
@@ -76,7 +76,7 @@ public class CharacterState_Decoparts_ProductTofuMain : CharacterState_Decoparts
 		yield return null;
 
 		// キャラの表示を頭を上に向ける
-		if(!drarivanStatue.IsTurned()) {
+		if(!m_Decoparts.IsTurned()) {
 			character.Direction = Character.DIRECTION.BackRight;
 		} else {
 			character.Direction = Character.DIRECTION.Back;
@@ -86,7 +86,7 @@ public class CharacterState_Decoparts_ProductTofuMain : CharacterState_Decoparts
 		PlayJumpMotionAsync(TransformPoint(param.param.path[1]));
 		yield return null;
 		// Facing is mirrored when the item is turned, so each direction pair is swapped together.
-		if(!drarivanStatue.IsTurned()) {
+		if(!m_Decoparts.IsTurned()) {
 			character.Direction = Character.DIRECTION.Right;
 		} else {
 			character.Direction = Character.DIRECTION.Left;
@@ -118,7 +118,7 @@ public class CharacterState_Decoparts_ProductTofuMain : CharacterState_Decoparts
 		yield return null;
 
 		// ジャンプしてゴールに移動
-		if(!drarivanStatue.IsTurned()) {
+		if(!m_Decoparts.IsTurned()) {
 			character.Direction = Character.DIRECTION.Left;
 		} else {
 			character.Direction = Character.DIRECTION.Right;
@@ -138,7 +138,7 @@ public class CharacterState_Decoparts_ProductTofuMain : CharacterState_Decoparts
 		yield return null;
 
 		// キャラの表示を頭を上に向ける
-		if(!drarivanStatue.IsTurned()) {
+		if(!m_Decoparts.IsTurned()) {
 			character.Direction = Character.DIRECTION.Back;
 		} else {
 			character.Direction = Character.DIRECTION.BackRight;
@@ -159,7 +159,7 @@ public class CharacterState_Decoparts_ProductTofuMain : CharacterState_Decoparts
 		yield return null;
 
 		// キャラの表示を横を向く
-		if(!drarivanStatue.IsTurned()) {
+		if(!m_Decoparts.IsTurned()) {
 			character.Direction = Character.DIRECTION.Left;
 		} else {
 			character.Direction = Character.DIRECTION.Right;
@@ -199,7 +199,7 @@ public class CharacterState_Decoparts_ProductTofuMain : CharacterState_Decoparts
 		RestoreShadow();
 
 		// ジャンプしてゴールに移動
-		if(!drarivanStatue.IsTurned()) {
+		if(!m_Decoparts.IsTurned()) {
 			character.Direction = Character.DIRECTION.Right;
 		} else {
 			character.Direction = Character.DIRECTION.Left;
@@ -209,7 +209,7 @@ public class CharacterState_Decoparts_ProductTofuMain : CharacterState_Decoparts
 	}
 
 	// データ
-	private ProductTofuMain drarivanStatue;
+	private ProductTofuMain m_Decoparts;
 	private ProductTofuMain.RoutineParam routineParam;
 	private ProductTofuMain.RouteParam routeParam;
 	private ProductTofuMain.ActionType actionType = ProductTofuMain.ActionType.NUM;

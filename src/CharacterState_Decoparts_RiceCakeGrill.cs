@@ -8,7 +8,7 @@ using UnityEngine;
 /// </summary>
 public class CharacterState_Decoparts_RiceCakeGrill : CharacterState_DecopartsBase
 {
-    private RiceCakeGrill drarivanStatue;
+    private RiceCakeGrill m_Decoparts;
     private RiceCakeGrill.RoutineParam routineParam;
     private RiceCakeGrill.RouteParam routeParam;
     private RiceCakeGrill.ActionType actionType = RiceCakeGrill.ActionType.NUM;
@@ -46,7 +46,7 @@ public class CharacterState_Decoparts_RiceCakeGrill : CharacterState_DecopartsBa
     protected override IEnumerator DecopartsRoutine(object param_, bool resumed)
     {
         this.routineParam = (RiceCakeGrill.RoutineParam) param_;
-        this.drarivanStatue = this.decoparts.GetComponent<RiceCakeGrill>();
+        this.m_Decoparts = this.decoparts.GetComponent<RiceCakeGrill>();
         RiceCakeGrill.ActionType actionType = this.routineParam.actionType;
         if (actionType == RiceCakeGrill.ActionType.IN)
         {
@@ -61,7 +61,7 @@ public class CharacterState_Decoparts_RiceCakeGrill : CharacterState_DecopartsBa
         yield return null;
         this.GotoRunningLinerNoNormalize(this.TransformPoint(param.param.path), true, 1f, false);
         yield return null;
-        if (!this.drarivanStatue.IsTurned())
+        if (!this.m_Decoparts.IsTurned())
         {
             this.character.Direction = Character.DIRECTION.BackRight;
         }
@@ -71,7 +71,7 @@ public class CharacterState_Decoparts_RiceCakeGrill : CharacterState_DecopartsBa
         }
         base.animeManager.PlayLoop(CharaAnime.Smoked, false);
         yield return null;
-        this.drarivanStatue.SetActFire(true);
+        this.m_Decoparts.SetActFire(true);
         // Grill for 15 seconds; the cake stage goes 1 until 5 s, 2 until 10 s, then 3 until the
         // loop ends.
         float limit = 15f;
@@ -81,24 +81,24 @@ public class CharacterState_Decoparts_RiceCakeGrill : CharacterState_DecopartsBa
             time += Time.deltaTime;
             if (time <= (limit / 3f))
             {
-                this.drarivanStatue.SetMochi1(1);
-                this.drarivanStatue.SetMochi2(1);
+                this.m_Decoparts.SetMochi1(1);
+                this.m_Decoparts.SetMochi2(1);
             }
             else if (time <= ((2f * limit) / 3f))
             {
-                this.drarivanStatue.SetMochi1(2);
-                this.drarivanStatue.SetMochi2(2);
+                this.m_Decoparts.SetMochi1(2);
+                this.m_Decoparts.SetMochi2(2);
             }
             else
             {
-                this.drarivanStatue.SetMochi1(3);
-                this.drarivanStatue.SetMochi2(3);
+                this.m_Decoparts.SetMochi1(3);
+                this.m_Decoparts.SetMochi2(3);
             }
             yield return null;
         }
         // Facing is the reverse of the one used while grilling, so the character turns before the
         // glad animation.
-        if (!this.drarivanStatue.IsTurned())
+        if (!this.m_Decoparts.IsTurned())
         {
             this.character.Direction = Character.DIRECTION.Back;
         }

@@ -11,7 +11,7 @@ using System.Collections;
 /// </summary>
 public class CharacterState_Decoparts_RyuguBook : CharacterState_DecopartsBase
 {
-    private RyuguBook drarivanStatue;
+    private RyuguBook m_Decoparts;
 
     private RyuguBook.RoutineParam routineParam;
 
@@ -204,7 +204,7 @@ public class CharacterState_Decoparts_RyuguBook : CharacterState_DecopartsBase
             this.changeAction = type;
         }
         // The slot index and useFlag carry over from the current routine, so the pet keeps its
-        // slot. Both this.routineParam and drarivanStatue must already be set, which happens only
+        // slot. Both this.routineParam and m_Decoparts must already be set, which happens only
         // once DecopartsRoutine has started.
         RyuguBook.RoutineParam routineParam = new RyuguBook.RoutineParam();
         routineParam.season = season;
@@ -212,11 +212,11 @@ public class CharacterState_Decoparts_RyuguBook : CharacterState_DecopartsBase
         routineParam.useFlag = this.routineParam.useFlag;
         // The entry point is offset by the decoration's local position, so it is in the same space
         // the pet moves in. The slot index must be within the range of GetEntryPoints.
-        routineParam.entryPoint = this.drarivanStatue.GetEntryPoints()[routineParam.index] + this.drarivanStatue.transform.localPosition;
+        routineParam.entryPoint = this.m_Decoparts.GetEntryPoints()[routineParam.index] + this.m_Decoparts.transform.localPosition;
         routineParam.actionType = changeAction;
         this.changeRoutine = routineParam;
         // -1 is passed through to GetRouteParam as it stands.
-        this.changeRoute = this.drarivanStatue.GetRouteParam(this.changeAction, -1);
+        this.changeRoute = this.m_Decoparts.GetRouteParam(this.changeAction, -1);
     }
 
     protected override IEnumerator DecopartsRoutine(object param_, bool resumed)
@@ -224,7 +224,7 @@ public class CharacterState_Decoparts_RyuguBook : CharacterState_DecopartsBase
         // The param must be a RyuguBook.RoutineParam. Any other type throws an
         // InvalidCastException here.
         this.routineParam = (RyuguBook.RoutineParam)param_;
-        this.drarivanStatue = this.decoparts.GetComponent<RyuguBook>();
+        this.m_Decoparts = this.decoparts.GetComponent<RyuguBook>();
         RyuguBook.ActionType type = this.routineParam.actionType;
         
 		// NUM is the "no action" value. A routine param whose actionType is NUM skips the loop, so
@@ -416,9 +416,9 @@ public class CharacterState_Decoparts_RyuguBook : CharacterState_DecopartsBase
         yield return null;
         // Each routine lowers the decoration's lock count once, after its setup or animation
         // finishes. Every path that reaches the final wait loop does so exactly once.
-        if (this.drarivanStatue != null)
+        if (this.m_Decoparts != null)
         {
-            this.drarivanStatue.DecLockRefCount();
+            this.m_Decoparts.DecLockRefCount();
         }
         while (true)
         {
@@ -448,16 +448,16 @@ public class CharacterState_Decoparts_RyuguBook : CharacterState_DecopartsBase
         }
         yield return null;
 
-		// The effect-wait flag is read without a null check, so drarivanStatue must be set before
+		// The effect-wait flag is read without a null check, so m_Decoparts must be set before
 		// this point. The null check below does not cover this line.
-		while (this.drarivanStatue.IsEffectWaitFlag())
+		while (this.m_Decoparts.IsEffectWaitFlag())
 		{
 			yield return null;
 		}
 
-		if (this.drarivanStatue != null)
+		if (this.m_Decoparts != null)
 		{
-			this.drarivanStatue.DecLockRefCount();
+			this.m_Decoparts.DecLockRefCount();
 		}
         // The Wait loop is replayed every frame until ChangePrivateState sets changeAction.
         while (true)
@@ -480,9 +480,9 @@ public class CharacterState_Decoparts_RyuguBook : CharacterState_DecopartsBase
     /// </summary>
     private IEnumerator OutRoutine(RyuguBook.RoutineParam param, bool resumed)
     {
-        if (this.drarivanStatue != null)
+        if (this.m_Decoparts != null)
         {
-            this.drarivanStatue.DecLockRefCount();
+            this.m_Decoparts.DecLockRefCount();
         }
         while (true)
         {
@@ -513,13 +513,13 @@ public class CharacterState_Decoparts_RyuguBook : CharacterState_DecopartsBase
         
         this.PlayJumpMotionAsync(param.entryPoint, DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT, null);
         yield return null;
-        while (this.drarivanStatue.IsEffectWaitFlag())
+        while (this.m_Decoparts.IsEffectWaitFlag())
         {
             yield return null;
         }
-        if (this.drarivanStatue != null)
+        if (this.m_Decoparts != null)
         {
-            this.drarivanStatue.DecLockRefCount();
+            this.m_Decoparts.DecLockRefCount();
         }
         while (true)
         {
@@ -549,7 +549,7 @@ public class CharacterState_Decoparts_RyuguBook : CharacterState_DecopartsBase
         }
         yield return null;
 
-        while (this.drarivanStatue.IsEffectWaitFlag())
+        while (this.m_Decoparts.IsEffectWaitFlag())
         {
             yield return null;
         }
@@ -564,9 +564,9 @@ public class CharacterState_Decoparts_RyuguBook : CharacterState_DecopartsBase
             count--;
         }
 
-        if (this.drarivanStatue != null)
+        if (this.m_Decoparts != null)
         {
-            this.drarivanStatue.DecLockRefCount();
+            this.m_Decoparts.DecLockRefCount();
         }
         this.PlayLoop(CharaAnime.Wait);
         while (true)
@@ -594,7 +594,7 @@ public class CharacterState_Decoparts_RyuguBook : CharacterState_DecopartsBase
         }
         yield return null;
 
-        while (this.drarivanStatue.IsEffectWaitFlag())
+        while (this.m_Decoparts.IsEffectWaitFlag())
         {
             yield return null;
         }
@@ -607,9 +607,9 @@ public class CharacterState_Decoparts_RyuguBook : CharacterState_DecopartsBase
             count--;
         }
 
-        if (this.drarivanStatue != null)
+        if (this.m_Decoparts != null)
         {
-            this.drarivanStatue.DecLockRefCount();
+            this.m_Decoparts.DecLockRefCount();
         }
         this.PlayLoop(CharaAnime.Wait);
         while (true)
@@ -637,7 +637,7 @@ public class CharacterState_Decoparts_RyuguBook : CharacterState_DecopartsBase
         }
         yield return null;
 
-        while (this.drarivanStatue.IsEffectWaitFlag())
+        while (this.m_Decoparts.IsEffectWaitFlag())
         {
             yield return null;
         }
@@ -656,9 +656,9 @@ public class CharacterState_Decoparts_RyuguBook : CharacterState_DecopartsBase
             count--;
         }
 
-        if (this.drarivanStatue != null)
+        if (this.m_Decoparts != null)
         {
-            this.drarivanStatue.DecLockRefCount();
+            this.m_Decoparts.DecLockRefCount();
         }
         this.PlayLoop(CharaAnime.Wait);
         while (true)
@@ -698,7 +698,7 @@ public class CharacterState_Decoparts_RyuguBook : CharacterState_DecopartsBase
         }
         yield return null;
 
-        while (this.drarivanStatue.IsEffectWaitFlag())
+        while (this.m_Decoparts.IsEffectWaitFlag())
         {
             yield return null;
         }
@@ -746,9 +746,9 @@ public class CharacterState_Decoparts_RyuguBook : CharacterState_DecopartsBase
         }
         this.character.SetFront();
         yield return null;
-        if (this.drarivanStatue != null)
+        if (this.m_Decoparts != null)
         {
-            this.drarivanStatue.DecLockRefCount();
+            this.m_Decoparts.DecLockRefCount();
         }
     }
 
@@ -789,7 +789,7 @@ public class CharacterState_Decoparts_RyuguBook : CharacterState_DecopartsBase
         this.SetPosition(this.TransformPoint(this.routeParam.path[0] - Vector3.up * 0.2f));
         yield return null;
         this.animeManager.PlayLoop(CharaAnime.LegSwing, false);
-        while (this.drarivanStatue.IsEffectWaitFlag())
+        while (this.m_Decoparts.IsEffectWaitFlag())
         {
             yield return null;
         }
@@ -801,9 +801,9 @@ public class CharacterState_Decoparts_RyuguBook : CharacterState_DecopartsBase
             yield return null;
             count--;
         }
-        if (this.drarivanStatue != null)
+        if (this.m_Decoparts != null)
         {
-            this.drarivanStatue.DecLockRefCount();
+            this.m_Decoparts.DecLockRefCount();
         }
         while (true)
         {
@@ -832,15 +832,15 @@ public class CharacterState_Decoparts_RyuguBook : CharacterState_DecopartsBase
             this.character.Direction = Character.DIRECTION.Right;
         }
         yield return null;
-        while (this.drarivanStatue.IsEffectWaitFlag())
+        while (this.m_Decoparts.IsEffectWaitFlag())
         {
             yield return null;
         }
 
-        this.drarivanStatue.BeachTurtlePlayAnim();
+        this.m_Decoparts.BeachTurtlePlayAnim();
         this.PlayAnimeAsync(CharaAnime.Glad, 2, false);
         yield return null;
-        Vector3 pos = this.drarivanStatue.GetBeachTurtlePosition();
+        Vector3 pos = this.m_Decoparts.GetBeachTurtlePosition();
         // z is reduced by 0.01 so the pet draws just in front of the turtle.
         pos.z -= 0.01f;
         this.PlayJumpMotionAsync(this.decoparts.transform.localPosition + pos, DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT, null);
@@ -883,12 +883,12 @@ public class CharacterState_Decoparts_RyuguBook : CharacterState_DecopartsBase
             this.character.Direction = Character.DIRECTION.Left;
         }
         this.animeManager.PlayLoop(CharaAnime.Sit, false);
-        this.drarivanStatue.Beach1OpeningInit(false);
-        pos = this.drarivanStatue.GetBeachTurtleFrontPosition();
+        this.m_Decoparts.Beach1OpeningInit(false);
+        pos = this.m_Decoparts.GetBeachTurtleFrontPosition();
         pos.z -= 0.01f;
         this.SetPosition(this.decoparts.transform.localPosition + pos - Vector3.up * 0.4f);
         yield return null;
-        Vector3 beachTurtleFrontPosition = this.drarivanStatue.GetBeachTurtleFrontPosition();
+        Vector3 beachTurtleFrontPosition = this.m_Decoparts.GetBeachTurtleFrontPosition();
         Vector3 targetPos = this.routeParam.path[1];
         time = 5f;
         // Time is clamped to 0 so the last frame lerps exactly to targetPos. For example, at 2.5 s
@@ -901,17 +901,17 @@ public class CharacterState_Decoparts_RyuguBook : CharacterState_DecopartsBase
                 time = 0f;
             }
             pos = Vector3.Lerp(beachTurtleFrontPosition, targetPos, 1f - time / 5f);
-            this.drarivanStatue.SetBeach1TurtlePos(pos);
+            this.m_Decoparts.SetBeach1TurtlePos(pos);
             // The pet's position is read back from the turtle after it is set, so the pet follows
             // wherever SetBeach1TurtlePos actually placed the turtle.
-            pos = this.drarivanStatue.GetBeachTurtleFrontPosition();
+            pos = this.m_Decoparts.GetBeachTurtleFrontPosition();
             pos.z -= 0.01f;
             this.SetPosition(this.decoparts.transform.localPosition + pos - Vector3.up * 0.4f);
             yield return null;
         }
-        if (this.drarivanStatue != null)
+        if (this.m_Decoparts != null)
         {
-            this.drarivanStatue.DecLockRefCount();
+            this.m_Decoparts.DecLockRefCount();
         }
         while (true)
         {
@@ -929,7 +929,7 @@ public class CharacterState_Decoparts_RyuguBook : CharacterState_DecopartsBase
         // same side of the turtle when the decoration is turned.
         Vector3 offset = new Vector3(0.5f, 1f, 0f);
         Vector3 pos = Vector3.zero;
-        Vector3 seaTurtlePosition = this.drarivanStatue.GetSeaTurtlePosition();
+        Vector3 seaTurtlePosition = this.m_Decoparts.GetSeaTurtlePosition();
         Vector3 targetPos = this.routeParam.path[1];
         float time = 10f;
         offset = this.decoparts.RevisionTurn(offset);
@@ -947,7 +947,7 @@ public class CharacterState_Decoparts_RyuguBook : CharacterState_DecopartsBase
         }
         this.animeManager.PlayLoop(CharaAnime.LegSwing, false);
         yield return null;
-        while (this.drarivanStatue.IsEffectWaitFlag())
+        while (this.m_Decoparts.IsEffectWaitFlag())
         {
             yield return null;
         }
@@ -963,17 +963,17 @@ public class CharacterState_Decoparts_RyuguBook : CharacterState_DecopartsBase
             // progress is 0.5. The seaTurtlePosition used as the start already has z lowered by
             // 0.1.
             pos = Tween.easeInOutQuad(seaTurtlePosition, targetPos, 1f - time / 10f);
-            this.drarivanStatue.SetSeaTurtlePos(pos);
-            pos = this.drarivanStatue.GetSeaTurtlePosition();
+            this.m_Decoparts.SetSeaTurtlePos(pos);
+            pos = this.m_Decoparts.GetSeaTurtlePosition();
             // The 0.1 reduction of z is applied again to each read-back position, so the pet draws
             // in front of the turtle.
             pos.z -= 0.1f;
             this.SetPosition(this.decoparts.transform.localPosition + (pos + offset));
             yield return null;
         }
-        if (this.drarivanStatue != null)
+        if (this.m_Decoparts != null)
         {
-            this.drarivanStatue.DecLockRefCount();
+            this.m_Decoparts.DecLockRefCount();
         }
         while (true)
         {
@@ -1001,7 +1001,7 @@ public class CharacterState_Decoparts_RyuguBook : CharacterState_DecopartsBase
         this.PlayLoop(CharaAnime.Wait);
         yield return null;
 
-        while (this.drarivanStatue.IsEffectWaitFlag())
+        while (this.m_Decoparts.IsEffectWaitFlag())
         {            
             yield return null;
         }
@@ -1022,9 +1022,9 @@ public class CharacterState_Decoparts_RyuguBook : CharacterState_DecopartsBase
             this.PlayLoop(CharaAnime.Wait);
             yield return null;
         }
-        if (this.drarivanStatue != null)
+        if (this.m_Decoparts != null)
         {
-            this.drarivanStatue.DecLockRefCount();
+            this.m_Decoparts.DecLockRefCount();
         }
         this.PlayLoop(CharaAnime.Wait);
         while (true)
@@ -1054,7 +1054,7 @@ public class CharacterState_Decoparts_RyuguBook : CharacterState_DecopartsBase
         this.PlayLoop(CharaAnime.Wait);
         yield return null;
 
-        while (this.drarivanStatue.IsEffectWaitFlag())
+        while (this.m_Decoparts.IsEffectWaitFlag())
         {
             yield return null;
         }
@@ -1075,9 +1075,9 @@ public class CharacterState_Decoparts_RyuguBook : CharacterState_DecopartsBase
             this.PlayLoop(CharaAnime.Wait);
             yield return null;
         }
-        if (this.drarivanStatue != null)
+        if (this.m_Decoparts != null)
         {
-            this.drarivanStatue.DecLockRefCount();
+            this.m_Decoparts.DecLockRefCount();
         }
         this.PlayLoop(CharaAnime.Wait);
         while (true)
@@ -1107,7 +1107,7 @@ public class CharacterState_Decoparts_RyuguBook : CharacterState_DecopartsBase
         this.PlayLoop(CharaAnime.Wait);
         yield return null;
 
-        while (this.drarivanStatue.IsEffectWaitFlag())
+        while (this.m_Decoparts.IsEffectWaitFlag())
         {
             yield return null;
         }
@@ -1128,9 +1128,9 @@ public class CharacterState_Decoparts_RyuguBook : CharacterState_DecopartsBase
             this.PlayLoop(CharaAnime.Wait);
             yield return null;
         }
-        if (this.drarivanStatue != null)
+        if (this.m_Decoparts != null)
         {
-            this.drarivanStatue.DecLockRefCount();
+            this.m_Decoparts.DecLockRefCount();
         }
         this.PlayLoop(CharaAnime.Wait);
         // Unlike the other routines, this one replays Glad every frame while it waits for a
@@ -1168,7 +1168,7 @@ public class CharacterState_Decoparts_RyuguBook : CharacterState_DecopartsBase
         this.character.SetFront();
         yield return null;
 
-        while (this.drarivanStatue.IsEffectWaitFlag())
+        while (this.m_Decoparts.IsEffectWaitFlag())
         {
             yield return null;
         }
@@ -1183,7 +1183,7 @@ public class CharacterState_Decoparts_RyuguBook : CharacterState_DecopartsBase
         // This wait is not awaited, so the castle start below follows after one frame.
         this.WaitForSecond(1f);
         yield return null;
-        this.drarivanStatue.ryuguCastleStart.StartInit(true);
+        this.m_Decoparts.ryuguCastleStart.StartInit(true);
         Vector3 target = this.routeParam.path[4];
         // The walk toward path[4] keeps path[3]'s depth, and the pet snaps to the true path[4]
         // only on arrival. This prevents depth from changing during the move.
@@ -1196,9 +1196,9 @@ public class CharacterState_Decoparts_RyuguBook : CharacterState_DecopartsBase
         this.GotoRunningLinerNoNormalize(this.TransformPoint(this.routeParam.path[6]), true, 1f, false);
         yield return null;
 
-        if (this.drarivanStatue != null)
+        if (this.m_Decoparts != null)
         {
-            this.drarivanStatue.DecLockRefCount();
+            this.m_Decoparts.DecLockRefCount();
         }
         this.PlayLoop(CharaAnime.Wait);
         while (true)
@@ -1228,27 +1228,27 @@ public class CharacterState_Decoparts_RyuguBook : CharacterState_DecopartsBase
         this.character.SetFront();
         yield return null;
 
-        while (this.drarivanStatue.IsEffectWaitFlag())
+        while (this.m_Decoparts.IsEffectWaitFlag())
         {
             yield return null;
         }
         
         this.PlayAnimeAsync(CharaAnime.Glad, 2, false);
         yield return null;
-        this.drarivanStatue.PlayBoxParticle();
-        this.drarivanStatue.Beach2BoxOpen(true);
-        this.drarivanStatue.Beach2ActiveHige(true);
+        this.m_Decoparts.PlayBoxParticle();
+        this.m_Decoparts.Beach2BoxOpen(true);
+        this.m_Decoparts.Beach2ActiveHige(true);
         yield return null;
         this.PlayLoop(CharaAnime.Wait);
         // This five-second wait is also not awaited, so the props are hidden one frame later.
         this.WaitForSecond(5f);
         yield return null;
-        this.drarivanStatue.Beach2ActiveHige(false);
+        this.m_Decoparts.Beach2ActiveHige(false);
         this.PlayAnimeAsync(CharaAnime.Surprise, false);
         yield return null;
-        if (this.drarivanStatue != null)
+        if (this.m_Decoparts != null)
         {
-            this.drarivanStatue.DecLockRefCount();
+            this.m_Decoparts.DecLockRefCount();
         }
         while (true)
         {

@@ -8,7 +8,7 @@ using UnityEngine;
 /// </summary>
 public class CharacterState_Decoparts_RyuguSeatreasureBox : CharacterState_DecopartsBase
 {
-	private RyuguSeatreasureBox drarivanStatue;
+	private RyuguSeatreasureBox m_Decoparts;
 
 	private RyuguSeatreasureBox.RoutineParam routineParam;
 
@@ -48,7 +48,7 @@ public class CharacterState_Decoparts_RyuguSeatreasureBox : CharacterState_Decop
 	protected override IEnumerator DecopartsRoutine(object param_, bool resumed)
 	{
 		routineParam = (RyuguSeatreasureBox.RoutineParam)param_;
-		drarivanStatue = decoparts.GetComponent<RyuguSeatreasureBox>();
+		m_Decoparts = decoparts.GetComponent<RyuguSeatreasureBox>();
 		GotoRunningLinerNoNormalize(routineParam.entryPoint, false, 1f, false);
 		yield return null;
 		// A turned decoration is faced straight on with Back; otherwise the character faces
@@ -67,10 +67,10 @@ public class CharacterState_Decoparts_RyuguSeatreasureBox : CharacterState_Decop
 		yield return null;
 		// Open, effect, then surprise are spaced 0.4 s and 0.1 s apart so the reaction lands just
 		// after the effect starts.
-		drarivanStatue.PlayOpen();
+		m_Decoparts.PlayOpen();
 		WaitForSecond(0.4f);
 		yield return null;
-		drarivanStatue.PlayEffect();
+		m_Decoparts.PlayEffect();
 		WaitForSecond(0.1f);
 		yield return null;
 		PlayAnimeAsync(CharaAnime.Surprise, false);

@@ -8,7 +8,7 @@ using System.Collections.Generic;
 /// </summary>
 public class CharacterState_Decoparts_SakuraTreeHouse : CharacterState_DecopartsBase
 {
-	SakuraTreeHouse drarivanStatue;
+	SakuraTreeHouse m_Decoparts;
 	SakuraTreeHouse.RoutineParam routineParam;
 	SakuraTreeHouse.RouteParam routeParam;
 	/// <summary>
@@ -63,7 +63,7 @@ public class CharacterState_Decoparts_SakuraTreeHouse : CharacterState_Decoparts
 	protected override IEnumerator DecopartsRoutine (object param_, bool resumed)
 	{
 		routineParam = (SakuraTreeHouse.RoutineParam)param_;
-		drarivanStatue = decoparts.GetComponent<SakuraTreeHouse> ();
+		m_Decoparts = decoparts.GetComponent<SakuraTreeHouse> ();
 
 		// The first action comes from the routine parameter; after that each step's routine
 		// chooses the next through actionType, and the loop stops at NUM.
@@ -150,20 +150,20 @@ public class CharacterState_Decoparts_SakuraTreeHouse : CharacterState_Decoparts
 	{
 		// Takes a ref lock on the house; each action routine releases it with DecRefLock once the
 		// pet has reached its spot. If no route is returned, the early exit releases the lock.
-		drarivanStatue.IncRefLock ();
+		m_Decoparts.IncRefLock ();
 
-		routeParam = drarivanStatue.GetRouteParam (routineParam.index);
+		routeParam = m_Decoparts.GetRouteParam (routineParam.index);
 
 		if (routeParam == null) {
 			// Without a route actionType is left as it was, so the dispatch loop runs CHANGE again
 			// on the next pass.
-			drarivanStatue.DecRefLock ();
+			m_Decoparts.DecRefLock ();
 			yield break;
 		}
 
 
 		// Waits while the house is fading out before claiming a room.
-		while (drarivanStatue.CheckFadeOutFlag()) {
+		while (m_Decoparts.CheckFadeOutFlag()) {
 			PlayLoop (CharaAnime.Wait);
 			yield return null;
 		}
@@ -172,14 +172,14 @@ public class CharacterState_Decoparts_SakuraTreeHouse : CharacterState_Decoparts
 		// bathroom); roof routes are marked NONE.
 		if (routeParam.kind != SakuraTreeHouse.Kind.ROOF) {
 
-			if (drarivanStatue.GetPlayRoomFlag()) {
-				drarivanStatue.SetReadyFlag(routineParam.index ,SakuraTreeHouse.Kind.PLAYROOM);
+			if (m_Decoparts.GetPlayRoomFlag()) {
+				m_Decoparts.SetReadyFlag(routineParam.index ,SakuraTreeHouse.Kind.PLAYROOM);
 			} else {
-				drarivanStatue.SetReadyFlag(routineParam.index ,SakuraTreeHouse.Kind.BATHROOM);
+				m_Decoparts.SetReadyFlag(routineParam.index ,SakuraTreeHouse.Kind.BATHROOM);
 			}
 
 		} else {
-			drarivanStatue.SetReadyFlag(routineParam.index ,SakuraTreeHouse.Kind.NONE);
+			m_Decoparts.SetReadyFlag(routineParam.index ,SakuraTreeHouse.Kind.NONE);
 		}
 
 		// Route paths are local to the house, so they are transformed before walking; OutRoutine
@@ -196,7 +196,7 @@ public class CharacterState_Decoparts_SakuraTreeHouse : CharacterState_Decoparts
 	{
 
 		// Clears this pet's ready mark first so the house no longer counts it as in a room.
-		drarivanStatue.SetReadyFlag(routineParam.index ,SakuraTreeHouse.Kind.NONE);
+		m_Decoparts.SetReadyFlag(routineParam.index ,SakuraTreeHouse.Kind.NONE);
 
 		List<Vector3> path = new List<Vector3> (TransformPoint(routeParam.path));
 		path.Reverse ();
@@ -230,11 +230,11 @@ public class CharacterState_Decoparts_SakuraTreeHouse : CharacterState_Decoparts
 	/// </summary>
 	bool CheckRoom (SakuraTreeHouse.RouteParam param)
 	{
-		if (param.kind == SakuraTreeHouse.Kind.PLAYROOM && !drarivanStatue.GetPlayRoomFlag() ) {
+		if (param.kind == SakuraTreeHouse.Kind.PLAYROOM && !m_Decoparts.GetPlayRoomFlag() ) {
 			return false;
 		}
 
-		if (param.kind == SakuraTreeHouse.Kind.BATHROOM && drarivanStatue.GetPlayRoomFlag() ) {
+		if (param.kind == SakuraTreeHouse.Kind.BATHROOM && m_Decoparts.GetPlayRoomFlag() ) {
 			return false;
 		}
 
@@ -262,7 +262,7 @@ public class CharacterState_Decoparts_SakuraTreeHouse : CharacterState_Decoparts
 
 		animeManager.Play (CharaAnime.Sitdown);
 
-		drarivanStatue.DecRefLock ();
+		m_Decoparts.DecRefLock ();
 
 		float sitt = 0.0f;
 		// Sits 20 to 30 seconds. The pet is pinned to stayPosition each frame so nothing drifts
@@ -272,7 +272,7 @@ public class CharacterState_Decoparts_SakuraTreeHouse : CharacterState_Decoparts
 		while (sitt < sittime) {
 			// Leaves early only when the room has switched and the house is not READY; CHANGE then
 			// picks a new route.
-			if (!CheckRoom(routeParam) && !drarivanStatue.IsState(SakuraTreeHouse.State.READY)) {
+			if (!CheckRoom(routeParam) && !m_Decoparts.IsState(SakuraTreeHouse.State.READY)) {
 				actionType = SakuraTreeHouse.ActionType.CHANGE;
 				yield break;
 			}
@@ -338,7 +338,7 @@ public class CharacterState_Decoparts_SakuraTreeHouse : CharacterState_Decoparts
 
 		SetPosition (sitPosition);
 
-		drarivanStatue.DecRefLock ();
+		m_Decoparts.DecRefLock ();
 
 		float time2 = 0.0f;
 		float time3 = UnityEngine.Random.Range (8.0f, 16.0f);
@@ -349,7 +349,7 @@ public class CharacterState_Decoparts_SakuraTreeHouse : CharacterState_Decoparts
 			if (time2 >= time3) {
 				break;
 			}
-			if (!CheckRoom(routeParam) && !drarivanStatue.IsState(SakuraTreeHouse.State.READY)) {
+			if (!CheckRoom(routeParam) && !m_Decoparts.IsState(SakuraTreeHouse.State.READY)) {
 				actionType = SakuraTreeHouse.ActionType.CHANGE;
 				yield break;
 			}
@@ -405,13 +405,13 @@ public class CharacterState_Decoparts_SakuraTreeHouse : CharacterState_Decoparts
 		animeManager.PlayLoop (CharaAnime.Sit);
 		SetPosition (toPosition);
 
-		drarivanStatue.DecRefLock ();
+		m_Decoparts.DecRefLock ();
 
 		t = 0.0f;
 		time = UnityEngine.Random.Range (5.0f, 10.0f);
 		while (t < time) {
 			t += Time.deltaTime;
-			if (!CheckRoom(routeParam) && !drarivanStatue.IsState(SakuraTreeHouse.State.READY)) {
+			if (!CheckRoom(routeParam) && !m_Decoparts.IsState(SakuraTreeHouse.State.READY)) {
 				actionType = SakuraTreeHouse.ActionType.CHANGE;
 				yield break;
 			}
@@ -464,26 +464,26 @@ public class CharacterState_Decoparts_SakuraTreeHouse : CharacterState_Decoparts
 		float time = UnityEngine.Random.Range (10.0f, 20.0f);
 		animeManager.PlayLoop (CharaAnime.LegSwing);
 
-		drarivanStatue.DecRefLock ();
+		m_Decoparts.DecRefLock ();
 
 		t = 0.0f;
 		time = UnityEngine.Random.Range (10.0f, 20.0f);
 		while (t < time) {
 			
-			if (!CheckRoom(routeParam) && !drarivanStatue.IsState(SakuraTreeHouse.State.READY)) {
+			if (!CheckRoom(routeParam) && !m_Decoparts.IsState(SakuraTreeHouse.State.READY)) {
 				
-				drarivanStatue.SetEmitLeafParticle(false);
+				m_Decoparts.SetEmitLeafParticle(false);
 
 				actionType = SakuraTreeHouse.ActionType.CHANGE;
 				yield break;
 			}
 			// Leaf particles show only while the house is READY; every exit path turns them off.
-			if (!drarivanStatue.IsState(SakuraTreeHouse.State.READY)) {
+			if (!m_Decoparts.IsState(SakuraTreeHouse.State.READY)) {
 				
-				drarivanStatue.SetEmitLeafParticle(false);
+				m_Decoparts.SetEmitLeafParticle(false);
 			} else {
 					
-				drarivanStatue.SetEmitLeafParticle(true);
+				m_Decoparts.SetEmitLeafParticle(true);
 			}
 
 			t += Time.deltaTime;
@@ -497,7 +497,7 @@ public class CharacterState_Decoparts_SakuraTreeHouse : CharacterState_Decoparts
 		t = 0.0f;
 		time = 0.2f;
 
-		drarivanStatue.SetEmitLeafParticle(false);
+		m_Decoparts.SetEmitLeafParticle(false);
 
 		yield return null;
 
@@ -536,7 +536,7 @@ public class CharacterState_Decoparts_SakuraTreeHouse : CharacterState_Decoparts
 		PlayJumpMotionAsync (toPosition);
 		yield return null;
 
-		drarivanStatue.DecRefLock ();
+		m_Decoparts.DecRefLock ();
 
 		int time = 0;
 		// Random.Range on ints excludes the max, so 5 to 9 dance cycles; the room is checked once
@@ -552,9 +552,9 @@ public class CharacterState_Decoparts_SakuraTreeHouse : CharacterState_Decoparts
 			PlayAnimeAsync (CharaAnime.Glad);
 			yield return null;
 
-			if (!CheckRoom (routeParam) && !drarivanStatue.IsState (SakuraTreeHouse.State.READY)) {
+			if (!CheckRoom (routeParam) && !m_Decoparts.IsState (SakuraTreeHouse.State.READY)) {
 			
-				drarivanStatue.SetEmitLeafParticle (false);
+				m_Decoparts.SetEmitLeafParticle (false);
 
 				actionType = SakuraTreeHouse.ActionType.CHANGE;
 				yield break;
@@ -620,10 +620,10 @@ public class CharacterState_Decoparts_SakuraTreeHouse : CharacterState_Decoparts
 
 		yield return null;
 
-		drarivanStatue.DecRefLock ();
+		m_Decoparts.DecRefLock ();
 
 		// Holds until the house is READY before leaving the path end.
-		while (!drarivanStatue.IsState (SakuraTreeHouse.State.READY)) {
+		while (!m_Decoparts.IsState (SakuraTreeHouse.State.READY)) {
 			PlayLoop (CharaAnime.Wait);
 			yield return null;
 		}
@@ -667,13 +667,13 @@ public class CharacterState_Decoparts_SakuraTreeHouse : CharacterState_Decoparts
 
 		yield return null;
 
-		while (!drarivanStatue.IsState (SakuraTreeHouse.State.READY)) {
+		while (!m_Decoparts.IsState (SakuraTreeHouse.State.READY)) {
 			PlayLoop (CharaAnime.Wait);
 			yield return null;
 		}
 
 		// Touch lock covers the jump down so the house is not touched mid-jump.
-		drarivanStatue.IncRefTouchLock ();
+		m_Decoparts.IncRefTouchLock ();
 
 		PlayJumpMotionAsync (middlePosition);
 		yield return null;
@@ -681,7 +681,7 @@ public class CharacterState_Decoparts_SakuraTreeHouse : CharacterState_Decoparts
 		SetPosition (fromPosition);
 		yield return null;
 
-		drarivanStatue.DecRefTouchLock ();
+		m_Decoparts.DecRefTouchLock ();
 			
 		actionType = SakuraTreeHouse.ActionType.OUT;
 	}

@@ -9,7 +9,7 @@ using UnityEngine;
 public class CharacterState_Decoparts_Sports16Stage : CharacterState_DecopartsBase
 {
 	Transform			torchTrans;
-	Sports16Stage		drarivanStatue;
+	Sports16Stage		m_Decoparts;
 	Sports16Stage.RoutineParam	routineParam;
 	Sports16Stage.RouteParam	routeParam;
 	int					pathIndex;
@@ -57,7 +57,7 @@ public class CharacterState_Decoparts_Sports16Stage : CharacterState_DecopartsBa
 	protected override IEnumerator DecopartsRoutine( object param_, bool resumed )
 	{
 		routineParam	= (Sports16Stage.RoutineParam)param_;
-		drarivanStatue	= decoparts.GetComponent<Sports16Stage>();
+		m_Decoparts	= decoparts.GetComponent<Sports16Stage>();
 		routeParam		= routineParam.routeParam;
 
 		switch( routineParam.actionType ) {
@@ -167,7 +167,7 @@ public class CharacterState_Decoparts_Sports16Stage : CharacterState_DecopartsBa
 		}		
 
 		// 到着連絡.
-		drarivanStatue.SetReady( true, routineParam.index );
+		m_Decoparts.SetReady( true, routineParam.index );
 	}
 
 	IEnumerator FireRoutine( Sports16Stage.RoutineParam param, bool resumed )
@@ -178,11 +178,11 @@ public class CharacterState_Decoparts_Sports16Stage : CharacterState_DecopartsBa
 		yield return null;
 
 		// 音楽開始.
-		drarivanStatue.aPlayBGM();
+		m_Decoparts.aPlayBGM();
 		yield return null;
 
 		// 音楽停止.
-		drarivanStatue.aStopBGM();
+		m_Decoparts.aStopBGM();
 		yield return null;
 
 		PlayLoop( CharaAnime.Wait );
@@ -190,11 +190,11 @@ public class CharacterState_Decoparts_Sports16Stage : CharacterState_DecopartsBa
 
 		while( true ) {
 			// ネコが揃いきらなかった場合も最大8秒まで.
-			if( drarivanStatue.IsTimeOut() ) {
+			if( m_Decoparts.IsTimeOut() ) {
 				break;
 			}
 
-			if (drarivanStatue.IsAllReady())
+			if (m_Decoparts.IsAllReady())
 			{
 				break;
 			}
@@ -204,7 +204,7 @@ public class CharacterState_Decoparts_Sports16Stage : CharacterState_DecopartsBa
 		EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.DRUMROLL);
 
 		// ドラム.
-		drarivanStatue.ReqLight( Sports16Stage.LIGHT_STATE.ROLL );
+		m_Decoparts.ReqLight( Sports16Stage.LIGHT_STATE.ROLL );
 		PlayLoop( CharaAnime.Wait );
 
 		// すべてのライト点灯 まで.
@@ -220,7 +220,7 @@ public class CharacterState_Decoparts_Sports16Stage : CharacterState_DecopartsBa
 		time = 0.0f;
 
 		// 音楽開始 そのあと2秒は肩に担いでる
-		drarivanStatue.aPlayBGM();
+		m_Decoparts.aPlayBGM();
 		yield return null;
 		// For two seconds the torch is repositioned each frame to follow the carry animation
 		// frames.
@@ -231,7 +231,7 @@ public class CharacterState_Decoparts_Sports16Stage : CharacterState_DecopartsBa
 		}
 
 		// 小さい炎.
-		drarivanStatue.ReqFireState( Sports16Stage.FIRE_STATE.SMALL_START );
+		m_Decoparts.ReqFireState( Sports16Stage.FIRE_STATE.SMALL_START );
 
 		// 徐々に上昇
 		while( true ) {
@@ -247,7 +247,7 @@ public class CharacterState_Decoparts_Sports16Stage : CharacterState_DecopartsBa
 		}
 
 		// 大きい炎.
-		drarivanStatue.ReqFireState( Sports16Stage.FIRE_STATE.BIG_START );
+		m_Decoparts.ReqFireState( Sports16Stage.FIRE_STATE.BIG_START );
 
 		// !!! 火が大きくなるまで待機ループ演出
 		{
@@ -287,11 +287,11 @@ public class CharacterState_Decoparts_Sports16Stage : CharacterState_DecopartsBa
 			time -= Time.deltaTime;
 
 			// ネコが揃いきらなかった場合も最大8秒まで.
-			if( drarivanStatue.IsTimeOut() ) {
+			if( m_Decoparts.IsTimeOut() ) {
 				break;
 			}
 
-			if (drarivanStatue.IsAllReady())
+			if (m_Decoparts.IsAllReady())
 			{
 				break;
 			}
@@ -319,11 +319,11 @@ public class CharacterState_Decoparts_Sports16Stage : CharacterState_DecopartsBa
 
 		// Stays put until the torch cat has switched every light on; if that never happens the cat
 		// never leaves.
-		while( drarivanStatue.IsLightState( Sports16Stage.LIGHT_STATE.ALL ) == false ) {
+		while( m_Decoparts.IsLightState( Sports16Stage.LIGHT_STATE.ALL ) == false ) {
 			yield return null;
 		}
 
-		PlayLoop( drarivanStatue.GetStairsAnime() );
+		PlayLoop( m_Decoparts.GetStairsAnime() );
 
 		RunAsyncAndBlockedResume( BackRoutine( waitTime, pathIndex ), null );
 		yield return null;
@@ -341,11 +341,11 @@ public class CharacterState_Decoparts_Sports16Stage : CharacterState_DecopartsBa
 			time -= Time.deltaTime;
 
 			// ネコが揃いきらなかった場合も最大8秒まで.
-			if( drarivanStatue.IsTimeOut() ) {
+			if( m_Decoparts.IsTimeOut() ) {
 				break;
 			}
 
-			if (drarivanStatue.IsAllReady())
+			if (m_Decoparts.IsAllReady())
 			{
 				break;
 			}
@@ -369,10 +369,10 @@ public class CharacterState_Decoparts_Sports16Stage : CharacterState_DecopartsBa
 			character.Direction = Character.DIRECTION.Left;
 		}
 
-		while( drarivanStatue.IsLightState( Sports16Stage.LIGHT_STATE.ALL ) == false ) {
+		while( m_Decoparts.IsLightState( Sports16Stage.LIGHT_STATE.ALL ) == false ) {
 			yield return null;
 		}
-		PlayLoop( drarivanStatue.GetStairsAnime() );
+		PlayLoop( m_Decoparts.GetStairsAnime() );
 
 		RunAsyncAndBlockedResume( BackRoutine( waitTime, pathIndex ), null );
 		yield return null;
@@ -394,11 +394,11 @@ public class CharacterState_Decoparts_Sports16Stage : CharacterState_DecopartsBa
 		
 		while( true ) {
 			// ネコが揃いきらなかった場合も最大8秒まで.
-			if( drarivanStatue.IsTimeOut() ) {
+			if( m_Decoparts.IsTimeOut() ) {
 				break;
 			}
 
-			if (drarivanStatue.IsAllReady())
+			if (m_Decoparts.IsAllReady())
 			{
 				break;
 			}
@@ -406,7 +406,7 @@ public class CharacterState_Decoparts_Sports16Stage : CharacterState_DecopartsBa
 		}
 
 		// ライトの完了まで待機.
-		while( drarivanStatue.IsLightState( Sports16Stage.LIGHT_STATE.ALL ) == false ) {
+		while( m_Decoparts.IsLightState( Sports16Stage.LIGHT_STATE.ALL ) == false ) {
 			yield return null;
 		}
 
@@ -429,11 +429,11 @@ public class CharacterState_Decoparts_Sports16Stage : CharacterState_DecopartsBa
 		
 		while( true ) {
 			// ネコが揃いきらなかった場合も最大8秒まで.
-			if( drarivanStatue.IsTimeOut() ) {
+			if( m_Decoparts.IsTimeOut() ) {
 				break;
 			}
 
-			if (drarivanStatue.IsAllReady())
+			if (m_Decoparts.IsAllReady())
 			{
 				break;
 			}
@@ -441,7 +441,7 @@ public class CharacterState_Decoparts_Sports16Stage : CharacterState_DecopartsBa
 		}
 
 		// ライトの完了まで待機.
-		while( drarivanStatue.IsLightState( Sports16Stage.LIGHT_STATE.ALL ) == false ) {
+		while( m_Decoparts.IsLightState( Sports16Stage.LIGHT_STATE.ALL ) == false ) {
 			yield return null;
 		}
 
@@ -519,22 +519,22 @@ public class CharacterState_Decoparts_Sports16Stage : CharacterState_DecopartsBa
 		if( nFrame == 4 ) {
 			// Frames 4 to 6 request all lights and the small flame every frame they show, so
 			// repeated requests must be harmless.
-			drarivanStatue.ReqLight( Sports16Stage.LIGHT_STATE.ALL );
-			drarivanStatue.ReqFireState( Sports16Stage.FIRE_STATE.SMALL_START );
+			m_Decoparts.ReqLight( Sports16Stage.LIGHT_STATE.ALL );
+			m_Decoparts.ReqFireState( Sports16Stage.FIRE_STATE.SMALL_START );
 			torchTrans.transform.localPosition	= new Vector3( 0.6150f, 0.685f, -1f );
 			torchTrans.localRotation			= Quaternion.Euler( 0, 0, -110 );
 		}
 		
 		if( nFrame == 5 ) {
-			drarivanStatue.ReqLight( Sports16Stage.LIGHT_STATE.ALL );
-			drarivanStatue.ReqFireState( Sports16Stage.FIRE_STATE.SMALL_START );
+			m_Decoparts.ReqLight( Sports16Stage.LIGHT_STATE.ALL );
+			m_Decoparts.ReqFireState( Sports16Stage.FIRE_STATE.SMALL_START );
 			torchTrans.transform.localPosition	= new Vector3( 0.7550f, 0.685f, -1f );
 			torchTrans.localRotation			= Quaternion.Euler( 0, 0, -50 );
 		}
 		
 		if( nFrame == 6 ) {
-			drarivanStatue.ReqLight( Sports16Stage.LIGHT_STATE.ALL );
-			drarivanStatue.ReqFireState( Sports16Stage.FIRE_STATE.SMALL_START );
+			m_Decoparts.ReqLight( Sports16Stage.LIGHT_STATE.ALL );
+			m_Decoparts.ReqFireState( Sports16Stage.FIRE_STATE.SMALL_START );
 			torchTrans.transform.localPosition	= new Vector3( 0.6400f, 1.0950f, -1f );
 			torchTrans.localRotation			= Quaternion.Euler( 0, 0, 0 );
 		}

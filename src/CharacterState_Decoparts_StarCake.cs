@@ -7,7 +7,7 @@ using System.Collections;
 /// </summary>
 public class CharacterState_Decoparts_StarCake : CharacterState_DecopartsBase
 {
-	StarCake drarivanStatue;
+	StarCake m_Decoparts;
 	StarCake.RoutineParam routineParam;
 	StarCake.RouteParam routeParam;
 
@@ -51,7 +51,7 @@ public class CharacterState_Decoparts_StarCake : CharacterState_DecopartsBase
     protected override IEnumerator DecopartsRoutine(object param_, bool resumed)
     {
         routineParam = (StarCake.RoutineParam)param_;
-        drarivanStatue = decoparts.GetComponent<StarCake>();
+        m_Decoparts = decoparts.GetComponent<StarCake>();
         routeParam = routineParam.routeParam;
 
         GotoRunningLinerNoNormalize(routineParam.entryPoint, false);
@@ -91,7 +91,7 @@ public class CharacterState_Decoparts_StarCake : CharacterState_DecopartsBase
 
         yield return null;
 
-        drarivanStatue.SetHikoBoshiFlag(true);
+        m_Decoparts.SetHikoBoshiFlag(true);
 
         PlayJumpMotionAsync(TransformPoint(routeParam.path[1]), DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT);
         yield return null;
@@ -136,7 +136,7 @@ public class CharacterState_Decoparts_StarCake : CharacterState_DecopartsBase
         PlayJumpMotionAsync(TransformPoint(routeParam.path[0]), DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT);
         yield return null;
 
-        drarivanStatue.SetHikoBoshiFlag(false);
+        m_Decoparts.SetHikoBoshiFlag(false);
     }
 
     /// <summary>
@@ -157,7 +157,7 @@ public class CharacterState_Decoparts_StarCake : CharacterState_DecopartsBase
         }
         yield return null;
 
-        drarivanStatue.SetOrihimeFlag(true);
+        m_Decoparts.SetOrihimeFlag(true);
 
         PlayJumpMotionAsync(TransformPoint(routeParam.path[1]), DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT);
         yield return null;
@@ -201,6 +201,6 @@ public class CharacterState_Decoparts_StarCake : CharacterState_DecopartsBase
         PlayJumpMotionAsync(TransformPoint(routeParam.path[0]), DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT);
         yield return null;
 
-        drarivanStatue.SetOrihimeFlag(false);
+        m_Decoparts.SetOrihimeFlag(false);
     }
 }

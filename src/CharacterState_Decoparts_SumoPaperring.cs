@@ -7,7 +7,7 @@ using UnityEngine;
 /// </summary>
 public class CharacterState_Decoparts_SumoPaperring : CharacterState_DecopartsBase
 {
-    private SumoPaperring drarivanStatue;
+    private SumoPaperring m_Decoparts;
 
     private SumoPaperring.RoutineParam routineParam;
 
@@ -46,7 +46,7 @@ public class CharacterState_Decoparts_SumoPaperring : CharacterState_DecopartsBa
     protected override IEnumerator DecopartsRoutine(object param_, bool resumed)
     {
         routineParam = (SumoPaperring.RoutineParam)param_;
-        drarivanStatue = decoparts.GetComponent<SumoPaperring>();
+        m_Decoparts = decoparts.GetComponent<SumoPaperring>();
         switch (routineParam.actionType)
         {
             case SumoPaperring.ActionType.PLAYER1:
@@ -81,14 +81,14 @@ public class CharacterState_Decoparts_SumoPaperring : CharacterState_DecopartsBa
         yield return null;
         PlayLoop(CharaAnime.Wait);
         yield return null;
-        if (drarivanStatue != null)
+        if (m_Decoparts != null)
         {
             // Each cat releases one lock reference on arrival; play proceeds only once CheckLock
             // clears.
-            drarivanStatue.DecLockRefCount();
+            m_Decoparts.DecLockRefCount();
         }
         // Unlike Player2, Player1 can abort while waiting for play to start or for the lock.
-        while (!drarivanStatue.IsState(SumoPaperring.STATE.PLAY))
+        while (!m_Decoparts.IsState(SumoPaperring.STATE.PLAY))
         {
             if (RequestingAbort())
             {
@@ -99,7 +99,7 @@ public class CharacterState_Decoparts_SumoPaperring : CharacterState_DecopartsBa
 
         while (true)
         {
-            if (!drarivanStatue.CheckLock())
+            if (!m_Decoparts.CheckLock())
             {
                 break;
             }
@@ -121,7 +121,7 @@ public class CharacterState_Decoparts_SumoPaperring : CharacterState_DecopartsBa
         yield return null;
         while (true)
         {
-            if (!drarivanStatue.IsState(SumoPaperring.STATE.PLAY))
+            if (!m_Decoparts.IsState(SumoPaperring.STATE.PLAY))
             {
                 PlayLoop(CharaAnime.Wait);
                 break;
@@ -144,10 +144,10 @@ public class CharacterState_Decoparts_SumoPaperring : CharacterState_DecopartsBa
         yield return null;
         // Polls during RESULT until the red side's reaction is ready; loseFlag picks anger over
         // gladness.
-        while (drarivanStatue.IsState(SumoPaperring.STATE.RESULT))
+        while (m_Decoparts.IsState(SumoPaperring.STATE.RESULT))
         {
             bool loseFlag = false;
-            if (drarivanStatue.CheckSumouRedAction(ref loseFlag))
+            if (m_Decoparts.CheckSumouRedAction(ref loseFlag))
             {
                 if (!loseFlag)
                 {
@@ -182,18 +182,18 @@ public class CharacterState_Decoparts_SumoPaperring : CharacterState_DecopartsBa
         yield return null;
         PlayLoop(CharaAnime.Wait);
         yield return null;
-        if (drarivanStatue != null)
+        if (m_Decoparts != null)
         {
-            drarivanStatue.DecLockRefCount();
+            m_Decoparts.DecLockRefCount();
         }
-        while (!drarivanStatue.IsState(SumoPaperring.STATE.PLAY))
+        while (!m_Decoparts.IsState(SumoPaperring.STATE.PLAY))
         {
             yield return null;
         }
 
         while (true)
         {
-            if (!drarivanStatue.CheckLock())
+            if (!m_Decoparts.CheckLock())
             {
                 break;
             }
@@ -203,7 +203,7 @@ public class CharacterState_Decoparts_SumoPaperring : CharacterState_DecopartsBa
         yield return null;
         while (true)
         {
-            if (!drarivanStatue.IsState(SumoPaperring.STATE.PLAY))
+            if (!m_Decoparts.IsState(SumoPaperring.STATE.PLAY))
             {
                 PlayLoop(CharaAnime.Wait);
                 break;
@@ -214,10 +214,10 @@ public class CharacterState_Decoparts_SumoPaperring : CharacterState_DecopartsBa
         PlayLoop(CharaAnime.Wait);
         yield return null;
 
-        while (drarivanStatue.IsState(SumoPaperring.STATE.RESULT))
+        while (m_Decoparts.IsState(SumoPaperring.STATE.RESULT))
         {
             bool loseFlag = false;
-            if (drarivanStatue.CheckSumouBlueAction(ref loseFlag))
+            if (m_Decoparts.CheckSumouBlueAction(ref loseFlag))
             {
                 if (!loseFlag)
                 {

@@ -10,7 +10,7 @@ public class CharacterState_Decoparts_ToyFactory : CharacterState_DecopartsBase
 	/// <summary>
 	/// Cached ToyFactory component of the visited decoparts.
 	/// </summary>
-	private ToyFactory drarivanStatue;
+	private ToyFactory m_Decoparts;
 	private ToyFactory.RoutineParam routineParam;
 	private ToyFactory.RouteParam routeParam;
 
@@ -56,7 +56,7 @@ public class CharacterState_Decoparts_ToyFactory : CharacterState_DecopartsBase
 	{
 		routineParam = (ToyFactory.RoutineParam)param_;
 
-		drarivanStatue = decoparts.GetComponent<ToyFactory>();
+		m_Decoparts = decoparts.GetComponent<ToyFactory>();
 
 		// Every action starts and ends at the entry point, so all three routines return there
 		// afterwards.
@@ -94,7 +94,7 @@ public class CharacterState_Decoparts_ToyFactory : CharacterState_DecopartsBase
 		GotoRunningLinerNoNormalize(TransformPoint(param.param.path), true);
 		yield return null;
 
-		if (drarivanStatue.IsTurned())
+		if (m_Decoparts.IsTurned())
 		{
 			character.Direction = Character.DIRECTION.BackRight;
 		}
@@ -103,11 +103,11 @@ public class CharacterState_Decoparts_ToyFactory : CharacterState_DecopartsBase
 			character.Direction = Character.DIRECTION.Back;
 		}
 
-		drarivanStatue.PlayBGM();
-		drarivanStatue.SetLeverFlag(true);
+		m_Decoparts.PlayBGM();
+		m_Decoparts.SetLeverFlag(true);
 		// ベルトスタート
-		drarivanStatue.BeltActive(true);
-		drarivanStatue.SmokeActive(true);
+		m_Decoparts.BeltActive(true);
+		m_Decoparts.SmokeActive(true);
 
 		PlayLoop(CharaAnime.Wait);
 		yield return null;
@@ -116,21 +116,21 @@ public class CharacterState_Decoparts_ToyFactory : CharacterState_DecopartsBase
 		// character only presses the lever when a press is requested.
 		while (true)
 		{
-			if (drarivanStatue.CheckLeverFlag() == false &&
-				drarivanStatue.IsActivePresentBox() == false )
+			if (m_Decoparts.CheckLeverFlag() == false &&
+				m_Decoparts.IsActivePresentBox() == false )
 			{
 				break;
 			}
 
-			if (drarivanStatue.CheckPressRequest())
+			if (m_Decoparts.CheckPressRequest())
 			{
-				drarivanStatue.SetPressRequestFlag(false);
+				m_Decoparts.SetPressRequestFlag(false);
 
 				// レバー操作
-				drarivanStatue.SetLeverAnim(true);
+				m_Decoparts.SetLeverAnim(true);
 
 				// ベルを表示
-				drarivanStatue.PressBellActive(true);
+				m_Decoparts.PressBellActive(true);
 
 				PlayAnimeAsync(CharaAnime.PaintNonBlush);
 				yield return null;
@@ -142,9 +142,9 @@ public class CharacterState_Decoparts_ToyFactory : CharacterState_DecopartsBase
 		}
 
 		// ベルトストップ
-		drarivanStatue.BeltActive(false);
-		drarivanStatue.SetLeverFlag(false);
-		drarivanStatue.SmokeActive(false);
+		m_Decoparts.BeltActive(false);
+		m_Decoparts.SetLeverFlag(false);
+		m_Decoparts.SmokeActive(false);
 
 		// The path is copied before reversing so the parameter's own path is left in its original
 		// order.
@@ -161,7 +161,7 @@ public class CharacterState_Decoparts_ToyFactory : CharacterState_DecopartsBase
 		GotoRunningLinerNoNormalize(TransformPoint(param.param.path), true);
 		yield return null;
 
-		if (drarivanStatue.IsTurned())
+		if (m_Decoparts.IsTurned())
 		{
 			character.Direction = Character.DIRECTION.Left;
 		}
@@ -173,14 +173,14 @@ public class CharacterState_Decoparts_ToyFactory : CharacterState_DecopartsBase
 		PlayLoop(CharaAnime.Wait);
 		while (true)
 		{
-			if (drarivanStatue.CheckLeverFlag() == false &&
-				drarivanStatue.IsActivePresentBox() == false)
+			if (m_Decoparts.CheckLeverFlag() == false &&
+				m_Decoparts.IsActivePresentBox() == false)
 			{
 				break;
 			}
 
 			//	箱が止まっていたら喜び
-			if (drarivanStatue.CheckStopPresentBox())
+			if (m_Decoparts.CheckStopPresentBox())
 			{
 				// Range(0, 100) gives 0 to 99, so 0 to 50 is 51 of the 100 rolls for Glad.
 				if (Random.Range(0, 100) <= 50)
@@ -210,23 +210,23 @@ public class CharacterState_Decoparts_ToyFactory : CharacterState_DecopartsBase
 	/// おもちゃ工場3
 	private IEnumerator HouseRoutine(ToyFactory.RoutineParam param, bool resumed)
 	{
-		drarivanStatue.DoorActive(true);
+		m_Decoparts.DoorActive(true);
 
 		GotoRunningLinerNoNormalize(TransformPoint(param.param.path), true);
 		yield return null;
 
 		// The character is registered inside the house while the door is shut and the light is on;
 		// a finished character goes out through HouseRestartPoints and then comes back in.
-		drarivanStatue.AddHouseChara(character);
-		drarivanStatue.DoorActive(false);
-		drarivanStatue.LightActive(true);
+		m_Decoparts.AddHouseChara(character);
+		m_Decoparts.DoorActive(false);
+		m_Decoparts.LightActive(true);
 
 		PlayLoop(CharaAnime.Wait);
 		while (true)
 		{
-			if (drarivanStatue.CheckFinish(character))
+			if (m_Decoparts.CheckFinish(character))
 			{
-				if (drarivanStatue.IsTurned())
+				if (m_Decoparts.IsTurned())
 				{
 					character.Direction = Character.DIRECTION.Right;
 				}
@@ -235,32 +235,32 @@ public class CharacterState_Decoparts_ToyFactory : CharacterState_DecopartsBase
 					character.Direction = Character.DIRECTION.Left;
 				}
 
-				drarivanStatue.RemoveFinish(character);
+				m_Decoparts.RemoveFinish(character);
 
 				PlayAnimeAsync(CharaAnime.Glad, 1);
 				yield return null;
 
-				PlayJumpMotionAsync(TransformPoint(drarivanStatue.HouseRestartPoints[0]));
+				PlayJumpMotionAsync(TransformPoint(m_Decoparts.HouseRestartPoints[0]));
 				yield return null;
 
-				GotoRunningLiner(TransformPoint(drarivanStatue.HouseRestartPoints[1]), true);
+				GotoRunningLiner(TransformPoint(m_Decoparts.HouseRestartPoints[1]), true);
 				yield return null;
 
-				drarivanStatue.DoorActive(true);
+				m_Decoparts.DoorActive(true);
 
 				GotoRunningLinerNoNormalize(TransformPoint(param.param.path), true);
 				yield return null;
 
-				drarivanStatue.AddHouseChara(character);
-				drarivanStatue.DoorActive(false);
-				drarivanStatue.LightActive(true);
+				m_Decoparts.AddHouseChara(character);
+				m_Decoparts.DoorActive(false);
+				m_Decoparts.LightActive(true);
 
 				PlayLoop(CharaAnime.Wait);
 				yield return null;
 			}
 
-			if (drarivanStatue.CheckLeverFlag() == false &&
-				drarivanStatue.IsActivePresentBox() == false)
+			if (m_Decoparts.CheckLeverFlag() == false &&
+				m_Decoparts.IsActivePresentBox() == false)
 			{
 				break;
 			}
@@ -280,9 +280,9 @@ public class CharacterState_Decoparts_ToyFactory : CharacterState_DecopartsBase
 			yield return null;
 		}
 
-		drarivanStatue.RemoveHouseChara(character);
-		drarivanStatue.DoorActive(true);
-		drarivanStatue.LightActive(false);
+		m_Decoparts.RemoveHouseChara(character);
+		m_Decoparts.DoorActive(true);
+		m_Decoparts.LightActive(false);
 
 		List<Vector3> rever = new List<Vector3>(TransformPoint(param.param.path));
 		rever.Reverse();
@@ -291,6 +291,6 @@ public class CharacterState_Decoparts_ToyFactory : CharacterState_DecopartsBase
 		yield return null;
 
 		// おもちゃ工場3から離れたらドアを閉める
-		drarivanStatue.DoorActive(false);
+		m_Decoparts.DoorActive(false);
 	}
 }

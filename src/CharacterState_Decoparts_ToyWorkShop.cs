@@ -14,7 +14,7 @@ public class CharacterState_Decoparts_ToyWorkShop : CharacterState_DecopartsBase
     /// Set only when the routine starts, so the sub-routines depend on DecopartsRoutine having run
     /// first.
     /// </summary>
-    private ToyWorkShop drarivanStatue;
+    private ToyWorkShop m_Decoparts;
     private ToyWorkShop.RoutineParam routineParam;
     private ToyWorkShop.RouteParam routeParam;
     private ToyWorkShop.ActionType actionType = ToyWorkShop.ActionType.NUM;
@@ -74,7 +74,7 @@ public class CharacterState_Decoparts_ToyWorkShop : CharacterState_DecopartsBase
     {
         routineParam = (ToyWorkShop.RoutineParam)param_;
 
-        drarivanStatue = decoparts.GetComponent<ToyWorkShop>();
+        m_Decoparts = decoparts.GetComponent<ToyWorkShop>();
 
         GotoRunningLiner(routineParam.entryPoint, true, true);
         yield return null;
@@ -109,7 +109,7 @@ public class CharacterState_Decoparts_ToyWorkShop : CharacterState_DecopartsBase
         GotoRunningLinerNoNormalize(TransformPoint(param.param.path[0]), true, 1f, false);
         yield return null;
 
-        if (drarivanStatue.IsTurned())
+        if (m_Decoparts.IsTurned())
         {
             character.Direction = Character.DIRECTION.Back;
         }
@@ -122,7 +122,7 @@ public class CharacterState_Decoparts_ToyWorkShop : CharacterState_DecopartsBase
         PlayJumpMotionAsync(TransformPoint(param.param.path[1]), DEFAULT_JUMP_SPEED, 0.1f, null);
         yield return null;
 
-        if(drarivanStatue.IsTurned())
+        if(m_Decoparts.IsTurned())
         {
             character.Direction = Character.DIRECTION.Right;
         }
@@ -153,7 +153,7 @@ public class CharacterState_Decoparts_ToyWorkShop : CharacterState_DecopartsBase
             }
 
             // Lever work continues only once IsActive(1) turns true.
-            if(drarivanStatue.IsActive(1))
+            if(m_Decoparts.IsActive(1))
             {
                 break;
             }
@@ -161,10 +161,10 @@ public class CharacterState_Decoparts_ToyWorkShop : CharacterState_DecopartsBase
             yield return null;
         }
 
-        drarivanStatue.PlayBGM();
+        m_Decoparts.PlayBGM();
 
-        drarivanStatue.SetLeverFlag(true);
-        drarivanStatue.BeltActive(true);
+        m_Decoparts.SetLeverFlag(true);
+        m_Decoparts.BeltActive(true);
 
         bool isAction = false;
 
@@ -172,12 +172,12 @@ public class CharacterState_Decoparts_ToyWorkShop : CharacterState_DecopartsBase
         // lever station plays the front animation once each time.
         while (true)
         {
-            if(!drarivanStatue.CheckLeverFlag() && !drarivanStatue.IsActivePresentBox())
+            if(!m_Decoparts.CheckLeverFlag() && !m_Decoparts.IsActivePresentBox())
             {
                 break;
             }
             
-            else if(drarivanStatue.IsWork1PresentBox())
+            else if(m_Decoparts.IsWork1PresentBox())
             {
                 isAction = true;
                 PlayAnimeAsync(CharaAnime.ToyWorkShopFront);
@@ -197,8 +197,8 @@ public class CharacterState_Decoparts_ToyWorkShop : CharacterState_DecopartsBase
         }
 
         // The belt is stopped and the lever flag cleared before jumping down.
-        drarivanStatue.BeltActive(false);
-        drarivanStatue.SetLeverFlag(false);
+        m_Decoparts.BeltActive(false);
+        m_Decoparts.SetLeverFlag(false);
 
         PlayJumpMotionAsync(TransformPoint(param.param.path[0]), DEFAULT_JUMP_SPEED, 0.1f, null);
         yield return null;
@@ -209,7 +209,7 @@ public class CharacterState_Decoparts_ToyWorkShop : CharacterState_DecopartsBase
         GotoRunningLinerNoNormalize(TransformPoint(param.param.path[0]), true, 1f, false);
         yield return null;
 
-        if (drarivanStatue.IsTurned())
+        if (m_Decoparts.IsTurned())
         {
             character.Direction = Character.DIRECTION.BackRight;
         }
@@ -222,7 +222,7 @@ public class CharacterState_Decoparts_ToyWorkShop : CharacterState_DecopartsBase
         PlayJumpMotionAsync(TransformPoint(param.param.path[1]), DEFAULT_JUMP_SPEED, 0.1f, null);
         yield return null;
 
-        if (drarivanStatue.IsTurned())
+        if (m_Decoparts.IsTurned())
         {
             character.Direction = Character.DIRECTION.Back;
         }
@@ -240,17 +240,17 @@ public class CharacterState_Decoparts_ToyWorkShop : CharacterState_DecopartsBase
         // active. It paints once per box at its station.
         while (true)
         {
-            if(!drarivanStatue.IsActive(0))
+            if(!m_Decoparts.IsActive(0))
             {
                 break;
             }
 
-            if (!drarivanStatue.CheckLeverFlag() && !drarivanStatue.IsActivePresentBox())
+            if (!m_Decoparts.CheckLeverFlag() && !m_Decoparts.IsActivePresentBox())
             {
                 break;
             }
 
-            else if(drarivanStatue.IsWork2PresentBox())
+            else if(m_Decoparts.IsWork2PresentBox())
             {
                 isAction = true;
                 PlayAnimeAsync(CharaAnime.PaintNonBlush);
@@ -269,7 +269,7 @@ public class CharacterState_Decoparts_ToyWorkShop : CharacterState_DecopartsBase
             }
         }
 
-        if (drarivanStatue.IsTurned())
+        if (m_Decoparts.IsTurned())
         {
             character.Direction = Character.DIRECTION.Left;
         }

@@ -7,7 +7,7 @@ using System.Collections;
 /// </summary>
 public class CharacterState_Decoparts_Winter17SnowMan : CharacterState_DecopartsBase
 {
-	private Winter17SnowMan drarivanStatue;
+	private Winter17SnowMan m_Decoparts;
 	private Winter17SnowMan.RoutineParam routineParam;
 	private Winter17SnowMan.RouteParam routeParam;
 	private Winter17SnowMan.ActionType actionType = Winter17SnowMan.ActionType.NUM;
@@ -51,7 +51,7 @@ public class CharacterState_Decoparts_Winter17SnowMan : CharacterState_Decoparts
 	protected override IEnumerator DecopartsRoutine(object param_, bool resumed)
 	{
 		routineParam = (Winter17SnowMan.RoutineParam)param_;
-		drarivanStatue = decoparts.GetComponent<Winter17SnowMan> ();
+		m_Decoparts = decoparts.GetComponent<Winter17SnowMan> ();
 
 		Winter17SnowMan.ActionType type = routineParam.actionType;
 
@@ -78,7 +78,7 @@ public class CharacterState_Decoparts_Winter17SnowMan : CharacterState_Decoparts
 
 		// Faces back-right when the snowman is unturned and straight back when turned, so the
 		// character faces the snowman either way.
-		if (drarivanStatue.IsTurned () == false) 
+		if (m_Decoparts.IsTurned () == false) 
 		{
 			this.character.Direction = Character.DIRECTION.BackRight;
 		} 

@@ -8,7 +8,7 @@ using UnityEngine;
 /// </summary>
 public class CharacterState_Decoparts_Xmas16Block : CharacterState_DecopartsBase
 {
-  private Xmas16Block drarivanStatue;
+  private Xmas16Block m_Decoparts;
   private Xmas16Block.RoutineParam routineParam;
   private Xmas16Block.RouteParam routeParam;
   private Xmas16Block.ActionType actionType = Xmas16Block.ActionType.NUM;
@@ -45,7 +45,7 @@ public class CharacterState_Decoparts_Xmas16Block : CharacterState_DecopartsBase
   protected override IEnumerator DecopartsRoutine(object param_, bool resumed)
   {
     this.routineParam = (Xmas16Block.RoutineParam) param_;
-    this.drarivanStatue = this.decoparts.GetComponent<Xmas16Block>();
+    this.m_Decoparts = this.decoparts.GetComponent<Xmas16Block>();
     // Only the IN action has a routine; any other action ends right away.
     if (this.routineParam.actionType == Xmas16Block.ActionType.IN)
     {
@@ -62,12 +62,12 @@ public class CharacterState_Decoparts_Xmas16Block : CharacterState_DecopartsBase
     // the characters still face the block.
     if (param.index == 0)
     {
-      if (!this.drarivanStatue.IsTurned())
+      if (!this.m_Decoparts.IsTurned())
         this.character.Direction = Character.DIRECTION.BackRight;
       else
         this.character.Direction = Character.DIRECTION.Back;
     }
-    else if (!this.drarivanStatue.IsTurned())
+    else if (!this.m_Decoparts.IsTurned())
       this.character.Direction = Character.DIRECTION.Back;
     else
       this.character.Direction = Character.DIRECTION.BackRight;

@@ -8,7 +8,7 @@ using UnityEngine;
 /// </summary>
 public class CharacterState_Decoparts_Xmas16SantaBox : CharacterState_DecopartsBase
 {
-  private Xmas16SantaBox drarivanStatue;
+  private Xmas16SantaBox m_Decoparts;
   private Xmas16SantaBox.RoutineParam routineParam;
   private Xmas16SantaBox.RouteParam routeParam;
   private Xmas16SantaBox.ActionType actionType = Xmas16SantaBox.ActionType.NUM;
@@ -43,7 +43,7 @@ public class CharacterState_Decoparts_Xmas16SantaBox : CharacterState_DecopartsB
   protected override IEnumerator DecopartsRoutine(object param_, bool resumed)
   {
     this.routineParam = (Xmas16SantaBox.RoutineParam) param_;
-    this.drarivanStatue = this.decoparts.GetComponent<Xmas16SantaBox>();
+    this.m_Decoparts = this.decoparts.GetComponent<Xmas16SantaBox>();
     if (this.routineParam.actionType == Xmas16SantaBox.ActionType.IN)
     {
       RunAsyncAndBlockedResume((IEnumerator) this.InRoutine(this.routineParam, resumed), null, null);
@@ -56,7 +56,7 @@ public class CharacterState_Decoparts_Xmas16SantaBox : CharacterState_DecopartsB
     this.GotoRunningLiner(param.entryPoint, true, true);
     yield return (object) null;
     // A turned box mirrors the facing: BackRight normally, Back when turned.
-    if (!this.drarivanStatue.IsTurned())
+    if (!this.m_Decoparts.IsTurned())
       this.character.Direction = Character.DIRECTION.BackRight;
     else
       this.character.Direction = Character.DIRECTION.Back;
@@ -70,9 +70,9 @@ public class CharacterState_Decoparts_Xmas16SantaBox : CharacterState_DecopartsB
     }
     // The lid opens a frame before the figure appears, and the 0.2 s pause lets the pop-out show
     // before the reaction.
-    this.drarivanStatue.SetLidAnim(true);
+    this.m_Decoparts.SetLidAnim(true);
     yield return (object) null;
-    this.drarivanStatue.SantaAnim(true);
+    this.m_Decoparts.SantaAnim(true);
     time = 0.2f;
     while ((double) time > 0.0)
     {
@@ -84,7 +84,7 @@ public class CharacterState_Decoparts_Xmas16SantaBox : CharacterState_DecopartsB
     this.PlayAnimeAsync(CharaAnime.Surprise, false);
     yield return (object) null;
     // After the surprise the character turns sideways, mirrored when the box is turned.
-    if (!this.drarivanStatue.IsTurned())
+    if (!this.m_Decoparts.IsTurned())
       this.character.Direction = Character.DIRECTION.Right;
     else
       this.character.Direction = Character.DIRECTION.Left;
@@ -92,8 +92,8 @@ public class CharacterState_Decoparts_Xmas16SantaBox : CharacterState_DecopartsB
     yield return (object) null;
     // The figure and lid are closed before the final 0.5 s wait, so the box is shut before the
     // state ends.
-    this.drarivanStatue.SantaAnim(false);
-    this.drarivanStatue.SetLidAnim(false);
+    this.m_Decoparts.SantaAnim(false);
+    this.m_Decoparts.SetLidAnim(false);
     yield return (object) null;
     time = 0.5f;
     while ((double) time > 0.0)

@@ -8,7 +8,7 @@ using System.Collections.Generic;
 /// </summary>
 public class CharacterState_Decoparts_Xmas16TreeHouse : CharacterState_DecopartsBase
 {
-    Xmas16TreeHouse drarivanStatue = null;
+    Xmas16TreeHouse m_Decoparts = null;
     Xmas16TreeHouse.RoutineParam routineParam = null;
     Xmas16TreeHouse.RouteParam routeParam = null;
     /// <summary>
@@ -63,7 +63,7 @@ public class CharacterState_Decoparts_Xmas16TreeHouse : CharacterState_Decoparts
         // The first action comes from the param; afterwards the loop follows actionType as each
         // sub-routine sets it.
         routineParam = (Xmas16TreeHouse.RoutineParam)param_;
-        drarivanStatue = decoparts.GetComponent<Xmas16TreeHouse>() as Xmas16TreeHouse;
+        m_Decoparts = decoparts.GetComponent<Xmas16TreeHouse>() as Xmas16TreeHouse;
 
         // A sub-routine that finishes without assigning actionType leaves the previous value in
         // place, so the same action runs again.
@@ -140,13 +140,13 @@ public class CharacterState_Decoparts_Xmas16TreeHouse : CharacterState_Decoparts
     {
         // The floor door stays open only while the character passes through inPoints, then closes
         // before it is placed at outPoints[0].
-        drarivanStatue.FloorDoor(true);
+        m_Decoparts.FloorDoor(true);
 		// inPoints needs at least two entries, and outPoints at least one.
 		GotoRunningLinerNoNormalize(routineParam.inPoints[0]);
         yield return null;
 		GotoRunningLinerNoNormalize(routineParam.inPoints[1]);
         yield return null;
-        drarivanStatue.FloorDoor(false);
+        m_Decoparts.FloorDoor(false);
         SetPosition(routineParam.outPoints[0]);
 		GotoRunningLinerNoNormalize(routineParam.outPoints);
         yield return null;
@@ -162,19 +162,19 @@ public class CharacterState_Decoparts_Xmas16TreeHouse : CharacterState_Decoparts
     {
         // Every spot routine except FloorBootsRoutine calls DecRefLock once the character has
         // settled. The early exit on a null route releases it straight away.
-        drarivanStatue.IncRefLock();
+        m_Decoparts.IncRefLock();
 
         // A null route ends this step without setting actionType. The loop then runs CHANGE again,
         // and the lock is released before each retry.
-        routeParam = drarivanStatue.GetRouteParam(routineParam.index);
+        routeParam = m_Decoparts.GetRouteParam(routineParam.index);
         if (null == routeParam)
         {
-            drarivanStatue.DecRefLock();
+            m_Decoparts.DecRefLock();
             yield break;
         }
 
         // Waits in place while the decoration is fading so the walk does not start mid-fade.
-        while (drarivanStatue.CheckFadeOutFlag())
+        while (m_Decoparts.CheckFadeOutFlag())
         {
             PlayLoop(CharaAnime.Wait);
             yield return null;
@@ -184,18 +184,18 @@ public class CharacterState_Decoparts_Xmas16TreeHouse : CharacterState_Decoparts
         // play-room flag, or NONE for floor routes.
         if (Xmas16TreeHouse.Kind.FLOOR != routeParam.kind)
         {
-            if (drarivanStatue.GetPlayRoomFlag())
+            if (m_Decoparts.GetPlayRoomFlag())
             {
-                drarivanStatue.SetReadyFlag(routineParam.index, Xmas16TreeHouse.Kind.P1);
+                m_Decoparts.SetReadyFlag(routineParam.index, Xmas16TreeHouse.Kind.P1);
             }
             else
             {
-                drarivanStatue.SetReadyFlag(routineParam.index, Xmas16TreeHouse.Kind.P2);
+                m_Decoparts.SetReadyFlag(routineParam.index, Xmas16TreeHouse.Kind.P2);
             }
         }
         else
         {
-            drarivanStatue.SetReadyFlag(routineParam.index, Xmas16TreeHouse.Kind.NONE);
+            m_Decoparts.SetReadyFlag(routineParam.index, Xmas16TreeHouse.Kind.NONE);
         }
 
         // routeParam.path is in the decoration's local space and is converted to world positions
@@ -214,7 +214,7 @@ public class CharacterState_Decoparts_Xmas16TreeHouse : CharacterState_Decoparts
     /// </summary>
     IEnumerator OutRoutine(Xmas16TreeHouse.RoutineParam param, bool resumed)
     {
-        drarivanStatue.SetReadyFlag(routineParam.index, Xmas16TreeHouse.Kind.NONE);
+        m_Decoparts.SetReadyFlag(routineParam.index, Xmas16TreeHouse.Kind.NONE);
 
         List<Vector3> path = new List<Vector3>(TransformPoint(routeParam.path));
         path.Reverse();
@@ -229,10 +229,10 @@ public class CharacterState_Decoparts_Xmas16TreeHouse : CharacterState_Decoparts
         // Teleports to the last in-point so the character appears on the inside of the floor door
         // before walking out through it.
         SetPosition(path[0]);
-        drarivanStatue.FloorDoor(true);
+        m_Decoparts.FloorDoor(true);
         GotoRunningLinerNoNormalize(path.ToArray()); // 猫を歩かせる
         yield return null;
-        drarivanStatue.FloorDoor(false);
+        m_Decoparts.FloorDoor(false);
         GotoRunningLinerNoNormalize(routineParam.entryPoint);
         yield return null;
 
@@ -246,12 +246,12 @@ public class CharacterState_Decoparts_Xmas16TreeHouse : CharacterState_Decoparts
     /// </summary>
     bool CheckRoom(Xmas16TreeHouse.RouteParam param)
     {
-        if (Xmas16TreeHouse.Kind.P1 == param.kind && false == drarivanStatue.GetPlayRoomFlag())
+        if (Xmas16TreeHouse.Kind.P1 == param.kind && false == m_Decoparts.GetPlayRoomFlag())
         {
             return false;
         }
 
-        if (Xmas16TreeHouse.Kind.P2 == param.kind && true == drarivanStatue.GetPlayRoomFlag())
+        if (Xmas16TreeHouse.Kind.P2 == param.kind && true == m_Decoparts.GetPlayRoomFlag())
         {
             return false;
         }
@@ -279,7 +279,7 @@ public class CharacterState_Decoparts_Xmas16TreeHouse : CharacterState_Decoparts
 
         yield return null;
 
-        drarivanStatue.DecRefLock();
+        m_Decoparts.DecRefLock();
 
         t = 0.0f;
         // The character idles here for a random 5 to 10 seconds.
@@ -298,7 +298,7 @@ public class CharacterState_Decoparts_Xmas16TreeHouse : CharacterState_Decoparts
 
             // Leaves the spot only when the room no longer matches and the decoration is not in
             // READY. It then goes back to CHANGE for a new route, without walking out.
-            if (false == CheckRoom(routeParam) && false == drarivanStatue.IsState(Xmas16TreeHouse.State.READY))
+            if (false == CheckRoom(routeParam) && false == m_Decoparts.IsState(Xmas16TreeHouse.State.READY))
             {
                 actionType = Xmas16TreeHouse.ActionType.CHANGE;
                 yield break;
@@ -364,7 +364,7 @@ public class CharacterState_Decoparts_Xmas16TreeHouse : CharacterState_Decoparts
 
         // Releases the lock taken in ChangeRoutine only after the character is in place and facing
         // the right way.
-        drarivanStatue.DecRefLock();
+        m_Decoparts.DecRefLock();
 
         t = 0.0f;
         time = Random.Range(5.0f, 10.0f);
@@ -372,7 +372,7 @@ public class CharacterState_Decoparts_Xmas16TreeHouse : CharacterState_Decoparts
         {
             t += Time.deltaTime;
 
-            if (false == CheckRoom(routeParam) && false == drarivanStatue.IsState(Xmas16TreeHouse.State.READY))
+            if (false == CheckRoom(routeParam) && false == m_Decoparts.IsState(Xmas16TreeHouse.State.READY))
             {
                 actionType = Xmas16TreeHouse.ActionType.CHANGE;
                 yield break;
@@ -395,7 +395,7 @@ public class CharacterState_Decoparts_Xmas16TreeHouse : CharacterState_Decoparts
         float time = 0.0f;
         // The route is fetched again here, unlike in the other spot routines that reuse the one
         // from CHANGE.
-        routeParam = drarivanStatue.GetRouteParam(routineParam.index);
+        routeParam = m_Decoparts.GetRouteParam(routineParam.index);
 
         if (side)
         {
@@ -449,7 +449,7 @@ public class CharacterState_Decoparts_Xmas16TreeHouse : CharacterState_Decoparts
         }
         yield return null;
 
-        drarivanStatue.DecRefLock();
+        m_Decoparts.DecRefLock();
 
         t = 0.0f;
         time = Random.Range(5.0f, 10.0f);
@@ -457,7 +457,7 @@ public class CharacterState_Decoparts_Xmas16TreeHouse : CharacterState_Decoparts
         {
             t += Time.deltaTime;
 
-            if (false == CheckRoom(routeParam) && false == drarivanStatue.IsState(Xmas16TreeHouse.State.READY))
+            if (false == CheckRoom(routeParam) && false == m_Decoparts.IsState(Xmas16TreeHouse.State.READY))
             {
                 actionType = Xmas16TreeHouse.ActionType.CHANGE;
                 yield break;
@@ -479,7 +479,7 @@ public class CharacterState_Decoparts_Xmas16TreeHouse : CharacterState_Decoparts
         float time = 0.0f;
         // FloorBootsRoutine neither calls DecRefLock nor checks the room, and it leaves straight
         // to entryPoint without OutRoutine.
-        routeParam = drarivanStatue.GetRouteParam(routineParam.index);
+        routeParam = m_Decoparts.GetRouteParam(routineParam.index);
 
         GotoRunningLinerNoNormalize(TransformPoint(routeParam.path)); // 猫を歩かせる
         yield return null;
@@ -561,7 +561,7 @@ public class CharacterState_Decoparts_Xmas16TreeHouse : CharacterState_Decoparts
         animeManager.PlayLoop(CharaAnime.Sleeping);
         SetPosition(toPosition);
 
-        drarivanStatue.DecRefLock();
+        m_Decoparts.DecRefLock();
 
         t = 0.0f;
         time = Random.Range(5.0f, 10.0f);
@@ -569,7 +569,7 @@ public class CharacterState_Decoparts_Xmas16TreeHouse : CharacterState_Decoparts
         {
             t += Time.deltaTime;
 
-            if (false == CheckRoom(routeParam) && false == drarivanStatue.IsState(Xmas16TreeHouse.State.READY))
+            if (false == CheckRoom(routeParam) && false == m_Decoparts.IsState(Xmas16TreeHouse.State.READY))
             {
                 actionType = Xmas16TreeHouse.ActionType.CHANGE;
                 yield break;
@@ -606,7 +606,7 @@ public class CharacterState_Decoparts_Xmas16TreeHouse : CharacterState_Decoparts
 
         // The bed object is turned off while the character climbs in and out, and turned back on
         // once it is settled.
-        drarivanStatue.BathRoomBedActive(false);
+        m_Decoparts.BathRoomBedActive(false);
 
         GotoRunningLinerNoNormalize(middlePosition); // 猫を歩かせる
         yield return null;
@@ -631,9 +631,9 @@ public class CharacterState_Decoparts_Xmas16TreeHouse : CharacterState_Decoparts
         animeManager.PlayLoop(CharaAnime.Sleeping);
         SetPosition(toPosition);
 
-        drarivanStatue.BathRoomBedActive(true);
+        m_Decoparts.BathRoomBedActive(true);
 
-        drarivanStatue.DecRefLock();
+        m_Decoparts.DecRefLock();
 
         t = 0.0f;
         // Sleeps longer than the other spots: a random 10 to 20 seconds.
@@ -655,7 +655,7 @@ public class CharacterState_Decoparts_Xmas16TreeHouse : CharacterState_Decoparts
 
             // If the room changes mid-sleep, the character leaves straight away, and the bed stays
             // in the state set just before the nap.
-            if (false == CheckRoom(routeParam) && false == drarivanStatue.IsState(Xmas16TreeHouse.State.READY))
+            if (false == CheckRoom(routeParam) && false == m_Decoparts.IsState(Xmas16TreeHouse.State.READY))
             {
                 actionType = Xmas16TreeHouse.ActionType.CHANGE;
                 yield break;
@@ -664,7 +664,7 @@ public class CharacterState_Decoparts_Xmas16TreeHouse : CharacterState_Decoparts
             yield return null;
         }
 
-        drarivanStatue.BathRoomBedActive(false);
+        m_Decoparts.BathRoomBedActive(false);
 
         animeManager.Play(CharaAnime.Situp);
         t = 0.0f;
@@ -680,7 +680,7 @@ public class CharacterState_Decoparts_Xmas16TreeHouse : CharacterState_Decoparts
         GotoRunningLinerNoNormalize(fromPosition); // 猫を歩かせる
         yield return null;
 
-        drarivanStatue.BathRoomBedActive(true);
+        m_Decoparts.BathRoomBedActive(true);
 
         actionType = Xmas16TreeHouse.ActionType.OUT;
     }
@@ -742,7 +742,7 @@ public class CharacterState_Decoparts_Xmas16TreeHouse : CharacterState_Decoparts
         }
         SetPosition(toPosition);
 
-        drarivanStatue.DecRefLock();
+        m_Decoparts.DecRefLock();
 
         t = 0.0f;
         time = Random.Range(5.0f, 10.0f);
@@ -770,7 +770,7 @@ public class CharacterState_Decoparts_Xmas16TreeHouse : CharacterState_Decoparts
                 }
             }
 
-            if (false == CheckRoom(routeParam) && false == drarivanStatue.IsState(Xmas16TreeHouse.State.READY))
+            if (false == CheckRoom(routeParam) && false == m_Decoparts.IsState(Xmas16TreeHouse.State.READY))
             {
                 actionType = Xmas16TreeHouse.ActionType.CHANGE;
                 yield break;
