@@ -316,7 +316,7 @@ public class AccessorySpeechDialog : DialogBase
 
     private void PurchaseParticleUI()
     {
-        GameObject particle = Instantiate(m_PurchaseParticleUIPrefab) as GameObject;
+        GameObject particle = Instantiate(m_PurchaseParticleUIPrefab);
         Transform t = particle.transform;
         // Parented to the dialog so the local scale and position are relative to it.
         t.parent = transform;

@@ -185,7 +185,7 @@ public class AliceBottle : DecopartsManager
 		{
 			// The instance is parented to this object and offset by the turn-corrected ripple
 			// offset, so it follows the decoration.
-			GameObject _Obj = GameObject.Instantiate( m_RipplePrefab ) as GameObject;
+			GameObject _Obj = GameObject.Instantiate( m_RipplePrefab );
 					
 			_Obj.transform.position = pPoint + RevisionTurn( m_RippleOffset );
 			_Obj.transform.rotation = Quaternion.identity;

@@ -166,7 +166,7 @@ public class AnimalManager : CreatureManager
 		if (m_Effect != null)
 		{
 			// On the pen, not among its animals (the pen counts the children of its animal box).
-			GameObject effect = Instantiate(m_Effect) as GameObject;
+			GameObject effect = Instantiate(m_Effect);
 			effect.transform.parent = Pen.transform;
 			effect.transform.position = transform.position + new Vector3(0f, 0f, -1f);
 		}

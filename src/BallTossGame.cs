@@ -342,7 +342,7 @@ public class BallTossGame : DecopartsManager
 		{
 			return null;
 		}
-		GameObject ball = (GameObject)GameObject.Instantiate( this.m_BallPrefab );
+		GameObject ball = GameObject.Instantiate( this.m_BallPrefab );
 		ball.gameObject.layer = GAME_LAYER_ID;
 		ball.transform.name   = ball.transform.name.Replace( "(Clone)", string.Empty );
 		// Each success ball becomes a child of the success pool, so its child count is this
@@ -359,7 +359,7 @@ public class BallTossGame : DecopartsManager
 		{
 			return null;
 		}
-		GameObject ball = (GameObject)GameObject.Instantiate( this.m_BallPrefab );
+		GameObject ball = GameObject.Instantiate( this.m_BallPrefab );
 		ball.gameObject.layer = GAME_LAYER_ID;
 		ball.transform.name   = ball.transform.name.Replace( "(Clone)", string.Empty );
 		ball.transform.parent = this.m_FailedBallPool.transform;
@@ -396,7 +396,7 @@ public class BallTossGame : DecopartsManager
 	}
 
 	private void ClearParticle(){
-		GameObject particle = (GameObject)GameObject.Instantiate( this.m_ClearParticle );
+		GameObject particle = GameObject.Instantiate( this.m_ClearParticle );
 		particle.transform.parent = this.transform;
 		particle.transform.localPosition = new Vector3( 0.0f, 5.0f, 0.0f);
 		particle.transform.localScale = new Vector3( 0.5f, 0.5f, 1.0f );

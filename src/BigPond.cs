@@ -197,7 +197,7 @@ public class BigPond : DecopartsManager
         // One ripple copy per edited position, each parented here so it follows the pond's turn.
         for (int i = 0; i < ripplePosition.Length; i++)
         {
-            GameObject rippleObject = Instantiate(ripple) as GameObject;
+            GameObject rippleObject = Instantiate(ripple);
             rippleObject.transform.parent = transform;
             rippleObject.transform.localPosition = RevisionTurn(ripplePosition[i]);
         }

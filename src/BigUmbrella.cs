@@ -166,11 +166,11 @@ public class BigUmbrella : DecopartsManager
         // need the same length.
         int randomId = Random.Range(0, m_RainDropPoints.Count);
 
-        GameObject rainline = Instantiate(m_RainLine) as GameObject;
+        GameObject rainline = Instantiate(m_RainLine);
         rainline.transform.parent = this.transform;
         rainline.transform.localPosition = m_RainLinePoints[randomId].transform.localPosition;
 
-        GameObject raindrop = Instantiate(m_RainDrop) as GameObject;
+        GameObject raindrop = Instantiate(m_RainDrop);
         raindrop.transform.parent = this.transform;
         raindrop.transform.localPosition = m_RainDropPoints[randomId].transform.localPosition;
 

@@ -376,13 +376,13 @@ public class Castle : DecopartsManager {
 						// silently turns off its effect.
 						if (tapParticle.name == "TapParticle2_L")
 						{
-							GameObject newObj = Object.Instantiate(tapParticle) as GameObject;
+							GameObject newObj = Object.Instantiate(tapParticle);
 							newObj.transform.parent = transform;
 								newObj.transform.localPosition = new Vector3(0f, 3.5f, 1f);
 						}
 						if (tapParticle.name == "TapParticle2_R")
 						{
-							GameObject newObj = Object.Instantiate(tapParticle) as GameObject;
+							GameObject newObj = Object.Instantiate(tapParticle);
 							newObj.transform.parent = transform;
 							newObj.transform.localPosition = new Vector3(0f, 3.5f, -1f);
 						}
@@ -391,13 +391,13 @@ public class Castle : DecopartsManager {
 					{
 						if (tapParticle.name == "TapParticle2_L___turn")
 						{
-							GameObject newObj = Object.Instantiate(tapParticle) as GameObject;
+							GameObject newObj = Object.Instantiate(tapParticle);
 							newObj.transform.parent = transform;
 							newObj.transform.localPosition = new Vector3(0f, 3.5f, 1f);
 						}
 						if (tapParticle.name == "TapParticle2_R___turn")
 						{
-							GameObject newObj = Object.Instantiate(tapParticle) as GameObject;
+							GameObject newObj = Object.Instantiate(tapParticle);
 							newObj.transform.parent = transform;
 							newObj.transform.localPosition = new Vector3(0f, 3.5f, -1f);
 						}
@@ -480,7 +480,7 @@ public class Castle : DecopartsManager {
 						{
 							if (doorParticle.name == "OpenDoorParticle")
 							{
-								GameObject newObj = Object.Instantiate(doorParticle) as GameObject;
+								GameObject newObj = Object.Instantiate(doorParticle);
 								newObj.SetParent(transform);
 								newObj.transform.localPosition = new Vector3(-3f, 3.5f, -0.1f);
 							}
@@ -489,7 +489,7 @@ public class Castle : DecopartsManager {
 						{
 							if (doorParticle.name == "OpenDoorParticle___turn")
 							{
-								GameObject newObj = Object.Instantiate(doorParticle) as GameObject;
+								GameObject newObj = Object.Instantiate(doorParticle);
 								newObj.SetParent(transform);
 								newObj.transform.localPosition = new Vector3(3f, 3.5f, -0.1f);
 							}

@@ -174,10 +174,10 @@ public class CharacterState_Decoparts_BigPuddle : CharacterState_DecopartsBase
                     // ripple pair per motion.
                     if( anime.GetCurFrameIndex() == 6 && lastRippleCount != count )
                     {
-                        GameObject ripple = Object.Instantiate(rippleEffect) as GameObject;
+                        GameObject ripple = Object.Instantiate(rippleEffect);
                         if( ripple != null )
                         {
-                            GameObject ripple1 = Object.Instantiate(rippleEffect) as GameObject;
+                            GameObject ripple1 = Object.Instantiate(rippleEffect);
 
                             // Ripples are parented to the decoration so they move with it if it is
                             // moved.
@@ -243,11 +243,11 @@ public class CharacterState_Decoparts_BigPuddle : CharacterState_DecopartsBase
 
         puddle.PlayRippleAnimation(routineParam.index);
 
-        GameObject ripple = Object.Instantiate(rippleEffect) as GameObject;
+        GameObject ripple = Object.Instantiate(rippleEffect);
         if( ripple != null )
         {
 
-            GameObject ripple1 = Object.Instantiate(rippleEffect) as GameObject;
+            GameObject ripple1 = Object.Instantiate(rippleEffect);
 
             ripple.SetParent(decoparts.transform);
             ripple1.SetParent(decoparts.transform);

@@ -213,8 +213,8 @@ public class CharacterState_Decoparts_FunassyiFountain : CharacterState_Decopart
     /// </summary>
     void InstantiateRippleBesideDrarivan(GameObject rippleeffect, Vector3 drarivanPosition)
     {
-        GameObject ripple1 = (GameObject)GameObject.Instantiate(rippleeffect);
-        GameObject ripple2 = (GameObject)GameObject.Instantiate(rippleeffect);
+        GameObject ripple1 = GameObject.Instantiate(rippleeffect);
+        GameObject ripple2 = GameObject.Instantiate(rippleeffect);
 
         ripple1.SetParent( decoparts.transform );
         ripple2.SetParent( decoparts.transform );

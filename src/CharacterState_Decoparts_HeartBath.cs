@@ -125,8 +125,8 @@ public class CharacterState_Decoparts_HeartBath : CharacterState_DecopartsBase
 		
 		// Both ripples are parented to the bath, so they are tied to the bath object and not to
 		// this state.
-		GameObject ripple = (GameObject)GameObject.Instantiate(rippleeffect);
-		GameObject ripple1 = (GameObject)GameObject.Instantiate(rippleeffect);
+		GameObject ripple = GameObject.Instantiate(rippleeffect);
+		GameObject ripple1 = GameObject.Instantiate(rippleeffect);
 		ripple.SetParent(this.decoparts.transform);
 		ripple1.SetParent(this.decoparts.transform);
 		ripple.transform.position = ripplePosition;

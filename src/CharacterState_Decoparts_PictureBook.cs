@@ -1553,8 +1553,8 @@ public class CharacterState_Decoparts_PictureBook : CharacterState_DecopartsBase
 		}
 
 		pos.z -= 0.1f;
-		GameObject firstRipple = Object.Instantiate( m_Decoparts.rippleEffect) as GameObject;
-		GameObject secondRipple = Object.Instantiate( m_Decoparts.rippleEffect) as GameObject;
+		GameObject firstRipple = Object.Instantiate( m_Decoparts.rippleEffect);
+		GameObject secondRipple = Object.Instantiate( m_Decoparts.rippleEffect);
 
 		if( firstRipple != null)
 		{

@@ -72,8 +72,8 @@ public class CharacterState_Decoparts_PlasticPool : CharacterState_DecopartsBase
 			yield return null;
 		}
 
-		var ripple = GameObject.Instantiate(rippleeffect) as GameObject;
-		var ripple1 = GameObject.Instantiate(rippleeffect) as GameObject;
+		var ripple = GameObject.Instantiate(rippleeffect);
+		var ripple1 = GameObject.Instantiate(rippleeffect);
 		ripple.SetParent(this.decoparts.transform);
         ripple1.SetParent(this.decoparts.transform);
 		ripple.transform.position = ripplePosition;
@@ -113,8 +113,8 @@ public class CharacterState_Decoparts_PlasticPool : CharacterState_DecopartsBase
 					// of ripples while that frame stays on screen across several updates of the
 					// same jump.
 					if(anime.GetCurFrameIndex() == 6 && lastRippleCount != count) {
-						ripple = GameObject.Instantiate(rippleeffect) as GameObject;
-						ripple1 = GameObject.Instantiate(rippleeffect) as GameObject;
+						ripple = GameObject.Instantiate(rippleeffect);
+						ripple1 = GameObject.Instantiate(rippleeffect);
 						ripple.SetParent(this.decoparts.transform);
 						ripple1.SetParent(this.decoparts.transform);
                         ripple.transform.position = ripplePosition;                        	

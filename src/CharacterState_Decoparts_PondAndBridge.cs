@@ -174,8 +174,8 @@ public class CharacterState_Decoparts_PondAndBridge : CharacterState_DecopartsBa
 
     private void InstantiateRippleBesideDrarivan(GameObject rippleeffect, Vector3 drarivanPosition) {
         
-        var ripple = GameObject.Instantiate( rippleeffect ) as GameObject;
-        var ripple1 = GameObject.Instantiate( rippleeffect ) as GameObject;
+        var ripple = GameObject.Instantiate( rippleeffect );
+        var ripple1 = GameObject.Instantiate( rippleeffect );
 
         ripple.SetParent(this.decoparts.transform);
         ripple1.SetParent(this.decoparts.transform);

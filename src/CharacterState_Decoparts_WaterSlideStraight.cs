@@ -429,7 +429,7 @@ public class CharacterState_Decoparts_WaterSlideStraight : CharacterState_Decopa
     {
         if (go != null)
         {
-            var ripple = (GameObject)Object.Instantiate(go);
+            var ripple = Object.Instantiate(go);
             ripple.transform.position = point;
             ripple.transform.rotation = Quaternion.identity;
             // Ripples are parented to effectRoot so they follow the deco part rather than the

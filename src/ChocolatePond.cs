@@ -285,7 +285,7 @@ public class ChocolatePond : DecopartsManager
 		{
 			return false;
 		}
-		GameObject effect = Instantiate(m_HeartEffectPrefab) as GameObject;
+		GameObject effect = Instantiate(m_HeartEffectPrefab);
 		if (effect == null)
 		{
 			return false;

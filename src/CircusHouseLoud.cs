@@ -488,7 +488,7 @@ public class CircusHouseLoud : DecopartsManager {
 			// are made, placed at m_ConfettiParticlePosition[i]. That list needs at least as many
 			// entries as there are emitters.
 			for (var i = 0; i < m_ConfettiParticles.Count; ++i) {
-				var confettiObject = Object.Instantiate(confetti.gameObject) as GameObject;
+				var confettiObject = Object.Instantiate(confetti.gameObject);
 				confettiObject.SetParent(this.transform);
 				confettiObject.transform.localPosition = RevisionTurn(m_ConfettiParticlePosition[i]);
 				confettiObject.SetActive(true);

@@ -551,7 +551,7 @@ public class CircusHouseWindow : DecopartsManager
         // position lists need two entries.
         int deco_type = IsTurned() ? 1 : 0;
 
-        var go = (GameObject)Instantiate(m_ConfettiParticles[deco_type].gameObject);
+        var go = Instantiate(m_ConfettiParticles[deco_type].gameObject);
         go.SetParent(transform);
         go.transform.localPosition = RevisionTurn(m_ConfettiParticlePosition[deco_type]);
         go.SetActive(true);
@@ -572,10 +572,10 @@ public class CircusHouseWindow : DecopartsManager
 		switch (UnityEngine.Random.Range(0, "Card|Heart".Split ('|').Length))
         {
             case 0:
-                go = (GameObject)Instantiate(m_HeartList[deco_type].gameObject);
+                go = Instantiate(m_HeartList[deco_type].gameObject);
                 break;
             case 1:
-                go = (GameObject)Instantiate(m_CardList[deco_type].gameObject);
+                go = Instantiate(m_CardList[deco_type].gameObject);
                 break;
         }
 

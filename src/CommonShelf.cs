@@ -58,7 +58,7 @@ public class CommonShelf : MonoBehaviour
 		float left = (layout == Layout.CENTER) ? -(items.Count - 1) * ICON_DISTANCE / 2f : LEFT_POSITION;
 		for (int i = 0; i < items.Count; i++)
 		{
-			GameObject iconObject = (m_IconPrefab != null) ? (GameObject)Instantiate(m_IconPrefab) : new GameObject();
+			GameObject iconObject = (m_IconPrefab != null) ? Instantiate(m_IconPrefab) : new GameObject();
 			iconObject.name = items[i].id.ToString();
 			iconObject.transform.parent = transform;
 			iconObject.transform.localPosition = new Vector3(left + i * ICON_DISTANCE, 0f, -1f);

@@ -262,7 +262,7 @@ public class CruiseShipManager : MonoBehaviour
 			// The prefab path is picked by level, so cruiseShipPrefab needs an entry for each
 			// level used.
 			GameObject loadCruiseShip = ((GameObject)Resources.Load(cruiseShipPrefab[(int)info.cruiseShipLevel]));
-			GameObject cruiseObj = (GameObject)Instantiate(loadCruiseShip);
+			GameObject cruiseObj = Instantiate(loadCruiseShip);
 			if (cruiseObj != null )
 			{
 				m_cruiseShip = cruiseObj.GetComponent<CruiseShip>();
@@ -488,7 +488,7 @@ public class CruiseShipManager : MonoBehaviour
 			return false;
 		}
 
-		m_NewCustomerEffect = Instantiate(prefab) as GameObject;
+		m_NewCustomerEffect = Instantiate(prefab);
 		if (m_NewCustomerEffect == null)
 		{
 			return false;

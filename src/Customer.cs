@@ -173,7 +173,7 @@ public class Customer : Character
 	public static Customer CreateUI(CUSTOMER_ID customerId, bool hide = false)
 	{
 		CustomerCatSetting.InnerClass config = GameController.sInstance.CustomerCatSetting.GetParam(customerId);
-		GameObject go = (GameObject)Object.Instantiate(CustomerManager.sInstance.characterPrefab);
+		GameObject go = Object.Instantiate(CustomerManager.sInstance.characterPrefab);
 		go.name = customerId.ToString();
 		Customer customer = go.GetComponent<Customer>();
 		if (customer == null || !customer.Setup(config, INITAILIZE_TYPE.UI, -1, true))

@@ -310,7 +310,7 @@ public class CustomerManager : MonoBehaviour
 			return null;
 		}
 		
-		GameObject newGo =  GameObject.Instantiate(characterPrefab) as GameObject; 
+		GameObject newGo =  GameObject.Instantiate(characterPrefab); 
 		if(newGo==null){
 			Debug.LogError("CreateGame Error");
 			return null;
@@ -1040,7 +1040,7 @@ public class CustomerManager : MonoBehaviour
 	private void CreateExpEffect(int orderId, int exp, Vector3 position)
 	{
 		// エフェクトを作る
-		GameObject go = Instantiate(m_UIExpPrefab) as GameObject;
+		GameObject go = Instantiate(m_UIExpPrefab);
 		
 		// 親子付けをする
 		go.transform.parent = UIController.sInstance.m_ExperienceGauge.transform;

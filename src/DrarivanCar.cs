@@ -127,7 +127,7 @@ public class DrarivanCar : DecopartsManager {
             if (m_ConfettiOptions[i].isTurn != IsTurned()) { continue;}
 
             // Spawned particles are parented to the car and left for the prefab to clean up.
-            GameObject particle = Instantiate(m_ConfettiOptions[i].Prefab) as GameObject;
+            GameObject particle = Instantiate(m_ConfettiOptions[i].Prefab);
 
             particle.SetParent(this.transform);
             particle.transform.localPosition = RevisionTurn(m_ConfettiOptions[i].Position);

@@ -701,7 +701,7 @@ public class EventBreedManager : MonoBehaviour
         // 呼ぶ回数
         for(int i = 0; i < rewardCount; i ++)
         {
-            GameObject rewardItemObj = GameObject.Instantiate(m_UIGetItemPrefab) as GameObject;
+            GameObject rewardItemObj = GameObject.Instantiate(m_UIGetItemPrefab);
             rewardItemObj.transform.parent = ScoreEventCounterManager.sInstance.gameObject.transform;
             Vector3 screenPos = GameController.sInstance.m_MainCamera.WorldToScreenPoint(startPosition);
             rewardItemObj.transform.position = UIController.sInstance.m_UICamera.ScreenToWorldPoint( new Vector3( screenPos.x, screenPos.y, 0 ) );

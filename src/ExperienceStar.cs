@@ -45,7 +45,7 @@ public class ExperienceStar : MonoBehaviour {
 	
 	public void SetUIStar()
 	{		
-		GameObject star = Instantiate(m_UIStarObj) as GameObject;
+		GameObject star = Instantiate(m_UIStarObj);
 		// Places the world position on screen and then into UI space, so the UI star appears where
 		// the world star was.
 		star.transform.parent = UIController.sInstance.m_ExperienceGauge.transform;

@@ -213,7 +213,7 @@ public class ExtendBuildingObject : MonoBehaviour {
             param.charaAnime = CharaAnime.Hammer;
 			param.isNormalize = m_isNormalize;
 
-            GameObject obj = Instantiate(m_GateNyan_Prefab) as GameObject;
+            GameObject obj = Instantiate(m_GateNyan_Prefab);
             Character chara = obj.GetComponent<Character>();
             
 			// A prefab without a Character component is still instantiated but left unparented

@@ -702,7 +702,7 @@ public class ExtendFieldManager : MonoBehaviour {
 			param.turnPoint = turnPosition;
 			
 			// ガトにゃん生成
-			GameObject ins = GameObject.Instantiate(m_ExtendCharacter) as GameObject;
+			GameObject ins = GameObject.Instantiate(m_ExtendCharacter);
 			Character	character = ins.GetComponent<Character>();
 			// Objects without a Character are left in the scene unconfigured.
 			if((character as Character) != null){
@@ -796,7 +796,7 @@ public class ExtendFieldManager : MonoBehaviour {
 		}
 
 		foreach(Vector2Int position in particleCoords){
-			GameObject extendParticle = GameObject.Instantiate(m_ExtendParticle) as GameObject;
+			GameObject extendParticle = GameObject.Instantiate(m_ExtendParticle);
 			extendParticle.transform.position = MapController.sInstance.GetPositionByCoord(position);
 
 			OneShot oneShot = extendParticle.GetComponent<OneShot>();

@@ -447,7 +447,7 @@ public class FacilityDecoMain : MonoBehaviour {
 		yield return new WaitForSeconds( delay );
 		for (int i = 0; i < count; i++)
 		{
-			GameObject getItem = (GameObject)Instantiate(GetItemPrefab);
+			GameObject getItem = Instantiate(GetItemPrefab);
 			getItem.transform.parent = UIController.sInstance.m_ShutterIcon;
 
 			Vector3 screenPos = GameController.sInstance.m_MainCamera.WorldToScreenPoint(m_CompletionItemSprites[0].transform.position);
@@ -723,13 +723,13 @@ public class FacilityDecoMain : MonoBehaviour {
 					// Smoke is made only for the first part not yet fully shown, and the loop then
 					// stops, so one call gives at most one burst.
 					if ( m_LevelPartsTime[i] < PARTS_EFFECT_TIME ) {
-						GameObject eff = Instantiate( SmokeParticle ) as GameObject;
+						GameObject eff = Instantiate( SmokeParticle );
 						if ( eff != null ) {
 							eff.transform.parent = LevelObject[i].transform;
 							eff.transform.localPosition = new Vector3( 0.0f, 0.75f, -0.9f );
 						}
 						if ( VisibleParticlePrefab != null ) {
-							eff = Instantiate( VisibleParticlePrefab ) as GameObject;
+							eff = Instantiate( VisibleParticlePrefab );
 							if ( eff != null ) {
 								eff.transform.parent = LevelObject[i].transform;
 								eff.transform.localPosition = new Vector3( 0.0f, 0.75f, -1.0f );
@@ -882,7 +882,7 @@ public class FacilityDecoMain : MonoBehaviour {
 		Vector3 start = Vector3.zero;
 		Vector3 end = Vector3.zero;
 
-		obj = Instantiate( TraceParticlePrefab ) as GameObject;
+		obj = Instantiate( TraceParticlePrefab );
 		if ( obj != null ) {
 			particle = obj.GetComponent<ParticleEmitter>();
 		}

@@ -118,7 +118,7 @@ public class FacilityDecoSub : MonoBehaviour {
 		// パーティクルが取得できてない時
 		if(m_TraceParticle == null && TraceParticlePrefab != null) {
 			// パーティクルを生成
-			GameObject go_particle = Instantiate(TraceParticlePrefab) as GameObject;
+			GameObject go_particle = Instantiate(TraceParticlePrefab);
 			if(go_particle != null) {
 				m_TraceParticle = go_particle.GetComponent<ParticleEmitter>();
 				if(m_TraceParticle != null) {

@@ -25,7 +25,7 @@ public class FacilityEnhanceDialog : DialogBase
 		base.Awake();
 		m_ShelfPrefab.SetActive(false);
 		m_FacilityButtonPrefab.gameObject.SetActive(false);
-		m_Shelf = (GameObject)Instantiate(m_ShelfPrefab);
+		m_Shelf = Instantiate(m_ShelfPrefab);
 		m_Shelf.transform.parent = m_Scroller;
 		m_Shelf.transform.localPosition = Vector3.zero;
 		m_Shelf.transform.localScale = Vector3.one;

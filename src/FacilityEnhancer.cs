@@ -43,7 +43,7 @@ public class FacilityEnhancer : MonoBehaviour
 		{
 			return;
 		}
-		GameObject obj = Instantiate(m_GateNyan_Prefab) as GameObject;
+		GameObject obj = Instantiate(m_GateNyan_Prefab);
 		Character chara = obj.GetComponent<Character>();
 		if (chara != null)
 		{

@@ -173,7 +173,7 @@ public class FishDictionaryDetailDialog : DialogBase
 
 		foreach (GameObject bubble in bubbles)
 		{
-			GameObject newBubble = Instantiate(bubble) as GameObject;
+			GameObject newBubble = Instantiate(bubble);
 			newBubble.SetParent(m_BubbleParent);
 			newBubble.SetlocalPosition(bubble.transform.localPosition);
 			newBubble.SetlocalOneScale();

@@ -33,7 +33,7 @@ public class FishDictionaryDialog : DialogBase
 		for (int i = 0; i < fishes.Length; i++)
 		{
 			ItemList fish = fishes[i].Name;
-			GameObject photo = (GameObject)Instantiate(m_PhotoObject);
+			GameObject photo = Instantiate(m_PhotoObject);
 			photo.name = fish.ToString();
 			photo.transform.parent = m_ScrollObj.transform;
 			photo.transform.localPosition = new Vector3(PHOTO_WIDTH * (i % COLUMN_COUNT - (COLUMN_COUNT - 1) * 0.5f), -PHOTO_HEIGHT * (i / COLUMN_COUNT), 0f);

@@ -30,7 +30,7 @@ public class FlowerAnimationManager : MonoBehaviour
             return;
         }
 
-        GameObject obj = Instantiate(m_UICropObj) as GameObject;
+        GameObject obj = Instantiate(m_UICropObj);
         obj.transform.parent = UIController.sInstance.m_ShutterIcon;
         // Converts the flower's world position through screen space to the UI camera, so the icon
         // starts where the flower appears on screen.

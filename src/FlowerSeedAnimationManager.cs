@@ -23,7 +23,7 @@ public class FlowerSeedAnimationManager : MonoBehaviour
             return;
         }
 
-        GameObject obj = Instantiate(m_UICropObj) as GameObject;
+        GameObject obj = Instantiate(m_UICropObj);
         if (hasParent)
         {
             obj.transform.parent = UIController.sInstance.m_ShutterIcon;

@@ -124,7 +124,7 @@ public class Fountain2 : DecopartsManager
 
 	public void CreateFrolicRipple(Character chara)
 	{
-		GameObject ripple = (GameObject)UnityEngine.Object.Instantiate(frolicRipple);
+		GameObject ripple = UnityEngine.Object.Instantiate(frolicRipple);
 		ripple.transform.parent = base.transform;
 		ripple.transform.position = chara.transform.position + frolicRippleOffset;
 		EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Ripple);
@@ -132,7 +132,7 @@ public class Fountain2 : DecopartsManager
 
 	public void CreateTouchRipple(Character chara)
 	{
-		GameObject ripple = (GameObject)UnityEngine.Object.Instantiate(touchRipple);
+		GameObject ripple = UnityEngine.Object.Instantiate(touchRipple);
 		ripple.transform.parent = base.transform;
 		Vector3 ripplePosition = chara.transform.position;
 		Vector3 localPosition = chara.transform.localPosition;

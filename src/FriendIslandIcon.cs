@@ -255,7 +255,7 @@ public class FriendIslandIcon : MonoBehaviour
 			return;
 		}
 
-		GameObject go = (GameObject)Instantiate(fireworks[i]);
+		GameObject go = Instantiate(fireworks[i]);
 		Transform t = go.transform;
 		go.GetComponent<Fireworks>().SetExtraShootingInterval(1.0f);
 		t.parent = fireworksParent;
@@ -340,7 +340,7 @@ public class FriendIslandIcon : MonoBehaviour
 
 	private void _SetShopIcon()
 	{
-		GameObject icon = (GameObject)Instantiate(shopIconPrefab);
+		GameObject icon = Instantiate(shopIconPrefab);
 		shopIconManager = icon.GetComponent<ExtendShopIconManager>();
 		shopIconManager.DissableButton();
 		icon.transform.parent = shopIconParent;

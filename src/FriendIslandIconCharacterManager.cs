@@ -29,7 +29,7 @@ public class FriendIslandIconCharacterManager : MonoBehaviour {
 
 		characters = new Character[CatCount];
 		for (int i = 0; i < CatCount; ++i) {
-			GameObject go = (GameObject)Instantiate(drarivanPrefab);
+			GameObject go = Instantiate(drarivanPrefab);
 			Character character = go.GetComponent<Character>();
 			var routineParam = new CharacterState_IslandIcon.RoutineParam();
 			routineParam.MovePoint = this.MovePoint;

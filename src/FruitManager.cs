@@ -29,7 +29,7 @@ public class FruitManager : MonoBehaviour {
 			var itemList = GameController.sInstance.m_ItemList;
 			
 			//演出
-			GameObject getItemAnimation = (GameObject)Instantiate( m_GetItem );
+			GameObject getItemAnimation = Instantiate( m_GetItem );
 			getItemAnimation.transform.parent = UIController.sInstance.m_ShutterIcon;
 			var screenPos = GameController.sInstance.m_MainCamera.WorldToScreenPoint(transform.position);
 			// The fruit's world position is projected through the main camera into screen space,

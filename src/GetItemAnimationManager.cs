@@ -12,7 +12,7 @@ public class GetItemAnimationManager : MonoBehaviour
     /// </summary>
     public void SetUIItems(ItemList item)
     {
-        GameObject obj = Instantiate(m_UICropObj) as GameObject;
+        GameObject obj = Instantiate(m_UICropObj);
         obj.transform.parent = UIController.sInstance.m_ShutterIcon;
         Vector3 vec = GameController.sInstance.m_MainCamera.WorldToScreenPoint(transform.position);
         obj.transform.position = UIController.sInstance.m_UICamera.ScreenToWorldPoint(new Vector3(vec.x, vec.y, 0));

@@ -329,7 +329,7 @@ public class GoemonBath : DecopartsManager
 		{
 			return;
 		}
-		GameObject obj = (GameObject)Instantiate(particle);
+		GameObject obj = Instantiate(particle);
 		obj.SetParent( transform );
 		obj.transform.position = pos;
 		Vector3 temp = obj.transform.localPosition;

@@ -266,7 +266,7 @@ public class Halloween16DollHouse : DecopartsManager {
 	private IEnumerator _Ghost(){
 		// A random start delay of 0 to 2 seconds keeps the three ghosts from appearing together.
 		yield return new WaitForSeconds( Random.Range( 0.0f, 2.0f ) );
-		var	game = Instantiate( m_GhostPrefab ) as GameObject;
+		var	game = Instantiate( m_GhostPrefab );
 		var spite = game.transform.FindChild( "Sprite" ).GetComponent<exSprite>();
 		var	spriteAnimation = game.transform.FindChild( "Sprite" ).GetComponent<exSpriteAnimation>();
 		var anim = game.transform.FindChild( "Sprite" ).GetComponent<Animation>();

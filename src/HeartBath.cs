@@ -189,7 +189,7 @@ public class HeartBath : DecopartsManager
 			return false;
 		}
 
-		GameObject _ef = Instantiate( m_HeartEffectPrefab ) as GameObject;
+		GameObject _ef = Instantiate( m_HeartEffectPrefab );
 		if( _ef == null )
 		{
 			return false;

@@ -230,7 +230,7 @@ public class HotSpringsOpenAirBath : DecopartsManager
 		if( !decoRenderer.isVisible )
 			return;
 
-		var obj = GameObject.Instantiate(particle) as GameObject;
+		var obj = GameObject.Instantiate(particle);
 		obj.SetParent( this.transform );
 
 		obj.transform.position = pos;

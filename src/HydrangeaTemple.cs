@@ -237,10 +237,10 @@ public class HydrangeaTemple : DecopartsManager
         // least as long as the drop list.
         int randomId = Random.Range(0, m_RainDropPoints.Count);
 
-        GameObject rainline = Instantiate(m_RainLine) as GameObject;                                                       //落ちる雨情報インスタンス
+        GameObject rainline = Instantiate(m_RainLine);                                                       //落ちる雨情報インスタンス
         rainline.transform.parent = transform;
         rainline.transform.localPosition = m_RainLinePoints[randomId].transform.localPosition;     //ゲームオブジェクトのパーツの場所に合わせて位置をあわせる
-        GameObject raindrop = Instantiate(m_RainDrop) as GameObject;                                                       //雨
+        GameObject raindrop = Instantiate(m_RainDrop);                                                       //雨
         raindrop.transform.parent = transform;
         raindrop.transform.localPosition = m_RainDropPoints[randomId].transform.localPosition;     //ゲームオブジェクトのパーツの場所に合わせて位置をあわせる
 

@@ -1494,7 +1494,7 @@ public class JalrizoChatDialog : MonoBehaviour
             return null;
         }
 
-        GameObject o = GameObject.Instantiate(slotPrefab.gameObject) as GameObject;
+        GameObject o = GameObject.Instantiate(slotPrefab.gameObject);
         if (o == null)
         {
             Debug.LogError("CreateSlot: o is null");

@@ -146,7 +146,7 @@ public class LoversSanctuary : DecopartsManager
 		{
 			return;
 		}
-		GameObject heart = (GameObject)Instantiate(heartEffectPrefab);
+		GameObject heart = Instantiate(heartEffectPrefab);
 		heart.transform.parent = transform.parent;
 		heart.transform.localPosition = position;
 		OneShot oneShot = heart.GetComponent<OneShot>();

@@ -865,7 +865,7 @@ public class MatchmakingMachine : DecopartsManager {
 		if(m_HeartEffectPrefab == null)
 			return false;
 
-		GameObject obj = GameObject.Instantiate(m_HeartEffectPrefab) as GameObject;
+		GameObject obj = GameObject.Instantiate(m_HeartEffectPrefab);
 		if(obj == null)
 			return false;
 

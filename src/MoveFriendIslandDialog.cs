@@ -274,7 +274,7 @@ public class MoveFriendIslandDialog : DialogBase
 	private System.Collections.IEnumerator _SpeechDiscovery()
 	{
 		bool onFinish = false;
-		GameObject speech = Instantiate(speechPrefab) as GameObject;
+		GameObject speech = Instantiate(speechPrefab);
 		speech.transform.parent = ship.transform;
 		Vector3 pos = speech.transform.localPosition;
 		pos.z = -10;

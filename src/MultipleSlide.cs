@@ -344,7 +344,7 @@ public class MultipleSlide : DecopartsManager
 		// Particles and the ripple sound are skipped while the slide is off-screen.
 		if (renderer.isVisible)
 		{
-			GameObject pencil = (GameObject)GameObject.Instantiate(particle);
+			GameObject pencil = GameObject.Instantiate(particle);
 
 			pencil.SetParent(this.transform);
 			pencil.transform.position = pos;

@@ -270,7 +270,7 @@ public class NekocanItemDialog : DialogBase
     /// </summary>
     private void ShowStarParticle()
     {
-        m_StarParticle = (GameObject)Instantiate(m_StarParticleBase);
+        m_StarParticle = Instantiate(m_StarParticleBase);
 		m_StarParticle.transform.parent = this.transform;
 		m_StarParticle.transform.localPosition = Vector3.zero;
     }

@@ -1185,7 +1185,7 @@ public class ObjectManager : MonoBehaviour
 
     public void ObjectPutAway() {
         GameObject _getItemObj;
-        _getItemObj = (GameObject)Instantiate(m_GetItem);
+        _getItemObj = Instantiate(m_GetItem);
         _getItemObj.transform.parent = UIController.sInstance.m_ShopIcon.transform;
         Vector3 _screenPos = GameController.sInstance.m_MainCamera.WorldToScreenPoint(CacheTrans.position);
         _getItemObj.transform.position = UIController.sInstance.m_UICamera.ScreenToWorldPoint(new Vector3(_screenPos.x,_screenPos.y,0));

@@ -448,7 +448,7 @@ public class Opening : MonoBehaviour
 		float width = height * openingCamera.aspect;
 		for( int i = 0; i < hoshiCount; ++i )
 		{
-			GameObject go = Instantiate(hoshiPrefab) as GameObject;
+			GameObject go = Instantiate(hoshiPrefab);
 			Hoshi hoshi = go.GetComponent<Hoshi>();
 			hoshi.SetParam(
 				UnityEngine.Random.Range(hoshiFreqMin, hoshiFreqMax),

@@ -281,7 +281,7 @@ public class PaintsSofa : DecopartsManager
 	/// </summary>
 	public void	PlayPaintsParticle(){
 		// 再生するパーティクルの生成 
-		var particle = (GameObject)Instantiate(paintsParticle);
+		var particle = Instantiate(paintsParticle);
 		if( objManager.HasTurned ){
 			// 反転している場合の処理
 			particle.GetComponent<ParticleEmitter>().localVelocity = new Vector3(-1f, 0.5f, 0f);

@@ -108,7 +108,7 @@ public class PrefabInstantiater : MonoBehaviour
 	private Character _CreateCat( Vector3 pos, int id = -1 )
 	{
 		// Each clone is parented under m_WaitBox, so pos is local to that box.
-		GameObject obj = (GameObject)Instantiate( m_CharacterPrefab );
+		GameObject obj = Instantiate( m_CharacterPrefab );
 		
 		obj.transform.parent = m_WaitBox;
 		

@@ -611,7 +611,7 @@ public class ProcessingFacilityManager : MonoBehaviour
 	{
 		if (m_EnhanceEffect != null)
 		{
-			GameObject effect = Instantiate(m_EnhanceEffect) as GameObject;
+			GameObject effect = Instantiate(m_EnhanceEffect);
 			effect.transform.parent = transform;
 			effect.transform.localPosition = new Vector3(0f, 0f, -1f);
 		}

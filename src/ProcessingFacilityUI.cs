@@ -1120,7 +1120,7 @@ public class ProcessingFacilityUI : MonoBehaviour
 							reservedItems.Add(m_FacilityManager.GetWaitItemList()[i].item);
 						}
 
-						GameObject effect = Instantiate(m_ReserveEffect) as GameObject;
+						GameObject effect = Instantiate(m_ReserveEffect);
 						effect.transform.parent = m_ReserveFrameList[reservedItems.Count - 1].transform;
 						effect.transform.localPosition = new Vector3(0, 35, -5);
 

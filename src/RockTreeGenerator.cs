@@ -56,11 +56,11 @@ public class RockTreeGenerator : MonoBehaviour
 			CalculateMapIdToPos( nMapID , out height , out width );
 			GameObject goTree =  null;
 			if( nTreeID == 0 )
-				goTree = (GameObject)Instantiate( m_Tree1 );
+				goTree = Instantiate( m_Tree1 );
 			else if( nTreeID == 1 )
-				goTree = (GameObject)Instantiate( m_Tree2 );
+				goTree = Instantiate( m_Tree2 );
 			else 
-				goTree = (GameObject)Instantiate( m_Tree3 );
+				goTree = Instantiate( m_Tree3 );
 			
 			goTree.transform.parent = transform;
 			// Strips Unity's clone suffix and appends the loop index, so names repeat between
@@ -82,7 +82,7 @@ public class RockTreeGenerator : MonoBehaviour
 			int width = 0;
 			
 			CalculateMapIdToPos( nMapID , out height , out width );
-			GameObject goRock = (GameObject)Instantiate( m_Rock );
+			GameObject goRock = Instantiate( m_Rock );
 			goRock.transform.parent = transform;
 			goRock.transform.name = goRock.transform.name.Replace( "(Clone)" , string.Empty ) + "_" + i;
 			goRock.transform.localPosition = new Vector3( width , height , height + 1 );

@@ -321,7 +321,7 @@ public class RollCakeHouse : DecopartsManager
 	public bool CreateHeartEffect(Vector3 pos)
 	{
 		if(m_HeartEffectPrefab == null) return false;
-		GameObject tmpobj = (GameObject)Instantiate(m_HeartEffectPrefab);
+		GameObject tmpobj = Instantiate(m_HeartEffectPrefab);
 		if(tmpobj == null) return false;
 		// The effect goes under the house's parent, so pos is taken in the same local space as the
 		// house itself.

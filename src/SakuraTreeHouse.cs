@@ -826,7 +826,7 @@ public class SakuraTreeHouse : DecopartsManager
 			return false;
 		}
 
-		GameObject obj = Instantiate(RippleEffectPrefab) as GameObject;
+		GameObject obj = Instantiate(RippleEffectPrefab);
 
 		if( obj == null ) {
 			return false;

@@ -31,7 +31,7 @@ public class Shishiodoshi : MonoBehaviour
 		
 		if(isRender)
 		{
-			GameObject	ripple = (GameObject)Instantiate(rippleEffect);
+			GameObject	ripple = Instantiate(rippleEffect);
 
 			if(objManager.HasTurned)
 			{

@@ -256,7 +256,7 @@ public class ShopAkindoCDPDialog : DialogBase {
 				// shrinks it to zero scale instead of destroying it.
 				if(m_NyasuRight == null)
 				{
-					m_NyasuRight = (GameObject)GameObject.Instantiate(m_NyasuRightPrefab);
+					m_NyasuRight = GameObject.Instantiate(m_NyasuRightPrefab);
 					m_NyasuRight.transform.parent = this.transform;
 					Vector3 localPosition = m_NyasuRight.transform.localPosition;
 					// z is pushed to -10 so the marker draws in front of the dialog content.
@@ -832,7 +832,7 @@ public class ShopAkindoCDPDialog : DialogBase {
 
 	private GameObject GenerateResultObject(string name)
 	{
-		GameObject generateObj = (GameObject)GameObject.Instantiate(GameController.sInstance.GetItemPrefab(name));
+		GameObject generateObj = GameObject.Instantiate(GameController.sInstance.GetItemPrefab(name));
 		generateObj.transform.parent = m_ResultBox;
 		generateObj.transform.localPosition = Vector3.zero;
 		generateObj.transform.localScale = Vector3.one;
