@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class CharacterState_Decoparts_ProdMilkCow : CharacterState_DecopartsBase
 {
-	private ProdMilkCow spring;
+	private ProdMilkCow m_Decoparts;
 
 	private ProdMilkCow.RoutineParam routineParam;
 
@@ -55,7 +55,7 @@ public class CharacterState_Decoparts_ProdMilkCow : CharacterState_DecopartsBase
 	protected override IEnumerator DecopartsRoutine(object param_, bool resumed)
 	{
 		routineParam = (ProdMilkCow.RoutineParam)param_;
-		spring = (ProdMilkCow)decoparts;
+		m_Decoparts = (ProdMilkCow)decoparts;
 		// All route points are offsets from the cow's local position, so they follow the
 		// decoration wherever it is placed.
 		Vector3 basePosition = decoparts.transform.localPosition;
@@ -80,14 +80,14 @@ public class CharacterState_Decoparts_ProdMilkCow : CharacterState_DecopartsBase
 		base.character.Direction = (Character.DIRECTION)((!(entryPosition.x < actionPosition.x)) ? 0 : 1);
 		PlayAnimeAndMoveAsync(CharaAnime.Sitdown, actionPosition, -1f);
 		yield return null;
-		spring.PlaySpriteAnimation();
+		m_Decoparts.PlaySpriteAnimation();
 		animeManager.PlayLoop(CharaAnime.Sit, false);
 		// Sit time is drawn between the decoration's min and max action times.
 		WaitForSecondWithRequestingAbort(UnityEngine.Random.Range(routineParam.minActionTime, routineParam.maxActionTime));
 		yield return null;
 		PlayAnimeAndMoveAsync(CharaAnime.Situp, middlePosition, -1f);
 		yield return null;
-		spring.StopSpriteAnimation();
+		m_Decoparts.StopSpriteAnimation();
 		if (decoparts.IsTurned())
 		{
 			base.character.Direction = Character.DIRECTION.Back;
