@@ -241,7 +241,7 @@ public partial class Character : MonoBehaviour
 		_AwakeParts();
 	}
 
-	/// <summary>Finds the parts of the cat that Character.Parts.cs holds.</summary>
+	/// <summary>Finds the parts of the cat that Character.Accessories.cs holds.</summary>
 	partial void _AwakeParts();
 
 	private void Start()

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Sowing by a tap (TouchController.IslandTouch.cs _Tap) goes through the tapped object's popup: an empty field's popup offers
+/// Sowing by a tap (TouchController.CatsAndObjects.cs _Tap) goes through the tapped object's popup: an empty field's popup offers
 /// the crops the player's level unlocks (sown for their coin price), an empty flower bed's the seeds held, and a
 /// young tree waiting for water its watering can; a free cat then tends what grows (CharacterState Farming /
 /// FlowerBedGrow; a tree sends its own).
