@@ -20,18 +20,18 @@ public class ScoreEventPrefsAccessor
 
 	// スコアイベントID毎のgot_point取得/更新
 	public static int GetItemCount(int scoreEventId, int itemId){
-		return PlayerPrefs.GetInt(EVENT_GOT_POINT+scoreEventId+itemId);
+		return PlayerPrefs.GetInt(EVENT_GOT_POINT+scoreEventId+"_"+itemId);
 	}
 	public static void AddItemCount(int scoreEventId, int itemId, int count){
-		PlayerPrefs.SetInt(EVENT_GOT_POINT+scoreEventId+itemId,GetItemCount(scoreEventId, itemId)+count);
+		PlayerPrefs.SetInt(EVENT_GOT_POINT+scoreEventId+"_"+itemId,GetItemCount(scoreEventId, itemId)+count);
 	}
 	public static void ResetItemCount(int scoreEventId, int itemId)
 	{
-		PlayerPrefs.SetInt(EVENT_GOT_POINT+scoreEventId+itemId,0);
+		PlayerPrefs.SetInt(EVENT_GOT_POINT+scoreEventId+"_"+itemId,0);
 	}
 	public static void RemoveItemCount(int scoreEventId ,int itemId)
 	{
-		PlayerPrefs.DeleteKey(EVENT_GOT_POINT+scoreEventId+itemId);
+		PlayerPrefs.DeleteKey(EVENT_GOT_POINT+scoreEventId+"_"+itemId);
 	}
 
 	// スコアイベントID毎のtotal_point取得/更新
@@ -163,15 +163,15 @@ public class ScoreEventPrefsAccessor
 	//ターゲットポイントリストの取得
 	public static int GetPoint(int scoreEventId, int itemId)
 	{
-		return PlayerPrefs.GetInt(TARGET_ITEM+scoreEventId+itemId);
+		return PlayerPrefs.GetInt(TARGET_ITEM+scoreEventId+"_"+itemId);
 	}
 	public static void SetPoint(int scoreEventId, int itemId, int point)
 	{
-		PlayerPrefs.SetInt(TARGET_ITEM+scoreEventId+itemId, point);
+		PlayerPrefs.SetInt(TARGET_ITEM+scoreEventId+"_"+itemId, point);
 	}
 	public static void RemovePoint(int scoreEventId, int itemId)
 	{
-		PlayerPrefs.DeleteKey(TARGET_ITEM+scoreEventId+itemId);
+		PlayerPrefs.DeleteKey(TARGET_ITEM+scoreEventId+"_"+itemId);
 	}
 
 	//対象アイテムリストSET
