@@ -415,6 +415,28 @@ public class EventTests : IDisposable
 		Assert.Equal(5, counted["item_1"]);
 	}
 
+	[Fact]
+	public void ScoreEvents_RunningTogether_EachCountsOnlyItsOwnItems()
+	{
+		// Score event 1 counts banana trees (item 21, 2 points), score event 12 counts corns (item 1, 5 points).
+		JsonObject parameter = Parameter();
+		parameter["SCORE_EVENT_INFO_LIST"] = JsonNode.Parse("[{\"scoreEventId\":1,\"eventRemaining\":3600,\"playableRemaining\":3600},{\"scoreEventId\":12,\"eventRemaining\":3600,\"playableRemaining\":3600}]");
+		parameter["SCORE_EVENT_INFO_POINT_LIST"] = JsonNode.Parse("[{\"scoreEventId\":1,\"itemId\":" + (int)ItemList.BANANATREE + ",\"point\":2},{\"scoreEventId\":12,\"itemId\":" + (int)ItemList.CORN + ",\"point\":5}]");
+		m_Server.SetMaster("parameter", parameter);
+		int userId = StartOnOwnIsland(10);
+
+		// A banana tree and three corns: 2 points in event 1, 15 in event 12.
+		ScoreEventUtil.AddItemGetCount(ItemList.BANANATREE, 1);
+		ScoreEventUtil.AddItemGetCount(ItemList.CORN, 3);
+		Assert.Equal(2, ScoreEventPrefsAccessor.GetTotalPoint(1));
+		Assert.Equal(15, ScoreEventPrefsAccessor.GetTotalPoint(12));
+
+		ScoreEventUtil.SendItemGetCountDate();
+		StepUntil(() => ScoreEventPrefsAccessor.GetItemCount(1, (int)ItemList.BANANATREE) == 0 && ScoreEventPrefsAccessor.GetItemCount(12, (int)ItemList.CORN) == 0);
+		Assert.Equal(2, m_Server.store.Get(userId).scorePoints["1"]);
+		Assert.Equal(15, m_Server.store.Get(userId).scorePoints["12"]);
+	}
+
 	private static T Part<T>(GameObject parent, string name) where T : Component
 	{
 		GameObject part = new GameObject(name);
