@@ -501,8 +501,7 @@ public class ManyDoorHouse : DecopartsManager {
 
     /// <summary>
     /// If the door is still open, the glass stays hidden. It fades in from transparent to white
-    /// over fadeTime only while DoorState is CLOSE. Each frame yields only in that branch, so while
-    /// the door is open the loop spins without yielding.
+    /// over fadeTime only while DoorState is CLOSE; the loop yields every frame either way.
     /// </summary>
     IEnumerator _WindowFade(int pIndex) {
         Door _d = m_DoorLists[pIndex];
@@ -518,9 +517,9 @@ public class ManyDoorHouse : DecopartsManager {
                 if (_d.DoorState == Door.State.CLOSE) {
                     _d.LightUpGlass.enabled = true;
                     _d.LightUpGlass.color = Color.Lerp(new Color(1, 1, 1, 0), Color.white, _t / time);
-                    yield return null;
                 }
             }
+            yield return null;
         }
         yield return null;
     }
