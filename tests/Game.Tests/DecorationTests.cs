@@ -1,4 +1,6 @@
 using System;
+using System.Reflection;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -260,5 +262,85 @@ public class DecorationTests : IDisposable
 		Assert.True(reached);
 		Assert.True(statue.IsActive(1));
 		Assert.False(statue.IsActive(0));
+	}
+
+	[Fact]
+	public void CatShutsAHouseDoorWithNoLitGlass_WhileTheGameIsPaused_TheGameGoesOn_AndTheCatLeavesOnResume()
+	{
+		GameObject camera = new GameObject("GameCamera");
+		camera.AddComponent<Camera>();
+		camera.AddComponent<GameCamera>();
+		GameObject island = new GameObject("Island");
+		MapController map = island.AddComponent<MapController>();
+
+		// A house with doors placed on cell (15, 5); its one door opens and shuts by its clips and has no lit glass.
+		GameObject houseObject = new GameObject("ManyDoorHouse");
+		houseObject.transform.parent = island.transform;
+		ObjectManager placed = houseObject.AddComponent<ObjectManager>();
+		ManyDoorHouse house = houseObject.AddComponent<ManyDoorHouse>();
+		EngineHost.Step();
+		placed.SetOnMap(new Vector2Int(15, 5));
+		placed.SpriteLoad();
+		GameObject doorObject = new GameObject("Door");
+		doorObject.transform.parent = houseObject.transform;
+		ManyDoorHouse.Door door = new ManyDoorHouse.Door();
+		door.OpenAnime = doorObject.AddComponent<Animation>();
+		door.OpenAnime.clip = new AnimationClip { length = 0.3f };
+		door.CloseAnime = door.OpenAnime;
+		typeof(ManyDoorHouse).GetField("m_DoorLists", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(house, new ManyDoorHouse.Door[] { door });
+		house.UseAnimationDoor = true;
+		house.WaitTimeOnTop = 0.1f;
+
+		// Its entry is the front right cell (16, 5): the cat goes in through the door, shuts it behind it and walks
+		// on in, then opens it again, comes out and shuts it.
+		Vector3 entry = CharacterStateBase.NormalizePosition(map.GetPositionByCoord(new Vector2Int(16, 5))) - houseObject.transform.localPosition;
+		Vector3 inside = entry + new Vector3(-0.6f, 0.3f, 0f);
+		house.EntryPoints = new Vector3[] { entry };
+		house.EndPoints = new Vector3[] { entry };
+		ManyDoorHouse.RoutineParam routes = new ManyDoorHouse.RoutineParam();
+		routes.StartRoute = new ManyDoorHouse.Route[]
+		{
+			new ManyDoorHouse.Route { Point = inside, AnimeDoorOpen = true, AnimeDoorClose = true, ReachTime = 0.5f },
+			new ManyDoorHouse.Route { Point = inside + new Vector3(-0.3f, 0.2f, 0f), State = ManyDoorHouse.ActionState.WALK, ReachTime = 0.5f }
+		};
+		routes.ReverseRoute = new ManyDoorHouse.Route[] { new ManyDoorHouse.Route { Point = entry, AnimeDoorOpen = true, AnimeDoorClose = true, ReachTime = 0.5f, end = true } };
+		house.DecoRoutes = new ManyDoorHouse.RoutineParam[] { routes };
+
+		Character cat = CreateCat(island.transform, CharacterStateBase.NormalizePosition(houseObject.transform.localPosition + entry));
+		for (int frame = 0; frame < 30 && !(placed.IsReady() && CatController.IsFree(cat)); frame++)
+		{
+			EngineHost.Step();
+		}
+		Assert.True(CatController.IsFree(cat));
+		DecopartsManager.Param param = house.TryUse(cat);
+		Assert.NotNull(param);
+		cat.ChangeState(param.state, param);
+
+		// In through the open door; the game is paused (time scale 0) as the cat stands inside, before it shuts it.
+		Vector3 insideOnMap = houseObject.transform.localPosition + inside;
+		bool inWithDoorOpen = false;
+		for (int frame = 0; frame < 10 * 30 && !inWithDoorOpen; frame++)
+		{
+			EngineHost.Step();
+			inWithDoorOpen = ((Vector2)(cat.transform.localPosition - insideOnMap)).sqrMagnitude < 1E-08f && door.DoorState == ManyDoorHouse.Door.State.OPEN;
+		}
+		Assert.True(inWithDoorOpen);
+		Time.timeScale = 0f;
+
+		// The paused frames go on: the cat shuts the door and the game still runs (the frames run on their own thread,
+		// so that one that never ends fails the test and doesn't hang it).
+		Assert.True(Task.Run(() => EngineHost.Step(10)).Wait(TimeSpan.FromSeconds(10)));
+		Assert.Equal(ManyDoorHouse.Door.State.CLOSE, door.DoorState);
+
+		// Resumed, it comes out through the door, shuts it, and the house is free again.
+		Time.timeScale = 1f;
+		for (int frame = 0; frame < 20 * 30 && cat.State == CharacterState.Decoparts_ManyDoorHouse; frame++)
+		{
+			EngineHost.Step();
+		}
+		Assert.NotEqual(CharacterState.Decoparts_ManyDoorHouse, cat.State);
+		Assert.False(house.IsBusy());
+		Assert.Equal(ManyDoorHouse.Door.State.CLOSE, door.DoorState);
+		Assert.Equal(0, door.OpenDoorRequestCount);
 	}
 }
