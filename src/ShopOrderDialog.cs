@@ -621,9 +621,8 @@ public class ShopOrderDialog : DialogBase
 						this.m_SpecialItemIcon[slotIndex].GetComponent<exSprite>().color = ((slotIndex != 0) ? DEFAULT_SHOP_LABEL_COLOR_RED : DEFAULT_SHOP_LABEL_COLOR_BLUE);
 					}
 					itemTransform.gameObject.SetActive(true);
-					// The info popup is refilled for every visible slot, so each pass overwrites
-					// Item_0 and Item_1 with the current present; the last visible slot's present
-					// is what remains.
+					// The info popup is refilled for every visible slot: Item_0 takes the first
+					// slot's present, and Item_1 ends with the last visible slot's present.
 					foreach (Transform infoChild in this.m_SpecialItemInfo.transform)
 					{
 						string childName = infoChild.name;
@@ -636,7 +635,7 @@ public class ShopOrderDialog : DialogBase
 								infoChild.FindChild("Count").GetComponent<TextMeshHelper>().SetText(Util.Number2StringComma(ShopLevelController.GetShopLevel() + 1));
 								continue;
 							}
-							if (childName == "Item_0")
+							if (childName == "Item_0" && slotIndex == 0)
 							{
 								// A single-present list puts Item_0 at x 60; otherwise it moves to
 								// x -30 so Item_1 fits at x 140.
