@@ -365,4 +365,49 @@ public class ShopOrderTests : IDisposable
 		Assert.Equal(color, cat.m_CatLooks.m_Color);
 		Assert.Equal(OrderIsland1Character.State.WAITSHOP, cat.m_Character.CharaState);
 	}
+
+	[Fact]
+	public void OrderWithTwoSpecialPresents_ItsInfoPopupShowsEachPresent()
+	{
+		Host.Scenes.Register();
+		IslandUITests.StartIsland();
+		LoginBonusTests.CloseStartDialogs();
+		// A new player's first order cat comes to the shop (the opening speech tapped through).
+		IslandSwitchScene.StepUntil(delegate
+		{
+			IslandSwitchScene.EndSpeech();
+			return ShopLineManager.sInstance.m_VisitCats.Count > 0 && ShopLineManager.sInstance.m_VisitCats[0].m_Character.CharaState == OrderIsland1Character.State.WAITSHOP;
+		});
+		// The waiting cat brings two special presents; the popup's pop clip and two rows, as its art holds them.
+		OrderIsland1CatManager cat = ShopLineManager.sInstance.m_VisitCats[0];
+		cat.m_SpecialItemList.Clear();
+		cat.m_SpecialItemList.Add(new OrderShopModel.SpecialPresent { ItemId = (int)ItemList.AX, ItemCount = 3 });
+		cat.m_SpecialItemList.Add(new OrderShopModel.SpecialPresent { ItemId = (int)ItemList.PICKAX, ItemCount = 5 });
+		ShopOrderDialog dialog = UIController.sInstance.GetShopOrderDialog();
+		dialog.m_SpecialItemInfo.AddComponent<Animation>();
+		foreach (string name in new string[] { "Item_0", "Item_1" })
+		{
+			GameObject row = new GameObject(name);
+			row.transform.parent = dialog.m_SpecialItemInfo.transform;
+			GameObject icon = new GameObject("ItemIcon");
+			icon.transform.parent = row.transform;
+			icon.AddComponent<exSprite>();
+			icon.AddComponent<MeshRenderer>();
+			icon.AddComponent<ItemIconSprite>();
+			new GameObject("ItemCount").AddComponent<TextMeshHelper>().transform.parent = row.transform;
+		}
+
+		// Its order opens on a tap; the presents' info shows the first present in the first row, the second in the other.
+		IslandSwitchScene.EndSpeech();
+		Vector3 screen = GameController.sInstance.m_MainCamera.WorldToScreenPoint(cat.m_Character.transform.position);
+		EngineHost.Tap(new Vector2(screen.x, screen.y));
+		EngineHost.Step(3);
+		Assert.Same(cat, dialog.GetOrderCat());
+		dialog.ButtonPressed(new GameObject("SpecialItemCollider").AddComponent<ButtonManager>());
+		Assert.True(dialog.m_SpecialItemInfo.activeSelf);
+		Transform first = dialog.m_SpecialItemInfo.transform.Find("Item_0");
+		Transform second = dialog.m_SpecialItemInfo.transform.Find("Item_1");
+		Assert.Equal("3", first.Find("ItemCount").GetComponent<TextMeshHelper>().text);
+		Assert.Equal("5", second.Find("ItemCount").GetComponent<TextMeshHelper>().text);
+	}
 }
