@@ -31,14 +31,14 @@ public partial class GameController : MonoBehaviour
         obj.transform.parent = m_Game.transform;
         Vector2Int reloadCoord;
         // With no explicit position, the point used is the camera's nearest grid point moved 1
-        // down in y, with z set to y minus 5, then snapped again. The stored coordinate still
-        // comes from the camera point, not from this one.
+        // down in y, with z set to y minus 5, then snapped again. The stored coordinate is the
+        // cell of this point.
         Vector3 resetPos = m_TouchController.CheckNearPoint(setPos ?? new Vector3(targetPos.x, targetPos.y - 1, targetPos.y - 5), out reloadCoord);
         obj.transform.localPosition = resetPos;
         ObjectManager objectManager = obj.GetComponent<ObjectManager>();
         if (objectManager != null)
         {
-            objectManager.m_Coord = coord;
+            objectManager.m_Coord = reloadCoord;
             objectManager.m_Item = item;
             objectManager.m_ObjectType = (int)item;
             // Starts the previous coordinate at minValue so the first move is not treated as
@@ -354,7 +354,10 @@ public partial class GameController : MonoBehaviour
 
         Destroy(effect);
 
-        customer.localPosition -= new Vector3(0, 0, 0);
+        if (customer != null)
+        {
+            customer.localPosition -= new Vector3(0, 0, 0);
+        }
 
         m_EventCustomerEffectFlag = false;
     }
