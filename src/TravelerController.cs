@@ -91,9 +91,9 @@ public class TravelerController : EL_Singleton<TravelerController>
         {
             if(m_treasureParams == null)
             {
-                // Cached on first use, so treasures whose function note is unlocked later only
-                // show up after m_treasureParams is reset to null. Entries with no note (NONE)
-                // are always included.
+                // Cached on first use, so treasures whose function note is unlocked later show
+                // up once ResetValues drops the cache (at the next island switch). Entries with no
+                // note (NONE) are always included.
                 m_treasureParams = m_masterData.Params.Where((data) => { return data.functionNote == FunctionType.NONE || FunctionController.I.IsFunctionUnlocked(data.functionNote); }).ToArray();
             }
 
@@ -150,6 +150,7 @@ public class TravelerController : EL_Singleton<TravelerController>
         m_letterReadData = null;
         m_dictionaryRecvData = null;
         m_isCheckServer = false;
+        m_treasureParams = null;
     }
 
     /// <summary>
