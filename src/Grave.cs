@@ -226,6 +226,9 @@ public class Grave : DecopartsManager
 		}
 		
 		Vector3 localPos = chara.transform.localPosition - this.transform.localPosition;
+		if ((RevisionTurn(entryPoint) - localPos).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR) {
+			return null;
+		}
 		Grave.RoutineParam param = new Grave.RoutineParam();
 
 		param.entryPoint = RevisionTurn(entryPoint);
