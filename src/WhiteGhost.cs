@@ -216,6 +216,9 @@ public class WhiteGhost : DecopartsManager {
 		}
 		
 		Vector3 entryPointRev = RevisionTurn(entryPoint);
+		if ((entryPointRev - (chara.transform.localPosition - transform.localPosition)).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR) {
+			return null;
+		}
 		RoutineParam routineParam = new RoutineParam();
 		routineParam.entryPoint = entryPointRev;
 		return CreateParam(changeState, routineParam);
