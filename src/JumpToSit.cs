@@ -33,7 +33,7 @@ public class JumpToSit : DecopartsManager
 	}
 
 	[Serializable]
-	public class RoutineParam
+	public class RoutineParam : ICloneable
 	{
 		public Vector3	entryPoint;
 		public Vector3	landingPoint;
@@ -58,6 +58,10 @@ public class JumpToSit : DecopartsManager
 				r[i]	= (Route)routes[i].Clone();
 			}
 			return	r;
+		}
+		public object Clone()
+		{
+			return	this.MemberwiseClone();
 		}
 	}
 	int		used;
@@ -124,9 +128,9 @@ public class JumpToSit : DecopartsManager
 				continue;
 			}
 			used		|= bit;
-			// Every entry point uses m_Param[0] directly, without a copy, so the RevisionTurn
-			// calls below write into the shared template.
-			RoutineParam	rp	= m_Param[0];
+			// Each user gets a copy of its entry point's param, so turning the points leaves the
+			// shared m_Param template unchanged.
+			RoutineParam	rp	= (RoutineParam)m_Param[i].Clone();
 			rp.entryPoint		= RevisionTurn( rp.entryPoint );
 			rp.actionPoint		= RevisionTurn( rp.actionPoint );
 			rp.landingPoint		= RevisionTurn( rp.landingPoint );
