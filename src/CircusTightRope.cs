@@ -414,7 +414,7 @@ public class CircusTightRope : DecopartsManager {
 
             used |= useBit;
             // A new value is drawn on every claim, replacing the one from the previous rider.
-            m_PlayingTime = UnityEngine.Random.Range(minTumbleTime, maxTumbleTime); //	アニメーションの再生時間
+            m_PlayingTime = UnityEngine.Random.Range(minPlayTime, maxPlayTime); //	アニメーションの再生時間
 
 			// Works on a clone so that turning route points into world space never alters m_param.
 			var param = (RoutineParam)m_param[entryPointIndex].Clone();
