@@ -65,6 +65,164 @@ public class IslandDecorationTests : IDisposable
 	}
 
 	[Fact]
+	public void WalkingCat_FarFromTheGrave_LeavesIt_AndAtItsEntryWaitsThere()
+	{
+		IslandSwitchScene.NewDevice();
+		SaveDataModel_2 save = IslandSwitchScene.PastTutorials();
+		save.m_firstIslandData.drarivan.total = 1;
+		IslandSwitchScene.StartIsland(save);
+		Character cat = null;
+		IslandSwitchScene.StepUntil(() => (cat = Array.Find(GameController.sInstance.m_Game.GetComponentsInChildren<Character>(), c => CatController.IsFree(c))) != null);
+
+		// A grave beside the cats on cell (15, 5), as its prefab is: its entry on the cell in front of its right side,
+		// a second's wait, no fading.
+		Vector3 at = CharacterStateBase.NormalizePosition(MapController.sInstance.GetPositionByCoord(new Vector2Int(15, 5)));
+		Vector3 cell = CharacterStateBase.NormalizePosition(MapController.sInstance.GetPositionByCoord(new Vector2Int(16, 5)));
+		Vector3 far = CharacterStateBase.NormalizePosition(MapController.sInstance.GetPositionByCoord(new Vector2Int(12, 5)));
+		GameObject graveObject = new GameObject("Grave");
+		graveObject.SetActive(false);
+		graveObject.transform.parent = cat.transform.parent;
+		graveObject.transform.localPosition = at;
+		Grave grave = graveObject.AddComponent<Grave>();
+		Set(grave, "entryPoint", cell - at);
+		Set(grave, "waitTime", 1f);
+		Set(grave, "invisiableSprites", new exSprite[0]);
+		graveObject.SetActive(true);
+
+		// The cat walks four cells off: it doesn't take the grave from there.
+		GameCamera.InstantMove(graveObject.transform.position);
+		for (int frame = 0; frame < 90; frame++)
+		{
+			if (cat.State == CharacterState.Walk)
+			{
+				cat.transform.localPosition = far;
+			}
+			EngineHost.Step();
+			Assert.False(grave.IsBusy());
+		}
+
+		// At its entry it takes it, waits and walks on; the grave is free again.
+		IslandSwitchScene.StepUntil(() =>
+		{
+			if (cat.State == CharacterState.Walk)
+			{
+				cat.transform.localPosition = cell;
+			}
+			return cat.State == CharacterState.Decoparts_Grave;
+		});
+		Assert.True(grave.IsBusy());
+		IslandSwitchScene.StepUntil(() => cat.State == CharacterState.Walk);
+		Assert.False(grave.IsBusy());
+	}
+
+	[Fact]
+	public void WalkingCat_FarFromTheWhiteGhost_IsNotStartled_AndAtItsEntryIs()
+	{
+		IslandSwitchScene.NewDevice();
+		SaveDataModel_2 save = IslandSwitchScene.PastTutorials();
+		save.m_firstIslandData.objects.Add(new SaveDataModel_2.ObjectData { x = 15, y = 5, item = (int)ItemList.WHITEGHOST });
+		save.m_firstIslandData.drarivan.total = 1;
+		IslandSwitchScene.StartIsland(save);
+		WhiteGhost ghost = null;
+		IslandSwitchScene.StepUntil(() => (ghost = GameController.sInstance.m_Game.GetComponentInChildren<WhiteGhost>()) != null && ghost.IsReady());
+		Character cat = null;
+		IslandSwitchScene.StepUntil(() => (cat = Array.Find(GameController.sInstance.m_Game.GetComponentsInChildren<Character>(), c => CatController.IsFree(c))) != null);
+
+		// The cat walks three cells off: the ghost doesn't startle it from there; at its entry it does.
+		GameCamera.InstantMove(ghost.transform.position);
+		Vector3 far = CharacterStateBase.NormalizePosition(MapController.sInstance.GetPositionByCoord(new Vector2Int(12, 5)));
+		for (int frame = 0; frame < 90; frame++)
+		{
+			if (cat.State == CharacterState.Walk)
+			{
+				cat.transform.localPosition = far;
+			}
+			EngineHost.Step();
+			Assert.NotEqual(CharacterState.Decoparts_WhiteGhost, cat.State);
+		}
+		IslandSwitchScene.StepUntil(() =>
+		{
+			if (cat.State == CharacterState.Walk)
+			{
+				cat.transform.localPosition = ghost.transform.localPosition + ghost.GetEntryPoints()[0];
+			}
+			return cat.State == CharacterState.Decoparts_WhiteGhost;
+		});
+	}
+
+	[Fact]
+	public void CatAtATurnedJumpToSitsSecondEntry_GetsThatEntrysPoints_EachTimeItTakesIt()
+	{
+		// A jump-to-sit part on a turned placed object (a white bench on cell (15, 5)), with two entries, each with
+		// its own points.
+		IslandSwitchScene.NewDevice();
+		SaveDataModel_2 save = IslandSwitchScene.PastTutorials();
+		save.m_firstIslandData.objects.Add(new SaveDataModel_2.ObjectData { x = 15, y = 5, item = (int)ItemList.WHITEBENCH, turn = true });
+		save.m_firstIslandData.drarivan.total = 1;
+		IslandSwitchScene.StartIsland(save);
+		WhiteBench bench = null;
+		IslandSwitchScene.StepUntil(() => (bench = GameController.sInstance.m_Game.GetComponentInChildren<WhiteBench>()) != null && bench.IsReady());
+		Character cat = null;
+		IslandSwitchScene.StepUntil(() => (cat = Array.Find(GameController.sInstance.m_Game.GetComponentsInChildren<Character>(), c => CatController.IsFree(c))) != null);
+		JumpToSit jump = bench.gameObject.AddComponent<JumpToSit>();
+		Assert.True(jump.IsTurned());
+		jump.entryPoints = new Vector3[] { new Vector3(-2f, 0f, 0f), new Vector3(2f, 0f, 0f) };
+		jump.m_Param = new JumpToSit.RoutineParam[]
+		{
+			new JumpToSit.RoutineParam { entryPoint = new Vector3(-2f, 0f, 0f), landingPoint = new Vector3(-1f, 1f, 0f), actionPoint = new Vector3(-0.5f, 1f, 0f) },
+			new JumpToSit.RoutineParam { entryPoint = new Vector3(2f, 0f, 0f), landingPoint = new Vector3(1f, 1f, 0f), actionPoint = new Vector3(0.5f, 1f, 0f) },
+		};
+
+		// The cat on the second entry (mirrored with the object) takes the part twice: each time with the second
+		// entry's points, mirrored.
+		cat.transform.localPosition = bench.transform.localPosition + new Vector3(-2f, 0f, 0f);
+		for (int use = 0; use < 2; use++)
+		{
+			JumpToSit.RoutineParam param = (JumpToSit.RoutineParam)jump.TryUse(cat).param;
+			Assert.Equal(new Vector3(-2f, 0f, 0f), param.entryPoint);
+			Assert.Equal(new Vector3(-1f, 1f, 0f), param.landingPoint);
+			Assert.Equal(new Vector3(-0.5f, 1f, 0f), param.actionPoint);
+			jump.Finish(param.useFlag);
+		}
+	}
+
+	[Fact]
+	public void CatAtTheTightRopesEntry_TakesIt_ForAPlayTimeOfTenToTwentySeconds()
+	{
+		IslandSwitchScene.NewDevice();
+		SaveDataModel_2 save = IslandSwitchScene.PastTutorials();
+		save.m_firstIslandData.drarivan.total = 1;
+		IslandSwitchScene.StartIsland(save);
+		Character cat = null;
+		IslandSwitchScene.StepUntil(() => (cat = Array.Find(GameController.sInstance.m_Game.GetComponentsInChildren<Character>(), c => CatController.IsFree(c))) != null);
+
+		// A tightrope beside the cats on cell (15, 5), as its prefab is: one entry (the actor's) in front of its right
+		// side, its bar, rope and pulley.
+		Vector3 at = CharacterStateBase.NormalizePosition(MapController.sInstance.GetPositionByCoord(new Vector2Int(15, 5)));
+		Vector3 cell = CharacterStateBase.NormalizePosition(MapController.sInstance.GetPositionByCoord(new Vector2Int(16, 5)));
+		GameObject ropeObject = new GameObject("CircusTightRope");
+		ropeObject.SetActive(false);
+		ropeObject.transform.parent = cat.transform.parent;
+		ropeObject.transform.localPosition = at;
+		CircusTightRope rope = ropeObject.AddComponent<CircusTightRope>();
+		Set(rope, "m_Bar", new GameObject("Bar"));
+		Set(rope, "m_RopeList", new GameObject[] { new GameObject("Rope") });
+		Set(rope, "m_CycleList", new exSprite[] { new GameObject("Cycle").AddComponent<exSprite>() });
+		Set(rope, "m_Anime", ropeObject.AddComponent<exSpriteAnimation>());
+		Set(rope, "m_EntryPoints", new Vector3[] { cell - at });
+		Set(rope, "m_TumblePoints", new Vector3[1]);
+		Set(rope, "m_VisitPoints", new Vector3[1]);
+		Set(rope, "m_Ctype", new CircusTightRope.CharacterType[] { CircusTightRope.CharacterType.ACTOR });
+		rope.m_param = new CircusTightRope.RoutineParam[] { new CircusTightRope.RoutineParam { routes = new CircusTightRope.Route[0], slides = new CircusTightRope.Route[0] } };
+		ropeObject.SetActive(true);
+
+		// The cat on the entry takes it; its play lasts the play time (10 to 20 seconds), not a tumble's.
+		cat.transform.localPosition = cell;
+		Assert.NotNull(rope.TryUse(cat));
+		Assert.InRange(rope.PlayingTime, rope.minPlayTime, rope.maxPlayTime);
+	}
+
+	[Fact]
 	public void IslandCats_BeforeTheBridgeIsBuilt_StartOnTheFirstLand()
 	{
 		// The cats start on the open cells (those past the unbuilt bridge are not), near the view and its decorations.
