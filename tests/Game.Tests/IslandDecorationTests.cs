@@ -67,12 +67,7 @@ public class IslandDecorationTests : IDisposable
 	[Fact]
 	public void WalkingCat_FarFromTheGrave_LeavesIt_AndAtItsEntryWaitsThere()
 	{
-		IslandSwitchScene.NewDevice();
-		SaveDataModel_2 save = IslandSwitchScene.PastTutorials();
-		save.m_firstIslandData.drarivan.total = 1;
-		IslandSwitchScene.StartIsland(save);
-		Character cat = null;
-		IslandSwitchScene.StepUntil(() => (cat = Array.Find(GameController.sInstance.m_Game.GetComponentsInChildren<Character>(), c => CatController.IsFree(c))) != null);
+		Character cat = IslandWithOneCat(null);
 
 		// A grave beside the cats on cell (15, 5), as its prefab is: its entry on the cell in front of its right side,
 		// a second's wait, no fading.
@@ -91,25 +86,11 @@ public class IslandDecorationTests : IDisposable
 
 		// The cat walks four cells off: it doesn't take the grave from there.
 		GameCamera.InstantMove(graveObject.transform.position);
-		for (int frame = 0; frame < 90; frame++)
-		{
-			if (cat.State == CharacterState.Walk)
-			{
-				cat.transform.localPosition = far;
-			}
-			EngineHost.Step();
-			Assert.False(grave.IsBusy());
-		}
+		WalkOn(cat, far, 90, CharacterState.Decoparts_Grave);
+		Assert.False(grave.IsBusy());
 
 		// At its entry it takes it, waits and walks on; the grave is free again.
-		IslandSwitchScene.StepUntil(() =>
-		{
-			if (cat.State == CharacterState.Walk)
-			{
-				cat.transform.localPosition = cell;
-			}
-			return cat.State == CharacterState.Decoparts_Grave;
-		});
+		WalkOn(cat, cell, -1, CharacterState.Decoparts_Grave);
 		Assert.True(grave.IsBusy());
 		IslandSwitchScene.StepUntil(() => cat.State == CharacterState.Walk);
 		Assert.False(grave.IsBusy());
@@ -118,36 +99,14 @@ public class IslandDecorationTests : IDisposable
 	[Fact]
 	public void WalkingCat_FarFromTheWhiteGhost_IsNotStartled_AndAtItsEntryIs()
 	{
-		IslandSwitchScene.NewDevice();
-		SaveDataModel_2 save = IslandSwitchScene.PastTutorials();
-		save.m_firstIslandData.objects.Add(new SaveDataModel_2.ObjectData { x = 15, y = 5, item = (int)ItemList.WHITEGHOST });
-		save.m_firstIslandData.drarivan.total = 1;
-		IslandSwitchScene.StartIsland(save);
-		WhiteGhost ghost = null;
-		IslandSwitchScene.StepUntil(() => (ghost = GameController.sInstance.m_Game.GetComponentInChildren<WhiteGhost>()) != null && ghost.IsReady());
-		Character cat = null;
-		IslandSwitchScene.StepUntil(() => (cat = Array.Find(GameController.sInstance.m_Game.GetComponentsInChildren<Character>(), c => CatController.IsFree(c))) != null);
+		Character cat = IslandWithOneCat(new SaveDataModel_2.ObjectData { x = 15, y = 5, item = (int)ItemList.WHITEGHOST });
+		WhiteGhost ghost = GameController.sInstance.m_Game.GetComponentInChildren<WhiteGhost>();
 
 		// The cat walks three cells off: the ghost doesn't startle it from there; at its entry it does.
 		GameCamera.InstantMove(ghost.transform.position);
 		Vector3 far = CharacterStateBase.NormalizePosition(MapController.sInstance.GetPositionByCoord(new Vector2Int(12, 5)));
-		for (int frame = 0; frame < 90; frame++)
-		{
-			if (cat.State == CharacterState.Walk)
-			{
-				cat.transform.localPosition = far;
-			}
-			EngineHost.Step();
-			Assert.NotEqual(CharacterState.Decoparts_WhiteGhost, cat.State);
-		}
-		IslandSwitchScene.StepUntil(() =>
-		{
-			if (cat.State == CharacterState.Walk)
-			{
-				cat.transform.localPosition = ghost.transform.localPosition + ghost.GetEntryPoints()[0];
-			}
-			return cat.State == CharacterState.Decoparts_WhiteGhost;
-		});
+		WalkOn(cat, far, 90, CharacterState.Decoparts_WhiteGhost);
+		WalkOn(cat, ghost.transform.localPosition + ghost.GetEntryPoints()[0], -1, CharacterState.Decoparts_WhiteGhost);
 	}
 
 	[Fact]
@@ -155,15 +114,8 @@ public class IslandDecorationTests : IDisposable
 	{
 		// A jump-to-sit part on a turned placed object (a white bench on cell (15, 5)), with two entries, each with
 		// its own points.
-		IslandSwitchScene.NewDevice();
-		SaveDataModel_2 save = IslandSwitchScene.PastTutorials();
-		save.m_firstIslandData.objects.Add(new SaveDataModel_2.ObjectData { x = 15, y = 5, item = (int)ItemList.WHITEBENCH, turn = true });
-		save.m_firstIslandData.drarivan.total = 1;
-		IslandSwitchScene.StartIsland(save);
-		WhiteBench bench = null;
-		IslandSwitchScene.StepUntil(() => (bench = GameController.sInstance.m_Game.GetComponentInChildren<WhiteBench>()) != null && bench.IsReady());
-		Character cat = null;
-		IslandSwitchScene.StepUntil(() => (cat = Array.Find(GameController.sInstance.m_Game.GetComponentsInChildren<Character>(), c => CatController.IsFree(c))) != null);
+		Character cat = IslandWithOneCat(new SaveDataModel_2.ObjectData { x = 15, y = 5, item = (int)ItemList.WHITEBENCH, turn = true });
+		WhiteBench bench = GameController.sInstance.m_Game.GetComponentInChildren<WhiteBench>();
 		JumpToSit jump = bench.gameObject.AddComponent<JumpToSit>();
 		Assert.True(jump.IsTurned());
 		jump.entryPoints = new Vector3[] { new Vector3(-2f, 0f, 0f), new Vector3(2f, 0f, 0f) };
@@ -189,12 +141,7 @@ public class IslandDecorationTests : IDisposable
 	[Fact]
 	public void CatAtTheTightRopesEntry_TakesIt_ForAPlayTimeOfTenToTwentySeconds()
 	{
-		IslandSwitchScene.NewDevice();
-		SaveDataModel_2 save = IslandSwitchScene.PastTutorials();
-		save.m_firstIslandData.drarivan.total = 1;
-		IslandSwitchScene.StartIsland(save);
-		Character cat = null;
-		IslandSwitchScene.StepUntil(() => (cat = Array.Find(GameController.sInstance.m_Game.GetComponentsInChildren<Character>(), c => CatController.IsFree(c))) != null);
+		Character cat = IslandWithOneCat(null);
 
 		// A tightrope beside the cats on cell (15, 5), as its prefab is: one entry (the actor's) in front of its right
 		// side, its bar, rope and pulley.
@@ -236,6 +183,44 @@ public class IslandDecorationTests : IDisposable
 		{
 			Assert.True(MapController.sInstance.Position2NearCoord(cat.transform.localPosition).y < MapControllerConstant.FIRST_LAND_ROW_MIN[1]);
 		}
+	}
+
+		/// <summary>
+	/// The island of a player past the tutorials with one cat and, when given, a placed object (ready); its free cat.
+	/// </summary>
+	private static Character IslandWithOneCat(SaveDataModel_2.ObjectData placed)
+	{
+		IslandSwitchScene.NewDevice();
+		SaveDataModel_2 save = IslandSwitchScene.PastTutorials();
+		if (placed != null)
+		{
+			save.m_firstIslandData.objects.Add(placed);
+		}
+		save.m_firstIslandData.drarivan.total = 1;
+		IslandSwitchScene.StartIsland(save);
+		IslandSwitchScene.StepUntil(() => placed == null || Array.Exists(GameController.sInstance.m_Game.GetComponentsInChildren<ObjectManager>(),
+			o => o.m_Coord == new Vector2Int(placed.x, placed.y) && o.IsReady()));
+		Character cat = null;
+		IslandSwitchScene.StepUntil(() => (cat = Array.Find(GameController.sInstance.m_Game.GetComponentsInChildren<Character>(), c => CatController.IsFree(c))) != null);
+		return cat;
+	}
+
+	/// <summary>
+	/// The cat walks on the spot (kept there while it walks; its random steps would take it off): for frames
+	/// frames, never taking the state, or (frames -1) until it takes the state.
+	/// </summary>
+	private static void WalkOn(Character cat, Vector3 spot, int frames, CharacterState state)
+	{
+		for (int frame = 0; frame != frames && cat.State != state; frame++)
+		{
+			Assert.True(frame < 3000, "no answer");
+			if (cat.State == CharacterState.Walk)
+			{
+				cat.transform.localPosition = spot;
+			}
+			EngineHost.Step();
+		}
+		Assert.Equal(frames < 0, cat.State == state);
 	}
 
 	[Fact]
