@@ -324,11 +324,10 @@ public class CharacterState_Decoparts_CircusTightRope : CharacterState_Decoparts
         for (int i = 0; i < cycles.Length; ++i ){
             for( float _t = 0 ; _t < fadeTime; _t += Time.deltaTime ){
                 cycles[i].color = Color.Lerp(Color.white, new Color(1, 1, 1, 0), _t / fadeTime); 
-                // The sprite is disabled on the first fade frame, so its fade is not seen; the
-                // loop only costs about 2 s for each sprite.
-                cycles[i].enabled = false;
                 yield return null;
             }
+            // The sprite is disabled once its fade has ended.
+            cycles[i].enabled = false;
         }
         // The cycle is sent back to its initial position, mirrored when turned, ready for the next
         // act.
