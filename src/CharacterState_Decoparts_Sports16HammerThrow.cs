@@ -41,11 +41,9 @@ public class CharacterState_Decoparts_Sports16HammerThrow : CharacterState_Decop
 		// 影を戻す.
 		RestoreShadow();
 		
-		// This call runs before the null check below, so OnFinished requires DecopartsRoutine to
-		// have already set m_Decoparts.
-		m_Decoparts.UnregisterTarget( this, m_Param.index );
-
 		if( m_Decoparts != null && m_Param != null ) {
+			m_Decoparts.UnregisterTarget( this, m_Param.index );
+
 			// パラメータをクリア.
 			m_Decoparts.Finish( m_Param.useMask );
 		}
