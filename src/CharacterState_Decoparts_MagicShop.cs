@@ -106,15 +106,16 @@ public class CharacterState_Decoparts_MagicShop : CharacterState_DecopartsBase
             // The path runs from the node of the current action to the node of the next; the first
             // pass starts from Start, set just above.
             var result = SearchPathUtil.SearchPath_AStar(m_param.nodeList, (int)m_actType, (int)next);
+
+            // Set before the walk, because the shutdown paths reset whatever m_actType holds
+            // when the routine is interrupted.
+            m_actType = next;
+
             foreach (var p in result.path)
             {
                 GotoWalkLinerNoNormalize(p.transform.localPosition + basePos);
                 yield return null;
             }
-
-            // This must follow the walk, because the shutdown paths reset whatever m_actType holds
-            // when the routine is interrupted.
-            m_actType = next;
 
             // 振る舞い
             RunAsyncAndBlockedResume(OnAction(m_actType));
@@ -129,9 +130,10 @@ public class CharacterState_Decoparts_MagicShop : CharacterState_DecopartsBase
         //入り口に戻る
         if (m_actType != MagicShop.ActionType.None)
         {
-            // The None node is used as the exit node, so the path leads from the last action back
-            // toward the door.
-            var result = SearchPathUtil.SearchPath_AStar(m_param.nodeList, (int)m_actType, (int)MagicShop.ActionType.None);
+            // The Start node is where the walks began, so the path leads from the last action back
+            // toward the door; the last action is no longer this character's to reset.
+            var result = SearchPathUtil.SearchPath_AStar(m_param.nodeList, (int)m_actType, (int)MagicShop.ActionType.Start);
+            m_actType = MagicShop.ActionType.Start;
             foreach (var p in result.path)
             {
                 GotoWalkLinerNoNormalize(p.transform.localPosition + basePos);
