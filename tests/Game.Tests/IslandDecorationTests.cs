@@ -224,6 +224,160 @@ public class IslandDecorationTests : IDisposable
 	}
 
 	[Fact]
+	public void CatInTheMagicShop_DoesItsActions_AndGoesBackOutOfTheDoorAndWalksOn()
+	{
+		Character cat;
+		MagicShop shop = MagicShopEntered(out cat);
+
+		// It goes from spot to spot, back to the door and out, and walks on; the shop is free again.
+		IslandSwitchScene.StepUntil(() => cat.State == CharacterState.Walk);
+		Assert.False(shop.IsBusy());
+	}
+
+	[Fact]
+	public void CatInTheMagicShop_ItsShopLiftedOnTheWayToASpot_LeavesThatSpotFree()
+	{
+		Character cat;
+		MagicShop shop = MagicShopEntered(out cat);
+		MagicShop.ActionType spot = Array.Find(new MagicShop.ActionType[] { MagicShop.ActionType.Magic, MagicShop.ActionType.Pot, MagicShop.ActionType.Shelf, MagicShop.ActionType.Scroll }, t => shop.IsAction(t));
+		Assert.True(shop.IsAction(spot));
+
+		// The player lifts the shop to move it (the move buttons show beside it and take it) before the cat is there:
+		// the cat leaves, and its spot is free for the next cat.
+		UIController.MoveObjectMoveAssistButtons(shop.transform.position);
+		ObjectMoveAssistButtons.sInstance.TargetObject = shop.GetComponent<ObjectManager>();
+		IslandSwitchScene.StepUntil(() => cat.State != CharacterState.Decoparts_MagicShop);
+		Assert.False(shop.IsAction(spot));
+		Assert.False(shop.IsBusy());
+	}
+
+	/// <summary>
+	/// A magic shop placed on cell (15, 5) beside the island's one cat, which steps on its entry (the cell in front of
+	/// its right side), goes in and sets off to the spot of its first action. The shop has a spot (node) for each
+	/// action (Start, Magic, Pot, Shelf, Scroll), each one linked to the others, a row a little behind it; a cat that
+	/// has used it waits ten seconds before it takes a decoration again.
+	/// </summary>
+	private static MagicShop MagicShopEntered(out Character cat)
+	{
+		Character free = IslandCat();
+		Vector3 at = CharacterStateBase.NormalizePosition(MapController.sInstance.GetPositionByCoord(new Vector2Int(15, 5)));
+		Vector3 cell = CharacterStateBase.NormalizePosition(MapController.sInstance.GetPositionByCoord(new Vector2Int(16, 5)));
+		GameObject shopObject = new GameObject("MagicShop");
+		shopObject.SetActive(false);
+		shopObject.transform.parent = free.transform.parent;
+		shopObject.transform.localPosition = at;
+		ObjectManager placed = shopObject.AddComponent<ObjectManager>();
+		System.Collections.Generic.List<TransNode> nodes = new System.Collections.Generic.List<TransNode>();
+		for (int i = 0; i < 5; i++)
+		{
+			GameObject node = new GameObject("Node" + i);
+			node.transform.parent = shopObject.transform;
+			node.transform.localPosition = new Vector3(i - 2f, 1f, 0f);
+			nodes.Add(node.AddComponent<TransNode>());
+		}
+		foreach (TransNode node in nodes)
+		{
+			node.m_connectNode = nodes.FindAll(n => n != node);
+		}
+		GameObject wand = new GameObject("MagicWand");
+		wand.transform.parent = shopObject.transform;
+		MagicShop shop = shopObject.AddComponent<MagicShop>();
+		shop.extraUseInterval = 10;
+		Set(shop, "m_entryPoints", new Vector3[] { cell - at });
+		Set(shop, "m_nodeList", nodes);
+		Set(shop, "m_magicWand", wand);
+		Set(shop, "m_animeObjs", new Transform[0]);
+		shopObject.SetActive(true);
+		placed.RequestLoad();
+
+		GameCamera.InstantMove(shopObject.transform.position);
+		StepOn(free, cell, CharacterState.Decoparts_MagicShop);
+		cat = free;
+		return shop;
+	}
+
+	/// <summary>An island past the tutorials with one cat, free to walk.</summary>
+	private static Character IslandCat()
+	{
+		IslandSwitchScene.NewDevice();
+		SaveDataModel_2 save = IslandSwitchScene.PastTutorials();
+		save.m_firstIslandData.drarivan.total = 1;
+		IslandSwitchScene.StartIsland(save);
+		Character cat = null;
+		IslandSwitchScene.StepUntil(() => (cat = Array.Find(GameController.sInstance.m_Game.GetComponentsInChildren<Character>(), c => CatController.IsFree(c))) != null);
+		return cat;
+	}
+
+	/// <summary>The walking cat is kept on cell (its random steps would take it off) until it takes the decoration's state.</summary>
+	private static void StepOn(Character cat, Vector3 cell, CharacterState state)
+	{
+		IslandSwitchScene.StepUntil(() =>
+		{
+			if (cat.State == CharacterState.Walk)
+			{
+				cat.transform.localPosition = cell;
+			}
+			return cat.State == state;
+		});
+	}
+
+	[Fact]
+	public void ActorCatOnTheTightRope_JumpingDown_FadesTheCycleOutBeforeItIsHidden()
+	{
+		Character cat = IslandCat();
+
+		// A tightrope for one actor on cell (15, 5): its entry on the cell in front of its right side, a run up to the
+		// top (where the cycle is shown), a run along the rope that ends the act, and the point it jumps down to; the
+		// cycle is two pictures.
+		Vector3 at = CharacterStateBase.NormalizePosition(MapController.sInstance.GetPositionByCoord(new Vector2Int(15, 5)));
+		Vector3 cell = CharacterStateBase.NormalizePosition(MapController.sInstance.GetPositionByCoord(new Vector2Int(16, 5)));
+		Vector3 far = CharacterStateBase.NormalizePosition(MapController.sInstance.GetPositionByCoord(new Vector2Int(14, 5)));
+		GameObject ropeObject = new GameObject("CircusTightRope");
+		ropeObject.SetActive(false);
+		ropeObject.transform.parent = cat.transform.parent;
+		ropeObject.transform.localPosition = at;
+		exSprite[] cycles = new exSprite[2];
+		for (int i = 0; i < cycles.Length; i++)
+		{
+			GameObject cycle = new GameObject("Cycle" + i);
+			cycle.transform.parent = ropeObject.transform;
+			cycles[i] = cycle.AddComponent<exSprite>();
+			cycles[i].enabled = false;
+		}
+		GameObject rope = new GameObject("Rope");
+		rope.transform.parent = ropeObject.transform;
+		GameObject bar = new GameObject("Bar");
+		bar.transform.parent = ropeObject.transform;
+		CircusTightRope tightRope = ropeObject.AddComponent<CircusTightRope>();
+		CircusTightRope.RoutineParam route = new CircusTightRope.RoutineParam();
+		route.routes = new CircusTightRope.Route[] { new CircusTightRope.Route { type = CircusTightRope.ActionType.RUN, point = new Vector3(0f, 2f, 0f), cycleTurn = true } };
+		route.slides = new CircusTightRope.Route[] { new CircusTightRope.Route { type = CircusTightRope.ActionType.RUN, point = new Vector3(-1f, 2f, 0f), end = true } };
+		tightRope.m_param = new CircusTightRope.RoutineParam[] { route };
+		Set(tightRope, "m_EntryPoints", new Vector3[] { cell - at });
+		Set(tightRope, "m_TumblePoints", new Vector3[] { far - at });
+		Set(tightRope, "m_VisitPoints", new Vector3[] { far - at });
+		Set(tightRope, "m_Ctype", new CircusTightRope.CharacterType[] { CircusTightRope.CharacterType.ACTOR });
+		Set(tightRope, "m_Anime", cycles[0].gameObject.AddComponent<exSpriteAnimation>());
+		Set(tightRope, "m_CycleList", cycles);
+		Set(tightRope, "m_RopeList", new GameObject[] { rope });
+		Set(tightRope, "m_Bar", bar);
+		Set(tightRope, "maxCharacterCount", 1);
+		ropeObject.SetActive(true);
+
+		// The cat steps on the entry, runs up, shows the cycle and runs along the rope.
+		GameCamera.InstantMove(ropeObject.transform.position);
+		StepOn(cat, cell, CharacterState.Decoparts_CircusTightRope);
+		IslandSwitchScene.StepUntil(() => tightRope.HasRoute.Count == 1 && tightRope.HasRoute[0].State == CircusTightRope.ActionState.CYCLEEND);
+
+		// Before it jumps down, the cycle fades out where it is seen: each picture is hidden only when it has faded.
+		IslandSwitchScene.StepUntil(() => cycles[0].color.a < 0.5f);
+		Assert.True(cycles[0].enabled);
+		IslandSwitchScene.StepUntil(() => !cycles[1].enabled);
+		Assert.False(cycles[0].enabled);
+		Assert.True(cycles[1].color.a < 0.1f);
+	}
+
+	[Fact]
 	public void WalkingCat_AtTheRockingReindeersSecondEntry_RidesIt_AndGetsOffAndWalksOn()
 	{
 		IslandSwitchScene.NewDevice();
