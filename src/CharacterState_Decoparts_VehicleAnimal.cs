@@ -54,11 +54,11 @@ public class CharacterState_Decoparts_VehicleAnimal : CharacterState_DecopartsBa
 		// Both facings flip when the decoration is turned so the jump faces the seat.
 		if (!m_deco.IsTurned())
 		{
-			character.Direction = Character.DIRECTION.BackRight;
+			character.Direction = Character.DIRECTION.Back;
 		}
 		else
 		{
-			character.Direction = Character.DIRECTION.Back;
+			character.Direction = Character.DIRECTION.BackRight;
 		}
 		PlayJumpMotionAsync(basePos + m_param.jumpEndPos + offset, DEFAULT_JUMP_SPEED, m_param.jumpHeight);
 		yield return null;
