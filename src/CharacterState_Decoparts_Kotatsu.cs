@@ -182,9 +182,8 @@ public class CharacterState_Decoparts_Kotatsu : CharacterState_DecopartsBase
             SetLookDirection(param.lookPoint);
             PlayAnimeAndMoveAsync(CharaAnime.Situp2, param.sitEndPoint, kotatsu.sittingTime); //立つ
             yield return null;
-            // The character is placed back at the entry point before leaving, unlike the Lay and
-            // Sleep branches.
-            SetPosition(param.entryPoint);
+            // The character stands where it got up, then walks out to the entry point.
+            SetPosition(param.sitEndPoint);
             GotoRunningOrWalkNoNormalizeIfAbort(param.entryPoint);
         }
         // 寝転がる
