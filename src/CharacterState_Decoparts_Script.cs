@@ -313,9 +313,8 @@ public class CharacterState_Decoparts_Script : CharacterState_DecopartsBase
 	/** LOOK_POS */
 	private void CMD_LookPos( CharaScriptData.Data cmd ) {
 		int no = cmd.iParam[0];
-		// Unlike MOVE and JUMP, this uses the posList entry directly without adding the piece
-		// position.
-		Vector3 pos = m_parameter.posList[no];
+		// Like MOVE and JUMP, the posList entry is an offset from the piece position.
+		Vector3 pos = decoparts.transform.localPosition + m_parameter.posList[no];
 		SetLookDirection( pos );
 	}
 
