@@ -165,9 +165,9 @@ public class CharacterState_Decoparts_HeartKotatsu : CharacterState_DecopartsBas
 		this.PlayAnimeAndMoveAsync(CharaAnime.Situp2, this.param.sitEndPoint, this.kotatsu.sittingTime);
 
 		yield return null;
-		// Snapped to the entry point before the exit walk, so an interrupted stand-up still leaves
+		// Snapped to where it got up before the exit walk, so an interrupted stand-up still leaves
 		// from a known place.
-		this.SetPosition(param.entryPoint);
+		this.SetPosition(param.sitEndPoint);
 		this.GotoRunningOrWalkNoNormalizeIfAbort(this.param.entryPoint);
 		if(this.param.index == 0)
 		{
