@@ -440,6 +440,109 @@ public class IslandDecorationTests : IDisposable
 		IslandSwitchScene.StepUntil(() => !reindeer.IsBusy());
 	}
 
+	[Fact]
+	public void WalkingCat_AtTheKotatsu_SitsInIt_AndWalksOutFromWhereItGotUp()
+	{
+		IslandSwitchScene.NewDevice();
+		SaveDataModel_2 save = IslandSwitchScene.PastTutorials();
+		save.m_firstIslandData.drarivan.total = 1;
+		IslandSwitchScene.StartIsland(save);
+		Character cat = null;
+		IslandSwitchScene.StepUntil(() => (cat = Array.Find(GameController.sInstance.m_Game.GetComponentsInChildren<Character>(), c => CatController.IsFree(c))) != null);
+
+		// A kotatsu on cell (15, 5) with one seat in its middle, entered from the cell in front of its right side; its
+		// cats only sit, for a second.
+		Vector3 at = CharacterStateBase.NormalizePosition(MapController.sInstance.GetPositionByCoord(new Vector2Int(15, 5)));
+		Vector3 cell = CharacterStateBase.NormalizePosition(MapController.sInstance.GetPositionByCoord(new Vector2Int(16, 5)));
+		GameObject kotatsuObject = new GameObject("Kotatsu");
+		kotatsuObject.SetActive(false);
+		kotatsuObject.transform.parent = cat.transform.parent;
+		kotatsuObject.transform.localPosition = at;
+		Kotatsu kotatsu = kotatsuObject.AddComponent<Kotatsu>();
+		kotatsu.entryPoints = new Vector3[] { cell - at };
+		kotatsu.routes = new Kotatsu.Route[] { new Kotatsu.Route { sitStartPoint = (cell - at) * 0.5f, sitPointIndex = 0 } };
+		kotatsu.sitPoints = new Vector3[1];
+		kotatsu.sitEndPoints = new Vector3[1];
+		kotatsu.sitLookPoints = new Vector3[1];
+		kotatsu.sleepPoints = new Vector3[1];
+		kotatsu.layPoints = new Vector3[1];
+		kotatsu.minSitTime = 1f;
+		kotatsu.maxSitTime = 1f;
+		kotatsu.layParsent = 0f;
+		kotatsu.sleepParsent = 0f;
+		kotatsuObject.SetActive(true);
+
+		GameCamera.InstantMove(kotatsuObject.transform.position);
+		IslandSwitchScene.StepUntil(() =>
+		{
+			if (cat.State == CharacterState.Walk)
+			{
+				cat.transform.localPosition = cell;
+			}
+			return cat.State == CharacterState.Decoparts_Kotatsu;
+		});
+		Assert.True(kotatsu.IsBusy());
+
+		// It sits, gets up in the middle and walks out to the entry point, a step a frame (it isn't put there at once).
+		float longest = 0f;
+		Vector3 last = cat.transform.localPosition;
+		IslandSwitchScene.StepUntil(() =>
+		{
+			longest = Mathf.Max(longest, (cat.transform.localPosition - last).magnitude);
+			last = cat.transform.localPosition;
+			return cat.State != CharacterState.Decoparts_Kotatsu;
+		});
+		Assert.True(longest < (cell - at).magnitude * 0.5f);
+		IslandSwitchScene.StepUntil(() => !kotatsu.IsBusy());
+	}
+
+	[Fact]
+	public void WalkingCat_AtTheCafe_LooksAtItsScriptsPoint_AndWalksOn()
+	{
+		IslandSwitchScene.NewDevice();
+		SaveDataModel_2 save = IslandSwitchScene.PastTutorials();
+		save.m_firstIslandData.drarivan.total = 1;
+		IslandSwitchScene.StartIsland(save);
+		Character cat = null;
+		IslandSwitchScene.StepUntil(() => (cat = Array.Find(GameController.sInstance.m_Game.GetComponentsInChildren<Character>(), c => CatController.IsFree(c))) != null);
+
+		// A cafe on cell (15, 5) entered from the cell in front of its right side, whose first script has the cat look
+		// at its point 0 (down to the left of the entry, as the cafe's points are offsets from it), wait and end.
+		Vector3 at = CharacterStateBase.NormalizePosition(MapController.sInstance.GetPositionByCoord(new Vector2Int(15, 5)));
+		Vector3 cell = CharacterStateBase.NormalizePosition(MapController.sInstance.GetPositionByCoord(new Vector2Int(16, 5)));
+		GameObject cafeObject = new GameObject("CafeHouse");
+		cafeObject.SetActive(false);
+		cafeObject.transform.parent = cat.transform.parent;
+		cafeObject.transform.localPosition = at;
+		CafeHouse cafe = cafeObject.AddComponent<CafeHouse>();
+		CharaScriptData script = ScriptableObject.CreateInstance<CharaScriptData>();
+		script.data.Add(new CharaScriptData.Data(CharaScript.Type.LOOK_POS, new int[] { 0 }));
+		script.data.Add(new CharaScriptData.Data(CharaScript.Type.WAIT, null, new float[] { 1f }));
+		script.data.Add(new CharaScriptData.Data(CharaScript.Type.END));
+		Set(cafe, "m_entryPoint", cell - at);
+		Set(cafe, "m_posList", new System.Collections.Generic.List<Vector3> { cell - at + new Vector3(-3f, -1f, 0f) });
+		Set(cafe, "m_terraceRightParam", script);
+		cafeObject.SetActive(true);
+
+		GameCamera.InstantMove(cafeObject.transform.position);
+		IslandSwitchScene.StepUntil(() =>
+		{
+			if (cat.State == CharacterState.Walk)
+			{
+				cat.transform.localPosition = cell;
+			}
+			return cat.State == CharacterState.Decoparts_Script;
+		});
+		Assert.True(cafe.IsBusy());
+
+		// It faces down to the left, towards the point, while it waits; then it walks on and the cafe is free.
+		EngineHost.Step(10);
+		Assert.Equal(CharacterState.Decoparts_Script, cat.State);
+		Assert.Equal(Character.DIRECTION.Left, cat.Direction);
+		IslandSwitchScene.StepUntil(() => cat.State != CharacterState.Decoparts_Script);
+		IslandSwitchScene.StepUntil(() => !cafe.IsBusy());
+	}
+
 	private static void Set(object target, string name, object value)
 	{
 		target.GetType().GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
