@@ -543,6 +543,66 @@ public class IslandDecorationTests : IDisposable
 		IslandSwitchScene.StepUntil(() => !cafe.IsBusy());
 	}
 
+	[Fact]
+	public void WalkingCat_AtTheParadeAnimal_JumpsOnFacingItsSeat_RidesAndWalksOn()
+	{
+		IslandSwitchScene.NewDevice();
+		SaveDataModel_2 save = IslandSwitchScene.PastTutorials();
+		save.m_firstIslandData.drarivan.total = 1;
+		IslandSwitchScene.StartIsland(save);
+		Character cat = null;
+		IslandSwitchScene.StepUntil(() => (cat = Array.Find(GameController.sInstance.m_Game.GetComponentsInChildren<Character>(), c => CatController.IsFree(c))) != null);
+
+		// A parade animal on cell (15, 5) with one seat, boarded from the cell in front of its right side by a jump up
+		// to the left (back left).
+		Vector3 at = CharacterStateBase.NormalizePosition(MapController.sInstance.GetPositionByCoord(new Vector2Int(15, 5)));
+		Vector3 cell = CharacterStateBase.NormalizePosition(MapController.sInstance.GetPositionByCoord(new Vector2Int(16, 5)));
+		GameObject vehicleObject = new GameObject("VehicleAnimal");
+		vehicleObject.SetActive(false);
+		vehicleObject.transform.parent = cat.transform.parent;
+		vehicleObject.transform.localPosition = at;
+		GameObject carObject = new GameObject("Animal");
+		carObject.transform.parent = vehicleObject.transform;
+		carObject.transform.localPosition = Vector3.zero;
+		new GameObject("front").transform.parent = carObject.transform;
+		new GameObject("back").transform.parent = carObject.transform;
+		ParadeAnimal car = carObject.AddComponent<ParadeAnimal>();
+		car.frontObj = carObject.transform.Find("front").gameObject;
+		car.backObj = carObject.transform.Find("back").gameObject;
+		car.spriteAnim = new exSpriteAnimation[0];
+		car.drarivanPos = new Vector3[1];
+		VehicleAnimal vehicle = vehicleObject.AddComponent<VehicleAnimal>();
+		vehicle.paradeCars = new ParadeCarBase[] { car };
+		vehicle.entryPoints = new Vector3[] { cell - at };
+		Set(vehicle, "m_jumpStartPos", new System.Collections.Generic.List<Vector3> { cell - at });
+		Set(vehicle, "m_jumpEndPos", new System.Collections.Generic.List<Vector3> { cell - at + new Vector3(-1f, 0.5f, 0f) });
+		vehicleObject.SetActive(true);
+
+		GameCamera.InstantMove(vehicleObject.transform.position);
+		IslandSwitchScene.StepUntil(() =>
+		{
+			if (cat.State == CharacterState.Walk)
+			{
+				cat.transform.localPosition = cell;
+			}
+			return cat.State == CharacterState.Decoparts_VehicleAnimal;
+		});
+
+		// Through the jump it faces back left, where it jumps; it sits, rides the lap and walks on.
+		System.Collections.Generic.List<Character.DIRECTION> jumping = new System.Collections.Generic.List<Character.DIRECTION>();
+		IslandSwitchScene.StepUntil(() =>
+		{
+			if (cat.animeManager.CurrentAnime == CharaAnime.Jump2)
+			{
+				jumping.Add(cat.Direction);
+			}
+			return cat.State != CharacterState.Decoparts_VehicleAnimal;
+		});
+		Assert.NotEmpty(jumping);
+		Assert.All(jumping, d => Assert.Equal(Character.DIRECTION.Back, d));
+		IslandSwitchScene.StepUntil(() => !vehicle.IsBusy());
+	}
+
 	private static void Set(object target, string name, object value)
 	{
 		target.GetType().GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
