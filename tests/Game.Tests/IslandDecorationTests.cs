@@ -443,21 +443,13 @@ public class IslandDecorationTests : IDisposable
 	[Fact]
 	public void WalkingCat_AtTheKotatsu_SitsInIt_AndWalksOutFromWhereItGotUp()
 	{
-		IslandSwitchScene.NewDevice();
-		SaveDataModel_2 save = IslandSwitchScene.PastTutorials();
-		save.m_firstIslandData.drarivan.total = 1;
-		IslandSwitchScene.StartIsland(save);
-		Character cat = null;
-		IslandSwitchScene.StepUntil(() => (cat = Array.Find(GameController.sInstance.m_Game.GetComponentsInChildren<Character>(), c => CatController.IsFree(c))) != null);
+		Character cat = OneCatsIsland();
 
 		// A kotatsu on cell (15, 5) with one seat in its middle, entered from the cell in front of its right side; its
 		// cats only sit, for a second.
-		Vector3 at = CharacterStateBase.NormalizePosition(MapController.sInstance.GetPositionByCoord(new Vector2Int(15, 5)));
-		Vector3 cell = CharacterStateBase.NormalizePosition(MapController.sInstance.GetPositionByCoord(new Vector2Int(16, 5)));
-		GameObject kotatsuObject = new GameObject("Kotatsu");
-		kotatsuObject.SetActive(false);
-		kotatsuObject.transform.parent = cat.transform.parent;
-		kotatsuObject.transform.localPosition = at;
+		Vector3 at = CellPosition(15, 5);
+		Vector3 cell = CellPosition(16, 5);
+		GameObject kotatsuObject = Placed("Kotatsu", cat, at);
 		Kotatsu kotatsu = kotatsuObject.AddComponent<Kotatsu>();
 		kotatsu.entryPoints = new Vector3[] { cell - at };
 		kotatsu.routes = new Kotatsu.Route[] { new Kotatsu.Route { sitStartPoint = (cell - at) * 0.5f, sitPointIndex = 0 } };
@@ -472,15 +464,7 @@ public class IslandDecorationTests : IDisposable
 		kotatsu.sleepParsent = 0f;
 		kotatsuObject.SetActive(true);
 
-		GameCamera.InstantMove(kotatsuObject.transform.position);
-		IslandSwitchScene.StepUntil(() =>
-		{
-			if (cat.State == CharacterState.Walk)
-			{
-				cat.transform.localPosition = cell;
-			}
-			return cat.State == CharacterState.Decoparts_Kotatsu;
-		});
+		WalkOnUntil(cat, cell, kotatsuObject, CharacterState.Decoparts_Kotatsu);
 		Assert.True(kotatsu.IsBusy());
 
 		// It sits, gets up in the middle and walks out to the entry point, a step a frame (it isn't put there at once).
@@ -499,21 +483,13 @@ public class IslandDecorationTests : IDisposable
 	[Fact]
 	public void WalkingCat_AtTheCafe_LooksAtItsScriptsPoint_AndWalksOn()
 	{
-		IslandSwitchScene.NewDevice();
-		SaveDataModel_2 save = IslandSwitchScene.PastTutorials();
-		save.m_firstIslandData.drarivan.total = 1;
-		IslandSwitchScene.StartIsland(save);
-		Character cat = null;
-		IslandSwitchScene.StepUntil(() => (cat = Array.Find(GameController.sInstance.m_Game.GetComponentsInChildren<Character>(), c => CatController.IsFree(c))) != null);
+		Character cat = OneCatsIsland();
 
 		// A cafe on cell (15, 5) entered from the cell in front of its right side, whose first script has the cat look
 		// at its point 0 (down to the left of the entry, as the cafe's points are offsets from it), wait and end.
-		Vector3 at = CharacterStateBase.NormalizePosition(MapController.sInstance.GetPositionByCoord(new Vector2Int(15, 5)));
-		Vector3 cell = CharacterStateBase.NormalizePosition(MapController.sInstance.GetPositionByCoord(new Vector2Int(16, 5)));
-		GameObject cafeObject = new GameObject("CafeHouse");
-		cafeObject.SetActive(false);
-		cafeObject.transform.parent = cat.transform.parent;
-		cafeObject.transform.localPosition = at;
+		Vector3 at = CellPosition(15, 5);
+		Vector3 cell = CellPosition(16, 5);
+		GameObject cafeObject = Placed("CafeHouse", cat, at);
 		CafeHouse cafe = cafeObject.AddComponent<CafeHouse>();
 		CharaScriptData script = ScriptableObject.CreateInstance<CharaScriptData>();
 		script.data.Add(new CharaScriptData.Data(CharaScript.Type.LOOK_POS, new int[] { 0 }));
@@ -524,15 +500,7 @@ public class IslandDecorationTests : IDisposable
 		Set(cafe, "m_terraceRightParam", script);
 		cafeObject.SetActive(true);
 
-		GameCamera.InstantMove(cafeObject.transform.position);
-		IslandSwitchScene.StepUntil(() =>
-		{
-			if (cat.State == CharacterState.Walk)
-			{
-				cat.transform.localPosition = cell;
-			}
-			return cat.State == CharacterState.Decoparts_Script;
-		});
+		WalkOnUntil(cat, cell, cafeObject, CharacterState.Decoparts_Script);
 		Assert.True(cafe.IsBusy());
 
 		// It faces down to the left, towards the point, while it waits; then it walks on and the cafe is free.
@@ -546,21 +514,13 @@ public class IslandDecorationTests : IDisposable
 	[Fact]
 	public void WalkingCat_AtTheParadeAnimal_JumpsOnFacingItsSeat_RidesAndWalksOn()
 	{
-		IslandSwitchScene.NewDevice();
-		SaveDataModel_2 save = IslandSwitchScene.PastTutorials();
-		save.m_firstIslandData.drarivan.total = 1;
-		IslandSwitchScene.StartIsland(save);
-		Character cat = null;
-		IslandSwitchScene.StepUntil(() => (cat = Array.Find(GameController.sInstance.m_Game.GetComponentsInChildren<Character>(), c => CatController.IsFree(c))) != null);
+		Character cat = OneCatsIsland();
 
 		// A parade animal on cell (15, 5) with one seat, boarded from the cell in front of its right side by a jump up
 		// to the left (back left).
-		Vector3 at = CharacterStateBase.NormalizePosition(MapController.sInstance.GetPositionByCoord(new Vector2Int(15, 5)));
-		Vector3 cell = CharacterStateBase.NormalizePosition(MapController.sInstance.GetPositionByCoord(new Vector2Int(16, 5)));
-		GameObject vehicleObject = new GameObject("VehicleAnimal");
-		vehicleObject.SetActive(false);
-		vehicleObject.transform.parent = cat.transform.parent;
-		vehicleObject.transform.localPosition = at;
+		Vector3 at = CellPosition(15, 5);
+		Vector3 cell = CellPosition(16, 5);
+		GameObject vehicleObject = Placed("VehicleAnimal", cat, at);
 		GameObject carObject = new GameObject("Animal");
 		carObject.transform.parent = vehicleObject.transform;
 		carObject.transform.localPosition = Vector3.zero;
@@ -578,15 +538,7 @@ public class IslandDecorationTests : IDisposable
 		Set(vehicle, "m_jumpEndPos", new System.Collections.Generic.List<Vector3> { cell - at + new Vector3(-1f, 0.5f, 0f) });
 		vehicleObject.SetActive(true);
 
-		GameCamera.InstantMove(vehicleObject.transform.position);
-		IslandSwitchScene.StepUntil(() =>
-		{
-			if (cat.State == CharacterState.Walk)
-			{
-				cat.transform.localPosition = cell;
-			}
-			return cat.State == CharacterState.Decoparts_VehicleAnimal;
-		});
+		WalkOnUntil(cat, cell, vehicleObject, CharacterState.Decoparts_VehicleAnimal);
 
 		// Through the jump it faces back left, where it jumps; it sits, rides the lap and walks on.
 		System.Collections.Generic.List<Character.DIRECTION> jumping = new System.Collections.Generic.List<Character.DIRECTION>();
@@ -601,6 +553,48 @@ public class IslandDecorationTests : IDisposable
 		Assert.NotEmpty(jumping);
 		Assert.All(jumping, d => Assert.Equal(Character.DIRECTION.Back, d));
 		IslandSwitchScene.StepUntil(() => !vehicle.IsBusy());
+	}
+
+	/// <summary>A started island with one cat of its own, which is returned once it is free.</summary>
+	private static Character OneCatsIsland()
+	{
+		IslandSwitchScene.NewDevice();
+		SaveDataModel_2 save = IslandSwitchScene.PastTutorials();
+		save.m_firstIslandData.drarivan.total = 1;
+		IslandSwitchScene.StartIsland(save);
+		Character cat = null;
+		IslandSwitchScene.StepUntil(() => (cat = Array.Find(GameController.sInstance.m_Game.GetComponentsInChildren<Character>(), c => CatController.IsFree(c))) != null);
+		return cat;
+	}
+
+	/// <summary>The cat walks on the cell, the decoration in view, until it takes the decoration's state.</summary>
+	private static void WalkOnUntil(Character cat, Vector3 cell, GameObject decoration, CharacterState state)
+	{
+		GameCamera.InstantMove(decoration.transform.position);
+		IslandSwitchScene.StepUntil(() =>
+		{
+			if (cat.State == CharacterState.Walk)
+			{
+				cat.transform.localPosition = cell;
+			}
+			return cat.State == state;
+		});
+	}
+
+	/// <summary>Where a cat stands on the cell, at its depth.</summary>
+	private static Vector3 CellPosition(int x, int y)
+	{
+		return CharacterStateBase.NormalizePosition(MapController.sInstance.GetPositionByCoord(new Vector2Int(x, y)));
+	}
+
+	/// <summary>An inactive object on the cat's island at the point, to take a decoration's prefab parts.</summary>
+	private static GameObject Placed(string name, Character cat, Vector3 at)
+	{
+		GameObject placed = new GameObject(name);
+		placed.SetActive(false);
+		placed.transform.parent = cat.transform.parent;
+		placed.transform.localPosition = at;
+		return placed;
 	}
 
 	private static void Set(object target, string name, object value)
