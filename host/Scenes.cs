@@ -1872,6 +1872,14 @@ namespace Host
 				field.SetValue(dialog, parts);
 			}
 			UIController.MakePlaceholder(dialog);
+			// The special presents' information pops up by its clip, with a row for each present: its icon and count.
+			dialog.m_SpecialItemInfo.AddComponent<Animation>();
+			for (int i = 0; i < 2; i++)
+			{
+				GameObject row = Child(dialog.m_SpecialItemInfo, "Item_" + i, Vector3.zero);
+				AddIcon(Child(row, "ItemIcon", Vector3.zero));
+				AddText(row, "ItemCount", Vector3.zero);
+			}
 			// The reward effect's parts, with the billing spin, renderer and spark it stops.
 			UIController.MakePlaceholder(dialog.m_NormalOrderAddMoney);
 			dialog.m_NormalOrderAddMoney.m_Billing.AddComponent<Animation>();
