@@ -378,24 +378,14 @@ public class ShopOrderTests : IDisposable
 			IslandSwitchScene.EndSpeech();
 			return ShopLineManager.sInstance.m_VisitCats.Count > 0 && ShopLineManager.sInstance.m_VisitCats[0].m_Character.CharaState == OrderIsland1Character.State.WAITSHOP;
 		});
-		// The waiting cat brings two special presents; the popup's pop clip and two rows, as its art holds them.
+		// The waiting cat brings two special presents (the ax tutorial's guaranteed gift, a static that another test's
+		// tutorial may have left on, isn't pending for a new player).
+		OrderIsland1CharaManager.m_CertainlyGetSpecialItem = false;
 		OrderIsland1CatManager cat = ShopLineManager.sInstance.m_VisitCats[0];
 		cat.m_SpecialItemList.Clear();
 		cat.m_SpecialItemList.Add(new OrderShopModel.SpecialPresent { ItemId = (int)ItemList.AX, ItemCount = 3 });
 		cat.m_SpecialItemList.Add(new OrderShopModel.SpecialPresent { ItemId = (int)ItemList.PICKAX, ItemCount = 5 });
 		ShopOrderDialog dialog = UIController.sInstance.GetShopOrderDialog();
-		dialog.m_SpecialItemInfo.AddComponent<Animation>();
-		foreach (string name in new string[] { "Item_0", "Item_1" })
-		{
-			GameObject row = new GameObject(name);
-			row.transform.parent = dialog.m_SpecialItemInfo.transform;
-			GameObject icon = new GameObject("ItemIcon");
-			icon.transform.parent = row.transform;
-			icon.AddComponent<exSprite>();
-			icon.AddComponent<MeshRenderer>();
-			icon.AddComponent<ItemIconSprite>();
-			new GameObject("ItemCount").AddComponent<TextMeshHelper>().transform.parent = row.transform;
-		}
 
 		// Its order opens on a tap; the presents' info shows the first present in the first row, the second in the other.
 		IslandSwitchScene.EndSpeech();
@@ -403,7 +393,8 @@ public class ShopOrderTests : IDisposable
 		EngineHost.Tap(new Vector2(screen.x, screen.y));
 		EngineHost.Step(3);
 		Assert.Same(cat, dialog.GetOrderCat());
-		dialog.ButtonPressed(new GameObject("SpecialItemCollider").AddComponent<ButtonManager>());
+		IslandSwitchScene.TapUI(Array.Find(dialog.GetComponentsInChildren<ButtonManager>(), button => button.name == "SpecialItemCollider").transform);
+		EngineHost.Step(2);
 		Assert.True(dialog.m_SpecialItemInfo.activeSelf);
 		Transform first = dialog.m_SpecialItemInfo.transform.Find("Item_0");
 		Transform second = dialog.m_SpecialItemInfo.transform.Find("Item_1");
