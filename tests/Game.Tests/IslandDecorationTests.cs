@@ -185,7 +185,7 @@ public class IslandDecorationTests : IDisposable
 		}
 	}
 
-		/// <summary>
+	/// <summary>
 	/// The island of a player past the tutorials with one cat and, when given, a placed object (ready); its free cat.
 	/// </summary>
 	private static Character IslandWithOneCat(SaveDataModel_2.ObjectData placed)
@@ -259,7 +259,7 @@ public class IslandDecorationTests : IDisposable
 	/// </summary>
 	private static MagicShop MagicShopEntered(out Character cat)
 	{
-		Character free = IslandCat();
+		Character free = IslandWithOneCat(null);
 		Vector3 at = CharacterStateBase.NormalizePosition(MapController.sInstance.GetPositionByCoord(new Vector2Int(15, 5)));
 		Vector3 cell = CharacterStateBase.NormalizePosition(MapController.sInstance.GetPositionByCoord(new Vector2Int(16, 5)));
 		GameObject shopObject = new GameObject("MagicShop");
@@ -291,40 +291,15 @@ public class IslandDecorationTests : IDisposable
 		placed.RequestLoad();
 
 		GameCamera.InstantMove(shopObject.transform.position);
-		StepOn(free, cell, CharacterState.Decoparts_MagicShop);
+		WalkOn(free, cell, -1, CharacterState.Decoparts_MagicShop);
 		cat = free;
 		return shop;
-	}
-
-	/// <summary>An island past the tutorials with one cat, free to walk.</summary>
-	private static Character IslandCat()
-	{
-		IslandSwitchScene.NewDevice();
-		SaveDataModel_2 save = IslandSwitchScene.PastTutorials();
-		save.m_firstIslandData.drarivan.total = 1;
-		IslandSwitchScene.StartIsland(save);
-		Character cat = null;
-		IslandSwitchScene.StepUntil(() => (cat = Array.Find(GameController.sInstance.m_Game.GetComponentsInChildren<Character>(), c => CatController.IsFree(c))) != null);
-		return cat;
-	}
-
-	/// <summary>The walking cat is kept on cell (its random steps would take it off) until it takes the decoration's state.</summary>
-	private static void StepOn(Character cat, Vector3 cell, CharacterState state)
-	{
-		IslandSwitchScene.StepUntil(() =>
-		{
-			if (cat.State == CharacterState.Walk)
-			{
-				cat.transform.localPosition = cell;
-			}
-			return cat.State == state;
-		});
 	}
 
 	[Fact]
 	public void ActorCatOnTheTightRope_JumpingDown_FadesTheCycleOutBeforeItIsHidden()
 	{
-		Character cat = IslandCat();
+		Character cat = IslandWithOneCat(null);
 
 		// A tightrope for one actor on cell (15, 5): its entry on the cell in front of its right side, a run up to the
 		// top (where the cycle is shown), a run along the rope that ends the act, and the point it jumps down to; the
@@ -366,7 +341,7 @@ public class IslandDecorationTests : IDisposable
 
 		// The cat steps on the entry, runs up, shows the cycle and runs along the rope.
 		GameCamera.InstantMove(ropeObject.transform.position);
-		StepOn(cat, cell, CharacterState.Decoparts_CircusTightRope);
+		WalkOn(cat, cell, -1, CharacterState.Decoparts_CircusTightRope);
 		IslandSwitchScene.StepUntil(() => tightRope.HasRoute.Count == 1 && tightRope.HasRoute[0].State == CircusTightRope.ActionState.CYCLEEND);
 
 		// Before it jumps down, the cycle fades out where it is seen: each picture is hidden only when it has faded.
@@ -443,7 +418,7 @@ public class IslandDecorationTests : IDisposable
 	[Fact]
 	public void WalkingCat_AtTheKotatsu_SitsInIt_AndWalksOutFromWhereItGotUp()
 	{
-		Character cat = OneCatsIsland();
+		Character cat = IslandWithOneCat(null);
 
 		// A kotatsu on cell (15, 5) with one seat in its middle, entered from the cell in front of its right side; its
 		// cats only sit, for a second.
@@ -464,7 +439,8 @@ public class IslandDecorationTests : IDisposable
 		kotatsu.sleepParsent = 0f;
 		kotatsuObject.SetActive(true);
 
-		WalkOnUntil(cat, cell, kotatsuObject, CharacterState.Decoparts_Kotatsu);
+		GameCamera.InstantMove(kotatsuObject.transform.position);
+		WalkOn(cat, cell, -1, CharacterState.Decoparts_Kotatsu);
 		Assert.True(kotatsu.IsBusy());
 
 		// It sits, gets up in the middle and walks out to the entry point, a step a frame (it isn't put there at once).
@@ -483,7 +459,7 @@ public class IslandDecorationTests : IDisposable
 	[Fact]
 	public void WalkingCat_AtTheCafe_LooksAtItsScriptsPoint_AndWalksOn()
 	{
-		Character cat = OneCatsIsland();
+		Character cat = IslandWithOneCat(null);
 
 		// A cafe on cell (15, 5) entered from the cell in front of its right side, whose first script has the cat look
 		// at its point 0 (down to the left of the entry, as the cafe's points are offsets from it), wait and end.
@@ -500,7 +476,8 @@ public class IslandDecorationTests : IDisposable
 		Set(cafe, "m_terraceRightParam", script);
 		cafeObject.SetActive(true);
 
-		WalkOnUntil(cat, cell, cafeObject, CharacterState.Decoparts_Script);
+		GameCamera.InstantMove(cafeObject.transform.position);
+		WalkOn(cat, cell, -1, CharacterState.Decoparts_Script);
 		Assert.True(cafe.IsBusy());
 
 		// It faces down to the left, towards the point, while it waits; then it walks on and the cafe is free.
@@ -514,7 +491,7 @@ public class IslandDecorationTests : IDisposable
 	[Fact]
 	public void WalkingCat_AtTheParadeAnimal_JumpsOnFacingItsSeat_RidesAndWalksOn()
 	{
-		Character cat = OneCatsIsland();
+		Character cat = IslandWithOneCat(null);
 
 		// A parade animal on cell (15, 5) with one seat, boarded from the cell in front of its right side by a jump up
 		// to the left (back left).
@@ -538,7 +515,8 @@ public class IslandDecorationTests : IDisposable
 		Set(vehicle, "m_jumpEndPos", new System.Collections.Generic.List<Vector3> { cell - at + new Vector3(-1f, 0.5f, 0f) });
 		vehicleObject.SetActive(true);
 
-		WalkOnUntil(cat, cell, vehicleObject, CharacterState.Decoparts_VehicleAnimal);
+		GameCamera.InstantMove(vehicleObject.transform.position);
+		WalkOn(cat, cell, -1, CharacterState.Decoparts_VehicleAnimal);
 
 		// Through the jump it faces back left, where it jumps; it sits, rides the lap and walks on.
 		System.Collections.Generic.List<Character.DIRECTION> jumping = new System.Collections.Generic.List<Character.DIRECTION>();
@@ -553,32 +531,6 @@ public class IslandDecorationTests : IDisposable
 		Assert.NotEmpty(jumping);
 		Assert.All(jumping, d => Assert.Equal(Character.DIRECTION.Back, d));
 		IslandSwitchScene.StepUntil(() => !vehicle.IsBusy());
-	}
-
-	/// <summary>A started island with one cat of its own, which is returned once it is free.</summary>
-	private static Character OneCatsIsland()
-	{
-		IslandSwitchScene.NewDevice();
-		SaveDataModel_2 save = IslandSwitchScene.PastTutorials();
-		save.m_firstIslandData.drarivan.total = 1;
-		IslandSwitchScene.StartIsland(save);
-		Character cat = null;
-		IslandSwitchScene.StepUntil(() => (cat = Array.Find(GameController.sInstance.m_Game.GetComponentsInChildren<Character>(), c => CatController.IsFree(c))) != null);
-		return cat;
-	}
-
-	/// <summary>The cat walks on the cell, the decoration in view, until it takes the decoration's state.</summary>
-	private static void WalkOnUntil(Character cat, Vector3 cell, GameObject decoration, CharacterState state)
-	{
-		GameCamera.InstantMove(decoration.transform.position);
-		IslandSwitchScene.StepUntil(() =>
-		{
-			if (cat.State == CharacterState.Walk)
-			{
-				cat.transform.localPosition = cell;
-			}
-			return cat.State == state;
-		});
 	}
 
 	/// <summary>Where a cat stands on the cell, at its depth.</summary>
