@@ -420,10 +420,9 @@ public class TravelerController : EL_Singleton<TravelerController>
         }
         for (int i = 0; i < m_masterData.Params.Length; i++)
         {
-            // This indexes m_dictionaryRecvData by the unfiltered master list, while the flags are
-            // set using indexes from the unlock-filtered TreasureParam; the two orders only match
-            // when no treasure is filtered out.
-            if (PlayerController.GetItemCount(m_masterData.Params[i].id) > 0 && !m_dictionaryRecvData[i])
+            // The flags are looked up by the treasure's index in the unlock-filtered TreasureParam,
+            // as they are set.
+            if (PlayerController.GetItemCount(m_masterData.Params[i].id) > 0 && !IsDictionaryReceived(m_masterData.Params[i].id))
             {
                 m_basePoint.SetNewDictionaryItem(true);
                 return;
