@@ -71,13 +71,10 @@ public class IslandDecorationTests : IDisposable
 
 		// A grave beside the cats on cell (15, 5), as its prefab is: its entry on the cell in front of its right side,
 		// a second's wait, no fading.
-		Vector3 at = CharacterStateBase.NormalizePosition(MapController.sInstance.GetPositionByCoord(new Vector2Int(15, 5)));
-		Vector3 cell = CharacterStateBase.NormalizePosition(MapController.sInstance.GetPositionByCoord(new Vector2Int(16, 5)));
-		Vector3 far = CharacterStateBase.NormalizePosition(MapController.sInstance.GetPositionByCoord(new Vector2Int(12, 5)));
-		GameObject graveObject = new GameObject("Grave");
-		graveObject.SetActive(false);
-		graveObject.transform.parent = cat.transform.parent;
-		graveObject.transform.localPosition = at;
+		Vector3 at = CellPosition(15, 5);
+		Vector3 cell = CellPosition(16, 5);
+		Vector3 far = CellPosition(12, 5);
+		GameObject graveObject = Placed("Grave", cat, at);
 		Grave grave = graveObject.AddComponent<Grave>();
 		Set(grave, "entryPoint", cell - at);
 		Set(grave, "waitTime", 1f);
@@ -104,7 +101,7 @@ public class IslandDecorationTests : IDisposable
 
 		// The cat walks three cells off: the ghost doesn't startle it from there; at its entry it does.
 		GameCamera.InstantMove(ghost.transform.position);
-		Vector3 far = CharacterStateBase.NormalizePosition(MapController.sInstance.GetPositionByCoord(new Vector2Int(12, 5)));
+		Vector3 far = CellPosition(12, 5);
 		WalkOn(cat, far, 90, CharacterState.Decoparts_WhiteGhost);
 		WalkOn(cat, ghost.transform.localPosition + ghost.GetEntryPoints()[0], -1, CharacterState.Decoparts_WhiteGhost);
 	}
@@ -145,12 +142,9 @@ public class IslandDecorationTests : IDisposable
 
 		// A tightrope beside the cats on cell (15, 5), as its prefab is: one entry (the actor's) in front of its right
 		// side, its bar, rope and pulley.
-		Vector3 at = CharacterStateBase.NormalizePosition(MapController.sInstance.GetPositionByCoord(new Vector2Int(15, 5)));
-		Vector3 cell = CharacterStateBase.NormalizePosition(MapController.sInstance.GetPositionByCoord(new Vector2Int(16, 5)));
-		GameObject ropeObject = new GameObject("CircusTightRope");
-		ropeObject.SetActive(false);
-		ropeObject.transform.parent = cat.transform.parent;
-		ropeObject.transform.localPosition = at;
+		Vector3 at = CellPosition(15, 5);
+		Vector3 cell = CellPosition(16, 5);
+		GameObject ropeObject = Placed("CircusTightRope", cat, at);
 		CircusTightRope rope = ropeObject.AddComponent<CircusTightRope>();
 		Set(rope, "m_Bar", new GameObject("Bar"));
 		Set(rope, "m_RopeList", new GameObject[] { new GameObject("Rope") });
@@ -260,12 +254,9 @@ public class IslandDecorationTests : IDisposable
 	private static MagicShop MagicShopEntered(out Character cat)
 	{
 		Character free = IslandWithOneCat(null);
-		Vector3 at = CharacterStateBase.NormalizePosition(MapController.sInstance.GetPositionByCoord(new Vector2Int(15, 5)));
-		Vector3 cell = CharacterStateBase.NormalizePosition(MapController.sInstance.GetPositionByCoord(new Vector2Int(16, 5)));
-		GameObject shopObject = new GameObject("MagicShop");
-		shopObject.SetActive(false);
-		shopObject.transform.parent = free.transform.parent;
-		shopObject.transform.localPosition = at;
+		Vector3 at = CellPosition(15, 5);
+		Vector3 cell = CellPosition(16, 5);
+		GameObject shopObject = Placed("MagicShop", free, at);
 		ObjectManager placed = shopObject.AddComponent<ObjectManager>();
 		System.Collections.Generic.List<TransNode> nodes = new System.Collections.Generic.List<TransNode>();
 		for (int i = 0; i < 5; i++)
@@ -304,13 +295,10 @@ public class IslandDecorationTests : IDisposable
 		// A tightrope for one actor on cell (15, 5): its entry on the cell in front of its right side, a run up to the
 		// top (where the cycle is shown), a run along the rope that ends the act, and the point it jumps down to; the
 		// cycle is two pictures.
-		Vector3 at = CharacterStateBase.NormalizePosition(MapController.sInstance.GetPositionByCoord(new Vector2Int(15, 5)));
-		Vector3 cell = CharacterStateBase.NormalizePosition(MapController.sInstance.GetPositionByCoord(new Vector2Int(16, 5)));
-		Vector3 far = CharacterStateBase.NormalizePosition(MapController.sInstance.GetPositionByCoord(new Vector2Int(14, 5)));
-		GameObject ropeObject = new GameObject("CircusTightRope");
-		ropeObject.SetActive(false);
-		ropeObject.transform.parent = cat.transform.parent;
-		ropeObject.transform.localPosition = at;
+		Vector3 at = CellPosition(15, 5);
+		Vector3 cell = CellPosition(16, 5);
+		Vector3 far = CellPosition(14, 5);
+		GameObject ropeObject = Placed("CircusTightRope", cat, at);
 		exSprite[] cycles = new exSprite[2];
 		for (int i = 0; i < cycles.Length; i++)
 		{
